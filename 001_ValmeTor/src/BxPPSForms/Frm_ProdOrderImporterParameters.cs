@@ -1,0 +1,25 @@
+namespace ValmeTor.BxPPSForms
+{
+	using SAPbouiCOM;
+	using BxLib;
+	using BxPPSLocalization;
+
+	public class Frm_ProdOrderImporterParameters : Frm_ImporterParameters
+	{
+		public const string FORM_TYPE_CODE = "BXPPSPROIM";
+		public Frm_ProdOrderImporterParameters(BxApplication app) : base(app, FORM_TYPE_CODE, L.ProductionOrder, BoLinkedObject.lf_ProductTree, BoFormObjectEnum.fo_ProductionOrder) { }
+		/// <summary>
+		/// Runs after the base setup so the base form cannot re-enable or re-show the BoM override
+		/// checkbox.
+		/// </summary>
+		protected override void AfterLoadCompleted()
+		{
+			base.AfterLoadCompleted();
+			// In production order importer, the check of override existing BoMs must be never done
+			this.myOverrideExistingBoMCheckbox.ValueAsBool = false;
+			this.myOverrideExistingBoMCheckbox.Enable = false;
+			this.myOverrideExistingBoMCheckbox.Visible = false;
+		}
+		protected override void doImport(object param) { this.App.BLLModulesManager.GetBLLModule().ProdOrderImporter((ImporterParameters)param); }
+	}
+}

@@ -1,0 +1,7 @@
+namespace ValmeTor.UISupport
+{
+    /// <summary>
+    /// Builds the status text for an arbitrary parameter object.
+    /// </summary>
+    public delegate string BxPPSStatusTextDelegate(object param);
+}
