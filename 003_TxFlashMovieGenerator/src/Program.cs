@@ -510,6 +510,11 @@ namespace TxFlashMovieGenerator
                 List<InputData> inputDataList;
                 string versionString;
                 LoadInputFileLines(inputFileName, out inputDataList, out versionString);
+                if (inputDataList.Count == 0)
+                {
+                    System.Console.WriteLine("No screenshots in input file " + inputFileName + " (missing or empty)");
+                    return;
+                }
 
                 // Check all images exist:
                 foreach (InputData idata in inputDataList)
@@ -999,7 +1004,7 @@ namespace TxFlashMovieGenerator
         {
             inputDataList = new List<InputData>();
             versionString = "";
-            if (File.Exists(inputFileName))
+            if (File.Exists(inputFileName) && new FileInfo(inputFileName).Length > 0)
             {
                 inputDataList = new List<InputData>();
 
