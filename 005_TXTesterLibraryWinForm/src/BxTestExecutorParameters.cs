@@ -27,6 +27,7 @@ namespace TXTesterLibraryWinForm
         public bool VoiceInMovie;
         public string VoiceSelected;
         public bool LibraryFN1;
+        public bool DisableUserConfirmations;
 
         /// <summary>
         /// AutoBackup, FullBackup, BackupPath and HANASchema are not assigned here, so they keep
