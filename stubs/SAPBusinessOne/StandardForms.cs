@@ -1,0 +1,330 @@
+// Stand-in for the SAP Business One client program: its standard menus and the system forms the
+// add-on extends, each with just the items, data sources and matrix columns the add-on looks up.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SAPbouiCOM;
+using SAPbouiCOM.Host;
+
+namespace SAPBusinessOne
+{
+    public class StandardForms
+    {
+        private readonly ApplicationHost myApp;
+
+        /// <summary>Menu entry opening a system form: menu UID -> form type.</summary>
+        public static readonly Dictionary<string, string> MenuForms = new Dictionary<string, string>
+        {
+            { "2049", "149" }, { "2050", "139" }, { "2305", "142" }, { "3073", "150" },
+            { "4353", "672" }, { "4369", "65211" }, { "4368", "65217" }, { "4370", "65200" }
+        };
+
+        /// <summary>Form type of a business object's form (Application.OpenForm).</summary>
+        public static readonly Dictionary<BoFormObjectEnum, string> ObjectForms = new Dictionary<BoFormObjectEnum, string>
+        {
+            { BoFormObjectEnum.fo_ProductionOrder, "65211" }, { BoFormObjectEnum.fo_Order, "139" }, { BoFormObjectEnum.fo_PurchaseOrder, "142" },
+            { BoFormObjectEnum.fo_ProductTree, "672" }, { BoFormObjectEnum.fo_Items, "150" }
+        };
+
+        /// <summary>The record behind a form type: header table and key, lines table and key, ObjectKey XML tags.</summary>
+        private static readonly Dictionary<string, string[]> theRecords = new Dictionary<string, string[]>
+        {
+            { "65211", new[] { "OWOR", "DocEntry", "WOR1", "DocEntry", "ProductionOrderParams", "AbsoluteEntry" } },
+            { "672", new[] { "OITT", "Code", "ITT1", "Father", "ProductTreeParams", "TreeCode" } },
+            { "150", new[] { "OITM", "ItemCode", null, null, "ItemParams", "ItemCode" } },
+            { "139", new[] { "ORDR", "DocEntry", "RDR1", "DocEntry", "DocumentParams", "DocEntry" } },
+            { "149", new[] { "OQUT", "DocEntry", "QUT1", "DocEntry", "DocumentParams", "DocEntry" } },
+            { "142", new[] { "OPOR", "DocEntry", "POR1", "DocEntry", "DocumentParams", "DocEntry" } }
+        };
+
+        public static string ObjectKeyXml(string formType, string key)
+        {
+            string[] r = theRecords[formType];
+            return "<?xml version=\"1.0\" encoding=\"UTF-16\" ?><" + r[4] + "><" + r[5] + ">" + System.Security.SecurityElement.Escape(key) + "</" + r[5] + "></" + r[4] + ">";
+        }
+
+        /// <summary>Opens a business object's form showing one record (et_FORM_DATA_LOAD to the add-ons).</summary>
+        public Form OpenRecord(BoFormObjectEnum type, string key)
+        {
+            string formType;
+            if (!ObjectForms.TryGetValue(type, out formType)) formType = ((int)type).ToString();
+            FormHost f = Open(formType);
+            string[] r;
+            if (f == null || string.IsNullOrEmpty(key) || !theRecords.TryGetValue(formType, out r)) return f;
+            string xml = ObjectKeyXml(formType, key);
+            if (!f.RaiseData(BoEventTypes.et_FORM_DATA_LOAD, true, xml)) return f;
+            Query(f, r[0], r[1], key);
+            if (((DBDataSourceHost)f.DataSources.DBDataSources.Item(r[0])).Size == 0)
+                throw new System.Runtime.InteropServices.COMException("No matching records found [" + r[0] + " " + key + "]", -2028);
+            if (r[2] != null)
+            {
+                Query(f, r[2], r[3], key);
+                foreach (ItemHost it in f.ItemsHost.List.ToArray())
+                    if (it.Specific is MatrixHost m) m.LoadFromDataSource();
+            }
+            f.Mode = BoFormMode.fm_OK_MODE;
+            f.RaiseData(BoEventTypes.et_FORM_DATA_LOAD, false, xml);
+            return f;
+        }
+
+        private static void Query(FormHost f, string table, string keyColumn, string key)
+        {
+            var conditions = new ConditionsHost();
+            Condition c = conditions.Add();
+            c.Alias = keyColumn;
+            c.Operation = BoConditionOperation.co_EQUAL;
+            c.CondVal = key;
+            f.DataSources.DBDataSources.Item(table).Query(conditions);
+        }
+
+        /// <summary>Stores a new production order from form 65211 through the DI API; returns the ObjectKey XML.</summary>
+        public string AddData(FormHost f)
+        {
+            if (f.TypeEx != "65211") return "";
+            var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item("OWOR");
+            var matrix = (MatrixHost)f.ItemsHost.Get("37").Specific;
+            matrix.FlushToDataSource();
+            var lines = (DBDataSourceHost)f.DataSources.DBDataSources.Item("WOR1");
+            var company = (SAPbobsCOM.Company)myApp.DICompanyFactory();
+            try
+            {
+                var order = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+                order.ItemNo = head.GetValue("ItemCode", 0);
+                order.PlannedQuantity = Num(head.GetValue("PlannedQty", 0));
+                string due = head.GetValue("DueDate", 0);
+                if (due != "") order.DueDate = DateTime.ParseExact(due, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
+                if (head.GetValue("Warehouse", 0) != "") order.Warehouse = head.GetValue("Warehouse", 0);
+                if (head.GetValue("Status", 0) == "R") order.ProductionOrderStatus = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased;
+                for (int i = 0, n = 0; i < lines.Size; i++)
+                {
+                    if (lines.GetValue("ItemCode", i) == "") continue;
+                    if (n++ > 0) order.Lines.Add();
+                    order.Lines.ItemNo = lines.GetValue("ItemCode", i);
+                    order.Lines.PlannedQuantity = Num(lines.GetValue("PlannedQty", i));
+                    if (lines.GetValue("BaseQty", i) != "") order.Lines.BaseQuantity = Num(lines.GetValue("BaseQty", i));
+                }
+                if (order.Add() != 0) throw new Exception(company.GetLastErrorDescription());
+                string key = company.GetNewObjectKey();
+                head.Clear(); head.InsertRecord(0); head.SetValue("Status", 0, "P");
+                lines.Clear(); lines.InsertRecord(0);
+                matrix.Clear();
+                return ObjectKeyXml("65211", key);
+            }
+            finally { company.Disconnect(); }
+        }
+
+        private static double Num(string s)
+        {
+            return s == "" ? 0 : double.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        public StandardForms(ApplicationHost app) { myApp = app; }
+
+        public void BuildMenus()
+        {
+            MenusHost top = myApp.Menus;
+            Popup(top, "512", "File");
+            MenusHost data = Popup(top, "1280", "Data");
+            foreach (var e in new[] { ("1281", "Find"), ("1282", "Add"), ("1288", "Next Record"), ("1289", "Previous Record"),
+                ("1290", "First Data Record"), ("1291", "Last Data Record"), ("1292", "Add Row"), ("1293", "Delete Row"), ("1304", "Refresh") })
+                data.Add(e.Item1, e.Item2, BoMenuType.mt_STRING, -1);
+            MenusHost modules = Popup(top, "43520", "Modules");
+            MenusHost admin = Popup(modules, "3328", "Administration");
+            Popup(admin, "8448", "Setup");
+            MenusHost sales = Popup(modules, "2048", "Sales - A/R");
+            sales.Add("2049", "Sales Quotation", BoMenuType.mt_STRING, -1);
+            sales.Add("2050", "Sales Order", BoMenuType.mt_STRING, -1);
+            MenusHost purch = Popup(modules, "2304", "Purchasing - A/P");
+            purch.Add("2305", "Purchase Order", BoMenuType.mt_STRING, -1);
+            MenusHost inv = Popup(modules, "3072", "Inventory");
+            inv.Add("3073", "Item Master Data", BoMenuType.mt_STRING, -1);
+            MenusHost prod = Popup(modules, "4352", "Production");
+            prod.Add("4353", "Bill of Materials", BoMenuType.mt_STRING, -1);
+            prod.Add("4369", "Production Order", BoMenuType.mt_STRING, -1);
+            Popup(prod, "43542", "Production Reports");
+            MenusHost mrp = Popup(modules, "43543", "MRP");
+            mrp.Add("4370", "MRP Wizard", BoMenuType.mt_STRING, -1);
+            mrp.Add("4368", "Order Recommendation", BoMenuType.mt_STRING, -1);
+            Popup(top, "4864", "Tools");
+            Popup(top, "5888", "Window");
+            Popup(top, "6144", "Help");
+        }
+
+        private static MenusHost Popup(MenusHost parent, string uid, string text)
+        {
+            return ((MenuItemHost)parent.Add(uid, text, BoMenuType.mt_POPUP, -1)).SubMenusHost;
+        }
+
+        /// <summary>Host-side actions of the standard menus: open a form, switch the active form's mode.</summary>
+        public void OnMenu(string uid)
+        {
+            string type;
+            if (MenuForms.TryGetValue(uid, out type)) { Open(type); return; }
+            FormHost active = myApp.Forms.ActiveFormHost;
+            if (active == null) return;
+            if (uid == "1281") active.Mode = BoFormMode.fm_FIND_MODE;
+            else if (uid == "1282") active.Mode = BoFormMode.fm_ADD_MODE;
+        }
+
+        public static readonly string[] Types = { "169", "65211", "672", "150", "139", "149", "142", "65200", "65217", "65215" };
+
+        /// <summary>Opens a system form of the given type (et_FORM_LOAD to the add-ons); null if one stopped it.</summary>
+        public FormHost Open(string type)
+        {
+            return myApp.Forms.Open(type, f => Build(f, type));
+        }
+
+        private void Build(FormHost f, string type)
+        {
+            switch (type)
+            {
+                case "169": f.Title = "Main Menu"; BuildMainMenu(f); return;
+                case "65211":
+                    f.Title = "Production Order";
+                    Db(f, "OWOR"); Db(f, "WOR1");
+                    f.DataSources.DBDataSources.Item("OWOR").SetValue("Status", 0, "P");
+                    Edit(f, "18", "OWOR", "DocNum"); Edit(f, "6", "OWOR", "ItemCode"); Edit(f, "8", "OWOR", "ProdName");
+                    Edit(f, "12", "OWOR", "PlannedQty"); Edit(f, "26", "OWOR", "DueDate"); Edit(f, "17", "OWOR", "Warehouse");
+                    Combo(f, "10", "OWOR", "Status", ("P", "Planned"), ("R", "Released"), ("L", "Closed"), ("C", "Canceled"));
+                    Matrix(f, "37", "WOR1", ("0", "VisOrder"), ("4", "ItemCode"), ("14", "BaseQty"), ("16", "PlannedQty"), ("10", "wareHouse"));
+                    Static(f, "3", "Product No.");
+                    break;
+                case "672":
+                    f.Title = "Bill of Materials";
+                    Db(f, "OITT"); Db(f, "ITT1");
+                    Edit(f, "4", "OITT", "Code"); Combo(f, "6", "OITT", "TreeType", ("P", "Production"), ("S", "Sales"), ("A", "Assembly"), ("T", "Template"));
+                    Edit(f, "16", "OITT", "ToWH"); Edit(f, "17", "OITT", "Qauntity"); Edit(f, "7", null, null);
+                    Matrix(f, "3", "ITT1", ("0", "VisOrder"), ("1", "Code"), ("2", "Quantity"), ("8", "Warehouse"));
+                    break;
+                case "150":
+                    f.Title = "Item Master Data";
+                    Db(f, "OITM");
+                    Edit(f, "5", "OITM", "ItemCode"); Edit(f, "7", "OITM", "ItemName"); Edit(f, "39", "OITM", "ItmsGrpCod");
+                    Edit(f, "123", "OITM", "LeadTime"); Edit(f, "251", "OITM", "InvntryUom");
+                    Combo(f, "49", "OITM", "PrcrmntMtd", ("B", "Buy"), ("M", "Make"));
+                    foreach (string s in new[] { "93", "124", "174", "100", "102", "103", "163", "303" }) Static(f, s, "");
+                    Folder(f, "BPFDR0", "General");
+                    break;
+                case "139":
+                case "149":
+                case "142":
+                    string head = type == "139" ? "ORDR" : type == "149" ? "OQUT" : "OPOR";
+                    string lines = type == "139" ? "RDR1" : type == "149" ? "QUT1" : "POR1";
+                    f.Title = type == "139" ? "Sales Order" : type == "149" ? "Sales Quotation" : "Purchase Order";
+                    Db(f, head); Db(f, lines);
+                    Edit(f, "4", head, "CardCode"); Edit(f, "8", head, "DocNum"); Edit(f, "10", head, "DocDate"); Edit(f, "12", head, "DocDueDate");
+                    Static(f, "29", ""); Static(f, "30", "");
+                    Matrix(f, "38", lines, ("0", "VisOrder"), ("1", "ItemCode"), ("11", "Quantity"), ("24", "WhsCode"), ("25", "ShipDate"));
+                    break;
+                case "65200":
+                    f.Title = "MRP Wizard";
+                    foreach (string s in new[] { "54", "56", "69", "77", "1250000166", "1250000167" }) Static(f, s, "");
+                    Button(f, "3", "Run"); Button(f, "74", "Back"); Button(f, "75", "Next");
+                    break;
+                default:
+                    f.Title = "Form " + type;
+                    break;
+            }
+            if (type != "169")
+            {
+                Button(f, "1", "OK");
+                Button(f, "2", "Cancel");
+                f.Mode = f.DataSourcesHost.DBs.Count > 0 ? BoFormMode.fm_ADD_MODE : BoFormMode.fm_OK_MODE;
+            }
+        }
+
+        private void Db(FormHost f, string table)
+        {
+            var ds = (DBDataSourceHost)f.DataSources.DBDataSources.Add(table);
+            ds.InsertRecord(0);
+        }
+
+        private static ItemHost Add(FormHost f, string uid, BoFormItemTypes type) { return (ItemHost)f.Items.Add(uid, type); }
+
+        private static void Edit(FormHost f, string uid, string table, string field)
+        {
+            var e = (EditText)Add(f, uid, BoFormItemTypes.it_EDIT).Specific;
+            if (table != null) e.DataBind.SetBound(true, table, field);
+        }
+
+        private static void Static(FormHost f, string uid, string caption) { ((StaticText)Add(f, uid, BoFormItemTypes.it_STATIC).Specific).Caption = caption; }
+        private static void Button(FormHost f, string uid, string caption) { ((SAPbouiCOM.Button)Add(f, uid, BoFormItemTypes.it_BUTTON).Specific).Caption = caption; }
+        private static void Folder(FormHost f, string uid, string caption) { ((SAPbouiCOM.Folder)Add(f, uid, BoFormItemTypes.it_FOLDER).Specific).Caption = caption; }
+
+        private static void Combo(FormHost f, string uid, string table, string field, params (string, string)[] values)
+        {
+            var c = (ComboBox)Add(f, uid, BoFormItemTypes.it_COMBO_BOX).Specific;
+            foreach (var v in values) c.ValidValues.Add(v.Item1, v.Item2);
+            c.DataBind.SetBound(true, table, field);
+        }
+
+        private static void Matrix(FormHost f, string uid, string table, params (string, string)[] columns)
+        {
+            var m = (SAPbouiCOM.Matrix)Add(f, uid, BoFormItemTypes.it_MATRIX).Specific;
+            foreach (var c in columns)
+            {
+                Column col = m.Columns.Add(c.Item1, BoFormItemTypes.it_EDIT);
+                col.DataBind.SetBound(true, table, c.Item2);
+            }
+        }
+
+        // ---- main menu form 169: matrix "6"; column "0" menu UID, "1" row state (bound to a user
+        // data source), "7" caption. A click on a module or folder row opens or closes it, on an
+        // entry row activates the menu.
+        private readonly HashSet<string> myExpanded = new HashSet<string>();
+
+        private void BuildMainMenu(FormHost f)
+        {
+            f.DataSources.UserDataSources.Add("MnuState", BoDataType.dt_SHORT_TEXT, 30);
+            var m = (SAPbouiCOM.Matrix)Add(f, "6", BoFormItemTypes.it_MATRIX).Specific;
+            m.Columns.Add("0", BoFormItemTypes.it_EDIT);
+            m.Columns.Add("1", BoFormItemTypes.it_EDIT).DataBind.SetBound(true, "", "MnuState");
+            m.Columns.Add("7", BoFormItemTypes.it_EDIT);
+            m.SelectionMode = BoMatrixSelect.ms_None;
+            FillMainMenu(f);
+        }
+
+        private void FillMainMenu(FormHost f)
+        {
+            var m = (MatrixHost)f.ItemsHost.Get("6").Specific;
+            var rows = new List<(string, string, string)>();
+            MenuItemHost modules = myApp.Menus.Find("43520");
+            Walk(modules.SubMenusHost, true, rows);
+            m.Clear();
+            m.AddRow(rows.Count);
+            for (int r = 0; r < rows.Count; r++)
+            {
+                ((EditText)m.GetCellSpecific("0", r + 1)).Value = rows[r].Item1;
+                ((EditText)m.GetCellSpecific("1", r + 1)).Value = rows[r].Item2;
+                ((EditText)m.GetCellSpecific("7", r + 1)).Value = rows[r].Item3;
+            }
+        }
+
+        private void Walk(MenusHost menus, bool top, List<(string, string, string)> rows)
+        {
+            foreach (MenuItemHost mi in menus.List.ToArray())
+            {
+                bool open = myExpanded.Contains(mi.UID);
+                string state = mi.SubMenusHost == null ? "ENTRY" : (top ? "MODULE" : "FOLDER") + (open ? "_ON" : "");
+                rows.Add((mi.UID, state, mi.String));
+                if (open && mi.SubMenusHost != null) Walk(mi.SubMenusHost, false, rows);
+            }
+        }
+
+        /// <summary>Host behaviour after item events: the main menu form reacts to clicks on its rows.</summary>
+        public void OnAfterItemEvent(FormHost form, ItemEventData e)
+        {
+            if (form.TypeEx != "169" || e.EventType != BoEventTypes.et_CLICK || e.ItemUID != "6" || e.Row < 1) return;
+            var m = (MatrixHost)form.ItemsHost.Get("6").Specific;
+            string uid = ((EditText)m.GetCellSpecific("0", e.Row)).Value;
+            MenuItemHost mi = myApp.Menus.Find(uid);
+            if (mi == null) return;
+            if (mi.SubMenusHost != null)
+            {
+                if (!myExpanded.Remove(uid)) myExpanded.Add(uid);
+                FillMainMenu(form);
+            }
+            else myApp.ActivateMenuItem(uid);
+        }
+    }
+}

@@ -1,0 +1,27 @@
+#!/bin/bash
+# Stand-in for the SAP Business One company database server: starts MariaDB (Debian, bound to
+# 127.0.0.1) if it is not running, and creates the company database named in
+# SAPBusinessOne.settings.xml (schema.sql + demo.sql) with its user, when it does not exist yet.
+# Run as root. Idempotent.
+set -euo pipefail
+here=$(cd "$(dirname "$0")" && pwd)
+settings=${SBO_SETTINGS:-$here/../SAPBusinessOne.settings.xml}
+read -r db user pw < <(python3 - "$settings" <<'PY'
+import sys, xml.etree.ElementTree as ET
+c = ET.parse(sys.argv[1]).getroot().find('company')
+print(c.get('database', 'SBODEMO'), c.get('user', 'sbo'), c.get('password', ''))
+PY
+)
+if ! mariadb-admin ping >/dev/null 2>&1; then
+  service mariadb start >/dev/null 2>&1 || /etc/init.d/mariadb start >/dev/null
+  for i in $(seq 1 30); do mariadb-admin ping >/dev/null 2>&1 && break; sleep 1; done
+fi
+if ! mariadb -e "USE \`$db\`" >/dev/null 2>&1; then
+  mariadb -e "CREATE DATABASE \`$db\`"
+  for h in 127.0.0.1 localhost; do
+    mariadb -e "CREATE USER IF NOT EXISTS '$user'@'$h' IDENTIFIED BY '$pw'; GRANT ALL ON \`$db\`.* TO '$user'@'$h';"
+  done
+  mariadb "$db" < "$here/schema.sql"
+  mariadb "$db" < "$here/demo.sql"
+  echo "company database $db created"
+fi
