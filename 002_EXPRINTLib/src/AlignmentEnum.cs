@@ -15,5 +15,7 @@ namespace EXPRINTLib {
         exInside = 3,
         
         exOutside = 4,
+        
+        LeftAlignment = exLeft,
     }
 }

@@ -34,6 +34,10 @@ namespace EXPRINTLib {
         
         exPaperHeight = 13,
         
+        exCenter = 14,
+        
+        exMaxProportionalWidth = 15,
+        
         exAllFields = 256,
     }
 }

@@ -131,5 +131,19 @@ namespace EXPRINTLib {
          [DispId(40)]
          [MethodImpl(MethodImplOptions.InternalCall)]
         int CopyTo([MarshalAs(UnmanagedType.BStr)] string Path);
+        
+         /// <summary>
+         /// The print object's properties as callers use them (their DispIds are not known here):
+         /// the page caption, its font, position and alignment, the page orientation, the settings
+         /// by field (values go as boxed ints) and the object to print.
+         /// </summary>
+        string Caption { set; }
+        stdole.IFontDisp Font { get; }
+        PositionEnum CaptionPosition { set; }
+        AlignmentEnum CaptionAlignment { set; }
+        PageOrientationEnum PageOrientation { set; }
+        object get_Settings(FieldsEnum Field);
+        void set_Settings(FieldsEnum Field, object pVal);
+        object PrintExt { set; }
     }
 }

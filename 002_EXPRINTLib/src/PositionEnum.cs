@@ -8,5 +8,7 @@ namespace EXPRINTLib {
         exHeader = 0,
         
         exFooter = 1,
+        
+        exTop = exHeader,
     }
 }
