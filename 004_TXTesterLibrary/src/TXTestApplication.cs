@@ -197,7 +197,8 @@ namespace TXTesterLibrary
 
             if (SboApplication != null)
             {
-                Marshal.FinalReleaseComObject(SboApplication);
+                if (Marshal.IsComObject(SboApplication))
+                    Marshal.FinalReleaseComObject(SboApplication);
                 SboApplication = null;
             }
             if (mySBODICompany != null)
@@ -206,7 +207,8 @@ namespace TXTesterLibrary
                 // longer be called.
                 if (mySBODICompany.Connected)
                     mySBODICompany.Disconnect();
-                Marshal.FinalReleaseComObject(mySBODICompany);
+                if (Marshal.IsComObject(mySBODICompany))
+                    Marshal.FinalReleaseComObject(mySBODICompany);
                 mySBODICompany = null;
             }
             // Collect, wait for finalizers, collect again, so COM wrappers freed by finalizers are

@@ -93,6 +93,7 @@ namespace TxTestSuiteLib
             Process[] ps = Process.GetProcesses();
             foreach (Process p0 in ps)
             {
+                try { if (p0.ProcessName == null) continue; } catch (InvalidOperationException) { continue; } // ended meanwhile: Mono reads names lazily
                 Debug.WriteLine("Title: " + p0.MainWindowTitle + ", " + p0.ProcessName);
                 if (p0.ProcessName == "SAP Business One") p1 = p0;
                 if (p0.ProcessName == "SAPBOU~1") p2 = p0;

@@ -255,7 +255,7 @@ namespace TxTestSuiteLib
     {
       System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
       string codeBase = assembly.CodeBase;
-      if (codeBase.StartsWith("file:///")) codeBase = codeBase.Substring("file:///".Length);
+      if (codeBase.StartsWith("file:///")) codeBase = new Uri(codeBase).LocalPath;
 
       string directory = Path.GetDirectoryName(codeBase);
       return directory;
@@ -427,6 +427,7 @@ namespace TxTestSuiteLib
       if (waitForExit)
       {
         process.WaitForExit(1000 * timeoutSeconds);
+        if (process.HasExited) process.WaitForExit(); // lets the asynchronous output reach its end first
       }
 
       myRunningProcessList.Add(process, true);
@@ -1096,7 +1097,7 @@ namespace TxTestSuiteLib
           {
             string logFilename = GetTestLogFilenameWithPath(lastRunTest);
             if (File.Exists(logFilename))
-              Process.Start(logFilename);
+              try { Process.Start(logFilename); } catch (System.ComponentModel.Win32Exception) { LogStatus(null, TxTestMessageTypeEnum.Message, "See log: " + logFilename); }
             else
               LogStatus(null, TxTestMessageTypeEnum.Message, logFilename + " doesn't exist.");
           }

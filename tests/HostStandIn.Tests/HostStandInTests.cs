@@ -109,6 +109,22 @@ namespace HostStandIn.Tests
         }
 
         [Fact]
+        public void ClientWhoseProcessIsGoneDoesNotBreakTheNextClientsMenu()
+        {
+            SAPbouiCOM.Application gone = Connect();
+            // The first client's process ends: its event sink stops answering.
+            var sink = (MarshalByRefObject)gone.GetType().GetField("mySink", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(gone);
+            System.Runtime.Remoting.RemotingServices.Disconnect(sink);
+
+            SAPbouiCOM.Application app = Connect();
+            var menus = new List<string>();
+            app.MenuEvent += (ref SAPbouiCOM.MenuEvent e, out bool bubble) => { bubble = true; menus.Add(e.MenuUID); };
+            app.ActivateMenuItem("4369");
+            app.ActivateMenuItem("4369");
+            Assert.Equal(new[] { "4369", "4369", "4369", "4369" }, menus);
+        }
+
+        [Fact]
         public void DICompanyFromTheClientAddsProductionOrderWithItsBoM()
         {
             SAPbouiCOM.Application app = Connect();

@@ -62,7 +62,8 @@ namespace SAPbouiCOM.Host
         }
 
         public void AddSink(IEventSink sink) { lock (mySinks) mySinks.Add(sink); Log("UI API client connected"); }
-        public void RemoveSink(IEventSink sink) { lock (mySinks) mySinks.Remove(sink); }
+        /// <summary>Sinks are proxies into other processes: compared by reference only (Equals would call a dead process).</summary>
+        public void RemoveSink(IEventSink sink) { lock (mySinks) mySinks.RemoveAll(x => ReferenceEquals(x, sink)); }
         public int ConnectedClients { get { lock (mySinks) return mySinks.Count; } }
 
         /// <summary>Calls every subscriber; a subscriber that is gone is dropped.</summary>
