@@ -453,7 +453,7 @@ namespace ValmeTor
         /// </summary>
         public static string DATABASEVERSION = "1379";
 
-        public static string DATABASEVERSIONBASEDONHASH = "FED05A888906E5AE22E44DFC973F95CB";
+        public static string DATABASEVERSIONBASEDONHASH = "D177552BEA3F4306A37B3A6DB8681E01";
 
         /// <summary>
         /// Name of a foreign key whose presence signals that FK constraints are installed.

@@ -247,7 +247,7 @@ namespace ValmeTor
         {
             try
             {
-                if (droppedElement.DataSourceAlias == BxCoreUtility.DBColumnName(BxPPSDataSet.Me.Items.ItemCodeColumn)
+                if (droppedElement.DataSourceAlias == BxCoreUtility.DBColumnName(BxPPSDataSet.Me.Items.ItemCodeSBOColumn)
                     || (droppedElement.TableName == BxCoreUtility.TableName(BxPPSDataSet.Me.ProductTrees) ||
                         droppedElement.TableName == BxCoreUtility.TableName(BxPPSDataSet.Me.ProductTrees_Lines)) &&
                       droppedElement.DataSourceAlias == BxCoreUtility.ColumnNameWithoutU_Prefix(BxPPSDataSet.Me.ProductTrees.CodeColumn))
@@ -264,7 +264,7 @@ namespace ValmeTor
 
         protected int GetProdOrderDocNumFromDAREvent(BxEventData droppedElement)
         {
-            if (droppedElement.DataSourceAlias == BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.DocNumColumn))
+            if (droppedElement.DataSourceAlias == BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.DocumentNumberSBOColumn))
             {
                 return BxCoreUtility.IntParse(droppedElement.Value); // drop from grid
             }

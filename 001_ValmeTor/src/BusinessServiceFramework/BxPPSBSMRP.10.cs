@@ -13,8 +13,8 @@ using BxDALforADONET;
 using BxDALforSBODIAPI;
 
 using BxPPSDataSets;
-using BxPPSDataSets.BxPPSDataSet;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.BxPPSDataSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSDataSets.DataObjects;
 using BxPPSBLLModules.BxPPSBLLModule;
 using BxPPSDALModules.BxPPSDALModule;

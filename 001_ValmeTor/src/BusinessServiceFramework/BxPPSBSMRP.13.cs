@@ -9,7 +9,7 @@ using BxLib;
 using BxLibCore;
 using BxDALInterfaces;
 using BxPPSDataSets;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using static BxPPSDataSets.BxPPSDataSet;
 using BxPPSBLLModules;
 using BxPPSDALModules;
@@ -94,7 +94,7 @@ namespace ValmeTor.BusinessServiceFramework {
 
             // get doc entries
             strSQL = "SELECT DocEntry FROM " + BxCoreUtility.DBTableName(BxPPSDataSet.Me.ProductionOrders) + " WHERE Status='P' AND Type='S' AND " +
-                BxCoreUtility.ClauseEQ(BxPPSDataSet.Me.ProductionOrders.StateColumn, (Int32)VVProductionOrderCreateStateEnum.Initial) + " ORDER BY " + BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.DueDateColumn) +
+                BxCoreUtility.ClauseEQ(BxPPSDataSet.Me.ProductionOrders.StateColumn, (Int32)VVProductionOrderCreateStateEnum.Initial) + " ORDER BY " + BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.DueDateSBOColumn) +
                 " DESC, " + BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.DueTimeColumn) + " DESC";
 
             List<int> prodOrderDocEntries = new List<int>();
@@ -307,7 +307,7 @@ namespace ValmeTor.BusinessServiceFramework {
 
             foreach (ProductionOrdersObjectRow prOrder in prOrders) {
                 foreach (ProductionOrders_LinesObjectRow prOrderLine in prOrder.ProductionOrders_Lines) {
-                    ItemsRow itemRow = items.FindByItemCode(prOrderLine.ItemNoSBO);
+                    ItemsRow itemRow = items.FindByItemCodeSBO(prOrderLine.ItemNoSBO);
                     if (itemRow != null) {
                         if (itemRow.ItemRole == VVItemRoleEnum.Operation) {
                             if (itemRow.PurchaseItemSBO) {

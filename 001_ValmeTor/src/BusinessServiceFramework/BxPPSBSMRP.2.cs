@@ -3,13 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
 
-using ScenarioConstant = BxPPSDataSets.BxPPSDataSet.ScenarioEnum ;
-using MPSLogVariantConstant = BxPPSDataSets.BxPPSDataSet.MPSLogVariantEnum ;
-using BCTPar = BxPPSDataSets.BxPPSDataSet.ProductTreeComponentsCalculationTypeParameterEnum;
 
 using BxPPSDataSets;
 using BxPPSDataSets.DataObjects;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 
 using ValmeTor.BusinessServiceFramework.MRP;
 using ValmeTor.BxPPSForms;

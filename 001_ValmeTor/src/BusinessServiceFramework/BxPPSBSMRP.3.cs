@@ -5,7 +5,7 @@ using SAPbouiCOM;
 using SAPbobsCOM;
 
 using BxLibCore;
-using BxPPSDataSets.BxPPSDataSet;
+using static BxPPSDataSets.BxPPSDataSet;
 using BxPPSDataSets.DataObjects;
 using BxDALInterfaces;
 using BxPPSBLLModules;
@@ -13,7 +13,7 @@ using BxPPSLocalization;
 using BxPPS_BLL;
 using BxPPSDALModules;
 using BxPPS_DAL;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSDataSets;
 
 using ValmeTor.BusinessServiceFramework.MRP;

@@ -9,7 +9,7 @@ using BxPPSDataSets;
 using BxPPSBLLModules;
 using BxPPSBOImplementations;
 using ValmeTor.BusinessServiceFramework.MRP;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using ValmeTor.BusinessObjectFramework;
 using BxDALInterfaces;
 using System.Data;

@@ -12,7 +12,7 @@ using BxPPSBLLModules;
 using ValmeTor.BusinessServiceFramework.MRP;
 using BxPPSDALModules;
 using BxPPSDataSets;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSLocalization;
 using CrystalDecisions.Shared;
 using stdole;

@@ -7,7 +7,7 @@ using System.Collections;
 using BxLibCore;
 
 using BxPPSDataSets;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSBLLModules;
 using ValmeTor.BusinessServiceFramework.MRP;
 using ValmeTor.UISupport;

@@ -9,7 +9,6 @@ using System.Collections;
 using BxLibCore.Cache;
 using BxLibCore.Dictionary.SBOPreviousState;
 using BxPPSHolidays = ValmeTor.BusinessServiceFramework.MRP.ResourceAllocator.WCHoliday;
-using BxPPSPriceProvider = BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ItemPriceListCodesObjectRow;
 
 namespace ValmeTor.BusinessServiceFramework
 {

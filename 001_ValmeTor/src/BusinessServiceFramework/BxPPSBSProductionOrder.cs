@@ -1586,7 +1586,7 @@ namespace ValmeTor.BusinessServiceFramework
             var poR = poT.NewProductionOrdersRow();
 			prO.SaveToDataRowWithAllProperties(poR);
 			hashGen.AddFields(poR, poT.AbsoluteEntrySBOColumn, poT.AllocationStrategyColumn, 
-				poT.PlannedQuantitySBOColumn, poT.DueDateSBOColumn, poT.DueTimeColumn, poT.StartDateSBOColumn, poT.StatusColumn, 
+				poT.PlannedQuantitySBOColumn, poT.DueDateSBOColumn, poT.DueTimeColumn, poT.StartDateSBOColumn, poT.ProductionOrderStatusSBOColumn, 
 				poT.OperationGranularityColumn);
 			poR.Delete();
 			poR = null;

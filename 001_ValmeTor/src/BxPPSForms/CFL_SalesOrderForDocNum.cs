@@ -22,7 +22,7 @@ namespace ValmeTor.BxPPSForms
 				{
                     BxPPSDataSet.Me.SalesOrders.DocNumSBOColumn,
                     BxPPSDataSet.Me.SalesOrders.CardCodeSBOColumn,
-                    BxPPSDataSet.Me.SalesOrders.CardNameColumn,
+                    BxPPSDataSet.Me.SalesOrders.CardNameSBOColumn,
                     BxPPSDataSet.Me.SalesOrders.DocDueDateSBOColumn
 				};
 			}

@@ -42,7 +42,7 @@ namespace ValmeTor.BxPPSForms
 
 			// At most one work-center row is taken into the header fields; when there is none,
 			// those fields keep their current values.
-			BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductTreeOperationResourceRequirementsObjectRow workCenterRow = bomOp.ResourceRequirementsFindRowByResourceTypeWorkCenter();
+			BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductTreeOperationResourceRequirementsObjectRow workCenterRow = bomOp.ResourceRequirements.FindRowByResourceTypeWorkCenter();
 			if ( workCenterRow != null)
 			{
 				myFeature.SetValues(workCenterRow.Feature, workCenterRow.FeatureNameTrans);
@@ -50,7 +50,7 @@ namespace ValmeTor.BxPPSForms
 				myPreferredResource.SetValues(workCenterRow.PreferredWorkCenter, workCenterRow.PreferredResourceNameTrans);
 			}
 			// Work-center rows are excluded here because the header fields already show them.
-			BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductTreeOperationResourceRequirementsObjectList requirements = bomOp.ResourceRequirementsFindRowsByResourceTypeNotWorkCenter(false);
+			BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductTreeOperationResourceRequirementsObjectList requirements = bomOp.ResourceRequirements.FindRowsByResourceTypeNotWorkCenter(false);
 			if (ResourceRequirementsGrid != null)
 				ResourceRequirementsGrid.FillGrid(requirements, false);
 

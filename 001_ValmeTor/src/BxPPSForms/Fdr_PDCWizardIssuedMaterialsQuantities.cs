@@ -162,7 +162,7 @@ namespace ValmeTor.BxPPSForms
 					dataTable.SetValueString(index, myMaterialNameColumn.UniqueID, materialRow.ItemNameTrans);
 					dataTable.SetValueInt(index, myMaterialTypeColumn.UniqueID, BxPPSDataSet.VVBOMRowType.ToInt(materialRow.RowType));
 
-				    BxPPSDataSet.ItemsRow materialItemsRow = materialsItems.FindByItemCode(materialRow.ItemNoSBO);
+				    BxPPSDataSet.ItemsRow materialItemsRow = materialsItems.FindByItemCodeSBO(materialRow.ItemNoSBO);
                     // For an item missing from the lookup, the serial/batch cell is not written
                     // and stays at the value AppendRows gave it.
                     if (materialItemsRow != null)
@@ -533,7 +533,7 @@ namespace ValmeTor.BxPPSForms
 			myMaterialItemCode.Enable = false;
 			myMaterialItemName = itemBox.AddLabeledItemForDataTableColumn(BxPPSDataSet.Me.PDCMaterialQuantities.MaterialNameTransColumn, 0, 0, !App.ServiceManager.ConfigService.IsPDCWizardFor800600Enabled);
 			myMaterialItemName.Enable = false;
-			myQuantity = itemBox.AddLabeledItemForDataTableColumn(BxPPSDataSet.Me.BatchNumbers.QuantityColumn, 256, 0, objEntryEditable: true);
+			myQuantity = itemBox.AddLabeledItemForDataTableColumn(BxPPSDataSet.Me.BatchNumbers.QuantitySBOColumn, 256, 0, objEntryEditable: true);
 			mySerialBatchNumber = ContainerForm.Common.AddSBField(itemBox, BxPPSLocalization.L.SerialBatchNumber, "BXPPSSB2", myMaterialItemCode.DataEntryItemUniqueID, true, true);
 			myItemCodeField = itemBox.AddLabeledItemForDataTableColumn(BxPPSDataSet.Me.PDCSerialBatch.ItemCodeColumn, 0, 0, !App.ServiceManager.ConfigService.IsPDCWizardFor800600Enabled);
 			myItemCodeField.Enable = false;

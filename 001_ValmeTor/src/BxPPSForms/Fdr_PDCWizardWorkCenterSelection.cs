@@ -11,7 +11,7 @@ using BxPPSBLLModules;
 using BxLibCore;
 using BxPPSDataSets;
 using BxPPSLocalization;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using SAPbouiCOM;
 
 namespace ValmeTor.BxPPSForms

@@ -8,7 +8,7 @@ using RTIII = BxLib.BxReportTemplateItem.ReportTemplateItemInfo;
 using BxLib;
 using BxLibCore;
 using BxPPSDataSets;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSImplementations.BxPPSBOImplementations;
 using BxPPSLocalization;
 using static BxPPSDataSets.BxPPSDataSet;

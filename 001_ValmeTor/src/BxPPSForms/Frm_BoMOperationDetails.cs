@@ -7,7 +7,7 @@ using BxLib;
 using BxLibCore;
 using BxPPSLocalization;
 using BxPPSDataSets;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSBLLModules;
 using ValmeTor.BusinessServiceFramework;
 using ValmeTor.UISupport;

@@ -76,13 +76,13 @@ namespace ValmeTor.BxPPSForms
                 // Initialize Display Type Combo Box
                 //
                 BxItemBox diBox = new BxItemBox(App, this, new BxLayoutConditions(1, false, 5, true));
-                this.InitializeComboBox(diBox, ref myDisplayTypeComboBox, UID_DISPLAYTYPE, BxPPSDataSets.VVDisplayType.Me, "S");
+                this.InitializeComboBox(diBox, ref myDisplayTypeComboBox, UID_DISPLAYTYPE, BxPPSDataSets.BxPPSDataSet.VVDisplayType.Me, "S");
 
 
                 // Initialize Day Type Combo Box
                 //
                 BxItemBox dBox = new BxItemBox(App, this, new BxLayoutConditions(1, false, 5, true));
-                this.InitializeComboBox(dBox, ref myDayTypeComboBox, UID_DAYTYPE, BxPPSDataSets.VVDayType.Me, "PD");
+                this.InitializeComboBox(dBox, ref myDayTypeComboBox, UID_DAYTYPE, BxPPSDataSets.BxPPSDataSet.VVDayType.Me, "PD");
 
 
                 SBOForm.AutoManaged = false;

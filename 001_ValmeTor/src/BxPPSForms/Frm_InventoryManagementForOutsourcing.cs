@@ -8,7 +8,7 @@ using ValmeTor.Localization;
 using BxPPSBOImplementations;
 using BxPPSDataSets;
 using BxPPSDataSets.DataObjects;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSBLLModules;
 using System.Linq;
 using BxPPSDALModules;
@@ -198,7 +198,7 @@ namespace ValmeTor.BxPPSForms
       //-----------------------------------------------------------------------------------------
       BxItemBox itemBox = new BxItemBox(App, this, new BxLayoutConditions(1, true, 5, false));
 
-      BxFormUI.CFLCondition supplierCFLCondition = new BxFormUI.CFLCondition(BxPPSDataSet.Me.BusinessPartners.CardTypeColumn.ColumnName, SAPbouiCOM.BoConditionOperation.co_EQUAL, "S");
+      BxFormUI.CFLCondition supplierCFLCondition = new BxFormUI.CFLCondition(BxPPSDataSet.Me.BusinessPartners.CardTypeSBOColumn.ColumnName, SAPbouiCOM.BoConditionOperation.co_EQUAL, "S");
 
       mySupplierFKFieldSet = AddBusinessPartnerFKFieldSet(itemBox,
                                                           BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.PurchaseOrderLineExtension.SupplierColumn),

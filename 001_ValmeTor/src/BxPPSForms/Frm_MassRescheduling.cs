@@ -212,7 +212,7 @@ namespace ValmeTor.BxPPSForms
                 // The header is looked up by the line's document entry; that entry was added to
                 // the query list when the line was collected, so the lookup relies on the batched
                 // query returning every requested header.
-                BxPPSDataSet.SalesOrdersRow so = aSalesOrderTable.FindByDocEntry(sol.DocEntrySBO);
+                BxPPSDataSet.SalesOrdersRow so = aSalesOrderTable.FindByDocEntrySBO(sol.DocEntrySBO);
                 BxPPSDataSet.MassReschedulingRow newMRRow = aMassReschedulingTable.NewMassReschedulingRow();
                 // The second argument makes the counter value the row's code and name, which keeps
                 // rows apart even when two show the same order and line data.

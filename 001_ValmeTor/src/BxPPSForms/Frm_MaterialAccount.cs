@@ -96,7 +96,7 @@ namespace ValmeTor.BxPPSForms
         protected override void AddAboveBoxes(BxItemBox boxLeft, BxItemBox boxRight)
         {
             myItemCodeLabeledItem = boxLeft.AddLabeledEditText(L.ItemCode, UID_ItemCode, 3u, BxLinkedObject.InventoryItem,
-                UID_ItemCode, null, BxDataType.ALPHANUMERIC, BxPPSDataSet.Me.Items.ItemCodeColumn.MaxLength);
+                UID_ItemCode, null, BxDataType.ALPHANUMERIC, BxPPSDataSet.Me.Items.ItemCodeSBOColumn.MaxLength);
 
             // Changing the item code does not put the form into update mode.
             myItemCodeLabeledItem.DataEntryItem.AffectsFormMode = false;

@@ -86,7 +86,7 @@ namespace ValmeTor.BxPPSForms
         {
             //Filter
             myItemCodeLabeledItem = boxLeft.AddLabeledEditText(L.ItemCode, UID_ItemCode, 3u, BxLinkedObject.InventoryItem,
-                UID_ItemCode, null, BxDataType.ALPHANUMERIC, BxPPSDataSet.Me.Items.ItemCodeColumn.MaxLength);
+                UID_ItemCode, null, BxDataType.ALPHANUMERIC, BxPPSDataSet.Me.Items.ItemCodeSBOColumn.MaxLength);
             myItemCodeLabeledItem.AddChooseFromList(this, (int)BoLinkedObject.lf_Items, UID_ItemCode, null);
 
             myScaleItem = boxLeft.AddLabeledComboBox(L.GraphScale, "SCL", 0u, BxLinkedObject.None, "SCLD", null, BxDataType.ALPHANUMERIC, 1);

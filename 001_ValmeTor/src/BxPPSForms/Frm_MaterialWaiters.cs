@@ -55,10 +55,10 @@ namespace ValmeTor.BxPPSForms
     public override void InitializeComponent()
     {
       BxItemBox myItemBox = new BxItemBox(App, this, new BxLayoutConditions(1,true,5,false));
-      myItemCodeItem = myItemBox.AddLabeledItemForDataTableColumn(BxPPSDataSet.Me.Items.ItemCodeColumn, 2, BxLinkedObject.lf_Items);
+      myItemCodeItem = myItemBox.AddLabeledItemForDataTableColumn(BxPPSDataSet.Me.Items.ItemCodeSBOColumn, 2, BxLinkedObject.lf_Items);
       myItemCodeItem.DataEntryItem.AffectsFormMode = false;
       myItemCodeItem.Enable = false;
-      myItemNameItem = myItemBox.AddLabeledItemForDataTableColumn(BxPPSDataSet.Me.Items.ItemNameColumn);
+      myItemNameItem = myItemBox.AddLabeledItemForDataTableColumn(BxPPSDataSet.Me.Items.ItemNameSBOColumn);
       myItemNameItem.DataEntryItem.AffectsFormMode = false;
       myItemNameItem.Enable = false;
 

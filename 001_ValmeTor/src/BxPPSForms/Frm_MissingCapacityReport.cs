@@ -10,7 +10,7 @@ using ValmeTor.BusinessObjects;
 using ValmeTor.UISupport;
 using ValmeTor.BusinessServiceFramework.Generic;
 using ValmeTor.BusinessServiceFramework.MRP;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSDataSets;
 using BxPPSLocalization;
 

@@ -8,7 +8,7 @@ using BoConditionRelationship = SAPbouiCOM.BoConditionRelationship;
 using ValmeTor.UISupport;
 using BxPPSDataSets;
 using BxPPSDataSets.DataObjects;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxLibCore;
 using BxLib;
 using BxLib.BxFormUI;

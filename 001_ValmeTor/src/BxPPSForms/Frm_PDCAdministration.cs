@@ -99,9 +99,9 @@ namespace ValmeTor.BxPPSForms
                                                                BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.PDCBooking.OperationNameTransColumn),
                                                                BxResourceManagerSet.Me.GetDataColumnCaption(BxPPSDataSet.Me.PDCBooking.OperationCodeColumn, false),
                                                                true, false, true);
-            myItemFKFieldSet = AddItemFKFieldSet(boxLeft, BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.Items.ItemCodeColumn),
-                                                          BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.Items.ItemNameColumn),
-                                                          BxResourceManagerSet.Me.GetDataColumnCaption(BxPPSDataSet.Me.Items.ItemCodeColumn, false), true, false);
+            myItemFKFieldSet = AddItemFKFieldSet(boxLeft, BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.Items.ItemCodeSBOColumn),
+                                                          BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.Items.ItemNameSBOColumn),
+                                                          BxResourceManagerSet.Me.GetDataColumnCaption(BxPPSDataSet.Me.Items.ItemCodeSBOColumn, false), true, false);
             // On construit le coin en haut à droite
             BxItemBox boxRight = new BxItemBox(App, this, new BxLayoutConditions(2, false, 5, true));
 

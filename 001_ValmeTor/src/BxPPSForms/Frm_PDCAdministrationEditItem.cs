@@ -163,7 +163,7 @@ namespace ValmeTor.BxPPSForms
             if (myPDCBooking == null)
                 throw new System.Exception("Cannot load booking for code=" + myPDCBookingCode);
 
-            BxPPSDataSet.DataObjects.BxPPSDataObjectSet.ProductionOrderOperationObjectRow po = App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderOperationGetByCode(App.DBConnectionParams, myPDCBooking.ProductionOrderOperationID);
+            BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductionOrderOperationObjectRow po = App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderOperationGetByCode(App.DBConnectionParams, myPDCBooking.ProductionOrderOperationID);
             // Durations are shown in the operation's time unit; Load and Save both depend on this
             // being set first.
             myOperationTimeUoM = po.OperationTimeUoM;

@@ -222,7 +222,7 @@ namespace ValmeTor.BxPPSForms
 					}
 						
 					Condition con2 = cons.Add();
-					con2.Alias = BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.StatusColumn);
+					con2.Alias = BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn);
 					con2.Operation = BoConditionOperation.co_EQUAL;
 					con2.CondVal = BxPPSDataSet.VVProductionOrderStatus.ToString(BxPPSDataSet.VVProductionOrderStatusEnum.Released);
 					

@@ -234,7 +234,7 @@ namespace ValmeTor.BxPPSForms
 			{
 				if (lineRef.IsGrouped)
 				{
-					BxPPSDataSet.OrderRecommendationRow orderRecom = orderRecomms.FindByDocEntry (lineRef.RecommendationDocEntry);
+					BxPPSDataSet.OrderRecommendationRow orderRecom = orderRecomms.FindByDocEntrySBO (lineRef.RecommendationDocEntry);
 
 					// Runs only when the reference still equals the whole recommendation quantity,
 					// so a row already reduced is not reduced again.

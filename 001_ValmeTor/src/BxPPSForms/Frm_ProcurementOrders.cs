@@ -333,7 +333,7 @@ namespace ValmeTor.BxPPSForms
                         }
                         if (row.IsGrouped)
                         {
-                            BxPPSDataSet.OrderRecommendationRow recomRow = recomTable.FindByDocEntry(row.RecommendationDocEntry);
+                            BxPPSDataSet.OrderRecommendationRow recomRow = recomTable.FindByDocEntrySBO(row.RecommendationDocEntry);
                             // A grouped recommendation is split over several rows. The row whose
                             // quantity still equals the recommendation's full SBO quantity keeps
                             // only the part not covered by the others. Example: recommendation

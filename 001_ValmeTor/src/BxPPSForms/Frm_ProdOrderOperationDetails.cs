@@ -8,7 +8,7 @@ using ValmeTor.BusinessServiceFramework;
 using ValmeTor.UISupport;
 using BxPPSDataSets;
 using BxPPSBLLModules;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSBOImplementations;
 using System.Drawing.Design;
 using BxLibCore.UtilityClasses;

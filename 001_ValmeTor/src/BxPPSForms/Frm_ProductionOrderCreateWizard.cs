@@ -61,9 +61,9 @@ namespace ValmeTor.BxPPSForms
 			itemBox.AddLabel( L.____, UID_SText3 );
 
 			myItemCodeItem = itemBox.AddLabeledItemForDataTableColumn(
-				BxPPSDataSet.Me.ProductionOrders.ItemCodeColumn, 0, BxLinkedObject.Items );
+				BxPPSDataSet.Me.ProductionOrders.ItemNoSBOColumn, 0, BxLinkedObject.Items );
 			myDueDate = itemBox.AddLabeledItemForDataTableColumn(
-				BxPPSDataSet.Me.ProductionOrders.DueDateColumn, 0, BxLinkedObject.Undefined );
+				BxPPSDataSet.Me.ProductionOrders.DueDateSBOColumn, 0, BxLinkedObject.Undefined );
 			myPlannedQuantity = itemBox.AddLabeledItemForDataTableColumn(
 				BxPPSDataSet.Me.ProductionOrders.PlannedQuantitySBOColumn, 0, BxLinkedObject.Undefined );
 

@@ -82,15 +82,15 @@ namespace ValmeTor.BxPPSForms
       // Pola formularza
       BxFormUI.CFLCondition[] formConditions = new BxFormUI.CFLCondition[1] {
         new BxFormUI.CFLCondition(
-          BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.StatusColumn), 
+          BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn), 
           BoConditionOperation.co_EQUAL, "R") 
           // "R" - Uwolniony
       };
       // Numer dokumentu produkcyjnego
       myDocNumItem = AddProdOrderDocNumLabeledItem(
         itemBox, 
-        BxResourceManagerSet.Me.GetDataColumnCaption(BxPPSDataSet.Me.ProductionOrders.DocNumColumn, false), 
-        BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.ProductionOrders.DocNumColumn), true, true);
+        BxResourceManagerSet.Me.GetDataColumnCaption(BxPPSDataSet.Me.ProductionOrders.DocumentNumberSBOColumn, false), 
+        BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.ProductionOrders.DocumentNumberSBOColumn), true, true);
 
       // Drugi boks poglądy głównego
       itemBox = new BxItemBox(App, this, true, false, 0.4, new BxLayoutConditions(1, true, 5, false));

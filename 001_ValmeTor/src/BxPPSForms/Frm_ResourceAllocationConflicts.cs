@@ -14,7 +14,7 @@ namespace ValmeTor.BxPPSForms {
 	using BxPPSDataSets.BSConfigurationTableAdapters;
 	using BxPPSDataSets.BxPPSDataSetTableAdapters;
 	using BxPPSDataSets.DataObjects;
-	using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+	using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 	using BxPPSLocalization;
 	
 	

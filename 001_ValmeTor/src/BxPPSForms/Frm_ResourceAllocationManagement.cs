@@ -4,7 +4,7 @@ namespace ValmeTor.BxPPSForms {
 	using BxPPSDataSets;
 	using BxPPSDataSets.BxPPSDataSetTableAdapters;
 	using BxPPSDataSets.DataObjects;
-	using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+	using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 	using BxPPSLocalization;
 	
 	

@@ -237,7 +237,7 @@ namespace ValmeTor.BxPPSForms
 
                     // Only released production orders are offered in the document number list.
                     condition = conditions.Add();
-                    condition.Alias = BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.StatusColumn);
+                    condition.Alias = BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn);
                     condition.Operation = BoConditionOperation.co_EQUAL;
                     condition.CondVal = BxPPSDataSet.VVProductionOrderStatus.ToString(BxPPSDataSet.VVProductionOrderStatusEnum.Released);
 

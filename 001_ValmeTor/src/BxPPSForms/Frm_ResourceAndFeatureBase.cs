@@ -3,7 +3,7 @@
 using System;
 using System.Data;
 
-using BxPPSDataSets.BxPPSDataSet;
+using static BxPPSDataSets.BxPPSDataSet;
 using BxLibCore;
 using BxLib;
 

@@ -139,9 +139,9 @@ namespace ValmeTor.BxPPSForms {
 			myBeginDateTime.RightDataEntryItem.Enabled = false;
 
 			myDueDateTime = AddDateTimeFieldSet(fieldsBox,
-				BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.ProductionOrders.DueDateColumn),
+				BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.ProductionOrders.DueDateSBOColumn),
 				BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.ProductionOrders.DueTimeColumn),
-				BxResourceManagerSet.Me.GetDataColumnCaption(BxPPSDataSet.Me.ProductionOrders.DueDateColumn, false),
+				BxResourceManagerSet.Me.GetDataColumnCaption(BxPPSDataSet.Me.ProductionOrders.DueDateSBOColumn, false),
 				true, false, false);
 			myDueDateTime.Enable = false;
 			myDueDateTime.RightDataEntryItem.Enabled = false;
@@ -296,7 +296,7 @@ namespace ValmeTor.BxPPSForms {
 					// The status condition is always added, so only released orders can ever be
 					// picked.
 					cond = cons.Add();
-					cond.Alias = BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.StatusColumn);
+					cond.Alias = BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn);
 					cond.Operation = BoConditionOperation.co_EQUAL;
 					cond.CondVal = BxPPSDataSet.VVProductionOrderStatus.ToString(BxPPSDataSet.VVProductionOrderStatusEnum.Released);
 					cfl.SetConditions(cons);

@@ -50,11 +50,11 @@ namespace ValmeTor.BxPPSForms
 			this.myCProdOrders = new BxGridDA(App, this, new BxLayoutConditions(2, true, 1, false), UID_CProdOrdersGrid, 14);
 			myCProdOrders.SelectionMode = SAPbouiCOM.BoMatrixSelect.ms_Auto;
 			BxPPSDataSet.ProductionOrdersDataTable productionOrders_table = BxPPSDataSet.Me.ProductionOrders;
-			myCProdOrders.AddColumnForDataColumn(productionOrders_table.DocEntryColumn, SAPbouiCOM.BoLinkedObject.lf_ProductionOrder).Editable = false;
-			myCProdOrders.AddColumnForDataColumn(productionOrders_table.DocNumColumn, SAPbouiCOM.BoLinkedObject.lf_None).Editable = false;
+			myCProdOrders.AddColumnForDataColumn(productionOrders_table.AbsoluteEntrySBOColumn, SAPbouiCOM.BoLinkedObject.lf_ProductionOrder).Editable = false;
+			myCProdOrders.AddColumnForDataColumn(productionOrders_table.DocumentNumberSBOColumn, SAPbouiCOM.BoLinkedObject.lf_None).Editable = false;
 			myCProdOrders.AddColumnForDataColumn(productionOrders_table.BeginDateColumn, SAPbouiCOM.BoLinkedObject.lf_None).Editable = false;
 			myCProdOrders.AddColumnForDataColumn(productionOrders_table.BeginTimeColumn, SAPbouiCOM.BoLinkedObject.lf_None).Editable = false;
-			myCProdOrders.AddColumnForDataColumn(productionOrders_table.DueDateColumn, SAPbouiCOM.BoLinkedObject.lf_None).Editable = false;
+			myCProdOrders.AddColumnForDataColumn(productionOrders_table.DueDateSBOColumn, SAPbouiCOM.BoLinkedObject.lf_None).Editable = false;
 			myCProdOrders.AddColumnForDataColumn(productionOrders_table.DueTimeColumn, SAPbouiCOM.BoLinkedObject.lf_None).Editable = false;
 
 			box = new BxItemBox(App, this, new BxLayoutConditions(1, true, 5, false));
@@ -122,11 +122,11 @@ namespace ValmeTor.BxPPSForms
 				int i = 0;
 				foreach (BxPPSDataSet.ProductionOrdersRow prodOrder in prodOrders.Rows)
 				{
-					dt.SetValueInt(i, prodOrders.DocEntryColumn, prodOrder.AbsoluteEntrySBO);
-					dt.SetValueInt(i, prodOrders.DocNumColumn, prodOrder.DocumentNumberSBO);
+					dt.SetValueInt(i, prodOrders.AbsoluteEntrySBOColumn, prodOrder.AbsoluteEntrySBO);
+					dt.SetValueInt(i, prodOrders.DocumentNumberSBOColumn, prodOrder.DocumentNumberSBO);
 					dt.SetValueDate(i, prodOrders.BeginDateColumn, prodOrder.BeginDate);
 					dt.SetValueTime(i, prodOrders.BeginTimeColumn, prodOrder.BeginTime);
-					dt.SetValueDate(i, prodOrders.DueDateColumn, prodOrder.DueDateSBO);
+					dt.SetValueDate(i, prodOrders.DueDateSBOColumn, prodOrder.DueDateSBO);
 					dt.SetValueTime(i, prodOrders.DueTimeColumn, prodOrder.DueTime);
 					i++;
 				}

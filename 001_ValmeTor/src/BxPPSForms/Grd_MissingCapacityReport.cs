@@ -11,7 +11,7 @@ using ValmeTor.BusinessObjects;
 using ValmeTor.BusinessServiceFramework.MRP;
 
 using BxPPSDataSets;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSDataSets.DataObjects.BxPPSDataObject;
 
 using BxPPSLocalization;

@@ -280,7 +280,7 @@ namespace ValmeTor.BxPPSForms
 			myDocNumColumn.Editable = false; 
 
 			myProdOrderStatusColumn = AddColumnForDataColumn(
-				BxPPSDataSet.Me.ProductionOrders.StatusColumn, 
+				BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, 
 				SAPbouiCOM.BoLinkedObject.lf_None
 				);
 			myProdOrderStatusColumn.ComboDisplayDescription = true;
@@ -638,7 +638,7 @@ namespace ValmeTor.BxPPSForms
                 SetValueBool(rowIndex, UID_ISCHANGED, false);
                 SetValueInt(rowIndex, BxPPSDataSet.Me.ProductionOrders.AbsoluteEntrySBOColumn, prodOrder.AbsoluteEntrySBO);
 				SetValueInt(rowIndex, BxPPSDataSet.Me.ProductionOrders.DocumentNumberSBOColumn, prodOrder.DocumentNumberSBO);
-				SetValueString(rowIndex, BxPPSDataSet.Me.ProductionOrders.StatusColumn, BxPPSDataSet.VVProductionOrderStatus.ToString(prodOrder.ProductionOrderStatusSBO));
+				SetValueString(rowIndex, BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, BxPPSDataSet.VVProductionOrderStatus.ToString(prodOrder.ProductionOrderStatusSBO));
                 SetValueString(rowIndex, UID_PICTURE, GetProdOrderStatusIconPath(prodOrder.ProductionOrderStatusSBO, prodOrder.AllocationState, BxPPSDataSet.VVProductionOrderPmxStatus.ToEnum(prodOrder.PmxStatusTrans)));
 				SetValueInt(rowIndex, BxPPSDataSet.Me.ProductionOrders.AllocationStrategyColumn, BxPPSDataSet.VVAllocationStrategy.ToInt(prodOrder.AllocationStrategy));
 				SetValueString(rowIndex, BxPPSDataSet.Me.ProductionOrders.ItemNoSBOColumn, prodOrder.ItemNoSBO);
@@ -737,7 +737,7 @@ namespace ValmeTor.BxPPSForms
 
             SetValueBool(UID_SELECT, r, false);
             SetValueInt(BxPPSDataSet.Me.ProductionOrders.DocumentNumberSBOColumn, r, prodOrder.DocumentNumberSBO);
-            SetValueString(BxPPSDataSet.Me.ProductionOrders.StatusColumn, r, BxPPSDataSet.VVProductionOrderStatus.ToString(prodOrder.ProductionOrderStatusSBO));
+            SetValueString(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, r, BxPPSDataSet.VVProductionOrderStatus.ToString(prodOrder.ProductionOrderStatusSBO));
             myOriginalProductionOrderStatus[prodOrder.AbsoluteEntrySBO] = prodOrder.ProductionOrderStatusSBO;
             SetValueString(UID_PICTURE, r, GetProdOrderStatusIconPath(prodOrder.ProductionOrderStatusSBO, prodOrder.AllocationState, BxPPSDataSet.VVProductionOrderPmxStatus.ToEnum(prodOrder.PmxStatusTrans)));
             SetValueInt(BxPPSDataSet.Me.ProductionOrders.AllocationStrategyColumn, r, BxPPSDataSet.VVAllocationStrategy.ToInt(prodOrder.AllocationStrategy));
@@ -854,7 +854,7 @@ namespace ValmeTor.BxPPSForms
 							if (myOriginalProductionOrderStatus[prodOrdersDocEntry] == BxPPSDataSet.VVProductionOrderStatusEnum.Released)
 								warnReallocateReleasedProductionOrders = true;
 
-							BxPPSDataSet.VVProductionOrderStatusEnum newProdOrderStatus = BxPPSDataSet.VVProductionOrderStatus.ToEnum(GetValueString(BxPPSDataSet.Me.ProductionOrders.StatusColumn, rowNo));
+							BxPPSDataSet.VVProductionOrderStatusEnum newProdOrderStatus = BxPPSDataSet.VVProductionOrderStatus.ToEnum(GetValueString(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, rowNo));
 							BxPPSDataSet.VVAllocationStrategyEnum newProdOrderAllocationStrategy = BxPPSDataSet.VVAllocationStrategy.ToEnum(GetValueInt(BxPPSDataSet.Me.ProductionOrders.AllocationStrategyColumn, rowNo));
                             DateTime newProdOrderStartDate = GetValueDate(BxPPSDataSet.Me.ProductionOrders.StartDateSBOColumn, rowNo);
                             DateTime newProdOrderDueDate = GetValueDate(BxPPSDataSet.Me.ProductionOrders.DueDateSBOColumn, rowNo);
@@ -1115,7 +1115,7 @@ namespace ValmeTor.BxPPSForms
 						// Finds manual-issue component lines of the orders to close whose issued
 						// quantity is below the planned quantity. If ClauseIN yields null, the
 						// filter starts directly with the quantity comparison.
-						string filter = BxCoreUtility.ClauseIN(BxPPSDataSet.Me.ProductionOrders_Lines.DocEntryColumn, prodOrdersToCloseDocEntries);
+						string filter = BxCoreUtility.ClauseIN(BxPPSDataSet.Me.ProductionOrders_Lines.DocumentAbsoluteEntrySBOColumn, prodOrdersToCloseDocEntries);
 						if (filter != null)
 							filter += " AND ";
 						filter += BxCoreUtility.ClauseLT(BxPPSDataSet.Me.ProductionOrders_Lines.IssuedQuantitySBOColumn, BxPPSDataSet.Me.ProductionOrders_Lines.PlannedQuantitySBOColumn);
@@ -1453,7 +1453,7 @@ namespace ValmeTor.BxPPSForms
 			// checked. So myOriginalProductionOrderStatus must hold an entry for the docEntry of
 			// eventData.Row, or the lookup fails.
 			int docEntry = GetValueInt(BxPPSDataSet.Me.ProductionOrders.AbsoluteEntrySBOColumn, eventData.Row);
-            string strStatus = GetValueString(BxPPSDataSet.Me.ProductionOrders.StatusColumn, eventData.Row);
+            string strStatus = GetValueString(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, eventData.Row);
 			BxPPSDataSet.VVProductionOrderStatusEnum originalStatus = myOriginalProductionOrderStatus[docEntry];
 			string originalStatusKey = BxPPSDataSet.VVProductionOrderStatus.ToString(originalStatus);
             
@@ -1480,7 +1480,7 @@ namespace ValmeTor.BxPPSForms
                     {
                         if ((strStatus != "C") && (strStatus != "L"))
                         {
-                            SetValueString(BxPPSDataSet.Me.ProductionOrders.StatusColumn, eventData.Row, originalStatusKey);
+                            SetValueString(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, eventData.Row, originalStatusKey);
 						}
                         bubbleEvent.Value = false; 
                     }
@@ -1488,7 +1488,7 @@ namespace ValmeTor.BxPPSForms
                     {
                         if (strStatus == "L")
                         {
-                            SetValueString(BxPPSDataSet.Me.ProductionOrders.StatusColumn, eventData.Row, originalStatusKey);
+                            SetValueString(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, eventData.Row, originalStatusKey);
                             bubbleEvent.Value = false; 
                         }
                     }
@@ -1500,7 +1500,7 @@ namespace ValmeTor.BxPPSForms
                         {
                             if (App.BLLModulesManager.GetBLLModule().ProdOrderHasIssuedLinesByDocEntry(App.DBConnectionParams, docEntry))
                             {
-                                SetValueString(BxPPSDataSet.Me.ProductionOrders.StatusColumn, eventData.Row, originalStatusKey);
+                                SetValueString(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, eventData.Row, originalStatusKey);
                                 bubbleEvent.Value = false; 
                             }
                         }
@@ -1531,7 +1531,7 @@ namespace ValmeTor.BxPPSForms
                     {
                         if (strStatus == "L")
                         {
-                            SetValueString(BxPPSDataSet.Me.ProductionOrders.StatusColumn, eventData.Row, originalStatusKey);
+                            SetValueString(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, eventData.Row, originalStatusKey);
                         }
                     }
                     else if (originalStatus == BxPPSDataSet.VVProductionOrderStatusEnum.Released)
@@ -1540,7 +1540,7 @@ namespace ValmeTor.BxPPSForms
                         {
                             if (App.BLLModulesManager.GetBLLModule().ProdOrderHasIssuedLinesByDocEntry(App.DBConnectionParams, docEntry))
                             {
-                                SetValueString(BxPPSDataSet.Me.ProductionOrders.StatusColumn, eventData.Row, originalStatusKey);
+                                SetValueString(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, eventData.Row, originalStatusKey);
                             }
                         }
                     }
@@ -1600,7 +1600,7 @@ namespace ValmeTor.BxPPSForms
             foreach (int row in rowsToBeChanged)
             {
                 int docEntry = GetValueInt(BxPPSDataSet.Me.ProductionOrders.AbsoluteEntrySBOColumn, row);
-                string strStatus = GetValueString(BxPPSDataSet.Me.ProductionOrders.StatusColumn, row);
+                string strStatus = GetValueString(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, row);
                 BxPPSDataSet.VVProductionOrderStatusEnum originalStatus = myOriginalProductionOrderStatus[docEntry];
                 string originalStatusKey = BxPPSDataSet.VVProductionOrderStatus.ToString(originalStatus);
 
@@ -1619,13 +1619,13 @@ namespace ValmeTor.BxPPSForms
                     {
                        // The new status is written first and reverted if the same planned and
                        // released rules as in the combo handler forbid it.
-                       SetValueString(BxPPSDataSet.Me.ProductionOrders.StatusColumn, row, changeParams.ProductionOrderStatus);
+                       SetValueString(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, row, changeParams.ProductionOrderStatus);
 
                         if (originalStatus == BxPPSDataSet.VVProductionOrderStatusEnum.Planned)
                         {
                             if (changeParams.ProductionOrderStatus == "L")
                             {
-                                SetValueString(BxPPSDataSet.Me.ProductionOrders.StatusColumn, row, originalStatusKey);
+                                SetValueString(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, row, originalStatusKey);
                             }
                         }
                         else if (originalStatus == BxPPSDataSet.VVProductionOrderStatusEnum.Released)
@@ -1634,7 +1634,7 @@ namespace ValmeTor.BxPPSForms
                             {
                                 if (App.BLLModulesManager.GetBLLModule().ProdOrderHasIssuedLinesByDocEntry(App.DBConnectionParams, docEntry))
                                 {
-                                    SetValueString(BxPPSDataSet.Me.ProductionOrders.StatusColumn, row, originalStatusKey);
+                                    SetValueString(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, row, originalStatusKey);
                                 }
                             }
                         }

@@ -67,7 +67,7 @@ namespace ValmeTor.BxPPSForms
             myDocNumColumn = AddColumnForDataColumnProdOrderDocNum(BxPPSDataSet.Me.ProductionOrders.DocumentNumberSBOColumn, BxPPSProdOrderDocNumFilter.tp_AllOpen);
             myDocNumColumn.Editable = false;
 
-            myPrOStatusColumn = AddColumnForDataColumn(BxPPSDataSet.Me.ProductionOrders.StatusColumn, SAPbouiCOM.BoLinkedObject.lf_None);
+            myPrOStatusColumn = AddColumnForDataColumn(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, SAPbouiCOM.BoLinkedObject.lf_None);
             myPrOStatusColumn.Editable = false;
             myPrOStatusColumn.ComboDisplayDescription = true;
 
@@ -98,7 +98,7 @@ namespace ValmeTor.BxPPSForms
                 // Every row starts unticked.
                 dt.SetValueBool(index, UID_SELECT, false);
                 dt.SetValueInt(index, BxPPSDataSet.Me.ProductionOrders.DocumentNumberSBOColumn, prodOrder.DocumentNumberSBO);
-                dt.SetValueString(index, BxPPSDataSet.Me.ProductionOrders.StatusColumn, BxPPSDataSet.VVProductionOrderStatus.ToString(prodOrder.ProductionOrderStatusSBO));
+                dt.SetValueString(index, BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, BxPPSDataSet.VVProductionOrderStatus.ToString(prodOrder.ProductionOrderStatusSBO));
                 dt.SetValueString(index, BxPPSDataSet.Me.ProductionOrders.ItemNoSBOColumn, prodOrder.ItemNoSBO);
                 dt.SetValueString(index, BxPPSDataSet.Me.ProductionOrders.ItemNameTransColumn, prodOrder.ItemNameTrans);
                 // Date and time are combined into one string with the client formatter, so these
@@ -107,7 +107,7 @@ namespace ValmeTor.BxPPSForms
                 dt.SetValueString(index, UID_DUEDATETIME, App.ServiceManager.OpenBxSBOValueFormater().DateTimeToString(prodOrder.DueDateSBO, prodOrder.DueTime));
                 index++;
             }
-            Column(BxLibCore.BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.ProductionOrders.StatusColumn)).ValidValues = BxPPSDataSet.VVProductionOrderStatus.Me;
+            Column(BxLibCore.BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn)).ValidValues = BxPPSDataSet.VVProductionOrderStatus.Me;
             SetDataTableData(dt);
             AutoResizeColumnsAndSetRowHeadersWidth();
         }

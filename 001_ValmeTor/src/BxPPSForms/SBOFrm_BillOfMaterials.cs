@@ -11,7 +11,7 @@ using ValmeTor.Constants;
 using BxDALInterfaces;
 using BxPPSDataSets;
 using BxPPSDataSets.DataObjects;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSDataSets.DataTables;
 using ValmeTor.BusinessServiceFramework;
 using ValmeTor;

@@ -7,7 +7,7 @@ using ValmeTor.BusinessServiceFramework.Generic;
 using ValmeTor.BusinessServiceFramework.Purchasing;
 using ValmeTor.BusinessObjects;
 using ValmeTor.BusinessServiceFramework.BOMs;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSDataSets.DataObjects.BxPPSDataObject;
 
 namespace ValmeTor.BxPPSForms

@@ -967,7 +967,7 @@ namespace ValmeTor.BxPPSForms
         {
             get
             {
-                return GetDBDataColumnValueAsString(BxPPSDataSet.Me.Items.ItemCodeColumn);
+                return GetDBDataColumnValueAsString(BxPPSDataSet.Me.Items.ItemCodeSBOColumn);
             }
         }
 

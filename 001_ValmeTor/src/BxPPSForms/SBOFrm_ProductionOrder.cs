@@ -1324,7 +1324,7 @@ public class SBOFrm_ProductionOrder : SBOFrm_BoMOrProdOrder
 
 	public decimal GetPlannedQuantity()
 	{
-		return BxCoreUtility.DecimalParse(GetDBDSValue(BxCoreUtility.DBTableName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders), BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders.PlannedQtyColumn)));
+		return BxCoreUtility.DecimalParse(GetDBDSValue(BxCoreUtility.DBTableName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders), BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders.PlannedQuantitySBOColumn)));
 	}
 
 	public string GetProductCode()
@@ -1334,7 +1334,7 @@ public class SBOFrm_ProductionOrder : SBOFrm_BoMOrProdOrder
 
 	public string GetWarehouse()
 	{
-		return GetDBDSValue(BxCoreUtility.DBTableName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders), BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders.WarehouseColumn));
+		return GetDBDSValue(BxCoreUtility.DBTableName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders), BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders.WarehouseSBOColumn));
 	}
 
 	public string GetProductName()
@@ -1402,7 +1402,7 @@ public class SBOFrm_ProductionOrder : SBOFrm_BoMOrProdOrder
 	}
 	public int GetProductionOrderDocNum()
 	{
-		string docNum= GetDBDSValue(BxCoreUtility.DBTableName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders), BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders.DocNumColumn));
+		string docNum= GetDBDSValue(BxCoreUtility.DBTableName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders), BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders.DocumentNumberSBOColumn));
 		return BxCoreUtility.IntParse(docNum);
 	}
 	public System.DateTime GetEarliestDueDate()
@@ -1417,7 +1417,7 @@ public class SBOFrm_ProductionOrder : SBOFrm_BoMOrProdOrder
 
 	public System.DateTime GetDueDate()
 	{
-		return BxCoreUtility.DateParse(GetDBDSValue(BxCoreUtility.DBTableName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders), BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders.DueDateColumn)));
+		return BxCoreUtility.DateParse(GetDBDSValue(BxCoreUtility.DBTableName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders), BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders.DueDateSBOColumn)));
 	}
 
 	public BxTime GetDueTime()
@@ -1427,7 +1427,7 @@ public class SBOFrm_ProductionOrder : SBOFrm_BoMOrProdOrder
 
 	public string GetDueDateAsString()
 	{
-		return GetDBDSValue(BxCoreUtility.DBTableName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders), BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders.DueDateColumn));
+		return GetDBDSValue(BxCoreUtility.DBTableName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders), BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders.DueDateSBOColumn));
 	}
 
 	public string GetDueTimeAsString()
@@ -2295,7 +2295,7 @@ public class SBOFrm_ProductionOrder : SBOFrm_BoMOrProdOrder
 			// Both defaults are overwritten by the parsed values; an unset date leads to the error
 			// message.
 			DateTime dueDate = System.DateTime.Today, beginDate = System.DateTime.Today.AddDays(30);
-			dueDate = BxCoreUtility.DateParse(((SAPbouiCOM.DBDataSource)this.SBOFormDBDataSources.Item("OWOR")).GetValue(BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders.DueDateColumn),0), "yyyyMMdd");
+			dueDate = BxCoreUtility.DateParse(((SAPbouiCOM.DBDataSource)this.SBOFormDBDataSources.Item("OWOR")).GetValue(BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders.DueDateSBOColumn),0), "yyyyMMdd");
 			beginDate = BxCoreUtility.DateParse(((SAPbouiCOM.DBDataSource)this.SBOFormDBDataSources.Item("OWOR")).GetValue(BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders.BeginDateColumn),0), "yyyyMMdd");
 			if (BxCoreUtility.IsNullDate(beginDate) || BxCoreUtility.IsNullDate(dueDate))
 			{

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using BxLibCore;
 using BxLib;
 using SAPbouiCOM;
-using BxPPSDataSets.BxPPSDataSet;
+using static BxPPSDataSets.BxPPSDataSet;
 using System.Data;
 using SAPbobsCOM;
 using BxPPSBOImplementations.BxBOUIWrappers;
@@ -600,7 +600,7 @@ namespace ValmeTor.BxPPSForms
 			bool isFirstOperationValidation = true;
 			foreach (BoMOrProdOrderMatrixLineCache boMPrRow in matrixCached)
 			{
-				ItemsRow currentItem = items.FindByItemCode(boMPrRow.ItemCode);
+				ItemsRow currentItem = items.FindByItemCodeSBO(boMPrRow.ItemCode);
 				// Unless the PDC serial and batch setting is on, batch- or serial-managed items
 				// must keep milestone type None. currentItem is used without a null check, so
 				// every item code in the cached lines must exist in items.

@@ -12,7 +12,7 @@ using SAPbouiCOM;
 using ValmeTor;
 using ValmeTor.BxPPSForms;
 using ValmeTor.BusinessServiceFramework.MRP;
-using BxPPSDataSets.BxPPSDataSet;
+using static BxPPSDataSets.BxPPSDataSet;
 
 
 namespace ValmeTor.BxPPSForms

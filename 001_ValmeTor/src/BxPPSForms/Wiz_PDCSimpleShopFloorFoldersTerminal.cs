@@ -2,7 +2,7 @@ using BxLib;
 using BxLibCore;
 using ValmeTor.BusinessServiceFramework;
 using BxPPSDataSets;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSLocalization;
 using System;
 using System.Collections.Generic;

@@ -10,7 +10,7 @@ using BxPPSDataSets;
 using BxPPSDataSetModel = BxPPSDataSets.BxPPSDataSetModel;
 using ValmeTor.BxPPSReports;
 using BxExtensionModules.BxReportModule;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using static BxPPSDataSets.BxPPSDataSet;
 using BxPPSBLLModules;
 using BxDALforSBODIAPI;

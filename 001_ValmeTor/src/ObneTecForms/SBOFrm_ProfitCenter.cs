@@ -2,7 +2,7 @@ namespace ValmeTor.ObneTecForms {
     using System;
     using System.Windows.Forms;
     using BxLib;
-    using ObneTecDataSets.ObneTecDataSet;
+    using static BxPPSDataSets.BxPPSDataSet;
     using BxPPSBOImplementations;
     using BxLibCore;
     using ObneTecLocalization;

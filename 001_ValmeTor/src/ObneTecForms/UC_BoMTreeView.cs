@@ -8,7 +8,7 @@ namespace ValmeTor.ObneTecForms {
     using BxLib;
     using BxLib.CustomControls;
 
-    using ObneTecDataSets.ObneTecDataSet;
+    using static BxPPSDataSets.BxPPSDataSet;
     using global::ValmeTor.BusinessServiceFramework.MRP;
     using global::ValmeTor.BusinessServiceFramework;
     using ObneTecLocalization;

@@ -229,7 +229,7 @@ namespace ValmeTor.UISupport {
 							SBO.Conditions conditions = (SBO.Conditions) App.SBOApplication.CreateObject(SBO.BoCreatableObjectType.cot_Conditions);
 							SBO.Condition condition = conditions.Add();
 							condition.BracketOpenNum = 1;
-							condition.Alias = BxCoreUtility.DBColumnName(BxPPSDataSet.Me.PurchaseOrders.DocStatusColumn);
+							condition.Alias = BxCoreUtility.DBColumnName(BxPPSDataSet.Me.PurchaseOrders.DocStatusSBOColumn);
 							condition.Operation = SAPbouiCOM.BoConditionOperation.co_EQUAL;
 							condition.CondVal = BxPPSDataSet.VVPurchaseOrderStatus.ToString(BxPPSDataSet.VVPurchaseOrderStatusEnum.Open);
 							condition.BracketCloseNum = 1;
@@ -972,7 +972,7 @@ namespace ValmeTor.UISupport {
 				if (fieldset != null) {
 					if (fieldset is BxPPSProfitCenterFKFieldSet) {
 						BxPPSProfitCenterFKFieldSet profCenterFieldSetTrigger = (BxPPSProfitCenterFKFieldSet) fieldset;
-						string nameCode = (string) row[BxPPSDataSet.Me.ProfitCenter.PrcCodeColumn.ColumnName];
+						string nameCode = (string) row[BxPPSDataSet.Me.ProfitCenter.PrcCodeSBOColumn.ColumnName];
 						ProfitCenterRow nameRow = App.BLLModulesManager.GetMasterDataBLLModule().ProfitCenterGetByCode(App.DBConnectionParams, nameCode);
 						if (nameRow != null) {
 							profCenterFieldSetTrigger.SetValuesForProfitCenter(nameRow);

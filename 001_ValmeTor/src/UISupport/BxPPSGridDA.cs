@@ -422,7 +422,7 @@ namespace ValmeTor.UISupport {
 		/// Must be called when prod. order is changed to value.
 		/// * prod. order doc num can be erased in which case OnProdOrderDocNumBeenErased() must be called
 		/// </summary>
-		public virtual void OnProdOrderDocNumChanged(string columnUID, int row, BxPPSDataSet.DataObjects.BxPPSDataObjectSet.ProductionOrdersObjectRow pro) {
+		public virtual void OnProdOrderDocNumChanged(string columnUID, int row, BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductionOrdersObjectRow pro) {
 		}
 
 		/// <summary>
@@ -671,7 +671,7 @@ namespace ValmeTor.UISupport {
 					// instead of consuming the event.
 					if(!BxCoreUtility.IsEmpty(result)) {
 						int prodOrderDocEntry = BxCoreUtility.IntParse(result);
-						BxPPSDataSet.DataObjects.BxPPSDataObjectSet.ProductionOrdersObjectRow proRow = App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(App.DBConnectionParams, prodOrderDocEntry); //load the complete prod. order
+						BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductionOrdersObjectRow proRow = App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(App.DBConnectionParams, prodOrderDocEntry); //load the complete prod. order
 						SetValueInt(eventData.ColUID, eventData.Row, proRow.DocumentNumberSBO);
 						KeyValuePair<string, int> key = new KeyValuePair<string, int>(eventData.ColUID, eventData.Row);
 						// The changed hook fires only when no value is cached yet for this column

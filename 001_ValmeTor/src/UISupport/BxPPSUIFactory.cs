@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BxLib;
 using BxPPSDataSets;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSLocalization;
 using BxLibCore;
 using SAPbouiCOM;

@@ -6,7 +6,7 @@ using BxLibCore;
 using BxPPSBOImplementations;
 using BxPPSDALModules;
 using BxPPSDataSets.BusinessLogicLayer;
-using BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSDataSets.UserDataForms;
 using BxPPSBLLModules;
 using BxPPSLocalization;

@@ -205,14 +205,14 @@ namespace ValmeTor.BusinessServiceFramework.MRP
             string clausePO = "";
 
             if (mrpParameter.UseProductionOrderPlanned)
-                clausePO += BxCoreUtility.ClauseEQ(BxPPSDataSet.Me.ProductionOrders.StatusColumn, "P");
+                clausePO += BxCoreUtility.ClauseEQ(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, "P");
 
             if (mrpParameter.UseProductionOrderReleased)
             {
                 if (clausePO.Length > 0)
                     clausePO += " OR ";
 
-                clausePO += BxCoreUtility.ClauseEQ(BxPPSDataSet.Me.ProductionOrders.StatusColumn, "R");
+                clausePO += BxCoreUtility.ClauseEQ(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, "R");
             }
 
             BxDictionary<string, List<string>> mainChildLinks = new BxDictionary<string, List<string>>();
@@ -221,15 +221,15 @@ namespace ValmeTor.BusinessServiceFramework.MRP
             // runs this only when at least one flag is set.
             string querystringALL =
                 "SELECT DISTINCT " +
-                BxCoreUtility.DBTableName(BxPPSDataSet.Me.ProductionOrders_Lines) + "." + BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders_Lines.ItemCodeColumn) + " as LineItem" +
+                BxCoreUtility.DBTableName(BxPPSDataSet.Me.ProductionOrders_Lines) + "." + BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders_Lines.ItemNoSBOColumn) + " as LineItem" +
                 ", " +
-                BxCoreUtility.DBTableName(BxPPSDataSet.Me.ProductionOrders) + "." + BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.ItemCodeColumn) + " as MainItem " +
+                BxCoreUtility.DBTableName(BxPPSDataSet.Me.ProductionOrders) + "." + BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.ItemNoSBOColumn) + " as MainItem " +
                 " FROM " +
                 BxCoreUtility.DBTableName(BxPPSDataSet.Me.ProductionOrders) + ", " +
                 BxCoreUtility.DBTableName(BxPPSDataSet.Me.ProductionOrders_Lines) +
                 " WHERE (" + clausePO + ")" +
                 " AND " +
-                BxCoreUtility.ClauseEQ(BxPPSDataSet.Me.ProductionOrders_Lines.DocEntryColumn, BxPPSDataSet.Me.ProductionOrders.AbsoluteEntrySBOColumn) +
+                BxCoreUtility.ClauseEQ(BxPPSDataSet.Me.ProductionOrders_Lines.DocumentAbsoluteEntrySBOColumn, BxPPSDataSet.Me.ProductionOrders.AbsoluteEntrySBOColumn) +
                 " AND " +
                 BxCoreUtility.ClauseEQ(BxPPSDataSet.Me.ProductionOrders_Lines.ItemTypeSBOColumn, BxPPSDataSet.VVBOMItemType.ToInt(BxPPSDataSet.VVBOMItemTypeEnum.Item));
 
@@ -493,29 +493,29 @@ namespace ValmeTor.BusinessServiceFramework.MRP
         {
             string clausePO = "";
             if (released)
-                clausePO += BxCoreUtility.ClauseEQ(BxPPSDataSet.Me.ProductionOrders.StatusColumn, "R");
+                clausePO += BxCoreUtility.ClauseEQ(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, "R");
             if (planned)
             {
                 if (clausePO.Length > 0)
                     clausePO += " OR ";
 
-                clausePO += BxCoreUtility.ClauseEQ(BxPPSDataSet.Me.ProductionOrders.StatusColumn, "P");
+                clausePO += BxCoreUtility.ClauseEQ(BxPPSDataSet.Me.ProductionOrders.ProductionOrderStatusSBOColumn, "P");
             }
 
             List<int> result = new List<int>();
 
             string querystring =
                 "SELECT " +
-                BxCoreUtility.DBTableName(BxPPSDataSet.Me.ProductionOrders) + "." + BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.DocEntryColumn) +
+                BxCoreUtility.DBTableName(BxPPSDataSet.Me.ProductionOrders) + "." + BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.AbsoluteEntrySBOColumn) +
                 ", " +
-                BxCoreUtility.DBTableName(BxPPSDataSet.Me.ProductionOrders_Lines) + "." + BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders_Lines.ItemCodeColumn) + " as LineItem" +
+                BxCoreUtility.DBTableName(BxPPSDataSet.Me.ProductionOrders_Lines) + "." + BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders_Lines.ItemNoSBOColumn) + " as LineItem" +
                 ", " +
-                BxCoreUtility.DBTableName(BxPPSDataSet.Me.ProductionOrders) + "." + BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.ItemCodeColumn) + " as MainItem " +
+                BxCoreUtility.DBTableName(BxPPSDataSet.Me.ProductionOrders) + "." + BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders.ItemNoSBOColumn) + " as MainItem " +
                 " FROM " +
                 BxCoreUtility.DBTableName(BxPPSDataSet.Me.ProductionOrders) + ", " +
                 BxCoreUtility.DBTableName(BxPPSDataSet.Me.ProductionOrders_Lines) +
                 " WHERE " +
-                BxCoreUtility.ClauseEQ(BxPPSDataSet.Me.ProductionOrders_Lines.DocEntryColumn, BxPPSDataSet.Me.ProductionOrders.DocEntryColumn) +
+                BxCoreUtility.ClauseEQ(BxPPSDataSet.Me.ProductionOrders_Lines.DocumentAbsoluteEntrySBOColumn, BxPPSDataSet.Me.ProductionOrders.AbsoluteEntrySBOColumn) +
                 " AND (" + clausePO + ")";
 
             // Manual planning "Y" limits the search to make-to-order orders.
@@ -1073,7 +1073,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
             {
                 while (!recordset.EoF)
                 {
-					string itemcode = recordset.GetFieldString(BxCoreUtility.DBColumnName(soMetaLinesTable.ItemCodeColumn));
+					string itemcode = recordset.GetFieldString(BxCoreUtility.DBColumnName(soMetaLinesTable.ItemCodeSBOColumn));
                     bool manualplanning = recordset.GetFieldBool(BxCoreUtility.DBColumnName(soMetaLinesTable.ManualPlanningColumn));
 
                     // Items outside the list and, when make-to-order is skipped, manually planned

@@ -245,7 +245,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                 String lineItemCode = (String)bomLine[BxPPSDataSet.Me.ProductTrees_Lines.ItemCodeSBOColumn.DBColumnName()];
                 String lineItemParent = (String)bomLine[BxPPSDataSet.Me.ProductTrees_Lines.ParentItemSBOColumn.DBColumnName()];
                 Int32 lineNumber = (Int32)bomLine[BxPPSDataSet.Me.ProductTrees_Lines.LineNumberSBOColumn.DBColumnName()];
-                String lineItemName = bomLine[BxPPSDataSet.Me.Items.ItemNameColumn.DBColumnName()].ToString();
+                String lineItemName = bomLine[BxPPSDataSet.Me.Items.ItemNameSBOColumn.DBColumnName()].ToString();
                 String lineUoM = bomLine[BxPPSDataSet.Me.Items.InventoryUOMSBOColumn.DBColumnName()].ToString();
                 Int32 lineItemType = (Int32)bomLine[BxPPSDataSet.Me.ProductTrees_Lines.RowTypeColumn.DBColumnName()];
                 Decimal lineQuantity = (Decimal)bomLine[BxPPSDataSet.Me.ProductTrees_Lines.QuantitySBOColumn.DBColumnName()];

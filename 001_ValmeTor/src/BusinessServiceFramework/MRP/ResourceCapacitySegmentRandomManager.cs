@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using BxLibCore;
 using ValmeTor.BusinessObjectFramework;
-using BxPPSDataSets.BxPPSDataSet;
+using static BxPPSDataSets.BxPPSDataSet;
 
 namespace ValmeTor.BusinessServiceFramework.MRP
 {

@@ -1,5 +1,5 @@
 using BxLib;
-using TxDataSets.TxDataSet;
+using static TxDataSets.TxDataSet;
 using TxLocalization;
 using VVRelationsEnum =  ValmeTor.BxPPSVVRelationsName.VVRelationsEnum;
 using ValmeTor.Engines.ShortcutManagement;

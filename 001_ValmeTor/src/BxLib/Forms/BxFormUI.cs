@@ -1,0 +1,599 @@
+using System;
+using System.Collections.Generic;
+using SAPbouiCOM;
+
+namespace BxLib
+{
+    /// <summary>
+    /// A form of the add-on, built by the framework on the host. The constructor does the whole
+    /// opening: PreInitialize (which may cancel it), the host form is created and registered with
+    /// the application (so the host's events for it reach ItemEventHandler, MenuEventHandler and
+    /// FormDataEventHandler), InitializeComponent adds the components, Layout places them, then
+    /// OnLoadCompleted and AfterLoadCompleted run and the form is shown.
+    /// Derived forms override the ItemEvent_/FormEvent_/MenuEvent_/FormDataEvent_ handlers.
+    /// </summary>
+    public class BxFormUI : BxUIComponent
+    {
+        /// <summary>The host's standard buttons: "1" is OK/Add/Update/Find, "2" is Cancel.</summary>
+        public const string OKButtonID = "1";
+        public const string CancelButtonID = "2";
+
+        public const string MENU_FIND = "1281";
+        public const string MENU_ADD = "1282";
+        public const string MENU_REMOVE = "1283";
+        public const string MENU_CANCEL = "1284";
+        public const string MENU_RESTORE = "1285";
+        public const string MENU_CLOSE = "1286";
+        public const string MENU_DUPLICATE = "1287";
+        public const string MENU_NEXT = "1288";
+        public const string MENU_PREVIOUS = "1289";
+        public const string MENU_FIRST = "1290";
+        public const string MENU_LAST = "1291";
+        public const string MENU_ADDROW = "1292";
+        public const string MENU_DELETEROW = "1293";
+        public const string MENU_DUPLICATEROW = "1294";
+
+        private const int ButtonWidth = 65;
+        private const int ButtonHeight = 19;
+
+        private SAPbouiCOM.Form mySBOForm;
+        private readonly string myTypeID;
+        private readonly string myUDO;
+        private readonly int myBoxStacks;
+        private readonly BxFormBorderStyle myBorderStyle;
+        private readonly List<SAPbouiCOM.Item> myButtons = new List<SAPbouiCOM.Item>();
+        private readonly Dictionary<string, BxLabeledItem> myLabeledItems = new Dictionary<string, BxLabeledItem>();
+        private readonly BxFormMode myInitialMode;
+
+        /// <summary>Set in PreInitialize to keep the form from opening.</summary>
+        protected bool myCancelFormOpenAfterPreInitialize = false;
+        /// <summary>Set while the Esc key closes the form (a close by Esc asks nothing).</summary>
+        protected bool myIsEscKeyPressed = false;
+
+        public BxFormUI(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int width, int height, int boxStacks, string udo, object instanceParam)
+            : this(app, formStyle, typeID, caption, width, height, boxStacks, BxFormMode.fm_OK_MODE, udo, instanceParam)
+        {
+        }
+
+        public BxFormUI(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int width, int height, BxFormMode mode, string udo, object instanceParam)
+            : this(app, formStyle, typeID, caption, width, height, 1, mode, udo, instanceParam)
+        {
+        }
+
+        private BxFormUI(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int width, int height, int boxStacks, BxFormMode mode, string udo, object instanceParam)
+            : base(app, null, null)
+        {
+            myTypeID = typeID;
+            myUDO = udo;
+            myBoxStacks = boxStacks;
+            myBorderStyle = formStyle;
+            myInitialMode = mode;
+            PreInitialize(instanceParam);
+            if (myCancelFormOpenAfterPreInitialize)
+                return;
+
+            FormCreationParams cp = (FormCreationParams)app.SBOApplication.CreateObject(BoCreatableObjectType.cot_FormCreationParams);
+            cp.FormType = typeID;
+            cp.UniqueID = typeID + "_" + (++ourFormCounter);
+            cp.BorderStyle = (BoFormBorderStyle)formStyle;
+            if (udo != null)
+                cp.ObjectType = udo;
+            mySBOForm = app.SBOApplication.Forms.AddEx(cp);
+            mySBOForm.Title = caption;
+            mySBOForm.Width = width;
+            mySBOForm.Height = height;
+            mySBOForm.ClientWidth = width - 10;
+            mySBOForm.ClientHeight = height - 30;
+            Open();
+        }
+
+        /// <summary>Wraps a form the host opened (a system form the add-on extends).</summary>
+        public BxFormUI(BxApplication app, SAPbouiCOM.Form frm, object instanceParam)
+            : base(app, null, null)
+        {
+            mySBOForm = frm;
+            myTypeID = frm.TypeEx;
+            myInitialMode = (BxFormMode)frm.Mode;
+            LoadedFromSRF = true;
+            PreInitialize(instanceParam);
+            if (myCancelFormOpenAfterPreInitialize)
+                return;
+            Open();
+        }
+
+        private static int ourFormCounter;
+
+        private void Open()
+        {
+            App.RegisterForm(this);
+            Freeze();
+            try
+            {
+                InitializeComponent();
+                if (!LoadedFromSRF)
+                    Layout(0, 0, mySBOForm.ClientWidth);
+                if (!LoadedFromSRF)
+                    FormMode = myInitialMode;
+                OnLoadCompleted();
+                AfterLoadCompleted();
+            }
+            finally
+            {
+                UnFreeze();
+            }
+            mySBOForm.Visible = true;
+            mySBOForm.Select();
+        }
+
+        #region Properties
+
+        public override BxFormUI ContainerForm { get { return this; } }
+        public override int PaneLevel { get { return 0; } }
+
+        public SAPbouiCOM.Form SBOForm { get { return mySBOForm; } }
+        public SAPbouiCOM.Items SBOFormItems { get { return mySBOForm.Items; } }
+        public SAPbouiCOM.ChooseFromListCollection SBOFormChooseFromLists { get { return mySBOForm.ChooseFromLists; } }
+        /// <summary>The host form's unique ID (the key the application finds the form by).</summary>
+        public string UniqueID { get { return mySBOForm == null ? null : mySBOForm.UniqueID; } }
+        public string TypeID { get { return myTypeID; } }
+        public string UDO { get { return myUDO; } }
+        public int BoxStacks { get { return myBoxStacks; } }
+        public BxFormBorderStyle BorderStyle { get { return myBorderStyle; } }
+        /// <summary>True for a host form the framework wraps rather than builds.</summary>
+        public bool LoadedFromSRF { get; private set; }
+
+        public BxFormMode FormMode
+        {
+            get { return (BxFormMode)mySBOForm.Mode; }
+            set { mySBOForm.Mode = (BoFormMode)value; }
+        }
+
+        /// <summary>The modes the form may be put in (host SupportedModes, -1: all).</summary>
+        public int SupportedModes
+        {
+            get { return mySBOForm.SupportedModes; }
+            set { mySBOForm.SupportedModes = value; }
+        }
+
+        public bool EnableAddModeMenu { get { return GetMenu(MENU_ADD); } set { SetMenu(MENU_ADD, value); } }
+        public bool EnableFindModeMenu { get { return GetMenu(MENU_FIND); } set { SetMenu(MENU_FIND, value); } }
+        public bool EnableDuplicateMenu { get { return GetMenu(MENU_DUPLICATE); } set { SetMenu(MENU_DUPLICATE, value); } }
+        public bool EnableRemoveMenu { get { return GetMenu(MENU_REMOVE); } set { SetMenu(MENU_REMOVE, value); } }
+        public bool EnableMatrixDeleteRowMenu { get { return GetMenu(MENU_DELETEROW); } set { SetMenu(MENU_DELETEROW, value); } }
+
+        private readonly Dictionary<string, bool> myMenuStates = new Dictionary<string, bool>();
+
+        private bool GetMenu(string menuUID)
+        {
+            bool enabled;
+            return !myMenuStates.TryGetValue(menuUID, out enabled) || enabled;
+        }
+
+        private void SetMenu(string menuUID, bool enabled)
+        {
+            myMenuStates[menuUID] = enabled;
+            mySBOForm.EnableMenu(menuUID, enabled);
+        }
+
+        #endregion
+
+        #region Building
+
+        /// <summary>Runs first, before the host form exists; may set myCancelFormOpenAfterPreInitialize.</summary>
+        protected virtual void PreInitialize(object instanceParam)
+        {
+        }
+
+        /// <summary>Adds the form's components; derived forms add theirs and call the base last.</summary>
+        public virtual void InitializeComponent()
+        {
+        }
+
+        protected virtual void OnLoadCompleted()
+        {
+        }
+
+        protected virtual void AfterLoadCompleted()
+        {
+        }
+
+        /// <summary>Places the components from top to bottom and the buttons below them; returns the height used.</summary>
+        public override int Layout(int left, int top, int width)
+        {
+            int height = LayoutChildren(left + 5, top + 5, width - 10) + 5;
+            int x = left + 5;
+            foreach (SAPbouiCOM.Item button in myButtons)
+            {
+                button.Left = x;
+                button.Top = top + height + 5;
+                button.Width = ButtonWidth;
+                button.Height = ButtonHeight;
+                x += ButtonWidth + 5;
+            }
+            if (myButtons.Count > 0)
+                height += ButtonHeight + 10;
+            return height;
+        }
+
+        /// <summary>Adds a button below the components of the form.</summary>
+        public SAPbouiCOM.Item AddButton(string caption, string uid)
+        {
+            SAPbouiCOM.Item item = mySBOForm.Items.Add(uid, BoFormItemTypes.it_BUTTON);
+            ((SAPbouiCOM.Button)item.Specific).Caption = caption;
+            myButtons.Add(item);
+            return item;
+        }
+
+        public SAPbouiCOM.Item AddOKButton()
+        {
+            return AddButton("OK", OKButtonID);
+        }
+
+        public SAPbouiCOM.Item AddCancelButton()
+        {
+            return AddButton("Cancel", CancelButtonID);
+        }
+
+        private int myLastPaneLevel;
+
+        /// <summary>A pane level no other folder pane of the form has.</summary>
+        internal int NextPaneLevel()
+        {
+            return ++myLastPaneLevel;
+        }
+
+        internal void RegisterLabeledItem(BxLabeledItem item)
+        {
+            myLabeledItems[item.DataEntryItemUniqueID] = item;
+        }
+
+        public SAPbouiCOM.Item FindItem(string uid)
+        {
+            foreach (SAPbouiCOM.Item item in mySBOForm.Items)
+                if (item.UniqueID == uid)
+                    return item;
+            return null;
+        }
+
+        #endregion
+
+        #region Values
+
+        /// <summary>The value shown in a field of the form (labeled item or host item).</summary>
+        public string GetFieldValue(string uid)
+        {
+            BxLabeledItem labeled;
+            if (myLabeledItems.TryGetValue(uid, out labeled))
+                return labeled.ValueAsString;
+            SAPbouiCOM.Item item = FindItem(uid);
+            if (item == null)
+                return null;
+            return GetSpecificValue(item.Specific);
+        }
+
+        public void SetFieldValue(string uid, string value)
+        {
+            BxLabeledItem labeled;
+            if (myLabeledItems.TryGetValue(uid, out labeled))
+            {
+                labeled.ValueAsString = value;
+                return;
+            }
+            SAPbouiCOM.Item item = FindItem(uid);
+            if (item != null)
+                SetSpecificValue(item.Specific, value);
+        }
+
+        internal static string GetSpecificValue(object specific)
+        {
+            if (specific is EditText)
+                return ((EditText)specific).Value;
+            if (specific is ComboBox)
+                return ((ComboBox)specific).Value;
+            if (specific is CheckBox)
+                return ((CheckBox)specific).Checked ? "Y" : "N";
+            if (specific is StaticText)
+                return ((StaticText)specific).Caption;
+            return null;
+        }
+
+        internal static void SetSpecificValue(object specific, string value)
+        {
+            if (specific is EditText)
+                ((EditText)specific).Value = value ?? "";
+            else if (specific is ComboBox)
+                ((ComboBox)specific).Select(value ?? "", BoSearchKey.psk_ByValue);
+            else if (specific is CheckBox)
+                ((CheckBox)specific).Checked = value == "Y";
+            else if (specific is StaticText)
+                ((StaticText)specific).Caption = value ?? "";
+        }
+
+        public string GetUDSStringValue(BxLabeledItem item)
+        {
+            return item.ValueAsString;
+        }
+
+        public int GetUDSIntValue(BxLabeledItem item)
+        {
+            return item.ValueAsInt;
+        }
+
+        public void SetUDSStringValue(BxLabeledItem item, string value)
+        {
+            item.ValueAsString = value;
+        }
+
+        public void SetUDSIntValue(BxLabeledItem item, int value)
+        {
+            item.ValueAsInt = value;
+        }
+
+        /// <summary>The first filled-in value of the form's fields, for test scripts.</summary>
+        public string GetTestDataSourceValue()
+        {
+            foreach (BxLabeledItem item in myLabeledItems.Values)
+                if (!IsEmpty(item.ValueAsString))
+                    return item.ValueAsString;
+            return null;
+        }
+
+        #endregion
+
+        #region Form services
+
+        public void Freeze()
+        {
+            mySBOForm.Freeze(true);
+        }
+
+        public void UnFreeze()
+        {
+            mySBOForm.Freeze(false);
+        }
+
+        public void RedrawScreen()
+        {
+            mySBOForm.Update();
+        }
+
+        public void Close()
+        {
+            mySBOForm.Close();
+        }
+
+        /// <summary>
+        /// Asks whether unsaved changes may be dropped; true if the form has none (not in update
+        /// or add mode) or the user answers the first button.
+        /// </summary>
+        protected virtual bool CanGoOnWithDataLoss()
+        {
+            if (FormMode != BxFormMode.fm_UPDATE_MODE)
+                return true;
+            return App.MessageBox("Unsaved data will be lost. Continue?", 2, "Yes", "No") == 1;
+        }
+
+        #endregion
+
+        #region Event dispatch
+
+        /// <summary>Called by the application for every host item or form event of this form.</summary>
+        public virtual void ItemEventHandler(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            switch (eventData.EventType)
+            {
+                case BoEventTypes.et_ITEM_PRESSED: ItemEvent_ItemPressed(eventData, bubbleEvent); break;
+                case BoEventTypes.et_CLICK: ItemEvent_Click(eventData, bubbleEvent); break;
+                case BoEventTypes.et_DOUBLE_CLICK: ItemEvent_DoubleClick(eventData, bubbleEvent); break;
+                case BoEventTypes.et_VALIDATE: ItemEvent_Validate(eventData, bubbleEvent); break;
+                case BoEventTypes.et_COMBO_SELECT: ItemEvent_ComboSelect(eventData, bubbleEvent); break;
+                case BoEventTypes.et_GOT_FOCUS: ItemEvent_GotFocus(eventData, bubbleEvent); break;
+                case BoEventTypes.et_LOST_FOCUS: ItemEvent_LostFocus(eventData, bubbleEvent); break;
+                case BoEventTypes.et_KEY_DOWN: ItemEvent_KeyDown(eventData, bubbleEvent); break;
+                case BoEventTypes.et_MATRIX_LINK_PRESSED: ItemEvent_MatrixLinkPressed(eventData, bubbleEvent); break;
+                case BoEventTypes.et_MATRIX_COLLAPSE_PRESSED: ItemEvent_MatrixCollapsePressed(eventData, bubbleEvent); break;
+                case BoEventTypes.et_CHOOSE_FROM_LIST: ItemEvent_ChooseFromList(eventData, bubbleEvent); break;
+                case BoEventTypes.et_FORM_LOAD: FormEvent_FormLoad(eventData, bubbleEvent); break;
+                case BoEventTypes.et_FORM_CLOSE: FormEvent_FormClose(eventData, bubbleEvent); break;
+                case BoEventTypes.et_FORM_UNLOAD: FormEvent_FormUnload(eventData, bubbleEvent); break;
+                case BoEventTypes.et_FORM_ACTIVATE: FormEvent_FormActivate(eventData, bubbleEvent); break;
+                case BoEventTypes.et_FORM_DEACTIVATE: FormEvent_FormDeactivate(eventData, bubbleEvent); break;
+                case BoEventTypes.et_FORM_RESIZE: FormEvent_FormResize(eventData, bubbleEvent); break;
+                case BoEventTypes.et_FORM_KEY_DOWN: FormEvent_FormKeyDown(eventData, bubbleEvent); break;
+            }
+        }
+
+        /// <summary>Called by the application for the menu events while this form is the active one.</summary>
+        public virtual void MenuEventHandler(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            switch (eventData.MenuUID)
+            {
+                case MENU_FIND: MenuEvent_FindMode(eventData, bubbleEvent); break;
+                case MENU_ADD: MenuEvent_AddMode(eventData, bubbleEvent); break;
+                case MENU_REMOVE: MenuEvent_Remove(eventData, bubbleEvent); break;
+                case MENU_CANCEL: MenuEvent_Cancel(eventData, bubbleEvent); break;
+                case MENU_CLOSE: MenuEvent_Close(eventData, bubbleEvent); break;
+                case MENU_DUPLICATE: MenuEvent_Duplicate(eventData, bubbleEvent); break;
+                case MENU_NEXT:
+                case MENU_PREVIOUS:
+                case MENU_FIRST:
+                case MENU_LAST: HandleNavigationEvents(eventData, bubbleEvent); break;
+                case MENU_ADDROW: MenuEvent_AddRow(eventData, bubbleEvent); break;
+                case MENU_DELETEROW: MenuEvent_DeleteRow(eventData, bubbleEvent); break;
+                case MENU_DUPLICATEROW: MenuEvent_DuplicateRow(eventData, bubbleEvent); break;
+            }
+        }
+
+        /// <summary>Called by the application for the form data events (add, update, delete, load).</summary>
+        public virtual void FormDataEventHandler(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent)
+        {
+            switch (eventData.EventType)
+            {
+                case BoEventTypes.et_FORM_DATA_ADD: FormDataEvent_Add(eventData, bubbleEvent); break;
+                case BoEventTypes.et_FORM_DATA_UPDATE: FormDataEvent_Update(eventData, bubbleEvent); break;
+                case BoEventTypes.et_FORM_DATA_DELETE: FormDataEvent_Delete(eventData, bubbleEvent); break;
+                case BoEventTypes.et_FORM_DATA_LOAD: FormDataEvent_Load(eventData, bubbleEvent); break;
+            }
+        }
+
+        #endregion
+
+        #region Item events
+
+        /// <summary>
+        /// Before the host acts on button "1", the press is handed to the handler of the form's
+        /// mode (OnAddButtonPressed, OnUpdateButtonPressed, OnFindButtonPressed, OnOkButtonPressed),
+        /// which may stop it. After a folder is pressed, its pane is shown.
+        /// </summary>
+        public virtual void ItemEvent_ItemPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            if (eventData.ItemUID == OKButtonID && eventData.BeforeAction)
+            {
+                switch (FormMode)
+                {
+                    case BxFormMode.fm_ADD_MODE: OnAddButtonPressed(eventData, bubbleEvent); break;
+                    case BxFormMode.fm_UPDATE_MODE: OnUpdateButtonPressed(eventData, bubbleEvent); break;
+                    case BxFormMode.fm_FIND_MODE: OnFindButtonPressed(eventData, bubbleEvent); break;
+                    case BxFormMode.fm_OK_MODE: OnOkButtonPressed(eventData, bubbleEvent); break;
+                }
+            }
+            else if (!eventData.BeforeAction)
+            {
+                BxFolderPane pane = FindFolderPane(this, eventData.ItemUID);
+                if (pane != null)
+                {
+                    mySBOForm.PaneLevel = pane.PaneLevel;
+                    OnFolderPaneSelected(pane, eventData, bubbleEvent);
+                }
+            }
+        }
+
+        private static BxFolderPane FindFolderPane(BxUIComponent component, string itemUID)
+        {
+            foreach (BxUIComponent child in component.Children)
+            {
+                BxFolderPane pane = child as BxFolderPane;
+                if (pane != null && pane.UniqueID == itemUID)
+                    return pane;
+                pane = FindFolderPane(child, itemUID);
+                if (pane != null)
+                    return pane;
+            }
+            return null;
+        }
+
+        protected virtual void OnFolderPaneSelected(BxFolderPane pane, BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        protected virtual void OnAddButtonPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        protected virtual void OnUpdateButtonPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        protected virtual void OnFindButtonPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        protected virtual void OnOkButtonPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+
+        public virtual void ItemEvent_Click(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void ItemEvent_DoubleClick(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+
+        /// <summary>An edited value is validated: its labeled item's own check runs (BxLabeledItem.Validate).</summary>
+        public virtual void ItemEvent_Validate(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            BxLabeledItem labeled;
+            if (eventData.BeforeAction && eventData.ItemChanged && myLabeledItems.TryGetValue(eventData.ItemUID, out labeled))
+            {
+                string error = labeled.Validate();
+                if (error != null)
+                {
+                    App.ShowErrorText(error);
+                    bubbleEvent.Value = false;
+                }
+            }
+        }
+
+        public virtual void ItemEvent_ComboSelect(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void ItemEvent_GotFocus(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void ItemEvent_LostFocus(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void ItemEvent_KeyDown(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void ItemEvent_MatrixLinkPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void ItemEvent_MatrixCollapsePressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void ItemEvent_ChooseFromList(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+
+        public virtual void FormEvent_FormLoad(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+
+        /// <summary>After the form is closed the application forgets it.</summary>
+        public virtual void FormEvent_FormClose(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            if (!eventData.BeforeAction)
+            {
+                myIsEscKeyPressed = false;
+                App.UnregisterForm(this);
+            }
+        }
+
+        public virtual void FormEvent_FormUnload(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void FormEvent_FormActivate(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void FormEvent_FormDeactivate(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void FormEvent_FormResize(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+
+        /// <summary>Esc (27) on the form closes it without the data-loss question.</summary>
+        public virtual void FormEvent_FormKeyDown(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            if (eventData.BeforeAction && eventData.CharPressed == 27)
+                myIsEscKeyPressed = true;
+        }
+
+        #endregion
+
+        #region Menu events
+
+        public virtual void MenuEvent_FindMode(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            if (!eventData.BeforeAction)
+                FormMode = BxFormMode.fm_FIND_MODE;
+        }
+
+        public virtual void MenuEvent_AddMode(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            if (!eventData.BeforeAction)
+                FormMode = BxFormMode.fm_ADD_MODE;
+        }
+
+        public virtual void MenuEvent_Remove(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void MenuEvent_Cancel(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
+
+        public virtual void MenuEvent_Close(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            if (!eventData.BeforeAction)
+                Close();
+        }
+
+        public virtual void MenuEvent_Duplicate(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void MenuEvent_AddRow(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void MenuEvent_DeleteRow(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void MenuEvent_DuplicateRow(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
+
+        /// <summary>The record navigation menus, handed to OnMoveNext/Previous/First/Last after the host's action.</summary>
+        protected virtual void HandleNavigationEvents(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            switch (eventData.MenuUID)
+            {
+                case MENU_NEXT: OnMoveNext(eventData, bubbleEvent); break;
+                case MENU_PREVIOUS: OnMovePrevious(eventData, bubbleEvent); break;
+                case MENU_FIRST: OnMoveFirst(eventData, bubbleEvent); break;
+                case MENU_LAST: OnMoveLast(eventData, bubbleEvent); break;
+            }
+        }
+
+        protected virtual void OnMoveNext(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
+        protected virtual void OnMovePrevious(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
+        protected virtual void OnMoveFirst(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
+        protected virtual void OnMoveLast(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
+
+        #endregion
+
+        #region Form data events
+
+        public virtual void FormDataEvent_Add(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void FormDataEvent_Update(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void FormDataEvent_Delete(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void FormDataEvent_Load(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent) { }
+
+        #endregion
+    }
+}

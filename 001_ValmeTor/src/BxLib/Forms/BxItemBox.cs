@@ -1,0 +1,225 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using BxLibCore;
+using SAPbouiCOM;
+
+namespace BxLib
+{
+    /// <summary>
+    /// A box of labeled items, one below the other: each row holds a label on the left part of
+    /// the box (LabelRatio of its width) and the data entry item on the rest.
+    /// </summary>
+    public class BxItemBox : BxUIComponent
+    {
+        public const int COLUMN_COUNT_1 = 1;
+
+        private readonly List<BxLabeledItem> myItems = new List<BxLabeledItem>();
+        private readonly bool myFramed;
+        private readonly bool myRightJustifiedLabels;
+        private readonly double myLabelRatio;
+        private SAPbouiCOM.Item myFrame;
+
+        public BxItemBox(BxApplication app, BxUIComponent parent, BxLayoutConditions layoutConditions)
+            : this(app, parent, false, false, 0.5, layoutConditions)
+        {
+        }
+
+        /// <param name="framed">A rectangle is drawn around the box.</param>
+        /// <param name="rightJustifiedLabels">The labels are right-justified next to their fields.</param>
+        /// <param name="labelRatio">The part of the box's width the labels take.</param>
+        public BxItemBox(BxApplication app, BxUIComponent parent, bool framed, bool rightJustifiedLabels, double labelRatio, BxLayoutConditions layoutConditions)
+            : base(app, parent, layoutConditions)
+        {
+            myFramed = framed;
+            myRightJustifiedLabels = rightJustifiedLabels;
+            myLabelRatio = labelRatio <= 0 || labelRatio >= 1 ? 0.5 : labelRatio;
+        }
+
+        public IList<BxLabeledItem> Items { get { return myItems; } }
+        public double LabelRatio { get { return myLabelRatio; } }
+
+        private BxLabeledItem Add(BxLabeledItem item)
+        {
+            myItems.Add(item);
+            if (myRightJustifiedLabels && item.LabelItem != null)
+                item.LabelItem.RightJustified = true;
+            return item;
+        }
+
+        /// <summary>A text over the whole width of the box.</summary>
+        public BxLabeledItem AddLabel(string caption, string uid)
+        {
+            return Add(new BxLabeledItem(this, caption, uid, BoFormItemTypes.it_STATIC, 0u, BxLinkedObject.None, null, null, BxDataType.Text, 0, false));
+        }
+
+        public BxLabeledItem AddLabeledEditText(string caption, string uid)
+        {
+            return AddLabeledEditText(caption, uid, 0u);
+        }
+
+        public BxLabeledItem AddLabeledEditText(string caption, string uid, uint flags)
+        {
+            return AddLabeledEditText(caption, uid, flags, BxLinkedObject.None, uid, null, BxDataType.Text, 0, false);
+        }
+
+        public BxLabeledItem AddLabeledEditText(string caption, string uid, uint flags, BxLinkedObject linkedObject)
+        {
+            return AddLabeledEditText(caption, uid, flags, linkedObject, uid, null, BxDataType.Text, 0, false);
+        }
+
+        public BxLabeledItem AddLabeledEditText(string caption, string uid, uint flags, BxLinkedObject linkedObject, string dataSourceUID, string linkedObjectTable, BxDataType dataType)
+        {
+            return AddLabeledEditText(caption, uid, flags, linkedObject, dataSourceUID, linkedObjectTable, dataType, 0, false);
+        }
+
+        /// <param name="flags">BxLabeledItem.FLAG_* bits.</param>
+        /// <param name="dataSourceUID">The user data source the field is bound to (null: none).</param>
+        /// <param name="linkedObjectTable">Table or view of a TableOrView/user-defined linked object.</param>
+        /// <param name="length">Maximum length of the value (0: the data type's default).</param>
+        /// <param name="readOnly">The field can not be edited.</param>
+        public BxLabeledItem AddLabeledEditText(string caption, string uid, uint flags, BxLinkedObject linkedObject, string dataSourceUID, string linkedObjectTable, BxDataType dataType, int length, bool readOnly = false)
+        {
+            return Add(new BxLabeledItem(this, caption, uid, BoFormItemTypes.it_EDIT, flags, linkedObject, dataSourceUID, linkedObjectTable, dataType, length, readOnly));
+        }
+
+        public BxLabeledItem AddLabeledExtEdit(string caption, string uid)
+        {
+            return AddLabeledExtEdit(caption, uid, 0u, BxLinkedObject.None, uid, null, BxDataType.LongText, 0, false);
+        }
+
+        public BxLabeledItem AddLabeledExtEdit(string caption, string uid, uint flags, BxLinkedObject linkedObject, string dataSourceUID, string linkedObjectTable, BxDataType dataType, int length, bool readOnly)
+        {
+            return Add(new BxLabeledItem(this, caption, uid, BoFormItemTypes.it_EXTEDIT, flags, linkedObject, dataSourceUID, linkedObjectTable, dataType, length, readOnly));
+        }
+
+        public BxLabeledItem AddLabeledCheckbox(string caption, string uid, string dataSourceUID)
+        {
+            return Add(new BxLabeledItem(this, caption, uid, BoFormItemTypes.it_CHECK_BOX, 0u, BxLinkedObject.None, dataSourceUID, null, BxDataType.Boolean, 1, false));
+        }
+
+        public BxLabeledItem AddLabeledComboBox(string caption, string uid)
+        {
+            return AddLabeledComboBox(caption, uid, 0u, null);
+        }
+
+        public BxLabeledItem AddLabeledComboBox(string caption, string uid, uint flags)
+        {
+            return AddLabeledComboBox(caption, uid, flags, null);
+        }
+
+        public BxLabeledItem AddLabeledComboBox(string caption, string uid, uint flags, BxValidValues validValues)
+        {
+            BxLabeledItem item = AddLabeledComboBox(caption, uid, flags, BxLinkedObject.None, uid, null, BxDataType.ValidValue, 0);
+            if (validValues != null)
+                item.SetValidValues(validValues, false);
+            return item;
+        }
+
+        public BxLabeledItem AddLabeledComboBox(string caption, string uid, uint flags, BxValidValues validValues, bool addEmptyValue)
+        {
+            BxLabeledItem item = AddLabeledComboBox(caption, uid, flags, BxLinkedObject.None, uid, null, BxDataType.ValidValue, 0);
+            if (validValues != null)
+                item.SetValidValues(validValues, addEmptyValue);
+            return item;
+        }
+
+        public BxLabeledItem AddLabeledComboBox(string caption, string uid, uint flags, BxLinkedObject linkedObject, string dataSourceUID, string linkedObjectTable, BxDataType dataType, int length)
+        {
+            return Add(new BxLabeledItem(this, caption, uid, BoFormItemTypes.it_COMBO_BOX, flags, linkedObject, dataSourceUID, linkedObjectTable, dataType, length, false));
+        }
+
+        /// <summary>
+        /// A field for a column of the add-on's data set: caption from the column's caption, the
+        /// data type from the column's type, the length from its MaxLength, UID from its name.
+        /// </summary>
+        public BxLabeledItem AddLabeledItemForDataTableColumn(System.Data.DataColumn column, uint flags = 0u, BxLinkedObject linkedObject = BxLinkedObject.None,
+            string caption = null, string label = null, string lookAheadLabel = null, int lookAheadLabelLength = 0, bool objEntryEditable = false)
+        {
+            BxDataType dataType = DataTypeOf(column.DataType);
+            BoFormItemTypes type = dataType == BxDataType.Boolean ? BoFormItemTypes.it_CHECK_BOX : BoFormItemTypes.it_EDIT;
+            string text = caption ?? label ?? (IsEmpty(column.Caption) ? column.ColumnName : column.Caption);
+            string uid = UIDFor(column);
+            return Add(new BxLabeledItem(this, text, uid, type, flags, linkedObject, uid, column.Table == null ? null : column.Table.TableName,
+                dataType, column.MaxLength > 0 ? column.MaxLength : 0, false));
+        }
+
+        /// <summary>Like AddLabeledItemForDataTableColumn, without a user data source behind the field.</summary>
+        public BxLabeledItem AddLabeledItemForDataTableColumnWithoutUDS(System.Data.DataColumn column)
+        {
+            BxDataType dataType = DataTypeOf(column.DataType);
+            BoFormItemTypes type = dataType == BxDataType.Boolean ? BoFormItemTypes.it_CHECK_BOX : BoFormItemTypes.it_EDIT;
+            return Add(new BxLabeledItem(this, IsEmpty(column.Caption) ? column.ColumnName : column.Caption, UIDFor(column), type, 0u,
+                BxLinkedObject.None, null, null, dataType, column.MaxLength > 0 ? column.MaxLength : 0, false));
+        }
+
+        public BxLabeledItem AddLabeledComboBoxForDataColumn(System.Data.DataColumn column, BxValidValues validValues = null)
+        {
+            string uid = UIDFor(column);
+            BxLabeledItem item = AddLabeledComboBox(IsEmpty(column.Caption) ? column.ColumnName : column.Caption, uid, 0u,
+                BxLinkedObject.None, uid, null, BxDataType.ValidValue, column.MaxLength > 0 ? column.MaxLength : 0);
+            if (validValues != null)
+                item.SetValidValues(validValues, false);
+            return item;
+        }
+
+        /// <summary>Host item UIDs are short: the column's name, cut to 10 characters.</summary>
+        private static string UIDFor(System.Data.DataColumn column)
+        {
+            string name = column.ColumnName;
+            return name.Length > 10 ? name.Substring(0, 10) : name;
+        }
+
+        internal static BxDataType DataTypeOf(Type type)
+        {
+            if (type == typeof(int) || type == typeof(long) || type == typeof(short))
+                return BxDataType.Integer;
+            if (type == typeof(decimal) || type == typeof(double) || type == typeof(float))
+                return BxDataType.Decimal;
+            if (type == typeof(DateTime))
+                return BxDataType.Date;
+            if (type == typeof(BxTime))
+                return BxDataType.Time;
+            if (type == typeof(bool))
+                return BxDataType.Boolean;
+            return BxDataType.Text;
+        }
+
+        protected override int PreferredHeight
+        {
+            get
+            {
+                int rows = Math.Max(LayoutConditions.Height, myItems.Count);
+                return rows * (RowHeight + RowGap);
+            }
+        }
+
+        /// <summary>Places the rows of labeled items; returns the height of the box.</summary>
+        public override int Layout(int left, int top, int width)
+        {
+            int labelWidth = (int)(width * myLabelRatio);
+            int y = top;
+            foreach (BxLabeledItem item in myItems)
+            {
+                item.Place(left, y, labelWidth, width - labelWidth);
+                y += RowHeight + RowGap;
+            }
+            int height = Math.Max(PreferredHeight, y - top);
+            if (myFramed)
+            {
+                if (myFrame == null)
+                    myFrame = AddSBOItem("BOX" + ContainerForm.SBOForm.Items.Count, BoFormItemTypes.it_RECTANGLE);
+                myFrame.Left = left - 2;
+                myFrame.Top = top - 2;
+                myFrame.Width = width + 4;
+                myFrame.Height = height + 4;
+            }
+            return height + LayoutChildren(left, top + height, width);
+        }
+
+        internal SAPbouiCOM.Item NewItem(string uid, BoFormItemTypes type)
+        {
+            return AddSBOItem(uid, type);
+        }
+    }
+}

@@ -1,0 +1,353 @@
+using System;
+using System.Globalization;
+using BxLibCore;
+using SAPbouiCOM;
+
+namespace BxLib
+{
+    /// <summary>
+    /// A field of a framework form: a label and the item the value is entered in (edit text,
+    /// extended edit, combo box or check box), with a linked-arrow button and a choose-from-list
+    /// button when its flags ask for them. Values are read and written typed (ValueAsXxx), in the
+    /// host's formats: dates yyyyMMdd, times HHmm, numbers with a point.
+    /// </summary>
+    public class BxLabeledItem
+    {
+        /// <summary>Flag: a linked-arrow button opens the linked object.</summary>
+        public const uint FLAG_LINKEDBUTTON = 1u;
+        /// <summary>Flag: a button opens the choose-from-list of the linked object.</summary>
+        public const uint FLAG_CHOOSEFROMLIST = 2u;
+
+        private const int ButtonWidth = 15;
+
+        private readonly BxItemBox myBox;
+        private readonly SAPbouiCOM.Item myLabelItem;
+        private readonly SAPbouiCOM.Item myDataEntryItem;
+        private readonly SAPbouiCOM.Item myLinkedButton;
+        private readonly SAPbouiCOM.Item myChooseFromListButton;
+        private readonly BxDataType myDataType;
+        private readonly BxLinkedObject myLinkedObject;
+        private readonly uint myFlags;
+        private readonly int myLength;
+        private int myTop;
+
+        internal BxLabeledItem(BxItemBox box, string caption, string uid, BoFormItemTypes type, uint flags, BxLinkedObject linkedObject,
+            string dataSourceUID, string linkedObjectTable, BxDataType dataType, int length, bool readOnly)
+        {
+            myBox = box;
+            myFlags = flags;
+            myDataType = dataType;
+            myLinkedObject = linkedObject;
+            myLength = length;
+            LinkedObjectTable = linkedObjectTable;
+
+            if (type == BoFormItemTypes.it_STATIC)
+            {
+                myDataEntryItem = box.NewItem(uid, BoFormItemTypes.it_STATIC);
+                ((StaticText)myDataEntryItem.Specific).Caption = caption ?? "";
+            }
+            else
+            {
+                myLabelItem = box.NewItem("L" + uid, BoFormItemTypes.it_STATIC);
+                ((StaticText)myLabelItem.Specific).Caption = caption ?? "";
+                myDataEntryItem = box.NewItem(uid, type);
+                myLabelItem.LinkTo = uid;
+                if (type == BoFormItemTypes.it_CHECK_BOX)
+                    ((CheckBox)myDataEntryItem.Specific).Caption = "";
+                if (dataSourceUID != null)
+                    BindToUserDataSource(dataSourceUID, type);
+                if (readOnly)
+                    myDataEntryItem.Enabled = false;
+                if ((flags & FLAG_LINKEDBUTTON) != 0)
+                {
+                    myLinkedButton = box.NewItem("K" + uid, BoFormItemTypes.it_LINKED_BUTTON);
+                    myLinkedButton.LinkTo = uid;
+                }
+                if ((flags & FLAG_CHOOSEFROMLIST) != 0)
+                {
+                    myChooseFromListButton = box.NewItem("C" + uid, BoFormItemTypes.it_BUTTON);
+                    ((SAPbouiCOM.Button)myChooseFromListButton.Specific).Caption = "...";
+                }
+            }
+            box.ContainerForm.RegisterLabeledItem(this);
+        }
+
+        private void BindToUserDataSource(string dataSourceUID, BoFormItemTypes type)
+        {
+            Form form = myBox.ContainerForm.SBOForm;
+            UserDataSource uds = null;
+            foreach (UserDataSource existing in form.DataSources.UserDataSources)
+                if (existing.UID == dataSourceUID)
+                    uds = existing;
+            if (uds == null)
+                uds = form.DataSources.UserDataSources.Add(dataSourceUID, SBODataType(myDataType), myLength > 0 ? myLength : 254);
+            DataBind bind = null;
+            object specific = myDataEntryItem.Specific;
+            if (specific is EditText) bind = ((EditText)specific).DataBind;
+            else if (specific is ComboBox) bind = ((ComboBox)specific).DataBind;
+            else if (specific is CheckBox) bind = ((CheckBox)specific).DataBind;
+            if (bind != null)
+                bind.SetBound(true, "", dataSourceUID);
+            UserDataSourceUID = dataSourceUID;
+        }
+
+        private static BoDataType SBODataType(BxDataType type)
+        {
+            switch (type)
+            {
+                case BxDataType.Integer: return BoDataType.dt_LONG_NUMBER;
+                case BxDataType.Decimal: return BoDataType.dt_QUANTITY;
+                case BxDataType.Date: return BoDataType.dt_DATE;
+                default: return BoDataType.dt_SHORT_TEXT;
+            }
+        }
+
+        #region Items
+
+        public BxItemBox Box { get { return myBox; } }
+        public SAPbouiCOM.Item LabelItem { get { return myLabelItem; } }
+        public SAPbouiCOM.Item DataEntryItem { get { return myDataEntryItem; } }
+        public string DataEntryItemUniqueID { get { return myDataEntryItem.UniqueID; } }
+        public SAPbouiCOM.EditText DataEntryAsEditText { get { return (EditText)myDataEntryItem.Specific; } }
+        public SAPbouiCOM.ComboBox DataEntryAsComboBox { get { return (ComboBox)myDataEntryItem.Specific; } }
+        public SAPbouiCOM.CheckBox DataEntryAsCheckBox { get { return (CheckBox)myDataEntryItem.Specific; } }
+        public SAPbouiCOM.EditText EditText { get { return DataEntryAsEditText; } }
+        public SAPbouiCOM.ComboBox ComboBox { get { return DataEntryAsComboBox; } }
+        /// <summary>The label as a static text (the item that shows what the field is).</summary>
+        public SAPbouiCOM.StaticText ValueSelectorAsStaticText { get { return (StaticText)(myLabelItem ?? myDataEntryItem).Specific; } }
+        public SAPbouiCOM.ComboBox ValueSelectorAsComboBox { get { return (ComboBox)(myLabelItem ?? myDataEntryItem).Specific; } }
+        public SAPbouiCOM.Item ChooseFromListButton { get { return myChooseFromListButton; } }
+        public string ChooseFromListButtonUniqueID { get { return myChooseFromListButton == null ? null : myChooseFromListButton.UniqueID; } }
+        public string LinkedButtonUniqueID { get { return myLinkedButton == null ? null : myLinkedButton.UniqueID; } }
+        public string UserDataSourceUID { get; private set; }
+        public string LinkedObjectTable { get; private set; }
+        public BxLinkedObject LinkedObject { get { return myLinkedObject; } }
+        public BxDataType DataType { get { return myDataType; } }
+        public uint Flags { get { return myFlags; } }
+        public int Top { get { return myTop; } }
+
+        /// <summary>Values of a combo box are shown as given, not looked up in the string tables.</summary>
+        public bool ComboNoTranslation { get; set; }
+
+        public bool Enable
+        {
+            get { return myDataEntryItem.Enabled; }
+            set
+            {
+                myDataEntryItem.Enabled = value;
+                if (myChooseFromListButton != null)
+                    myChooseFromListButton.Enabled = value;
+            }
+        }
+
+        public bool Visible
+        {
+            get { return myDataEntryItem.Visible; }
+            set
+            {
+                myDataEntryItem.Visible = value;
+                if (myLabelItem != null) myLabelItem.Visible = value;
+                if (myLinkedButton != null) myLinkedButton.Visible = value;
+                if (myChooseFromListButton != null) myChooseFromListButton.Visible = value;
+            }
+        }
+
+        /// <summary>Whether the field can be edited in the form's add mode (the host applies it when the mode changes).</summary>
+        public bool EditableInAddMode { set { SetEditable(BoAutoFormMode.afm_Add, value); } }
+        public bool EditableInFindMode { set { SetEditable(BoAutoFormMode.afm_Find, value); } }
+        public bool EditableInOKMode { set { SetEditable(BoAutoFormMode.afm_Ok, value); } }
+
+        private void SetEditable(BoAutoFormMode mode, bool editable)
+        {
+            myDataEntryItem.SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, (int)mode,
+                editable ? BoModeVisualBehavior.mvb_True : BoModeVisualBehavior.mvb_False);
+        }
+
+        internal void Place(int left, int top, int labelWidth, int entryWidth)
+        {
+            myTop = top;
+            if (myLabelItem == null)
+            {
+                SetBounds(myDataEntryItem, left, top, labelWidth + entryWidth);
+                return;
+            }
+            SetBounds(myLabelItem, left, top, labelWidth - 2);
+            int buttons = (myLinkedButton != null ? ButtonWidth : 0) + (myChooseFromListButton != null ? ButtonWidth : 0);
+            int x = left + labelWidth;
+            if (myLinkedButton != null)
+            {
+                SetBounds(myLinkedButton, x, top, ButtonWidth - 2);
+                x += ButtonWidth;
+            }
+            SetBounds(myDataEntryItem, x, top, entryWidth - buttons);
+            if (myChooseFromListButton != null)
+                SetBounds(myChooseFromListButton, x + entryWidth - buttons + 1, top, ButtonWidth - 2);
+        }
+
+        private static void SetBounds(SAPbouiCOM.Item item, int left, int top, int width)
+        {
+            item.Left = left;
+            item.Top = top;
+            item.Width = Math.Max(width, 1);
+            item.Height = BxUIComponent.RowHeight;
+        }
+
+        #endregion
+
+        #region Values
+
+        /// <summary>The value as the host holds it (combo: the selected value, check box: Y/N).</summary>
+        public string ValueAsString
+        {
+            get { return BxFormUI.GetSpecificValue(myDataEntryItem.Specific) ?? ""; }
+            set { BxFormUI.SetSpecificValue(myDataEntryItem.Specific, value); }
+        }
+
+        public int ValueAsInt
+        {
+            get
+            {
+                string s = ValueAsString.Trim();
+                return s.Length == 0 ? 0 : int.Parse(s, NumberStyles.Integer, CultureInfo.InvariantCulture);
+            }
+            set { ValueAsString = value.ToString(CultureInfo.InvariantCulture); }
+        }
+
+        public decimal ValueAsDecimal
+        {
+            get
+            {
+                string s = ValueAsString.Trim();
+                return s.Length == 0 ? 0m : decimal.Parse(s, NumberStyles.Number, CultureInfo.InvariantCulture);
+            }
+            set { ValueAsString = value.ToString(CultureInfo.InvariantCulture); }
+        }
+
+        public double ValueAsDouble
+        {
+            get { return (double)ValueAsDecimal; }
+        }
+
+        public bool ValueAsBool
+        {
+            get
+            {
+                if (myDataEntryItem.Specific is CheckBox)
+                    return ((CheckBox)myDataEntryItem.Specific).Checked;
+                return ValueAsString == "Y";
+            }
+            set
+            {
+                if (myDataEntryItem.Specific is CheckBox)
+                    ((CheckBox)myDataEntryItem.Specific).Checked = value;
+                else
+                    ValueAsString = value ? "Y" : "N";
+            }
+        }
+
+        public bool Checked
+        {
+            get { return ValueAsBool; }
+            set { ValueAsBool = value; }
+        }
+
+        /// <summary>The date in the field (yyyyMMdd); DateTime.MinValue when empty.</summary>
+        public DateTime ValueAsDateTime
+        {
+            get
+            {
+                string s = ValueAsString.Trim();
+                if (s.Length == 0)
+                    return DateTime.MinValue;
+                return DateTime.ParseExact(s, "yyyyMMdd", CultureInfo.InvariantCulture);
+            }
+            set { ValueAsString = value == DateTime.MinValue ? "" : value.ToString("yyyyMMdd", CultureInfo.InvariantCulture); }
+        }
+
+        /// <summary>The time in the field (HHmm); an empty BxTime when empty.</summary>
+        public BxTime ValueAsTime
+        {
+            get
+            {
+                string s = ValueAsString.Trim();
+                return s.Length == 0 ? new BxTime() : new BxTime(s);
+            }
+            set { ValueAsString = value == null || value.IsNull() ? "" : value.SBOInternalFormat; }
+        }
+
+        /// <summary>
+        /// Checks the text against the field's data type and length; the error text, or null when
+        /// the value is fine (an empty value always is).
+        /// </summary>
+        public virtual string Validate()
+        {
+            string s = ValueAsString.Trim();
+            if (s.Length == 0)
+                return null;
+            if (myLength > 0 && s.Length > myLength && myDataType == BxDataType.Text)
+                return "The value of " + Caption + " is longer than " + myLength + " characters.";
+            try
+            {
+                switch (myDataType)
+                {
+                    case BxDataType.Integer: { int i = ValueAsInt; } break;
+                    case BxDataType.Decimal: { decimal d = ValueAsDecimal; } break;
+                    case BxDataType.Date: { DateTime t = ValueAsDateTime; } break;
+                    case BxDataType.Time: { BxTime t = ValueAsTime; } break;
+                }
+            }
+            catch (FormatException)
+            {
+                return "The value of " + Caption + " is not a valid " + myDataType.ToString().ToLowerInvariant() + ".";
+            }
+            catch (OverflowException)
+            {
+                return "The value of " + Caption + " is out of range.";
+            }
+            catch (ArgumentException)
+            {
+                return "The value of " + Caption + " is not a valid " + myDataType.ToString().ToLowerInvariant() + ".";
+            }
+            return null;
+        }
+
+        public string Caption
+        {
+            get { return ((StaticText)(myLabelItem ?? myDataEntryItem).Specific).Caption; }
+        }
+
+        #endregion
+
+        #region Combo box
+
+        /// <summary>Fills the combo box with the valid values (value, description), after an empty one if asked.</summary>
+        public void SetValidValues(BxValidValues validValues, bool addEmptyValue)
+        {
+            ValidValues vv = DataEntryAsComboBox.ValidValues;
+            while (vv.Count > 0)
+                vv.Remove(0, BoSearchKey.psk_Index);
+            if (addEmptyValue)
+                vv.Add("", "");
+            foreach (string value in validValues.Keys)
+                vv.Add(value, validValues[value]);
+        }
+
+        public string GetSelectedComboBoxValue()
+        {
+            ValidValue selected = DataEntryAsComboBox.Selected;
+            return selected == null ? null : selected.Value;
+        }
+
+        public void SetSelectedComboBoxValue(string value)
+        {
+            DataEntryAsComboBox.Select(value, BoSearchKey.psk_ByValue);
+        }
+
+        #endregion
+
+        public override string ToString()
+        {
+            return DataEntryItemUniqueID + "=" + ValueAsString;
+        }
+    }
+}

@@ -1,0 +1,287 @@
+// Resources seen through their common view (IResource), resource allocations and the capacity
+// segments of the resources.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using BxDALInterfaces;
+using BxLibCore;
+using BxPPSDataSets;
+
+namespace BxPPSBLLModules
+{
+    public partial class BxPPSBLLModule
+    {
+        #region resources of any type
+
+        /// <summary>The table that holds the resources of the type (work centers, employee resources, tools or constraints).</summary>
+        private static DataTable NewResourceTable(BxPPSDataSet.VVOperationResourceTypeEnum resourceType)
+        {
+            switch (resourceType)
+            {
+                case BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter:
+                    return new BxPPSDataSet.WorkCenterDataTable();
+                case BxPPSDataSet.VVOperationResourceTypeEnum.Employee:
+                case BxPPSDataSet.VVOperationResourceTypeEnum.LaborResource:
+                    return new BxPPSDataSet.EmpResourceDataTable();
+                case BxPPSDataSet.VVOperationResourceTypeEnum.Tool:
+                    return new BxPPSDataSet.ToolDataTable();
+                case BxPPSDataSet.VVOperationResourceTypeEnum.Constraint:
+                    return new BxPPSDataSet.ConstraintDataTable();
+                default:
+                    throw new ArgumentException(BxPPSLocalization.C.ExceptionUnhandledResourceType(resourceType.ToString()));
+            }
+        }
+
+        /// <summary>Copies the resource rows into the common view, each marked with its type.</summary>
+        private static BxPPSDataSet.IResourceDataTable ToIResource(DataTable resources, BxPPSDataSet.VVOperationResourceTypeEnum resourceType)
+        {
+            BxPPSDataSet.IResourceDataTable view = new BxPPSDataSet.IResourceDataTable();
+            foreach (DataRow row in resources.Rows)
+            {
+                BxPPSDataSet.IResourceRow target = view.NewIResourceRow();
+                foreach (DataColumn column in resources.Columns)
+                    if (view.Columns.Contains(column.ColumnName) && view.Columns[column.ColumnName].DataType == column.DataType)
+                        target[column.ColumnName] = row[column];
+                target.ResourceType = resourceType;
+                view.AddIResourceRow(target);
+            }
+            view.AcceptChanges();
+            return view;
+        }
+
+        public BxPPSDataSet.IResourceRow ResourceGetByCode(BxDBConnectionParams dbParams, string code, BxPPSDataSet.VVOperationResourceTypeEnum resourceType)
+        {
+            using (BxIADONETTransaction tx = StartADONETReadOnlyTransaction(null, dbParams))
+                return ResourceGetByCodeInner(tx, code, resourceType);
+        }
+
+        public BxPPSDataSet.IResourceRow ResourceGetByCodeInner(BxIADONETTransaction tx, string code, BxPPSDataSet.VVOperationResourceTypeEnum resourceType)
+        {
+            DataTable table = NewResourceTable(resourceType);
+            Fill(tx, table, Q(table.Columns["Code"]) + " = @0", null, code);
+            return First<BxPPSDataSet.IResourceRow>(ToIResource(table, resourceType));
+        }
+
+        /// <summary>The resources of the type matching the WHERE text (null for all), by code.</summary>
+        public BxPPSDataSet.IResourceDataTable ResourcesQuery(BxDBConnectionParams dbParams, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, string where)
+        {
+            DataTable table = NewResourceTable(resourceType);
+            return ToIResource(Fill(dbParams, table, where, Q(table.Columns["Code"])), resourceType);
+        }
+
+        #endregion
+
+        #region resource allocations
+
+        /// <summary>The allocation column that names the resource of the type.</summary>
+        private static DataColumn ResourceCodeColumn(DataTable table, BxPPSDataSet.VVOperationResourceTypeEnum resourceType)
+        {
+            switch (resourceType)
+            {
+                case BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter:
+                    return table.Columns["WorkCenterCode"];
+                case BxPPSDataSet.VVOperationResourceTypeEnum.Employee:
+                case BxPPSDataSet.VVOperationResourceTypeEnum.LaborResource:
+                    return table.Columns["EmployeeResCode"];
+                case BxPPSDataSet.VVOperationResourceTypeEnum.Tool:
+                    return table.Columns["ToolCode"];
+                case BxPPSDataSet.VVOperationResourceTypeEnum.Constraint:
+                    return table.Columns["ConstraintCode"];
+                default:
+                    throw new ArgumentException(BxPPSLocalization.C.ExceptionUnhandledResourceType(resourceType.ToString()));
+            }
+        }
+
+        public BxPPSDataSet.ResourceAllocationDataTable ResourceAllocationQuery(BxDBConnectionParams dbParams, string where, string orderBy)
+        {
+            BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
+            return Fill(dbParams, table, where, orderBy ?? AllocationOrder(table));
+        }
+
+        private static string AllocationOrder(BxPPSDataSet.ResourceAllocationDataTable table)
+        {
+            return Q(table.DateFromColumn) + ", " + Q(table.TimeFromColumn) + ", " + Q(table.CodeColumn);
+        }
+
+        public BxPPSDataSet.ResourceAllocationRow ResourceAllocationGetByCode(BxDBConnectionParams dbParams, string code)
+        {
+            BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
+            return First<BxPPSDataSet.ResourceAllocationRow>(Fill(dbParams, table, Q(table.CodeColumn) + " = @0", null, code));
+        }
+
+        public BxPPSDataSet.ResourceAllocationRow ResourceAllocationGetByCodeInner(BxIADONETTransaction tx, string code)
+        {
+            BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
+            return First<BxPPSDataSet.ResourceAllocationRow>(Fill(tx, table, Q(table.CodeColumn) + " = @0", null, code));
+        }
+
+        /// <summary>Stores the new allocation row inside the caller's transaction.</summary>
+        public void ResourceAllocationCreateInner(BxIADONETTransaction tx, BxPPSDataSet.ResourceAllocationRow allocationRow)
+        {
+            BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
+            table.ImportRow(allocationRow);
+            table.Rows[0].AcceptChanges();
+            table.Rows[0].SetAdded();
+            Save(tx, table);
+            if (allocationRow.Code != ((BxPPSDataSet.ResourceAllocationRow)table.Rows[0]).Code)
+                allocationRow.Code = ((BxPPSDataSet.ResourceAllocationRow)table.Rows[0]).Code;
+        }
+
+        public void ResourceAllocationDeleteByCodesInner(BxIADONETTransaction tx, IEnumerable<string> codes)
+        {
+            BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
+            Execute(tx, "DELETE FROM " + Q(table) + " WHERE " + Q(table.CodeColumn) + " IN (@0)", codes.ToList());
+        }
+
+        public BxPPSDataSet.ResourceAllocationDataTable ResourceAllocationsQueryByOperationID(BxDBConnectionParams dbParams, string operationID)
+        {
+            BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
+            return Fill(dbParams, table, Q(table.ProductionOrderOperationIDColumn) + " = @0", AllocationOrder(table), operationID);
+        }
+
+        public BxPPSDataSet.ResourceAllocationDataTable ResourceAllocationsGetByProdOrderDocEntries(BxDBConnectionParams dbParams, IEnumerable<int> docEntries)
+        {
+            BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
+            return Fill(dbParams, table, Q(table.ProductionOrderDocEntryColumn) + " IN (@0)", AllocationOrder(table), docEntries.ToList());
+        }
+
+        /// <summary>The order's allocations that have not ended yet (ending today or later).</summary>
+        public BxPPSDataSet.ResourceAllocationDataTable ResourceAllocationGetOpenByProdOrderDocEntry(BxDBConnectionParams dbParams, int docEntry)
+        {
+            BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
+            return Fill(dbParams, table, And(Q(table.ProductionOrderDocEntryColumn) + " = @0", Q(table.DateToColumn) + " >= @1"), AllocationOrder(table), docEntry, DateTime.Today);
+        }
+
+        /// <summary>The order's allocations of one resource type, inside the caller's transaction.</summary>
+        public BxPPSDataSet.ResourceAllocationDataTable ResourceAllocationGetByProdOrderDocEntryInsideTransaction(int docEntry, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, BxIADONETTransaction tx)
+        {
+            BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
+            return Fill(tx, table, And(Q(table.ProductionOrderDocEntryColumn) + " = @0", Q(table.ResourceTypeColumn) + " = @1"), AllocationOrder(table), docEntry, resourceType);
+        }
+
+        /// <summary>The allocations of the work centers (or other resources with those codes) that overlap the days from..to.</summary>
+        public BxPPSDataSet.ResourceAllocationDataTable ResourceAllocationQueryByDateAndResourceIdentifiers(BxDBConnectionParams dbParams, List<string> resourceCodes, DateTime dateFrom, DateTime dateTo)
+        {
+            BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
+            string anyResource = "(" + string.Join(" OR ", new[] { table.WorkCenterCodeColumn, table.EmployeeResCodeColumn, table.ToolCodeColumn, table.ConstraintCodeColumn }.Select(c => Q(c) + " IN (@0)")) + ")";
+            return Fill(dbParams, table, And(anyResource, Q(table.DateToColumn) + " >= @1", Q(table.DateFromColumn) + " <= @2"), AllocationOrder(table), resourceCodes, dateFrom.Date, dateTo.Date);
+        }
+
+        /// <summary>The allocations of the resources of one type that overlap the days from..to.</summary>
+        public BxPPSDataSet.ResourceAllocationDataTable ResourceAllocationsQueryByResourcesAndWithinDays(BxDBConnectionParams dbParams, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, IEnumerable<string> resourceCodes, DateTime dateFrom, DateTime dateTo)
+        {
+            BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
+            return Fill(dbParams, table, And(Q(table.ResourceTypeColumn) + " = @0", Q(ResourceCodeColumn(table, resourceType)) + " IN (@1)", Q(table.DateToColumn) + " >= @2", Q(table.DateFromColumn) + " <= @3"),
+                AllocationOrder(table), resourceType, resourceCodes.ToList(), dateFrom.Date, dateTo.Date);
+        }
+
+        /// <summary>The unavailabilities on the resources of the allocations that overlap their time span, inside the caller's transaction.</summary>
+        public BxPPSDataSet.ResourceAllocationDataTable ResourceAllocationsQueryUnavailableForAllocationsInTX(BxPPSDataSet.ResourceAllocationDataTable allocations, BxIADONETTransaction tx)
+        {
+            BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
+            List<BxPPSDataSet.ResourceAllocationRow> rows = allocations.Cast<BxPPSDataSet.ResourceAllocationRow>().Where(r => r.RowState != DataRowState.Deleted).ToList();
+            if (rows.Count == 0)
+                return table;
+            List<string> parts = new List<string>();
+            List<object> args = new List<object> { BxPPSDataSet.VVAllocationTypeEnum.IsUnavailability, rows.Min(r => r.DateFrom), rows.Max(r => r.DateTo) };
+            foreach (DataColumn column in new[] { table.WorkCenterCodeColumn, table.EmployeeResCodeColumn, table.ToolCodeColumn, table.ConstraintCodeColumn })
+            {
+                List<string> codes = rows.Where(r => !r.IsNull(column.ColumnName) && !BxCoreUtility.IsEmpty((string)r[column.ColumnName])).Select(r => (string)r[column.ColumnName]).Distinct().ToList();
+                if (codes.Count == 0)
+                    continue;
+                parts.Add(Q(column) + " IN (@" + args.Count + ")");
+                args.Add(codes);
+            }
+            if (parts.Count == 0)
+                return table;
+            return Fill(tx, table, And(Q(table.AllocationTypeColumn) + " = @0", Q(table.DateToColumn) + " >= @1", Q(table.DateFromColumn) + " <= @2", string.Join(" OR ", parts)), AllocationOrder(table), args.ToArray());
+        }
+
+        /// <summary>The allocations of operations that run between the days from..to; with <paramref name="onlyOperations"/> no unavailabilities.</summary>
+        public BxPPSDataSet.ResourceAllocationDataTable ResourceAllocationsQueryReleasedBetweenDates(BxDBConnectionParams dbParams, DateTime dateFrom, DateTime dateTo, bool onlyOperations)
+        {
+            BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
+            return Fill(dbParams, table, And(Q(table.DateToColumn) + " >= @0", Q(table.DateFromColumn) + " <= @1", onlyOperations ? Q(table.ProductionOrderDocEntryColumn) + " > 0" : null),
+                AllocationOrder(table), dateFrom.Date, dateTo.Date);
+        }
+
+        /// <summary>Stores the rows of <paramref name="updateTable"/> and removes the allocations of <paramref name="deleteTable"/>, inside the caller's transaction.</summary>
+        public void ResourceAllocationUpdateAndDeleteInTX(BxPPSDataSet.ResourceAllocationDataTable updateTable, BxPPSDataSet.ResourceAllocationDataTable deleteTable, BxIADONETTransaction tx)
+        {
+            if (updateTable != null)
+                Save(tx, updateTable);
+            if (deleteTable != null && deleteTable.Rows.Count > 0)
+                ResourceAllocationDeleteByCodesInner(tx, Codes(deleteTable));
+        }
+
+        /// <summary>The Code of every row, deleted rows included.</summary>
+        private static List<string> Codes(DataTable table)
+        {
+            DataColumn code = table.Columns["Code"];
+            return table.Rows.Cast<DataRow>().Select(r => (string)(r.RowState == DataRowState.Deleted ? r[code, DataRowVersion.Original] : r[code])).ToList();
+        }
+
+        #endregion
+
+        #region capacity segments
+
+        public BxPPSDataSet.ResourceCapacitySegmentDataTable ResourceCapacitySegmentQueryByDateAndResourceTypeAndIdentifiers(BxDBConnectionParams dbParams, BxDictionary<BxPPSDataSet.VVOperationResourceTypeEnum, List<string>> resourceCodesByType, DateTime dateFrom, DateTime dateTo, bool withAllocations)
+        {
+            using (BxIADONETTransaction tx = StartADONETReadOnlyTransaction(null, dbParams))
+                return ResourceCapacitySegmentQueryByDateAndResourceTypeAndIdentifiersInner(tx, resourceCodesByType, dateFrom, dateTo, withAllocations);
+        }
+
+        /// <summary>
+        /// The segments of the resources (by type and code; an empty code list means every resource
+        /// of the type) starting within the days from..to, each end open when it is the empty date.
+        /// </summary>
+        public BxPPSDataSet.ResourceCapacitySegmentDataTable ResourceCapacitySegmentQueryByDateAndResourceTypeAndIdentifiersInner(BxIADONETTransaction tx, BxDictionary<BxPPSDataSet.VVOperationResourceTypeEnum, List<string>> resourceCodesByType, DateTime dateFrom, DateTime dateTo, bool withAllocations)
+        {
+            BxPPSDataSet.ResourceCapacitySegmentDataTable table = new BxPPSDataSet.ResourceCapacitySegmentDataTable();
+            List<string> parts = new List<string>();
+            List<object> args = new List<object>();
+            foreach (KeyValuePair<BxPPSDataSet.VVOperationResourceTypeEnum, List<string>> pair in resourceCodesByType)
+            {
+                string typePart = Q(table.ResourceTypeColumn) + " = @" + args.Count;
+                args.Add(pair.Key);
+                if (pair.Value != null && pair.Value.Count > 0)
+                {
+                    typePart += " AND " + Q(ResourceCodeColumn(table, pair.Key)) + " IN (@" + args.Count + ")";
+                    args.Add(pair.Value);
+                }
+                parts.Add("(" + typePart + ")");
+            }
+            if (parts.Count == 0)
+                return table;
+            string fromPart = null, toPart = null;
+            if (!BxCoreUtility.IsEmpty(dateFrom))
+            {
+                fromPart = Q(table.DateFromColumn) + " >= @" + args.Count;
+                args.Add(dateFrom.Date);
+            }
+            if (!BxCoreUtility.IsEmpty(dateTo) && dateTo < DateTime.MaxValue.Date)
+            {
+                toPart = Q(table.DateFromColumn) + " <= @" + args.Count;
+                args.Add(dateTo.Date);
+            }
+            return Fill(tx, table, And(string.Join(" OR ", parts), fromPart, toPart), Q(table.DateFromColumn) + ", " + Q(table.TimeFromColumn), args.ToArray());
+        }
+
+        public void ResourceCapacitySegmentUpdateAndDelete(BxDBConnectionParams dbParams, BxPPSDataSet.ResourceCapacitySegmentDataTable updateTable, BxPPSDataSet.ResourceCapacitySegmentDataTable deleteTable)
+        {
+            InTransaction(dbParams, tx => ResourceCapacitySegmentUpdateAndDeleteInner(tx, updateTable, deleteTable));
+        }
+
+        /// <summary>Stores the segments of <paramref name="updateTable"/> (new ones are added) and removes those of <paramref name="deleteTable"/>.</summary>
+        public void ResourceCapacitySegmentUpdateAndDeleteInner(BxIADONETTransaction tx, BxPPSDataSet.ResourceCapacitySegmentDataTable updateTable, BxPPSDataSet.ResourceCapacitySegmentDataTable deleteTable)
+        {
+            if (updateTable != null)
+                Save(tx, updateTable);
+            if (deleteTable != null && deleteTable.Rows.Count > 0)
+                Execute(tx, "DELETE FROM " + Q(deleteTable) + " WHERE " + Q(deleteTable.CodeColumn) + " IN (@0)", Codes(deleteTable));
+        }
+
+        #endregion
+    }
+}
