@@ -10,7 +10,6 @@ using BxPPSLocalization;
 using BxPPSPermissions = ValmeTor.BusinessObjectFramework.BxPPSPermissions;
 using TxLocalization;
 using BSLib = ValmeTor.BusinessServiceFramework;
-using PCapacity = ValmeTor.BusinessServiceFramework.PDC.BxPPSCalcCapabilities;
 using SAPbouiCOM;
 using BxPPSBOImplementations;
 using BxDALInterfaces;
@@ -18,7 +17,6 @@ using BxDALForSBODIAPI;
 using SharpFileSysLib;
 using BxPPS_BLL;
 using BxPPS_DAL;
-using BxPPSBSMRP;
 
 namespace ValmeTor {
 	/// <summary>
@@ -28,7 +26,7 @@ namespace ValmeTor {
 	/// </summary>
 	public interface BxPPSIDICore : BxLib.BxIDIApplication {
 		// Service Layer
-		ValmeTor.BusinessServiceFramework.BxPPSServiceManager ServiceManager { get; }
+		global::ValmeTor.BusinessServiceFramework.BxPPSServiceManager ServiceManager { get; }
         BxPPS_BLL.BxPPS_BLLModulesManager BLLModulesManager { get; }
         BxPPS_DAL.BxPPS_DALModulesManager DALModulesManager { get; }
 

@@ -11,6 +11,7 @@ using ValmeTor.BxPPSForms;
 using ValmeTor.BxPPSReports;
 using BxPPSBLLModules;
 using BxPPSDALModules;
+using ValmeTor.ObneTecForms;
 
 namespace ValmeTor
 {

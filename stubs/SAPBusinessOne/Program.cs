@@ -25,11 +25,11 @@ namespace SAPBusinessOne
         public static int Main(string[] args)
         {
             StandInSettings settings = StandInSettings.Load();
-            bool serve = args.Contains("--serve");
             string addOn = settings.AddOnPath;
             int i = Array.IndexOf(args, "--addon");
             if (i >= 0 && i + 1 < args.Length) addOn = Path.GetFullPath(args[i + 1]);
             if (args.Contains("--no-addon")) addOn = "";
+            if (!LogIn(settings, args)) return 2;
 
             theApp = new ApplicationHost(settings);
             theForms = new StandardForms(theApp);
@@ -42,11 +42,6 @@ namespace SAPBusinessOne
             theApp.ActiveXFactory = CreateActiveX;
             theApp.FormOpener = (formType, objectType, key) => theForms.OpenRecord(formType, key);
             theApp.DataAdder = theForms.AddData;
-            theApp.MessageBoxHandler = (text, def, buttons) =>
-            {
-                Console.WriteLine("  [message box] " + text + "  (buttons: " + string.Join(", ", buttons.Where(b => b != "")) + "; default " + def + ")");
-                return def;
-            };
 
             try { RemotingSetup.Publish(theApp); }
             catch (System.Net.Sockets.SocketException e)
@@ -64,13 +59,70 @@ namespace SAPBusinessOne
             while ((line = Prompt()) != null)
             {
                 if (line.Trim() == "quit" || line.Trim() == "exit") break;
-                try { Run(line); }
-                catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+                RunAnswering(line);
             }
-            if (line == null && serve) System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+            // Without a console (stdin ended or closed) the client keeps serving the UI API until killed.
+            if (line == null)
+            {
+                Console.WriteLine("(no more console input; serving until stopped)");
+                System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+            }
             theApp.RaiseAppEvent(BoAppEventTypes.aet_ShutDown);
             if (theAddOn != null && !theAddOn.HasExited && !theAddOn.WaitForExit(5000)) theAddOn.Kill();
             return 0;
+        }
+
+        /// <summary>
+        /// Runs a command; while it waits for a message box (opened by an add-on's handler or a
+        /// menu), the console goes on reading, so the person can click the box's buttons.
+        /// </summary>
+        private static void RunAnswering(string line)
+        {
+            var done = new System.Threading.ManualResetEvent(false);
+            new System.Threading.Thread(() =>
+            {
+                try { Run(line); }
+                catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+                finally { done.Set(); }
+            }) { IsBackground = true }.Start();
+            while (!done.WaitOne(100))
+            {
+                if (!theApp.Forms.List.ToArray().Any(f => f.TypeEx == ApplicationHost.MessageBoxFormType)) continue;
+                string next = Prompt();
+                if (next == null) { done.WaitOne(); return; }
+                RunAnswering(next);
+            }
+        }
+
+        /// <summary>
+        /// The log-in switches (/company:&lt;database&gt; /user:&lt;user&gt; /password:&lt;password&gt;) as the
+        /// client takes them: the company database and user must exist, else the client ends.
+        /// </summary>
+        private static bool LogIn(StandInSettings settings, string[] args)
+        {
+            string company = Switch(args, "company"), user = Switch(args, "user"), password = Switch(args, "password");
+            if (company == null && user == null) return true;
+            var di = new SAPbobsCOM.Company();
+            if (company != null) di.CompanyDB = company;
+            if (user != null) di.UserName = user;
+            if (password != null) di.Password = password;
+            if (di.Connect() != 0)
+            {
+                Console.Error.WriteLine("log-in to company " + di.CompanyDB + " as " + di.UserName + " failed: " + di.GetLastErrorDescription());
+                return false;
+            }
+            settings.Database = di.CompanyDB;
+            settings.UserName = di.UserName;
+            settings.CompanyName = di.CompanyName;
+            di.Disconnect();
+            return true;
+        }
+
+        private static string Switch(string[] args, string name)
+        {
+            string prefix = "/" + name + ":";
+            string arg = args.LastOrDefault(a => a.StartsWith(prefix, StringComparison.OrdinalIgnoreCase));
+            return arg?.Substring(prefix.Length);
         }
 
         private static string Prompt()
@@ -99,7 +151,7 @@ namespace SAPBusinessOne
 
         private static object NewDICompany()
         {
-            var company = new SAPbobsCOM.Company();
+            var company = new SAPbobsCOM.Company { CompanyDB = theApp.Settings.Database, UserName = theApp.Settings.UserName };
             if (company.Connect() != 0)
                 throw new COMException("DI API: " + company.GetLastErrorDescription(), company.GetLastErrorCode());
             return company;

@@ -147,8 +147,12 @@ namespace SAPBusinessOne
             mrp.Add("4368", "Order Recommendation", BoMenuType.mt_STRING, -1);
             Popup(top, "4864", "Tools");
             Popup(top, "5888", "Window");
-            Popup(top, "6144", "Help");
+            MenusHost help = Popup(top, "6144", "Help");
+            help.Add(DemoMessageBoxMenu, "Message Box (stand-in demo)", BoMenuType.mt_STRING, -1);
         }
+
+        /// <summary>Stand-in's own entry: shows a message box (for trying a script's or a person's answer to one).</summary>
+        public const string DemoMessageBoxMenu = "SBODemoMsgBox";
 
         private static MenusHost Popup(MenusHost parent, string uid, string text)
         {
@@ -160,6 +164,12 @@ namespace SAPBusinessOne
         {
             string type;
             if (MenuForms.TryGetValue(uid, out type)) { Open(type); return; }
+            if (uid == DemoMessageBoxMenu)
+            {
+                int answer = myApp.MessageBox("Message box demo: which button?", 1, "Yes", "No", "Cancel");
+                myApp.StatusBar.SetText("Message box demo answered with button " + answer, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Success);
+                return;
+            }
             FormHost active = myApp.Forms.ActiveFormHost;
             if (active == null) return;
             if (uid == "1281") active.Mode = BoFormMode.fm_FIND_MODE;

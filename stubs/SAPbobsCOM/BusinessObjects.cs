@@ -510,6 +510,7 @@ namespace SAPbobsCOM
     public class Users : BusinessObject
     {
         internal Users(Company co) : base(co, "OUSR", "USERID") { }
+        public int InternalKey { get { return (int)Head.Num("USERID"); } }
         public string UserCode { get { return Head.Str("USER_CODE"); } }
         public string UserName { get { return Head.Str("U_NAME"); } set { Head.Set("U_NAME", value); } }
         public bool GetByKey(int UserID) { return Load(UserID, null); }

@@ -32,7 +32,7 @@ namespace SAPbobsCOM.StandIn
     /// <summary>Company database settings from the stand-in's settings file (element company).</summary>
     public class DbSettings
     {
-        public string Server = "127.0.0.1", Database = "SBODEMO", User = "sbo", Password = "", CompanyUser = "manager";
+        public string Server = "127.0.0.1", Database = "SBODEMO", User = "sbo", Password = "", CompanyUser = "manager", Attachments = Path.GetTempPath();
         public int Port = 3306;
 
         public static DbSettings Load()
@@ -56,6 +56,7 @@ namespace SAPbobsCOM.StandIn
             if (e.HasAttribute("user")) s.User = e.GetAttribute("user");
             if (e.HasAttribute("password")) s.Password = e.GetAttribute("password");
             if (e.HasAttribute("sboUser")) s.CompanyUser = e.GetAttribute("sboUser");
+            if (e.HasAttribute("attachments")) s.Attachments = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), e.GetAttribute("attachments")));
             return s;
         }
     }
@@ -83,6 +84,7 @@ namespace SAPbobsCOM
             DbPassword = s.Password;
             UserName = s.CompanyUser;
             Port = s.Port;
+            AttachmentsFolder = s.Attachments;
         }
 
         public string Server { get; set; }
@@ -96,6 +98,10 @@ namespace SAPbobsCOM
         public BoDataServerTypes DbServerType { get; set; } = BoDataServerTypes.dst_MSSQL2016;
         public bool UseTrusted { get; set; }
         public string CompanyName { get; private set; } = "";
+        /// <summary>Internal key (OUSR.USERID) of the user logged in.</summary>
+        public int UserSignature { get; private set; }
+        /// <summary>Company attachments folder (the settings' company attachments attribute, else the temp folder).</summary>
+        internal string AttachmentsFolder;
         public bool Connected { get { return myConn != null && myConn.State == ConnectionState.Open; } }
         public bool InTransaction { get { return myTrans != null; } }
 
@@ -113,12 +119,13 @@ namespace SAPbobsCOM
                 conn.Open();
                 using (var cmd = new MySqlCommand("SET sql_mode='MSSQL'", conn)) cmd.ExecuteNonQuery();
                 myConn = conn;
-                DataTable user = Query("SELECT USER_CODE FROM OUSR WHERE USER_CODE = @u", "@u", UserName);
+                DataTable user = Query("SELECT USERID FROM OUSR WHERE USER_CODE = @u", "@u", UserName);
                 if (user.Rows.Count == 0)
                 {
                     Disconnect();
                     return Fail(-4008, "Invalid user name [" + UserName + "]");
                 }
+                UserSignature = Convert.ToInt32(user.Rows[0][0]);
                 DataTable adm = Query("SELECT CompnyName FROM OADM");
                 CompanyName = adm.Rows.Count > 0 ? Convert.ToString(adm.Rows[0][0]) : CompanyDB;
                 return 0;
@@ -255,10 +262,15 @@ namespace SAPbobsCOM
         internal CompanyService(Company company) { myCompany = company; }
         public AdminInfo GetAdminInfo()
         {
-            DataTable t = myCompany.Query("SELECT MainCurncy, SysCurrncy, CompnyName FROM OADM");
+            DataTable t = myCompany.Query("SELECT MainCurncy, SysCurrncy, CompnyName, DfltWhs FROM OADM");
             if (t.Rows.Count == 0) throw new COMException("No administration data (OADM)", -2028);
-            return new AdminInfo { LocalCurrency = Convert.ToString(t.Rows[0][0]), SystemCurrency = Convert.ToString(t.Rows[0][1]), CompanyName = Convert.ToString(t.Rows[0][2]) };
+            return new AdminInfo
+            {
+                LocalCurrency = Convert.ToString(t.Rows[0][0]), SystemCurrency = Convert.ToString(t.Rows[0][1]),
+                CompanyName = Convert.ToString(t.Rows[0][2]), DefaultWarehouse = Convert.ToString(t.Rows[0][3])
+            };
         }
+        public PathAdmin GetPathAdmin() { return new PathAdmin { AttachmentsFolderPath = myCompany.AttachmentsFolder }; }
     }
 
     [Serializable]
@@ -267,5 +279,12 @@ namespace SAPbobsCOM
         public string LocalCurrency { get; set; }
         public string SystemCurrency { get; set; }
         public string CompanyName { get; set; }
+        public string DefaultWarehouse { get; set; }
+    }
+
+    [Serializable]
+    public class PathAdmin
+    {
+        public string AttachmentsFolderPath { get; set; }
     }
 }

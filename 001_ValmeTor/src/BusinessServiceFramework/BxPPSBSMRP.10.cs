@@ -16,8 +16,8 @@ using BxPPSDataSets;
 using static BxPPSDataSets.BxPPSDataSet;
 using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSDataSets.DataObjects;
-using BxPPSBLLModules.BxPPSBLLModule;
-using BxPPSDALModules.BxPPSDALModule;
+using static BxPPSBLLModules.BxPPSBLLModule;
+using BxPPSDALModules;
 using BxPPSLocalization;
 using ValmeTor.BusinessServiceFramework.MRP;
 using ValmeTor.BusinessServiceFramework;
@@ -692,7 +692,7 @@ namespace ValmeTor.BusinessServiceFramework
                     foreach (SResPlan newPurRec in createdPurrec)
                     {
                         dholder.AddResourcePlan(newPurRec);
-                        MRPCore_AddResPlanToLog(newPurRec, MRPCoreDebug.MRPDebugLogType.Generated, mrpStatistic);
+                        MRPCore_AddResPlanToLog(newPurRec, MRP.MRPCoreDebug.MRPDebugLogType.Generated, mrpStatistic);
                     }
                     mrpStatistic.MRPTrace_AddSeparatorItem(L.MRPCore_CreatedNPurchaseRecommendationsForItemFormat(createdPurrec.Count, itemCode));
                 }

@@ -539,7 +539,7 @@ namespace ValmeTor.BusinessServiceFramework
             rp.OrderOrigin = VVOrderOriginEnum.None;
             rp.DeltaQuantity = rp.Quantity;
             rp.RequirementRef = zeroCross;
-            MRPCore_AddResPlanToLog(rp, MRPCoreDebug.MRPDebugLogType.Generated, mrpStatistic);
+            MRPCore_AddResPlanToLog(rp, MRP.MRPCoreDebug.MRPDebugLogType.Generated, mrpStatistic);
             dholder.ResourcePlanArray.Add(rp);
             return rp;
         }
@@ -561,7 +561,7 @@ namespace ValmeTor.BusinessServiceFramework
             return rplan.DueDateTime + " " + rplan.MRPResourceType + "#" + rplan.DocNumber + " [" + rplan.Code + "]";
         }
 
-        private void MRPCore_AddResPlanToLog(SResPlan rplan, MRPCoreDebug.MRPDebugLogType ltype, BxPPSMRPStatistics mrpStatistic)
+        private void MRPCore_AddResPlanToLog(SResPlan rplan, MRP.MRPCoreDebug.MRPDebugLogType ltype, BxPPSMRPStatistics mrpStatistic)
         {
             mrpStatistic.MRPTrace_AddAddItem(rplan.Code, rplan.ResourceCode, rplan.DueDateTime, rplan.DeltaQuantity, MRPCore_RPLogMessage(rplan), ltype);
         }
@@ -610,7 +610,7 @@ namespace ValmeTor.BusinessServiceFramework
                 resPlan.DeltaQuantity = deltaQuantity;
 
                 // Update materials involved
-                MRPCore_AddResPlanToLog(resPlan, MRPCoreDebug.MRPDebugLogType.Collected, mrpStatistic);
+                MRPCore_AddResPlanToLog(resPlan, MRP.MRPCoreDebug.MRPDebugLogType.Collected, mrpStatistic);
             }
             mrpStatistic.MRPTrace_AddSeparatorItem("");
         }

@@ -15,7 +15,6 @@ using BxPPSDALModules;
 using BxPPSBLLModules;
 using BxPPSDataSets;
 using ValmeTor.BusinessServiceFramework.MRP;
-using AbbreviaturesConstants = ValmeTor.BusinessServiceFramework.AbbreviaturesConstants;
 
 
 
@@ -28,12 +27,8 @@ namespace ValmeTor.BusinessServiceFramework
   /// demand into order recommendations; it also serves as the item and BOM cache used while
   /// creating virtual production orders.
   /// </summary>
-  public class BxPPSBSMRP : BxPPSService, IMRPItemDBCache
+  public partial class BxPPSBSMRP : BxPPSService, IMRPItemDBCache
   {
-    public BxPPSServiceManager ServiceManager
-    { get; }
-
-    protected ValmeTor myAppUITmp;
 
 
     public BxPPSDataSets.BxPPSDataSet RunMRPAllocationSimulationProgressBar(ValmeTor appUI, BxPPSMRPStatistics mrpStats, bool onlyCalculate, DateTime overrideToDate, List<string> consideredScenarioCodes, VirtualProductionOrderPinningCache vpoCache)

@@ -16,15 +16,9 @@ using BxPPSDALModules;
 using ValmeTor.BusinessServiceFramework.MRP;
 
 namespace ValmeTor.BusinessServiceFramework {
-    public class BxPPSBSMRP : BxPPSService, IMRPItemDBCache {
+    public partial class BxPPSBSMRP : BxPPSService, IMRPItemDBCache {
         #region Properties
         #region BxPPSServices Access
-       
-        public BxPPSServiceManager ServiceManager {
-            get {
-                return base._ServiceManager;
-            }
-        }
         #endregion
         #endregion
         #region Methods

@@ -19,7 +19,7 @@ namespace ValmeTor.BusinessServiceFramework
 {
     public partial class BxPPSBSMRP : BxPPSService, IMRPItemDBCache
     {
-        public void MoveMTOEarliest(string mtoScenario, DateTime beginDate, bool ignoreStartDate, BxPPSMRPStatistics mrpLog, ValmeTor.ValmeTor appUI, int? docFilter, int? lineFilter)
+        public void MoveMTOEarliest(string mtoScenario, DateTime beginDate, bool ignoreStartDate, BxPPSMRPStatistics mrpLog, global::ValmeTor.ValmeTor appUI, int? docFilter, int? lineFilter)
         {
             //Load number of rows in TopOrderLineReference table and TopOrderType
             OrderRecomTopOrderLinesReferenceDataTable refTable = App.BusinessTransactions.SOLReferences_QueryByMRPScenario(App.DBConnectionParams, mtoScenario);
@@ -130,7 +130,7 @@ namespace ValmeTor.BusinessServiceFramework
         /// Reschedules one planned or released production order backwards from a due date and
         /// records its new start as the sync date for its sub-orders.
         /// </summary>
-        private void MoveOneLatest(int docEntry, int parentDocEntry, Dictionary<int, DateTime> prodOrderSyncDates, DateTime endDate, bool ignoreDueDate, BxPPSMRPStatistics mrpLog, ValmeTor.ValmeTor appUI)
+        private void MoveOneLatest(int docEntry, int parentDocEntry, Dictionary<int, DateTime> prodOrderSyncDates, DateTime endDate, bool ignoreDueDate, BxPPSMRPStatistics mrpLog, global::ValmeTor.ValmeTor appUI)
         {
             //Load the prod order document
             ProductionOrdersRow po = App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntryWithProdOrderLines(App.DBConnectionParams, docEntry);
@@ -183,7 +183,7 @@ namespace ValmeTor.BusinessServiceFramework
             }
         }
 
-        public void MoveMTOLatest(string mtoScenario, bool ignoreDueDate, BxPPSMRPStatistics mrpLog, ValmeTor.ValmeTor appUI)
+        public void MoveMTOLatest(string mtoScenario, bool ignoreDueDate, BxPPSMRPStatistics mrpLog, global::ValmeTor.ValmeTor appUI)
         {
             MoveMTOLatest(mtoScenario, ignoreDueDate, mrpLog, appUI, null, null);
         }
@@ -192,7 +192,7 @@ namespace ValmeTor.BusinessServiceFramework
         /// Moves the orders top-down: the top production order first, then each order whose parent
         /// is already moved, so every child can be fitted before its parent's new start.
         /// </summary>
-        public void MoveMTOLatest(string mtoScenario, bool ignoreDueDate, BxPPSMRPStatistics mrpLog, ValmeTor.ValmeTor appUI, int? docFilter, int? lineFilter)
+        public void MoveMTOLatest(string mtoScenario, bool ignoreDueDate, BxPPSMRPStatistics mrpLog, global::ValmeTor.ValmeTor appUI, int? docFilter, int? lineFilter)
         {
             //Load number of rows in TopOrderLineReference table and TopOrderType
             OrderRecomTopOrderLinesReferenceDataTable refTable = App.BusinessTransactions.SOLReferences_QueryByMRPScenario(App.DBConnectionParams, mtoScenario);
@@ -412,7 +412,7 @@ namespace ValmeTor.BusinessServiceFramework
         /// Reallocates the given orders from the start date; operations pinned before stay pinned
         /// through the callback, which gets the pinned operations as user data.
         /// </summary>
-        public void AlignProductionOrders(List<int> docEntries, DateTime startDate, BxPPSMRPStatistics mrpLog, ValmeTor.ValmeTor appUI, Dictionary<string, string> operationMandatoryWorkCenters)
+        public void AlignProductionOrders(List<int> docEntries, DateTime startDate, BxPPSMRPStatistics mrpLog, global::ValmeTor.ValmeTor appUI, Dictionary<string, string> operationMandatoryWorkCenters)
         {
             List<ProductionOrdersObjectRow> prodOrderList;
             Dictionary<string, ProductionOrders_LinesObjectRow> pinnedOperations;
@@ -505,7 +505,7 @@ namespace ValmeTor.BusinessServiceFramework
         /// Replans every quotation line of the scenario and rebuilds its order recommendations;
         /// returns the count created.
         /// </summary>
-        public int ReRun_SQScenario(ValmeTor.ValmeTor appUI, string scenarioCode, List<string> consideredScenarioCodes, DateTime startDate)
+        public int ReRun_SQScenario(global::ValmeTor.ValmeTor appUI, string scenarioCode, List<string> consideredScenarioCodes, DateTime startDate)
         {
             var lines = App.BusinessTransactions.SalesQuotationLines_QueryByScenarioCode(App.DBConnectionParams, scenarioCode);
 
@@ -527,7 +527,7 @@ namespace ValmeTor.BusinessServiceFramework
         /// Runs MTO planning for the given top lines and returns its recommendations, their top
         /// line references and the resource plan in a new data set.
         /// </summary>
-        public BxPPSDataSet Run_MTOScenario(ValmeTor.ValmeTor appUI, string scenarioCode, List<BxPPSBOImplementations.BxOrderReference> orderLines, List<string> consideredScenarioCodes, bool isQuotation, DateTime startDate)
+        public BxPPSDataSet Run_MTOScenario(global::ValmeTor.ValmeTor appUI, string scenarioCode, List<BxPPSBOImplementations.BxOrderReference> orderLines, List<string> consideredScenarioCodes, bool isQuotation, DateTime startDate)
         {
             BxPPSMRPStatistics mrpLog = new BxPPSMRPStatistics(appUI.DIApplication, true);
             try

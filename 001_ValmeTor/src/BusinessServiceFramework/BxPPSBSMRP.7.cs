@@ -597,7 +597,7 @@ namespace ValmeTor.BusinessServiceFramework
                     // The delta is the negative of the produced quantity. This follows the sign
                     // rule in the comment above.
                     line_.ResPlan.DeltaQuantity = -prodEnterRPlan.Quantity;
-                    MRPCore_AddResPlanToLog(line_.ResPlan, MRPCoreDebug.MRPDebugLogType.Generated, mrpStatistic);
+                    MRPCore_AddResPlanToLog(line_.ResPlan, MRP.MRPCoreDebug.MRPDebugLogType.Generated, mrpStatistic);
                     dholder.ResourcePlanArray.Add(line_.ResPlan);
                 }
             }

@@ -8,7 +8,6 @@ using ValmeTor.BusinessServiceFramework.MRP;
 using System.Collections;
 using BxLibCore.Cache;
 using BxLibCore.Dictionary.SBOPreviousState;
-using BxPPSHolidays = ValmeTor.BusinessServiceFramework.MRP.ResourceAllocator.WCHoliday;
 
 namespace ValmeTor.BusinessServiceFramework
 {
@@ -490,7 +489,7 @@ namespace ValmeTor.BusinessServiceFramework
             planProdOrderEnter.OrderOrigin = BxPPSDataSet.VVOrderOriginEnum.PlannedExternalByRule;
             planProdOrderEnter.MRPState = 4;
 
-            MRPCore_AddResPlanToLog(planProdOrderEnter, MRPCoreDebug.MRPDebugLogType.Generated, mrpStatistic);
+            MRPCore_AddResPlanToLog(planProdOrderEnter, MRP.MRPCoreDebug.MRPDebugLogType.Generated, mrpStatistic);
 
             // The order tree has to be built and its line plans added before the order is
             // registered and linked, so that component demand enters the holder.

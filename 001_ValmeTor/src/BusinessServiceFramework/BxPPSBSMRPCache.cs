@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using BxLib;
 using BxLibCore;
 using BxPPS_BLL;
-using ValmeTor.BusinessServiceFramework.MRP.ResourceAllocator;
+using static ValmeTor.BusinessServiceFramework.MRP.ResourceAllocator;
 using BxPPSDataSets;
 using BxPPSDataSets.DataObjects;
 

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using BxLib;
 
 using BxPPSDataSets;
+using ValmeTor.Engines.ConfigurationManagement;
 
 namespace ValmeTor.BusinessServiceFramework
 {

@@ -1,16 +1,13 @@
-using BxPPSBSMRP;
 using BxPPSDataSets;
 using BSLib = ValmeTor.BusinessServiceFramework;
 using BxPPSDataSets.DataObjectUtils;
 using BxPPSDataSets.DataObjects;
 using ValmeTor.BusinessServiceFramework.MRP;
-using ValmeTor.BusinessServiceFramework.MRP.ResourceAllocator;
+using static ValmeTor.BusinessServiceFramework.MRP.ResourceAllocator;
 using ICSharpCode.SharpZipLib.Zip;
 using BxLibCore;
 using BxXtensiblePropertyLib.Utilities;
 using BxLib.BxExtensibility;
-using ValmeTor.BusinessServiceFramework.PDC.UndoMechanics;
-using ValmeTor.BusinessServiceFramework.PDC.Checks;
 using BxLib.BxAddOn;
 
 namespace ValmeTor.BusinessServiceFramework {

@@ -14,13 +14,10 @@ using ValmeTor.BusinessServiceFramework;
 using ValmeTor.BusinessObjectFramework;
 using ValmeTor.BusinessServiceFramework.MRP;
 using BxPPS.BO.Events;
-using ValmeTor.BusinessServiceFramework.ResourceAllocations;
 using BxXtensiblePropertyLib.Utilities;
-using ValmeTor.BusinessServiceFramework.PDC.UndoMechanics;
-using ValmeTor.BusinessServiceFramework.PDC.Checks;
 using ICSharpCode.SharpZipLib.Zip;
 using BxDALForSBODIAPI;
-using BxPPSBSMRP;
+using static ValmeTor.BusinessServiceFramework.BxPPSBSMRP;
 using BSLib = ValmeTor.BusinessServiceFramework;
 
 
@@ -56,7 +53,7 @@ namespace ValmeTor.BusinessServiceFramework {
         /// </summary>
         DateTime CalculateMaterialAccountEarliest(DateTime nowDateTime, DateTime fromDateTime, string itemCode, decimal quantity, string uom, string warehouse, BSLib.MRP.MRPDataHolder dholder, Int32 skipProdOrderDocEntry);
         SortedList<string, bool> BOMsContainingItemCode(string itemCode);
-        ValmeTor.BusinessServiceFramework.MRP.ResourceAllocator.WCScalingTable GetWCScalingTableForFeature(string feature);
+        global::ValmeTor.BusinessServiceFramework.MRP.ResourceAllocator.WCScalingTable GetWCScalingTableForFeature(string feature);
         FeatureLimitGroup GetSingleFeatureLimitGroupForWorkCenterList(List<string> workCenters);
         /// <summary>
         /// Two overloads accept either a data set row or an object row for the same item code.

@@ -14,11 +14,11 @@ using TxBOImplementations;
 
 using BxPPSLocalization;
 
-using BxPPSBSMRP;
+using static ValmeTor.BusinessServiceFramework.BxPPSBSMRP;
 
 using BxDALInterfaces;
 
-namespace ValmeTor.BusinessServiceFramework
+namespace ValmeTor.BusinessServiceFramework.MRP
 {
     public class ResourceCapacitySegmentManagerWithAmount : ResourceCapacitySegmentManagerBase
     {

@@ -11,7 +11,7 @@ namespace BxDALInterfaces
     /// client's company; on this machine the client is the stand-in, whose settings file names the database.
     /// </summary>
     [Serializable]
-    public class BxDBConnectionParams
+    public partial class BxDBConnectionParams
     {
         public string Server { get; set; }
         public int Port { get; set; }

@@ -96,7 +96,14 @@ namespace BxDALforADONET
                     {
                         if (!tableName.StartsWith("@"))
                             continue; // the client's own tables are the client's
-                        Run(tx, done, "CREATE TABLE " + BxCoreUtility.QDBTableName(table) + " ([Code] NVARCHAR(50) NOT NULL PRIMARY KEY, [Name] NVARCHAR(100) NULL)");
+                        // a user table is keyed by Code (with its Name); a table of the data set without Code by its own key
+                        List<DataColumn> stored = BxADONETTransaction.PersistentColumns(table);
+                        DataColumn[] keys = stored.Any(c => BxCoreUtility.DBColumnName(c) == "Code")
+                            || !(table.PrimaryKey.Length > 0 || stored.Any(c => BxCoreUtility.DBColumnName(c) == "DocEntry"))
+                            ? null : BxADONETTransaction.KeyColumns(table);
+                        Run(tx, done, "CREATE TABLE " + BxCoreUtility.QDBTableName(table) + (keys == null
+                            ? " ([Code] NVARCHAR(50) NOT NULL PRIMARY KEY, [Name] NVARCHAR(100) NULL)"
+                            : " (" + String.Join(", ", keys.Select(c => BxCoreUtility.QDBColumnName(c) + " " + SQLType(c) + " NOT NULL")) + ", PRIMARY KEY (" + String.Join(", ", keys.Select(c => BxCoreUtility.QDBColumnName(c))) + "))"));
                         if (hasOUTB)
                             tx.ExecuteSQL("INSERT INTO OUTB (TableName, Descr, ObjectType) VALUES (@t, @d, 0)", "@t", tableName.Substring(1), "@d", table.TableName.Length > 80 ? table.TableName.Substring(0, 80) : table.TableName);
                         existing = ExistingColumns(tx, tableName);
@@ -203,8 +210,12 @@ namespace BxDALforADONET
                 {
                     string tableName = BxCoreUtility.DBTableName(table);
                     HashSet<string> existing = ExistingColumns(tx, tableName);
-                    if (existing.Count == 0 && tableName.StartsWith("@"))
-                        return false;
+                    if (existing.Count == 0)
+                    {
+                        if (tableName.StartsWith("@"))
+                            return false;
+                        continue; // a table of the client that the company database does not have
+                    }
                     foreach (DataColumn column in BxADONETTransaction.PersistentColumns(table))
                         if ((tableName.StartsWith("@") || BxCoreUtility.IsUserDefinedField(column)) && !existing.Contains(BxCoreUtility.DBColumnName(column)))
                             return false;

@@ -24,7 +24,7 @@ namespace BxLib
     /// An add-on of the host client: connects to its UI API, builds the add-on's menus under the standard
     /// parents, and hands the host's events to the add-on (menus) and to the framework's forms (items, menus, data).
     /// </summary>
-    public abstract class BxApplication
+    public abstract partial class BxApplication
     {
         // standard parents of the host's menu bar
         public const string MENU_MODULES = "43520";
@@ -98,11 +98,50 @@ namespace BxLib
         public virtual void Connect(SAPbouiCOM.Application sboApplication)
         {
             mySBOApplication = sboApplication;
+            try
+            {
+                SAPbobsCOM.Company company = mySBOApplication.Company.GetDICompany() as SAPbobsCOM.Company;
+                DoNotStartAddOn = company == null || !company.Connected;
+            }
+            catch (Exception ex)
+            {
+                DebugWriteLine(ex.ToString());
+                DoNotStartAddOn = true;
+            }
             myServiceManager = CreateServiceManager();
             OnServiceManagerCreated();
+            if (!DoNotStartAddOn)
+                OnDatabaseSetupOrUpgradeIfNeeded();
             SetupEventHandlers();
             ConstructMenus(Language);
             OnApplicationConnected();
+        }
+
+        private System.Globalization.CultureInfo myCulture;
+
+        /// <summary>Gives the calling thread (a worker the add-on started) the culture of the add-on, so that texts and numbers come out as on the client.</summary>
+        public void ChangeCultureInfo()
+        {
+            if (myCulture == null)
+                myCulture = CultureOfLanguage(Language);
+            System.Threading.Thread.CurrentThread.CurrentCulture = myCulture;
+            System.Threading.Thread.CurrentThread.CurrentUICulture = myCulture;
+        }
+
+        private static System.Globalization.CultureInfo CultureOfLanguage(SBODIVVLanguageEnum language)
+        {
+            switch (language)
+            {
+                case SBODIVVLanguageEnum.Hebrew: return System.Globalization.CultureInfo.GetCultureInfo("he-IL");
+                case SBODIVVLanguageEnum.Polish: return System.Globalization.CultureInfo.GetCultureInfo("pl-PL");
+                case SBODIVVLanguageEnum.German: return System.Globalization.CultureInfo.GetCultureInfo("de-DE");
+                case SBODIVVLanguageEnum.Italian: return System.Globalization.CultureInfo.GetCultureInfo("it-IT");
+                case SBODIVVLanguageEnum.Hungarian: return System.Globalization.CultureInfo.GetCultureInfo("hu-HU");
+                case SBODIVVLanguageEnum.French: return System.Globalization.CultureInfo.GetCultureInfo("fr-FR");
+                case SBODIVVLanguageEnum.Spanish: return System.Globalization.CultureInfo.GetCultureInfo("es-ES");
+                case SBODIVVLanguageEnum.Russian: return System.Globalization.CultureInfo.GetCultureInfo("ru-RU");
+                default: return System.Globalization.CultureInfo.GetCultureInfo("en-US");
+            }
         }
 
         public SBODIVVLanguageEnum Language
@@ -150,6 +189,30 @@ namespace BxLib
         public virtual bool DBConnectionParamsInitialized
         {
             get { return myDBConnectionParams != null; }
+        }
+
+        private BxDALforSBODIAPI.BxSBODICompany myDICompany;
+
+        /// <summary>The DI API company: the client's (it lives in the client), or one connected in this process when there is no client (broker).</summary>
+        public BxDALforSBODIAPI.BxSBODICompany DICompany
+        {
+            get
+            {
+                if (myDICompany == null)
+                {
+                    SAPbobsCOM.Company company;
+                    if (mySBOApplication != null)
+                        company = (SAPbobsCOM.Company)mySBOApplication.Company.GetDICompany();
+                    else
+                    {
+                        company = new SAPbobsCOM.Company();
+                        if (company.Connect() != 0)
+                            throw new InvalidOperationException(company.GetLastErrorDescription());
+                    }
+                    myDICompany = new BxDALforSBODIAPI.BxSBODICompany(company);
+                }
+                return myDICompany;
+            }
         }
 
         /// <summary>Forgets the connection parameters (after the SQL user or password changed); they are taken again on next use.</summary>
@@ -292,15 +355,13 @@ namespace BxLib
             try
             {
                 BxItemEvent eventData = new BxItemEvent(pVal);
+                if (TraceItemEvents)
+                    DebugWriteLine("ItemEvent " + pVal.EventType + (pVal.BeforeAction ? " before " : " after ") + FormUID + "/" + pVal.ItemUID + " row " + pVal.Row);
                 BxFormUI form = GetBxFormByID(FormUID);
                 if (form == null && pVal.EventType == SAPbouiCOM.BoEventTypes.et_FORM_LOAD && !pVal.BeforeAction)
                     OnFormLoadEvent(mySBOApplication.Forms.Item(FormUID), ref eventData, bubbleEvent);
                 else if (form != null)
-                {
                     form.ItemEventHandler(eventData, bubbleEvent);
-                    if (pVal.EventType == SAPbouiCOM.BoEventTypes.et_FORM_UNLOAD && !pVal.BeforeAction)
-                        UnregisterForm(form);
-                }
             }
             catch (Exception ex)
             {
@@ -414,6 +475,8 @@ namespace BxLib
         {
             DebugWriteLine(ex.ToString());
             ShowErrorText(ex.Message);
+            if (EnableShowExceptionWindow)
+                MessageBox(ex.Message);
         }
 
         // ---- menus --------------------------------------------------------------

@@ -10,6 +10,7 @@ namespace BxLib
         string LongAddonName { get; }
         bool DBConnectionParamsInitialized { get; }
         BxDALInterfaces.BxDBConnectionParams DBConnectionParams { get; }
+        BxDALforSBODIAPI.BxSBODICompany DICompany { get; }
         void DebugWriteLine(string text);
         DateTime GetDateTimeNow();
     }
@@ -31,6 +32,11 @@ namespace BxLib
         public BxDALInterfaces.BxDBConnectionParams DBConnectionParams
         {
             get { return myUIApplication.DBConnectionParams; }
+        }
+
+        public BxDALforSBODIAPI.BxSBODICompany DICompany
+        {
+            get { return myUIApplication.DICompany; }
         }
 
         public virtual bool DBConnectionParamsInitialized

@@ -119,3 +119,26 @@ namespace BxLib
         }
     }
 }
+
+namespace BxLib
+{
+    /// <summary>A print or print-preview of a form's document; ToString gives the key of the printed document.</summary>
+    public class BxPrintEvent
+    {
+        public BxPrintEvent(string formUID, bool beforeAction, string objectKey)
+        {
+            FormUID = formUID;
+            BeforeAction = beforeAction;
+            ObjectKey = objectKey;
+        }
+
+        public string FormUID { get; private set; }
+        public bool BeforeAction { get; private set; }
+        public string ObjectKey { get; private set; }
+
+        public override string ToString()
+        {
+            return ObjectKey;
+        }
+    }
+}

@@ -39,7 +39,7 @@ namespace BxLib
         }
 
         protected virtual BxService ConfigServiceFactory() { return null; }
-        protected virtual BxService CreateDatabaseManager() { return null; }
+        protected virtual BxService CreateDatabaseManager() { return new BxDatabaseManager(myApplication.DIApplication); }
         protected virtual BxService CreateUIFactory() { return null; }
 
         public BxService DatabaseManager

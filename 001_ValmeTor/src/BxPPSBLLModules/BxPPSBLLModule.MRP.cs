@@ -45,9 +45,14 @@ namespace BxPPSBLLModules
             }
         }
     }
+}
+
+namespace ValmeTor.BusinessServiceFramework
+{
+    using BxPPSBLLModules;
 
     /// <summary>The add-on's business transactions on MRP scenarios, recommendations and top order references.</summary>
-    public class BxPPSBusinessTransactions
+    public partial class BxPPSBusinessTransactions
     {
         private static BxPPSBLLModule Module(BxDBConnectionParams dbParams)
         {

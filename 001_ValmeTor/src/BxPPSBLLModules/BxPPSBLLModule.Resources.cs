@@ -7,6 +7,7 @@ using System.Linq;
 using BxDALInterfaces;
 using BxLibCore;
 using BxPPSDataSets;
+using BxPPSDataSets.DataObjects;
 
 namespace BxPPSBLLModules
 {
@@ -29,7 +30,7 @@ namespace BxPPSBLLModules
                 case BxPPSDataSet.VVOperationResourceTypeEnum.Constraint:
                     return new BxPPSDataSet.ConstraintDataTable();
                 default:
-                    throw new ArgumentException(BxPPSLocalization.C.ExceptionUnhandledResourceType(resourceType.ToString()));
+                    throw new ArgumentException("Unhandled resource type: " + resourceType);
             }
         }
 
@@ -70,6 +71,114 @@ namespace BxPPSBLLModules
             return ToIResource(Fill(dbParams, table, where, Q(table.Columns["Code"])), resourceType);
         }
 
+        /// <summary>The feature link table of the resource type and its column naming the resource (null for types without one).</summary>
+        private static DataTable NewFeatureLinkTable(BxPPSDataSet.VVOperationResourceTypeEnum resourceType, out string resourceColumn)
+        {
+            switch (resourceType)
+            {
+                case BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter:
+                    resourceColumn = "WorkCenter";
+                    return new BxPPSDataSet.WorkCenterFeaturesDataTable();
+                case BxPPSDataSet.VVOperationResourceTypeEnum.Employee:
+                case BxPPSDataSet.VVOperationResourceTypeEnum.LaborResource:
+                    resourceColumn = "EmployeeResCode";
+                    return new BxPPSDataSet.EmployeeFeaturesDataTable();
+                case BxPPSDataSet.VVOperationResourceTypeEnum.Tool:
+                    resourceColumn = "ToolCode";
+                    return new BxPPSDataSet.ToolFeaturesDataTable();
+                case BxPPSDataSet.VVOperationResourceTypeEnum.Constraint:
+                    resourceColumn = "ConstraintCode";
+                    return new BxPPSDataSet.ConstraintFeaturesDataTable();
+                default:
+                    throw new ArgumentException("Unhandled resource type: " + resourceType);
+            }
+        }
+
+        /// <summary>
+        /// Copies rows of a common view (resources, resource features) into a table of the same
+        /// columns, renamed where <paramref name="renames"/> says; added rows stay added, the
+        /// others become changed (stored or added), deleted rows deleted.
+        /// </summary>
+        private static void CopyRows(DataTable source, DataTable target, bool delete, params string[] renames)
+        {
+            foreach (DataRow row in source.Rows)
+            {
+                DataRowVersion version = row.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Current;
+                DataRow copy = target.NewRow();
+                foreach (DataColumn column in source.Columns)
+                {
+                    string name = column.ColumnName;
+                    for (int i = 0; i + 1 < renames.Length; i += 2)
+                        if (renames[i] == name)
+                            name = renames[i + 1];
+                    if (target.Columns.Contains(name) && !row.IsNull(column, version))
+                        copy[name] = row[column, version];
+                }
+                target.Rows.Add(copy);
+                if (row.RowState == DataRowState.Added && !delete)
+                    continue;
+                copy.AcceptChanges();
+                if (delete || row.RowState == DataRowState.Deleted)
+                    copy.Delete();
+                else
+                    copy.SetModified();
+            }
+        }
+
+        /// <summary>
+        /// Stores the resources of the type (new ones added, others changed), the feature links to
+        /// add or change and those to remove, and the resources' cost amounts, all or nothing.
+        /// </summary>
+        public void ResourceUpdate(BxDBConnectionParams dbParams, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, DataTable resources, BxPPSDataSet.IResourceFeatureDataTable featuresToAddOrUpdate, BxPPSDataSet.IResourceFeatureDataTable featuresToDelete, BxPPSDataObjectSet.MaCCCostAmountObjectList costAmounts)
+        {
+            DataTable table = NewResourceTable(resourceType);
+            if (resources != null)
+                CopyRows(resources, table, false);
+            string resourceColumn;
+            DataTable links = NewFeatureLinkTable(resourceType, out resourceColumn);
+            DataTable unlinks = links.Clone();
+            if (featuresToAddOrUpdate != null)
+                CopyRows(featuresToAddOrUpdate, links, false, "Resource", resourceColumn);
+            if (featuresToDelete != null)
+                CopyRows(featuresToDelete, unlinks, true, "Resource", resourceColumn);
+            BxPPSDataSet.MaCCCostAmountDataTable costs = null;
+            if (costAmounts != null)
+            {
+                costs = new BxPPSDataSet.MaCCCostAmountDataTable();
+                costAmounts.SaveToDataTableWithAllProperties(costs);
+            }
+            InTransaction(dbParams, tx => Save(tx, table, links, unlinks, costs));
+            if (resources != null)
+                resources.AcceptChanges();
+        }
+
+        /// <summary>The feature links of a resource, in the common view.</summary>
+        private BxPPSDataSet.IResourceFeatureDataTable ResourceFeatureLinks(BxDBConnectionParams dbParams, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, string resourceCode)
+        {
+            string resourceColumn;
+            DataTable links = NewFeatureLinkTable(resourceType, out resourceColumn);
+            Fill(dbParams, links, Q(links.Columns[resourceColumn]) + " = @0", Q(links.Columns["Code"]), resourceCode);
+            BxPPSDataSet.IResourceFeatureDataTable view = new BxPPSDataSet.IResourceFeatureDataTable();
+            CopyRows(links, view, false, resourceColumn, "Resource");
+            view.AcceptChanges();
+            return view;
+        }
+
+        public BxPPSDataSet.IResourceFeatureDataTable EmployeeFeaturesQuery(BxDBConnectionParams dbParams, string resourceCode)
+        {
+            return ResourceFeatureLinks(dbParams, BxPPSDataSet.VVOperationResourceTypeEnum.Employee, resourceCode);
+        }
+
+        public BxPPSDataSet.IResourceFeatureDataTable ToolFeaturesQuery(BxDBConnectionParams dbParams, string resourceCode)
+        {
+            return ResourceFeatureLinks(dbParams, BxPPSDataSet.VVOperationResourceTypeEnum.Tool, resourceCode);
+        }
+
+        public BxPPSDataSet.IResourceFeatureDataTable ConstraintFeaturesQuery(BxDBConnectionParams dbParams, string resourceCode)
+        {
+            return ResourceFeatureLinks(dbParams, BxPPSDataSet.VVOperationResourceTypeEnum.Constraint, resourceCode);
+        }
+
         #endregion
 
         #region resource allocations
@@ -89,7 +198,7 @@ namespace BxPPSBLLModules
                 case BxPPSDataSet.VVOperationResourceTypeEnum.Constraint:
                     return table.Columns["ConstraintCode"];
                 default:
-                    throw new ArgumentException(BxPPSLocalization.C.ExceptionUnhandledResourceType(resourceType.ToString()));
+                    throw new ArgumentException("Unhandled resource type: " + resourceType);
             }
         }
 

@@ -7,6 +7,8 @@ using BxPPSDataSets;
 using BxPPSDataSets.SAPB1.VsaSys;
 using BxPPSDataSets.DataObjects;
 using BxPPSLocalization;
+using DataColumn = System.Data.DataColumn;
+using DataTable = System.Data.DataTable;
 
 
 

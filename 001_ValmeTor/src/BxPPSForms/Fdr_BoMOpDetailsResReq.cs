@@ -11,6 +11,8 @@ using BxPPSDataSets.SAPB1.VsaPp;
 using BxPPSDataSets.SAPB1.Master;
 using BxPPSDataSets.DataObjects;
 using BxPPSLocalization;
+using DataColumn = System.Data.DataColumn;
+using DataTable = System.Data.DataTable;
 
 //This class implements a Multi Dimension version of operation Resource Requirements functionality for Bill of Materials Operation Details
 

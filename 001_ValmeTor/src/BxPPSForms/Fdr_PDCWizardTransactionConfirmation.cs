@@ -209,9 +209,9 @@ namespace ValmeTor.BxPPSForms
 
 		protected BxLabeledItem myPersonDurationEditText;
 
-		protected ValmeTor.BxPPSForms.Fdr_PDCWizardTransactionConfirmation.Grd_PDCMaterialQuantitiesSummary myMaterialsGrid;
+		protected global::ValmeTor.BxPPSForms.Fdr_PDCWizardTransactionConfirmation.Grd_PDCMaterialQuantitiesSummary myMaterialsGrid;
 
-        protected ValmeTor.BxPPSForms.Fdr_PDCWizardTransactionConfirmation.Grd_PDCProductQuantitiesSummary myProductsGrid;
+        protected global::ValmeTor.BxPPSForms.Fdr_PDCWizardTransactionConfirmation.Grd_PDCProductQuantitiesSummary myProductsGrid;
 		#endregion
 
         public override string GetFirstGridUID()
@@ -220,7 +220,7 @@ namespace ValmeTor.BxPPSForms
         }
 
 		#region Properties
-		virtual public ValmeTor.BxPPSForms.Fdr_PDCWizardTransactionConfirmation.Grd_PDCMaterialQuantitiesSummary MaterialsGrid
+		virtual public global::ValmeTor.BxPPSForms.Fdr_PDCWizardTransactionConfirmation.Grd_PDCMaterialQuantitiesSummary MaterialsGrid
 		{
             get
             {
@@ -228,7 +228,7 @@ namespace ValmeTor.BxPPSForms
 			}
 		}
 
-		virtual public ValmeTor.BxPPSForms.Fdr_PDCWizardTransactionConfirmation.Grd_PDCProductQuantitiesSummary ProductsGrid
+		virtual public global::ValmeTor.BxPPSForms.Fdr_PDCWizardTransactionConfirmation.Grd_PDCProductQuantitiesSummary ProductsGrid
 		{
 			get
 			{

@@ -137,7 +137,7 @@ namespace ValmeTor.BxPPSForms {
             }
         }
 
-        public class Grd_AttendanceJournalErrorReport : ValmeTor.UISupport.BxPPSGridDA {
+        public class Grd_AttendanceJournalErrorReport : global::ValmeTor.UISupport.BxPPSGridDA {
 
             public const string UID_Grid = "BXPGrid";
 

@@ -11,6 +11,7 @@ using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSBLLModules;
 using ValmeTor.BusinessServiceFramework;
 using ValmeTor.UISupport;
+using DataColumn = System.Data.DataColumn;
 
 namespace ValmeTor.BxPPSForms
 {

@@ -14,7 +14,7 @@ namespace ValmeTor.BxPPSForms
     /// Shared base for the plan preview and save dialogs: holds the week's plans, custom fields,
     /// week start and parent form, and provides the change reason box plus its validation.
     /// </summary>
-    public class Frm_FPDailyPlanPreviewBase: ValmeTor.UISupport.BxPPSFormDA
+    public class Frm_FPDailyPlanPreviewBase: global::ValmeTor.UISupport.BxPPSFormDA
     {
 
         public const string UID_CHANGESUMMARY = "CHGSM";

@@ -68,7 +68,7 @@ namespace ValmeTor.BxPPSForms
         {
             base.InitializeComponent();
 
-            FlexProd flexProdModule = App.BLLModulesManager.GetFlexProdModule();
+            BxPPSBLLModules.FlexProd flexProdModule = App.BLLModulesManager.GetFlexProdModule();
             myConfiguration = flexProdModule.GetDisplayConfigurationTest();
             myAssemblyWorkCenters = myConfiguration.AssemblyLines;
             myTeamItems = myConfiguration.TeamItems;
@@ -263,7 +263,7 @@ namespace ValmeTor.BxPPSForms
 
         private void OnCalculatePressed()
         {
-            FlexProd flexProdBusiness = App.BLLModulesManager.GetFlexProdModule();
+            BxPPSBLLModules.FlexProd flexProdBusiness = App.BLLModulesManager.GetFlexProdModule();
             // Reread the configuration so a calculation uses current settings rather than the ones
             // captured when the form opened.
             myConfiguration = flexProdBusiness.GetDisplayConfigurationTest();
@@ -376,7 +376,7 @@ namespace ValmeTor.BxPPSForms
 
         private void AddEmptyRows(BxPPSDataSet.FPDailyPlansDataTable table, DateTime startDay, DateTime endDay)
         {
-            FlexProd flexProdBusiness = App.BLLModulesManager.GetFlexProdModule();
+            BxPPSBLLModules.FlexProd flexProdBusiness = App.BLLModulesManager.GetFlexProdModule();
             DateTime day = startDay.Date;
             BxDictionary<DateTime, bool> brigade = new BxDictionary<DateTime, bool>();
             // The end day is exclusive, so a Monday-to-Monday range visits seven days, and only

@@ -5,7 +5,7 @@ namespace ValmeTor.BxPPSForms
 	using System.Windows.Forms;
 	using SAPbouiCOM;
 	using BxLib;
-	using ValmeTor.UISupport;
+	using global::ValmeTor.UISupport;
 	using BxPPSLocalization;
 
 	public class Frm_ItemProperties : BxPPSFormDA

@@ -123,7 +123,7 @@ namespace ValmeTor.BxPPSForms
 
        
 
-        protected class Grd_MTOProblems : ValmeTor.UISupport.BxMTOGridDA
+        protected class Grd_MTOProblems : global::ValmeTor.UISupport.BxMTOGridDA
         {
             public Grd_MTOProblems(BxApplication app, BxFormUI parent, BxLayoutConditions layout, int rows)
                 : base(app, parent, layout, UID_Grid, rows, false, null)

@@ -1,6 +1,7 @@
 using BxLib;
 using BxPPSDataSets.PPSDataObjects;
 using BxPPSDataSets;
+using ValmeTor.UISupport;
 
 namespace ValmeTor.BxPPSForms
 {

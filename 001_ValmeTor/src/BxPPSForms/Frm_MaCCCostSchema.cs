@@ -7,6 +7,7 @@ using BxPPSDataSets;
 using BxPPSDataSets.PPSDataObjects;
 
 using SAPbouiCOM;
+using ValmeTor.UISupport;
 
 namespace ValmeTor.BxPPSForms
 {

@@ -7,6 +7,7 @@ using BxPPSDataSets;
 using BxPPSDataSets.PPSDataObjects;
 
 using SAPbouiCOM;
+using DataTable = System.Data.DataTable;
 
 namespace ValmeTor.BxPPSForms
 {

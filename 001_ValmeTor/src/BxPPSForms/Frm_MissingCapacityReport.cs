@@ -194,7 +194,7 @@ namespace ValmeTor.BxPPSForms
                         // Without a scenario the chart starts with released and planned orders,
                         // otherwise with the scenario. The loop below can only change this
                         // starting value.
-                        GalnoVik.GalnoVikParameters.QueryTypes jobSchedulingPanelQueryTypes = (BxCoreUtility.IsEmpty(myScenario) ? GalnoVik.GalnoVikParameters.QueryTypes.ReleasedAndPlanned : GalnoVik.GalnoVikParameters.QueryTypes.Scenario);
+                        GalnoVik.GalnoVikParameters.QueryTypes jobSchedulingPanelQueryTypes = (BxCoreUtility.IsEmpty(myScenario) ? GalnoVik.GalnoVikParameters.QueryTypes.ReleasedAndPlanned : GalnoVik.GalnoVikParameters.QueryTypes.Recommendations);
 
                         // selectované řádky v gridu s chybějícími kapacitama
                         foreach (int rowIndex in selectedRows)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using BxLib;
+using BxLibCore;
 using ValmeTor.UISupport;
 using BxPPSDataSets;
 using BxPPSLocalization;

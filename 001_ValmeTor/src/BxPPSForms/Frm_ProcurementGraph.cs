@@ -20,7 +20,7 @@ using BxPPSLocalization;
 
 namespace ValmeTor.BxPPSForms
 {
-	public class Frm_ProcurementGraph : ValmeTor.UISupport.BxMTOFormDA
+	public class Frm_ProcurementGraph : global::ValmeTor.UISupport.BxMTOFormDA
 	{
 		public Frm_ProcurementGraph(BxApplication app, BxPPSDataSets.BxPPSDataSet.VVOrderTypeEnum topOrderType, int topOrderDocEntry, int topOrderDocNumber, int topOrderLineNumber, int topOrderLineVisual, string mtoScenario)
 			: base(app, BxFormBorderStyle.FixedSingle, "BXMTOPGR", L.MTOProcurementGraph, 900, 650, 3, null, new object[] { topOrderType, topOrderDocEntry, topOrderDocNumber, topOrderLineNumber, topOrderLineVisual, mtoScenario })

@@ -23,6 +23,7 @@ using System.Diagnostics;
 using BxPPSDALInterfaces;
 using ValmeTor.BxPPSForms;
 using BxPPSLocalization;
+using DataColumn = System.Data.DataColumn;
 
 namespace ValmeTor.BxPPSForms
 {

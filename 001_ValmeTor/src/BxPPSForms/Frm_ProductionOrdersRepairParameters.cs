@@ -13,12 +13,12 @@ namespace ValmeTor.BxPPSForms
 	/// picked by series and number.
 	/// </summary>
 	public class Frm_ProductionOrdersRepairParameters
-		: ValmeTor.UISupport.BxPPSFormDA
+		: global::ValmeTor.UISupport.BxPPSFormDA
 	{
 		public const string FORM_TYPE_CODE = "BXPPSPRORP";
-		protected new ValmeTor.ValmeTor App
+		protected new global::ValmeTor.ValmeTor App
 		{
-			get { return (ValmeTor.ValmeTor)base.App; }
+			get { return (global::ValmeTor.ValmeTor)base.App; }
 		}
 		#region UID Constants
         public const string UID_ProdOrderFrom = "BXPPrOFr";
@@ -32,8 +32,8 @@ namespace ValmeTor.BxPPSForms
 		#region Attributes
 
 		protected BxLabeledItem myPrefilledCheckBox;
-        protected ValmeTor.UISupport.BxPPSProdOrderFKFieldSet myProdOrderFromFKFieldSet;       
-		protected ValmeTor.UISupport.BxPPSProdOrderFKFieldSet myProdOrderToFKFieldSet;
+        protected global::ValmeTor.UISupport.BxPPSProdOrderFKFieldSet myProdOrderFromFKFieldSet;       
+		protected global::ValmeTor.UISupport.BxPPSProdOrderFKFieldSet myProdOrderToFKFieldSet;
 		
 		#endregion
 
@@ -309,7 +309,7 @@ namespace ValmeTor.BxPPSForms
                             foreach (BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductionOrdersObjectRow po in productionOrdersToUpdate)
                             {
                                 App.ProgressBarSetText(BxPPSLocalization.L.UpdatingProductionOrdersStepOfTotalFormat(currentProdOrder, productionOrdersToUpdate.Count));
-                                ValmeTor.BusinessServiceFramework.MRP.BxPPSMRPStatistics statistics = null;
+                                global::ValmeTor.BusinessServiceFramework.MRP.BxPPSMRPStatistics statistics = null;
                                 // Statistics starts as null for each order and is not kept after
                                 // the call.
                                 App.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(po.AbsoluteEntrySBO, App, false, ref statistics);

@@ -7,6 +7,7 @@ using BxPPSDataSets.Compatibility;
 using BxPPSLocalization;
 using SAPbouiCOM;
 using TxLocalization;
+using DataTable = System.Data.DataTable;
 
 namespace ValmeTor.BxPPSForms
 {

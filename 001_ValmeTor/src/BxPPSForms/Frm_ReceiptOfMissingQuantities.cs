@@ -28,6 +28,7 @@ using ValmeTor.ExceptionService;
 using BxPPSInterfaces;
 using BxExtensionModules;
 using BxPPSFlexProdMonitor;
+using ValmeTor.ObneTecForms;
 
 namespace ValmeTor.BxPPSForms
 {

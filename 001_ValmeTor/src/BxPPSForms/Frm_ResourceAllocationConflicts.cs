@@ -6,10 +6,10 @@ namespace ValmeTor.BxPPSForms {
 	using System.Xml.XPath;
 	using BxLib;
 	using BxLibCore;
-	using ValmeTor.BusinessObjects.UI;
-	using ValmeTor.BusinessServiceFramework;
-	using ValmeTor.BusinessServiceFramework.MRP;
-	using ValmeTor.UISupport;
+	using global::ValmeTor.BusinessObjects.UI;
+	using global::ValmeTor.BusinessServiceFramework;
+	using global::ValmeTor.BusinessServiceFramework.MRP;
+	using global::ValmeTor.UISupport;
 	using BxPPSDataSets;
 	using BxPPSDataSets.BSConfigurationTableAdapters;
 	using BxPPSDataSets.BxPPSDataSetTableAdapters;

@@ -1,6 +1,6 @@
 namespace ValmeTor.BxPPSForms {
 	using BxLib;
-	using ValmeTor.UISupport;
+	using global::ValmeTor.UISupport;
 	using BxPPSDataSets;
 	using BxPPSDataSets.BxPPSDataSetTableAdapters;
 	using BxPPSDataSets.DataObjects;

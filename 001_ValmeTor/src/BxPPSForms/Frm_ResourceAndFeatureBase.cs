@@ -16,7 +16,7 @@ using ValmeTor.UISupport;
 
 namespace ValmeTor.BxPPSForms
 {
-    public abstract class Frm_ResourceAndFeatureBase : ValmeTor.UISupport.BxPPSFormDANavigable, BxIChooseFromListClient
+    public abstract class Frm_ResourceAndFeatureBase : global::ValmeTor.UISupport.BxPPSFormDANavigable, BxIChooseFromListClient
     {
         #region Consts
 

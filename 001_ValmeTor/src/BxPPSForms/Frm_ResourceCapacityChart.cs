@@ -22,6 +22,7 @@ using ValmeTor.UISupport;
 using TxLocalization;
 
 using Items = EXGANTTLib.Items;
+using DataTable = System.Data.DataTable;
 namespace ValmeTor.BxPPSForms
 {
     public class Frm_ResourceCapacityChart: BxPPSDateRangeViewerForm

@@ -5,6 +5,7 @@ using BxLib;
 using BxPPSLocalization;
 using BxPPSBLLModules;
 using SAPbouiCOM;
+using DataTable = System.Data.DataTable;
 
 namespace ValmeTor.BxPPSForms
 {

@@ -5,6 +5,7 @@ using BxLibCore;
 using ValmeTor.BusinessServiceFramework;
 using BxPPSDataSets;
 using BxPPSLocalization;
+using ValmeTor.Engines.ConfigurationManagement;
 
 namespace ValmeTor.BxPPSForms
 {

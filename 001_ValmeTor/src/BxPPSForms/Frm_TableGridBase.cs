@@ -14,6 +14,7 @@ using BxPPSBLLModules;
 using BxPPSDALModules;
 using ValmeTor.UISupport;
 using System.Data;
+using DataTable = System.Data.DataTable;
 
 namespace ValmeTor.BxPPSForms
 {

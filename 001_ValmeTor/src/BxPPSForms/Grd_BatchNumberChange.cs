@@ -15,7 +15,7 @@ namespace ValmeTor.BxPPSForms
     /// Grid of an item's batches in one warehouse. Change quantities entered here are used by
     /// BatchNumberChange to move PDC serial/batch quantities from one batch to these batches.
     /// </summary>
-    public class Grd_BatchNumberChange : ValmeTor.UISupport.BxPPSGridDA
+    public class Grd_BatchNumberChange : global::ValmeTor.UISupport.BxPPSGridDA
     {
         #region Constants
 

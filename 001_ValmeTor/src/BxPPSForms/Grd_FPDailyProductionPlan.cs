@@ -11,6 +11,7 @@ using System.Text.RegularExpressions;
 using BxPPSLocalization;
 using BxPPSBOImplementations;
 using ValmeTor.UISupport;
+using DataColumn = System.Data.DataColumn;
 
 namespace ValmeTor.BxPPSForms {
     public class Grd_FPDailyProductionPlan:BxPPSGridDA {

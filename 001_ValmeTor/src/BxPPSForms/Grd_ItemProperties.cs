@@ -2,9 +2,10 @@ namespace ValmeTor.BxPPSForms
 {
 	using System.Data;
 	using BxLib;
-	using ValmeTor.UISupport;
+	using global::ValmeTor.UISupport;
 	using BxPPSLocalization;
 	using SAPbouiCOM;
+	using DataTable = System.Data.DataTable;
 
 	/// <summary>
 	/// Two-column grid of property names and check flags, matching the schema of

@@ -7,6 +7,8 @@ using ValmeTor.UISupport;
 
 using SAPbouiCOM;
 using BxPPSDataSets;
+using DataColumn = System.Data.DataColumn;
+using DataTable = System.Data.DataTable;
 
 namespace ValmeTor.BxPPSForms
 {

@@ -8,6 +8,7 @@ using ValmeTor.UISupport;
 using BxPPSDataSets;
 using BxPPSLocalization;
 using SAPbouiCOM;
+using DataTable = System.Data.DataTable;
 
 namespace ValmeTor.BxPPSForms
 {

@@ -8,6 +8,8 @@ using BxLibCore;
 using ValmeTor.UISupport;
 using BxPPSDataSets;
 using SAPbouiCOM;
+using DataColumn = System.Data.DataColumn;
+using DataTable = System.Data.DataTable;
 
 namespace ValmeTor.BxPPSForms
 {

@@ -7,7 +7,7 @@ namespace ValmeTor.BxPPSForms
     /// <remarks>
     ///		Datenquelle: BxPPSDataSets.BxPPSDataSet.PDCBooking
     /// </remarks>
-    public class Grd_PDCBookings : ValmeTor.UISupport.BxPPSGridDA
+    public class Grd_PDCBookings : global::ValmeTor.UISupport.BxPPSGridDA
     {
         #region Const
         /// <summary>
@@ -86,7 +86,7 @@ namespace ValmeTor.BxPPSForms
             AddColumnForDataColumn(BxPPSDataSets.BxPPSDataSet.Me.PDCBooking.MachineDurationColumn, SAPbouiCOM.BoLinkedObject.lf_None).Editable = false;
             AddColumnForDataColumn(BxPPSDataSets.BxPPSDataSet.Me.PDCBooking.PersonDurationColumn, SAPbouiCOM.BoLinkedObject.lf_None).Editable = false;
             AddColumnForDataColumn(BxPPSDataSets.BxPPSDataSet.Me.PDCBooking.MainProductCodeTransColumn, SAPbouiCOM.BoLinkedObject.lf_Items).Editable = false;
-            AddColumnForDataColumnProdOrderDocNum(BxPPSDataSets.BxPPSDataSet.Me.PDCBooking.ProductionOrderDocNumColumn, ValmeTor.UISupport.BxPPSProdOrderDocNumFilter.tp_AllOpen).Editable = false;
+            AddColumnForDataColumnProdOrderDocNum(BxPPSDataSets.BxPPSDataSet.Me.PDCBooking.ProductionOrderDocNumColumn, global::ValmeTor.UISupport.BxPPSProdOrderDocNumFilter.tp_AllOpen).Editable = false;
             AddColumnForDataColumn(BxPPSDataSets.BxPPSDataSet.Me.PDCBooking.ProductionOrderOperationIDColumn, SAPbouiCOM.BoLinkedObject.lf_Items).Editable = false;
             AddColumnForDataColumn(BxPPSDataSets.BxPPSDataSet.Me.PDCBooking.EmployeeIDColumn, SAPbouiCOM.BoLinkedObject.lf_Employee).Editable = false;
             AddColumnForDataColumn(BxPPSDataSets.BxPPSDataSet.Me.PDCBooking.EmployeeNameTransColumn, SAPbouiCOM.BoLinkedObject.lf_None).Editable = false;

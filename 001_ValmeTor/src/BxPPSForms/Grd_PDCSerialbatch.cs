@@ -10,6 +10,8 @@ using BxLibCore;
 using BxPPSDataSets.BxPPSDataSetTableAdapters;
 using PDCSerialBatchDataTable = BxPPSDataSets.BxPPSDataSet.PDCSerialBatchDataTable;
 using PDCSerialBatchRow = BxPPSDataSets.BxPPSDataSet.PDCSerialBatchRow;
+using DataColumn = System.Data.DataColumn;
+using DataTable = System.Data.DataTable;
 
 namespace ValmeTor.BxPPSForms
 {

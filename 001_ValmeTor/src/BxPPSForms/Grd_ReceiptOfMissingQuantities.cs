@@ -15,7 +15,7 @@ namespace ValmeTor.BxPPSForms
     /// Grid listing one item's batches with their stock and failed quantity. The editable receipt
     /// quantity of each batch is booked back into stock by GoodsReceipt.
     /// </summary>
-    public class Grd_ReceiptOfMissingQuantities : ValmeTor.UISupport.BxPPSGridDA
+    public class Grd_ReceiptOfMissingQuantities : global::ValmeTor.UISupport.BxPPSGridDA
     {
         #region Constants
 

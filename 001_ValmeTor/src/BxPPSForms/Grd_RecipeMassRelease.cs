@@ -7,6 +7,7 @@ using ValmeTor.UISupport;
 using DataTable = System.Data.DataTable;
 using SAPbouiCOM;
 using BxLibCore;
+using DataColumn = System.Data.DataColumn;
 
 namespace ValmeTor.BxPPSForms
 {

@@ -10,6 +10,8 @@ using BxPPSLocalization;
 using ValmeTor.UISupport;
 using BxPPSDataSets;
 using BxPPSDataSets.BxPPSDataSetTableAdapters;
+using DataColumn = System.Data.DataColumn;
+using DataTable = System.Data.DataTable;
 
 namespace ValmeTor.BxPPSForms
 {

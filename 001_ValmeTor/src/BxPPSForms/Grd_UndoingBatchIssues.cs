@@ -15,7 +15,7 @@ namespace ValmeTor.BxPPSForms
     /// Grid of an item's batches showing issued quantity and an editable undone quantity. Undo
     /// passes the undone quantities to PDCUndoForItemAndBatchNumbers.
     /// </summary>
-    public class Grd_UndoingBatchIssues : ValmeTor.UISupport.BxPPSGridDA
+    public class Grd_UndoingBatchIssues : global::ValmeTor.UISupport.BxPPSGridDA
     {
         #region Constants
 

@@ -8,6 +8,7 @@ using BxPPSDataSets;
 using BxLibCore;
 using BxDALforSBODIAPI;
 using System.Globalization;
+using DataColumn = System.Data.DataColumn;
 
 namespace ValmeTor.BxPPSForms
 {

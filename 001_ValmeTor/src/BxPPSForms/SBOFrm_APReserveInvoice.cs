@@ -8,7 +8,7 @@ namespace ValmeTor.BxPPSForms
     /// <summary>
     /// Wraps the A/P reserve invoice form so it can be opened on a given document number.
     /// </summary>
-    public class SBOFrm_APReserveInvoice : ValmeTor.UISupport.BxPPSSBOForm
+    public class SBOFrm_APReserveInvoice : global::ValmeTor.UISupport.BxPPSSBOForm
     {
         public const string FORM_TYPE_CODE = "60092";
 

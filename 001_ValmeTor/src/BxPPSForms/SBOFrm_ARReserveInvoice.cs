@@ -9,7 +9,7 @@ namespace ValmeTor.BxPPSForms
     /// Wraps the A/R reserve invoice form: opens it by document number and, once an invoice is
     /// added, clears data tied to the sales quotation recommendation.
     /// </summary>
-    public class SBOFrm_ARReserveInvoice : ValmeTor.UISupport.BxPPSSBOForm
+    public class SBOFrm_ARReserveInvoice : global::ValmeTor.UISupport.BxPPSSBOForm
     {
         public const string FORM_TYPE_CODE = "60091";
 

@@ -13,7 +13,7 @@ namespace ValmeTor.BxPPSForms
     /// Wraps the system employee master data form so it can open a given employee and reject saves
     /// whose shift plan code is unknown.
     /// </summary>
-    public class SBOFrm_EmployeeMasterData : ValmeTor.UISupport.BxPPSSBOForm
+    public class SBOFrm_EmployeeMasterData : global::ValmeTor.UISupport.BxPPSSBOForm
     {
         public const string FORM_TYPE_CODE = "60100";
 

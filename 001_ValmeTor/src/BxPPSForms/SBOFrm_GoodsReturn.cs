@@ -10,7 +10,7 @@ namespace ValmeTor.BxPPSForms
     /// Wraps the goods return form: opens a return by document number and updates outsourcing data
     /// once a return is added.
     /// </summary>
-    public class SBOFrm_GoodsReturn : ValmeTor.UISupport.BxPPSSBOForm
+    public class SBOFrm_GoodsReturn : global::ValmeTor.UISupport.BxPPSSBOForm
     {
         public const string FORM_TYPE_CODE = "182";
 

@@ -10,7 +10,7 @@ namespace ValmeTor.BxPPSForms
     /// Wraps the order recommendation criteria form; given a scenario it resets all criteria,
     /// selects that scenario, submits and closes without user input.
     /// </summary>
-    public class SBOFrm_OrderRecommendationsSelectionCriteria : ValmeTor.UISupport.BxMTOSBOFormDA
+    public class SBOFrm_OrderRecommendationsSelectionCriteria : global::ValmeTor.UISupport.BxMTOSBOFormDA
     {
         public const string FORM_TYPE_CODE = "65215";
 

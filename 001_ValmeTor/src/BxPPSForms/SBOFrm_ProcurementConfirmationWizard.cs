@@ -13,7 +13,7 @@ namespace ValmeTor.BxPPSForms
 	/// a background thread and lists any recommendation errors.
 	/// </summary>
 	public class SBOFrm_ProcurementConfirmationWizard
-		: ValmeTor.UISupport.BxPPSSBOForm
+		: global::ValmeTor.UISupport.BxPPSSBOForm
 	{
 		public const string FORM_TYPE_CODE = "540010007";
 		#region UID Constants
@@ -74,7 +74,7 @@ namespace ValmeTor.BxPPSForms
                     App.EnableEvents = false;//We try to minimize applying BuisnessLogic at reading time and wait till its all updated off
 
                     try {
-                        ServiceManager.OpenBxPPSBSMRP().UpdateSBOCreatedProdOrders(new System.Collections.Generic.List<ValmeTor.BusinessServiceFramework.BxPPSBSProductionOrder.ProdOrderFixupDataEntry>(), App, recomendations);
+                        ServiceManager.OpenBxPPSBSMRP().UpdateSBOCreatedProdOrders(new System.Collections.Generic.List<global::ValmeTor.BusinessServiceFramework.BxPPSBSProductionOrder.ProdOrderFixupDataEntry>(), App, recomendations);
                     }
                     catch (System.Exception ex) { 
                         // An RPC_E_SERVERFAULT failure is retried exactly once with a fresh
@@ -82,7 +82,7 @@ namespace ValmeTor.BxPPSForms
                         // and rethrown.
                         if (ex.Message.Contains("RPC_E_SERVERFAULT")) {
                             try {
-                                ServiceManager.OpenBxPPSBSMRP().UpdateSBOCreatedProdOrders(new System.Collections.Generic.List<ValmeTor.BusinessServiceFramework.BxPPSBSProductionOrder.ProdOrderFixupDataEntry>(), App, recomendations);
+                                ServiceManager.OpenBxPPSBSMRP().UpdateSBOCreatedProdOrders(new System.Collections.Generic.List<global::ValmeTor.BusinessServiceFramework.BxPPSBSProductionOrder.ProdOrderFixupDataEntry>(), App, recomendations);
                             }
                             catch (System.Exception) {
                                 throw new System.Exception("Error in UpdateSBOCreatedProdOrdersThread", ex);                            

@@ -13,7 +13,7 @@ using SalesQuotationsRow = BxPPSDataSets.BxPPSDataSet.SalesQuotationsRow;
 
 namespace ValmeTor.BxPPSForms
 {
-    public class SBOFrm_SalesQuotation : ValmeTor.UISupport.BxPPSSBOForm
+    public class SBOFrm_SalesQuotation : global::ValmeTor.UISupport.BxPPSSBOForm
     {
         public const string FORM_TYPE_CODE = "149";
 
@@ -228,13 +228,13 @@ namespace ValmeTor.BxPPSForms
         }
 
 
-        private List<ValmeTor.BusinessServiceFramework.BxPPSBSMRP.MRPCheckItemEntry> GetItemListForMRPCheck()
+        private List<global::ValmeTor.BusinessServiceFramework.BxPPSBSMRP.MRPCheckItemEntry> GetItemListForMRPCheck()
         {
             DateTime startDate = BxCoreUtility.DateParse(GetDBDSValue(BxCoreUtility.DBTableName(BxPPSDataSet.Me.SalesQuotations), BxCoreUtility.DBColumnName(BxPPSDataSet.Me.SalesQuotations.StartDateColumn)));
             // Every entry gets tomorrow as its due date, whatever the line's own delivery date.
             DateTime dueDate = DateTime.Today.AddDays(1);
 
-            List<ValmeTor.BusinessServiceFramework.BxPPSBSMRP.MRPCheckItemEntry> entries = new List<ValmeTor.BusinessServiceFramework.BxPPSBSMRP.MRPCheckItemEntry>();
+            List<global::ValmeTor.BusinessServiceFramework.BxPPSBSMRP.MRPCheckItemEntry> entries = new List<global::ValmeTor.BusinessServiceFramework.BxPPSBSMRP.MRPCheckItemEntry>();
 
             // Apenas linhas marcadas, caso existe alguma
             bool someRecommendationMarked = false;
@@ -279,7 +279,7 @@ namespace ValmeTor.BxPPSForms
                 // marked rows are taken.
                 if (!someRecommendationMarked || BxCoreUtility.BoolParse(((SAPbouiCOM.ComboBox)((SAPbouiCOM.Matrix)Matrix).GetCellSpecific(COL_MRPMARK, iRow)).Selected.Value))
                 {
-                    ValmeTor.BusinessServiceFramework.BxPPSBSMRP.MRPCheckItemEntry entry = new ValmeTor.BusinessServiceFramework.BxPPSBSMRP.MRPCheckItemEntry();
+                    global::ValmeTor.BusinessServiceFramework.BxPPSBSMRP.MRPCheckItemEntry entry = new global::ValmeTor.BusinessServiceFramework.BxPPSBSMRP.MRPCheckItemEntry();
                     entry.ItemCode = itemCode;
                     entry.Quantity = quantity;
                     entry.Warehouse = BxUIComponentBase.IsEmpty(warehouse) ? null : warehouse;
@@ -465,8 +465,8 @@ namespace ValmeTor.BxPPSForms
                         DateTime requestedDate = BxCoreUtility.NULL_Date;
 
                         // Obtem linhas da SalesQuotation
-                        List<ValmeTor.BusinessServiceFramework.BxPPSBSMRP.MRPCheckItemEntry> entries = GetItemListForMRPCheck();
-                        ValmeTor.BusinessServiceFramework.MRP.BxPPSMRPStatistics mrpStatistics = null;
+                        List<global::ValmeTor.BusinessServiceFramework.BxPPSBSMRP.MRPCheckItemEntry> entries = GetItemListForMRPCheck();
+                        global::ValmeTor.BusinessServiceFramework.MRP.BxPPSMRPStatistics mrpStatistics = null;
                         // With no valid rows an error is shown and requestedDate stays at the null
                         // date, which is still written to the MRP date field.
                         if (entries.Count == 0)
@@ -476,7 +476,7 @@ namespace ValmeTor.BxPPSForms
                         else
                         {
                             if (App.ReasoningProdOrderAllocator)
-                                mrpStatistics = new ValmeTor.BusinessServiceFramework.MRP.BxPPSMRPStatistics(App.DIApplication, true);
+                                mrpStatistics = new global::ValmeTor.BusinessServiceFramework.MRP.BxPPSMRPStatistics(App.DIApplication, true);
 
                             ServiceManager.OpenBxPPSBSMRP().RunMRPCheckWithProgressBar(App, entries, out requestedDate, null);
                         }
@@ -1019,7 +1019,7 @@ namespace ValmeTor.BxPPSForms
                 if (form != null && IsSalesQuotationTargetDocument(form.TypeID))
                 {
                     int docEntry = GetSalesQuotationDocEntry();
-                    ((ValmeTor.UISupport.BxPPSSBOForm)form).SalesQuotationDocEntry = docEntry;
+                    ((global::ValmeTor.UISupport.BxPPSSBOForm)form).SalesQuotationDocEntry = docEntry;
                 }
             }
         }

@@ -4,8 +4,9 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using BxLibCore;
-using ValmeTor.BusinessServiceFramework.MRP.ResourceCapacitySegmentManagerBase;
-using ValmeTor.BusinessServiceFramework.MRP.ResourceAllocator;
+using ValmeTor.BusinessServiceFramework.MRP;
+using static ValmeTor.BusinessServiceFramework.MRP.ResourceCapacitySegmentManagerBase;
+using static ValmeTor.BusinessServiceFramework.MRP.ResourceAllocator;
 
 namespace ValmeTor.BxPPSForms
 {

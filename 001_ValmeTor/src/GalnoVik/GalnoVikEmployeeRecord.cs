@@ -105,7 +105,7 @@ namespace GalnoVik
 		{
 			// Shifts that are ExtraEmpty, Idle or Unavailable are not worked, so they never move
 			// the earliest time.
-			if (shiftRecord.State != GalnoVikShiftState.ExtraEmpty &&	shiftRecord.State != GalnoVikShiftState.Idle && shiftRecord.State != GalnoVikShiftState.Unavailable)
+			if (shiftRecord.State != GalnoVikShiftState.ExtraEmpty &&	shiftRecord.State != GalnoVikShiftState.NormalEmpty && shiftRecord.State != GalnoVikShiftState.Unavailable)
 			{
 				// Keeps the earliest worked begin time at or after beginDateTime, and the value
 				// only decreases across calls. With beginDateTime 08:00 and shifts at 07:00, 10:00

@@ -111,7 +111,7 @@ namespace GalnoVik
         public void TestFirstAllocatedBeginDateTime(GalnoVikShiftRecord shiftRecord, DateTime beginDateTime)
         {
             if ((shiftRecord.State != GalnoVikShiftState.ExtraEmpty) &&
-                (shiftRecord.State != GalnoVikShiftState.Empty) &&
+                (shiftRecord.State != GalnoVikShiftState.NormalEmpty) &&
                 (shiftRecord.State != GalnoVikShiftState.Unavailable))
             {
                 if ((shiftRecord.BeginDateTime < FirstAllocatedBeginDateTime) && (shiftRecord.BeginDateTime >= beginDateTime))

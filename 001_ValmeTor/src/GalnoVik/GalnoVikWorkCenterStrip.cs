@@ -300,7 +300,7 @@ namespace GalnoVik
 					{
 						if (allShiftsArray[i].OperationID != currentShiftRecord.OperationID)
 						{
-							if (allShiftsArray[i].State != GalnoVikShiftState.Empty &&
+							if (allShiftsArray[i].State != GalnoVikShiftState.NormalEmpty &&
 								allShiftsArray[i].State != GalnoVikShiftState.ExtraEmpty)
 							{
 								prevKprmShiftRecord = allShiftsArray[i];
@@ -345,7 +345,7 @@ namespace GalnoVik
 				{
 					if (allShiftsArray[i].OperationID != currentShiftRecord.OperationID)
 					{
-						if (allShiftsArray[i].State != GalnoVikShiftState.Empty &&
+						if (allShiftsArray[i].State != GalnoVikShiftState.NormalEmpty &&
 							allShiftsArray[i].State != GalnoVikShiftState.ExtraEmpty)
 						{
 							nextKprmShiftRecord = allShiftsArray[i];

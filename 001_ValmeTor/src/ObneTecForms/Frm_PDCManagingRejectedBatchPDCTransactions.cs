@@ -8,6 +8,7 @@ using System.Globalization;
 using ValmeTor.UISupport;
 using ObneTecDataSets;
 using BxExtensionModules;
+using ValmeTor.BxPPSForms;
 
 namespace ValmeTor.ObneTecForms
 {

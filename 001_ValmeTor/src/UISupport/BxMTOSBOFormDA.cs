@@ -10,6 +10,7 @@ using BxDALInterfaces;
 using BxPPSBOImplementations;
 using BxLibCore;
 using BxPPSLocalization;
+using DataColumn = System.Data.DataColumn;
 
 #endregion
 

@@ -29,16 +29,16 @@ namespace ValmeTor.UISupport
         {
             get { return myIsMandatory; }
         }
-        public new ValmeTor.ValmeTor App
+        public new global::ValmeTor.ValmeTor App
         {
-            get { return (ValmeTor.ValmeTor)base.App; }
+            get { return (global::ValmeTor.ValmeTor)base.App; }
         }
         
         /// <summary>
         /// The right item uid is the left uid with "RI" in front, so a left uid of "BP" gives
         /// "RIBP" for the name box.
         /// </summary>
-        public BxPPSBusinessPartnerFKFieldSet(ValmeTor.ValmeTor app, BxPPSBusinessPartnerFKFieldSetContainer containerForm, BxItemBox box, string leftUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton, BxPPSDataSets.BxPPSDataSet.VVCardTypesEnum cardType) : this(app, containerForm, box, leftUid, "RI" + leftUid, caption, bindToUDS, isMandatory, withCFLButton, cardType) { }
+        public BxPPSBusinessPartnerFKFieldSet(global::ValmeTor.ValmeTor app, BxPPSBusinessPartnerFKFieldSetContainer containerForm, BxItemBox box, string leftUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton, BxPPSDataSets.BxPPSDataSet.VVCardTypesEnum cardType) : this(app, containerForm, box, leftUid, "RI" + leftUid, caption, bindToUDS, isMandatory, withCFLButton, cardType) { }
 
 		/// <summary>
 		/// Passing 1024 when no choose-from-list button is wanted, and 0 otherwise, is the only
@@ -46,7 +46,7 @@ namespace ValmeTor.UISupport
 		/// only when bindToUDS is true, and their lengths follow the CardCodeSBO and CardNameSBO
 		/// columns.
 		/// </summary>
-		public BxPPSBusinessPartnerFKFieldSet(ValmeTor.ValmeTor app, BxPPSBusinessPartnerFKFieldSetContainer containerForm, BxItemBox box, string leftUid, string rightUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton, BxPPSDataSets.BxPPSDataSet.VVCardTypesEnum cardType) : base(app, box, 0, caption, leftUid, rightUid, BxFormItemTypes.ifEditText, BxFormItemTypes.ifEditText, withCFLButton ? (uint)0 : (uint)1024, BxLinkedObject.loBusinessPartner, bindToUDS ? leftUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.BusinessPartners.CardCodeSBOColumn), bindToUDS ? rightUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.BusinessPartners.CardNameSBOColumn), null, 0.60, false)
+		public BxPPSBusinessPartnerFKFieldSet(global::ValmeTor.ValmeTor app, BxPPSBusinessPartnerFKFieldSetContainer containerForm, BxItemBox box, string leftUid, string rightUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton, BxPPSDataSets.BxPPSDataSet.VVCardTypesEnum cardType) : base(app, box, 0, caption, leftUid, rightUid, BxFormItemTypes.ifEditText, BxFormItemTypes.ifEditText, withCFLButton ? (uint)0 : (uint)1024, BxLinkedObject.loBusinessPartner, bindToUDS ? leftUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.BusinessPartners.CardCodeSBOColumn), bindToUDS ? rightUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.BusinessPartners.CardNameSBOColumn), null, 0.60, false)
 		{
 			myContainerForm = containerForm;
 			myCardType = cardType;

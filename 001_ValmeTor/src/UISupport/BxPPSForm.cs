@@ -4,7 +4,7 @@ using BxLibCore;
 using BxLib;
 using BxDALInterfacesModule;
 using BxPPSDataSets;
-using BxPPSDALModule;
+using BxPPSDALModules;
 using ValmeTor.BusinessServiceFramework;
 using ValmeTor.BusinessServices.Interfaces.SAP;
 using System.Windows.Forms;

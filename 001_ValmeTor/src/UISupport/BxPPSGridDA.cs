@@ -10,6 +10,7 @@ using ValmeTor.UI.Forms;
 using BxPPSLocalization;
 using System.Collections.Generic;
 using BxLib.UI;
+using DataColumn = System.Data.DataColumn;
 
 namespace ValmeTor.UISupport {
 	/// <summary>

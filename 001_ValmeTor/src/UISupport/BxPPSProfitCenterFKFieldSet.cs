@@ -22,18 +22,18 @@ namespace ValmeTor.UISupport
         {
             get { return myIsMandatory; }
         }
-        public new ValmeTor.ValmeTor App
+        public new global::ValmeTor.ValmeTor App
         {
-            get { return (ValmeTor.ValmeTor)base.App; }
+            get { return (global::ValmeTor.ValmeTor)base.App; }
         }
         
-        public BxPPSProfitCenterFKFieldSet(ValmeTor.ValmeTor app, BxItemBox box, string leftUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton) : this(app, box, leftUid, "RI" + leftUid, caption, bindToUDS, isMandatory, withCFLButton) { }
+        public BxPPSProfitCenterFKFieldSet(global::ValmeTor.ValmeTor app, BxItemBox box, string leftUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton) : this(app, box, leftUid, "RI" + leftUid, caption, bindToUDS, isMandatory, withCFLButton) { }
 
 		/// <summary>
 		/// The box lengths are taken from the ReasonCodes Code and Name columns, not from a profit
 		/// centre column.
 		/// </summary>
-		public BxPPSProfitCenterFKFieldSet(ValmeTor.ValmeTor app, BxItemBox box, string leftUid, string rightUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton) : base(app, box, 0, caption, leftUid, rightUid, BxFormItemTypes.ifEditText, BxFormItemTypes.ifEditText, withCFLButton ? (uint)0 : (uint)1024, BxLinkedObject.loAdmin, bindToUDS ? leftUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.ReasonCodes.CodeColumn), bindToUDS ? rightUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.ReasonCodes.NameColumn), null, 0.60, false)
+		public BxPPSProfitCenterFKFieldSet(global::ValmeTor.ValmeTor app, BxItemBox box, string leftUid, string rightUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton) : base(app, box, 0, caption, leftUid, rightUid, BxFormItemTypes.ifEditText, BxFormItemTypes.ifEditText, withCFLButton ? (uint)0 : (uint)1024, BxLinkedObject.loAdmin, bindToUDS ? leftUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.ReasonCodes.CodeColumn), bindToUDS ? rightUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.ReasonCodes.NameColumn), null, 0.60, false)
 		{
 			myIsBoundToUDS = bindToUDS;
 			myIsMandatory = isMandatory;

@@ -23,17 +23,17 @@ namespace ValmeTor.UISupport
         {
             get { return myIsMandatory; }
         }
-        public new ValmeTor.ValmeTor App
+        public new global::ValmeTor.ValmeTor App
         {
-            get { return (ValmeTor.ValmeTor)base.App; }
+            get { return (global::ValmeTor.ValmeTor)base.App; }
         }
         
-        public BxPPSReasonCodeFKFieldSet(ValmeTor.ValmeTor app, BxItemBox box, string leftUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton) : this(app, box, leftUid, "RI" + leftUid, caption, bindToUDS, isMandatory, withCFLButton) { }
+        public BxPPSReasonCodeFKFieldSet(global::ValmeTor.ValmeTor app, BxItemBox box, string leftUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton) : this(app, box, leftUid, "RI" + leftUid, caption, bindToUDS, isMandatory, withCFLButton) { }
 
 		/// <summary>
 		/// The box lengths follow the ReasonCodes Code and Name columns.
 		/// </summary>
-		public BxPPSReasonCodeFKFieldSet(ValmeTor.ValmeTor app, BxItemBox box, string leftUid, string rightUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton) : base(app, box, 0, caption, leftUid, rightUid, BxFormItemTypes.ifEditText, BxFormItemTypes.ifEditText, withCFLButton ? (uint)0 : (uint)1024, BxLinkedObject.loGridsReasonCodes, bindToUDS ? leftUid : null, null, BxLib.BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.ReasonCodes.CodeColumn), bindToUDS ? rightUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.ReasonCodes.NameColumn), null, 0.60, false)
+		public BxPPSReasonCodeFKFieldSet(global::ValmeTor.ValmeTor app, BxItemBox box, string leftUid, string rightUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton) : base(app, box, 0, caption, leftUid, rightUid, BxFormItemTypes.ifEditText, BxFormItemTypes.ifEditText, withCFLButton ? (uint)0 : (uint)1024, BxLinkedObject.loGridsReasonCodes, bindToUDS ? leftUid : null, null, BxLib.BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.ReasonCodes.CodeColumn), bindToUDS ? rightUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.ReasonCodes.NameColumn), null, 0.60, false)
 		{
 			myIsBoundToUDS = bindToUDS;
 			myIsMandatory = isMandatory;

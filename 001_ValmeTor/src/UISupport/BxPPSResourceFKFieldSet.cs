@@ -26,18 +26,18 @@ namespace ValmeTor.UISupport
         {
             get { return myIsMandatory; }
         }
-        public new ValmeTor.ValmeTor App
+        public new global::ValmeTor.ValmeTor App
         {
-            get { return (ValmeTor.ValmeTor)base.App; }
+            get { return (global::ValmeTor.ValmeTor)base.App; }
         }
         
-        public BxPPSResourceFKFieldSet(ValmeTor.ValmeTor app, BxItemBox box, BxUIComponent resourceTypeItem, string leftUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton) : this(app, box, resourceTypeItem, leftUid, "RI" + leftUid, caption, bindToUDS, isMandatory, withCFLButton) { }
+        public BxPPSResourceFKFieldSet(global::ValmeTor.ValmeTor app, BxItemBox box, BxUIComponent resourceTypeItem, string leftUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton) : this(app, box, resourceTypeItem, leftUid, "RI" + leftUid, caption, bindToUDS, isMandatory, withCFLButton) { }
 
 		/// <summary>
 		/// The link object and the box lengths are the work centre ones whatever the resource type
 		/// is, so the lengths come from the WorkCenter Code and Name columns.
 		/// </summary>
-		public BxPPSResourceFKFieldSet(ValmeTor.ValmeTor app, BxItemBox box, BxUIComponent resourceTypeItem, string leftUid, string rightUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton) : base(app, box, 0, caption, leftUid, rightUid, BxFormItemTypes.ifEditText, BxFormItemTypes.ifEditText, withCFLButton ? (uint)0 : (uint)1024, BxLinkedObject.loGridsWorkCenters, bindToUDS ? leftUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.WorkCenter.CodeColumn), bindToUDS ? rightUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.WorkCenter.NameColumn), null, 0.60, false)
+		public BxPPSResourceFKFieldSet(global::ValmeTor.ValmeTor app, BxItemBox box, BxUIComponent resourceTypeItem, string leftUid, string rightUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton) : base(app, box, 0, caption, leftUid, rightUid, BxFormItemTypes.ifEditText, BxFormItemTypes.ifEditText, withCFLButton ? (uint)0 : (uint)1024, BxLinkedObject.loGridsWorkCenters, bindToUDS ? leftUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.WorkCenter.CodeColumn), bindToUDS ? rightUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.WorkCenter.NameColumn), null, 0.60, false)
 		{
 			myIsBoundToUDS = bindToUDS;
 			myIsMandatory = isMandatory;

@@ -21,6 +21,7 @@ using ValmeTor.BusinessPartnerModuleSupport;
 using ValmeTor.ActionSupport;
 
 using BxPPSBLLModules;
+using DataColumn = System.Data.DataColumn;
 
 namespace ValmeTor.UISupport
 {

@@ -28,6 +28,7 @@ using ItemsDataTable = BxPPSDataSets.BxPPSDataSet.ItemsDataTable;
 using BxPPSFlexProdMonitor;
 using ManufacturingOperationDataTable = BxPPSDataSets.BxPPSDataSet.ManufacturingOperationDataTable;
 using static BxPPSDataSets.BxPPSDataSet;
+using ValmeTor.ObneTecForms;
 
 namespace ValmeTor.UISupport
 {

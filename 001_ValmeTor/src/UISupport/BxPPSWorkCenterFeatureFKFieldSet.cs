@@ -23,18 +23,18 @@ namespace ValmeTor.UISupport
         {
             get { return myIsMandatory; }
         }
-        public new ValmeTor.ValmeTor App
+        public new global::ValmeTor.ValmeTor App
         {
-            get { return (ValmeTor.ValmeTor)base.App; }
+            get { return (global::ValmeTor.ValmeTor)base.App; }
         }
         
-        public BxPPSWorkCenterFeatureFKFieldSet(ValmeTor.ValmeTor app, BxItemBox box, string leftUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton) : this(app, box, leftUid, "RI" + leftUid, caption, bindToUDS, isMandatory, withCFLButton) { }
+        public BxPPSWorkCenterFeatureFKFieldSet(global::ValmeTor.ValmeTor app, BxItemBox box, string leftUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton) : this(app, box, leftUid, "RI" + leftUid, caption, bindToUDS, isMandatory, withCFLButton) { }
 
 		/// <summary>
 		/// It uses the resource feature link object, and its box lengths come from the
 		/// ResourceFeature Code and Name columns.
 		/// </summary>
-		public BxPPSWorkCenterFeatureFKFieldSet(ValmeTor.ValmeTor app, BxItemBox box, string leftUid, string rightUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton) : base(app, box, 0, caption, leftUid, rightUid, BxFormItemTypes.ifEditText, BxFormItemTypes.ifEditText, withCFLButton ? (uint)0 : (uint)1024, BxLinkedObject.loGridsResourceFeatures, bindToUDS ? leftUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.ResourceFeature.CodeColumn), bindToUDS ? rightUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.ResourceFeature.NameColumn), null, 0.60, false)
+		public BxPPSWorkCenterFeatureFKFieldSet(global::ValmeTor.ValmeTor app, BxItemBox box, string leftUid, string rightUid, string caption, bool bindToUDS, bool isMandatory, bool withCFLButton) : base(app, box, 0, caption, leftUid, rightUid, BxFormItemTypes.ifEditText, BxFormItemTypes.ifEditText, withCFLButton ? (uint)0 : (uint)1024, BxLinkedObject.loGridsResourceFeatures, bindToUDS ? leftUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.ResourceFeature.CodeColumn), bindToUDS ? rightUid : null, null, BxDataType.dtAlphanumeric, BxLibCore.BxCoreUtility.GetDataColumnMaxLength(BxPPSDataSets.BxPPSDataSet.Me.ResourceFeature.NameColumn), null, 0.60, false)
 		{
 			myIsBoundToUDS = bindToUDS;
 			myIsMandatory = isMandatory;

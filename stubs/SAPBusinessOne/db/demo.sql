@@ -2,7 +2,7 @@
 -- center (resource), a customer and a sales order.
 SET sql_mode = 'MSSQL';
 
-INSERT INTO OADM (CompnyName, MainCurncy, SysCurrncy) VALUES ('Demo Company', 'EUR', 'EUR');
+INSERT INTO OADM (CompnyName, MainCurncy, SysCurrncy, DfltWhs) VALUES ('Demo Company', 'EUR', 'EUR', '01');
 INSERT INTO OUSR (USERID, USER_CODE, U_NAME, SUPERUSER) VALUES (1, 'manager', 'Manager', 'Y');
 INSERT INTO OITB (ItmsGrpCod, ItmsGrpNam, InvntSys) VALUES (100, 'Items', 'A');
 INSERT INTO OWHS (WhsCode, WhsName) VALUES ('01', 'General Warehouse');

@@ -25,3 +25,5 @@ if ! mariadb -e "USE \`$db\`" >/dev/null 2>&1; then
   mariadb "$db" < "$here/demo.sql"
   echo "company database $db created"
 fi
+# a company database made before OADM had the default warehouse gets it
+mariadb "$db" -e "ALTER TABLE OADM ADD COLUMN IF NOT EXISTS DfltWhs VARCHAR(8); UPDATE OADM SET DfltWhs = (SELECT MIN(WhsCode) FROM OWHS) WHERE DfltWhs IS NULL"

@@ -3,6 +3,7 @@
 // events to every connected subscriber and honours their BubbleEvent answer.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.Sockets;
 using System.Runtime.Remoting;
 
@@ -32,7 +33,7 @@ namespace SAPbouiCOM.Host
         public Func<FormHost, string> DataAdder;
         /// <summary>Creates an ActiveX item's object from its ProgID.</summary>
         public Func<string, object> ActiveXFactory;
-        /// <summary>Shows a message box to the person at the host; returns the button pressed (1-based).</summary>
+        /// <summary>When set, answers Application.MessageBox instead of the box form (1-based button), e.g. in a test without a host.</summary>
         public Func<string, int, string[], int> MessageBoxHandler;
         /// <summary>Host-side behaviour that follows an item event (after action), e.g. the main menu form.</summary>
         public event Action<FormHost, ItemEventData> AfterItemEvent;
@@ -138,13 +139,36 @@ namespace SAPbouiCOM.Host
                 item.UserSetValue(sb.RawValue + keys);
         }
 
+        /// <summary>
+        /// Shows a message box and waits for its answer: while it waits, the box is an open form of
+        /// type "0" with the text (item "7") and a button item "1", "2", "3" per caption given;
+        /// clicking one answers with its number. Closed without a button, it answers with its last one.
+        /// </summary>
         public int MessageBox(string text, int defaultBtn, string btn1, string btn2, string btn3)
         {
-            Log("message box: " + text);
             if (MessageBoxHandler != null)
                 return MessageBoxHandler(text, defaultBtn, new[] { btn1, btn2, btn3 });
-            return defaultBtn;
+            string[] captions = new[] { btn1, btn2, btn3 };
+            FormHost box = Forms.Create(null, MessageBoxFormType);
+            box.Title = "SAP Business One Message";
+            ((StaticText)box.Items.Add("7", BoFormItemTypes.it_STATIC).Specific).Caption = text;
+            int last = 1;
+            for (int i = 0; i < 3; i++)
+            {
+                if (i > 0 && string.IsNullOrEmpty(captions[i])) continue;
+                ((Button)box.Items.Add((i + 1).ToString(), BoFormItemTypes.it_BUTTON).Specific).Caption = captions[i] ?? "";
+                last = i + 1;
+            }
+            box.DefButton = defaultBtn.ToString();
+            Log("message box " + box.UniqueID + ": " + text + "  (buttons: " + string.Join(", ", captions.Where(c => !string.IsNullOrEmpty(c))) + "; answer with: click " + box.UniqueID + " <1-" + last + ">)");
+            box.Raise(BoEventTypes.et_FORM_LOAD, false);
+            box.Raise(BoEventTypes.et_FORM_ACTIVATE, false);
+            while (box.IsOpen) System.Threading.Thread.Sleep(50);
+            int answer = box.MessageBoxAnswer > 0 ? box.MessageBoxAnswer : last;
+            Log("message box " + box.UniqueID + " answered: " + answer);
+            return answer;
         }
+        public const string MessageBoxFormType = "0";
 
         public object CreateObject(BoCreatableObjectType type)
         {

@@ -110,6 +110,8 @@ namespace SAPbouiCOM.Host
         public BoFormBorderStyle BorderStyle;
         public string ObjectType = "";
         public bool IsOpen { get; private set; } = true;
+        /// <summary>A message box form's answer: the number of the button pressed (0 while none).</summary>
+        public int MessageBoxAnswer;
 
         public FormHost(ApplicationHost app, string uid, string type, int typeCount)
         {

@@ -132,7 +132,12 @@ namespace SAPbouiCOM.Host
 
         private void PressButton()
         {
-            if (UniqueID == "2") myPendingStandardAction = Form.Close;
+            if (Form.TypeEx == ApplicationHost.MessageBoxFormType)
+            {
+                int answer = int.Parse(UniqueID);
+                myPendingStandardAction = () => { Form.MessageBoxAnswer = answer; Form.Close(); };
+            }
+            else if (UniqueID == "2") myPendingStandardAction = Form.Close;
             else if (UniqueID == "1")
             {
                 switch (Form.Mode)

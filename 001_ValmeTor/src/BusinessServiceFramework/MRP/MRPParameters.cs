@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using BxPPSDataSets;
 using BxLibCore;
-using BxPPSBSMRP;
+using static ValmeTor.BusinessServiceFramework.BxPPSBSMRP;
 using BxPPSLocalization;
 using BxPPSBOImplementations;
 using BxPPSDataSets.DataObjects;

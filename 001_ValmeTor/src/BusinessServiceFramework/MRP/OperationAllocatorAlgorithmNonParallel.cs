@@ -8,7 +8,6 @@ using ValmeTor.ApplicationServices;
 using BxPPSLocalization;
 using BxPPSDataSets;
 
-using ResourceAllocator = BxPPSBSMRP.ResourceAllocator;
 
 namespace ValmeTor.BusinessServiceFramework.MRP
 {

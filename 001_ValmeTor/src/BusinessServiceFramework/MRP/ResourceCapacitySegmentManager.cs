@@ -7,7 +7,6 @@ using BxPPSDataSets.BxPPSDataSetTableAdapters;
 using BxLibCore;
 using BxDALInterfaces;
 using System.Data;
-using BxPPSBSMRP = ValmeTor.BusinessServiceFramework.MRP;
 
 namespace ValmeTor.BusinessServiceFramework.MRP
 {
@@ -280,8 +279,8 @@ namespace ValmeTor.BusinessServiceFramework.MRP
             DateTime unavailabilityStart = BxCoreUtility.JoinDateTimeComposite(row.DateFrom, row.TimeFrom);
             DateTime unavailabilityEnd = BxCoreUtility.JoinDateTimeComposite(row.DateTo, row.TimeTo);
 
-            List<ValmeTor.BusinessObjectFramework.BxPPSResourceIdentifier> resourceList = new List<ValmeTor.BusinessObjectFramework.BxPPSResourceIdentifier>();
-            resourceList.Add(new ValmeTor.BusinessObjectFramework.BxPPSResourceIdentifier(row.ResourceType, row.ResourceCodeTrans));
+            List<global::ValmeTor.BusinessObjectFramework.BxPPSResourceIdentifier> resourceList = new List<global::ValmeTor.BusinessObjectFramework.BxPPSResourceIdentifier>();
+            resourceList.Add(new global::ValmeTor.BusinessObjectFramework.BxPPSResourceIdentifier(row.ResourceType, row.ResourceCodeTrans));
             LoadResourceCapacitySegments(resourceList, row.DateFrom.Date, row.DateTo.Date, tx);
             List<ResourceCapacitySegmentManagerBase.CapacitySegment> capSegsList = GetResourceSegmentsForDays(resourceList, row.DateFrom.Date, row.DateTo.Date, true);
 

@@ -13,7 +13,6 @@ using BxPPSDataSets.DataObjects;
 using BxPPSLocalization;
 using BxPPSBLLModules;
 
-using BxPPSBSMRP;
 
 using TxBOImplementations;
 
@@ -40,7 +39,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
             /// <summary>
             /// List of used segments.
             /// </summary>
-            public List<ValmeTor.BusinessServiceFramework.ResourceCapacitySegmentManagerBase.CapacitySegment> Segments;
+            public List<ResourceCapacitySegmentManagerBase.CapacitySegment> Segments;
             /// <summary>
             /// Creates a new, empty region.
             /// </summary>
@@ -167,7 +166,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
             }
         }
 
-        public class CapacitySegmentSorterForProposedAllocations : IComparer<ValmeTor.BusinessServiceFramework.ResourceCapacitySegmentManagerBase.CapacitySegment>
+        public class CapacitySegmentSorterForProposedAllocations : IComparer<ResourceCapacitySegmentManagerBase.CapacitySegment>
         {
             DateTime myFromDate = DateTime.MinValue;
             DateTime myToDate = DateTime.MaxValue;

@@ -373,6 +373,14 @@ namespace BxLib
             return App.MessageBox("Unsaved data will be lost. Continue?", 2, "Yes", "No") == 1;
         }
 
+        /// <summary>Shows a failed check's message and puts the cursor on the item it names.</summary>
+        protected virtual void DisplayValidationException(BxExceptions.BxValidationException ex)
+        {
+            App.ShowErrorText(ex.Message);
+            if (!IsEmpty(ex.ItemUID) && FindItem(ex.ItemUID) != null)
+                mySBOForm.ActiveItem = ex.ItemUID;
+        }
+
         #endregion
 
         #region Event dispatch

@@ -189,22 +189,29 @@ namespace BxLib
         {
             get
             {
-                int rows = Math.Max(LayoutConditions.Height, myItems.Count);
+                int rows = Math.Max(LayoutConditions.Rows, (myItems.Count + Columns - 1) / Columns);
                 return rows * (RowHeight + RowGap);
             }
         }
 
-        /// <summary>Places the rows of labeled items; returns the height of the box.</summary>
+        /// <summary>Columns of labeled items in the box (the layout's RowItemCount, at least one).</summary>
+        public int Columns
+        {
+            get { return Math.Max(1, LayoutConditions.RowItemCount); }
+        }
+
+        /// <summary>Places the labeled items row by row, Columns in a row; returns the height of the box.</summary>
         public override int Layout(int left, int top, int width)
         {
-            int labelWidth = (int)(width * myLabelRatio);
-            int y = top;
-            foreach (BxLabeledItem item in myItems)
+            int columnWidth = width / Columns;
+            int labelWidth = (int)(columnWidth * myLabelRatio);
+            for (int i = 0; i < myItems.Count; i++)
             {
-                item.Place(left, y, labelWidth, width - labelWidth);
-                y += RowHeight + RowGap;
+                int column = i % Columns;
+                int y = top + (i / Columns) * (RowHeight + RowGap);
+                myItems[i].Place(left + column * columnWidth, y, labelWidth, columnWidth - labelWidth - 2);
             }
-            int height = Math.Max(PreferredHeight, y - top);
+            int height = PreferredHeight;
             if (myFramed)
             {
                 if (myFrame == null)

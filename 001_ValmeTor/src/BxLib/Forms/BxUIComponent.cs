@@ -5,32 +5,43 @@ namespace BxLib
 {
     /// <summary>
     /// Where a component goes in its parent's layout. Components are placed in rows from top to
-    /// bottom: a component that is autoplaced starts a new row, one that is last in its row closes
-    /// it; the components of a row share its width.
+    /// bottom: an expanding (autoplaced) component starts a new row, a full-page one closes it;
+    /// the components of a row share its width. A box lays its items out in RowItemCount columns
+    /// and is at least Rows item rows high.
     /// </summary>
     public class BxLayoutConditions
     {
-        /// <param name="height">Height in item rows (BxUIComponent.RowHeight each).</param>
-        /// <param name="autoplaceNewItems">The component starts a new row below the ones before it.</param>
-        /// <param name="forceNumberPerRow">Space in pixels left between this component and its neighbours.</param>
-        /// <param name="lastInRow">The row ends after this component.</param>
-        public BxLayoutConditions(int height, bool autoplaceNewItems = true, int forceNumberPerRow = 5, bool lastInRow = false)
+        public const int Spacing = 5;
+
+        /// <param name="rowItemCount">Columns of items in the component.</param>
+        /// <param name="expand">The component starts a new row below the ones before it.</param>
+        /// <param name="rows">Height in item rows (BxUIComponent.RowHeight each), at least.</param>
+        /// <param name="fullPage">The component takes the rest of its row; the row ends after it.</param>
+        public BxLayoutConditions(int rowItemCount, bool expand, int rows, bool fullPage = false)
         {
-            Height = height;
-            AutoplaceNewItems = autoplaceNewItems;
-            Spacing = forceNumberPerRow;
-            LastInRow = lastInRow;
+            RowItemCount = rowItemCount;
+            AutoplaceNewItems = expand;
+            Rows = rows;
+            LastInRow = fullPage;
         }
 
-        public BxLayoutConditions(BxLayoutHeight height, bool autoplaceNewItems = true, int forceNumberPerRow = 5, bool lastInRow = false)
-            : this((int)height, autoplaceNewItems, forceNumberPerRow, lastInRow)
+        public BxLayoutConditions(int rowItemCount, bool autoplaceNewItems = true, int forceNumberPerRow = 1)
+            : this(rowItemCount, autoplaceNewItems, forceNumberPerRow, false)
         {
         }
 
-        public int Height { get; private set; }
+        /// <summary>A component whose height is given by a rule (BxLayoutHeight), not by a number of rows.</summary>
+        public BxLayoutConditions(BxLayoutHeight height, bool expand, int rows, bool fullPage = false)
+            : this(1, expand, rows, fullPage)
+        {
+            HeightRule = height;
+        }
+
+        public int RowItemCount { get; private set; }
         public bool AutoplaceNewItems { get; private set; }
-        public int Spacing { get; private set; }
+        public int Rows { get; private set; }
         public bool LastInRow { get; private set; }
+        public BxLayoutHeight? HeightRule { get; private set; }
     }
 
     /// <summary>Helpers every UI component shares.</summary>
@@ -106,7 +117,7 @@ namespace BxLib
         {
             get
             {
-                int rows = myLayoutConditions.Height > 0 ? myLayoutConditions.Height : 1;
+                int rows = myLayoutConditions.Rows > 0 ? myLayoutConditions.Rows : 1;
                 return rows * (RowHeight + RowGap);
             }
         }
@@ -139,9 +150,7 @@ namespace BxLib
 
         private static int LayoutRow(List<BxUIComponent> row, int left, int top, int width)
         {
-            int spacing = 0;
-            foreach (BxUIComponent c in row)
-                spacing = Math.Max(spacing, c.LayoutConditions.Spacing);
+            int spacing = BxLayoutConditions.Spacing;
             int each = (width - spacing * (row.Count - 1)) / row.Count;
             int height = 0;
             int x = left;

@@ -9,6 +9,7 @@ using SAPbobsCOM;
 using SAPbouiCOM;
 using BxPPSDataSets;
 using BxLib;
+using BxLibCore;
 using BxLib.Messager;
 using BxDALforADONET;
 

@@ -1,11 +1,9 @@
 using BxLib;
 using static TxDataSets.TxDataSet;
 using TxLocalization;
-using VVRelationsEnum =  ValmeTor.BxPPSVVRelationsName.VVRelationsEnum;
-using ValmeTor.Engines.ShortcutManagement;
 using ValmeTor.Engines.ConfigurationManagement;
 using BxLibCore;
-using BxPPSForms;
+using ValmeTor.BusinessServiceFramework;
 
 namespace ValmeTor.Engines.ConfigurationManagement
 {

@@ -10,7 +10,6 @@ using BxPPSDataSets;
 using BxLibCore.UI;
 using BxLibCore.DalUtilities;
 using BxDALInterfaces;
-using BxPPSBSMRP = ValmeTor.BusinessServiceFramework.MRP;
 using BxExtSapWrappers;
 using BxPPSBLLObjects = ValmeTor.BusinessObjectFramework.BLLObjects;
 using WorkingDayCalendar = ValmeTor.BusinessObjectFramework.BLLObjects.WorkingDayCalendar;

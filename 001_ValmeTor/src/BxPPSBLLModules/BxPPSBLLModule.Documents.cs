@@ -1,0 +1,117 @@
+// The client's documents the planning reads (sales orders and quotations, purchase orders and
+// quotations with the add-on's outsourcing extension) and small master data of the client.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using BxDALInterfaces;
+using BxLibCore;
+using BxPPSDataSets;
+
+namespace BxPPSBLLModules
+{
+    public partial class BxPPSBLLModule
+    {
+        public BxPPSDataSet.SalesOrdersRow SalesOrdersGetByDocEntry(BxDBConnectionParams dbParams, int docEntry)
+        {
+            BxPPSDataSet.SalesOrdersDataTable table = new BxPPSDataSet.SalesOrdersDataTable();
+            return First<BxPPSDataSet.SalesOrdersRow>(Fill(dbParams, table, Q(table.DocEntrySBOColumn) + " = @0", null, docEntry));
+        }
+
+        public BxPPSDataSet.SalesOrders_LinesRow SalesOrdersLinesQueryForDocEntryAndLine(BxDBConnectionParams dbParams, int docEntry, int lineNumber)
+        {
+            BxPPSDataSet.SalesOrders_LinesDataTable table = new BxPPSDataSet.SalesOrders_LinesDataTable();
+            return First<BxPPSDataSet.SalesOrders_LinesRow>(Fill(dbParams, table, And(Q(table.DocEntrySBOColumn) + " = @0", Q(table.LineNumSBOColumn) + " = @1"), null, docEntry, lineNumber));
+        }
+
+        public BxPPSDataSet.SalesQuotationsRow SalesQuotationsGetByDocEntry(BxDBConnectionParams dbParams, int docEntry)
+        {
+            BxPPSDataSet.SalesQuotationsDataTable table = new BxPPSDataSet.SalesQuotationsDataTable();
+            return First<BxPPSDataSet.SalesQuotationsRow>(Fill(dbParams, table, Q(table.DocEntrySBOColumn) + " = @0", null, docEntry));
+        }
+
+        public BxPPSDataSet.SalesQuotations_LinesRow SalesQuotationsLinesQueryForDocEntryAndLine(BxDBConnectionParams dbParams, int docEntry, int lineNumber)
+        {
+            BxPPSDataSet.SalesQuotations_LinesDataTable table = new BxPPSDataSet.SalesQuotations_LinesDataTable();
+            return First<BxPPSDataSet.SalesQuotations_LinesRow>(Fill(dbParams, table, And(Q(table.DocEntrySBOColumn) + " = @0", Q(table.LineNumSBOColumn) + " = @1"), null, docEntry, lineNumber));
+        }
+
+        public BxPPSDataSet.PurchaseOrdersRow PurchaseOrderGetByDocEntry(BxDBConnectionParams dbParams, int docEntry)
+        {
+            BxPPSDataSet.PurchaseOrdersDataTable table = new BxPPSDataSet.PurchaseOrdersDataTable();
+            return First<BxPPSDataSet.PurchaseOrdersRow>(Fill(dbParams, table, Q(table.DocEntrySBOColumn) + " = @0", null, docEntry));
+        }
+
+        /// <summary>The outsourcing extension of the purchase order (its first one).</summary>
+        public BxPPSDataSet.PurchaseOrderLineExtensionRow PurchaseOrderLineExtensionGetByPurchaseOrderDocEntry(BxDBConnectionParams dbParams, int docEntry)
+        {
+            BxPPSDataSet.PurchaseOrderLineExtensionDataTable table = new BxPPSDataSet.PurchaseOrderLineExtensionDataTable();
+            return First<BxPPSDataSet.PurchaseOrderLineExtensionRow>(Fill(dbParams, table, Q(table.PurchaseOrderDocEntryColumn) + " = @0", Q(table.CodeColumn), docEntry));
+        }
+
+        /// <summary>The purchase orders placed for the outsourced operation, inside the caller's transaction.</summary>
+        public List<BxPPSDataSet.PurchaseOrderLineExtensionRow> PurchaseOrderLineExtensionsQueryByOperationBxIdInTransaction(string operationID, object dal, BxIADONETTransaction tx)
+        {
+            BxPPSDataSet.PurchaseOrderLineExtensionDataTable table = new BxPPSDataSet.PurchaseOrderLineExtensionDataTable();
+            return Fill(tx, table, Q(table.ProductionOrderOperationLineIDColumn) + " = @0", Q(table.CodeColumn), operationID).Cast<BxPPSDataSet.PurchaseOrderLineExtensionRow>().ToList();
+        }
+
+        public BxPPSDataSet.ItemGroupRow ItemGroupGetByNumber(BxDBConnectionParams dbParams, int number)
+        {
+            BxPPSDataSet.ItemGroupDataTable table = new BxPPSDataSet.ItemGroupDataTable();
+            return First<BxPPSDataSet.ItemGroupRow>(Fill(dbParams, table, Q(table.NumberSBOColumn) + " = @0", null, number));
+        }
+    }
+}
+
+namespace ValmeTor.BusinessServiceFramework
+{
+    using BxPPSBLLModules;
+
+    public partial class BxPPSBusinessTransactions
+    {
+        public BxPPSDataSet.SalesOrders_LinesRow SalesOrderLines_GetByDocEntryAndLineNumber(BxDBConnectionParams dbParams, int docEntry, int lineNumber)
+        {
+            return Module(dbParams).SalesOrdersLinesQueryForDocEntryAndLine(dbParams, docEntry, lineNumber);
+        }
+
+        /// <summary>
+        /// The top order line references of an order: as the top order (<paramref name="asTopOrder"/>)
+        /// or as an order made for one; of one line unless <paramref name="lineNumber"/> is 0 or less;
+        /// ungrouped references only unless <paramref name="includeGrouped"/>.
+        /// </summary>
+        public BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable SOLReferences_QueryForSalesOrProdOrPurchOrder(BxDBConnectionParams dbParams, BxPPSDataSet.VVOrderTypeEnum orderType, bool asTopOrder, bool includeGrouped, int docEntry, int lineNumber)
+        {
+            BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable table = new BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable();
+            DataColumn entry, line = null;
+            if (asTopOrder)
+            {
+                entry = orderType == BxPPSDataSet.VVOrderTypeEnum.ProductionOrder ? table.TopProductionOrderDocEntryColumn
+                    : orderType == BxPPSDataSet.VVOrderTypeEnum.SalesOrder ? table.TopSalesOrderDocEntryColumn : table.TopSalesQuotationDocEntryColumn;
+                line = table.TopOrderDocLineColumn;
+            }
+            else if (orderType == BxPPSDataSet.VVOrderTypeEnum.ProductionOrder)
+                entry = table.ProductionOrderDocEntryColumn;
+            else
+            {
+                entry = table.PurchaseOrderDocEntryColumn;
+                line = table.PurchaseOrderDocLineColumn;
+            }
+            string where = And(Q(entry) + " = @0",
+                asTopOrder ? Q(table.TopOrderTypeColumn) + " = @2" : null,
+                line != null && lineNumber > 0 ? Q(line) + " = @1" : null,
+                includeGrouped ? null : "COALESCE(" + Q(table.IsGroupedColumn) + ", 'N') <> 'Y'");
+            return Module(dbParams).FillWhere(dbParams, table, where, Q(table.CodeColumn), docEntry, lineNumber, orderType);
+        }
+
+        private static string Q(DataColumn column)
+        {
+            return column.QDBColumnName();
+        }
+
+        private static string And(params string[] parts)
+        {
+            return string.Join(" AND ", parts.Where(p => !string.IsNullOrEmpty(p)).Select(p => "(" + p + ")"));
+        }
+    }
+}
