@@ -63,11 +63,17 @@ namespace AddOnFramework.Tests
     public class TestAddOn : BxApplication
     {
         public readonly List<string> MenusRun = new List<string>();
+        public readonly List<string> SystemFormsLoaded = new List<string>();
         public TxILicensingModule Licensing;
 
         public override void ConstructMenus(SBODIVVLanguageEnum language)
         {
             AppendMenu(ToolsMenu, "TSTLICMN", "Licensed job", BxMenuType.String);
+        }
+
+        protected override void OnFormLoadEvent(SAPbouiCOM.Form form, ref BxItemEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            SystemFormsLoaded.Add(eventData.FormTypeEx + " " + form.UniqueID);
         }
 
         protected override void MenuEventHandler(BxMenuEvent pVal, BxBubbleEvent bubbleEvent)
@@ -136,6 +142,19 @@ namespace AddOnFramework.Tests
 
             Assert.Equal(new[] { "pressed btn before", "pressed btn after", "add mode before", "add mode after" }, form.Handled);
             Assert.Equal(SAPbouiCOM.BoFormMode.fm_ADD_MODE, sbo.Forms.Item(form.UniqueID).Mode);
+        }
+
+        [Fact]
+        public void SystemFormOpenedOnTheClientReachesOnFormLoadEventOnce()
+        {
+            SAPbouiCOM.Application sbo = myHost.Connect();
+            var addOn = new TestAddOn();
+            addOn.Connect(sbo);
+            var ours = new TestForm(addOn);
+
+            sbo.ActivateMenuItem("4369");
+
+            Assert.Equal(new[] { "65211 " + sbo.Forms.ActiveForm.UniqueID }, addOn.SystemFormsLoaded);
         }
 
         [Fact]

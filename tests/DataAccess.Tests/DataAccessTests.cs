@@ -8,6 +8,9 @@ using BxPPSDALModules;
 using BxPPSDataSets;
 using Xunit;
 
+// the tests of this assembly share one company database
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DataAccess.Tests
 {
     /// <summary>The company database of the stand-in (bash stubs/SAPBusinessOne/db/setup-db.sh), set up once with the add-on's tables.</summary>
@@ -142,6 +145,73 @@ namespace DataAccess.Tests
             Assert.Equal(first + 1, long.Parse(from));
             Assert.Equal(first + 5, long.Parse(to));
             Assert.Equal(first + 6, long.Parse(sequence.GetNextNumber()));
+        }
+
+        [Fact]
+        public void CapacitySegmentsFollowTheShiftPlanAndChain()
+        {
+            BxPPSDataSet shifts = new BxPPSDataSet();
+            foreach (int d in new[] { 1, 2, 5 })
+                shifts.ShiftPlanDay.AddShiftPlanDayRow(NewPlanDay(shifts, "SP1", new DateTime(2026, 3, d)));
+            BxPPSDataSet.ShiftRow early = NewShift(shifts.Shift, "S1");
+            early.ShiftDayType = "WD";
+            BxPPSDataSet.ShiftRow night = NewShift(shifts.Shift, "S2");
+            night.ShiftDayType = "WD";
+            night.FromTime = new BxTime(22, 0);
+            night.ToTime = new BxTime(6, 0);
+            BxPPSDataSet.IResourceDataTable resources = new BxPPSDataSet.IResourceDataTable();
+            BxPPSDataSet.IResourceRow wc = resources.NewIResourceRow();
+            wc.Code = "WC1";
+            wc.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
+            wc.ShiftModel = "SP1";
+            resources.AddIResourceRow(wc);
+
+            DateTime min = new DateTime(2026, 3, 1), max = new DateTime(2026, 3, 3);
+            BxPPSDataSet.ResourceCapacitySegmentDataTable segments = null;
+            BxPPSDataSet.ResourceCapacitySegmentRow last = null;
+            string lastCode = null;
+            using (BxPPSDALModule dal = BxPPS_DALModulesManager.Get(myParams).GetDALModule())
+            using (BxADONETTransaction tx = dal.StartADONETTransaction(true))
+                dal.ResourceCapacitySegmentCreateCoreToDataTable(tx, wc, ref min, ref max, null, BxPPS_DALModulesManager.Get(myParams).GetSequenceService(),
+                    ref segments, ref last, ref lastCode, shifts);
+
+            Assert.Equal(4, segments.Rows.Count); // two shifts on each of the two plan days in range
+            Assert.Equal(new DateTime(2026, 3, 2), max);
+            BxPPSDataSet.ResourceCapacitySegmentRow firstNight = segments[1];
+            Assert.Equal(new DateTime(2026, 3, 2), firstNight.DateTo);
+            Assert.Equal(8 * 3600m, firstNight.Duration);
+            Assert.Equal("WC1", firstNight.WorkCenterCode);
+            Assert.Equal(segments[0].Code, firstNight.PrevCode);
+            Assert.Equal(segments[2].Code, firstNight.NextCode);
+            Assert.Same(segments[3], last);
+            Assert.Equal(last.Code, lastCode);
+        }
+
+        private static BxPPSDataSet.ShiftPlanDayRow NewPlanDay(BxPPSDataSet ds, string plan, DateTime date)
+        {
+            BxPPSDataSet.ShiftPlanDayRow row = ds.ShiftPlanDay.NewShiftPlanDayRow();
+            row.Code = plan + date.ToString("yyyyMMdd");
+            row.ShiftPlan = plan;
+            row.Date = date;
+            row.ShiftDayType = "WD";
+            return row;
+        }
+
+        [Fact]
+        public void RollbackOnlyDITransactionIsRolledBackWhenCommitted()
+        {
+            BxDALforSBODIAPI.BxSBODICompany company = new BxDALforSBODIAPI.BxSBODICompany(BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams));
+            string name;
+            using (BxADONETTransaction tx = new BxADONETTransaction(myParams, true))
+                name = (string)tx.ExecuteScalar("SELECT ItemName FROM OITM WHERE ItemCode = 'BIKE'");
+            company.StartTransaction();
+            SAPbobsCOM.Recordset rs = (SAPbobsCOM.Recordset)company._GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            rs.DoQuery("UPDATE OITM SET ItemName = 'changed' WHERE ItemCode = 'BIKE'");
+            company.SetRollbackOnlyTransaction();
+            company.EndTransaction(true);
+            Assert.False(company.InTransaction);
+            using (BxADONETTransaction tx = new BxADONETTransaction(myParams, true))
+                Assert.Equal(name, tx.ExecuteScalar("SELECT ItemName FROM OITM WHERE ItemCode = 'BIKE'"));
         }
     }
 }

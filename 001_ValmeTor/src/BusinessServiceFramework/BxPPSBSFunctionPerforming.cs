@@ -5,5 +5,5 @@ namespace ValmeTor.BusinessServiceFramework
     /// <summary>
     /// Callback an MRP run uses to report message kind, status text and step count.
     /// </summary>
-    public delegate void BxPPSMRPStatusDelegate(BxPPSBSMRP.MRPRunMessageType msgType, String statusText, Int32 steps);
+    public delegate void BxPPSMRPStatusDelegate(BxPPSBLLModules.BxPPSBLLModule.BxPPSStatusDisplayMessageType msgType, String statusText, Int32 steps);
 }

@@ -4,7 +4,7 @@ namespace BxDALInterfaces
 {
     /// <summary>
     /// The release of the client that the company database belongs to, on one ordered scale that the several
-    /// version enums of the code map onto (2004 = 1 ... 9.0 = 8), so it compares with each of them and with numbers.
+    /// version enums of the code map onto (2004 = 1, 2005 = 2, 2006 = 3, 2007A/B = 4/5, 8.8 = 6, 8.81 = 7, 9.0 = 8), so it compares with each of them and with numbers.
     /// </summary>
     [Serializable]
     public struct BxSBOVersionNumber : IComparable<BxSBOVersionNumber>
@@ -29,6 +29,9 @@ namespace BxDALInterfaces
         public static implicit operator BxSBOVersionNumber(BxLib.BxSAPVersionEnum value) { return new BxSBOVersionNumber((int)value); }
         public static implicit operator BxSBOVersionNumber(BxLib.SBOVersionEnum value) { return new BxSBOVersionNumber((int)value); }
         public static implicit operator BxSBOVersionNumber(BxLib.BoSBOVersion value) { return new BxSBOVersionNumber((int)value); }
+        public static implicit operator BxSBOVersionNumber(BxLib.BxESBOVersion value) { return new BxSBOVersionNumber((int)value); }
+        public static implicit operator BxSBOVersionNumber(BxLib.BxPPSSBOVersion value) { return new BxSBOVersionNumber((int)value); }
+        public static implicit operator BxSBOVersionNumber(BxLib.BxB1Wizard.BxSuppotedSBOVersions value) { return new BxSBOVersionNumber((int)value); }
         public static explicit operator int(BxSBOVersionNumber value) { return value.myValue; }
 
         public static bool operator <(BxSBOVersionNumber a, BxSBOVersionNumber b) { return a.myValue < b.myValue; }
@@ -56,4 +59,12 @@ namespace BxLib
     public enum BxSAPVersionEnum { SAP2007A = 4, SAP2007B = 5 }
     public enum SBOVersionEnum { SBOVersion8 = 6, SBOVersion81 = 7 }
     public enum BoSBOVersion { sbov8 = 6, sbov9 = 8 }
+    public enum BxESBOVersion { v8_8 = 6 }
+    public enum BxPPSSBOVersion { v88x = 6 }
+
+    /// <summary>The releases of the client that the add-on's installation supports.</summary>
+    public static class BxB1Wizard
+    {
+        public enum BxSuppotedSBOVersions { sbov86HO2006_SP01 = 3 }
+    }
 }

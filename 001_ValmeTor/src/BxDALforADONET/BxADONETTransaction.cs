@@ -253,7 +253,6 @@ namespace BxDALforADONET
         public int FillFromSQL(DataTable table, string sql, params object[] parameters)
         {
             int count = 0;
-            bool enforce = table.DataSet != null && table.DataSet.EnforceConstraints;
             table.BeginLoadData();
             try
             {

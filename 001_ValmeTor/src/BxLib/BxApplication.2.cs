@@ -66,6 +66,19 @@ namespace BxLib
                 File.Delete(file);
         }
 
+        private BxEventDelayer myEventDelayer;
+
+        /// <summary>Item events a form hands back to be replayed when its host form is selected.</summary>
+        public BxEventDelayer EventDelayer
+        {
+            get
+            {
+                if (myEventDelayer == null)
+                    myEventDelayer = new BxEventDelayer(this);
+                return myEventDelayer;
+            }
+        }
+
         // ---- state ----------------------------------------------------------------
 
         /// <summary>Set when the client's company cannot be reached through the DI API: the add-on then builds no menus.</summary>
@@ -89,6 +102,23 @@ namespace BxLib
         {
             dataManagement = AppendMenu(toolsMenu, ShortAddonNameNonTranslated + MENU_DATAMANAGEMENT_SUFFIX, "Data Management", BxMenuType.PopUp);
             AppendMenuWithStringType(toolsMenu, ShortAddonNameNonTranslated + MENU_LICENSEADMINISTRATION_SUFFIX, TxLocalization.F.BXLicenseAdministration);
+        }
+
+        // ---- client release -------------------------------------------------------
+
+        public bool SBOVersionIs2007
+        {
+            get { return DBConnectionParams.SBOVersion == BxSAPVersionEnum.SAP2007A || DBConnectionParams.SBOVersion == BxSAPVersionEnum.SAP2007B; }
+        }
+
+        public bool SBOVersionIs2007OrLater
+        {
+            get { return DBConnectionParams.SBOVersion >= BxSAPVersionEnum.SAP2007A; }
+        }
+
+        public bool SBOVersionIs881OrLater
+        {
+            get { return DBConnectionParams.SBOVersion >= SBOVersionEnum.SBOVersion81; }
         }
 
         // ---- users ----------------------------------------------------------------

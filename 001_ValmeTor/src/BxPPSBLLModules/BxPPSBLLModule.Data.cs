@@ -231,6 +231,12 @@ namespace BxPPSBLLModules
             return Fill(dbParams, table, where, orderBy, args);
         }
 
+        /// <summary>The first field of a query's first row in a read-only transaction of its own (for the business transactions).</summary>
+        internal object ScalarValue(BxDBConnectionParams dbParams, string sql, params object[] args)
+        {
+            return Scalar(dbParams, sql, args);
+        }
+
         /// <summary>Writes the tables' changes in a transaction of its own.</summary>
         internal void SaveAll(BxDBConnectionParams dbParams, params DataTable[] tables)
         {

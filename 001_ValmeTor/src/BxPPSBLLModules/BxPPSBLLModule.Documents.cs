@@ -76,32 +76,30 @@ namespace ValmeTor.BusinessServiceFramework
         }
 
         /// <summary>
-        /// The top order line references of an order: as the top order (<paramref name="asTopOrder"/>)
-        /// or as an order made for one; of one line unless <paramref name="lineNumber"/> is 0 or less;
-        /// ungrouped references only unless <paramref name="includeGrouped"/>.
+        /// The top order line references of an order: as the top order (<paramref name="asTopOrder"/>),
+        /// as the parent production order of the orders made for it (<paramref name="asParent"/>), or
+        /// as an order made for a top order; of one line unless <paramref name="lineNumber"/> is negative.
         /// </summary>
-        public BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable SOLReferences_QueryForSalesOrProdOrPurchOrder(BxDBConnectionParams dbParams, BxPPSDataSet.VVOrderTypeEnum orderType, bool asTopOrder, bool includeGrouped, int docEntry, int lineNumber)
+        public BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable SOLReferences_QueryForSalesOrProdOrPurchOrder(BxDBConnectionParams dbParams, BxPPSDataSet.VVOrderTypeEnum orderType, bool asTopOrder, bool asParent, int docEntry, int lineNumber)
         {
             BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable table = new BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable();
             DataColumn entry, line = null;
+            bool isProductionOrder = orderType == BxPPSDataSet.VVOrderTypeEnum.ProductionOrder || orderType == BxPPSDataSet.VVOrderTypeEnum.Production;
             if (asTopOrder)
             {
-                entry = orderType == BxPPSDataSet.VVOrderTypeEnum.ProductionOrder ? table.TopProductionOrderDocEntryColumn
+                entry = isProductionOrder ? table.TopProductionOrderDocEntryColumn
                     : orderType == BxPPSDataSet.VVOrderTypeEnum.SalesOrder ? table.TopSalesOrderDocEntryColumn : table.TopSalesQuotationDocEntryColumn;
-                line = table.TopOrderDocLineColumn;
+                line = isProductionOrder ? null : table.TopOrderDocLineColumn;
             }
-            else if (orderType == BxPPSDataSet.VVOrderTypeEnum.ProductionOrder)
-                entry = table.ProductionOrderDocEntryColumn;
+            else if (isProductionOrder)
+                entry = asParent ? table.ParentProdOrderDocEntryColumn : table.ProductionOrderDocEntryColumn;
             else
             {
                 entry = table.PurchaseOrderDocEntryColumn;
                 line = table.PurchaseOrderDocLineColumn;
             }
-            string where = And(Q(entry) + " = @0",
-                asTopOrder ? Q(table.TopOrderTypeColumn) + " = @2" : null,
-                line != null && lineNumber > 0 ? Q(line) + " = @1" : null,
-                includeGrouped ? null : "COALESCE(" + Q(table.IsGroupedColumn) + ", 'N') <> 'Y'");
-            return Module(dbParams).FillWhere(dbParams, table, where, Q(table.CodeColumn), docEntry, lineNumber, orderType);
+            string where = And(Q(entry) + " = @0", line != null && lineNumber >= 0 ? Q(line) + " = @1" : null);
+            return Module(dbParams).FillWhere(dbParams, table, where, Q(table.CodeColumn), docEntry, lineNumber);
         }
 
         private static string Q(DataColumn column)

@@ -82,7 +82,7 @@ namespace BxExtensionModules.TxLicensingModule
             matrix.Columns.Add("code", SAPbouiCOM.BoFormItemTypes.it_EDIT);
             matrix.Columns.Add("user", SAPbouiCOM.BoFormItemTypes.it_EDIT);
             matrix.Columns.Add("state", SAPbouiCOM.BoFormItemTypes.it_EDIT);
-            form.Items.Add("assign", SAPbouiCOM.BoFormItemTypes.it_BUTTON);
+            ((SAPbouiCOM.Button)form.Items.Add("assign", SAPbouiCOM.BoFormItemTypes.it_BUTTON).Specific).Caption = "Assign";
             form.Items.Add("msg", SAPbouiCOM.BoFormItemTypes.it_STATIC);
             FillAdministrationForm(form);
             myAdministrationApp = app;

@@ -27,7 +27,7 @@ namespace BxExtensionModules.TxTranslationCustomizationModule
             SAPbouiCOM.Matrix matrix = (SAPbouiCOM.Matrix)myForm.Items.Add("rows", SAPbouiCOM.BoFormItemTypes.it_MATRIX).Specific;
             foreach (string column in new[] { "table", "key", "original", "text" })
                 matrix.Columns.Add(column, SAPbouiCOM.BoFormItemTypes.it_EDIT);
-            myForm.Items.Add("save", SAPbouiCOM.BoFormItemTypes.it_BUTTON);
+            ((SAPbouiCOM.Button)myForm.Items.Add("save", SAPbouiCOM.BoFormItemTypes.it_BUTTON).Specific).Caption = "Save";
 
             string culture = Thread.CurrentThread.CurrentUICulture.Name;
             foreach (TxTranslationCustomizationModule.Row row in module.GetAllRows())

@@ -114,6 +114,7 @@ namespace BxLib
                     Layout(0, 0, mySBOForm.ClientWidth);
                 if (!LoadedFromSRF)
                     FormMode = myInitialMode;
+                NotifyLoadCompleted(this);
                 OnLoadCompleted();
                 AfterLoadCompleted();
             }
@@ -240,6 +241,14 @@ namespace BxLib
         internal int NextPaneLevel()
         {
             return ++myLastPaneLevel;
+        }
+
+        private readonly Dictionary<string, BxGridDA> myGrids = new Dictionary<string, BxGridDA>();
+
+        /// <summary>A grid of the form gets the host events of its item and the row menus.</summary>
+        internal void RegisterEventComponent(string uid, BxGridDA grid)
+        {
+            myGrids[uid] = grid;
         }
 
         internal void RegisterLabeledItem(BxLabeledItem item)
@@ -383,11 +392,99 @@ namespace BxLib
 
         #endregion
 
+        #region Choose-from-list
+
+        private BxFormUI myServerForm;
+        private readonly Dictionary<string, string> myCFLTriggers = new Dictionary<string, string>();
+
+        /// <summary>The choose-from-list form open for this form (null if none).</summary>
+        public BxFormUI ServerForm { get { return myServerForm; } }
+
+        /// <summary>While a choose-from-list form is open for this form, this form takes no input.</summary>
+        public void DisableForServerForm(BxFormUI serverForm)
+        {
+            myServerForm = serverForm;
+        }
+
+        internal void EnableAfterServerForm(BxFormUI serverForm)
+        {
+            if (myServerForm == serverForm)
+                myServerForm = null;
+        }
+
+        /// <summary>The edit text opens a choose-from-list when Tab is pressed in it.</summary>
+        public void AddChooseFromListTrigger(string editTextUID)
+        {
+            myCFLTriggers[editTextUID] = editTextUID;
+        }
+
+        /// <summary>The button opens the choose-from-list of the edit text (and Tab in the edit text does).</summary>
+        public void AddChooseFromListTrigger(string buttonUID, string editTextUID)
+        {
+            if (buttonUID != null)
+                myCFLTriggers[buttonUID] = editTextUID;
+            myCFLTriggers[editTextUID] = editTextUID;
+        }
+
+        /// <summary>
+        /// A trigger fired: the derived form may change the text or decide that no list is needed
+        /// (the base: a button always opens the list, Tab only with a text typed).
+        /// </summary>
+        public virtual void OnChooseFromListBeingTriggered(string editTextUID, bool triggeredByEditText, bool tabPressedBefore, bool controlPressedWithTab, ref string currentText, ref bool doCFLPopupForm)
+        {
+        }
+
+        /// <summary>The list for the edit text is to be shown; derived forms open their choose-from-list form.</summary>
+        public virtual void OnChooseFromListFormRequested(string editTextUID, bool triggeredByEditText, string currentText)
+        {
+        }
+
+        private bool HandleCFLTrigger(BxItemEvent eventData)
+        {
+            string editTextUID;
+            if (eventData.ItemUID == null || !myCFLTriggers.TryGetValue(eventData.ItemUID, out editTextUID))
+                return false;
+            bool byEditText = eventData.ItemUID == editTextUID;
+            bool tab = eventData.EventType == BoEventTypes.et_KEY_DOWN && eventData.CharPressed == 9;
+            bool press = eventData.EventType == BoEventTypes.et_ITEM_PRESSED && !byEditText;
+            if (!(eventData.BeforeAction ? tab : press))
+                return false;
+            string text = GetFieldValue(editTextUID) ?? "";
+            bool popup = press || !IsEmpty(text);
+            OnChooseFromListBeingTriggered(editTextUID, byEditText, tab, tab && (eventData.Modifiers & BoModifiersEnum.mt_CTRL) != 0, ref text, ref popup);
+            if (popup)
+                OnChooseFromListFormRequested(editTextUID, byEditText, text);
+            return popup;
+        }
+
+        #endregion
+
         #region Event dispatch
 
         /// <summary>Called by the application for every host item or form event of this form.</summary>
         public virtual void ItemEventHandler(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
         {
+            if (myServerForm != null && eventData.BeforeAction && eventData.EventType != BoEventTypes.et_FORM_ACTIVATE
+                && eventData.EventType != BoEventTypes.et_FORM_DEACTIVATE && eventData.EventType != BoEventTypes.et_FORM_CLOSE
+                && eventData.EventType != BoEventTypes.et_FORM_UNLOAD)
+            {
+                // The open choose-from-list form is brought forward and this form's input refused.
+                myServerForm.SBOForm.Select();
+                bubbleEvent.Value = false;
+                return;
+            }
+            if (HandleCFLTrigger(eventData) && eventData.BeforeAction)
+            {
+                bubbleEvent.Value = false;
+                return;
+            }
+            BxGridDA grid;
+            if (eventData.ItemUID != null && myGrids.TryGetValue(eventData.ItemUID, out grid))
+            {
+                grid.ItemEventHandler(eventData, bubbleEvent);
+                if (!bubbleEvent.Value)
+                    return;
+            }
             switch (eventData.EventType)
             {
                 case BoEventTypes.et_ITEM_PRESSED: ItemEvent_ItemPressed(eventData, bubbleEvent); break;
@@ -572,9 +669,37 @@ namespace BxLib
         }
 
         public virtual void MenuEvent_Duplicate(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
-        public virtual void MenuEvent_AddRow(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
-        public virtual void MenuEvent_DeleteRow(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
-        public virtual void MenuEvent_DuplicateRow(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
+        /// <summary>The row menus go to the grid that is the form's active item.</summary>
+        public virtual void MenuEvent_AddRow(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            BxGridDA grid = ActiveGrid;
+            if (grid != null)
+                grid.MenuEvent_AddRow(eventData, bubbleEvent);
+        }
+
+        public virtual void MenuEvent_DeleteRow(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            BxGridDA grid = ActiveGrid;
+            if (grid != null)
+                grid.MenuEvent_DeleteRow(eventData, bubbleEvent);
+        }
+
+        public virtual void MenuEvent_DuplicateRow(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            BxGridDA grid = ActiveGrid;
+            if (grid != null)
+                grid.MenuEvent_DuplicateRow(eventData, bubbleEvent);
+        }
+
+        private BxGridDA ActiveGrid
+        {
+            get
+            {
+                BxGridDA grid;
+                string active = mySBOForm.ActiveItem;
+                return active != null && myGrids.TryGetValue(active, out grid) ? grid : null;
+            }
+        }
 
         /// <summary>The record navigation menus, handed to OnMoveNext/Previous/First/Last after the host's action.</summary>
         protected virtual void HandleNavigationEvents(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)

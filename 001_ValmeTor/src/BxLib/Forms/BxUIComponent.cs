@@ -96,6 +96,20 @@ namespace BxLib
             get { return myParent == null ? 0 : myParent.PaneLevel; }
         }
 
+        /// <summary>Called by the form, for each of its components, when the form has finished loading.</summary>
+        public virtual void OnLoadCompleted(BxFormUI form)
+        {
+        }
+
+        internal void NotifyLoadCompleted(BxFormUI form)
+        {
+            foreach (BxUIComponent child in myChildren)
+            {
+                child.OnLoadCompleted(form);
+                child.NotifyLoadCompleted(form);
+            }
+        }
+
         /// <summary>Adds an item of the given type to the host form, on this component's pane.</summary>
         protected SAPbouiCOM.Item AddSBOItem(string uid, SAPbouiCOM.BoFormItemTypes type)
         {
