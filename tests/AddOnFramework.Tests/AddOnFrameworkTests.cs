@@ -64,6 +64,19 @@ namespace AddOnFramework.Tests
     {
         public readonly List<string> MenusRun = new List<string>();
         public readonly List<string> SystemFormsLoaded = new List<string>();
+        public readonly List<string> MessagesRead = new List<string>();
+        public readonly List<string> Related = new List<string>();
+
+        public override void OnDragAndRelateEvent(string darID, BxEventData droppedElement)
+        {
+            Related.Add(darID + "=" + droppedElement.Value);
+        }
+
+        public override void MessageBoardEventHandler()
+        {
+            BXSRFTools.BXBoardMessage message = MessageBoard.GetMessage();
+            MessagesRead.Add(message.Destination + ":" + message.Code + ":" + message.Data[0].Key + "=" + message.Data[0].Value);
+        }
         public TxILicensingModule Licensing;
 
         public override void ConstructMenus(SBODIVVLanguageEnum language)
@@ -155,6 +168,36 @@ namespace AddOnFramework.Tests
             sbo.ActivateMenuItem("4369");
 
             Assert.Equal(new[] { "65211 " + sbo.Forms.ActiveForm.UniqueID }, addOn.SystemFormsLoaded);
+        }
+
+        [Fact]
+        public void MessageOnTheBoardReachesTheOtherAddOnWithItsData()
+        {
+            var sender = new TestAddOn();
+            sender.Connect(myHost.Connect());
+            var receiver = new TestAddOn();
+            receiver.Connect(myHost.Connect());
+
+            sender.MessageBoard.SendMessage(new BXSRFTools.BXBoardMessage("RunMRP", "Run MRP", "BXPPS", "BXMTO", "MRPScenario", "S1"));
+
+            Assert.Equal(new[] { "BXPPS:RunMRP:MRPScenario=S1" }, receiver.MessagesRead);
+        }
+
+        [Fact]
+        public void DragAndRelateEntryOfTheAppMenuFormRelatesTheGivenValue()
+        {
+            SAPbouiCOM.Application sbo = myHost.Connect();
+            var addOn = new TestAddOn();
+            addOn.Connect(sbo);
+            addOn.AppendDragAndRelateMenu("PPSBoMTree", "BoM tree");
+            addOn.AppendDragAndRelateMenu("PPSMaW", "Material requirements");
+
+            addOn.AppMenuForm.ActivateDragAndRelateMenu();
+            SAPbouiCOM.Form form = sbo.Forms.ActiveForm;
+            ((SAPbouiCOM.EditText)form.Items.Item(BxAppMenuForm.VALUE_UID).Specific).Value = "BIKE";
+            form.Items.Item("PPSMaW").Click();
+
+            Assert.Equal(new[] { "PPSMaW=BIKE" }, addOn.Related);
         }
 
         [Fact]

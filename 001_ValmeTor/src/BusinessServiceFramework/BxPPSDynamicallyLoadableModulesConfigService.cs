@@ -4,7 +4,6 @@ using BxPPSDataSets.DataObjectUtils;
 using BxPPSDataSets.DataObjects;
 using ValmeTor.BusinessServiceFramework.MRP;
 using static ValmeTor.BusinessServiceFramework.MRP.ResourceAllocator;
-using ICSharpCode.SharpZipLib.Zip;
 using BxLibCore;
 using BxXtensiblePropertyLib.Utilities;
 using BxLib.BxExtensibility;

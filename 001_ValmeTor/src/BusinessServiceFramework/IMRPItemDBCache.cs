@@ -15,7 +15,6 @@ using ValmeTor.BusinessObjectFramework;
 using ValmeTor.BusinessServiceFramework.MRP;
 using BxPPS.BO.Events;
 using BxXtensiblePropertyLib.Utilities;
-using ICSharpCode.SharpZipLib.Zip;
 using BxDALForSBODIAPI;
 using static ValmeTor.BusinessServiceFramework.BxPPSBSMRP;
 using BSLib = ValmeTor.BusinessServiceFramework;

@@ -121,6 +121,33 @@ namespace BxLib
             get { return DBConnectionParams.SBOVersion >= SBOVersionEnum.SBOVersion81; }
         }
 
+        // ---- drag and relate --------------------------------------------------------
+
+        private readonly Dictionary<string, string> myDragAndRelateEntries = new Dictionary<string, string>();
+        private BxAppMenuForm myAppMenuForm;
+
+        /// <summary>The add-on's drag-and-relate entries: ID and title, in the order appended.</summary>
+        public IDictionary<string, string> DragAndRelateEntries
+        {
+            get { return myDragAndRelateEntries; }
+        }
+
+        public void AppendDragAndRelateMenu(string darID, string title)
+        {
+            myDragAndRelateEntries[darID] = title;
+        }
+
+        /// <summary>The add-on's drag-and-relate form (opened again when it was closed).</summary>
+        public BxAppMenuForm AppMenuForm
+        {
+            get
+            {
+                if (myAppMenuForm == null || GetBxFormByID(myAppMenuForm.UniqueID) != myAppMenuForm)
+                    myAppMenuForm = new BxAppMenuForm(this);
+                return myAppMenuForm;
+            }
+        }
+
         // ---- users ----------------------------------------------------------------
 
         /// <summary>Whether the user logged on to the client is a superuser of the company (OUSR.SUPERUSER).</summary>
@@ -161,7 +188,16 @@ namespace BxLib
                 return;
             OnBeforeTablesCreatedOrUpgraded();
             OnSetupOrUpgradeFromDataSet();
+            if (IndexAndFKParameters != null)
+                foreach (string done in IndexAndFKParameters.Run(DBConnectionParams, BxDatabaseManager.CheckReferentialIntegrityEnabled))
+                    DebugWriteLine(done);
             OnAfterTablesCreatedOrUpgraded();
+        }
+
+        /// <summary>The add-on's indexes, foreign keys and constraints, set up after its tables (none in the base).</summary>
+        protected virtual BxDALforADONET.TxIndexAndFKParameters IndexAndFKParameters
+        {
+            get { return null; }
         }
 
         public virtual void OnBeforeTablesCreatedOrUpgraded()
@@ -192,6 +228,31 @@ namespace BxLib
             foreach (string done in ((BxDatabaseManager)ServiceManager.DatabaseManager).SetupOrUpgradeFromDataSet(dataSet, DBConnectionParams))
                 DebugWriteLine(done);
             OnAfterIndexesCreated();
+        }
+
+        // ---- database checks ------------------------------------------------------
+
+        /// <summary>
+        /// Runs a SQL file beside the add-on when its last run (lastCheckDate, lastCheckTime) lies more than intervalMinutes back,
+        /// or always when force is set. infoMessages gets the batches that failed; true when there were none.
+        /// </summary>
+        protected bool RunSQLFileIfNeeded(string fileName, int timeoutSeconds, DateTime lastCheckDate, BxLibCore.BxTime lastCheckTime, decimal intervalMinutes, bool force, out IList<System.Data.SqlClient.SqlError> infoMessages)
+        {
+            infoMessages = new List<System.Data.SqlClient.SqlError>();
+            DateTime lastRun = lastCheckDate.Date.AddMinutes(lastCheckTime == null || lastCheckTime.IsNull() ? 0 : lastCheckTime.TotalMinutes);
+            if (!force && GetDateTimeNow() < lastRun.AddMinutes((double)intervalMinutes))
+                return true;
+            string path = Path.Combine(CurrentRunningDirectory, fileName);
+            if (!File.Exists(path))
+                return true;
+            infoMessages = BxDALforADONET.BxADONETTransaction.ExecuteSQLFileWithTimeout(path, DBConnectionParams, timeoutSeconds, false);
+            return infoMessages.Count == 0;
+        }
+
+        /// <summary>Runs the add-on's foreign-key checker file once a day; infoMessages gets the references it found broken.</summary>
+        protected virtual bool CheckForeignKeyReferencesInner(string fkCheckerFileName, DateTime lastCheckDate, BxLibCore.BxTime lastCheckTime, out IList<System.Data.SqlClient.SqlError> infoMessages)
+        {
+            return RunSQLFileIfNeeded(fkCheckerFileName, 300, lastCheckDate, lastCheckTime, new decimal(24L * 60L), false, out infoMessages);
         }
 
         // ---- hooks ----------------------------------------------------------------

@@ -93,6 +93,9 @@ namespace BxLib
 
         public bool LogBubbleEventChanges { get; set; }
 
+        /// <summary>The last item clicked on any form of the client (before the client acted on it).</summary>
+        public BxItemEvent LastItemClicked { get; private set; }
+
         // ---- start --------------------------------------------------------------
 
         public virtual void Connect(SAPbouiCOM.Application sboApplication)
@@ -354,9 +357,16 @@ namespace BxLib
             BxBubbleEvent bubbleEvent = new BxBubbleEvent();
             try
             {
+                if (BXSRFTools.BXMessageBoard.IsMessageDelivery(FormUID, pVal))
+                {
+                    MessageBoardEventHandler();
+                    return;
+                }
                 BxItemEvent eventData = new BxItemEvent(pVal);
                 if (TraceItemEvents)
                     DebugWriteLine("ItemEvent " + pVal.EventType + (pVal.BeforeAction ? " before " : " after ") + FormUID + "/" + pVal.ItemUID + " row " + pVal.Row);
+                if (pVal.EventType == SAPbouiCOM.BoEventTypes.et_CLICK && pVal.BeforeAction)
+                    LastItemClicked = eventData;
                 BxFormUI form = GetBxFormByID(FormUID);
                 if (form == null && pVal.EventType == SAPbouiCOM.BoEventTypes.et_FORM_LOAD && !pVal.BeforeAction)
                     OnFormLoadEvent(mySBOApplication.Forms.Item(FormUID), ref eventData, bubbleEvent);
@@ -446,7 +456,7 @@ namespace BxLib
         {
             if (!pVal.BeforeAction && pVal.MenuUID == MENU_MESSAGEBOARD)
             {
-                MessageBoardEventHandler();
+                MessageBoard.Form.Select();
                 return;
             }
             if (IsThisApplicationsMenu(pVal.MenuUID))
@@ -461,7 +471,20 @@ namespace BxLib
         {
         }
 
-        /// <summary>A message for the add-on is waiting on the message board.</summary>
+        private BXSRFTools.BXMessageBoard myMessageBoard;
+
+        /// <summary>The client's message board (shared with the client's other add-ons).</summary>
+        public BXSRFTools.BXMessageBoard MessageBoard
+        {
+            get
+            {
+                if (myMessageBoard == null && mySBOApplication != null)
+                    myMessageBoard = new BXSRFTools.BXMessageBoard(mySBOApplication);
+                return myMessageBoard;
+            }
+        }
+
+        /// <summary>A message is on the message board (for any add-on: the handler reads it with MessageBoard.GetMessage and checks its destination).</summary>
         public virtual void MessageBoardEventHandler()
         {
         }

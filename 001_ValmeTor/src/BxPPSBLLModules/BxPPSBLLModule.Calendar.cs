@@ -59,6 +59,73 @@ namespace BxPPSBLLModules
             return users > 0;
         }
 
+        /// <summary>
+        /// Stores the new shift plans and gives each the days of the plan <paramref name="copyFromShiftPlan"/>
+        /// (a private copy of a shared plan), all or nothing.
+        /// </summary>
+        public void ShiftPlanAddOrUpdate(BxDBConnectionParams dbParams, BxPPSDataSet.ShiftPlanDataTable plans, string copyFromShiftPlan)
+        {
+            List<string> newPlans = plans.Cast<BxPPSDataSet.ShiftPlanRow>().Where(r => r.RowState == DataRowState.Added).Select(r => r.Code).ToList();
+            InTransaction(dbParams, tx =>
+            {
+                Save(tx, plans);
+                if (string.IsNullOrEmpty(copyFromShiftPlan))
+                    return;
+                BxPPSDataSet.ShiftPlanDayDataTable days = new BxPPSDataSet.ShiftPlanDayDataTable();
+                Fill(tx, days, Q(days.ShiftPlanColumn) + " = @0", Q(days.DateColumn), copyFromShiftPlan);
+                BxPPSDataSet.ShiftPlanDayDataTable copies = new BxPPSDataSet.ShiftPlanDayDataTable();
+                foreach (string plan in newPlans)
+                    foreach (BxPPSDataSet.ShiftPlanDayRow day in days)
+                    {
+                        BxPPSDataSet.ShiftPlanDayRow copy = copies.NewShiftPlanDayRow();
+                        copy.ItemArray = day.ItemArray;
+                        copy.Code = TEMP_CODE;
+                        copy.ShiftPlan = plan;
+                        copies.AddShiftPlanDayRow(copy);
+                    }
+                Save(tx, copies);
+            });
+        }
+
+        public void ShiftPlanDayAdd(BxPPSDataSet.ShiftPlanDayDataTable days, BxDBConnectionParams dbParams)
+        {
+            InTransaction(dbParams, tx => Save(tx, days));
+        }
+
+        /// <summary>True when the shift plan has days in the year.</summary>
+        public bool ShiftPlanDay_IsYearDefined(string shiftPlan, int year, BxDBConnectionParams dbParams)
+        {
+            BxPPSDataSet.ShiftPlanDayDataTable days = new BxPPSDataSet.ShiftPlanDayDataTable();
+            return Convert.ToInt32(Scalar(dbParams, "SELECT COUNT(*) FROM " + Q(days) + " WHERE " + Q(days.ShiftPlanColumn) + " = @0 AND " + Q(days.DateColumn) + " >= @1 AND " + Q(days.DateColumn) + " < @2",
+                shiftPlan, new DateTime(year, 1, 1), new DateTime(year + 1, 1, 1))) > 0;
+        }
+
+        public void ShiftPlanDayDeleteByShiftPlanCodeAndYear(BxDBConnectionParams dbParams, string shiftPlan, int year)
+        {
+            BxPPSDataSet.ShiftPlanDayDataTable days = new BxPPSDataSet.ShiftPlanDayDataTable();
+            InTransaction(dbParams, tx => Execute(tx, "DELETE FROM " + Q(days) + " WHERE " + Q(days.ShiftPlanColumn) + " = @0 AND " + Q(days.DateColumn) + " >= @1 AND " + Q(days.DateColumn) + " < @2",
+                shiftPlan, new DateTime(year, 1, 1), new DateTime(year + 1, 1, 1)));
+        }
+
+        /// <summary>Removes the shift plan with all its days.</summary>
+        public void ShiftPlanDeleteByCode(BxDBConnectionParams dbParams, string code)
+        {
+            BxPPSDataSet.ShiftPlanDataTable plans = new BxPPSDataSet.ShiftPlanDataTable();
+            BxPPSDataSet.ShiftPlanDayDataTable days = new BxPPSDataSet.ShiftPlanDayDataTable();
+            InTransaction(dbParams, tx =>
+            {
+                Execute(tx, "DELETE FROM " + Q(days) + " WHERE " + Q(days.ShiftPlanColumn) + " = @0", code);
+                Execute(tx, "DELETE FROM " + Q(plans) + " WHERE " + Q(plans.CodeColumn) + " = @0", code);
+            });
+        }
+
+        /// <summary>True when a shift plan day or a shift uses the day type.</summary>
+        public bool ShiftDayTypeIsReferenced(BxDBConnectionParams dbParams, string shiftDayType)
+        {
+            BxPPSDataSet.ShiftPlanDayDataTable days = new BxPPSDataSet.ShiftPlanDayDataTable();
+            return Convert.ToInt32(Scalar(dbParams, "SELECT COUNT(*) FROM " + Q(days) + " WHERE " + Q(days.ShiftDayTypeColumn) + " = @0", shiftDayType)) > 0;
+        }
+
         #region missing capacity
 
         public BxPPSDataSet.MissingCapacityReportDataTable MissingCapacityReportByProdOrderDocEntry(BxDBConnectionParams dbParams, int docEntry, bool withoutDetails)

@@ -81,16 +81,6 @@ namespace BxPPSBLLModules
             return Fill(dbParams, table, Q(table.CodeColumn) + " IN (@0)", Q(table.CodeColumn), (codes ?? new string[0]).ToList());
         }
 
-        /// <summary>The work centers that have the feature (active links only, and only active work centers, when <paramref name="onlyActive"/>).</summary>
-        public BxPPSDataSet.WorkCenterDataTable WorkCentersQueryForFeature(BxDBConnectionParams dbParams, string feature, bool onlyActive = false, string where = null)
-        {
-            BxPPSDataSet.WorkCenterDataTable table = new BxPPSDataSet.WorkCenterDataTable();
-            BxPPSDataSet.WorkCenterFeaturesDataTable links = new BxPPSDataSet.WorkCenterFeaturesDataTable();
-            string linked = Q(table.CodeColumn) + " IN (SELECT " + Q(links.WorkCenterColumn) + " FROM " + Q(links) + " WHERE " + Q(links.FeatureColumn) + " = @0"
-                + (onlyActive ? " AND " + Q(links.IsActiveColumn) + " = 'Y'" : "") + ")";
-            return Fill(dbParams, table, And(linked, onlyActive ? Q(table.IsActiveColumn) + " = 'Y'" : null, where), Q(table.CodeColumn), feature);
-        }
-
         public BxPPSDataSet.WorkCenterFeaturesDataTable WorkCenterFeaturesQuery(BxDBConnectionParams dbParams, string workCenterCode)
         {
             BxPPSDataSet.WorkCenterFeaturesDataTable table = new BxPPSDataSet.WorkCenterFeaturesDataTable();

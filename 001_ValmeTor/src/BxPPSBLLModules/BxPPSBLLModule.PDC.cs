@@ -113,5 +113,16 @@ namespace BxPPSBLLModules
             string line = int.TryParse(lineID, out lineNumber) ? Q(table.ProductionOrderProductMaterialLineIDColumn) + " = @1" : null;
             return Fill(dbParams, table, And(Q(table.BookingCodeColumn) + " = @0", kind, line), Q(table.CodeColumn), bookingCode, lineNumber);
         }
+        public BxPPSDataSet.PDCOperationParametersDataTable PDCOperationParametersGetByPDCBookings(BxDBConnectionParams dbParams, IEnumerable<string> bookingCodes)
+        {
+            BxPPSDataSet.PDCOperationParametersDataTable table = new BxPPSDataSet.PDCOperationParametersDataTable();
+            return Fill(dbParams, table, Q(table.PDCBookingCodeColumn) + " IN (@0)", Q(table.CodeColumn), bookingCodes.ToList());
+        }
+
+        /// <summary>Stores the operation parameter values booked (new ones added, loaded ones changed).</summary>
+        public void PDCOperationParametersCreateOrUpdate(BxDBConnectionParams dbParams, BxPPSDataSet.PDCOperationParametersDataTable parameters)
+        {
+            InTransaction(dbParams, tx => Save(tx, parameters));
+        }
     }
 }

@@ -179,6 +179,77 @@ namespace BxPPSBLLModules
             return ResourceFeatureLinks(dbParams, BxPPSDataSet.VVOperationResourceTypeEnum.Constraint, resourceCode);
         }
 
+        /// <summary>
+        /// Fills the resource table with the resources that have the feature through an (active,
+        /// when <paramref name="onlyActive"/>) link and are active themselves when asked for, and
+        /// match the caller's WHERE text; all resources of the type when the feature is empty.
+        /// </summary>
+        private T ResourcesForFeature<T>(BxDBConnectionParams dbParams, T table, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, string feature, string where, bool onlyActive) where T : DataTable
+        {
+            string resourceColumn;
+            DataTable links = NewFeatureLinkTable(resourceType, out resourceColumn);
+            string linked = string.IsNullOrEmpty(feature) ? null : Q(table.Columns["Code"]) + " IN (SELECT " + Q(links.Columns[resourceColumn]) + " FROM " + Q(links) + " WHERE " + Q(links.Columns["Feature"]) + " = @0"
+                + (onlyActive ? " AND " + Q(links.Columns["IsActive"]) + " = 'Y'" : "") + ")";
+            return Fill(dbParams, table, And(linked, onlyActive ? Q(table.Columns["IsActive"]) + " = 'Y'" : null, where), Q(table.Columns["Code"]), feature);
+        }
+
+        public BxPPSDataSet.WorkCenterDataTable WorkCentersQueryForFeature(BxDBConnectionParams dbParams, string feature, string where, bool onlyActive)
+        {
+            return ResourcesForFeature(dbParams, new BxPPSDataSet.WorkCenterDataTable(), BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, feature, where, onlyActive);
+        }
+
+        public BxPPSDataSet.WorkCenterDataTable WorkCentersQueryForFeature(BxDBConnectionParams dbParams, string feature, bool onlyActive = false)
+        {
+            return WorkCentersQueryForFeature(dbParams, feature, null, onlyActive);
+        }
+
+        public BxPPSDataSet.EmpResourceDataTable EmpResourcesQueryForFeature(BxDBConnectionParams dbParams, string feature, string where, bool onlyActive)
+        {
+            return ResourcesForFeature(dbParams, new BxPPSDataSet.EmpResourceDataTable(), BxPPSDataSet.VVOperationResourceTypeEnum.Employee, feature, where, onlyActive);
+        }
+
+        public BxPPSDataSet.EmpResourceDataTable EmpResourcesQueryForFeature(BxDBConnectionParams dbParams, string feature, bool onlyActive = false)
+        {
+            return EmpResourcesQueryForFeature(dbParams, feature, null, onlyActive);
+        }
+
+        public BxPPSDataSet.EmpResourceDataTable EmployeesQueryForFeature(BxDBConnectionParams dbParams, string feature, string where, bool onlyActive)
+        {
+            return EmpResourcesQueryForFeature(dbParams, feature, where, onlyActive);
+        }
+
+        public BxPPSDataSet.EmpResourceDataTable EmployeesQueryForFeature(BxDBConnectionParams dbParams, string feature, bool onlyActive = false)
+        {
+            return EmpResourcesQueryForFeature(dbParams, feature, null, onlyActive);
+        }
+
+        public BxPPSDataSet.ToolDataTable ToolsQueryForFeature(BxDBConnectionParams dbParams, string feature, string where, bool onlyActive)
+        {
+            return ResourcesForFeature(dbParams, new BxPPSDataSet.ToolDataTable(), BxPPSDataSet.VVOperationResourceTypeEnum.Tool, feature, where, onlyActive);
+        }
+
+        public BxPPSDataSet.ToolDataTable ToolsQueryForFeature(BxDBConnectionParams dbParams, string feature, bool onlyActive = false)
+        {
+            return ToolsQueryForFeature(dbParams, feature, null, onlyActive);
+        }
+
+        public BxPPSDataSet.ConstraintDataTable ConstraintsQueryForFeature(BxDBConnectionParams dbParams, string feature, string where, bool onlyActive)
+        {
+            return ResourcesForFeature(dbParams, new BxPPSDataSet.ConstraintDataTable(), BxPPSDataSet.VVOperationResourceTypeEnum.Constraint, feature, where, onlyActive);
+        }
+
+        public BxPPSDataSet.ConstraintDataTable ConstraintsQueryForFeature(BxDBConnectionParams dbParams, string feature, bool onlyActive = false)
+        {
+            return ConstraintsQueryForFeature(dbParams, feature, null, onlyActive);
+        }
+
+        /// <summary>The codes of the resources of the type that have the feature (all of the type when the feature is empty).</summary>
+        public List<string> ResourceCodesQueryForResourceFeatures(BxDBConnectionParams dbParams, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, string feature, bool onlyActive)
+        {
+            DataTable table = ResourcesForFeature(dbParams, NewResourceTable(resourceType), resourceType, feature, null, onlyActive);
+            return table.Rows.Cast<DataRow>().Select(r => (string)r["Code"]).ToList();
+        }
+
         #endregion
 
         #region resource allocations
@@ -267,6 +338,62 @@ namespace BxPPSBLLModules
         {
             BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
             return Fill(tx, table, And(Q(table.ProductionOrderDocEntryColumn) + " = @0", Q(table.ResourceTypeColumn) + " = @1"), AllocationOrder(table), docEntry, resourceType);
+        }
+
+        /// <summary>The work center allocations of the order.</summary>
+        public BxPPSDataSet.ResourceAllocationDataTable WorkCenterAllocationsQueryByProdOrderDocEntry(BxDBConnectionParams dbParams, int docEntry)
+        {
+            BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
+            return Fill(dbParams, table, And(Q(table.ProductionOrderDocEntryColumn) + " = @0", Q(table.ResourceTypeColumn) + " = @1"), AllocationOrder(table), docEntry, BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter);
+        }
+
+        /// <summary>
+        /// Removes the allocations of the resource and frees the capacity segments they held, in
+        /// one transaction.
+        /// </summary>
+        public void ResourceAllocationDeleteAndResourceCapacitySegmentsSetFreeByResourceAllocationCodes(BxDBConnectionParams dbParams, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, string resourceCode, object application)
+        {
+            BxPPSDataSet.ResourceAllocationDataTable allocations = new BxPPSDataSet.ResourceAllocationDataTable();
+            BxPPSDataSet.ResourceCapacitySegmentDataTable segments = new BxPPSDataSet.ResourceCapacitySegmentDataTable();
+            InTransaction(dbParams, tx =>
+            {
+                Fill(tx, allocations, And(Q(allocations.ResourceTypeColumn) + " = @0", Q(ResourceCodeColumn(allocations, resourceType)) + " = @1"), null, resourceType, resourceCode);
+                List<string> codes = Codes(allocations);
+                if (codes.Count == 0)
+                    return;
+                Execute(tx, "UPDATE " + Q(segments) + " SET " + Q(segments.IsFreeColumn) + " = 'Y', " + Q(segments.ResourceAllocationCodeColumn) + " = NULL WHERE " + Q(segments.ResourceAllocationCodeColumn) + " IN (@0)", codes);
+                ResourceAllocationDeleteByCodesInner(tx, codes);
+            });
+        }
+
+        /// <summary>
+        /// Links the resource's capacity segments again in the order of their start (each to its
+        /// previous and next one, with their dates); the number of segments whose links changed.
+        /// </summary>
+        public int ResourceCapacitySegmentReChain(BxDBConnectionParams dbParams, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, string resourceCode)
+        {
+            BxPPSDataSet.ResourceCapacitySegmentDataTable table = new BxPPSDataSet.ResourceCapacitySegmentDataTable();
+            int changed = 0;
+            InTransaction(dbParams, tx =>
+            {
+                Fill(tx, table, And(Q(table.ResourceTypeColumn) + " = @0", Q(ResourceCodeColumn(table, resourceType)) + " = @1"), Q(table.DateFromColumn) + ", " + Q(table.TimeFromColumn) + ", " + Q(table.CodeColumn), resourceType, resourceCode);
+                List<BxPPSDataSet.ResourceCapacitySegmentRow> rows = table.Cast<BxPPSDataSet.ResourceCapacitySegmentRow>().ToList();
+                for (int i = 0; i < rows.Count; i++)
+                {
+                    BxPPSDataSet.ResourceCapacitySegmentRow row = rows[i];
+                    string prev = i > 0 ? rows[i - 1].Code : "";
+                    string next = i + 1 < rows.Count ? rows[i + 1].Code : "";
+                    if ((row.IsPrevCodeNull() ? "" : row.PrevCode) == prev && (row.IsNextCodeNull() ? "" : row.NextCode) == next)
+                        continue;
+                    row.PrevCode = prev;
+                    row.NextCode = next;
+                    if (i > 0) row.PrevSegmentDate = rows[i - 1].DateFrom; else row.SetPrevSegmentDateNull();
+                    if (i + 1 < rows.Count) row.NextSegmentDate = rows[i + 1].DateFrom; else row.SetNextSegmentDateNull();
+                    changed++;
+                }
+                Save(tx, table);
+            });
+            return changed;
         }
 
         /// <summary>The allocations of the work centers (or other resources with those codes) that overlap the days from..to.</summary>

@@ -21,7 +21,7 @@ using BxExceptions;
 using BxExceptions.PPSExceptions;
 using BxExtensionModules;
 using BxPPSContexts;
-using BxPPSService;
+using ValmeTor.BusinessServiceFramework;
 using ValmeTor.UISupport;
 
 namespace ValmeTor.BxPPSForms

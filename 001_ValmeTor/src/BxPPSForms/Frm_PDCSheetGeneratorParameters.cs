@@ -7,7 +7,7 @@ using BxPPSDataSets;
 using BxPPSDataSets.DataObjects;
 
 using BxPPSLocalization;
-using ValmeTor.BxPPSReports.Rpt_PDCSheet;
+using static ValmeTor.BxPPSReports.Rpt_PDCSheet;
 using ValmeTor.UISupport;
 
 namespace ValmeTor.BxPPSForms

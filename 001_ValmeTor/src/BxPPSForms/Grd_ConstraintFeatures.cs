@@ -20,7 +20,7 @@ using BxExceptions;
 using BxExceptions.PPSExceptions;
 using BxExtensionModules;
 using BxPPSContexts;
-using BxPPSService;
+using ValmeTor.BusinessServiceFramework;
 
 namespace ValmeTor.BxPPSForms
 {

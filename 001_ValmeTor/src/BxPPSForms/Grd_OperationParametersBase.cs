@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
-using BxPPSService;
+using ValmeTor.BusinessServiceFramework;
 using BxLib;
 using BxLibCore;
 using ValmeTor.UISupport;

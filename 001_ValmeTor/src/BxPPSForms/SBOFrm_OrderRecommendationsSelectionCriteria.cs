@@ -1,7 +1,7 @@
 using SAPbouiCOM;
 using BxLib;
 using BxLibCore;
-using ValmeTor.BusinessServiceFramework.BxPPSPostOffice;
+using static ValmeTor.BusinessServiceFramework.BxPPSPostOffice;
 using ValmeTor.UISupport;
 
 namespace ValmeTor.BxPPSForms

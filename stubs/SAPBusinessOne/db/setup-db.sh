@@ -16,14 +16,19 @@ if ! mariadb-admin ping >/dev/null 2>&1; then
   service mariadb start >/dev/null 2>&1 || /etc/init.d/mariadb start >/dev/null
   for i in $(seq 1 30); do mariadb-admin ping >/dev/null 2>&1 && break; sleep 1; done
 fi
+created=
 if ! mariadb -e "USE \`$db\`" >/dev/null 2>&1; then
   mariadb -e "CREATE DATABASE \`$db\`"
   for h in 127.0.0.1 localhost; do
     mariadb -e "CREATE USER IF NOT EXISTS '$user'@'$h' IDENTIFIED BY '$pw'; GRANT ALL ON \`$db\`.* TO '$user'@'$h';"
   done
-  mariadb "$db" < "$here/schema.sql"
+  created=1
+fi
+# every time: brings a company database made by an older schema.sql up to date
+mariadb "$db" < "$here/schema.sql"
+if [ -n "$created" ]; then
   mariadb "$db" < "$here/demo.sql"
   echo "company database $db created"
 fi
-# a company database made before OADM had the default warehouse gets it
-mariadb "$db" -e "ALTER TABLE OADM ADD COLUMN IF NOT EXISTS DfltWhs VARCHAR(8); UPDATE OADM SET DfltWhs = (SELECT MIN(WhsCode) FROM OWHS) WHERE DfltWhs IS NULL"
+# a company database made before OADM had the default warehouse gets one
+mariadb "$db" -e "UPDATE OADM SET DfltWhs = (SELECT MIN(WhsCode) FROM OWHS) WHERE DfltWhs IS NULL"

@@ -5,7 +5,6 @@ using BxPPSDataSets;
 using BxPPSLocalization;
 
 using BxLibCore;
-using BxLib.DataAccess;
 using BxPPS_DAL;
 using BxDALInterfaces;
 using BxDALforADONET;

@@ -65,6 +65,29 @@ namespace BxLib
         Rows = -3,
     }
 
+    /// <summary>Kind of host item a field is (the names the field sets use).</summary>
+    public enum BxFormItemTypes
+    {
+        IT_EDIT = SAPbouiCOM.BoFormItemTypes.it_EDIT,
+        edit = IT_EDIT, ifEditText = IT_EDIT, kBxFormItemEdittext = IT_EDIT,
+    }
+
+    public enum BxNavigationType
+    {
+        FirstRecord = 0,
+        PreviousRecord = 1,
+        NextRecord = 2,
+        LastRecord = 3,
+    }
+
+    /// <summary>Where a record navigation ended: on a record in between, or wrapped to the first or last one.</summary>
+    public enum BxNavigationResultType
+    {
+        Found = 0,
+        AtBottom = 1,
+        AtTop = 2,
+    }
+
     public enum BxItemBoxOrientationEnum
     {
         Vertical = 0,

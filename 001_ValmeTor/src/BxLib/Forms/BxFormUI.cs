@@ -323,6 +323,19 @@ namespace BxLib
             return item.ValueAsString;
         }
 
+        /// <summary>The value of a user data source of the form.</summary>
+        public string GetUDSStringValue(string dataSourceUID)
+        {
+            return mySBOForm.DataSources.UserDataSources.Item(dataSourceUID).ValueEx;
+        }
+
+        /// <summary>The value of a field of a database data source of the form, in its current record.</summary>
+        public string GetDBDSValue(string tableName, string alias)
+        {
+            DBDataSource ds = mySBOForm.DataSources.DBDataSources.Item(tableName);
+            return ds.GetValue(alias, ds.Offset);
+        }
+
         public int GetUDSIntValue(BxLabeledItem item)
         {
             return item.ValueAsInt;
@@ -473,6 +486,14 @@ namespace BxLib
                 bubbleEvent.Value = false;
                 return;
             }
+            if (eventData.EventType == BoEventTypes.et_ITEM_PRESSED && eventData.BeforeAction)
+                foreach (BxLabeledItem item in myLabeledItems.Values)
+                    if (item.LinkedButtonUniqueID != null && item.LinkedButtonUniqueID == eventData.ItemUID)
+                    {
+                        item.OnLinkPressed(bubbleEvent);
+                        if (!bubbleEvent.Value)
+                            return;
+                    }
             if (HandleCFLTrigger(eventData) && eventData.BeforeAction)
             {
                 bubbleEvent.Value = false;

@@ -39,6 +39,17 @@ namespace BxLib
         public IList<BxLabeledItem> Items { get { return myItems; } }
         public double LabelRatio { get { return myLabelRatio; } }
 
+        /// <summary>Adds a labeled item made outside the box (a field set); position 0 puts it last.</summary>
+        internal void AddItem(BxLabeledItem item, int position)
+        {
+            if (position > 0 && position <= myItems.Count)
+                myItems.Insert(position - 1, item);
+            else
+                myItems.Add(item);
+            if (myRightJustifiedLabels && item.LabelItem != null)
+                item.LabelItem.RightJustified = true;
+        }
+
         private BxLabeledItem Add(BxLabeledItem item)
         {
             myItems.Add(item);

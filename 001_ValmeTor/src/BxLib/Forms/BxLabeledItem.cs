@@ -13,10 +13,12 @@ namespace BxLib
     /// </summary>
     public class BxLabeledItem
     {
-        /// <summary>Flag: a linked-arrow button opens the linked object.</summary>
-        public const uint FLAG_LINKEDBUTTON = 1u;
         /// <summary>Flag: a button opens the choose-from-list of the linked object.</summary>
-        public const uint FLAG_CHOOSEFROMLIST = 2u;
+        public const uint FLAG_CHOOSEFROMLIST = 1u;
+        /// <summary>Flag: a linked-arrow button opens the linked object.</summary>
+        public const uint FLAG_LINKEDBUTTON = 2u;
+        /// <summary>Flag: no choose-from-list button (for field sets, which have one otherwise).</summary>
+        public const uint FLAG_NOCHOOSEFROMLIST = 1024u;
 
         private const int ButtonWidth = 15;
 
@@ -30,6 +32,17 @@ namespace BxLib
         private readonly uint myFlags;
         private readonly int myLength;
         private int myTop;
+
+        /// <param name="position">Place in the box (0: after the items before it).</param>
+        /// <param name="lookAheadLabel">A text shown after the field (null: none).</param>
+        /// <param name="oneLine">The field takes one row of the box.</param>
+        public BxLabeledItem(BxApplication app, BxItemBox box, int position, string caption, string uid, BxFormItemTypes type, uint flags,
+            BxLinkedObject linkedObject, string dataSourceUID, string linkedObjectTable, BxDataType dataType, int length, string lookAheadLabel, bool oneLine)
+            : this(box, caption, uid, (BoFormItemTypes)type, flags, linkedObject, dataSourceUID, linkedObjectTable, dataType, length, false)
+        {
+            LookAheadLabel = lookAheadLabel;
+            box.AddItem(this, position);
+        }
 
         internal BxLabeledItem(BxItemBox box, string caption, string uid, BoFormItemTypes type, uint flags, BxLinkedObject linkedObject,
             string dataSourceUID, string linkedObjectTable, BxDataType dataType, int length, bool readOnly)
@@ -58,18 +71,28 @@ namespace BxLib
                     BindToUserDataSource(dataSourceUID, type);
                 if (readOnly)
                     myDataEntryItem.Enabled = false;
-                if ((flags & FLAG_LINKEDBUTTON) != 0)
+                if (HasLinkedButton(flags, linkedObject))
                 {
                     myLinkedButton = box.NewItem("K" + uid, BoFormItemTypes.it_LINKED_BUTTON);
                     myLinkedButton.LinkTo = uid;
                 }
-                if ((flags & FLAG_CHOOSEFROMLIST) != 0)
+                if (HasChooseFromListButton(flags))
                 {
                     myChooseFromListButton = box.NewItem("C" + uid, BoFormItemTypes.it_BUTTON);
                     ((SAPbouiCOM.Button)myChooseFromListButton.Specific).Caption = "...";
                 }
             }
             box.ContainerForm.RegisterLabeledItem(this);
+        }
+
+        protected virtual bool HasLinkedButton(uint flags, BxLinkedObject linkedObject)
+        {
+            return (flags & FLAG_LINKEDBUTTON) != 0;
+        }
+
+        protected virtual bool HasChooseFromListButton(uint flags)
+        {
+            return (flags & FLAG_CHOOSEFROMLIST) != 0;
         }
 
         private void BindToUserDataSource(string dataSourceUID, BoFormItemTypes type)
@@ -163,7 +186,17 @@ namespace BxLib
                 editable ? BoModeVisualBehavior.mvb_True : BoModeVisualBehavior.mvb_False);
         }
 
-        internal void Place(int left, int top, int labelWidth, int entryWidth)
+        public string LookAheadLabel { get; private set; }
+        public SAPbouiCOM.Item LinkedButtonItem { get { return myLinkedButton; } }
+        public BxFormUI ContainerForm { get { return myBox.ContainerForm; } }
+        public BxApplication App { get { return myBox.App; } }
+
+        /// <summary>The linked-arrow button was pressed (before the host acts); derived fields open the linked object.</summary>
+        public virtual void OnLinkPressed(BxBubbleEvent bubbleEvent)
+        {
+        }
+
+        protected internal virtual void Place(int left, int top, int labelWidth, int entryWidth)
         {
             myTop = top;
             if (myLabelItem == null)
@@ -172,6 +205,13 @@ namespace BxLib
                 return;
             }
             SetBounds(myLabelItem, left, top, labelWidth - 2);
+            PlaceEntry(left + labelWidth, top, entryWidth);
+        }
+
+        /// <summary>Places the linked button, the data entry item and the choose-from-list button in the given width.</summary>
+        protected void PlaceEntry(int left, int top, int entryWidth)
+        {
+            int labelWidth = 0;
             int buttons = (myLinkedButton != null ? ButtonWidth : 0) + (myChooseFromListButton != null ? ButtonWidth : 0);
             int x = left + labelWidth;
             if (myLinkedButton != null)
@@ -184,7 +224,7 @@ namespace BxLib
                 SetBounds(myChooseFromListButton, x + entryWidth - buttons + 1, top, ButtonWidth - 2);
         }
 
-        private static void SetBounds(SAPbouiCOM.Item item, int left, int top, int width)
+        protected static void SetBounds(SAPbouiCOM.Item item, int left, int top, int width)
         {
             item.Left = left;
             item.Top = top;
