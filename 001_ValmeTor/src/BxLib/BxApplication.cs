@@ -421,6 +421,8 @@ namespace BxLib
             BubbleEvent = true;
             if (pVal.EventType == SAPbouiCOM.BoProgressBarEventTypes.pbet_ProgressBarStopped && !pVal.BeforeAction)
                 myIsProgressbarStopped = true;
+            if (!DontValidateActiveTransactionExistanceDuringProgressBarEvent && myDICompany != null && myDICompany.InTransaction)
+                DebugWriteLine("Progress bar event " + pVal.EventType + " while a DI API transaction is open");
         }
 
         private void SBOApplication_AppEvent(SAPbouiCOM.BoAppEventTypes EventType)
@@ -672,6 +674,9 @@ namespace BxLib
         }
 
         public int ProgressBarCurrentPosition { get { return myProgressBarPosition; } }
+
+        /// <summary>Set by jobs that keep a DI API transaction open while they show a progress bar on purpose.</summary>
+        public bool DontValidateActiveTransactionExistanceDuringProgressBarEvent { get; set; }
 
         /// <summary>True when the user stopped the running progress bar.</summary>
         public bool IsProgressbarStopped { get { return myIsProgressbarStopped; } }

@@ -124,5 +124,15 @@ namespace BxPPSBLLModules
         {
             InTransaction(dbParams, tx => Save(tx, parameters));
         }
+        /// <summary>
+        /// The order's bookings whose inventory transactions are not done yet (neither created in the
+        /// company nor found to need none); undone bookings only with <paramref name="includeUndone"/>.
+        /// </summary>
+        public BxPPSDataSet.PDCBookingDataTable PDCBookingsQueryNonProcessedByProdOrderDocEntry(BxDBConnectionParams dbParams, int docEntry, bool includeUndone)
+        {
+            BxPPSDataSet.PDCBookingDataTable table = new BxPPSDataSet.PDCBookingDataTable();
+            List<BxPPSDataSet.VVPDCProcessStateEnum> done = new List<BxPPSDataSet.VVPDCProcessStateEnum> { BxPPSDataSet.VVPDCProcessStateEnum.InventoryTransactionCreatedInSAP, BxPPSDataSet.VVPDCProcessStateEnum.NoInventoryTransacted, BxPPSDataSet.VVPDCProcessStateEnum.P01Processed, BxPPSDataSet.VVPDCProcessStateEnum.P03OK };
+            return Fill(dbParams, table, And(Q(table.ProductionOrderDocEntryColumn) + " = @0", "COALESCE(" + Q(table.InventoryProcessStateColumn) + ", -1) NOT IN (@1)", includeUndone ? null : NotUndone(table)), BookingOrder(table), docEntry, done);
+        }
     }
 }

@@ -2,6 +2,7 @@
 // a line by its number, and the line number of a matrix row (rows show the lines in their
 // visual order, the first row is 1).
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using BxDALInterfaces;
@@ -184,6 +185,36 @@ namespace ValmeTor.BusinessServiceFramework
                     row.Delete();
             table.AcceptChanges();
             return table;
+        }
+        /// <summary>The references of the MTO scenario that can be grouped: those with a recommendation, not grouped yet.</summary>
+        public BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable SOLReferences_QueryForGrouping(BxDBConnectionParams dbParams, string scenarioCode)
+        {
+            BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable table = new BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable();
+            string where = Q(table.MTOScenarioColumn) + " = @0 AND COALESCE(" + Q(table.RecommendationDocEntryColumn) + ", 0) > 0 AND COALESCE(" + Q(table.IsGroupedColumn) + ", 'N') <> 'Y'";
+            return Module(dbParams).FillWhere(dbParams, table, where, Q(table.ItemCodeColumn) + ", " + Q(table.ReleaseDateColumn), scenarioCode);
+        }
+
+        /// <summary>The recommendations the references point to (their recommendation and backup recommendation).</summary>
+        public BxPPSDataSet.OrderRecommendationDataTable OrderRecommendations_QueryForTopOrderReferences(BxDBConnectionParams dbParams, BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable references)
+        {
+            List<int> docEntries = new List<int>();
+            foreach (BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow reference in references)
+            {
+                if (!reference.IsRecommendationDocEntryNull() && reference.RecommendationDocEntry > 0)
+                    docEntries.Add(reference.RecommendationDocEntry);
+                if (!reference.IsBackupRecommendationDocEntryNull() && reference.BackupRecommendationDocEntry > 0)
+                    docEntries.Add(reference.BackupRecommendationDocEntry);
+            }
+            return Module(dbParams).OrderRecommendationQueryByDocEntries(dbParams, docEntries.Distinct());
+        }
+
+        /// <summary>The MTO scenarios that reference the top order (line), each once.</summary>
+        public BxPPSDataSet.MRPScenarioDataTable SOLReferences_QueryScenariosBySalesOrProductionOrderAndLine(BxDBConnectionParams dbParams, BxPPSDataSet.VVOrderTypeEnum topOrderType, int docEntry, int lineNumber)
+        {
+            List<string> scenarios = SOLReferences_QueryForSalesOrProdOrPurchOrder(dbParams, topOrderType, true, false, docEntry, lineNumber).Cast<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow>()
+                .Where(r => !r.IsMTOScenarioNull() && r.MTOScenario.Length > 0).Select(r => r.MTOScenario).Distinct().ToList();
+            BxPPSDataSet.MRPScenarioDataTable table = new BxPPSDataSet.MRPScenarioDataTable();
+            return Module(dbParams).FillWhere(dbParams, table, Q(table.MRPScenarioCodeSBOColumn) + " IN (@0)", Q(table.MRPScenarioCodeSBOColumn), scenarios);
         }
     }
 }

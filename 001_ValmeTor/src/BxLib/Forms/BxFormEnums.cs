@@ -88,6 +88,20 @@ namespace BxLib
         AtTop = 2,
     }
 
+    /// <summary>Where a new form is put on the client's desktop.</summary>
+    public enum BxFormPosition
+    {
+        Default = 0,
+        CenteredInScreen = 1,
+    }
+
+    /// <summary>Where a new form opened from another form is put.</summary>
+    public enum BxFormStartPosition
+    {
+        Default = 0,
+        CenterParent = 1,
+    }
+
     public enum BxItemBoxOrientationEnum
     {
         Vertical = 0,

@@ -60,7 +60,20 @@ namespace BxLib
         {
         }
 
-        private BxFormUI(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int width, int height, int boxStacks, BxFormMode mode, string udo, object instanceParam)
+        /// <summary>A form placed on the desktop as the position says.</summary>
+        public BxFormUI(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int width, int height, BxFormPosition position, string udo, object instanceParam)
+            : this(app, formStyle, typeID, caption, width, height, 1, BxFormMode.fm_OK_MODE, udo, instanceParam, position)
+        {
+        }
+
+        public BxFormUI(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int width, int height, BxFormStartPosition position, string udo, object instanceParam)
+            : this(app, formStyle, typeID, caption, width, height, 1, BxFormMode.fm_OK_MODE, udo, instanceParam,
+                  position == BxFormStartPosition.CenterParent ? BxFormPosition.CenteredInScreen : BxFormPosition.Default)
+        {
+        }
+
+        private BxFormUI(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int width, int height, int boxStacks, BxFormMode mode, string udo, object instanceParam,
+            BxFormPosition position = BxFormPosition.Default)
             : base(app, null, null)
         {
             myTypeID = typeID;
@@ -84,6 +97,11 @@ namespace BxLib
             mySBOForm.Height = height;
             mySBOForm.ClientWidth = width - 10;
             mySBOForm.ClientHeight = height - 30;
+            if (position == BxFormPosition.CenteredInScreen)
+            {
+                mySBOForm.Left = Math.Max(0, (app.SBOApplication.Desktop.Width - width) / 2);
+                mySBOForm.Top = Math.Max(0, (app.SBOApplication.Desktop.Height - height) / 2);
+            }
             Open();
         }
 
@@ -336,6 +354,33 @@ namespace BxLib
             return ds.GetValue(alias, ds.Offset);
         }
 
+        /// <summary>Adds a user data source to the host form.</summary>
+        public SAPbouiCOM.UserDataSource CreateUserDataSource(string uid, BoDataType dataType, int length)
+        {
+            return mySBOForm.DataSources.UserDataSources.Add(uid, dataType, length);
+        }
+
+        /// <summary>The foreign-key field set whose code item has the UID (null if none).</summary>
+        public BxFKFieldSet GetFKFieldSetForDataEntryItemUID(string uid)
+        {
+            BxLabeledItem item;
+            return myLabeledItems.TryGetValue(uid, out item) ? item as BxFKFieldSet : null;
+        }
+
+        /// <summary>
+        /// A field of a form data event's object key, which the host gives as XML
+        /// (&lt;DocumentParams&gt;&lt;DocEntry&gt;12&lt;/DocEntry&gt;&lt;/DocumentParams&gt;); null if it has no such field.
+        /// </summary>
+        public static string GetValueFromObjectKeyXML(string objectKey, string fieldName)
+        {
+            if (IsEmpty(objectKey))
+                return null;
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            doc.LoadXml(objectKey);
+            System.Xml.XmlNode node = doc.DocumentElement.Name == fieldName ? doc.DocumentElement : doc.DocumentElement.SelectSingleNode(".//" + fieldName);
+            return node == null ? null : node.InnerText;
+        }
+
         public int GetUDSIntValue(BxLabeledItem item)
         {
             return item.ValueAsInt;
@@ -363,6 +408,19 @@ namespace BxLib
         #endregion
 
         #region Form services
+
+        /// <summary>The host manages the items' editability by form mode (SetAutoManagedAttribute, EditableInXxxMode).</summary>
+        public bool AutoManaged
+        {
+            get { return mySBOForm.AutoManaged; }
+            set { mySBOForm.AutoManaged = value; }
+        }
+
+        /// <summary>Sends the Tab key to the client: the active field is left and validated.</summary>
+        public void PressTab()
+        {
+            App.SBOApplication.SendKeys("{TAB}");
+        }
 
         public void Freeze()
         {
