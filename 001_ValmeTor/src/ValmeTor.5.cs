@@ -453,7 +453,7 @@ namespace ValmeTor
         /// </summary>
         public static string DATABASEVERSION = "1379";
 
-        public static string DATABASEVERSIONBASEDONHASH = "D177552BEA3F4306A37B3A6DB8681E01";
+        public static string DATABASEVERSIONBASEDONHASH = "6774CF358536C90BB6DB9EAF6DB8DC61";
 
         /// <summary>
         /// Name of a foreign key whose presence signals that FK constraints are installed.

@@ -26,6 +26,7 @@ namespace BxLib
         }
 
         public SAPbouiCOM.Item Item { get { return myItem; } }
+        public SAPbouiCOM.Item ActiveXItem { get { return myItem; } }
         public string UniqueID { get { return myItem.UniqueID; } }
         public string ProgID { get { return myProgID; } }
         public SAPbouiCOM.ActiveX ActiveX { get { return (SAPbouiCOM.ActiveX)myItem.Specific; } }
