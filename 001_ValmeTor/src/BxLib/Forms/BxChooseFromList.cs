@@ -79,7 +79,13 @@ namespace BxLib
         private DataTable myData;
 
         protected BxCFLFormBase(BxApplication app, BxCFLContextBase context, string typeID, string caption, string udo, BxCFLFormParamsBase cflParams)
-            : base(app, BxFormBorderStyle.fbs_Sizable, typeID, caption, 400, 350, 1, udo, new object[] { context, cflParams })
+            : this(app, context, typeID, caption, udo, cflParams, false)
+        {
+        }
+
+        /// <param name="big">A large list, for touch screens.</param>
+        protected BxCFLFormBase(BxApplication app, BxCFLContextBase context, string typeID, string caption, string udo, BxCFLFormParamsBase cflParams, bool big)
+            : base(app, BxFormBorderStyle.fbs_Sizable, typeID, caption, big ? 700 : 400, big ? 550 : 350, 1, udo, new object[] { context, cflParams })
         {
         }
 

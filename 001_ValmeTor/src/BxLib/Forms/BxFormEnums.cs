@@ -102,6 +102,16 @@ namespace BxLib
         CenterParent = 1,
     }
 
+    /// <summary>How a number is formatted for display: quantities with the company's quantity decimals, sums with the sum decimals.</summary>
+    public enum BxNumberType
+    {
+        None = 0,
+        DefaultNumber = 1,
+        Quantity = 2,
+        SumNumber = 3,
+        AnyQuantity = Quantity, ItemQty = Quantity, PlainQty = Quantity, Quantities = Quantity,
+    }
+
     public enum BxItemBoxOrientationEnum
     {
         Vertical = 0,

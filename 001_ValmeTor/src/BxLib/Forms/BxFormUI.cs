@@ -105,6 +105,11 @@ namespace BxLib
             Open();
         }
 
+        public BxFormUI(BxApplication app, SAPbouiCOM.Form frm)
+            : this(app, frm, null)
+        {
+        }
+
         /// <summary>Wraps a form the host opened (a system form the add-on extends).</summary>
         public BxFormUI(BxApplication app, SAPbouiCOM.Form frm, object instanceParam)
             : base(app, null, null)
@@ -454,7 +459,7 @@ namespace BxLib
         }
 
         /// <summary>Shows a failed check's message and puts the cursor on the item it names.</summary>
-        protected virtual void DisplayValidationException(BxExceptions.BxValidationException ex)
+        protected virtual void DisplayValidationException(BxValidationException ex)
         {
             App.ShowErrorText(ex.Message);
             if (!IsEmpty(ex.ItemUID) && FindItem(ex.ItemUID) != null)

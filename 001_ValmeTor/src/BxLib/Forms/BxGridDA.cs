@@ -158,6 +158,10 @@ namespace BxLib
                 c.Editable = editable;
         }
 
+        public int Left { get { return myItem.Left; } }
+        public int Top { get { return myItem.Top; } }
+        public int Bottom { get { return myItem.Top + myItem.Height; } }
+
         public bool Enabled
         {
             get { return myItem.Enabled; }
@@ -237,6 +241,11 @@ namespace BxLib
                 for (int c = 0; c < data.Columns.Count; c++)
                     myDataTable.SetValue(data.Columns[c], r, data.Rows[r][c]);
         }
+
+        public bool GetValueBool(string columnUID, int row) { return GetValueString(columnUID, row) == "Y"; }
+        public bool GetValueBool(System.Data.DataColumn column, int row) { return GetValueBool(ColumnUID(column), row); }
+        public void SetValueBool(int row, string columnUID, bool value) { myDataTable.SetValue(columnUID, row, value ? "Y" : "N"); }
+        public void SetValueBool(int row, System.Data.DataColumn column, bool value) { SetValueBool(row, ColumnUID(column), value); }
 
         public string GetValueString(string columnUID, int row) { return ToText(myDataTable.GetValue(columnUID, row)); }
         public string GetValueString(System.Data.DataColumn column, int row) { return GetValueString(ColumnUID(column), row); }

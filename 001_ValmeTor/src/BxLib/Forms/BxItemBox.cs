@@ -59,9 +59,9 @@ namespace BxLib
         }
 
         /// <summary>A text over the whole width of the box.</summary>
-        public BxLabeledItem AddLabel(string caption, string uid)
+        public BxLabel AddLabel(string caption, string uid)
         {
-            return Add(new BxLabeledItem(this, caption, uid, BoFormItemTypes.it_STATIC, 0u, BxLinkedObject.None, null, null, BxDataType.Text, 0, false));
+            return (BxLabel)Add(new BxLabel(this, caption, uid));
         }
 
         public BxLabeledItem AddLabeledEditText(string caption, string uid)

@@ -11,7 +11,7 @@ namespace BxLib
     /// button when its flags ask for them. Values are read and written typed (ValueAsXxx), in the
     /// host's formats: dates yyyyMMdd, times HHmm, numbers with a point.
     /// </summary>
-    public class BxLabeledItem
+    public class BxLabeledItem : BxUIComponent
     {
         /// <summary>Flag: a button opens the choose-from-list of the linked object.</summary>
         public const uint FLAG_CHOOSEFROMLIST = 1u;
@@ -46,6 +46,7 @@ namespace BxLib
 
         internal BxLabeledItem(BxItemBox box, string caption, string uid, BoFormItemTypes type, uint flags, BxLinkedObject linkedObject,
             string dataSourceUID, string linkedObjectTable, BxDataType dataType, int length, bool readOnly)
+            : base(box.App, null, null)
         {
             myBox = box;
             myFlags = flags;
@@ -188,8 +189,37 @@ namespace BxLib
 
         public string LookAheadLabel { get; private set; }
         public SAPbouiCOM.Item LinkedButtonItem { get { return myLinkedButton; } }
-        public BxFormUI ContainerForm { get { return myBox.ContainerForm; } }
-        public BxApplication App { get { return myBox.App; } }
+        /// <summary>A labeled item is laid out by its box (it is no child component of it).</summary>
+        public override BxFormUI ContainerForm { get { return myBox.ContainerForm; } }
+        public override int PaneLevel { get { return myBox.PaneLevel; } }
+
+        /// <summary>The host choose-from-list attached to the field (AddChooseFromList), or null.</summary>
+        public SAPbouiCOM.ChooseFromList CFL { get; private set; }
+        public string ChooseFromListButtonChooseFromListUID { get { return CFL == null ? null : CFL.UniqueID; } }
+
+        /// <summary>
+        /// Attaches a host choose-from-list of the object type (2 business partners, 4 items, 63
+        /// projects...) to the field: the chosen object's `alias` field is put in; conditions
+        /// (null: none) restrict the list.
+        /// </summary>
+        public SAPbouiCOM.ChooseFromList AddChooseFromList(BxFormUI form, int objectType, string alias, SAPbouiCOM.Conditions conditions)
+        {
+            ChooseFromListCreationParams cp = (ChooseFromListCreationParams)App.SBOApplication.CreateObject(BoCreatableObjectType.cot_ChooseFromListCreationParams);
+            cp.UniqueID = "CFL" + DataEntryItemUniqueID;
+            cp.ObjectType = objectType.ToString(CultureInfo.InvariantCulture);
+            cp.MultiSelection = false;
+            CFL = form.SBOForm.ChooseFromLists.Add(cp);
+            if (conditions != null)
+                CFL.SetConditions(conditions);
+            if (myDataEntryItem.Specific is EditText)
+            {
+                DataEntryAsEditText.ChooseFromListUID = CFL.UniqueID;
+                DataEntryAsEditText.ChooseFromListAlias = alias;
+            }
+            if (myChooseFromListButton != null)
+                ((SAPbouiCOM.Button)myChooseFromListButton.Specific).ChooseFromListUID = CFL.UniqueID;
+            return CFL;
+        }
 
         /// <summary>The linked-arrow button was pressed (before the host acts); derived fields open the linked object.</summary>
         public virtual void OnLinkPressed(BxBubbleEvent bubbleEvent)
