@@ -64,10 +64,21 @@ namespace DataAccess.Tests
         }
 
         [Fact]
-        public void UnknownItemGroupNameGivesMinusOne()
+        public void OperationItemIsMovedIntoTheConfiguredGroupThroughTheDIAPI()
         {
+            int group = 5000 + new Random().Next(90000);
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO OITB (ItmsGrpCod, ItmsGrpNam) VALUES (@g, @n)", "@g", group, "@n", "G" + myKey);
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, ItmsGrpCod) VALUES (@c, @c, 100)", "@c", "OP" + myKey);
+                tx.Commit();
+            }
             Assert.Equal(-1, myModule.ItemGroupGetCodeByGroupName(myParams, "NO-" + myKey));
-            Assert.Equal(myModule.ItemGroupGetNameByGroupCode(myParams, 100), myModule.ItemGroupQueryAsValidValues(myParams, false)["100"]);
+
+            myModule.ItemGroupUpdateForOperation(myParams, "OP" + myKey, "G" + myKey);
+
+            using (BxIADONETTransaction tx = myModule.StartADONETReadOnlyTransaction(null, myParams))
+                Assert.Equal(group, myModule.ItemsGetByKey(tx, "OP" + myKey, true).ItemsGroupCodeSBO);
         }
     }
 }

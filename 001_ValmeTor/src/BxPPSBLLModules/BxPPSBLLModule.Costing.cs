@@ -101,5 +101,35 @@ namespace BxPPSBLLModules
             return Fill(dbParams, table, And(code.Length == 0 ? null : Q(table.Columns["Code"]) + " LIKE @0", name.Length == 0 ? null : Q(table.Columns["Name"]) + " LIKE @1"),
                 Q(table.Columns["Code"]), code.Replace('*', '%'), name.Replace('*', '%'));
         }
+
+        /// <summary>
+        /// The cost schema set on the item ("" when none); <paramref name="reason"/> tells why there is
+        /// none, and is empty when there is one.
+        /// </summary>
+        public string MaCCCostSchemaGetDefaultForItem(BxDBConnectionParams dbParams, string itemCode, out string reason)
+        {
+            reason = "";
+            return ItemSchema(dbParams, itemCode, "cost", true, ref reason);
+        }
+
+        /// <summary>The price schema set on the item ("" when none); <paramref name="reason"/> as for the cost schema.</summary>
+        public string MaCCPriceSchemaGetDefaultForItem(BxDBConnectionParams dbParams, string itemCode, ref string reason)
+        {
+            reason = "";
+            return ItemSchema(dbParams, itemCode, "price", false, ref reason);
+        }
+
+        private string ItemSchema(BxDBConnectionParams dbParams, string itemCode, string kind, bool cost, ref string reason)
+        {
+            BxPPSDataSet.ItemsDataTable table = new BxPPSDataSet.ItemsDataTable();
+            BxPPSDataSet.ItemsRow item = First<BxPPSDataSet.ItemsRow>(Fill(dbParams, table, Q(table.ItemCodeSBOColumn) + " = @0", null, itemCode));
+            System.Data.DataColumn column = cost ? table.CostSchemaColumn : table.PriceSchemaColumn;
+            string schema = item == null || item.IsNull(column) ? "" : ((string)item[column]).Trim();
+            if (item == null)
+                reason = "Item " + itemCode + " not found";
+            else if (schema.Length == 0)
+                reason = "Item " + itemCode + " has no " + kind + " schema";
+            return schema;
+        }
     }
 }

@@ -1,6 +1,8 @@
-// Item groups (the company's OITB table): group number and name lookups.
+// Item groups (the company's OITB table): group number and name lookups, and the group of an
+// operation's item, changed through the DI API.
 using System;
 using System.Data;
+using System.Runtime.InteropServices;
 using BxDALInterfaces;
 using BxLibCore;
 
@@ -40,6 +42,40 @@ namespace BxPPSBLLModules
                 tx.Commit();
             }
             return values;
+        }
+
+        /// <summary>
+        /// Puts the operation's item (the item with the operation's code) into the item group with the
+        /// name, through the DI API; nothing when the group does not exist. An error of the DI API is
+        /// thrown with its code and text.
+        /// </summary>
+        public void ItemGroupUpdateForOperation(BxDBConnectionParams dbParams, string operationCode, string groupName)
+        {
+            int groupCode = ItemGroupGetCodeByGroupName(dbParams, groupName);
+            if (groupCode == -1)
+                return;
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(dbParams);
+            SAPbobsCOM.Items item = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+            try
+            {
+                if (!item.GetByKey(operationCode))
+                    throw new Exception("Item " + operationCode + " not found");
+                if (item.ItemsGroupCode == groupCode)
+                    return;
+                item.ItemsGroupCode = groupCode;
+                if (item.Update() != 0)
+                {
+                    int code;
+                    string text;
+                    company.GetLastError(out code, out text);
+                    throw new Exception(code + " - " + text);
+                }
+            }
+            finally
+            {
+                if (Marshal.IsComObject(item))
+                    Marshal.FinalReleaseComObject(item);
+            }
         }
     }
 }

@@ -1,6 +1,7 @@
-// Reserve invoices: the document number shown for a document entry.
+// Reserve invoices: the document number shown for a document entry; inventory transfers by entry.
 using System;
 using BxDALInterfaces;
+using BxPPSDataSets;
 
 namespace BxPPSBLLModules
 {
@@ -16,6 +17,13 @@ namespace BxPPSBLLModules
         public int ARReserveInvoiceGetDocNumForDocEntry(BxDBConnectionParams dbParams, int docEntry)
         {
             return Convert.ToInt32(Scalar(dbParams, "SELECT \"DocNum\" FROM \"OINV\" WHERE \"DocEntry\" = @0 AND \"isIns\" = 'Y'", docEntry) ?? 0);
+        }
+
+        /// <summary>The inventory transfer (OWTR) with the entry, or null.</summary>
+        public BxPPSDataSet.InventoryTransferRow InventoryTransferGetForDocEntry(BxDBConnectionParams dbParams, int docEntry)
+        {
+            BxPPSDataSet.InventoryTransferDataTable table = new BxPPSDataSet.InventoryTransferDataTable();
+            return First<BxPPSDataSet.InventoryTransferRow>(Fill(dbParams, table, Q(table.DocEntrySBOColumn) + " = @0", null, docEntry));
         }
     }
 }

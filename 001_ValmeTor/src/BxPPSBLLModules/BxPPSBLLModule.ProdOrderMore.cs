@@ -106,5 +106,84 @@ namespace BxPPSBLLModules
         {
             InTransaction(dbParams, tx => ProductionOrderOperationUpdateOnlyOperInsideTransaction(operation, tx));
         }
+        /// <summary>The planned quantity of the order line made or used in house: planned less the outsourced part.</summary>
+        private static decimal PlannedInHouse(BxPPSDataSet.ProductionOrders_LinesDataTable table, BxPPSDataSet.ProductionOrders_LinesRow line)
+        {
+            decimal planned = line.IsNull(table.PlannedQuantitySBOColumn) ? 0m : line.PlannedQuantitySBO;
+            decimal outsourced = line.IsNull(table.PlannedOutsourcedQuantityColumn) ? 0m : line.PlannedOutsourcedQuantity;
+            return planned - outsourced;
+        }
+
+        /// <summary>The in-house planned quantities of the material lines, in the order of the object entries (0 for an unknown one).</summary>
+        public List<decimal> ProdOrderMaterialsGetPlannedInHouseQuantities(BxDBConnectionParams dbParams, IEnumerable<string> materialLineIDs)
+        {
+            List<string> ids = materialLineIDs.ToList();
+            BxPPSDataSet.ProductionOrders_LinesDataTable table = new BxPPSDataSet.ProductionOrders_LinesDataTable();
+            Fill(dbParams, table, Q(table.BxIDColumn) + " IN (@0)", null, ids.Distinct().ToList());
+            Dictionary<string, decimal> byID = new Dictionary<string, decimal>();
+            foreach (BxPPSDataSet.ProductionOrders_LinesRow line in table)
+                byID[line.BxID] = PlannedInHouse(table, line);
+            return ids.Select(id => id != null && byID.ContainsKey(id) ? byID[id] : 0m).ToList();
+        }
+
+        public decimal ProdOrderMaterialGetPlannedInHouseQuantity(BxDBConnectionParams dbParams, string materialLineID)
+        {
+            return ProdOrderMaterialsGetPlannedInHouseQuantities(dbParams, new[] { materialLineID })[0];
+        }
+
+        /// <summary>The in-house planned quantity of the operation line (planned less outsourced).</summary>
+        public decimal ProdOrderOperationGetPlannedInHouseQuantity(BxDBConnectionParams dbParams, string operationLineID)
+        {
+            return ProdOrderMaterialsGetPlannedInHouseQuantities(dbParams, new[] { operationLineID })[0];
+        }
+
+        /// <summary>
+        /// The planned outsourced quantity of the order's main product; the object entry is the
+        /// order's own or that of one of its lines. Left as it is when there is no such order.
+        /// </summary>
+        public void ProdOrderMainProductGetPlannedOutsourcedQuantity(BxDBConnectionParams dbParams, string objEntry, ref decimal plannedOutsourced)
+        {
+            BxPPSDataSet.ProductionOrdersDataTable table = new BxPPSDataSet.ProductionOrdersDataTable();
+            BxPPSDataSet.ProductionOrders_LinesDataTable lines = new BxPPSDataSet.ProductionOrders_LinesDataTable();
+            Fill(dbParams, table, Q(table.BxIDColumn) + " = @0 OR " + Q(table.AbsoluteEntrySBOColumn) + " IN (SELECT " + Q(lines.DocumentAbsoluteEntrySBOColumn)
+                + " FROM " + Q(lines) + " WHERE " + Q(lines.BxIDColumn) + " = @0)", null, objEntry);
+            BxPPSDataSet.ProductionOrdersRow order = table.Cast<BxPPSDataSet.ProductionOrdersRow>().OrderBy(o => o.IsNull(table.BxIDColumn) || o.BxID != objEntry).FirstOrDefault();
+            if (order != null)
+                plannedOutsourced = order.IsNull(table.PlannedOutsourcedQuantityColumn) ? 0m : order.PlannedOutsourcedQuantity;
+        }
+
+        /// <summary>
+        /// The item code and name of the product with the object entry: a product line of an order,
+        /// or the main product of the order with that object entry; empty when there is none.
+        /// </summary>
+        public void ProdOrderProductGetProductCodeAndNameForBxID(BxDBConnectionParams dbParams, string objEntry, out string itemCode, out string itemName)
+        {
+            itemCode = string.Empty;
+            itemName = string.Empty;
+            BxPPSDataSet.ProductionOrders_LinesRow line = ProdOrderLineGetByObjEntry(dbParams, objEntry);
+            if (line != null)
+                itemCode = line.ItemNoSBO;
+            else
+            {
+                BxPPSDataSet.ProductionOrdersDataTable table = new BxPPSDataSet.ProductionOrdersDataTable();
+                BxPPSDataSet.ProductionOrdersRow order = First<BxPPSDataSet.ProductionOrdersRow>(Fill(dbParams, table, Q(table.BxIDColumn) + " = @0", null, objEntry));
+                if (order == null)
+                    return;
+                itemCode = order.ItemNoSBO;
+            }
+            BxPPSDataSet.ItemsRow item = ItemsGetByItemCode(dbParams, itemCode);
+            if (item != null)
+                itemName = item.ItemNameSBO;
+        }
+        /// <summary>Stores the completed and rejected quantities (in house and outsourced) of the order line.</summary>
+        public void ProdOrderLineUpdateCompletedAndRejectedQuantities(BxDBConnectionParams dbParams, BxPPSDataSet.ProductionOrders_LinesRow line)
+        {
+            BxPPSDataSet.ProductionOrders_LinesDataTable table = new BxPPSDataSet.ProductionOrders_LinesDataTable();
+            InTransaction(dbParams, tx => Execute(tx, "UPDATE " + Q(table) + " SET " + Q(table.CompletedQuantityColumn) + " = @0, " + Q(table.RejectedQuantityColumn) + " = @1, "
+                + Q(table.CompletedOutsourcedQuantityColumn) + " = @2, " + Q(table.RejectedOutsourcedQuantityColumn) + " = @3 WHERE "
+                + Q(table.DocumentAbsoluteEntrySBOColumn) + " = @4 AND " + Q(table.LineNumberSBOColumn) + " = @5",
+                line[table.CompletedQuantityColumn.ColumnName], line[table.RejectedQuantityColumn.ColumnName], line[table.CompletedOutsourcedQuantityColumn.ColumnName],
+                line[table.RejectedOutsourcedQuantityColumn.ColumnName], line.DocumentAbsoluteEntrySBO, line.LineNumberSBO));
+        }
     }
 }

@@ -71,5 +71,48 @@ namespace BxPPSBLLModules
                 return TreesByProductCodes(tx, table.Cast<BxPPSDataSet.ProductTreesRow>().Select(r => r.TreeCodeSBO));
             }
         }
+        /// <summary>The operation codes (the object entries of the operation lines) of the bill of materials, as a sub-query on @0.</summary>
+        private static string TreeOperationCodesOf()
+        {
+            BxPPSDataSet.ProductTrees_LinesDataTable lines = new BxPPSDataSet.ProductTrees_LinesDataTable();
+            return "SELECT CAST(" + Q(lines.BxIDColumn) + " AS CHAR) FROM " + Q(lines) + " WHERE " + Q(lines.ParentItemSBOColumn) + " = @0 AND " + Q(lines.BxIDColumn) + " IS NOT NULL";
+        }
+
+        /// <summary>Deletes the operations of the product's bill of materials with their resource requirements, suppliers, parameters and cost amounts.</summary>
+        public void ProductTreeOperationsDeleteForProductTreeCode(BxDBConnectionParams dbParams, string productCode)
+        {
+            InTransaction(dbParams, tx =>
+            {
+                List<string> codes = tx.Query(TreeOperationCodesOf().Replace("@0", "@p0"), "@p0", productCode).Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])).ToList();
+                if (codes.Count == 0)
+                    return;
+                BxPPSDataSet.ProductTreeOperationResourceRequirementsDataTable requirements = new BxPPSDataSet.ProductTreeOperationResourceRequirementsDataTable();
+                BxPPSDataSet.ProductTreeOperationSuppliersDataTable suppliers = new BxPPSDataSet.ProductTreeOperationSuppliersDataTable();
+                BxPPSDataSet.ProductTreeOperationParametersDataTable parameters = new BxPPSDataSet.ProductTreeOperationParametersDataTable();
+                BxPPSDataSet.MaCCCostAmountDataTable costAmounts = new BxPPSDataSet.MaCCCostAmountDataTable();
+                BxPPSDataSet.ProductTreeOperationDataTable operations = new BxPPSDataSet.ProductTreeOperationDataTable();
+                Execute(tx, "DELETE FROM " + Q(requirements) + " WHERE " + Q(requirements.ProductTreeOperationIDColumn) + " IN (@0)", codes);
+                Execute(tx, "DELETE FROM " + Q(suppliers) + " WHERE " + Q(suppliers.ProductTreeOperationIDColumn) + " IN (@0)", codes);
+                Execute(tx, "DELETE FROM " + Q(parameters) + " WHERE " + Q(parameters.ProductTreeOperationIDColumn) + " IN (@0)", codes);
+                Execute(tx, "DELETE FROM " + Q(costAmounts) + " WHERE " + Q(costAmounts.ProductTreeOperationColumn) + " IN (@0)", codes);
+                Execute(tx, "DELETE FROM " + Q(operations) + " WHERE " + Q(operations.CodeColumn) + " IN (@0)", codes);
+            });
+        }
+
+        /// <summary>The products whose bill of materials uses the material and has an outsourced operation.</summary>
+        public List<string> ProductTreeCodesForOutsourcedProductionTreeOperationsByMaterialCode(BxDBConnectionParams dbParams, string materialCode)
+        {
+            BxPPSDataSet.ProductTrees_LinesDataTable lines = new BxPPSDataSet.ProductTrees_LinesDataTable();
+            BxPPSDataSet.ProductTreeOperationDataTable operations = new BxPPSDataSet.ProductTreeOperationDataTable();
+            string sql = "SELECT DISTINCT m." + Q(lines.ParentItemSBOColumn) + " FROM " + Q(lines) + " m JOIN " + Q(lines) + " o ON o." + Q(lines.ParentItemSBOColumn) + " = m." + Q(lines.ParentItemSBOColumn)
+                + " JOIN " + Q(operations) + " op ON op." + Q(operations.CodeColumn) + " = CAST(o." + Q(lines.BxIDColumn) + " AS CHAR)"
+                + " WHERE m." + Q(lines.ItemCodeSBOColumn) + " = @p0 AND op." + Q(operations.IsOutsourcedColumn) + " = 'Y' ORDER BY 1";
+            using (BxIADONETTransaction tx = StartADONETReadOnlyTransaction(null, dbParams))
+            {
+                List<string> codes = tx.Query(sql, "@p0", materialCode).Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])).ToList();
+                tx.Commit();
+                return codes;
+            }
+        }
     }
 }

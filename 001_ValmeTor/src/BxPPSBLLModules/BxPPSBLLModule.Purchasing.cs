@@ -125,5 +125,30 @@ namespace BxPPSBLLModules
         }
 
         #endregion
+        /// <summary>The purchase order line materials of the production order's operations (also those whose order line is gone).</summary>
+        public BxPPSDataSet.PurchaseOrderLineMaterialsDataTable PurchaseOrderLineMaterialsGetByProdOrderDocEntry(int prodOrderDocEntry)
+        {
+            BxPPSDataSet.PurchaseOrderLineMaterialsDataTable table = new BxPPSDataSet.PurchaseOrderLineMaterialsDataTable();
+            BxPPSDataSet.ProductionOrderOperationDataTable operations = new BxPPSDataSet.ProductionOrderOperationDataTable();
+            return Fill(DBConnectionParams, table, Q(table.ProductionOrderOperationIDColumn) + " IN (SELECT " + Q(operations.CodeColumn) + " FROM " + Q(operations)
+                + " WHERE " + Q(operations.ProductionOrderDocEntryColumn) + " = @0)", Q(table.CodeColumn), prodOrderDocEntry);
+        }
+
+        /// <summary>Deletes the stored material rows of the table and adds the new rows (made for the same table), all or nothing.</summary>
+        public void PurchaseOrderLineMaterialsDeleteAndUpdate(BxPPSDataSet.PurchaseOrderLineMaterialsDataTable rowsToDelete, List<BxPPSDataSet.PurchaseOrderLineMaterialsRow> newRows)
+        {
+            BxPPSDataSet.PurchaseOrderLineMaterialsDataTable added = new BxPPSDataSet.PurchaseOrderLineMaterialsDataTable();
+            foreach (BxPPSDataSet.PurchaseOrderLineMaterialsRow row in newRows ?? new List<BxPPSDataSet.PurchaseOrderLineMaterialsRow>())
+                added.Rows.Add(row.ItemArray);
+            List<string> codes = rowsToDelete == null ? new List<string>() : rowsToDelete.Cast<DataRow>()
+                .Select(r => r[rowsToDelete.CodeColumn, r.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Current])
+                .Where(c => !(c is DBNull)).Select(c => (string)c).ToList();
+            InTransaction(DBConnectionParams, tx =>
+            {
+                if (codes.Count > 0)
+                    Execute(tx, "DELETE FROM " + Q(added) + " WHERE " + Q(added.CodeColumn) + " IN (@0)", codes);
+                Save(tx, added);
+            });
+        }
     }
 }

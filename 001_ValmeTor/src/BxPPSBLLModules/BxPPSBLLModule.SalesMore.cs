@@ -59,5 +59,29 @@ namespace BxPPSBLLModules
             BxPPSDataSet.SalesQuotations_LinesDataTable table = new BxPPSDataSet.SalesQuotations_LinesDataTable();
             return Fill(dbParams, table, Q(table.DocEntrySBOColumn) + " = @0", Q(table.LineNumSBOColumn), docEntry);
         }
+        /// <summary>The customer's reference number (NumAtCard) of the sales order the line belongs to, empty when none.</summary>
+        public string SalesOrderLineGetCustomerRefNo(BxDBConnectionParams dbParams, int docEntry, int lineNumber)
+        {
+            return CustomerRefNo(dbParams, new BxPPSDataSet.SalesOrdersDataTable(), new BxPPSDataSet.SalesOrders_LinesDataTable(), docEntry, lineNumber);
+        }
+
+        /// <summary>The customer's reference number of the sales quotation the line belongs to, empty when none.</summary>
+        public string SalesQuotationLineGetCustomerRefNo(BxDBConnectionParams dbParams, int docEntry, int lineNumber)
+        {
+            return CustomerRefNo(dbParams, new BxPPSDataSet.SalesQuotationsDataTable(), new BxPPSDataSet.SalesQuotations_LinesDataTable(), docEntry, lineNumber);
+        }
+
+        private string CustomerRefNo(BxDBConnectionParams dbParams, DataTable headers, DataTable lines, int docEntry, int lineNumber)
+        {
+            object value = Scalar(dbParams, "SELECT h.\"NumAtCard\" FROM " + Q(headers) + " h JOIN " + Q(lines) + " l ON l.\"DocEntry\" = h.\"DocEntry\" WHERE h.\"DocEntry\" = @0 AND l.\"LineNum\" = @1",
+                docEntry, lineNumber);
+            return value == null ? string.Empty : value.ToString();
+        }
+        /// <summary>Takes the make-to-order scenario off the lines of the sales quotation.</summary>
+        public void SalesQuotationsLinesRemoveScenario(BxDBConnectionParams dbParams, int docEntry)
+        {
+            BxPPSDataSet.SalesQuotations_LinesDataTable table = new BxPPSDataSet.SalesQuotations_LinesDataTable();
+            InTransaction(dbParams, tx => Execute(tx, "UPDATE " + Q(table) + " SET " + Q(table.MTOScenarioColumn) + " = NULL WHERE " + Q(table.DocEntrySBOColumn) + " = @0", docEntry));
+        }
     }
 }

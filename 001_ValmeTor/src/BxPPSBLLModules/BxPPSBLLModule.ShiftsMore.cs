@@ -40,7 +40,7 @@ namespace BxPPSBLLModules
                 if (shiftsToDelete != null)
                 {
                     BxPPSDataSet.ShiftDataTable shifts = new BxPPSDataSet.ShiftDataTable();
-                    List<string> codes = shiftsToDelete.Cast<DataRow>().Select(r => r[shifts.CodeColumn, r.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Current])
+                    List<string> codes = shiftsToDelete.Cast<DataRow>().Select(r => r[shiftsToDelete.CodeColumn, r.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Current])
                         .Where(c => !(c is DBNull)).Select(c => (string)c).ToList();
                     if (codes.Count > 0)
                         Execute(tx, "DELETE FROM " + Q(shifts) + " WHERE " + Q(shifts.CodeColumn) + " IN (@0)", codes);
