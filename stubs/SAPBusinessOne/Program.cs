@@ -228,6 +228,7 @@ namespace SAPBusinessOne
                         "setcell <form> <matrix> <col> <row> <value>   type a value into a matrix cell",
                         "select <form> <matrix> <row> [col] click a matrix row",
                         "rclick <form> <item> [row] [col]   right-click an item",
+                        "cfl <form> <item> [key...]         choose objects from the item's choose-from-list (no key: cancel)",
                         "record <formType> <key>            open a system form showing a record (e.g. record 65211 1)",
                         "close <form>                       close a form",
                         "status                             show the status bar",
@@ -266,6 +267,7 @@ namespace SAPBusinessOne
                     mx.Columns.Item(col).Cells.Item(int.Parse(a[3])).Click();
                     break;
                 case "close": Form(a[1]).Close(); break;
+                case "cfl": Console.WriteLine(Item(a[1], a[2]).ChooseFromList(a.Skip(3).ToArray()) ? "ok" : "list stopped by an add-on"); break;
                 case "rclick": Form(a[1]).RightClick(a[2], a.Length > 4 ? a[4] : "", a.Length > 3 ? int.Parse(a[3]) : -1); break;
                 case "record":
                     var byType = StandardForms.ObjectForms.FirstOrDefault(x => x.Value == a[1]);

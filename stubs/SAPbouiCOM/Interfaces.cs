@@ -95,6 +95,12 @@ namespace SAPbouiCOM
         int PopUpIndicator { get; }
         int Row { get; }
     }
+    /// <summary>A choose-from-list item event: the list used and, after a choice, the chosen objects' rows (null when cancelled).</summary>
+    public interface IChooseFromListEvent : ItemEvent
+    {
+        string ChooseFromListUID { get; }
+        DataTable SelectedObjects { get; }
+    }
     public interface MenuEvent
     {
         string MenuUID { get; }
@@ -403,6 +409,7 @@ namespace SAPbouiCOM
         GridRows Rows { get; }
         BoMatrixSelect SelectionMode { get; set; }
         void AutoResizeColumns();
+        int CollapseLevel { get; set; }
     }
     public interface GridColumns : IEnumerable
     {
@@ -424,6 +431,8 @@ namespace SAPbouiCOM
     {
         int Count { get; }
         SelectedRows SelectedRows { get; }
+        void CollapseAll();
+        void ExpandAll();
     }
     public interface SelectedRows
     {

@@ -74,5 +74,11 @@ namespace BxPPSBLLModules
             return items.Cast<BxPPSDataSet.ItemsRow>().Any(i => (!i.IsNull(items.ManageBatchNumbersSBOColumn) && i.ManageBatchNumbersSBO)
                 || (!i.IsNull(items.ManageSerialNumbersSBOColumn) && i.ManageSerialNumbersSBO));
         }
+        /// <summary>Every problem reason code of the shop floor bookings (the reason codes), by code.</summary>
+        public BxPPSDataSet.ReasonCodesDataTable PDCProblemCodesQuery(BxDBConnectionParams dbParams)
+        {
+            BxPPSDataSet.ReasonCodesDataTable table = new BxPPSDataSet.ReasonCodesDataTable();
+            return Fill(dbParams, table, null, Q(table.CodeColumn));
+        }
     }
 }

@@ -155,5 +155,35 @@ namespace SAPbouiCOM.Host
         /// <summary>A copy the caller may change and hand back with SetConditions.</summary>
         public Conditions GetConditions() { return ConditionsHost.CopyOf(myConditions); }
         public void SetConditions(Conditions Conditions) { myConditions = ConditionsHost.CopyOf(Conditions); }
+
+        /// <summary>Table and key field of the objects a list offers, by object type.</summary>
+        private static readonly Dictionary<string, string[]> theObjectTables = new Dictionary<string, string[]>
+        {
+            { "2", new[] { "OCRD", "CardCode" } }, { "4", new[] { "OITM", "ItemCode" } }, { "17", new[] { "ORDR", "DocEntry" } },
+            { "22", new[] { "OPOR", "DocEntry" } }, { "52", new[] { "OITB", "ItmsGrpCod" } }, { "63", new[] { "OPRJ", "PrjCode" } },
+            { "64", new[] { "OWHS", "WhsCode" } }, { "66", new[] { "OITT", "Code" } }, { "171", new[] { "OHEM", "empID" } },
+            { "202", new[] { "OWOR", "DocEntry" } }, { "290", new[] { "ORSC", "VisResCode" } }
+        };
+
+        /// <summary>The chosen objects' rows (by key, in the order given), as the after event's SelectedObjects.</summary>
+        internal DataTableHost Rows(ApplicationHost app, string[] keys)
+        {
+            string[] t;
+            if (!theObjectTables.TryGetValue(ObjectType, out t)) throw Err.Make("ChooseFromList - Object type not supported [" + ObjectType + "]");
+            if (app.QueryRunner == null) throw Err.Make("ChooseFromList - No company database");
+            var parameters = new Dictionary<string, object>();
+            for (int i = 0; i < keys.Length; i++) parameters["@k" + i] = keys[i];
+            System.Data.DataTable result = app.QueryRunner("SELECT * FROM [" + t[0] + "] WHERE [" + t[1] + "] IN (" + string.Join(", ", parameters.Keys) + ")", parameters);
+            var rows = result.Clone();
+            foreach (string k in keys)
+            {
+                System.Data.DataRow r = result.Rows.Cast<System.Data.DataRow>().FirstOrDefault(x => Convert.ToString(x[t[1]]) == k);
+                if (r == null) throw Err.Make("ChooseFromList - No matching record [" + t[0] + " " + k + "]");
+                rows.ImportRow(r);
+            }
+            var table = new DataTableHost(app, UniqueID);
+            table.Fill(rows);
+            return table;
+        }
     }
 }

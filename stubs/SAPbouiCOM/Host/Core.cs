@@ -172,6 +172,14 @@ namespace SAPbouiCOM.Host
     }
 
     [Serializable]
+    public class ChooseFromListEventData : ItemEventData, IChooseFromListEvent
+    {
+        public string ChooseFromListUID { get; set; } = "";
+        /// <summary>Lives in the host; the subscriber reaches it by reference.</summary>
+        public DataTable SelectedObjects { get; set; }
+    }
+
+    [Serializable]
     public class MenuEventData : MenuEvent
     {
         public string MenuUID { get; set; }

@@ -192,6 +192,18 @@ namespace SAPbouiCOM.Host
             return App.RaiseItemEvent(this, e);
         }
 
+        /// <summary>Raises et_CHOOSE_FROM_LIST for an item; returns the subscribers' BubbleEvent.</summary>
+        internal bool RaiseChooseFromList(bool before, string itemUID, string cflUID, DataTableHost chosen)
+        {
+            var e = new ChooseFromListEventData
+            {
+                EventType = BoEventTypes.et_CHOOSE_FROM_LIST, BeforeAction = before, ActionSuccess = !before, FormUID = UniqueID,
+                FormTypeEx = TypeEx, FormType = Type, FormTypeCount = TypeCount, FormMode = (int)myMode,
+                ItemUID = itemUID, ChooseFromListUID = cflUID, SelectedObjects = chosen
+            };
+            return App.RaiseItemEvent(this, e);
+        }
+
         /// <summary>Runs an action between the before and after event; false if a subscriber stopped it.</summary>
         internal bool Act(BoEventTypes type, string itemUID, string colUID, int row, Action action, bool itemChanged = false)
         {

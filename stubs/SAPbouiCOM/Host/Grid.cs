@@ -33,6 +33,10 @@ namespace SAPbouiCOM.Host
         public GridRows Rows { get { return new GridRowsHost(this); } }
         public BoMatrixSelect SelectionMode { get; set; } = BoMatrixSelect.ms_Auto;
         public void AutoResizeColumns() { }
+        /// <summary>Number of leading columns the rows are grouped by (0: no grouping).</summary>
+        public int CollapseLevel { get; set; }
+        /// <summary>Whether the groups are shown collapsed (CollapseAll/ExpandAll); not drawn by the stand-in.</summary>
+        public bool Collapsed;
     }
 
     public class GridRowsHost : HostObject, GridRows
@@ -42,6 +46,8 @@ namespace SAPbouiCOM.Host
         protected override bool Transient { get { return true; } }
         public int Count { get { return myGrid.Table == null ? 0 : myGrid.Table.RowCount; } }
         public SelectedRows SelectedRows { get { return myGrid.Selection; } }
+        public void CollapseAll() { myGrid.Collapsed = true; }
+        public void ExpandAll() { myGrid.Collapsed = false; }
     }
 
     public class SelectedRowsHost : HostObject, SelectedRows
@@ -165,6 +171,12 @@ namespace SAPbouiCOM.Host
             System.Data.DataTable result;
             try { result = myApp.QueryRunner(Query, null); }
             catch (Exception e) { throw Err.Make("DataTable - Query failed: " + e.Message); }
+            Fill(result);
+        }
+
+        /// <summary>The result's columns and rows replace the table's.</summary>
+        internal void Fill(System.Data.DataTable result)
+        {
             lock (myColumns.List)
             {
                 myColumns.List.Clear();

@@ -159,6 +159,23 @@ namespace SAPbouiCOM.Host
         }
 
         /// <summary>
+        /// A choice from the item's choose-from-list (edit text or button) as by the person:
+        /// et_CHOOSE_FROM_LIST before (a subscriber may stop the list), then after with the chosen
+        /// objects' rows as SelectedObjects (keys of the list's object type; none = cancelled, null).
+        /// </summary>
+        public bool ChooseFromList(params string[] keys)
+        {
+            Check();
+            string uid = (mySpecific as EditTextHost)?.ChooseFromListUID ?? (mySpecific as ButtonHost)?.ChooseFromListUID;
+            if (string.IsNullOrEmpty(uid)) throw Err.Make("Item - No choose from list [" + UniqueID + "]");
+            var cfl = (ChooseFromListHost)Form.ChooseFromLists.Item(uid);
+            DataTableHost chosen = keys.Length == 0 ? null : cfl.Rows(Form.App, keys);
+            if (!Form.RaiseChooseFromList(true, UniqueID, uid, null)) return false;
+            Form.RaiseChooseFromList(false, UniqueID, uid, chosen);
+            return true;
+        }
+
+        /// <summary>
         /// A value typed or chosen by the person: the value is set and validated
         /// (et_VALIDATE, or et_COMBO_SELECT for a combo box); BubbleEvent=false puts the old value back.
         /// </summary>
