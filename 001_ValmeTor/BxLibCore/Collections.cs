@@ -62,6 +62,12 @@ namespace BxLibCore
             myOrder.Add(value);
         }
 
+        /// <summary>A number value (for example a year), stored as its text.</summary>
+        public void Add(int value, string description)
+        {
+            Add(value.ToString(), description);
+        }
+
         /// <summary>The stored values in the order they were added.</summary>
         public new IList<string> Keys
         {

@@ -40,7 +40,7 @@ namespace ValmeTor.BusinessServiceFramework
       try
       {
         DateTime toDate;
-        BxLibCore.BxConfigService useCongigService = appUI.ServiceManager.ConfigService;
+        BxPPSConfigService useCongigService = appUI.ServiceManager.ConfigService;
         // With no override date, the window runs from the start of today (or the parameters' date)
         // for the configured number of allocation-window days.
         if (BxLibCore.BxCoreUtility.IsEmpty(overrideToDate))
