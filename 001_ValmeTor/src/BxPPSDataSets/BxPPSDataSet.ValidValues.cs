@@ -142,13 +142,13 @@ namespace BxPPSDataSets
 
         public enum VVDayOfWeekEnum
         {
-            Friday = 0,
-            Monday = 1,
-            Saturday = 2,
-            Sunday = 3,
-            Thursday = 4,
-            Tuesday = 5,
-            Wednesday = 6,
+            [VVCode("5")] Friday = 0,
+            [VVCode("1")] Monday = 1,
+            [VVCode("6")] Saturday = 2,
+            [VVCode("7")] Sunday = 3,
+            [VVCode("4")] Thursday = 4,
+            [VVCode("2")] Tuesday = 5,
+            [VVCode("3")] Wednesday = 6,
         }
 
         public enum VVDayTypeEnum
