@@ -17,8 +17,6 @@ namespace Holidays.Tests
         {
             using (BxADONETTransaction tx = new BxADONETTransaction(myParams, false))
             {
-                // The company's calendar table has the "ignore weekends" flag; the stand-in database may not yet.
-                tx.ExecuteSQL("ALTER TABLE OHLD ADD COLUMN IF NOT EXISTS IgnrWnd CHAR(1) DEFAULT 'N'");
                 tx.ExecuteSQL("INSERT INTO OHLD (HldCode, WndFrm, WndTo) VALUES (@c, @f, @t)", "@c", myCode, "@f", weekendFrom, "@t", weekendTo);
                 tx.ExecuteSQL("INSERT INTO HLD1 (HldCode, StrDate, EndDate) VALUES (@c, @d, @d)", "@c", myCode, "@d", new DateTime(2026, 12, 24));
                 tx.Commit();
