@@ -20,10 +20,11 @@ namespace BxLibCore
             }
         }
 
-        /// <summary>CloneRow for two rows of one typed table.</summary>
-        public static void CloneRowTyped<TRow>(TRow source, TRow target) where TRow : DataRow
+        /// <summary>CloneRow for two rows of one typed table; returns the target (to add it in one step).</summary>
+        public static TRow CloneRowTyped<TRow>(TRow source, TRow target) where TRow : DataRow
         {
             CloneRow(source, target);
+            return target;
         }
 
         /// <summary>Appends copies of all rows of source to target, keeping their row states.</summary>

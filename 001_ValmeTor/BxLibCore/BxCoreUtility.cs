@@ -261,7 +261,7 @@ namespace BxLibCore
             return Math.Round(value, 0, MidpointRounding.AwayFromZero);
         }
 
-        public static decimal Round(decimal value, int decimals)
+        public static decimal Round(this decimal value, int decimals)
         {
             return Math.Round(value, decimals, MidpointRounding.AwayFromZero);
         }

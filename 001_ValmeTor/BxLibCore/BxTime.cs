@@ -114,6 +114,10 @@ namespace BxLibCore
             return CompareTo(obj as BxTime);
         }
 
+        /// <summary>Order of CompareTo (the null time first).</summary>
+        public static bool operator <(BxTime a, BxTime b) { return a.CompareTo(b) < 0; }
+        public static bool operator >(BxTime a, BxTime b) { return a.CompareTo(b) > 0; }
+
         public override bool Equals(object obj)
         {
             BxTime other = obj as BxTime;

@@ -24,7 +24,7 @@ namespace ValmeTor {
 	/// managers, the consistency checks, and narrower types for members inherited from
 	/// BxIDIApplication.
 	/// </summary>
-	public interface BxPPSIDICore : BxLib.BxIDIApplication {
+	public partial interface BxPPSIDICore : BxLib.BxIDIApplication {
 		// Service Layer
 		global::ValmeTor.BusinessServiceFramework.BxPPSServiceManager ServiceManager { get; }
         BxPPS_BLL.BxPPS_BLLModulesManager BLLModulesManager { get; }

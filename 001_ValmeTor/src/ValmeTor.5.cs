@@ -24,7 +24,7 @@ using BxPPSLocalization;
 
 namespace ValmeTor
 {
-	public class BxPPSDICore :
+	public partial class BxPPSDICore :
 		BxLib.BxDIApplication,
         BxPPSIDICore
 	{

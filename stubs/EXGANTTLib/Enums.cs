@@ -5,7 +5,7 @@ namespace EXGANTTLib
     public enum AlignmentEnum { LeftAlignment = 0, CenterAlignment = 1, RightAlignment = 2 }
     public enum AppearanceEnum { exNone = 0, exFlat = 1, exSunken = 2, exRaised = 3, Etched = 4, exAppearanceFlat3D = 5 }
     public enum GridLinesEnum { exNoLines = 0, exAllLines = -1, exHLines = -2, exVLines = 1 }
-    public enum ItemBarPropertyEnum { exBarToolTip = 5, exBarPercent = 10, exBarShowPercentCaption = 12, exBarAlignPercentCaption = 13 }
+    public enum ItemBarPropertyEnum { exBarToolTip = 5, exBarPercent = 10, exBarShowPercentCaption = 12, exBarAlignPercentCaption = 13, exBarCellVisible }
     public enum LinkPropertyEnum { exLinkColor = 4, exLinkEndPos = 9 }
     public enum OverviewVisibleEnum { exHide = 0, exShow = -1, exOverviewShown = 1, exAboveChart = 2 }
     public enum OverviewZoomEnum { exDisableOverviewZoom = 0, exAlwaysZoom = 1, exAllowChangeTimePeriodAndUnitInterval = 2 }

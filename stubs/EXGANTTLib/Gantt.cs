@@ -230,10 +230,12 @@ namespace EXGANTTLib
         public PatternEnum Pattern { get; set; }
         public ShapeBarEnum Shape { get; set; }
         public ShapeCornerEnum StartShape { get; set; }
+        /// <summary>The short name of the bar kind.</summary>
+        public string Shortcut { get; set; }
 
         internal Bar CopyAs(string name)
         {
-            return new Bar(name) { Color = Color, StartColor = StartColor, Pattern = Pattern, Shape = Shape, StartShape = StartShape };
+            return new Bar(name) { Color = Color, StartColor = StartColor, Pattern = Pattern, Shape = Shape, StartShape = StartShape, Shortcut = Shortcut };
         }
     }
 

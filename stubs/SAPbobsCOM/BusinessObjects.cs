@@ -1,6 +1,6 @@
 // Stand-in for the SAP Business One DI API (SAPbobsCOM): business objects on the SAP tables of
 // the company database (production orders OWOR/WOR1, product trees OITT/ITT1, marketing
-// documents ORDR/RDR1..., items OITM, item groups OITB, users OUSR).
+// documents ORDR/RDR1..., items OITM with their price-list prices ITM1, item groups OITB, users OUSR).
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -361,7 +361,9 @@ namespace SAPbobsCOM
             { BoObjectTypes.oOrders, new[] { "ORDR", "RDR1" } }, { BoObjectTypes.oPurchaseOrders, new[] { "OPOR", "POR1" } },
             { BoObjectTypes.oQuotations, new[] { "OQUT", "QUT1" } }, { BoObjectTypes.oDrafts, new[] { "ODRF", "DRF1" } },
             { BoObjectTypes.oInvoices, new[] { "OINV", "INV1" } }, { BoObjectTypes.oPurchaseInvoices, new[] { "OPCH", "PCH1" } },
-            { BoObjectTypes.oInventoryGenEntry, new[] { "OIGN", "IGN1" } }
+            { BoObjectTypes.oInventoryGenEntry, new[] { "OIGN", "IGN1" } }, { BoObjectTypes.oInventoryGenExit, new[] { "OIGE", "IGE1" } },
+            { BoObjectTypes.oStockTransfer, new[] { "OWTR", "WTR1" } }, { BoObjectTypes.oPurchaseQuotations, new[] { "OPQT", "PQT1" } },
+            { BoObjectTypes.oPurchaseDeliveryNotes, new[] { "OPDN", "PDN1" } }
         };
         private readonly BoObjectTypes myType;
         internal Documents(Company co, BoObjectTypes type) : base(co, theTables[type][0], "DocEntry", theTables[type][1], "DocEntry")
@@ -383,6 +385,17 @@ namespace SAPbobsCOM
         public bool GetByKey(int DocEntry) { return Load(DocEntry, "LineNum"); }
 
         private static bool IsLine(RowData l) { return l.Str("ItemCode") != ""; }
+
+        /// <summary>Writes the changed header and lines of a document read with GetByKey.</summary>
+        public int Update()
+        {
+            return Run(() =>
+            {
+                if (!Loaded) return Co.Fail(-5002, "No document read (GetByKey)");
+                Co.Atomic(() => { UpdateHead(); WriteLines(Head.Values["DocEntry"], IsLine, "LineNum"); });
+                return 0;
+            });
+        }
 
         public int Add()
         {
@@ -418,6 +431,7 @@ namespace SAPbobsCOM
         public double Quantity { get { return L.Num("Quantity"); } set { L.Set("Quantity", value); } }
         public string WarehouseCode { get { return L.Str("WhsCode"); } set { L.Set("WhsCode", value); } }
         public DateTime ShipDate { get { return L.Date("ShipDate"); } set { L.Set("ShipDate", value); } }
+        public double UnitPrice { get { return L.Num("Price"); } set { L.Set("Price", value); } }
     }
 
     public class Items : BusinessObject
@@ -428,13 +442,17 @@ namespace SAPbobsCOM
         public int ItemsGroupCode { get { return (int)Head.Num("ItmsGrpCod"); } set { Head.Set("ItmsGrpCod", value); } }
         /// <summary>Item properties 1..64 (QryGroupN, Y/N), as Properties[n].</summary>
         public ItemProperties Properties { get { return new ItemProperties(this); } }
-        public bool GetByKey(string ItemCode) { return Load(ItemCode, null); }
+        /// <summary>The item's price in each price list of the company (ITM1), as PriceList.SetCurrentLine(n).</summary>
+        public Items_Prices PriceList { get { return myPrices ?? (myPrices = new Items_Prices(this)); } }
+        private Items_Prices myPrices;
+        public bool GetByKey(string ItemCode) { myPrices = null; return Load(ItemCode, null); }
         public int Update()
         {
             return Run(() =>
             {
                 if (!Loaded) return Co.Fail(-5002, "No item read (GetByKey)");
                 UpdateHead();
+                if (myPrices != null) myPrices.Write();
                 return 0;
             });
         }
@@ -451,6 +469,46 @@ namespace SAPbobsCOM
         }
     }
 
+}
+
+namespace SAPbobsCOM
+{
+    /// <summary>Stands in for the DI API's Items_Prices: one line per price list (OPLN) with the item's price and currency.</summary>
+    public class Items_Prices
+    {
+        private readonly Items myItem;
+        private readonly DataTable myLines;
+        private int myCurrent;
+        internal Items_Prices(Items item)
+        {
+            myItem = item;
+            myLines = item.Co.Query("SELECT p.ListNum, p.ListName, i.Price, i.Currency FROM OPLN p LEFT JOIN ITM1 i ON i.PriceList = p.ListNum AND i.ItemCode = @k ORDER BY p.ListNum",
+                "@k", item.ItemCode);
+            foreach (DataColumn c in myLines.Columns) c.ReadOnly = false;
+        }
+        public int Count { get { return myLines.Rows.Count; } }
+        public void SetCurrentLine(int LineNum)
+        {
+            if (LineNum < 0 || LineNum >= Count) throw new System.Runtime.InteropServices.COMException("Invalid row [" + LineNum + "]", -1);
+            myCurrent = LineNum;
+        }
+        private DataRow Line { get { return myLines.Rows[myCurrent]; } }
+        public int PriceList { get { return Convert.ToInt32(Line["ListNum"]); } }
+        public string PriceListName { get { return Convert.ToString(Line["ListName"]); } }
+        public double Price { get { return Line.IsNull("Price") ? 0 : Convert.ToDouble(Line["Price"]); } set { Line["Price"] = (decimal)value; } }
+        public string Currency { get { return Convert.ToString(Line["Currency"]); } set { Line["Currency"] = value; } }
+        internal void Write()
+        {
+            foreach (DataRow r in myLines.Rows)
+            {
+                if (r.RowState != DataRowState.Modified) continue;
+                myItem.Co.Execute("DELETE FROM ITM1 WHERE ItemCode = @k AND PriceList = @l", "@k", myItem.ItemCode, "@l", r["ListNum"]);
+                myItem.Co.Execute("INSERT INTO ITM1 (ItemCode, PriceList, Price, Currency) VALUES (@k, @l, @p, @c)",
+                    "@k", myItem.ItemCode, "@l", r["ListNum"], "@p", r["Price"], "@c", r["Currency"]);
+            }
+            myLines.AcceptChanges();
+        }
+    }
 }
 
 namespace SAPbobsCOM.StandIn

@@ -190,6 +190,10 @@ namespace SAPbobsCOM
                 case BoObjectTypes.oInvoices:
                 case BoObjectTypes.oPurchaseInvoices:
                 case BoObjectTypes.oInventoryGenEntry:
+                case BoObjectTypes.oInventoryGenExit:
+                case BoObjectTypes.oStockTransfer:
+                case BoObjectTypes.oPurchaseQuotations:
+                case BoObjectTypes.oPurchaseDeliveryNotes:
                     return new Documents(this, Object);
             }
             throw new COMException("Business object not supported: " + Object, -1);

@@ -479,6 +479,7 @@ namespace SAPbouiCOM
         int Count { get; }
         void Add(int Count = 1);
         void Remove(int Index);
+        void Clear();
     }
 
     // ---- data sources ----

@@ -149,7 +149,7 @@ namespace ValmeTor.BusinessServiceFramework
             if (myPO != null && (myPO.ProductionOrderStatusSBO == VVProductionOrderStatusEnum.Planned ||
                 myPO.ProductionOrderStatusSBO == VVProductionOrderStatusEnum.Released))
             {
-                this.LoadOperationData(myPO.ProductionOrders_Lines, App.DBConnectionParams);
+                LoadOperationData(myPO.ProductionOrders_Lines, App.DBConnectionParams);
                 myPO.AllocationStrategy = VVAllocationStrategyEnum.ReverseScheduling;
 
                 // The passed end date wins; the order's own due date is used only when the end
@@ -429,8 +429,8 @@ namespace ValmeTor.BusinessServiceFramework
         {
             FreeAllocationsForProdOrderInTX(prodOrder, dholder.CapSegManager, VVOperationResourceTypeEnum.WorkCenter, tx);
             FreeAllocationsForProdOrderInTX(prodOrder, dholder.CapSegManagerEmployee, VVOperationResourceTypeEnum.Employee, tx);
-            FreeAllocationsForProdOrderInTX(prodOrder, dholder.CapSegManagerTool, VVOperationResourceTypeEnum.ToolAndMold, tx);
-            FreeAllocationsForProdOrderInTX(prodOrder, dholder.CapSegManagerConstraint, VVOperationResourceTypeEnum.CapacityConstraint, tx);
+            FreeAllocationsForProdOrderInTX(prodOrder, dholder.CapSegManagerTool, VVOperationResourceTypeEnum.Tool, tx);
+            FreeAllocationsForProdOrderInTX(prodOrder, dholder.CapSegManagerConstraint, VVOperationResourceTypeEnum.Constraint, tx);
         }
 
         private static void CommitCapSegManagersChangesIntoDatabase(MRPDataHolder dholder, BxIADONETTransaction tx)
@@ -491,8 +491,8 @@ namespace ValmeTor.BusinessServiceFramework
                     csManager1.ChangeShiftPlanAdvanced(resourceCodes, isTest, out shiftChangeResults, out hasError, newShiftDataSet, year);
                     break;
                 case VVOperationResourceTypeEnum.Employee:
-                case VVOperationResourceTypeEnum.ToolAndMold:
-                case VVOperationResourceTypeEnum.CapacityConstraint:
+                case VVOperationResourceTypeEnum.Tool:
+                case VVOperationResourceTypeEnum.Constraint:
                     var csManager2 = new ResourceCapacitySegmentManagerWithAmount(App, false, resourceType); //无消息显示实例 默认情况下：主线程
                     csManager2.ChangeShiftPlanAdvanced(resourceCodes, isTest, out shiftChangeResults, out hasError, newShiftDataSet, year);
                     break;

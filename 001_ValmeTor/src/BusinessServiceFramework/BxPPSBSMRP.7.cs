@@ -17,8 +17,8 @@ using VVPlanningSystemEnum = BxPPSDataSets.BxPPSDataSet.VVPlanningSystemEnum;
 using VVProcurementMethodEnum = BxPPSDataSets.BxPPSDataSet.VVProcurementMethodEnum;
 using BxPPSDataSets.Properties;
 using BxPPSBLLModules;
+using BxPPSStatusDisplayMessageType = BxPPSBLLModules.BxPPSBLLModule.BxPPSStatusDisplayMessageType;
 using ValmeTor.BusinessServiceFramework.MRP;
-using BxSRFTools;
 using BxPPSBLLModules.BLLModuleCommon;
 
 #endregion
@@ -88,7 +88,7 @@ namespace ValmeTor.BusinessServiceFramework
         /// </summary>
         /// <param name="salesList">Sales list that requires MRP allocation check.</param>
         /// <param name="earliestDate">Earliest production completion date, which is indicator of whether allocations were possible by specified date and the suggested date for such allocations.</param>
-        public void RunMRPCheck(List<MRPCheckItemEntry> salesList, out DateTime earliestDate, BxPPSStatusDisplayDelegate statusDelegate, BxPPSMRPStatistics mrpStatistic)
+        public void RunMRPCheck(List<MRPCheckItemEntry> salesList, out DateTime earliestDate, BxPPSBLLModule.BxPPSStatusDisplayDelegate statusDelegate, BxPPSMRPStatistics mrpStatistic)
         {
             try
             {

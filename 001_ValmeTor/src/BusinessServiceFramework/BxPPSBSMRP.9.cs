@@ -15,7 +15,6 @@ using BxPPSDataSets;
 using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSLocalization;
 using CrystalDecisions.Shared;
-using stdole;
 using TxBOImplementations;
 using TxLocalization;
 

@@ -5,7 +5,7 @@ using ValmeTor.UISupport;
 
 namespace ValmeTor.BusinessServiceFramework
 {
-    public class BxPPSServiceManager : BxPPSSMForDBM
+    public partial class BxPPSServiceManager : BxPPSSMForDBM
     {
         private BxPPSPostOffice myPostOffice;
         protected BxPPSReportFactory myReportFactory;

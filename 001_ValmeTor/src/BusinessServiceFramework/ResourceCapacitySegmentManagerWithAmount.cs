@@ -36,9 +36,9 @@ namespace ValmeTor.BusinessServiceFramework.MRP
             // other resource type fails at construction.
             switch (resourceType)
             {
-                case BxPPSDataSet.VVOperationResourceTypeEnum.MachineResource:
-                case BxPPSDataSet.VVOperationResourceTypeEnum.Warehouse:
-                case BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter:
+                case BxPPSDataSet.VVOperationResourceTypeEnum.Employee:
+                case BxPPSDataSet.VVOperationResourceTypeEnum.Tool:
+                case BxPPSDataSet.VVOperationResourceTypeEnum.Constraint:
                     //Everything is fine right here
                     break;
                 default:

@@ -32,6 +32,7 @@ namespace BxDALInterfaces
         public static implicit operator BxSBOVersionNumber(BxLib.BxESBOVersion value) { return new BxSBOVersionNumber((int)value); }
         public static implicit operator BxSBOVersionNumber(BxLib.BxPPSSBOVersion value) { return new BxSBOVersionNumber((int)value); }
         public static implicit operator BxSBOVersionNumber(BxLib.BxB1Wizard.BxSuppotedSBOVersions value) { return new BxSBOVersionNumber((int)value); }
+        public static implicit operator BxSBOVersionNumber(SBOMajorVersion value) { return new BxSBOVersionNumber((int)value); }
         public static explicit operator int(BxSBOVersionNumber value) { return value.myValue; }
 
         public static bool operator <(BxSBOVersionNumber a, BxSBOVersionNumber b) { return a.myValue < b.myValue; }
@@ -41,6 +42,9 @@ namespace BxDALInterfaces
         public static bool operator ==(BxSBOVersionNumber a, BxSBOVersionNumber b) { return a.myValue == b.myValue; }
         public static bool operator !=(BxSBOVersionNumber a, BxSBOVersionNumber b) { return a.myValue != b.myValue; }
     }
+
+    /// <summary>The client's major releases as the MRP parameters name them (2005 SP1 = 2005 on the scale).</summary>
+    public enum SBOMajorVersion { SBO_PER2005SP1 = 2 }
 
     public partial class BxDBConnectionParams
     {

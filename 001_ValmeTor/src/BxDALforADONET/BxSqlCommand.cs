@@ -88,6 +88,9 @@ namespace BxDALforADONET
             myParams = dbConnectionParams;
         }
 
+        /// <summary>The company database the sequence lives in.</summary>
+        public BxDBConnectionParams DBConnectionParams { get { return myParams; } }
+
         /// <summary>Creates the sequence table and its row when they are missing.</summary>
         public void SetUpSequence()
         {

@@ -334,6 +334,7 @@ namespace BxLib
             mySBOApplication.FormDataEvent += SBOApplication_FormDataEvent;
             mySBOApplication.ProgressBarEvent += SBOApplication_ProgressBarEvent;
             mySBOApplication.AppEvent += SBOApplication_AppEvent;
+            mySBOApplication.RightClickEvent += SBOApplication_RightClickEvent;
             myEventsConnected = true;
         }
 
@@ -346,6 +347,7 @@ namespace BxLib
             mySBOApplication.FormDataEvent -= SBOApplication_FormDataEvent;
             mySBOApplication.ProgressBarEvent -= SBOApplication_ProgressBarEvent;
             mySBOApplication.AppEvent -= SBOApplication_AppEvent;
+            mySBOApplication.RightClickEvent -= SBOApplication_RightClickEvent;
             myEventsConnected = false;
         }
 
@@ -389,6 +391,25 @@ namespace BxLib
             try
             {
                 MenuEventHandler(new BxMenuEvent(pVal), bubbleEvent);
+            }
+            catch (Exception ex)
+            {
+                HandleException(ex);
+            }
+            BubbleEvent = bubbleEvent.Value;
+        }
+
+        private void SBOApplication_RightClickEvent(ref SAPbouiCOM.ContextMenuInfo eventInfo, out bool BubbleEvent)
+        {
+            BubbleEvent = true;
+            if (!EnableEvents)
+                return;
+            BxBubbleEvent bubbleEvent = new BxBubbleEvent();
+            try
+            {
+                BxFormUI form = GetBxFormByID(eventInfo.FormUID);
+                if (form != null)
+                    form.RightClickEventHandler(eventInfo, bubbleEvent);
             }
             catch (Exception ex)
             {

@@ -13,6 +13,8 @@ namespace BxLib
         BxDALforSBODIAPI.BxSBODICompany DICompany { get; }
         void DebugWriteLine(string text);
         DateTime GetDateTimeNow();
+        /// <summary>The user logged in to the company (OUSR), or null.</summary>
+        TxDataSets.TxDataSet.UsersRow GetCurrentUserNew();
     }
 
     /// <summary>The data-side application of a UI application: hands the services what the UI application holds.</summary>
@@ -52,6 +54,11 @@ namespace BxLib
         public DateTime GetDateTimeNow()
         {
             return myUIApplication.GetDateTimeNow();
+        }
+
+        public TxDataSets.TxDataSet.UsersRow GetCurrentUserNew()
+        {
+            return new TxBOImplementations.TxBOTransactions().Users_GetByUserName(DBConnectionParams, DICompany._DICompany.UserName);
         }
     }
 }

@@ -97,6 +97,8 @@ namespace BxLib
         public bool ActionSuccess { get; private set; }
         public string ObjectKey { get; private set; }
         public string Type { get; private set; }
+        /// <summary>The host's object type code of the record (for example 202, production orders).</summary>
+        public string SBOBusinessObjectCode { get { return Type; } }
     }
 
     /// <summary>The element dropped on a drag-and-relate entry: a value and where it came from.</summary>

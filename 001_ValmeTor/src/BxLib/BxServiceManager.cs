@@ -47,6 +47,18 @@ namespace BxLib
             get { return OpenService("DBManager", CreateDatabaseManager); }
         }
 
+        /// <summary>The add-on's configuration (made by ConfigServiceFactory).</summary>
+        public TxConfigService ConfigService
+        {
+            get { return (TxConfigService)OpenService(TxConfigService.cnstServiceName, ConfigServiceFactory); }
+        }
+
+        /// <summary>The formatter of dates and numbers in the company's display settings.</summary>
+        public BxSBOValueFormaterService OpenBxSBOValueFormater()
+        {
+            return (BxSBOValueFormaterService)OpenService("BxSBOValueFormater", () => new BxSBOValueFormaterService(myApplication));
+        }
+
         public BxService UIFactory
         {
             get { return OpenService("UIFactory", CreateUIFactory); }

@@ -1,5 +1,6 @@
 // Costing (MaCC): cost and price schemas read, written and removed by code, and the local currency.
 using System;
+using System.Data;
 using BxDALInterfaces;
 using BxPPSDataSets;
 using BxPPSDataSets.DataObjects;
@@ -20,6 +21,8 @@ namespace BxPPSBLLModules
             BxPPSDataSet.MaCCCostSchemaRow row = RowWhere<BxPPSDataSet.MaCCCostSchemaRow>(dbParams, new BxPPSDataSet.MaCCCostSchemaDataTable(), "Code", code);
             if (row == null)
                 return null;
+            BxPPSDataSet.MaCCCostSchemaLineDataTable lines = new BxPPSDataSet.MaCCCostSchemaLineDataTable();
+            row.Lines = Fill(dbParams, lines, Q(lines.CostSchemaColumn) + " = @0", Q(lines.LineNoColumn), code);
             BxPPSDataObjectSet.MaCCCostSchemaObjectRow schema = new BxPPSDataObjectSet.MaCCCostSchemaObjectRow();
             schema.LoadFromDataRowWithAllProperties(row);
             return schema;
@@ -33,19 +36,49 @@ namespace BxPPSBLLModules
             return list;
         }
 
-        /// <summary>Writes the added, changed and deleted cost schemas of the list.</summary>
+        /// <summary>Writes the added, changed and deleted cost schemas of the list, each with its lines (which replace the stored ones).</summary>
         public void MaCCCostSchemaUpdate(BxDBConnectionParams dbParams, BxPPSDataObjectSet.MaCCCostSchemaObjectList schemas)
         {
             BxPPSDataSet.MaCCCostSchemaDataTable table = new BxPPSDataSet.MaCCCostSchemaDataTable();
             schemas.SaveToDataTableWithAllProperties(table);
-            InTransaction(dbParams, tx => Save(tx, table));
+            BxPPSDataSet.MaCCCostSchemaLineDataTable lines = new BxPPSDataSet.MaCCCostSchemaLineDataTable();
+            InTransaction(dbParams, tx =>
+            {
+                foreach (BxPPSDataObjectSet.MaCCCostSchemaObjectRow schema in schemas)
+                    ReplaceLines(tx, lines, lines.CostSchemaColumn, schema.Code, schema.RowState == DataRowState.Deleted ? null : schema.Lines);
+                Save(tx, table, lines);
+            });
+        }
+
+        /// <summary>Removes the stored lines of the schema and adds <paramref name="newLines"/> (none when null) as its lines.</summary>
+        private static void ReplaceLines(BxIADONETTransaction tx, DataTable lines, DataColumn parentColumn, string schemaCode, System.Collections.IEnumerable newLines)
+        {
+            Execute(tx, "DELETE FROM " + Q(lines) + " WHERE " + Q(parentColumn) + " = @0", schemaCode);
+            if (newLines == null)
+                return;
+            foreach (DataRow line in newLines)
+            {
+                if (line.RowState == DataRowState.Deleted)
+                    continue;
+                DataRow copy = lines.NewRow();
+                foreach (DataColumn column in lines.Columns)
+                    copy[column] = line[column.ColumnName];
+                copy[parentColumn] = schemaCode;
+                copy["Code"] = copy["Name"] = TEMP_CODE;
+                lines.Rows.Add(copy);
+            }
         }
 
         /// <summary>Removes the cost schema with the code.</summary>
         public void MaCCCostSchemaDelete(BxDBConnectionParams dbParams, string code)
         {
             BxPPSDataSet.MaCCCostSchemaDataTable table = new BxPPSDataSet.MaCCCostSchemaDataTable();
-            InTransaction(dbParams, tx => Execute(tx, "DELETE FROM " + Q(table) + " WHERE " + Q(table.CodeColumn) + " = @0", code));
+            BxPPSDataSet.MaCCCostSchemaLineDataTable lines = new BxPPSDataSet.MaCCCostSchemaLineDataTable();
+            InTransaction(dbParams, tx =>
+            {
+                ReplaceLines(tx, lines, lines.CostSchemaColumn, code, null);
+                Execute(tx, "DELETE FROM " + Q(table) + " WHERE " + Q(table.CodeColumn) + " = @0", code);
+            });
         }
 
         /// <summary>The price schema with the code, or null.</summary>
@@ -54,6 +87,8 @@ namespace BxPPSBLLModules
             BxPPSDataSet.MaCCPriceSchemaRow row = RowWhere<BxPPSDataSet.MaCCPriceSchemaRow>(dbParams, new BxPPSDataSet.MaCCPriceSchemaDataTable(), "Code", code);
             if (row == null)
                 return null;
+            BxPPSDataSet.MaCCPriceSchemaLineDataTable lines = new BxPPSDataSet.MaCCPriceSchemaLineDataTable();
+            row.Lines = Fill(dbParams, lines, Q(lines.PriceSchemaColumn) + " = @0", Q(lines.LineNoColumn), code);
             BxPPSDataObjectSet.MaCCPriceSchemaObjectRow schema = new BxPPSDataObjectSet.MaCCPriceSchemaObjectRow();
             schema.LoadFromDataRowWithAllProperties(row);
             return schema;
@@ -71,7 +106,12 @@ namespace BxPPSBLLModules
         public void MaCCPriceSchemaDelete(BxDBConnectionParams dbParams, string code)
         {
             BxPPSDataSet.MaCCPriceSchemaDataTable table = new BxPPSDataSet.MaCCPriceSchemaDataTable();
-            InTransaction(dbParams, tx => Execute(tx, "DELETE FROM " + Q(table) + " WHERE " + Q(table.CodeColumn) + " = @0", code));
+            BxPPSDataSet.MaCCPriceSchemaLineDataTable lines = new BxPPSDataSet.MaCCPriceSchemaLineDataTable();
+            InTransaction(dbParams, tx =>
+            {
+                ReplaceLines(tx, lines, lines.PriceSchemaColumn, code, null);
+                Execute(tx, "DELETE FROM " + Q(table) + " WHERE " + Q(table.CodeColumn) + " = @0", code);
+            });
         }
 
         /// <summary>Writes the added, changed and deleted price schemas of the list.</summary>
@@ -79,7 +119,13 @@ namespace BxPPSBLLModules
         {
             BxPPSDataSet.MaCCPriceSchemaDataTable table = new BxPPSDataSet.MaCCPriceSchemaDataTable();
             schemas.SaveToDataTableWithAllProperties(table);
-            InTransaction(dbParams, tx => Save(tx, table));
+            BxPPSDataSet.MaCCPriceSchemaLineDataTable lines = new BxPPSDataSet.MaCCPriceSchemaLineDataTable();
+            InTransaction(dbParams, tx =>
+            {
+                foreach (BxPPSDataObjectSet.MaCCPriceSchemaObjectRow schema in schemas)
+                    ReplaceLines(tx, lines, lines.PriceSchemaColumn, schema.Code, schema.RowState == DataRowState.Deleted ? null : schema.Lines);
+                Save(tx, table, lines);
+            });
         }
 
         /// <summary>The cost schemas whose code and name match those filled in the row ("*" and "%" as wildcards), by code.</summary>

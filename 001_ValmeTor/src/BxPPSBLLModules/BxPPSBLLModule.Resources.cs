@@ -1,4 +1,4 @@
-// Resources seen through their common view (IResource), resource allocations and the capacity
+// Resources seen through their common interface (IResourceRow), resource allocations and the capacity
 // segments of the resources.
 using System;
 using System.Collections.Generic;
@@ -34,21 +34,10 @@ namespace BxPPSBLLModules
             }
         }
 
-        /// <summary>Copies the resource rows into the common view, each marked with its type.</summary>
+        /// <summary>The resources' table seen as the common view of resources.</summary>
         private static BxPPSDataSet.IResourceDataTable ToIResource(DataTable resources, BxPPSDataSet.VVOperationResourceTypeEnum resourceType)
         {
-            BxPPSDataSet.IResourceDataTable view = new BxPPSDataSet.IResourceDataTable();
-            foreach (DataRow row in resources.Rows)
-            {
-                BxPPSDataSet.IResourceRow target = view.NewIResourceRow();
-                foreach (DataColumn column in resources.Columns)
-                    if (view.Columns.Contains(column.ColumnName) && view.Columns[column.ColumnName].DataType == column.DataType)
-                        target[column.ColumnName] = row[column];
-                target.ResourceType = resourceType;
-                view.AddIResourceRow(target);
-            }
-            view.AcceptChanges();
-            return view;
+            return (BxPPSDataSet.IResourceDataTable)resources;
         }
 
         public BxPPSDataSet.IResourceRow ResourceGetByCode(BxDBConnectionParams dbParams, string code, BxPPSDataSet.VVOperationResourceTypeEnum resourceType)
@@ -61,7 +50,7 @@ namespace BxPPSBLLModules
         {
             DataTable table = NewResourceTable(resourceType);
             Fill(tx, table, Q(table.Columns["Code"]) + " = @0", null, code);
-            return First<BxPPSDataSet.IResourceRow>(ToIResource(table, resourceType));
+            return table.Rows.Count == 0 ? null : (BxPPSDataSet.IResourceRow)table.Rows[0];
         }
 
         /// <summary>The resources of the type matching the WHERE text (null for all), by code.</summary>
@@ -138,9 +127,9 @@ namespace BxPPSBLLModules
             DataTable links = NewFeatureLinkTable(resourceType, out resourceColumn);
             DataTable unlinks = links.Clone();
             if (featuresToAddOrUpdate != null)
-                CopyRows(featuresToAddOrUpdate, links, false, "Resource", resourceColumn);
+                CopyRows((DataTable)featuresToAddOrUpdate, links, false, "Resource", resourceColumn);
             if (featuresToDelete != null)
-                CopyRows(featuresToDelete, unlinks, true, "Resource", resourceColumn);
+                CopyRows((DataTable)featuresToDelete, unlinks, true, "Resource", resourceColumn);
             BxPPSDataSet.MaCCCostAmountDataTable costs = null;
             if (costAmounts != null)
             {
@@ -158,10 +147,7 @@ namespace BxPPSBLLModules
             string resourceColumn;
             DataTable links = NewFeatureLinkTable(resourceType, out resourceColumn);
             Fill(dbParams, links, Q(links.Columns[resourceColumn]) + " = @0", Q(links.Columns["Code"]), resourceCode);
-            BxPPSDataSet.IResourceFeatureDataTable view = new BxPPSDataSet.IResourceFeatureDataTable();
-            CopyRows(links, view, false, resourceColumn, "Resource");
-            view.AcceptChanges();
-            return view;
+            return (BxPPSDataSet.IResourceFeatureDataTable)links;
         }
 
         public BxPPSDataSet.IResourceFeatureDataTable EmployeeFeaturesQuery(BxDBConnectionParams dbParams, string resourceCode)

@@ -105,11 +105,11 @@ namespace BxPPSDALModules
             row.IsOvertime = !shift.IsNull(shift.Table.Columns["IsOvertime"]) && shift.IsOvertime;
             row.IsProductive = shift.IsNull(shift.Table.Columns["IsProductive"]) || shift.IsProductive;
             row.ProductiveRatio = shift.IsNull(shift.Table.Columns["ProductiveRatio"]) ? 1m : shift.ProductiveRatio;
-            row.IsUnlimited = !resRow.IsNull(resRow.Table.Columns["IsUnlimited"]) && resRow.IsUnlimited;
+            row.IsUnlimited = resRow.Table.Columns.Contains("IsUnlimited") && !resRow.IsNull(resRow.Table.Columns["IsUnlimited"]) && resRow.IsUnlimited;
             row.IsFree = true;
             row.IsClosed = false;
             // a work center is free or not (1/0, no amount); the other resources offer their quantity
-            decimal quantity = resRow.IsNull(resRow.Table.Columns["Quantity"]) ? 0m : resRow.Quantity;
+            decimal quantity = !resRow.Table.Columns.Contains("Quantity") || resRow.IsNull(resRow.Table.Columns["Quantity"]) ? 0m : resRow.Quantity;
             row.Amount = resRow.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter ? 1m : quantity;
             row.MaxAmount = resRow.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter ? 0m : quantity;
             row.ShiftCode = shift.Code;

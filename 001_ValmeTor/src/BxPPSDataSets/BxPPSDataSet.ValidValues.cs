@@ -151,11 +151,11 @@ namespace BxPPSDataSets
             [VVCode("3")] Wednesday = 6,
         }
 
+        /// <summary>Which day the FlexProd component and material report sorts and groups by.</summary>
         public enum VVDayTypeEnum
         {
-            ProductionDay = 0,
-            PublicHoliday = 1,
-            Weekend = 2,
+            [VVCode("PD")] PlanDay = 0,
+            [VVCode("AD")] AllocatedDay = 1,
         }
 
         public enum VVDelayTypeEnum
@@ -165,10 +165,12 @@ namespace BxPPSDataSets
             Early = 2,
         }
 
+        /// <summary>Layout of the FlexProd component and material report.</summary>
         public enum VVDisplayTypeEnum
         {
-            Summary = 0,
-            Detail = 1,
+            [VVCode("S")] Summary = 0,
+            [VVCode("EW")] ExpandedByWorkCenter = 1,
+            [VVCode("ED")] ExpandedByDay = 2,
         }
 
         public enum VVInventoryCycleFrequencyEnum

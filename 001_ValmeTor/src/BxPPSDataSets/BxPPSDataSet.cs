@@ -207,7 +207,7 @@ namespace BxPPSDataSets
             public decimal BaseQuantity { get; private set; }
             public VVBOMRowTypeEnum RowType { get; private set; }
             public VVMilestoneTypeEnum MilestoneType { get; private set; }
-            public string MilestoneGroup { get; private set; }
+            public string MilestoneGroup { get; set; }
             public string ObjEntry { get; private set; }
             public VVIssueMethodEnum IssueMethod { get; set; }
             public DataObjects.BxPPSDataObjectSet.ProductionOrderOperationObjectRow ProdOrderOperation { get; set; }

@@ -9,6 +9,7 @@ using ValmeTor.UISupport;
 using BxPPSDALModules;
 using BxPPSDataSets;
 using BxPPSDataSets.DataObjects;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxPPSLocalization;
 
 

@@ -3,7 +3,6 @@ using System.Data;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 
-using RTIII = BxLib.BxReportTemplateItem.ReportTemplateItemInfo;
 
 using BxLib;
 using BxLibCore;

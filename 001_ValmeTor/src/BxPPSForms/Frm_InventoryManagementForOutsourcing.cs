@@ -919,7 +919,7 @@ namespace ValmeTor.BxPPSForms
       // The ProdOrderParams object will only search production orders created in an specific stage. It does not check
       // whether it is possible to create purchase orders from those order. Some operations will be unusable but it
       // should not matter.
-      QueryParamClasses.ProdOrderParams prodOrderParams = new QueryParamClasses.ProdOrderParams();
+      BxPPSBLLModules.QueryParamClasses.ProdOrderParams prodOrderParams = new BxPPSBLLModules.QueryParamClasses.ProdOrderParams();
       // Only planned and released production orders feed the purchase order filter.
       prodOrderParams.IsPlanned = true;
       prodOrderParams.IsReleased = true;

@@ -19,6 +19,7 @@ using ValmeTor.UISupport;
 using ValmeTor.BxPPSForms.MaCC;
 
 using SAPbouiCOM;
+using DataTable = System.Data.DataTable;
 
 namespace ValmeTor.BxPPSForms
 {

@@ -1,5 +1,5 @@
 using BxLib;
-using BxPPSDataSets.PPSDataObjects;
+using static BxPPSDataSets.BxPPSDataSet;
 using BxPPSDataSets;
 using ValmeTor.UISupport;
 

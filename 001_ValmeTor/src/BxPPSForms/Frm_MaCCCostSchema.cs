@@ -4,7 +4,8 @@ using BxLib;
 using BxLibCore;
 
 using BxPPSDataSets;
-using BxPPSDataSets.PPSDataObjects;
+using static BxPPSDataSets.BxPPSDataSet;
+using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 
 using SAPbouiCOM;
 using ValmeTor.UISupport;

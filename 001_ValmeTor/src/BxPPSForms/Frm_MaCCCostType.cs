@@ -4,7 +4,7 @@ using BxLib;
 using BxLibCore;
 
 using BxPPSDataSets;
-using BxPPSDataSets.PPSDataObjects;
+using static BxPPSDataSets.BxPPSDataSet;
 
 using SAPbouiCOM;
 using DataTable = System.Data.DataTable;

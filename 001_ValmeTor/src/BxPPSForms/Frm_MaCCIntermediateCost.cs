@@ -4,7 +4,7 @@ using BxLib;
 using BxLibCore;
 
 using BxPPSDataSets;
-using BxPPSDataSets.PPSDataObjects;
+using static BxPPSDataSets.BxPPSDataSet;
 
 namespace ValmeTor.BxPPSForms
 {

@@ -164,7 +164,7 @@ namespace ValmeTor.BxPPSForms
 				// matches no schema aborts.
 				if( !BxCoreUtility.IsEmpty( priceSchemaCode ) )
 				{
-					BxPPSDataSet.MaCCPriceSchemaRow priceSchema = App.BLLModulesManager.GetBLLModule()
+					BxPPSDataObjectSet.MaCCPriceSchemaObjectRow priceSchema = App.BLLModulesManager.GetBLLModule()
 						.MaCCPriceSchemaGetByCode( App.DBConnectionParams, priceSchemaCode );
 					if( priceSchema == null )
 					{
@@ -179,7 +179,7 @@ namespace ValmeTor.BxPPSForms
 
 				if( !BxCoreUtility.IsEmpty( costSchemaCode ) )
 				{
-					BxPPSDataSet.MaCCCostSchemaRow costSchema = App.BLLModulesManager.GetBLLModule()
+					BxPPSDataObjectSet.MaCCCostSchemaObjectRow costSchema = App.BLLModulesManager.GetBLLModule()
 						.MaCCCostSchemaGetByCode( App.DBConnectionParams, costSchemaCode );
 					if( costSchema == null )
 					{

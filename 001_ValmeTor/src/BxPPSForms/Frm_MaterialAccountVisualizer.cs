@@ -159,7 +159,7 @@ namespace ValmeTor.BxPPSForms
     /// Browser pane that draws the chart. The page reports which point was clicked by changing the
     /// document title.
     /// </summary>
-    public class WBP_MaterialAccountVisualizer : BxWebBrowserPane
+    public partial class WBP_MaterialAccountVisualizer : BxWebBrowserPane
     {
         public int GraphScale = 1;
         public bool OnlyTotal = false;

@@ -11,7 +11,7 @@ using BxPPSDataSets.DataObjects;
 using static BxPPSDataSets.DataObjects.BxPPSDataObjectSet;
 using BxLibCore;
 using BxLib;
-using BxLib.BxFormUI;
+using static BxLib.BxFormUI;
 using BxPPSLocalization;
 using SAPbouiCOM;
 

@@ -847,10 +847,10 @@ namespace ValmeTor.BxPPSForms
 							App.BLLModulesManager.GetPDCBLLModule().PDCBooking_InsertMissingMaterials(booking);
                         }
 
-                        string tmpMsg;
+                        string tmpMsg = null;
                         // On retraite uniquement les transactions d'inventaire, a priori c'est le seul soucis qu'on aura??
                         bool res = App.BLLModulesManager.GetPDCBLLModule().PDCBookingProcess
-                            (App.DBConnectionParams, booking, out tmpMsg, new BxPPSBLLModule.FreeAllocationForOperationDelegate((App.DIApplication as BxPPSIDICore).BSMRP().FreeAllocationsForOperation), 1, ValmeTorUtility.DefaultInventoryTransactionPriority());
+                            (App.DBConnectionParams, booking, ref tmpMsg, new BxPPSBLLModule.FreeAllocationForOperationDelegate((App.DIApplication as BxPPSIDICore).BSMRP().FreeAllocationsForOperation), 1, ValmeTorUtility.DefaultInventoryTransactionPriority());
 
                         if (!res)
                             errs++;

@@ -7,7 +7,6 @@ using BxPPSDataSets.Compatibility;
 using BxPPSLocalization;
 using SAPbouiCOM;
 using TxLocalization;
-using Problem = BxLib.BxUIComponent.Problem;
 
 namespace ValmeTor.BxPPSForms
 {

@@ -256,7 +256,7 @@ namespace ValmeTor.BxPPSForms
 				{
 					if ( item.ProcurementMethodSBO != BxPPSDataSet.VVProcurementMethodEnum.Buy )
 					{
-						if ( myCalculators[sol.LineNumSBO].AddProductTree( bom, defaultPriceSchema, defaultCostSchema, ref costSchemaString ) )
+						if ( myCalculators[sol.LineNumSBO].AddProductTree( bom, defaultPriceSchema, defaultCostSchema, out costSchemaString ) )
 						{
 							errorString += costSchemaString;
 							App.UpdateVariableProgressBar( 0 );

@@ -276,7 +276,7 @@ namespace ValmeTor.BxPPSForms {
                     decimal dVal;
                     // Numeric item field values are shown rounded through FlexProd.Round.
                     // Non-numeric text is shown as it is.
-                    if (decimal.TryParse(strValue, out dVal)) strValue = FlexProd.Round(dVal).ToString();
+                    if (decimal.TryParse(strValue, out dVal)) strValue = BxPPSBLLModules.FlexProd.Round(dVal).ToString();
                     SetValueString(i, uc.ColumnID, strValue);
                 } else if (uc.TableName == BxCoreUtility.DBTableName(BxPPSDataSet.Me.FPDailyPlans)) {
                     if (lineCustomFields.ContainsKey(row.Code)) {

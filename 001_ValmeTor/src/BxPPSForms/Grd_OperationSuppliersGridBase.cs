@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using BxLib;
-using BxLib.BxFormUI;
+using static BxLib.BxFormUI;
 using BxLibCore;
 using ValmeTor.UISupport;
 using BxPPSDataSets;

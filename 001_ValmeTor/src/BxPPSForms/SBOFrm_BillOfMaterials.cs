@@ -236,11 +236,11 @@ namespace ValmeTor.BxPPSForms
         {
           if (!myReloadAfterRepair)
           {
-            bool repairedAndMustReload;
+            bool repairedAndMustReload = false;
             // Fixes an inconsistent product tree in the database before the user edits it. When it
             // reports that it changed data, the form still shows the old state and must be
             // reloaded.
-            App.BLLModulesManager.GetMasterDataBLLModule().ProductTreeRepairIfBroken(App.DBConnectionParams, prdCode, constVal.UDFImageName, out repairedAndMustReload, App.ServiceManager.ConfigService.BoMRejectedWarehouse );
+            App.BLLModulesManager.GetMasterDataBLLModule().ProductTreeRepairIfBroken(App.DBConnectionParams, prdCode, constVal.UDFImageName, ref repairedAndMustReload, App.ServiceManager.ConfigService.BoMRejectedWarehouse );
             if (repairedAndMustReload)
             {
               try

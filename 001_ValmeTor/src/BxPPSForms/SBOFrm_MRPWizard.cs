@@ -348,15 +348,15 @@ namespace ValmeTor.BxPPSForms
                 {
                     App.ProgressBarSetText(L.RepairingAllProductionOrdersStepOfTotalFormat(counter, allPrOs.Count));
                     mrpStatistics = null;
-                    bool treeRepaired, resourceAllocationRepaired;
+                    bool treeRepaired = false, resourceAllocationRepaired = false;
                     try
                     {
                         prOBLLModule.ProdOrderRepairIfBrokenByDocEntry(
                             App.DBConnectionParams,
                             prO.AbsoluteEntrySBO,
                             "treeviewimg",
-                            out treeRepaired,
-                            out resourceAllocationRepaired,
+                            ref treeRepaired,
+                            ref resourceAllocationRepaired,
                             this.App.ServiceManager.ConfigService.DefaultProdOrderAllocationStrategy);
 
                         ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(prO.AbsoluteEntrySBO, App, false, out mrpStatistics);

@@ -534,7 +534,7 @@ namespace ValmeTor.BxPPSForms
                     if (mrpScenarioRow != null)
                     {
                         string errMsg = null;
-                        if (!App.BusinessTransactions.MRPScenario_DeleteScenarioAndReferences(App.DBConnectionParams, mrpScenarioRow.AbsoluteEntrySBO, ref errMsg, true))
+                        if (!App.BusinessTransactions.MRPScenario_DeleteScenarioAndReferences(App.DBConnectionParams, mrpScenarioRow.AbsoluteEntrySBO, out errMsg, true))
                         {
                             App.ShowErrorText(errMsg);
                         }
@@ -554,7 +554,7 @@ namespace ValmeTor.BxPPSForms
                                     if (mrpScenarioRow != null)
                                     {
                                         string errMsg = null;
-                                        if (!App.BusinessTransactions.MRPScenario_DeleteScenarioAndReferences(App.DBConnectionParams, mrpScenarioRow.AbsoluteEntrySBO, ref errMsg, true))
+                                        if (!App.BusinessTransactions.MRPScenario_DeleteScenarioAndReferences(App.DBConnectionParams, mrpScenarioRow.AbsoluteEntrySBO, out errMsg, true))
                                         {
                                             App.ShowErrorText(errMsg);
                                         }
@@ -863,7 +863,7 @@ namespace ValmeTor.BxPPSForms
                             if (sqRow != null && sqRow.DocumentStatusSBO != BxPPSDataSet.VVSalesOrderStatusEnum.Open)
                             {
                                 string errMsg = null;
-                                if (!App.BusinessTransactions.MRPScenario_DeleteScenarioAndReferences(App.DBConnectionParams, mrpScenarioRow.AbsoluteEntrySBO, ref errMsg, true))
+                                if (!App.BusinessTransactions.MRPScenario_DeleteScenarioAndReferences(App.DBConnectionParams, mrpScenarioRow.AbsoluteEntrySBO, out errMsg, true))
                                 {
                                     App.ShowErrorText(errMsg);
                                 }

@@ -65,6 +65,7 @@ namespace ValmeTor.BxPPSForms
 
 		public new ValmeTor App { get { return (ValmeTor)base.App; } }
 		public new SBOFrm_BoMOrProdOrder ContainerForm { get { return (SBOFrm_BoMOrProdOrder)base.ContainerForm; } }
+		public new global::ValmeTor.BusinessServiceFramework.BxPPSServiceManager ServiceManager { get { return (global::ValmeTor.BusinessServiceFramework.BxPPSServiceManager)base.ServiceManager; } }
 
 		protected bool myRowTypeCached = false;
 		protected BxDictionary<int, VVBOMRowTypeEnum> myRowTypes = null;

@@ -49,6 +49,20 @@ namespace BxPPS_BLL
         }
 
         public BxPPSBLLModule GetBLLModule() { return myModule; }
+
+        private readonly Dictionary<Type, BxPPSBLLModule> myModulesByType = new Dictionary<Type, BxPPSBLLModule>();
+
+        /// <summary>The module of the kind (a BxPPSBLLModule with queries of its own), created once per manager.</summary>
+        public T GetBLLModule<T>() where T : BxPPSBLLModule
+        {
+            lock (myModulesByType)
+            {
+                BxPPSBLLModule module;
+                if (!myModulesByType.TryGetValue(typeof(T), out module))
+                    myModulesByType.Add(typeof(T), module = (T)Activator.CreateInstance(typeof(T), this));
+                return (T)module;
+            }
+        }
         public BxPPSBLLModule GetMasterDataBLLModule() { return myModule; }
         public BxPPSBLLModule GetProdOrderBLLModule() { return myModule; }
         public BxPPSBLLModule GetManufacturingResourceManagementBLLModule() { return myModule; }

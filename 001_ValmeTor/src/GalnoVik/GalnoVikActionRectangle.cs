@@ -45,7 +45,7 @@ namespace GalnoVik
       GalnoVikAction action, 
       string toolTipText,
       object parameter,
-      object[] arrayParameter
+      params object[] arrayParameter
       )
     {
       myRectangle = rectangle;

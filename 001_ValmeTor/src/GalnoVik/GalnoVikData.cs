@@ -756,7 +756,7 @@ namespace GalnoVik
                         if (mrpScenario != null && mrpScenario.IsQuotation)
                         {
                             string error = null;
-                            if (!App.BusinessTransactions.MRPScenario_DeleteScenarioAndReferences(App.DBConnectionParams, mrpScenario.AbsoluteEntrySBO, ref error, true))
+                            if (!App.BusinessTransactions.MRPScenario_DeleteScenarioAndReferences(App.DBConnectionParams, mrpScenario.AbsoluteEntrySBO, out error, true))
                             {
                                 App.ShowErrorText(error);
                             }

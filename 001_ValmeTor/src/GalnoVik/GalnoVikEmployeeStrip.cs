@@ -65,7 +65,7 @@ namespace GalnoVik
 		{
 			// Input order is used when that mode is set, and also when the sorted list has not
 			// been built, so indexing works before sorting.
-			if (ParentGantt.Options.ResourceSortMode == GalnoVikResourceSortMode.InputOrder
+			if (ParentGantt.Options.ResourceSortMode == GalnoVikOptions.ResourceSortModes.Alphabetically
 				|| ParentGantt.Data.EmployeeRecordsOrderedByFirstAllocatedDate == null)
 			{
 				// index must be below ResourceRecordCount.

@@ -7,6 +7,7 @@ using System.Drawing.Drawing2D;
 using System.Text;
 using System.Windows.Forms;
 using SAPbouiCOM;
+using BxLib;
 
 namespace GalnoVik
 {

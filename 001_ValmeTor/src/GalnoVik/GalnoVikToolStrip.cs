@@ -48,7 +48,7 @@ namespace GalnoVik
         {
             // Falls back to ToolRecords order when sorting by code, or when the first-booking list
             // has not been built.
-            if ((ParentGantt.Options.ResourceSortMode == GalnoVikResourceSortModeEnum.ByCode) ||
+            if ((ParentGantt.Options.ResourceSortMode == GalnoVikOptions.ResourceSortModes.Alphabetically) ||
                 (ParentGantt.Data.ToolRecordsOrderedByFirstAllocatedDate == null))
                 return ParentGantt.Data.ToolRecords.Values[index];
             else

@@ -66,7 +66,7 @@ namespace GalnoVik
 		{
 			// Falls back to load order when no date-ordered list has been built, even if another
 			// sort mode is selected.
-			if (ParentGantt.Options.ResourceSortMode == GalnoVikResourceSortoModeE.asLoaded || ParentGantt.Data.WorkCenterRecordsOrderedByFirstAllocatedDate == null)
+			if (ParentGantt.Options.ResourceSortMode == GalnoVikOptions.ResourceSortModes.Alphabetically || ParentGantt.Data.WorkCenterRecordsOrderedByFirstAllocatedDate == null)
 				return ParentGantt.Data.WorkCenterRecords.Values[index];
 			else
 				return ParentGantt.Data.WorkCenterRecordsOrderedByFirstAllocatedDate[index];

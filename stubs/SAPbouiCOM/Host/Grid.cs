@@ -213,6 +213,11 @@ namespace SAPbouiCOM.Host
             foreach (DataColumnHost c in ColumnList) for (int i = 0; i < count; i++) c.Values.Add(c.Convert(null));
             RowCount += count;
         }
+        internal void ClearRows()
+        {
+            foreach (DataColumnHost c in ColumnList) c.Values.Clear();
+            RowCount = 0;
+        }
         internal void RemoveRow(int index)
         {
             CheckRow(index);
@@ -229,6 +234,7 @@ namespace SAPbouiCOM.Host
         public int Count { get { return myTable.RowCount; } }
         public void Add(int Count = 1) { myTable.AddRows(Count); }
         public void Remove(int Index) { myTable.RemoveRow(Index); }
+        public void Clear() { myTable.ClearRows(); }
     }
 
     public class DataColumnsHost : HostObject, DataColumns

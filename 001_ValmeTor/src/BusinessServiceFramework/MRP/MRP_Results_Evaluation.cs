@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ValmeTor.BusinessObjectFramework;
-using ValmeTor.ResourceAllocator;
+using static ValmeTor.BusinessServiceFramework.MRP.ResourceAllocator;
 using BxLibCore;
 using BxPPSDataSets;
 

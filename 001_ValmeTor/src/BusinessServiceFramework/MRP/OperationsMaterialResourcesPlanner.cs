@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ValmeTor.BusinessObjectFramework;
-using ValmeTor.ResourceAllocator;
 using BxPPSDataSets;
 using BxLibCore;
 using BxLib.BOM;

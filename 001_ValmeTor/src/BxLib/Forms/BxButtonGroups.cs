@@ -141,7 +141,7 @@ namespace BxLib
     }
 
     /// <summary>Makes the application's forms; the add-on's factory adds a NewXxx method per form.</summary>
-    public class BxUIFactory
+    public class BxUIFactory : BxService
     {
         private readonly BxApplication myApp;
 

@@ -113,10 +113,53 @@ namespace BxLib
 
         protected virtual void BeforeCreateCFLGridColumns() { }
         protected virtual void AfterCreateCFLGridColumns() { }
-        protected virtual void OnNewButtonPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void OnNewButtonPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+
+        public const string UID_FIND = "CFLFIND";
+        private BxLabeledItem myFindItem;
+
+        /// <summary>The list shows at most this many rows; a longer result is cut off with a message.</summary>
+        public virtual int MaxGridRows { get { return int.MaxValue; } }
+
+        /// <summary>
+        /// A value was typed into the list's Find field and is not among the listed rows: derived
+        /// lists look it up and append its row when it is valid.
+        /// </summary>
+        protected virtual void AppendRowToGridIfValidValueEntered(string text)
+        {
+        }
+
+        /// <summary>The listed row whose return value is the text, -1 when none.</summary>
+        private int FindListedRow(string text)
+        {
+            string uid = BxGridDA.ColumnUID(ReturnColumn);
+            for (int r = 0; r < myGrid.RowCount; r++)
+                if (string.Equals(myGrid.GetValueString(uid, r), text, StringComparison.OrdinalIgnoreCase))
+                    return r;
+            return -1;
+        }
+
+        public override void ItemEvent_Validate(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            base.ItemEvent_Validate(eventData, bubbleEvent);
+            if (eventData.BeforeAction || eventData.ItemUID != UID_FIND)
+                return;
+            string text = (myFindItem.ValueAsString ?? "").Trim();
+            if (text.Length == 0)
+                return;
+            if (FindListedRow(text) < 0)
+                AppendRowToGridIfValidValueEntered(text);
+            int row = FindListedRow(text);
+            if (row >= 0)
+            {
+                myGrid.AsGridRows.SelectedRows.Clear();
+                myGrid.AsGridRows.SelectedRows.Add(row);
+            }
+        }
 
         public override void InitializeComponent()
         {
+            myFindItem = new BxItemBox(App, this, new BxLayoutConditions(1, true, 1, true)).AddLabeledEditText("Find", UID_FIND);
             myGrid = new BxGridDA(App, this, new BxLayoutConditions(1, true, 15, true), UID_GRID, 15);
             myGrid.SelectionMode = myContext != null && myContext.Client != null ? BoMatrixSelect.ms_Single : BoMatrixSelect.ms_None;
             BeforeCreateCFLGridColumns();
@@ -143,6 +186,11 @@ namespace BxLib
             myData = GetDataTable();
             DataColumn[] columns = myColumns;
             int count = myData == null ? 0 : myData.Rows.Count;
+            if (count > MaxGridRows)
+            {
+                count = MaxGridRows;
+                App.ShowBlueText(TxLocalization.F.ResultHasBeenTruncatedBecauseItContainsMoreThanXRowsFormat(MaxGridRows));
+            }
             SBODataTableDA data = myGrid.GetDataTableData();
             data.InitRows(count);
             for (int r = 0; r < count; r++)
@@ -194,6 +242,14 @@ namespace BxLib
             foreach (int r in rows)
                 if (r < myData.Rows.Count)
                     result.ImportRow(myData.Rows[r]);
+                else if (result.Columns.Contains(ReturnColumn.ColumnName))
+                {
+                    // a row appended for a value typed into Find: its return value is taken from the grid
+                    DataRow typed = result.NewRow();
+                    DataColumn rc = result.Columns[ReturnColumn.ColumnName];
+                    typed[rc] = Convert.ChangeType(myGrid.GetValueString(BxGridDA.ColumnUID(ReturnColumn), r), rc.DataType, System.Globalization.CultureInfo.InvariantCulture);
+                    result.Rows.Add(typed);
+                }
             if (result.Rows.Count == 0)
                 return false;
             myContext.Client.OnCFLElementsPicked(result, myContext);

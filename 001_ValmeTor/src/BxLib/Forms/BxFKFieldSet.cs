@@ -64,7 +64,7 @@ namespace BxLib
         }
 
         /// <summary>Clears the name (the code no longer names an object).</summary>
-        public void EmptyRightDataEntryItem()
+        public virtual void EmptyRightDataEntryItem()
         {
             RightValueAsString = "";
         }

@@ -1,6 +1,7 @@
+using System;
+
 namespace BxLib
 {
-    /// <summary>A framework form built on a host form of its own or on a host form the client opened.</summary>
     public class BxForm : BxFormUI
     {
         public BxForm(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int width, int height, int boxStacks, string udo, object instanceParam)
@@ -17,5 +18,70 @@ namespace BxLib
             : base(app, frm, instanceParam)
         {
         }
+
+        /// <summary>Before the host adds the form's record: ValidateFormData, then OnAddNewDbRecord.</summary>
+        public override void FormDataEvent_Add(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent)
+        {
+            base.FormDataEvent_Add(eventData, bubbleEvent);
+            if (eventData.BeforeAction)
+                StoreRecord(eventData, bubbleEvent, false);
+        }
+
+        /// <summary>Before the host updates the form's record: ValidateFormData, then OnUpdateDbRecord.</summary>
+        public override void FormDataEvent_Update(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent)
+        {
+            base.FormDataEvent_Update(eventData, bubbleEvent);
+            if (eventData.BeforeAction)
+                StoreRecord(eventData, bubbleEvent, true);
+        }
+
+        private void StoreRecord(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent, bool forUpdate)
+        {
+            if (!bubbleEvent.Value)
+                return;
+            BxUTObject bo = new BxUTObject(this, eventData);
+            try
+            {
+                ValidateFormData(bo, forUpdate);
+            }
+            catch (BxValidationException ex)
+            {
+                DisplayValidationException(ex);
+                bubbleEvent.Value = false;
+                return;
+            }
+            if (forUpdate)
+                OnUpdateDbRecord(bo, bubbleEvent);
+            else
+                OnAddNewDbRecord(bo, bubbleEvent);
+        }
+
+        /// <summary>Checks the record before it is stored; a BxValidationException stops the store with its message.</summary>
+        public virtual void ValidateFormData(BxUTObject boToValidate, bool forUpdate)
+        {
+        }
+
+        public virtual void OnAddNewDbRecord(BxUTObject boToAdd, BxBubbleEvent bubbleEvent)
+        {
+        }
+
+        public virtual void OnUpdateDbRecord(BxUTObject boToUpdate, BxBubbleEvent bubbleEvent)
+        {
+        }
+    }
+
+    /// <summary>The record a form is about to store: the form, the object type and the record's key (the host's XML key).</summary>
+    public class BxUTObject
+    {
+        public BxUTObject(BxFormUI form, BxBusinessObjectInfo info)
+        {
+            Form = form;
+            ObjectType = info.Type;
+            ObjectKey = info.ObjectKey;
+        }
+
+        public BxFormUI Form { get; private set; }
+        public string ObjectType { get; private set; }
+        public string ObjectKey { get; private set; }
     }
 }

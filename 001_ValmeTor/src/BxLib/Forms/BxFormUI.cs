@@ -12,11 +12,11 @@ namespace BxLib
     /// OnLoadCompleted and AfterLoadCompleted run and the form is shown.
     /// Derived forms override the ItemEvent_/FormEvent_/MenuEvent_/FormDataEvent_ handlers.
     /// </summary>
-    public class BxFormUI : BxUIComponent
+    public partial class BxFormUI : BxUIComponent
     {
         /// <summary>The host's standard buttons: "1" is OK/Add/Update/Find, "2" is Cancel.</summary>
-        public const string OKButtonID = "1";
-        public const string CancelButtonID = "2";
+        public virtual string OKButtonID { get { return "1"; } }
+        public virtual string CancelButtonID { get { return "2"; } }
 
         public const string MENU_FIND = "1281";
         public const string MENU_ADD = "1282";
@@ -137,6 +137,8 @@ namespace BxLib
                     Layout(0, 0, mySBOForm.ClientWidth);
                 if (!LoadedFromSRF)
                     FormMode = myInitialMode;
+                if (!LoadedFromSRF)
+                    RestoreFormPreferences();
                 NotifyLoadCompleted(this);
                 OnLoadCompleted();
                 AfterLoadCompleted();
@@ -166,10 +168,14 @@ namespace BxLib
         /// <summary>True for a host form the framework wraps rather than builds.</summary>
         public bool LoadedFromSRF { get; private set; }
 
-        public BxFormMode FormMode
+        public virtual BxFormMode FormMode
         {
             get { return (BxFormMode)mySBOForm.Mode; }
-            set { mySBOForm.Mode = (BoFormMode)value; }
+            set
+            {
+                mySBOForm.Mode = (BoFormMode)value;
+                FocusItemForMode(value);
+            }
         }
 
         /// <summary>The modes the form may be put in (host SupportedModes, -1: all).</summary>
@@ -272,6 +278,13 @@ namespace BxLib
         internal void RegisterEventComponent(string uid, BxGridDA grid)
         {
             myGrids[uid] = grid;
+        }
+
+        private readonly Dictionary<string, BxMatrix> myMatrices = new Dictionary<string, BxMatrix>();
+
+        internal void RegisterMatrix(string uid, BxMatrix matrix)
+        {
+            myMatrices[uid] = matrix;
         }
 
         internal void RegisterLabeledItem(BxLabeledItem item)
@@ -442,7 +455,7 @@ namespace BxLib
             mySBOForm.Update();
         }
 
-        public void Close()
+        public virtual void Close()
         {
             mySBOForm.Close();
         }
@@ -453,8 +466,19 @@ namespace BxLib
         /// </summary>
         protected virtual bool CanGoOnWithDataLoss()
         {
+            return ConfirmDataLoss();
+        }
+
+        /// <summary>True when unsaved changes may be dropped: the form has none (not in update mode) or the user agrees.</summary>
+        public virtual bool ConfirmDataLoss()
+        {
             if (FormMode != BxFormMode.fm_UPDATE_MODE)
                 return true;
+            return AskDataLoss();
+        }
+
+        private bool AskDataLoss()
+        {
             return App.MessageBox("Unsaved data will be lost. Continue?", 2, "Yes", "No") == 1;
         }
 
@@ -489,6 +513,55 @@ namespace BxLib
         }
 
         /// <summary>The edit text opens a choose-from-list when Tab is pressed in it.</summary>
+        /// <summary>One condition of a choose-from-list: the field (alias), how it is compared, the value.</summary>
+        public class CFLCondition
+        {
+            public CFLCondition(string alias, BoConditionOperation operation, string value)
+            {
+                Alias = alias;
+                Operation = operation;
+                Value = value;
+            }
+
+            public string Alias { get; private set; }
+            public BoConditionOperation Operation { get; private set; }
+            public string Value { get; private set; }
+        }
+
+        /// <summary>The conditions as host conditions, joined with AND (null or none: null).</summary>
+        public SAPbouiCOM.Conditions ToSBOConditions(CFLCondition[] conditions)
+        {
+            if (conditions == null || conditions.Length == 0)
+                return null;
+            SAPbouiCOM.Conditions result = (SAPbouiCOM.Conditions)App.SBOApplication.CreateObject(BoCreatableObjectType.cot_Conditions);
+            for (int i = 0; i < conditions.Length; i++)
+            {
+                if (conditions[i] == null)
+                    continue;
+                if (result.Count > 0)
+                    result.Item(result.Count - 1).Relationship = BoConditionRelationship.cr_AND;
+                SAPbouiCOM.Condition c = result.Add();
+                c.Alias = conditions[i].Alias;
+                c.Operation = conditions[i].Operation;
+                c.CondVal = conditions[i].Value ?? "";
+            }
+            return result;
+        }
+
+        /// <summary>A host choose-from-list of the object type on the form, limited by the conditions.</summary>
+        public SAPbouiCOM.ChooseFromList AddChooseFromList(string objectType, CFLCondition[] conditions)
+        {
+            ChooseFromListCreationParams cp = (ChooseFromListCreationParams)App.SBOApplication.CreateObject(BoCreatableObjectType.cot_ChooseFromListCreationParams);
+            cp.UniqueID = "CFL" + mySBOForm.ChooseFromLists.Count.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            cp.ObjectType = objectType;
+            cp.MultiSelection = false;
+            SAPbouiCOM.ChooseFromList cfl = mySBOForm.ChooseFromLists.Add(cp);
+            SAPbouiCOM.Conditions sboConditions = ToSBOConditions(conditions);
+            if (sboConditions != null)
+                cfl.SetConditions(sboConditions);
+            return cfl;
+        }
+
         public void AddChooseFromListTrigger(string editTextUID)
         {
             myCFLTriggers[editTextUID] = editTextUID;
@@ -569,6 +642,17 @@ namespace BxLib
                 if (!bubbleEvent.Value)
                     return;
             }
+            BxMatrix matrix;
+            if (eventData.ItemUID != null && myMatrices.TryGetValue(eventData.ItemUID, out matrix))
+            {
+                matrix.ItemEventHandler(eventData, bubbleEvent);
+                if (!bubbleEvent.Value)
+                    return;
+            }
+            BxLabeledItem cflItem;
+            if (eventData.EventType == BoEventTypes.et_CHOOSE_FROM_LIST && !eventData.BeforeAction && eventData.ItemUID != null
+                && myLabeledItems.TryGetValue(eventData.ItemUID, out cflItem))
+                OnCFLFieldValueUpdated(cflItem, GetFieldValue(eventData.ItemUID));
             switch (eventData.EventType)
             {
                 case BoEventTypes.et_ITEM_PRESSED: ItemEvent_ItemPressed(eventData, bubbleEvent); break;
@@ -610,6 +694,8 @@ namespace BxLib
                 case MENU_ADDROW: MenuEvent_AddRow(eventData, bubbleEvent); break;
                 case MENU_DELETEROW: MenuEvent_DeleteRow(eventData, bubbleEvent); break;
                 case MENU_DUPLICATEROW: MenuEvent_DuplicateRow(eventData, bubbleEvent); break;
+                case MENU_PRINT:
+                case MENU_PRINTPREVIEW: PrintEventHandler(new BxPrintEvent(UniqueID, eventData.BeforeAction, PrintObjectKey()), bubbleEvent); break;
             }
         }
 
@@ -652,7 +738,7 @@ namespace BxLib
                 if (pane != null)
                 {
                     mySBOForm.PaneLevel = pane.PaneLevel;
-                    OnFolderPaneSelected(pane, eventData, bubbleEvent);
+                    OnFolderPaneSelected(eventData, bubbleEvent, pane.PaneLevel);
                 }
             }
         }
@@ -671,10 +757,10 @@ namespace BxLib
             return null;
         }
 
-        protected virtual void OnFolderPaneSelected(BxFolderPane pane, BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
-        protected virtual void OnAddButtonPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
-        protected virtual void OnUpdateButtonPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
-        protected virtual void OnFindButtonPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void OnFolderPaneSelected(BxItemEvent eventData, BxBubbleEvent bubbleEvent, int paneLevel) { }
+        public virtual void OnAddButtonPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void OnUpdateButtonPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void OnFindButtonPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
         protected virtual void OnOkButtonPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
 
         public virtual void ItemEvent_Click(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
@@ -708,6 +794,8 @@ namespace BxLib
         /// <summary>After the form is closed the application forgets it.</summary>
         public virtual void FormEvent_FormClose(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
         {
+            if (eventData.BeforeAction)
+                StoreFormPreferences();
             if (!eventData.BeforeAction)
             {
                 myIsEscKeyPressed = false;
@@ -720,11 +808,22 @@ namespace BxLib
         public virtual void FormEvent_FormDeactivate(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
         public virtual void FormEvent_FormResize(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
 
-        /// <summary>Esc (27) on the form closes it without the data-loss question.</summary>
+        /// <summary>
+        /// Esc (27) on the form closes it without the data-loss question, unless the form asks it
+        /// on Esc always (AlwaysConfirmDataLossOnESCPressed) or in update and add mode
+        /// (ConfirmDataLossOnESCPressedInUpdateAndAddMode): then it asks here and a "no" keeps the form.
+        /// </summary>
         public virtual void FormEvent_FormKeyDown(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
         {
-            if (eventData.BeforeAction && eventData.CharPressed == 27)
-                myIsEscKeyPressed = true;
+            if (!eventData.BeforeAction || eventData.CharPressed != 27)
+                return;
+            bool unsaved = FormMode == BxFormMode.fm_UPDATE_MODE || FormMode == BxFormMode.fm_ADD_MODE;
+            if ((AlwaysConfirmDataLossOnESCPressed || (unsaved && ConfirmDataLossOnESCPressedInUpdateAndAddMode)) && !AskDataLoss())
+            {
+                bubbleEvent.Value = false;
+                return;
+            }
+            myIsEscKeyPressed = true;
         }
 
         #endregion
@@ -740,7 +839,10 @@ namespace BxLib
         public virtual void MenuEvent_AddMode(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)
         {
             if (!eventData.BeforeAction)
+            {
                 FormMode = BxFormMode.fm_ADD_MODE;
+                PrepareAddMode(bubbleEvent);
+            }
         }
 
         public virtual void MenuEvent_Remove(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
@@ -773,6 +875,10 @@ namespace BxLib
             BxGridDA grid = ActiveGrid;
             if (grid != null)
                 grid.MenuEvent_DuplicateRow(eventData, bubbleEvent);
+            BxMatrix matrix;
+            string active = mySBOForm.ActiveItem;
+            if (active != null && myMatrices.TryGetValue(active, out matrix))
+                matrix.MenuEvent_DuplicateRow(eventData, bubbleEvent);
         }
 
         private BxGridDA ActiveGrid
@@ -798,9 +904,9 @@ namespace BxLib
         }
 
         protected virtual void OnMoveNext(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
-        protected virtual void OnMovePrevious(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
-        protected virtual void OnMoveFirst(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
-        protected virtual void OnMoveLast(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void OnMovePrevious(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void OnMoveFirst(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
+        public virtual void OnMoveLast(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
 
         #endregion
 
@@ -809,7 +915,12 @@ namespace BxLib
         public virtual void FormDataEvent_Add(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent) { }
         public virtual void FormDataEvent_Update(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent) { }
         public virtual void FormDataEvent_Delete(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent) { }
-        public virtual void FormDataEvent_Load(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent) { }
+        /// <summary>After the host loaded a record into the form, the add-on's own data for it is loaded (LoadExtendedData).</summary>
+        public virtual void FormDataEvent_Load(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent)
+        {
+            if (!eventData.BeforeAction)
+                LoadExtendedData(eventData, bubbleEvent);
+        }
 
         #endregion
     }

@@ -80,6 +80,8 @@ namespace BxLib
         public bool TriggerCFLEvents { get; set; }
         /// <summary>The host choose-from-list attached to the column, if any.</summary>
         public SAPbouiCOM.ChooseFromList CFL { get; set; }
+        /// <summary>The conditions the column's choose-from-list is limited by (null: none).</summary>
+        public BxFormUI.CFLCondition[] CFLConditions { get; set; }
 
         /// <summary>The text a cell shows: for a combo box column with descriptions, the value's description.</summary>
         public string DisplayText(string value)

@@ -13,7 +13,7 @@ namespace BxLib
     /// the grid the host events of its item (ItemEvent_...) and the row menus while it is the
     /// active item (MenuEvent_AddRow, ...DeleteRow, ...DuplicateRow).
     /// </summary>
-    public class BxGridDA : BxUIComponent
+    public partial class BxGridDA : BxUIComponent
     {
         private readonly SAPbouiCOM.Item myItem;
         private readonly SAPbouiCOM.DataTable myDataTable;
@@ -61,9 +61,10 @@ namespace BxLib
         {
         }
 
-        /// <summary>Adds the grid's columns; derived grids add theirs and call the base.</summary>
+        /// <summary>Adds the grid's columns; derived grids add theirs and call the base, which adds the user-defined field columns (UseUDF).</summary>
         public virtual void InitializeComponent()
         {
+            AddUDFColumns();
         }
 
         /// <summary>Called by the form when it has finished loading.</summary>
@@ -211,8 +212,10 @@ namespace BxLib
 
         public void AppendRows(int count)
         {
-            if (count > 0)
-                myDataTable.Rows.Add(count);
+            if (count <= 0)
+                return;
+            myDataTable.Rows.Add(count);
+            OnRowsAppended(count);
         }
 
         public void DeleteRow(int row)
@@ -256,7 +259,12 @@ namespace BxLib
         public DateTime GetValueDate(string columnUID, int row) { return ToDate(GetValueString(columnUID, row)); }
         public DateTime GetValueDate(System.Data.DataColumn column, int row) { return GetValueDate(ColumnUID(column), row); }
 
-        public void SetValueString(int row, string columnUID, string value) { myDataTable.SetValue(columnUID, row, value ?? ""); }
+        public void SetValueString(int row, string columnUID, string value)
+        {
+            if (SetOnlyNonEmptyValuesWithSetValue && IsEmpty(value))
+                return;
+            myDataTable.SetValue(columnUID, row, value ?? "");
+        }
         public void SetValueString(int row, System.Data.DataColumn column, string value) { SetValueString(row, ColumnUID(column), value); }
         public void SetValueInt(int row, string columnUID, int value) { myDataTable.SetValue(columnUID, row, value); }
         public void SetValueInt(int row, System.Data.DataColumn column, int value) { SetValueInt(row, ColumnUID(column), value); }
@@ -402,7 +410,14 @@ namespace BxLib
             List<int> rows = GetSelectedRows();
             AsGridRows.SelectedRows.Clear();
             for (int i = rows.Count - 1; i >= 0; i--)
+            {
+                bool bubble = true;
+                GridEvent_DeleteRow(rows[i], true, ref bubble);
+                if (!bubble)
+                    continue;
                 DeleteRow(rows[i]);
+                GridEvent_DeleteRow(rows[i], false, ref bubble);
+            }
         }
 
         /// <summary>Each selected row is copied to a new row at the end, after the host's menu action.</summary>

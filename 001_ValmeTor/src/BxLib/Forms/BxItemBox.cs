@@ -175,7 +175,7 @@ namespace BxLib
         }
 
         /// <summary>Host item UIDs are short: the column's name, cut to 10 characters.</summary>
-        private static string UIDFor(System.Data.DataColumn column)
+        internal static string UIDFor(System.Data.DataColumn column)
         {
             string name = column.ColumnName;
             return name.Length > 10 ? name.Substring(0, 10) : name;

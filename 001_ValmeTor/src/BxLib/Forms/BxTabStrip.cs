@@ -85,6 +85,12 @@ namespace BxLib
             myFolderItem = parent.NewItem(uid, BoFormItemTypes.it_FOLDER);
             ((Folder)myFolderItem.Specific).Caption = caption;
             parent.AddPane(this);
+            InitializeComponent();
+        }
+
+        /// <summary>Adds the pane's components; derived panes add theirs.</summary>
+        public virtual void InitializeComponent()
+        {
         }
 
         public SAPbouiCOM.Item FolderItem { get { return myFolderItem; } }

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace BxLib
@@ -12,18 +13,45 @@ namespace BxLib
     /// <summary>A Windows Forms user control of the add-on, shown on a framework form (BxParentForm).</summary>
     public class TxUserControl : UserControl
     {
-        private BxApplication myApp;
+        protected BxApplication myApp;
         private BxFormUI myParentForm;
+        /// <summary>The colour skin the control draws with.</summary>
+        protected TxColorSkin myColorSkin = TxWinForm.DefaultColorSkin;
 
         /// <summary>For the Windows Forms designer.</summary>
         public TxUserControl()
         {
+            InitializeControls();
         }
 
         public TxUserControl(BxApplication app, BxFormUI parentForm)
         {
             myApp = app;
             myParentForm = parentForm;
+            InitializeControls();
+        }
+
+        /// <summary>Creates the control's child controls (derived controls call their designer's InitializeComponent).</summary>
+        protected virtual void InitializeControls()
+        {
+        }
+
+        public TxColorSkin ColorSkin
+        {
+            get { return myColorSkin; }
+            set { myColorSkin = value; }
+        }
+
+        public Color GetColorByType(TxColorType type)
+        {
+            return TxColors.GetColor(myColorSkin, type);
+        }
+
+        /// <summary>Closes the framework form the control is shown on.</summary>
+        public void Close()
+        {
+            if (myParentForm != null)
+                myParentForm.Close();
         }
 
         public BxApplication App { get { return myApp; } }
@@ -108,6 +136,38 @@ namespace BxLib
                 myWindow.Dispose();
                 myWindow = null;
             }
+        }
+    }
+
+    /// <summary>A window of the add-on's own (Windows Forms) with the application and a colour skin.</summary>
+    public class TxWinForm : Form
+    {
+        /// <summary>The skin windows and controls start with.</summary>
+        public const TxColorSkin DefaultColorSkin = TxColorSkin.Skinable;
+
+        protected BxApplication myApp;
+        protected TxColorSkin myColorSkin = DefaultColorSkin;
+
+        public TxColorSkin ColorSkin
+        {
+            get { return myColorSkin; }
+            set { myColorSkin = value; }
+        }
+
+        public Color GetColorByType(TxColorType type)
+        {
+            return TxColors.GetColor(myColorSkin, type);
+        }
+
+        /// <summary>Gives the window its application and fills it for the parameters (ParameterInitialize).</summary>
+        public void Initialize(BxApplication app, object initParams)
+        {
+            myApp = app;
+            ParameterInitialize(initParams);
+        }
+
+        protected virtual void ParameterInitialize(object initParams)
+        {
         }
     }
 

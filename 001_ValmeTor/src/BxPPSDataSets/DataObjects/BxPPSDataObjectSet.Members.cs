@@ -32,6 +32,7 @@ namespace BxPPSDataSets.DataObjects
             public BxPPSDataSet.VVPlanningSystemEnum PlanningSystemSBO { get; set; }
             public BxPPSDataSet.VVProcurementMethodEnum ProcurementMethodSBO { get; set; }
             public string ProductionUoM { get; set; }
+            public int PurchaseItemsPerUnitSBO { get; set; }
             public string PurchaseUnitSBO { get; set; }
             public int SafetyLeadTime { get; set; }
             public string SalesUnitSBO { get; set; }
@@ -102,7 +103,7 @@ namespace BxPPSDataSets.DataObjects
         {
             public string CurrencyTrans { get; set; }
             public decimal NewPricePerUnitTrans { get; set; }
-            public string PriceListTrans { get; set; }
+            public int PriceListTrans { get; set; }
         }
 
         public partial class MaCCCostAmountObjectList : BxPPSDataObjectList<MaCCCostAmountObjectRow, BxPPSDataSet.MaCCCostAmountRow>
@@ -254,9 +255,9 @@ namespace BxPPSDataSets.DataObjects
             public bool IsVirtualTrans { get; set; }
             public BxPPSDataSet.VVMilestoneTypeEnum MilestoneType { get; set; }
             public string PriceListSBO { get; set; }
-            public ProductTrees_LinesObjectList ProductTrees_Lines { get; set; } = new ProductTrees_LinesObjectList();
+            public List<ProductTrees_LinesObjectRow> ProductTrees_Lines { get; set; } = new ProductTrees_LinesObjectList();
             public decimal QuantitySBO { get; set; }
-            public string RecipeVersion { get; set; }
+            public int RecipeVersion { get; set; }
             public string RejectedWarehouse { get; set; }
             public string ToWarehouseSBO { get; set; }
             public string TreeCodeSBO { get; set; }
@@ -367,26 +368,26 @@ namespace BxPPSDataSets.DataObjects
             public int TimeBase { get; set; }
             public decimal TotalInHouseAndOutsourcedQuantityTrans { get; set; }
             public bool AllowOvertimeAllocation { get; set; }
-            public string BeginTimeReportTrans { get; set; }
+            public DateTime BeginTimeReportTrans { get; set; }
             public decimal BookedJob { get; set; }
             public decimal BookedSetup { get; set; }
             public decimal BookedTeardown { get; set; }
-            public string ConvertedBookedJobTrans { get; set; }
-            public string ConvertedBookedSetupTrans { get; set; }
-            public string ConvertedBookedTeardownTrans { get; set; }
-            public string ConvertedOpenJobTrans { get; set; }
-            public string ConvertedOpenSetupTrans { get; set; }
-            public string ConvertedOpenTeardownTrans { get; set; }
-            public string ConvertedPlannedJobTrans { get; set; }
-            public string ConvertedPlannedSetupTrans { get; set; }
-            public string ConvertedPlannedTeardownTrans { get; set; }
-            public string EndTimeReportTrans { get; set; }
+            public decimal ConvertedBookedJobTrans { get; set; }
+            public decimal ConvertedBookedSetupTrans { get; set; }
+            public decimal ConvertedBookedTeardownTrans { get; set; }
+            public decimal ConvertedOpenJobTrans { get; set; }
+            public decimal ConvertedOpenSetupTrans { get; set; }
+            public decimal ConvertedOpenTeardownTrans { get; set; }
+            public decimal ConvertedPlannedJobTrans { get; set; }
+            public decimal ConvertedPlannedSetupTrans { get; set; }
+            public decimal ConvertedPlannedTeardownTrans { get; set; }
+            public DateTime EndTimeReportTrans { get; set; }
             public string FeatureNameTrans { get; set; }
             public string FeatureTrans { get; set; }
             public bool HasOperationPictureTrans { get; set; }
             public bool IsMandatoryWorkCenterTrans { get; set; }
             public string MainProductNameTrans { get; set; }
-            public string OperationPictureTrans { get; set; }
+            public byte[] OperationPictureTrans { get; set; }
             public string OperationTextTrans { get; set; }
             public BxLibCore.BxTime OverlappingTime { get; set; }
             public string PreferredWorkCenterNameTrans { get; set; }
@@ -505,7 +506,7 @@ namespace BxPPSDataSets.DataObjects
             public BxLibCore.BxTime PreferredBeginTime { get; set; }
             public DateTime PreferredEndDate { get; set; }
             public BxLibCore.BxTime PreferredEndTime { get; set; }
-            public ProductionOrders_LinesObjectList ProductionOrders_Lines { get; set; } = new ProductionOrders_LinesObjectList();
+            public List<ProductionOrders_LinesObjectRow> ProductionOrders_Lines { get; set; } = new ProductionOrders_LinesObjectList();
             public BxPPSDataSet.VVProductionOrderStatusEnum ProductionOrderStatusSBO { get; set; }
             public BxPPSDataSet.VVProductionOrderTypeEnum ProductionOrderTypeSBO { get; set; }
             public string ProjectCodeSBO { get; set; }

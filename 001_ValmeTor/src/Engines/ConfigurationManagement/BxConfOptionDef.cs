@@ -71,7 +71,7 @@ namespace ValmeTor.Engines.ConfigurationManagement
             bool isCultureDependent,
             bool readOnly,
             BxValidValues validValues,
-            string filterString)
+            string filterString = "")
             : base (group, code, name, description, valType, defaultValue, encoded, isCultureDependent, readOnly, validValues, filterString, null)
         {
             // The extended group is stored after the base constructor has run, so the base

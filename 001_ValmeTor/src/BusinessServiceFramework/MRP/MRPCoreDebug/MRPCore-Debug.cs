@@ -11,8 +11,6 @@ using BxLibCore.UI;
 using BxLibCore.DalUtilities;
 using BxDALInterfaces;
 using BxExtSapWrappers;
-using BxPPSBLLObjects = ValmeTor.BusinessObjectFramework.BLLObjects;
-using WorkingDayCalendar = ValmeTor.BusinessObjectFramework.BLLObjects.WorkingDayCalendar;
 using BxPPSLocalization;
 
 using BxPPSModBxExtensionModules;

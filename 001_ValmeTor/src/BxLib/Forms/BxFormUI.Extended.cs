@@ -1,0 +1,396 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Xml.Linq;
+using SAPbouiCOM;
+
+namespace BxLib
+{
+    /// <summary>
+    /// What derived forms set or extend on the framework form: the item focused after a mode
+    /// change, the data-loss question, the add-on's data and "go to" entries on a host form it
+    /// extends (LoadExtendedData, ExtendFormRightClickMenu), printing, the values picked in the
+    /// number/date choosers and choose-from-lists, and the form's stored preferences.
+    /// </summary>
+    public partial class BxFormUI
+    {
+        /// <summary>The host's print and print-preview menus.</summary>
+        public const string MENU_PRINT = "519";
+        public const string MENU_PRINTPREVIEW = "520";
+        /// <summary>The host's Data menu, under which a form's right-click entries are put.</summary>
+        public const string MENU_DATA = "1280";
+
+        #region Focus after a mode change
+
+        /// <summary>The item that gets the focus when the form goes to OK mode (null: the host's choice).</summary>
+        protected virtual string UIDToFocusInOkMode { get { return null; } }
+        /// <summary>The item that gets the focus when the form goes to add or find mode (null: the host's choice).</summary>
+        protected virtual string UIDToFocusInAddOrFindMode { get { return null; } }
+
+        private void FocusItemForMode(BxFormMode mode)
+        {
+            string uid = mode == BxFormMode.fm_OK_MODE ? UIDToFocusInOkMode
+                : mode == BxFormMode.fm_ADD_MODE || mode == BxFormMode.fm_FIND_MODE ? UIDToFocusInAddOrFindMode : null;
+            if (uid != null && FindItem(uid) != null)
+                mySBOForm.ActiveItem = uid;
+        }
+
+        #endregion
+
+        #region Data loss on Esc
+
+        /// <summary>Esc asks the data-loss question when the form is in update or add mode.</summary>
+        public virtual bool ConfirmDataLossOnESCPressedInUpdateAndAddMode { get { return false; } }
+        /// <summary>Esc always asks the data-loss question.</summary>
+        public virtual bool AlwaysConfirmDataLossOnESCPressed { get { return false; } }
+
+        #endregion
+
+        #region Building options
+
+        /// <summary>False: the form is always built by its code, never from a stored form definition (SRF).</summary>
+        protected virtual bool AllowLoadingFromSRF { get { return true; } }
+
+        /// <summary>The form's user-defined fields are shown in a side form keyed by TxUDFFormPrimaryKeyItem.</summary>
+        public virtual bool UseTxUDFForm { get { return false; } }
+        public virtual System.Data.DataColumn TxUDFFormPrimaryKeyColumn { get { return null; } }
+        public virtual BxLabeledItem TxUDFFormPrimaryKeyItem { get { return null; } }
+
+        /// <summary>Fills the category choice of the user-defined fields side form; derived forms add their categories.</summary>
+        protected virtual void AddValidValuesToUDFFormCategories(SAPbouiCOM.ComboBox categoriesComboBox)
+        {
+        }
+
+        #endregion
+
+        #region Host forms the add-on extends
+
+        private string myLastObjectKey;
+        private readonly List<KeyValuePair<string, string>> myGotoMenus = new List<KeyValuePair<string, string>>();
+        private readonly List<string> myRightClickMenus = new List<string>();
+
+        /// <summary>Loads the add-on's own data for the record the host has just loaded.</summary>
+        protected virtual void LoadExtendedData(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent)
+        {
+            myLastObjectKey = eventData.ObjectKey;
+        }
+
+        /// <summary>Called after the form went to add mode (the Add menu).</summary>
+        public virtual void PrepareAddMode(BxBubbleEvent bubbleEvent)
+        {
+        }
+
+        /// <summary>Print or print preview of the form's document (menus 519, 520), before and after the host prints.</summary>
+        public virtual void PrintEventHandler(BxPrintEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+        }
+
+        private string PrintObjectKey()
+        {
+            return myLastObjectKey == null ? "" : myLastObjectKey;
+        }
+
+        /// <summary>A "go to" entry the form's right-click menu always offers (menu UID, caption).</summary>
+        public void AddToGotoMenuOnSBOSystemForm(string menuUID, string caption)
+        {
+            AddToGotoMenuOnSBOSystemForm(menuUID, caption, null);
+        }
+
+        public void AddToGotoMenuOnSBOSystemForm(string menuUID, string caption, string imagePath)
+        {
+            myGotoMenus.Add(new KeyValuePair<string, string>(menuUID, caption));
+        }
+
+        /// <summary>Adds the form's right-click entries: the "go to" entries; derived forms add theirs (AppendGoToRightClickMenu).</summary>
+        protected virtual void ExtendFormRightClickMenu()
+        {
+            foreach (KeyValuePair<string, string> entry in myGotoMenus)
+                AppendGoToRightClickMenu(entry.Key, entry.Value, null);
+        }
+
+        /// <summary>An entry of the right-click menu, shown under the host's Data menu until the next right click.</summary>
+        protected void AppendGoToRightClickMenu(string menuUID, string caption, string imagePath)
+        {
+            if (App.MenuExists(menuUID))
+                return;
+            App.AppendMenu(App.GetMenuItem(MENU_DATA), menuUID, caption, BxMenuType.String);
+            myRightClickMenus.Add(menuUID);
+        }
+
+        /// <summary>A right click on the form: the entries of the last one are removed, the form's own are added.</summary>
+        public virtual void RightClickEventHandler(SAPbouiCOM.ContextMenuInfo eventInfo, BxBubbleEvent bubbleEvent)
+        {
+            if (!eventInfo.BeforeAction)
+                return;
+            foreach (string uid in myRightClickMenus)
+                if (App.MenuExists(uid))
+                    App.SBOApplication.Menus.RemoveEx(uid);
+            myRightClickMenus.Clear();
+            ExtendFormRightClickMenu();
+        }
+
+        #endregion
+
+        #region Values picked for items
+
+        /// <summary>A choose-from-list has put a value into the labeled item.</summary>
+        public virtual void OnCFLFieldValueUpdated(BxLabeledItem item, string newValue)
+        {
+        }
+
+        /// <summary>A number was picked with the number chooser of an item (of a grid cell: column and row).</summary>
+        public virtual void OnNumberChosen(string itemUID, object columnID, int row, decimal chosenNumber)
+        {
+        }
+
+        /// <summary>A date was picked with the date chooser of an item (of a grid cell: column and row).</summary>
+        public virtual void OnDateChosen(string itemUID, object columnID, int row, DateTime chosenDate)
+        {
+        }
+
+        #endregion
+
+        #region Preferences
+
+        /// <summary>The form keeps its size and place between openings (stored per form type).</summary>
+        protected virtual bool UseBxFormPreferences { get { return false; } }
+
+        private const string PrefPosition = "BxFormPosition";
+
+        /// <summary>The file the form type's preferences are kept in (under the user's application data).</summary>
+        private string PreferencesFile
+        {
+            get
+            {
+                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), App.AddOnID, "FormPreferences");
+                return Path.Combine(folder, myTypeID + ".xml");
+            }
+        }
+
+        private XElement LoadPreferences()
+        {
+            string file = PreferencesFile;
+            return File.Exists(file) ? XElement.Load(file) : new XElement("FormPreferences");
+        }
+
+        /// <summary>The values stored for the key for this form type; null when nothing is stored.</summary>
+        public List<string> GetFormPreferenceList(string key)
+        {
+            foreach (XElement e in LoadPreferences().Elements("Preference"))
+                if ((string)e.Attribute("Key") == key)
+                {
+                    List<string> values = new List<string>();
+                    foreach (XElement v in e.Elements("Value"))
+                        values.Add(v.Value);
+                    return values;
+                }
+            return null;
+        }
+
+        /// <summary>Stores the values for the key for this form type; null removes them.</summary>
+        public void SetFormPreferenceList(string key, List<string> values)
+        {
+            XElement root = LoadPreferences();
+            foreach (XElement e in new List<XElement>(root.Elements("Preference")))
+                if ((string)e.Attribute("Key") == key)
+                    e.Remove();
+            if (values != null)
+            {
+                XElement pref = new XElement("Preference", new XAttribute("Key", key));
+                foreach (string v in values)
+                    pref.Add(new XElement("Value", v));
+                root.Add(pref);
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(PreferencesFile));
+            root.Save(PreferencesFile);
+        }
+
+        /// <summary>With UseBxFormPreferences, the stored size and place are given to the opened form.</summary>
+        private void RestoreFormPreferences()
+        {
+            if (!UseBxFormPreferences)
+                return;
+            List<string> p = GetFormPreferenceList(PrefPosition);
+            if (p == null || p.Count != 4)
+                return;
+            mySBOForm.Left = int.Parse(p[0], CultureInfo.InvariantCulture);
+            mySBOForm.Top = int.Parse(p[1], CultureInfo.InvariantCulture);
+            mySBOForm.Width = int.Parse(p[2], CultureInfo.InvariantCulture);
+            mySBOForm.Height = int.Parse(p[3], CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>With UseBxFormPreferences, the form's size and place are stored when it closes.</summary>
+        private void StoreFormPreferences()
+        {
+            if (!UseBxFormPreferences)
+                return;
+            SetFormPreferenceList(PrefPosition, new List<string> {
+                mySBOForm.Left.ToString(CultureInfo.InvariantCulture), mySBOForm.Top.ToString(CultureInfo.InvariantCulture),
+                mySBOForm.Width.ToString(CultureInfo.InvariantCulture), mySBOForm.Height.ToString(CultureInfo.InvariantCulture) });
+        }
+
+        #endregion
+
+        #region Record fields and data rows
+
+        /// <summary>Set while the form writes values itself, so its handlers do not react to them.</summary>
+        protected bool myUpdatingInProgress;
+        /// <summary>Set while the form disables user-defined fields, so the changes raise no questions.</summary>
+        protected bool myUDFFieldsSilentDisabling;
+        /// <summary>Set while values are written into the user-defined fields of the form.</summary>
+        public bool UpdatingUDFForm { get; set; }
+        /// <summary>The number of buttons the form's bottom row is laid out for.</summary>
+        public int ExpectedBottomButtons { get; set; }
+
+        public SAPbouiCOM.DBDataSources SBOFormDBDataSources { get { return mySBOForm.DataSources.DBDataSources; } }
+        public SAPbouiCOM.UserDataSources SBOFormUserDataSources { get { return mySBOForm.DataSources.UserDataSources; } }
+
+        /// <summary>Column name -> field UID, per table (by table name).</summary>
+        private readonly Dictionary<string, Dictionary<string, string>> myRowMappings = new Dictionary<string, Dictionary<string, string>>();
+
+        /// <summary>Fixes which field of the form each column of tables of this schema goes to (the field made for the column).</summary>
+        public void CalculateDataColumnMappings(System.Data.DataTable table)
+        {
+            Dictionary<string, string> map = new Dictionary<string, string>();
+            foreach (System.Data.DataColumn c in table.Columns)
+            {
+                string uid = BxItemBox.UIDFor(c);
+                if (myLabeledItems.ContainsKey(uid))
+                    map[c.ColumnName] = uid;
+            }
+            myRowMappings[table.TableName] = map;
+        }
+
+        private Dictionary<string, string> RowMappingFor(System.Data.DataTable table)
+        {
+            if (!myRowMappings.ContainsKey(table.TableName))
+                CalculateDataColumnMappings(table);
+            return myRowMappings[table.TableName];
+        }
+
+        /// <summary>Shows the row's values in the fields made for its columns.</summary>
+        protected virtual void LoadFromDataRow(System.Data.DataRow row)
+        {
+            foreach (KeyValuePair<string, string> m in RowMappingFor(row.Table))
+            {
+                BxLabeledItem item = myLabeledItems[m.Value];
+                object value = row[m.Key];
+                if (value is DBNull) item.ValueAsString = "";
+                else if (value is bool) item.ValueAsBool = (bool)value;
+                else if (value is DateTime) item.ValueAsDateTime = (DateTime)value;
+                else if (value is BxLibCore.BxTime) item.ValueAsTime = (BxLibCore.BxTime)value;
+                else if (value is Enum) item.ValueAsInt = Convert.ToInt32(value, CultureInfo.InvariantCulture);
+                else item.ValueAsString = Convert.ToString(value, CultureInfo.InvariantCulture);
+            }
+        }
+
+        /// <summary>Writes the values of the fields made for the row's columns into the row (an empty field: DBNull where allowed).</summary>
+        protected virtual void SaveToDataRow(System.Data.DataRow row)
+        {
+            foreach (KeyValuePair<string, string> m in RowMappingFor(row.Table))
+            {
+                System.Data.DataColumn c = row.Table.Columns[m.Key];
+                if (c.ReadOnly)
+                    continue;
+                BxLabeledItem item = myLabeledItems[m.Value];
+                Type t = c.DataType;
+                if (IsEmpty(item.ValueAsString) && t != typeof(bool))
+                {
+                    if (c.AllowDBNull) row[c] = DBNull.Value;
+                    else if (t == typeof(string)) row[c] = "";
+                    continue;
+                }
+                if (t == typeof(bool)) row[c] = item.ValueAsBool;
+                else if (t == typeof(DateTime)) row[c] = item.ValueAsDateTime;
+                else if (t == typeof(BxLibCore.BxTime)) row[c] = item.ValueAsTime;
+                else if (t.IsEnum) row[c] = Enum.ToObject(t, item.ValueAsInt);
+                else if (t == typeof(string)) row[c] = item.ValueAsString;
+                else row[c] = Convert.ChangeType(item.ValueAsDecimal, t, CultureInfo.InvariantCulture);
+            }
+        }
+
+        #endregion
+
+        #region Host forms: buttons, user-defined fields
+
+        public void Select()
+        {
+            mySBOForm.Select();
+        }
+
+        /// <summary>Presses the form's OK button ("1") as the user would.</summary>
+        public void ClickOKButton()
+        {
+            mySBOForm.Items.Item(OKButtonID).Click(BoCellClickType.ct_Regular);
+        }
+
+        /// <summary>The form is no longer held by a server form (a wizard it opened goes away without closing).</summary>
+        public void DisableForServerFormClear()
+        {
+            myServerForm = null;
+        }
+
+        /// <summary>
+        /// The user-defined fields side form: in the client stand-in the fields' values are held by the
+        /// form's own data sources, so every field can be reached without opening the side form;
+        /// nothing was open before (wasOpened false, no category) and nothing is to be restored.
+        /// </summary>
+        public void OpenUDFFormAllCategories(out bool wasOpened, out string oldCategory)
+        {
+            GetUDFFormState(out wasOpened, out oldCategory);
+        }
+
+        public void GetUDFFormState(out bool wasOpened, out string oldCategory)
+        {
+            wasOpened = false;
+            oldCategory = "";
+        }
+
+        public void RestoreUDFFormState(bool wasOpened, string oldCategory)
+        {
+        }
+
+        /// <summary>The value of a (user-defined) field of the record shown, from the form's data source of the table.</summary>
+        public string GetFieldValueFromUDFForm(string tableName, string fieldName)
+        {
+            return SBOFormDBDataSources.Item(tableName).GetValue(fieldName, 0).Trim();
+        }
+
+        public void SetFieldValueInUDFForm(string tableName, string fieldName, string value)
+        {
+            UpdatingUDFForm = true;
+            try
+            {
+                SBOFormDBDataSources.Item(tableName).SetValue(fieldName, 0, value ?? "");
+            }
+            finally
+            {
+                UpdatingUDFForm = false;
+            }
+        }
+
+        /// <summary>A label added to a host form the add-on extends.</summary>
+        public SAPbouiCOM.Item AddStaticText(int left, int top, string caption, int width)
+        {
+            SAPbouiCOM.Item item = mySBOForm.Items.Add("BXS" + mySBOForm.Items.Count.ToString(CultureInfo.InvariantCulture), BoFormItemTypes.it_STATIC);
+            item.Left = left;
+            item.Top = top;
+            item.Width = width;
+            ((SAPbouiCOM.StaticText)item.Specific).Caption = caption;
+            return item;
+        }
+
+        /// <summary>An edit text added to a host form the add-on extends.</summary>
+        public SAPbouiCOM.Item AddEditText(int left, int top, int width, string uid)
+        {
+            SAPbouiCOM.Item item = mySBOForm.Items.Add(uid, BoFormItemTypes.it_EDIT);
+            item.Left = left;
+            item.Top = top;
+            item.Width = width;
+            return item;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,29 @@
+// Namespaces of the UI framework that the add-on's files import but that declare nothing the
+// files use; each holds only an internal marker.
+namespace BxLib.UI { internal static class NamespaceMarker { } }
+namespace BxLib.UI.StandardForms { internal static class NamespaceMarker { } }
+namespace BxLib.DB { internal static class NamespaceMarker { } }
+namespace BxLib.Messager { internal static class NamespaceMarker { } }
+namespace BxLib.Messages { internal static class NamespaceMarker { } }
+namespace BxLib.Extensions { internal static class NamespaceMarker { } }
+namespace BxLib.Widgets { internal static class NamespaceMarker { } }
+namespace BxLib.TemplateForms { internal static class NamespaceMarker { } }
+namespace BxLib.Exceptions { internal static class NamespaceMarker { } }
+namespace BxLib.DataProviders { internal static class NamespaceMarker { } }
+namespace BxLib.DataAccess { internal static class NamespaceMarker { } }
+namespace BxLib.DataAccess.Managers { internal static class NamespaceMarker { } }
+namespace BxLib.Data { internal static class NamespaceMarker { } }
+namespace BxLib.Data.Providers { internal static class NamespaceMarker { } }
+namespace BxLib.BxSAPDISAPI { internal static class NamespaceMarker { } }
+namespace BxLib.BxDBDataProc { internal static class NamespaceMarker { } }
+namespace BxLib.BxCFL { internal static class NamespaceMarker { } }
+namespace BxLib.Windows { internal static class NamespaceMarker { } }
+namespace BxLib.MD { internal static class NamespaceMarker { } }
+namespace BxLib.Localization { internal static class NamespaceMarker { } }
+namespace BxLib.Globalization { internal static class NamespaceMarker { } }
+namespace BxLib.Errors { internal static class NamespaceMarker { } }
+namespace BxLib.DesignPatterns { internal static class NamespaceMarker { } }
+namespace BxLib.Constants { internal static class NamespaceMarker { } }
+namespace BxLib.BOM { internal static class NamespaceMarker { } }
+namespace BxSRFTools { internal static class NamespaceMarker { } }
+namespace BxLibSBOUtil { internal static class NamespaceMarker { } }
