@@ -453,7 +453,7 @@ namespace ValmeTor
         /// </summary>
         public static string DATABASEVERSION = "1379";
 
-        public static string DATABASEVERSIONBASEDONHASH = "6774CF358536C90BB6DB9EAF6DB8DC61";
+        public static string DATABASEVERSIONBASEDONHASH = "885AC457D314C9C1F2F26D318BC3C9DA";
 
         /// <summary>
         /// Name of a foreign key whose presence signals that FK constraints are installed.

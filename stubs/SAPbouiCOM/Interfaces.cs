@@ -434,7 +434,8 @@ namespace SAPbouiCOM
         void CollapseAll();
         void ExpandAll();
     }
-    public interface SelectedRows
+    /// <summary>The selected rows; enumerating gives their indexes in row order.</summary>
+    public interface SelectedRows : IEnumerable
     {
         int Count { get; }
         int Item(object Index, BoOrderType OrderType = BoOrderType.ot_RowOrder);

@@ -42,7 +42,7 @@ public class DataObjectsTests
 
         var loaded = orders.FindByDocEntry(11);
         Assert.Equal("07:30", loaded.BeginTime.ToString());
-        var loadedLine = loaded.ProductionOrders_Lines.FindRowByBxID("OP1");
+        var loadedLine = loaded.ProductionOrders_Lines.Find(l => l.BxID == "OP1");
         Assert.Equal(BxPPSDataSet.VVBOMRowTypeEnum.Operation, loadedLine.RowType);
         Assert.Equal("R1", loadedLine.ProductionOrdersOperation.ResourceRequirements.FindFirstRowByOperationIDAndResourceType("OP1", BxPPSDataSet.VVOperationResourceTypeEnum.rtTool).Code);
         Assert.Null(loadedLine.ProductionOrdersOperation.ResourceRequirements.FindRowByResourceTypeWorkCenter());

@@ -159,12 +159,11 @@ namespace DataAccess.Tests
             night.ShiftDayType = "WD";
             night.FromTime = new BxTime(22, 0);
             night.ToTime = new BxTime(6, 0);
-            BxPPSDataSet.IResourceDataTable resources = new BxPPSDataSet.IResourceDataTable();
-            BxPPSDataSet.IResourceRow wc = resources.NewIResourceRow();
+            BxPPSDataSet.WorkCenterDataTable resources = new BxPPSDataSet.WorkCenterDataTable();
+            BxPPSDataSet.WorkCenterRow wc = resources.NewWorkCenterRow();
             wc.Code = "WC1";
-            wc.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
             wc.ShiftModel = "SP1";
-            resources.AddIResourceRow(wc);
+            resources.AddWorkCenterRow(wc);
 
             DateTime min = new DateTime(2026, 3, 1), max = new DateTime(2026, 3, 3);
             BxPPSDataSet.ResourceCapacitySegmentDataTable segments = null;

@@ -200,7 +200,7 @@ namespace BxPPSBLLModules
             booking.InventoryProcessState = error != null ? BxPPSDataSet.VVPDCProcessStateEnum.Unprocessed
                 : issued.Count + received.Count == 0 ? BxPPSDataSet.VVPDCProcessStateEnum.NoInventoryTransacted : BxPPSDataSet.VVPDCProcessStateEnum.InventoryTransactionCreatedInSAP;
             booking.InventoryProcessDate = now.Date;
-            booking[booking.Table.Columns["InventoryProcessTime"]] = new BxTime(now.Hour, now.Minute).SBOInternalFormatInteger;
+            booking.InventoryProcessTime = new BxTime(now.Hour, now.Minute);
             booking.InventoryProcessError = error ?? "";
             if (booking.RowState == DataRowState.Unchanged)
                 booking.SetModified();
@@ -236,7 +236,7 @@ namespace BxPPSBLLModules
             table.AddPDCBookingRow(adjusting);
             booking.IsUndone = true;
             booking.UndoDate = now.Date;
-            booking[table.UndoTimeColumn] = new BxTime(now.Hour, now.Minute).SBOInternalFormatInteger;
+            booking.UndoTime = new BxTime(now.Hour, now.Minute);
             booking.UndoUser = userKey;
             booking.UndoComment = comment ?? "";
             BxPPSDataSet.PDCMaterialQuantitiesDataTable materials = PDCMaterialQuantitiesQueryByBookingCode(dbParams, bookingCode);
@@ -424,7 +424,7 @@ namespace BxPPSBLLModules
         /// The rejected batches booked by the not undone bookings, one row each with its booking,
         /// production order, employee, inventory state and the warehouse they are kept in.
         /// </summary>
-        public BxPPSDataSet.PDCManagingRejectedBatchPDCTransactionsDataTable PDCManagingRejectedBatchPDCTransactionsQuery(BxDBConnectionParams dbParams, string language, string warehouse)
+        public BxPPSDataSet.PDCManagingRejectedBatchPDCTransactionsDataTable PDCManagingRejectedBatchPDCTransactionsQuery(BxDBConnectionParams dbParams, BxLib.SBODIVVLanguageEnum language, string warehouse)
         {
             BxPPSDataSet.PDCManagingRejectedBatchPDCTransactionsDataTable result = new BxPPSDataSet.PDCManagingRejectedBatchPDCTransactionsDataTable();
             BxPPSDataSet.PDCSerialBatchDataTable batches = new BxPPSDataSet.PDCSerialBatchDataTable();
@@ -454,7 +454,7 @@ namespace BxPPSBLLModules
                 row["ProductionOrderDocNumTrans"] = order == null ? (object)DBNull.Value : order.DocumentNumberSBO;
                 row["ProductCodeTrans"] = order == null ? "" : order.ItemNoSBO;
                 row["InventoryProcessStateTrans"] = Convert.ToString(booking["InventoryProcessState"]);
-                row["InventoryProcessSuccessTrans"] = ProcessedStates.Contains(booking.IsNull("InventoryProcessState") ? BxPPSDataSet.VVPDCProcessStateEnum.Unprocessed : booking.InventoryProcessState) ? "Y" : "N";
+                row["InventoryProcessSuccessTrans"] = ProcessedStates.Contains(booking.IsNull("InventoryProcessState") ? BxPPSDataSet.VVPDCProcessStateEnum.Unprocessed : booking.InventoryProcessState);
                 row["WarehouseTrans"] = warehouse;
                 result.AddPDCManagingRejectedBatchPDCTransactionsRow(row);
             }

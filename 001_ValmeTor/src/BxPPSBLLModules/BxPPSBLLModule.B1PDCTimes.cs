@@ -256,4 +256,19 @@ namespace BxPPSBLLModules
             return codes;
         }
     }
+
+    public partial class BxUnitConversionModule
+    {
+        /// <summary>Seconds in the time unit, for callers that count in double.</summary>
+        public double ConvertFromBaseTime(double seconds, string timeUnit)
+        {
+            return (double)ConvertFromBaseTime((decimal)seconds, timeUnit);
+        }
+
+        /// <summary>Whole seconds in the time unit (so that an int is no ambiguous argument).</summary>
+        public decimal ConvertFromBaseTime(int seconds, string timeUnit)
+        {
+            return ConvertFromBaseTime((decimal)seconds, timeUnit);
+        }
+    }
 }

@@ -270,6 +270,14 @@ namespace BxPPSBLLModules
             }
         }
 
+        /// <summary>Stores the operations of the order form's cache (by code) with their requirements, suppliers and parameters as asked for.</summary>
+        public void ProductionOrderOperationCreateOrUpdate(BxDBConnectionParams dbParams, IDictionary<string, BxPPSDataObjectSet.ProductionOrderOperationObjectRow> operations, bool withRequirements, bool withSuppliers, bool withParameters)
+        {
+            BxPPSDataObjectSet.ProductionOrderOperationObjectList list = new BxPPSDataObjectSet.ProductionOrderOperationObjectList();
+            list.AddRange(operations.Values);
+            ProductionOrderOperationCreateOrUpdate(dbParams, list, withRequirements, withSuppliers, withParameters);
+        }
+
         /// <summary>The outsourcing purchase orders placed for the operation.</summary>
         public BxPPSDataSet.PurchaseOrderLineExtensionDataTable ProdOrderOperationPurchaseOrdersGetByOperationObjEntry(BxDBConnectionParams dbParams, string operationCode)
         {

@@ -21,6 +21,16 @@ namespace BxPPSBLLModules
             return string.Join(" ", new[] { remarks, reference2, journalMemo }.Where(s => !string.IsNullOrEmpty(s)));
         }
 
+        /// <summary>The tag that ties an inventory document to the purchase order of the outsourcing extension (none without one).</summary>
+        private string OutsourcingTag(BxDBConnectionParams dbParams, string purchaseOrderLineExtensionCode)
+        {
+            if (string.IsNullOrEmpty(purchaseOrderLineExtensionCode))
+                return "";
+            BxPPSDataSet.PurchaseOrderLineExtensionDataTable t = new BxPPSDataSet.PurchaseOrderLineExtensionDataTable();
+            BxPPSDataSet.PurchaseOrderLineExtensionRow row = First<BxPPSDataSet.PurchaseOrderLineExtensionRow>(Fill(dbParams, t, Q(t.CodeColumn) + " = @0", null, purchaseOrderLineExtensionCode));
+            return row == null ? "" : " " + OutsourcingDocumentComment(row.PurchaseOrderDocNum, "");
+        }
+
         /// <summary>Runs the posting; an error goes to <paramref name="errorMessage"/> and gives 0.</summary>
         private static int Posting(Func<int> post, ref string errorMessage)
         {
@@ -47,7 +57,7 @@ namespace BxPPSBLLModules
             return Posting(() =>
             {
                 int number;
-                int entry = AddDocument(dbParams, SAPbobsCOM.BoObjectTypes.oInventoryGenExit, null, docDate, DateTime.MinValue, Remarks(reference2, remarks, journalMemo),
+                int entry = AddDocument(dbParams, SAPbobsCOM.BoObjectTypes.oInventoryGenExit, null, docDate, DateTime.MinValue, Remarks(reference2, remarks, journalMemo) + OutsourcingTag(dbParams, purchaseOrderLineExtensionCode),
                     lines.Cast<BxPPSDataSet.IssueForProductionLineRequestRow>().Select(l => new DocumentLine(l.ItemCodeTrans, l.QuantityTrans, string.IsNullOrEmpty(warehouse) ? l.WarehouseCodeTrans : warehouse)), out number);
                 if (entry > 0 && !string.IsNullOrEmpty(purchaseOrderLineExtensionCode))
                     AddToOutsourcedMaterials(dbParams, purchaseOrderLineExtensionCode, "QuantityDelivered",
@@ -85,7 +95,7 @@ namespace BxPPSBLLModules
             return Posting(() =>
             {
                 int number;
-                int entry = AddDocument(dbParams, SAPbobsCOM.BoObjectTypes.oStockTransfer, linkedCustomer, docDate, DateTime.MinValue, Remarks(reference2, remarks, journalMemo) + " (" + fromWarehouse + ")",
+                int entry = AddDocument(dbParams, SAPbobsCOM.BoObjectTypes.oStockTransfer, linkedCustomer, docDate, DateTime.MinValue, Remarks(reference2, remarks, journalMemo) + " (" + fromWarehouse + ")" + OutsourcingTag(dbParams, purchaseOrderLineExtensionCode),
                     lines.Cast<BxPPSDataSet.StockTransferLineRequestRow>().Select(l => new DocumentLine(l.ItemCodeTrans, l.QuantityTrans, l.ToWarehouseTrans)), out number);
                 if (entry > 0 && !string.IsNullOrEmpty(purchaseOrderLineExtensionCode))
                 {
@@ -128,7 +138,7 @@ namespace BxPPSBLLModules
             return Posting(() =>
             {
                 int number;
-                int entry = AddDocument(dbParams, SAPbobsCOM.BoObjectTypes.oInventoryGenEntry, null, docDate, DateTime.MinValue, Remarks(reference2, remarks, journalMemo),
+                int entry = AddDocument(dbParams, SAPbobsCOM.BoObjectTypes.oInventoryGenEntry, null, docDate, DateTime.MinValue, Remarks(reference2, remarks, journalMemo) + OutsourcingTag(dbParams, purchaseOrderLineExtensionCode),
                     lines.Cast<BxPPSDataSet.ReceiptFromProductionLineRequestRow>().Select(l => new DocumentLine(l.ProductCodeTrans, l.QuantityTrans, l.WarehouseCodeTrans)), out number);
                 if (entry > 0 && !string.IsNullOrEmpty(purchaseOrderLineExtensionCode))
                 {

@@ -18,11 +18,19 @@ namespace BxPPSBLLModules
             return Q(t.DateColumn) + " DESC, " + Q(t.TimeColumn) + " DESC, " + Q(t.CodeColumn);
         }
 
+        /// <summary>Fills the calculation results (newest first) with the prices they calculated (PriceListN/ResultN/CurrencyN).</summary>
+        private BxPPSDataSet.CalcResultsDataTable CalcResultsWhere(BxDBConnectionParams dbParams, string where, params object[] args)
+        {
+            BxPPSDataSet.CalcResultsDataTable t = new BxPPSDataSet.CalcResultsDataTable();
+            Fill(dbParams, t, where, CalcResultsOrder(t), args);
+            MaCCCalculationFillPriceLists(dbParams, t);
+            return t;
+        }
+
         /// <summary>The calculation results matching the WHERE text (as given), newest first.</summary>
         public BxPPSDataSet.CalcResultsDataTable CalculationResultsQuery(BxDBConnectionParams dbParams, string where)
         {
-            BxPPSDataSet.CalcResultsDataTable t = new BxPPSDataSet.CalcResultsDataTable();
-            return Fill(dbParams, t, where, CalcResultsOrder(t));
+            return CalcResultsWhere(dbParams, where);
         }
 
         /// <summary>The calculation results of the production order (all for 0 or less) of the kind, the dates from..to and the items from..to; empty values do not filter.</summary>
@@ -30,34 +38,37 @@ namespace BxPPSBLLModules
             DateTime dateFrom, DateTime dateTo, string itemFrom, string itemTo)
         {
             BxPPSDataSet.CalcResultsDataTable t = new BxPPSDataSet.CalcResultsDataTable();
-            return Fill(dbParams, t, And(prodOrderDocNum > 0 ? Q(t.ProductionOrderDocNumColumn) + " = @0" : null, Q(t.CalculationTypeColumn) + " = @1",
+            return CalcResultsWhere(dbParams, And(prodOrderDocNum > 0 ? Q(t.ProductionOrderDocNumColumn) + " = @0" : null, Q(t.CalculationTypeColumn) + " = @1",
                     BxCoreUtility.IsEmpty(dateFrom) ? null : Q(t.DateColumn) + " >= @2", BxCoreUtility.IsEmpty(dateTo) ? null : Q(t.DateColumn) + " <= @3",
                     BxCoreUtility.IsEmpty(itemFrom) ? null : Q(t.ItemCodeColumn) + " >= @4", BxCoreUtility.IsEmpty(itemTo) ? null : Q(t.ItemCodeColumn) + " <= @5"),
-                CalcResultsOrder(t), prodOrderDocNum, calculationType, dateFrom.Date, dateTo.Date, itemFrom, itemTo);
+                prodOrderDocNum, calculationType, dateFrom.Date, dateTo.Date, itemFrom, itemTo);
         }
 
         /// <summary>The calculation results of bills of materials (no production order) of the product (all for an empty one) within the dates.</summary>
         public BxPPSDataSet.CalcResultsDataTable BoMCalculationResultsQuery(BxDBConnectionParams dbParams, string productCode, DateTime dateFrom, DateTime dateTo)
         {
             BxPPSDataSet.CalcResultsDataTable t = new BxPPSDataSet.CalcResultsDataTable();
-            return Fill(dbParams, t, And("COALESCE(" + Q(t.ProductionOrderDocNumColumn) + ", 0) <= 0", BxCoreUtility.IsEmpty(productCode) ? null : Q(t.ItemCodeColumn) + " = @0",
+            return CalcResultsWhere(dbParams, And("COALESCE(" + Q(t.ProductionOrderDocNumColumn) + ", 0) <= 0", BxCoreUtility.IsEmpty(productCode) ? null : Q(t.ItemCodeColumn) + " = @0",
                     BxCoreUtility.IsEmpty(dateFrom) ? null : Q(t.DateColumn) + " >= @1", BxCoreUtility.IsEmpty(dateTo) ? null : Q(t.DateColumn) + " <= @2"),
-                CalcResultsOrder(t), productCode, dateFrom.Date, dateTo.Date);
+                productCode, dateFrom.Date, dateTo.Date);
         }
 
         /// <summary>The calculation results of the item.</summary>
         public BxPPSDataSet.CalcResultsDataTable CalculationResultsByItemCode(BxDBConnectionParams dbParams, string itemCode)
         {
-            BxPPSDataSet.CalcResultsDataTable t = new BxPPSDataSet.CalcResultsDataTable();
-            return Fill(dbParams, t, Q(t.ItemCodeColumn) + " = @0", CalcResultsOrder(t), itemCode);
+            return CalcResultsWhere(dbParams, Q(new BxPPSDataSet.CalcResultsDataTable().ItemCodeColumn) + " = @0", itemCode);
         }
 
-        /// <summary>Deletes the calculation results of the table.</summary>
+        /// <summary>Deletes the calculation results of the table with their details.</summary>
         public void CalculationResultsToDelete(BxDBConnectionParams dbParams, BxPPSDataSet.CalcResultsDataTable results)
         {
             List<string> codes = results.Cast<BxPPSDataSet.CalcResultsRow>().Where(r => r.RowState != DataRowState.Deleted).Select(r => r.Code).ToList();
             if (codes.Count > 0)
-                InTransaction(dbParams, tx => Execute(tx, "DELETE FROM " + Q(results) + " WHERE " + Q(results.CodeColumn) + " IN (@0)", codes));
+                InTransaction(dbParams, tx =>
+                {
+                    MaCCCalculationDeleteDetails(tx, codes);
+                    Execute(tx, "DELETE FROM " + Q(results) + " WHERE " + Q(results.CodeColumn) + " IN (@0)", codes);
+                });
         }
 
         /// <summary>Links the calculation results (codes) to the line of the sales document (type and entry) they were calculated for.</summary>

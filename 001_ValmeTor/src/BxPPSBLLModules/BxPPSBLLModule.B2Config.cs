@@ -168,3 +168,16 @@ namespace BxPPSBLLModules
         }
     }
 }
+
+namespace BxPPSBLLModules.QueryParamClasses
+{
+    /// <summary>The date a production order filter applies to (in the order of ProductionOrdersRow.DateTypeEnum).</summary>
+    public enum DateType
+    {
+        ReleaseDate,
+        DueDate,
+        BeginDate,
+        OrderDate,
+        StartDate
+    }
+}

@@ -206,7 +206,7 @@ namespace BxPPSBLLModules
                 string error = null;
                 if (existing != null && !p.isOverrideExisting)
                     error = "The operation " + f[0] + " exists";
-                else if (units.TimeUnits.Get(f[2]) == null)
+                else if (!units.TimeUnits.Any(u => string.Equals(u.Code, f[2], StringComparison.OrdinalIgnoreCase) && BxTimeUnits.SecondsOf(u) > 0m))
                     error = "Unknown time unit " + f[2];
                 if (error == null && !p.isOnlyValidation)
                 {

@@ -60,6 +60,13 @@ namespace BxPPSBLLModules
             return NavigateWhere(dbParams, table, Q(table.AllocationTypeColumn) + " = " + (int)BxPPSDataSet.VVAllocationTypeEnum.IsUnavailability, type, pkValue, out resultType);
         }
 
+        /// <summary>The resources of the type matching the WHERE text (null for all) in the order given (as given).</summary>
+        public BxPPSDataSet.IResourceDataTable ResourcesQuery(BxDBConnectionParams dbParams, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, string where, string orderBy)
+        {
+            DataTable table = NewResourceTable(resourceType);
+            return (BxPPSDataSet.IResourceDataTable)Fill(dbParams, table, where, orderBy ?? Q(table.Columns["Code"]));
+        }
+
         /// <summary>A work center that became unlimited has no capacity: its allocations and capacity segments are deleted.</summary>
         public void ResourceAllocationAndResourceCapacitySegmentsDeleteForUnlimitedWorkCenter(BxDBConnectionParams dbParams, string workCenterCode)
         {

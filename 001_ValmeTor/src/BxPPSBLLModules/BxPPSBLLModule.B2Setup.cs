@@ -119,6 +119,8 @@ namespace BxPPSBLLModules
                     if (name.Length > 64)
                         name = name.Substring(0, 64);
                     string values = string.Join(", ", Enum.GetValues(enumType).Cast<object>().Select(v => Convert.ToInt32(v)).Distinct());
+                    if (Convert.ToInt32(adoTx.ExecuteScalar("SELECT COUNT(*) FROM " + Q(table) + " WHERE " + Q(column) + " NOT IN (" + values + ")")) > 0)
+                        continue; // stored values outside the valid ones: the field stays unchecked rather than the setup failing
                     adoTx.ExecuteSQL("ALTER TABLE " + Q(table) + " ADD CONSTRAINT [" + name + "] CHECK (" + Q(column) + " IS NULL OR " + Q(column) + " IN (" + values + "))");
                 }
             }

@@ -453,19 +453,53 @@ namespace BxPPSBLLModules
                 Fill(tx, costTypes, Q(costTypes.StructureLineColumn) + " IN (@0)", Q(costTypes.CostTypeColumn), structureCodes);
                 tx.Commit();
             }
-            // The first eight price lines with a price list, as the lists show them.
-            foreach (BxPPSDataSet.CalcResultsRow header in headers)
+            MaCCCalculationFillPriceLists(headers, lines);
+        }
+
+        /// <summary>
+        /// Fills the PriceListNTrans, ResultNTrans and CurrencyNTrans fields of stored calculation
+        /// headers from their first eight price schema lines with a price list (for the lists of
+        /// calculations); the lines are read when none are given.
+        /// </summary>
+        internal void MaCCCalculationFillPriceLists(BxDBConnectionParams dbParams, BxPPSDataSet.CalcResultsDataTable headers)
+        {
+            BxPPSDataSet.CalcResLinesDataTable lines = new BxPPSDataSet.CalcResLinesDataTable();
+            List<string> codes = headers.Cast<BxPPSDataSet.CalcResultsRow>().Where(h => h.RowState != DataRowState.Deleted).Select(h => h.Code).ToList();
+            Fill(dbParams, lines, Q(lines.CalcResultColumn) + " IN (@0)", Q(lines.CalcResultColumn) + ", " + Q(lines.LineNoColumn), codes);
+            MaCCCalculationFillPriceLists(headers, lines);
+        }
+
+        private static void MaCCCalculationFillPriceLists(BxPPSDataSet.CalcResultsDataTable headers, BxPPSDataSet.CalcResLinesDataTable lines)
+        {
+            foreach (BxPPSDataSet.CalcResultsRow header in headers.Cast<BxPPSDataSet.CalcResultsRow>().Where(h => h.RowState != DataRowState.Deleted))
             {
                 int n = 0;
-                foreach (BxPPSDataSet.CalcResLinesRow line in lines.Cast<BxPPSDataSet.CalcResLinesRow>().Where(l => !l.IsNull(lines.PriceListColumn) && l.PriceList != 0).Take(8))
+                bool unchanged = header.RowState == DataRowState.Unchanged;
+                foreach (BxPPSDataSet.CalcResLinesRow line in lines.Cast<BxPPSDataSet.CalcResLinesRow>()
+                    .Where(l => Equals(l[lines.CalcResultColumn], header.Code) && !l.IsNull(lines.PriceListColumn) && l.PriceList != 0).Take(8))
                 {
                     n++;
                     header["PriceList" + n + "Trans"] = line.PriceList.ToString();
                     header["Result" + n + "Trans"] = line.IsNull(lines.NewPriceColumn) ? 0m : line.NewPrice;
                     header["Currency" + n + "Trans"] = line.IsNull(lines.CurrencyColumn) ? "" : line.Currency;
                 }
-                header.AcceptChanges();
+                if (unchanged)
+                    header.AcceptChanges();
             }
+        }
+
+        /// <summary>Deletes what belongs to the stored calculations with the codes: price schema lines, structure, its cost schema lines and cost types.</summary>
+        internal static void MaCCCalculationDeleteDetails(BxIADONETTransaction tx, List<string> codes)
+        {
+            BxPPSDataSet.CalcResLinesDataTable lines = new BxPPSDataSet.CalcResLinesDataTable();
+            BxPPSDataSet.CalcResStructureDataTable structure = new BxPPSDataSet.CalcResStructureDataTable();
+            BxPPSDataSet.CalcResStructCostSchemaDataTable costSchemaLines = new BxPPSDataSet.CalcResStructCostSchemaDataTable();
+            BxPPSDataSet.CalcResStructCostTypeDataTable costTypes = new BxPPSDataSet.CalcResStructCostTypeDataTable();
+            string structureCodes = "SELECT " + Q(structure.CodeColumn) + " FROM " + Q(structure) + " WHERE " + Q(structure.CalcResultColumn) + " IN (@0)";
+            Execute(tx, "DELETE FROM " + Q(costSchemaLines) + " WHERE " + Q(costSchemaLines.StructureLineColumn) + " IN (" + structureCodes + ")", codes);
+            Execute(tx, "DELETE FROM " + Q(costTypes) + " WHERE " + Q(costTypes.StructureLineColumn) + " IN (" + structureCodes + ")", codes);
+            Execute(tx, "DELETE FROM " + Q(structure) + " WHERE " + Q(structure.CalcResultColumn) + " IN (@0)", codes);
+            Execute(tx, "DELETE FROM " + Q(lines) + " WHERE " + Q(lines.CalcResultColumn) + " IN (@0)", codes);
         }
 
         #endregion

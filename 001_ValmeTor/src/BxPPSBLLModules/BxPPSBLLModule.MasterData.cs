@@ -50,10 +50,10 @@ namespace BxPPSBLLModules
             return First<BxPPSDataSet.BusinessPartnersRow>(Fill(dbParams, table, Q(table.CardCodeSBOColumn) + " = @0", null, cardCode));
         }
 
-        public List<BxPPSDataSet.BusinessPartnersRow> BusinessPartnersQuery(BxDBConnectionParams dbParams, string where)
+        public BxPPSDataSet.BusinessPartnersDataTable BusinessPartnersQuery(BxDBConnectionParams dbParams, string where)
         {
             BxPPSDataSet.BusinessPartnersDataTable table = new BxPPSDataSet.BusinessPartnersDataTable();
-            return Fill(dbParams, table, where, Q(table.CardCodeSBOColumn)).Cast<BxPPSDataSet.BusinessPartnersRow>().ToList();
+            return Fill(dbParams, table, where, Q(table.CardCodeSBOColumn));
         }
 
         #endregion

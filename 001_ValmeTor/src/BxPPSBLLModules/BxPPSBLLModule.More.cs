@@ -23,6 +23,13 @@ namespace BxPPSBLLModules
             return EmployeeResourcesQueryByEmployeeResourceCodes(dbParams, codes);
         }
 
+        /// <summary>The rows of the typed table (an add-on table keyed by Code) with the codes.</summary>
+        public T DataTableQueryByCodes<T>(BxDBConnectionParams dbParams, IEnumerable<string> codes) where T : DataTable, new()
+        {
+            T table = new T();
+            return Fill(dbParams, table, Q(table.Columns["Code"]) + " IN (@0)", Q(table.Columns["Code"]), (codes ?? new string[0]).ToList());
+        }
+
         public BxPPSDataSet.EmployeesDataTable EmployeesQueryByEmployeeIDs(BxDBConnectionParams dbParams, IEnumerable<int> employeeIDs)
         {
             BxPPSDataSet.EmployeesDataTable table = new BxPPSDataSet.EmployeesDataTable();

@@ -227,11 +227,11 @@ namespace BxPPSBLLModules
                 return RequirementsWhere(tx, where);
         }
 
-        public List<BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectRow> ProdOrderOperationResourceRequirementsQueryByObjEntry(BxDBConnectionParams dbParams, string operationCode)
+        public BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectList ProdOrderOperationResourceRequirementsQueryByObjEntry(BxDBConnectionParams dbParams, string operationCode)
         {
             BxPPSDataSet.ProductionOrderOperationResourceRequirementsDataTable table = new BxPPSDataSet.ProductionOrderOperationResourceRequirementsDataTable();
             using (BxIADONETTransaction tx = StartADONETReadOnlyTransaction(null, dbParams))
-                return RequirementsWhere(tx, Q(table.ProductionOrderOperationIDColumn) + " = @0", operationCode).ToList();
+                return RequirementsWhere(tx, Q(table.ProductionOrderOperationIDColumn) + " = @0", operationCode);
         }
 
         public BxPPSDataObjectSet.ProductionOrderOperationSuppliersObjectList ProdOrderOperationSuppliersQuery(BxDBConnectionParams dbParams, string where)
@@ -240,11 +240,11 @@ namespace BxPPSBLLModules
                 return SuppliersWhere(tx, where);
         }
 
-        public List<BxPPSDataObjectSet.ProductionOrderOperationSuppliersObjectRow> ProdOrderOperationSuppliersQueryByObjEntry(BxDBConnectionParams dbParams, string operationCode)
+        public BxPPSDataObjectSet.ProductionOrderOperationSuppliersObjectList ProdOrderOperationSuppliersQueryByObjEntry(BxDBConnectionParams dbParams, string operationCode)
         {
             BxPPSDataSet.ProductionOrderOperationSuppliersDataTable table = new BxPPSDataSet.ProductionOrderOperationSuppliersDataTable();
             using (BxIADONETTransaction tx = StartADONETReadOnlyTransaction(null, dbParams))
-                return SuppliersWhere(tx, Q(table.ProductionOrderOperationIDColumn) + " = @0", operationCode).ToList();
+                return SuppliersWhere(tx, Q(table.ProductionOrderOperationIDColumn) + " = @0", operationCode);
         }
 
         /// <summary>

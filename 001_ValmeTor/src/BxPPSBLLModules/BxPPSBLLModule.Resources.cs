@@ -118,11 +118,11 @@ namespace BxPPSBLLModules
         /// Stores the resources of the type (new ones added, others changed), the feature links to
         /// add or change and those to remove, and the resources' cost amounts, all or nothing.
         /// </summary>
-        public void ResourceUpdate(BxDBConnectionParams dbParams, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, DataTable resources, BxPPSDataSet.IResourceFeatureDataTable featuresToAddOrUpdate, BxPPSDataSet.IResourceFeatureDataTable featuresToDelete, BxPPSDataObjectSet.MaCCCostAmountObjectList costAmounts)
+        public void ResourceUpdate(BxDBConnectionParams dbParams, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, BxPPSDataSet.IResourceDataTable resources, BxPPSDataSet.IResourceFeatureDataTable featuresToAddOrUpdate, BxPPSDataSet.IResourceFeatureDataTable featuresToDelete, BxPPSDataObjectSet.MaCCCostAmountObjectList costAmounts)
         {
             DataTable table = NewResourceTable(resourceType);
             if (resources != null)
-                CopyRows(resources, table, false);
+                CopyRows((DataTable)resources, table, false);
             string resourceColumn;
             DataTable links = NewFeatureLinkTable(resourceType, out resourceColumn);
             DataTable unlinks = links.Clone();

@@ -11,14 +11,14 @@ using BxPPSDataSets;
 
 namespace BxPPSBLLModules
 {
-    /// <summary>The time units of the company database with their length in seconds.</summary>
-    public class BxTimeUnits : IEnumerable<BxPPSDataSet.TimeUnitsRow>
+    /// <summary>The time units of the company database with their length in seconds (a copy of the rows read).</summary>
+    public class BxTimeUnits : BxPPSDataSet.TimeUnitsDataTable
     {
-        private readonly BxPPSDataSet.TimeUnitsDataTable myTable;
-
         public BxTimeUnits(BxPPSDataSet.TimeUnitsDataTable table)
         {
-            myTable = table;
+            foreach (BxPPSDataSet.TimeUnitsRow unit in table)
+                ImportRow(unit);
+            AcceptChanges();
         }
 
         /// <summary>The length of the unit in seconds.</summary>
@@ -54,16 +54,6 @@ namespace BxPPSBLLModules
             if (unit == null)
                 throw new InvalidOperationException("No time unit of " + seconds + " seconds");
             return unit;
-        }
-
-        public IEnumerator<BxPPSDataSet.TimeUnitsRow> GetEnumerator()
-        {
-            return myTable.Cast<BxPPSDataSet.TimeUnitsRow>().GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 

@@ -3,6 +3,12 @@ namespace BxPPSDataSets
 {
     public partial class BxPPSDataSet
     {
+        public partial class PDCBookingRow
+        {
+            /// <summary>The operation parameters entered with the booking (null when none were).</summary>
+            public PDCOperationParametersDataTable OperationParameters { get; set; }
+        }
+
         public partial class RecipeRow
         {
             private RecipeLinesDataTable myRecipeLines;
@@ -169,5 +175,52 @@ namespace BxPPSDataSets
         {
             System.Data.DataColumn IResourceFeatureDataTable.ResourceColumn { get { return ConstraintCodeColumn; } }
         }
+    }
+}
+
+namespace BxPPSDataSets
+{
+    public partial class BxPPSDataSet
+    {
+        /// <summary>A sales document of either kind: a row of SalesOrders or SalesQuotations.</summary>
+        public interface ISalesRow
+        {
+            int DocEntrySBO { get; set; }
+            string CardCodeSBO { get; set; }
+            string CurSourceSBO { get; set; }
+            string DocCurSBO { get; set; }
+        }
+
+        /// <summary>A line of a sales document of either kind: a row of SalesOrders_Lines or SalesQuotations_Lines.</summary>
+        public interface ISales_LinesRow
+        {
+            int DocEntrySBO { get; set; }
+            int LineNumSBO { get; set; }
+            string ItemCodeSBO { get; set; }
+            decimal QuantitySBO { get; set; }
+            decimal NumPerMsrSBO { get; set; }
+            string UnitSBO { get; set; }
+            System.Data.DataTable Table { get; }
+            System.Data.DataRowState RowState { get; }
+            bool IsNull(System.Data.DataColumn column);
+        }
+
+        /// <summary>The lines of a sales document of either kind.</summary>
+        public interface ISales_LinesDataTable
+        {
+            System.Data.DataColumn DocEntrySBOColumn { get; }
+            System.Data.DataColumn LineNumSBOColumn { get; }
+            System.Data.DataColumn ItemCodeSBOColumn { get; }
+            System.Data.DataColumn QuantitySBOColumn { get; }
+            int Count { get; }
+            System.Data.DataRowCollection Rows { get; }
+        }
+
+        public partial class SalesOrdersRow : ISalesRow { }
+        public partial class SalesQuotationsRow : ISalesRow { }
+        public partial class SalesOrders_LinesRow : ISales_LinesRow { }
+        public partial class SalesQuotations_LinesRow : ISales_LinesRow { }
+        public partial class SalesOrders_LinesDataTable : ISales_LinesDataTable { }
+        public partial class SalesQuotations_LinesDataTable : ISales_LinesDataTable { }
     }
 }

@@ -96,6 +96,20 @@ namespace BxPPSDataSets
                 return CodeOf(FieldOf(Convert.ToInt32(value)));
             }
 
+            public string DescriptionOf(TEnum value)
+            {
+                return DescriptionOf(ToInt(value));
+            }
+
+            /// <summary>The text shown for a value stored as its code (see ToString); an unknown code is shown as it is.</summary>
+            public string DescriptionOf(string code)
+            {
+                foreach (KeyValuePair<int, FieldInfo> field in fields)
+                    if (CodeOf(field.Value) == code)
+                        return DescriptionOf(field.Key);
+                return code;
+            }
+
             /// <summary>The text shown for a stored value, made from the value's name.</summary>
             public string DescriptionOf(int value)
             {

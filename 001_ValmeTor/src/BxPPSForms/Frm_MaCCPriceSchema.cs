@@ -56,7 +56,7 @@ namespace ValmeTor.BxPPSForms
             myCodeItem.EditableInFindMode = true;
             
             myNameItem = box.AddLabeledItemForDataTableColumn(BxPPSDataSet.Me.MaCCPriceSchema.NameColumn, caption: L.MaCCPriceSchemaName);
-            myLinesGrid = App.ServiceManager.UIFactory.NewGrd_MaCCPriceSchemaLines(this, layoutConditions: new BxLib.BxLayoutConditions(2), rowHeight: 18);
+            myLinesGrid = App.ServiceManager.UIFactory.NewGrd_MaCCPriceSchemaLines(this, layoutConditions: new BxLib.BxLayoutConditions(2), rows: 18);
             
             AddOKButton();
             AddCancelButton();

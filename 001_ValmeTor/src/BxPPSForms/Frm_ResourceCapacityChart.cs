@@ -292,7 +292,7 @@ namespace ValmeTor.BxPPSForms
                     BxPPSDataSet.IResourceFeatureDataTable resFeatTable = myFeatureFKFieldSet.ResourceFeatureTable;
                     clause += BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ResourceFeature.CodeColumn)
                         + " IN ( SELECT " + BxCoreUtility.DBColumnName(resFeatTable.FeatureColumn) + " FROM "
-                        + BxCoreUtility.QDBTableName(resFeatTable) + " WHERE "
+                        + BxCoreUtility.QDBTableName((System.Data.DataTable)resFeatTable) + " WHERE "
                         + BxCoreUtility.ClauseEQ(resFeatTable.ResourceColumn, resCode) + ")";
                 }
                 if (!IsEmpty(clause)) return clause;
@@ -315,7 +315,7 @@ namespace ValmeTor.BxPPSForms
                     BxPPSDataSet.IResourceFeatureDataTable resFeatTable = myFeatureFKFieldSet.ResourceFeatureTable;
                     clause += BxCoreUtility.DBColumnName(resTable.CodeColumn)
                         + " IN ( SELECT " + BxCoreUtility.DBColumnName(resFeatTable.ResourceColumn) + " FROM "
-                        + BxCoreUtility.QDBTableName(resFeatTable) + " WHERE "
+                        + BxCoreUtility.QDBTableName((System.Data.DataTable)resFeatTable) + " WHERE "
                         + BxCoreUtility.ClauseEQ(resFeatTable.FeatureColumn, resFeatCode) + ")";
                 }
                 if (!IsEmpty(clause)) return clause;

@@ -80,7 +80,7 @@ namespace ValmeTor.UISupport
             myIsBoundToUDS = bindToUDS;
             myIsMandatory = isMandatory;
 
-            AddChooseFromList(ContainerForm, (int)SAPbobsCOM.BoLinkedObject.lf_Employee, "empID");
+            AddChooseFromList(ContainerForm, (int)SAPbouiCOM.BoLinkedObject.lf_Employee, "empID");
         }
 
         public virtual void SetValuesForEmployee(BxPPSDataSet.EmployeesRow emp)

@@ -95,7 +95,7 @@ namespace ValmeTor.UISupport
             myIsBoundToUDS = bindToUDS;
             myIsMandatory = isMandatory;
 
-            AddChooseFromList(ContainerForm, (int)SAPbobsCOM.BoLinkedObject.lf_Items, "ItemCode");
+            AddChooseFromList(ContainerForm, (int)SAPbouiCOM.BoLinkedObject.lf_Items, "ItemCode");
         }
 
         public virtual void SetValuesForItem(BxPPSDataSet.ItemsRow item)

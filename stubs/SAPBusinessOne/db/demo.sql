@@ -28,3 +28,6 @@ INSERT INTO ORDR (DocEntry, DocNum, CANCELED, DocStatus, DocDate, DocDueDate, Ca
   VALUES (1, 1, 'N', 'O', '2026-12-01', '2026-12-20', 'C1000', 'Bike Shop Ltd', '17');
 INSERT INTO RDR1 (DocEntry, LineNum, VisOrder, ItemCode, Dscription, Quantity, OpenQty, WhsCode, ShipDate, Price)
   VALUES (1, 0, 0, 'BIKE', 'City bike', 5, 5, '01', '2026-12-20', 450);
+-- numbering series: production orders, goods receipts, items (manual codes)
+INSERT INTO NNM1 (ObjectCode, Series, SeriesName, NextNumber, IsManual) VALUES ('202', 1, 'Primary', 1, 'N'), ('59', 1, 'Primary', 1, 'N'), ('4', 1, 'Manual', 1, 'Y');
+INSERT INTO ONNM (ObjectCode, DfltSeries) VALUES ('202', 1), ('59', 1), ('4', 1);

@@ -65,6 +65,8 @@ namespace SAPbouiCOM.Host
         /// <summary>Removes the selection at a position (from 0, in row order).</summary>
         public void Remove(int Index) { myRows.Remove(Item(Index)); }
         public void Clear() { myRows.Clear(); }
+        /// <summary>The selected row indexes in row order (a copy, so it crosses to the add-on's process by value).</summary>
+        public IEnumerator GetEnumerator() { return myRows.OrderBy(r => r).ToList().GetEnumerator(); }
     }
 
     public class GridColumnsHost : HostObject, GridColumns

@@ -226,7 +226,7 @@ namespace BxLib
         {
             if (!eventData.BeforeAction && eventData.ItemUID == UID_GRID && eventData.Row >= 0 && myContext != null && myContext.Client != null)
             {
-                if (Pick(new List<int> { eventData.Row }))
+                if (Pick(new int[] { eventData.Row }))
                     Close();
                 return;
             }
@@ -234,9 +234,9 @@ namespace BxLib
         }
 
         /// <summary>Hands the rows to the client; false if there are none.</summary>
-        private bool Pick(List<int> rows)
+        private bool Pick(int[] rows)
         {
-            if (rows.Count == 0 || myData == null)
+            if (rows.Length == 0 || myData == null)
                 return false;
             DataTable result = myData.Clone();
             foreach (int r in rows)
@@ -277,5 +277,20 @@ namespace BxLib
             string filter = BxCoreUtility.QDBColumnName(codeColumn) + " LIKE N'" + pattern + "'";
             return IsEmpty(where) ? filter : "(" + where + ") AND " + filter;
         }
+    }
+}
+
+namespace BxLib
+{
+    /// <summary>A host choose-from-list of a field or grid column; ID is the UID the form's list collection knows it by.</summary>
+    public class BxChooseFromListUI
+    {
+        public BxChooseFromListUI(SAPbouiCOM.ChooseFromList cfl)
+        {
+            SBOChooseFromList = cfl;
+        }
+
+        public SAPbouiCOM.ChooseFromList SBOChooseFromList { get; private set; }
+        public string ID { get { return SBOChooseFromList.UniqueID; } }
     }
 }

@@ -29,6 +29,12 @@ namespace BxLib
             ItemUID = itemUID;
         }
 
+        /// <summary>A check of the business services (no client application at hand).</summary>
+        public BxValidationException(BxIDIApplication app, BxFormUI form, string itemUID, string message)
+            : this((BxApplication)null, form, itemUID, message)
+        {
+        }
+
         public BxApplication App { get; private set; }
         public BxFormUI Form { get; private set; }
         public string ItemUID { get; private set; }

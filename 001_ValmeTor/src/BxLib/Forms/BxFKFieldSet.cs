@@ -11,6 +11,57 @@ namespace BxLib
     {
         private readonly SAPbouiCOM.Item myRightItem;
         private readonly double myLeftRatio;
+        private readonly SAPbouiCOM.Item mySeriesItem;
+
+        /// <summary>
+        /// A field set for the number of a document: besides the number (left) and the description
+        /// (right) a combo box offers the numbering series of the object type (NNM1), so a
+        /// number is taken in its series.
+        /// </summary>
+        public BxFKFieldSet(BxApplication app, BxItemBox box, int position, string caption, string leftUid, string rightUid,
+            BxFormItemTypes leftType, BxFormItemTypes rightType, uint flags, BxLinkedObject linkedObject,
+            string leftDataSourceUID, string leftTable, BxDataType leftDataType, int leftLength,
+            string rightDataSourceUID, string rightTable, BxDataType rightDataType, int rightLength,
+            string lookAheadLabel, double leftRatio, bool oneLine, bool rightEditable, SAPbobsCOM.BoObjectTypes seriesObjectType, bool withSeriesComboBox)
+            : this(app, box, position, caption, leftUid, rightUid, leftType, rightType, flags, linkedObject, leftDataSourceUID, leftTable, leftDataType, leftLength,
+                rightDataSourceUID, rightTable, rightDataType, rightLength, lookAheadLabel, leftRatio, oneLine)
+        {
+            myRightItem.Enabled = rightEditable;
+            if (!withSeriesComboBox)
+                return;
+            mySeriesItem = box.NewItem("S" + leftUid, BoFormItemTypes.it_COMBO_BOX);
+            using (BxDALforADONET.BxADONETTransaction tx = new BxDALforADONET.BxADONETTransaction(app.DBConnectionParams, true))
+            {
+                System.Data.DataTable series = tx.Query("SELECT \"Series\", \"SeriesName\" FROM \"NNM1\" WHERE \"ObjectCode\" = @o ORDER BY \"Series\"",
+                    "@o", ((int)seriesObjectType).ToString(System.Globalization.CultureInfo.InvariantCulture));
+                foreach (System.Data.DataRow r in series.Rows)
+                    SeriesComboBox.ValidValues.Add(System.Convert.ToString(r["Series"], System.Globalization.CultureInfo.InvariantCulture),
+                        System.Convert.ToString(r["SeriesName"], System.Globalization.CultureInfo.InvariantCulture));
+                tx.Commit();
+            }
+        }
+
+        /// <summary>The numbering series of the document (null when the field set has none).</summary>
+        public SAPbouiCOM.ComboBox SeriesComboBox { get { return mySeriesItem == null ? null : (SAPbouiCOM.ComboBox)mySeriesItem.Specific; } }
+
+        /// <summary>The host choose-from-list of the description (right) field.</summary>
+        public BxChooseFromListUI CFL2 { get; private set; }
+
+        /// <summary>Attaches the choose-from-list to the code field and a second one of the same objects to the description field (CFL2).</summary>
+        public new BxChooseFromListUI AddChooseFromList(BxFormUI form, int objectType, string alias, SAPbouiCOM.Conditions conditions)
+        {
+            BxChooseFromListUI cfl = base.AddChooseFromList(form, objectType, alias, conditions);
+            ChooseFromListCreationParams cp = (ChooseFromListCreationParams)App.SBOApplication.CreateObject(BoCreatableObjectType.cot_ChooseFromListCreationParams);
+            cp.UniqueID = "CFL" + myRightItem.UniqueID;
+            cp.ObjectType = objectType.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            cp.MultiSelection = false;
+            CFL2 = new BxChooseFromListUI(form.SBOForm.ChooseFromLists.Add(cp));
+            if (conditions != null)
+                CFL2.SBOChooseFromList.SetConditions(conditions);
+            if (myRightItem.Specific is EditText)
+                ((EditText)myRightItem.Specific).ChooseFromListUID = CFL2.ID;
+            return cfl;
+        }
 
         /// <param name="leftRatio">The part of the entry width the code takes; the name gets the rest.</param>
         public BxFKFieldSet(BxApplication app, BxItemBox box, int position, string caption, string leftUid, string rightUid,
@@ -72,7 +123,16 @@ namespace BxLib
         protected internal override void Place(int left, int top, int labelWidth, int entryWidth)
         {
             int leftWidth = (int)(entryWidth * myLeftRatio);
-            base.Place(left, top, labelWidth, leftWidth);
+            if (mySeriesItem != null)
+            {
+                // the series before the number, in the first third of the number's width
+                int seriesWidth = leftWidth / 3;
+                base.Place(left, top, labelWidth, leftWidth);
+                SetBounds(mySeriesItem, left + labelWidth, top, seriesWidth - 2);
+                SetBounds(DataEntryItem, left + labelWidth + seriesWidth, top, leftWidth - seriesWidth);
+            }
+            else
+                base.Place(left, top, labelWidth, leftWidth);
             SetBounds(myRightItem, left + labelWidth + leftWidth + 2, top, entryWidth - leftWidth - 2);
         }
     }

@@ -134,6 +134,11 @@ namespace BxLib
 
         #region Values picked for items
 
+        /// <summary>The rows picked in a choose-from-list form this form opened; derived forms take the values they need.</summary>
+        public virtual void OnCFLElementsPicked(System.Data.DataTable result, BxCFLContextBase context)
+        {
+        }
+
         /// <summary>A choose-from-list has put a value into the labeled item.</summary>
         public virtual void OnCFLFieldValueUpdated(BxLabeledItem item, string newValue)
         {
@@ -209,6 +214,12 @@ namespace BxLib
         /// <summary>With UseBxFormPreferences, the stored size and place are given to the opened form.</summary>
         private void RestoreFormPreferences()
         {
+            if (EnableFormPreferencesForFirstMatrix)
+                foreach (string gridUID in myGrids.Keys)
+                {
+                    EnableFormPreferencesForMatrixID(gridUID);
+                    break;
+                }
             if (!UseBxFormPreferences)
                 return;
             List<string> p = GetFormPreferenceList(PrefPosition);
@@ -223,6 +234,7 @@ namespace BxLib
         /// <summary>With UseBxFormPreferences, the form's size and place are stored when it closes.</summary>
         private void StoreFormPreferences()
         {
+            StoreGridPreferences();
             if (!UseBxFormPreferences)
                 return;
             SetFormPreferenceList(PrefPosition, new List<string> {
@@ -389,6 +401,254 @@ namespace BxLib
             item.Top = top;
             item.Width = width;
             return item;
+        }
+
+        #endregion
+
+        #region Values of the form's fields and data sources
+
+        protected const string EMPTY_STRING = "";
+        /// <summary>The user data source test scripts hand values to the form through.</summary>
+        public const string UID_TESTDATASOURCE = "BXTESTDS";
+
+        private BxLabeledItem ItemFor(string uid)
+        {
+            BxLabeledItem item;
+            return myLabeledItems.TryGetValue(uid, out item) ? item : null;
+        }
+
+        private string UDSValue(string uid)
+        {
+            BxLabeledItem item = ItemFor(uid);
+            return item != null ? item.ValueAsString : GetUDSStringValue(uid);
+        }
+
+        public decimal GetUDSDecimalValue(BxLabeledItem item) { return item.ValueAsDecimal; }
+        public void SetUDSDecimalValue(BxLabeledItem item, decimal value) { item.ValueAsDecimal = value; }
+        public DateTime GetUDSDateTimeValue(BxLabeledItem item) { return item.ValueAsDateTime; }
+        public void SetUDSDateTimeValue(BxLabeledItem item, DateTime value) { item.ValueAsDateTime = value; }
+        public bool GetUDSBoolValue(BxLabeledItem item) { return item.ValueAsBool; }
+        public void SetUDSBoolValue(BxLabeledItem item, bool value) { item.ValueAsBool = value; }
+        public bool GetUDSBoolValue(string uid) { return UDSValue(uid) == "Y"; }
+        public short GetUDSShortValue(string uid) { string v = UDSValue(uid); return IsEmpty(v) ? (short)0 : short.Parse(v.Trim(), CultureInfo.InvariantCulture); }
+        public DateTime GetUDSDateTimeValue(string uid) { return BxGridDA.ToDate(UDSValue(uid)); }
+
+        public int GetFieldValueInt(string uid)
+        {
+            return BxGridDA.ToInt(GetFieldValue(uid));
+        }
+
+        /// <summary>The form's user data source with the UID, null when it has none.</summary>
+        public SAPbouiCOM.UserDataSource FindUserDataSource(string uid)
+        {
+            foreach (SAPbouiCOM.UserDataSource ds in mySBOForm.DataSources.UserDataSources)
+                if (ds.UID == uid)
+                    return ds;
+            return null;
+        }
+
+        public void CreateTestDataSourceIfNotExists()
+        {
+            if (FindUserDataSource(UID_TESTDATASOURCE) == null)
+                CreateUserDataSource(UID_TESTDATASOURCE, BoDataType.dt_LONG_TEXT, 254);
+        }
+
+        /// <summary>The value a test script put into the test data source; the source is emptied.</summary>
+        public string GetTestDataSourceValueAndClear()
+        {
+            SAPbouiCOM.UserDataSource ds = FindUserDataSource(UID_TESTDATASOURCE);
+            if (ds == null)
+                return null;
+            string value = ds.ValueEx;
+            ds.ValueEx = "";
+            return value;
+        }
+
+        public SAPbouiCOM.DBDataSource CreateDBDataSourceIfDoesNotExist(string tableName)
+        {
+            foreach (SAPbouiCOM.DBDataSource ds in mySBOForm.DataSources.DBDataSources)
+                if (ds.TableName == tableName)
+                    return ds;
+            return mySBOForm.DataSources.DBDataSources.Add(tableName);
+        }
+
+        #endregion
+
+        #region Buttons and menus
+
+        public void ClickButton(string uid)
+        {
+            mySBOForm.Items.Item(uid).Click(BoCellClickType.ct_Regular);
+        }
+
+        public void ClickCancelButton()
+        {
+            ClickButton(CancelButtonID);
+        }
+
+        public void SetButtonEnabled(string uid, bool enabled)
+        {
+            mySBOForm.Items.Item(uid).Enabled = enabled;
+        }
+
+        /// <summary>A button of twice the usual height (touch screens).</summary>
+        public SAPbouiCOM.Item AddBigButton(string caption, string uid)
+        {
+            SAPbouiCOM.Item button = AddButton(caption, uid);
+            button.Height = 2 * button.Height;
+            return button;
+        }
+
+        /// <summary>Whether a host menu (add row 1292, delete row 1293, ...) is enabled while the form is active.</summary>
+        public void EnableMenu(string menuUID, bool enabled)
+        {
+            SetMenu(menuUID, enabled);
+        }
+
+        public bool EnableNavigationButtons
+        {
+            get { return GetMenu(MENU_NEXT); }
+            set { foreach (string m in new[] { MENU_NEXT, MENU_PREVIOUS, MENU_FIRST, MENU_LAST }) SetMenu(m, value); }
+        }
+
+        public bool EnableMatrixAddRowMenu { get { return GetMenu(MENU_ADDROW); } set { SetMenu(MENU_ADDROW, value); } }
+        public bool EnableRestoreMenu { get { return GetMenu(MENU_RESTORE); } set { SetMenu(MENU_RESTORE, value); } }
+        public bool EnableCancelMenu { get { return GetMenu(MENU_CANCEL); } set { SetMenu(MENU_CANCEL, value); } }
+
+        #endregion
+
+        #region Grid preferences
+
+        private bool myEnableFormPreferences = true;
+
+        /// <summary>Whether the form keeps the column widths of its grids (EnableFormPreferencesForMatrixID).</summary>
+        public void EnableFormPreferences(bool enabled)
+        {
+            myEnableFormPreferences = enabled;
+        }
+
+        /// <summary>The first grid of the form keeps its column widths without being named.</summary>
+        public bool EnableFormPreferencesForFirstMatrix { get; set; } = true;
+
+        /// <summary>
+        /// The grid keeps its column widths between openings: stored ones are given to it now, and
+        /// the current ones are stored when the form closes (store: only store, do not apply now).
+        /// </summary>
+        public void EnableFormPreferencesForMatrixID(string gridUID)
+        {
+            EnableFormPreferencesForMatrixID(gridUID, false);
+        }
+
+        public void EnableFormPreferencesForMatrixID(string gridUID, bool storeOnly)
+        {
+            BxGridDA grid;
+            if (!myEnableFormPreferences || gridUID == null || !myGrids.TryGetValue(gridUID, out grid))
+                return;
+            if (!myPreferenceGrids.Contains(grid))
+                myPreferenceGrids.Add(grid);
+            List<string> widths = storeOnly ? null : GetFormPreferenceList("Grid." + gridUID);
+            if (widths == null)
+                return;
+            for (int i = 0; i < widths.Count && i < grid.ColumnCount; i++)
+                grid.Column(i).Width = int.Parse(widths[i], CultureInfo.InvariantCulture);
+        }
+
+        private readonly List<BxGridDA> myPreferenceGrids = new List<BxGridDA>();
+
+        private void StoreGridPreferences()
+        {
+            foreach (BxGridDA grid in myPreferenceGrids)
+            {
+                List<string> widths = new List<string>();
+                for (int i = 0; i < grid.ColumnCount; i++)
+                    widths.Add(grid.Column(i).Width.ToString(CultureInfo.InvariantCulture));
+                SetFormPreferenceList("Grid." + grid.UniqueID, widths);
+            }
+        }
+
+        #endregion
+
+        #region Form state
+
+        public bool Visible
+        {
+            get { return mySBOForm.Visible; }
+            set { mySBOForm.Visible = value; }
+        }
+
+        /// <summary>The form wraps a form the host opened (a system form the add-on extends).</summary>
+        public bool IsExtendedForm { get { return LoadedFromSRF; } }
+
+        /// <summary>While set, the form writes values itself (myUpdatingInProgress).</summary>
+        public bool UpdatingInProgress
+        {
+            get { return myUpdatingInProgress; }
+            set { myUpdatingInProgress = value; }
+        }
+
+        /// <summary>The records the form's data source of the table holds.</summary>
+        public int GetDBDSSize(string tableName)
+        {
+            return SBOFormDBDataSources.Item(tableName).Size;
+        }
+
+        /// <summary>Empties every field of the form.</summary>
+        public void EmptyAllBxPPSUserDataSources()
+        {
+            foreach (BxLabeledItem item in myLabeledItems.Values)
+                item.ValueAsString = "";
+        }
+
+        /// <summary>A time typed into the field must be a time of day (HH:mm or HHmm); otherwise the entry is refused with a message.</summary>
+        protected void ValidateTimeField(string uid, BxBubbleEvent bubbleEvent)
+        {
+            string text = GetFieldValue(uid);
+            if (!IsEmpty(text) && BxLibCore.BxCoreUtility.TimeParse(text).IsNull())
+            {
+                App.ShowErrorText("Invalid time: " + text);
+                bubbleEvent.Value = false;
+            }
+        }
+
+        #endregion
+
+        #region The user-defined fields side form
+
+        /// <summary>Fields of the side form the user may not change (disabled whenever the form is activated).</summary>
+        protected readonly List<string> myUIDsToDisableInUDFForm = new List<string>();
+        /// <summary>Fields of the side form the add-on does not use; disabled as well.</summary>
+        protected readonly List<string> myUIDsToDisableAndNotUsedInUDFForm = new List<string>();
+
+        /// <summary>The host's user-defined fields side form of this form when it is open (form type "-" + the form's type), else null.</summary>
+        public SAPbouiCOM.Form UDFForm
+        {
+            get
+            {
+                foreach (SAPbouiCOM.Form f in App.SBOApplication.Forms)
+                    if (f.TypeEx == "-" + mySBOForm.TypeEx)
+                        return f;
+                return null;
+            }
+        }
+
+        private void DisableUDFFormItems()
+        {
+            if (myUIDsToDisableInUDFForm.Count == 0 && myUIDsToDisableAndNotUsedInUDFForm.Count == 0)
+                return;
+            SAPbouiCOM.Form udf = UDFForm;
+            if (udf == null)
+                return;
+            myUDFFieldsSilentDisabling = true;
+            try
+            {
+                foreach (SAPbouiCOM.Item item in udf.Items)
+                    if (myUIDsToDisableInUDFForm.Contains(item.UniqueID) || myUIDsToDisableAndNotUsedInUDFForm.Contains(item.UniqueID))
+                        item.Enabled = false;
+            }
+            finally
+            {
+                myUDFFieldsSilentDisabling = false;
+            }
         }
 
         #endregion

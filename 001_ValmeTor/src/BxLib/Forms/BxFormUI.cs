@@ -12,7 +12,7 @@ namespace BxLib
     /// OnLoadCompleted and AfterLoadCompleted run and the form is shown.
     /// Derived forms override the ItemEvent_/FormEvent_/MenuEvent_/FormDataEvent_ handlers.
     /// </summary>
-    public partial class BxFormUI : BxUIComponent
+    public partial class BxFormUI : BxUIComponent, BxIChooseFromListClient
     {
         /// <summary>The host's standard buttons: "1" is OK/Add/Update/Find, "2" is Cancel.</summary>
         public virtual string OKButtonID { get { return "1"; } }
@@ -674,7 +674,12 @@ namespace BxLib
                 case BoEventTypes.et_FORM_RESIZE: FormEvent_FormResize(eventData, bubbleEvent); break;
                 case BoEventTypes.et_FORM_KEY_DOWN: FormEvent_FormKeyDown(eventData, bubbleEvent); break;
             }
+            if (ItemEventHandled != null && bubbleEvent.Value)
+                ItemEventHandled(eventData);
         }
+
+        /// <summary>Raised after the form has handled a host event of one of its items (extensions of the form listen).</summary>
+        public event Action<BxItemEvent> ItemEventHandled;
 
         /// <summary>Called by the application for the menu events while this form is the active one.</summary>
         public virtual void MenuEventHandler(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)
@@ -804,7 +809,12 @@ namespace BxLib
         }
 
         public virtual void FormEvent_FormUnload(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
-        public virtual void FormEvent_FormActivate(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
+        /// <summary>After the form is activated, the fields it keeps disabled in its user-defined fields side form are disabled.</summary>
+        public virtual void FormEvent_FormActivate(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            if (!eventData.BeforeAction)
+                DisableUDFFormItems();
+        }
         public virtual void FormEvent_FormDeactivate(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
         public virtual void FormEvent_FormResize(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
 

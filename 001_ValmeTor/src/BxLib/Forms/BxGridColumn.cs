@@ -79,7 +79,7 @@ namespace BxLib
         /// <summary>The column's cells raise choose-from-list events (OnChooseFromListFormRequested).</summary>
         public bool TriggerCFLEvents { get; set; }
         /// <summary>The host choose-from-list attached to the column, if any.</summary>
-        public SAPbouiCOM.ChooseFromList CFL { get; set; }
+        public BxChooseFromListUI CFL { get; set; }
         /// <summary>The conditions the column's choose-from-list is limited by (null: none).</summary>
         public BxFormUI.CFLCondition[] CFLConditions { get; set; }
 

@@ -24,6 +24,10 @@ namespace BxLib
         /// <summary>The columns shown for the user-defined fields of UDFDataTable.</summary>
         protected readonly List<BxGridColumn> myUDFColumns = new List<BxGridColumn>();
 
+        /// <summary>The form the grid is on.</summary>
+        public BxFormUI ParentForm { get { return ContainerForm; } }
+        public SAPbouiCOM.ChooseFromListCollection SBOFormChooseFromLists { get { return ContainerForm.SBOFormChooseFromLists; } }
+
         /// <summary>Every column of the grid, in the order they were added.</summary>
         protected List<BxGridColumn> myColumnList { get { return myColumns; } }
 
@@ -78,7 +82,7 @@ namespace BxLib
             BxGridColumn c = AddColumnForDataColumn(column, linkedObject, linkedObjectKey, caption);
             c.CFLConditions = conditions;
             if (linkedObject != BoLinkedObject.lf_None)
-                c.CFL = ContainerForm.AddChooseFromList(((int)linkedObject).ToString(CultureInfo.InvariantCulture), conditions);
+                c.CFL = new BxChooseFromListUI(ContainerForm.AddChooseFromList(((int)linkedObject).ToString(CultureInfo.InvariantCulture), conditions));
             return c;
         }
 
@@ -346,23 +350,25 @@ namespace BxLib
         /// <summary>Fills the user-defined field columns of each row from the table, by the row's key.</summary>
         public void LoadUDFDataFromDB()
         {
+            for (int r = 0; r < RowCount; r++)
+                LoadUDFDataFromDatabase(r);
+        }
+
+        /// <summary>Fills the user-defined field columns of the row from the table, by the row's key.</summary>
+        public void LoadUDFDataFromDatabase(int row)
+        {
             if (myUDFColumns.Count == 0)
                 return;
-            string keyUID = ColumnUID(UDFPrimaryKeyDataColumn);
+            string key = GetValueString(ColumnUID(UDFPrimaryKeyDataColumn), row);
+            if (IsEmpty(key))
+                return;
             using (BxDALforADONET.BxADONETTransaction tx = new BxDALforADONET.BxADONETTransaction(App.DBConnectionParams, true))
             {
-                for (int r = 0; r < RowCount; r++)
-                {
-                    string key = GetValueString(keyUID, r);
-                    if (IsEmpty(key))
-                        continue;
-                    DataTable found = tx.Query("SELECT " + UDFSelectList() + " FROM " + BxCoreUtility.QDBTableName(UDFDataTable)
-                        + " WHERE " + BxCoreUtility.QDBColumnName(UDFPrimaryKeyDataColumn) + " = @k", "@k", key);
-                    if (found.Rows.Count == 0)
-                        continue;
+                DataTable found = tx.Query("SELECT " + UDFSelectList() + " FROM " + BxCoreUtility.QDBTableName(UDFDataTable)
+                    + " WHERE " + BxCoreUtility.QDBColumnName(UDFPrimaryKeyDataColumn) + " = @k", "@k", key);
+                if (found.Rows.Count > 0)
                     foreach (BxGridColumn c in myUDFColumns)
-                        myDataTable.SetValue(c.UniqueID, r, CellText(found.Rows[0][c.UniqueID]));
-                }
+                        myDataTable.SetValue(c.UniqueID, row, CellText(found.Rows[0][c.UniqueID]));
                 tx.Commit();
             }
         }
@@ -401,30 +407,33 @@ namespace BxLib
         /// <summary>Stores the user-defined field values of each row that has a key in the table.</summary>
         public void SaveUDFDataToDB()
         {
+            for (int r = 0; r < RowCount; r++)
+                SaveUDFDataToDatabase(r);
+        }
+
+        /// <summary>Stores the user-defined field values of the row in the table, by the row's key.</summary>
+        public void SaveUDFDataToDatabase(int row)
+        {
             if (myUDFColumns.Count == 0)
                 return;
-            string keyUID = ColumnUID(UDFPrimaryKeyDataColumn);
+            string key = GetValueString(ColumnUID(UDFPrimaryKeyDataColumn), row);
+            if (IsEmpty(key))
+                return;
+            List<string> sets = new List<string>();
+            List<object> parameters = new List<object>();
+            for (int i = 0; i < myUDFColumns.Count; i++)
+            {
+                sets.Add("\"" + myUDFColumns[i].UniqueID + "\" = @v" + i);
+                string value = GetValueString(myUDFColumns[i].UniqueID, row);
+                parameters.Add("@v" + i);
+                parameters.Add(IsEmpty(value) ? null : value);
+            }
+            parameters.Add("@k");
+            parameters.Add(key);
             using (BxDALforADONET.BxADONETTransaction tx = new BxDALforADONET.BxADONETTransaction(App.DBConnectionParams))
             {
-                for (int r = 0; r < RowCount; r++)
-                {
-                    string key = GetValueString(keyUID, r);
-                    if (IsEmpty(key))
-                        continue;
-                    List<string> sets = new List<string>();
-                    List<object> parameters = new List<object>();
-                    for (int i = 0; i < myUDFColumns.Count; i++)
-                    {
-                        sets.Add("\"" + myUDFColumns[i].UniqueID + "\"" + " = @v" + i);
-                        string value = GetValueString(myUDFColumns[i].UniqueID, r);
-                        parameters.Add("@v" + i);
-                        parameters.Add(IsEmpty(value) ? null : value);
-                    }
-                    parameters.Add("@k");
-                    parameters.Add(key);
-                    tx.ExecuteSQL("UPDATE " + BxCoreUtility.QDBTableName(UDFDataTable) + " SET " + string.Join(", ", sets.ToArray())
-                        + " WHERE " + BxCoreUtility.QDBColumnName(UDFPrimaryKeyDataColumn) + " = @k", parameters.ToArray());
-                }
+                tx.ExecuteSQL("UPDATE " + BxCoreUtility.QDBTableName(UDFDataTable) + " SET " + string.Join(", ", sets.ToArray())
+                    + " WHERE " + BxCoreUtility.QDBColumnName(UDFPrimaryKeyDataColumn) + " = @k", parameters.ToArray());
                 tx.Commit();
             }
         }

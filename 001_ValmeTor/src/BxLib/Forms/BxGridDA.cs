@@ -183,13 +183,13 @@ namespace BxLib
         }
 
         /// <summary>The selected rows (grid rows from 0), in row order.</summary>
-        public List<int> GetSelectedRows()
+        public int[] GetSelectedRows()
         {
             List<int> rows = new List<int>();
             SelectedRows selected = AsGridRows.SelectedRows;
             for (int i = 0; i < selected.Count; i++)
                 rows.Add(selected.Item(i, BoOrderType.ot_RowOrder));
-            return rows;
+            return rows.ToArray();
         }
 
         #endregion
@@ -274,6 +274,25 @@ namespace BxLib
         public void SetValueDate(int row, System.Data.DataColumn column, DateTime value) { SetValueDate(row, ColumnUID(column), value); }
         public void SetValueTime(int row, string columnUID, BxTime value) { myDataTable.SetValue(columnUID, row, value == null || value.IsNull() ? "" : value.SBOInternalFormat); }
         public void SetValueTime(int row, System.Data.DataColumn column, BxTime value) { SetValueTime(row, ColumnUID(column), value); }
+
+        // the same, with the column first (column, row, value)
+        public void SetValueString(string columnUID, int row, string value) { SetValueString(row, columnUID, value); }
+        public void SetValueString(System.Data.DataColumn column, int row, string value) { SetValueString(row, ColumnUID(column), value); }
+        public void SetValueInt(string columnUID, int row, int value) { SetValueInt(row, columnUID, value); }
+        public void SetValueInt(System.Data.DataColumn column, int row, int value) { SetValueInt(row, ColumnUID(column), value); }
+        public void SetValueDecimal(string columnUID, int row, decimal value) { SetValueDecimal(row, columnUID, value); }
+        public void SetValueDecimal(System.Data.DataColumn column, int row, decimal value) { SetValueDecimal(row, ColumnUID(column), value); }
+        public void SetValueBool(string columnUID, int row, bool value) { SetValueBool(row, columnUID, value); }
+        public void SetValueBool(System.Data.DataColumn column, int row, bool value) { SetValueBool(row, ColumnUID(column), value); }
+        public void SetValueDate(string columnUID, int row, DateTime value) { SetValueDate(row, columnUID, value); }
+        public void SetValueDate(System.Data.DataColumn column, int row, DateTime value) { SetValueDate(row, ColumnUID(column), value); }
+        public void SetValueTime(string columnUID, int row, BxTime value) { SetValueTime(row, columnUID, value); }
+        public void SetValueTime(System.Data.DataColumn column, int row, BxTime value) { SetValueTime(row, ColumnUID(column), value); }
+
+        /// <summary>Any value, written as the grid shows it (Y/N, yyyyMMdd, HHmm, invariant numbers).</summary>
+        public void SetValueObject(string columnUID, int row, object value) { SetValueString(row, columnUID, CellText(value)); }
+        public BxTime GetValueTime(string columnUID, int row) { return BxCoreUtility.TimeParse(GetValueString(columnUID, row)); }
+        public BxTime GetValueTime(System.Data.DataColumn column, int row) { return GetValueTime(ColumnUID(column), row); }
 
         internal static string ToText(object value)
         {
@@ -407,9 +426,9 @@ namespace BxLib
         {
             if (eventData.BeforeAction)
                 return;
-            List<int> rows = GetSelectedRows();
+            int[] rows = GetSelectedRows();
             AsGridRows.SelectedRows.Clear();
-            for (int i = rows.Count - 1; i >= 0; i--)
+            for (int i = rows.Length - 1; i >= 0; i--)
             {
                 bool bubble = true;
                 GridEvent_DeleteRow(rows[i], true, ref bubble);

@@ -208,7 +208,7 @@ namespace BxLib
         /// <summary>Columns of labeled items in the box (the layout's RowItemCount, at least one).</summary>
         public int Columns
         {
-            get { return Math.Max(1, LayoutConditions.RowItemCount); }
+            get { return LayoutConditions.Orientation == ItemBoxLayoutOrientation.AlonAbscissa ? Math.Max(1, myItems.Count) : Math.Max(1, LayoutConditions.RowItemCount); }
         }
 
         /// <summary>Places the labeled items row by row, Columns in a row; returns the height of the box.</summary>

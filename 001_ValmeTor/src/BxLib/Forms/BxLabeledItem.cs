@@ -194,30 +194,30 @@ namespace BxLib
         public override int PaneLevel { get { return myBox.PaneLevel; } }
 
         /// <summary>The host choose-from-list attached to the field (AddChooseFromList), or null.</summary>
-        public SAPbouiCOM.ChooseFromList CFL { get; private set; }
-        public string ChooseFromListButtonChooseFromListUID { get { return CFL == null ? null : CFL.UniqueID; } }
+        public BxChooseFromListUI CFL { get; private set; }
+        public string ChooseFromListButtonChooseFromListUID { get { return CFL == null ? null : CFL.ID; } }
 
         /// <summary>
         /// Attaches a host choose-from-list of the object type (2 business partners, 4 items, 63
         /// projects...) to the field: the chosen object's `alias` field is put in; conditions
         /// (null: none) restrict the list.
         /// </summary>
-        public SAPbouiCOM.ChooseFromList AddChooseFromList(BxFormUI form, int objectType, string alias, SAPbouiCOM.Conditions conditions)
+        public BxChooseFromListUI AddChooseFromList(BxFormUI form, int objectType, string alias, SAPbouiCOM.Conditions conditions)
         {
             ChooseFromListCreationParams cp = (ChooseFromListCreationParams)App.SBOApplication.CreateObject(BoCreatableObjectType.cot_ChooseFromListCreationParams);
             cp.UniqueID = "CFL" + DataEntryItemUniqueID;
             cp.ObjectType = objectType.ToString(CultureInfo.InvariantCulture);
             cp.MultiSelection = false;
-            CFL = form.SBOForm.ChooseFromLists.Add(cp);
+            CFL = new BxChooseFromListUI(form.SBOForm.ChooseFromLists.Add(cp));
             if (conditions != null)
-                CFL.SetConditions(conditions);
+                CFL.SBOChooseFromList.SetConditions(conditions);
             if (myDataEntryItem.Specific is EditText)
             {
-                DataEntryAsEditText.ChooseFromListUID = CFL.UniqueID;
+                DataEntryAsEditText.ChooseFromListUID = CFL.ID;
                 DataEntryAsEditText.ChooseFromListAlias = alias;
             }
             if (myChooseFromListButton != null)
-                ((SAPbouiCOM.Button)myChooseFromListButton.Specific).ChooseFromListUID = CFL.UniqueID;
+                ((SAPbouiCOM.Button)myChooseFromListButton.Specific).ChooseFromListUID = CFL.ID;
             return CFL;
         }
 

@@ -23,6 +23,7 @@ namespace BxLib
         public string UniqueID { get { return myItem.UniqueID; } }
         public SAPbouiCOM.Matrix Matrix { get { return (SAPbouiCOM.Matrix)myItem.Specific; } }
         public BxFormUI ParentForm { get { return ContainerForm; } }
+        public BxFormUI GetBxForm() { return ContainerForm; }
         public SAPbouiCOM.Form SBOForm { get { return ContainerForm.SBOForm; } }
         public SAPbouiCOM.ChooseFromListCollection SBOFormChooseFromLists { get { return ContainerForm.SBOFormChooseFromLists; } }
         public BxServiceManager ServiceManager { get { return App.ServiceManager; } }

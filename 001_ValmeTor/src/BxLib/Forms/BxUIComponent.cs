@@ -9,6 +9,13 @@ namespace BxLib
     /// the components of a row share its width. A box lays its items out in RowItemCount columns
     /// and is at least Rows item rows high.
     /// </summary>
+    /// <summary>How a box places its items: side by side along the x axis, or one under the other.</summary>
+    public enum ItemBoxLayoutOrientation
+    {
+        AlonAbscissa,
+        AlonOrdinate,
+    }
+
     public class BxLayoutConditions
     {
         public const int Spacing = 5;
@@ -31,6 +38,13 @@ namespace BxLib
         }
 
         /// <summary>A component whose height is given by a rule (BxLayoutHeight), not by a number of rows.</summary>
+        /// <summary>A box whose items go in one row (AlonAbscissa) or one under the other (AlonOrdinate).</summary>
+        public BxLayoutConditions(ItemBoxLayoutOrientation orientation, bool expand, int rows, bool fullPage = false)
+            : this(1, expand, rows, fullPage)
+        {
+            Orientation = orientation;
+        }
+
         public BxLayoutConditions(BxLayoutHeight height, bool expand, int rows, bool fullPage = false)
             : this(1, expand, rows, fullPage)
         {
@@ -42,6 +56,7 @@ namespace BxLib
         public int Rows { get; private set; }
         public bool LastInRow { get; private set; }
         public BxLayoutHeight? HeightRule { get; private set; }
+        public ItemBoxLayoutOrientation Orientation { get; private set; } = ItemBoxLayoutOrientation.AlonOrdinate;
     }
 
     /// <summary>Helpers every UI component shares.</summary>
@@ -85,6 +100,9 @@ namespace BxLib
         public IList<BxUIComponent> Children { get { return myChildren; } }
 
         /// <summary>The framework form the component is on.</summary>
+        public SAPbouiCOM.Form SBOForm { get { return ContainerForm.SBOForm; } }
+        public SAPbouiCOM.Items SBOFormItems { get { return ContainerForm.SBOFormItems; } }
+
         public virtual BxFormUI ContainerForm
         {
             get { return myParent == null ? null : myParent.ContainerForm; }

@@ -333,7 +333,8 @@ namespace BxPPSBLLModules.MaCC
             if (sub != null)
                 return sub;
             string error;
-            if (!AddProductTree(tree, priceSchema, costSchema, out error))
+            // A component without schemas of its own is calculated with the product's.
+            if (!AddProductTree(tree, priceSchema, costSchema, out error) && (costSchema != null || !AddProductTree(tree, parent.PriceSchema, parent.CostSchema, out error)))
             {
                 ErrorList.Add(new MaCCError(BxPPSDataSet.VVMRPErrorEntryTypeEnum.Warning, tree.TreeCodeSBO + ": " + error + "; priced from the price list", parent.Code));
                 return null;

@@ -494,7 +494,7 @@ namespace BxPPSDataSets.DataObjects
             public string ItemNoSBO { get; set; }
             public DateTime LatestBeginDate { get; set; }
             public BxLibCore.BxTime LatestBeginTime { get; set; }
-            public string ManualPlanning { get; set; }
+            public bool ManualPlanning { get; set; }
             public string MTOScenario { get; set; }
             public decimal OperationGranularity { get; set; }
             public DateTime OrderDateSBO { get; set; }

@@ -63,13 +63,20 @@ namespace BxPPSDataSets.DataObjects
                         item.LoadAll((DataRow)value);
                         property.SetValue(this, item);
                     }
-                    else if (value is System.Collections.IEnumerable && property.PropertyType.GetMethod("LoadFromDataRowsWithAllProperties") != null)
+                    else if (value is System.Collections.IEnumerable && ListTypeOf(property).GetMethod("LoadFromDataRowsWithAllProperties") != null)
                     {
-                        object list = Activator.CreateInstance(property.PropertyType);
-                        property.PropertyType.GetMethod("LoadFromDataRowsWithAllProperties").Invoke(list, new[] { value });
+                        object list = Activator.CreateInstance(ListTypeOf(property));
+                        ListTypeOf(property).GetMethod("LoadFromDataRowsWithAllProperties").Invoke(list, new[] { value });
                         property.SetValue(this, list);
                     }
                 }
+            }
+
+            /// <summary>The object list type of a list property: its declared type, or that of its initial value (a property declared as List&lt;XObjectRow&gt;).</summary>
+            private System.Type ListTypeOf(System.Reflection.PropertyInfo property)
+            {
+                object initial = property.GetValue(this);
+                return initial != null && property.PropertyType.IsAssignableFrom(initial.GetType()) ? initial.GetType() : property.PropertyType;
             }
 
             private void Save(DataRow row, bool allProperties)

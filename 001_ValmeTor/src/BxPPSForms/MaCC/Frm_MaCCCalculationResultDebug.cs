@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows.Forms;
 
 using System.Data;
-using SAPbobsCOM;
 using SAPbouiCOM;
 using BxPPSDataSets;
 using BxLib;

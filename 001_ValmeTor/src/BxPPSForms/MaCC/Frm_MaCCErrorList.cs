@@ -1,6 +1,5 @@
 using System;
 using SAPbouiCOM;
-using SAPbobsCOM;
 using BxPPSDataSets;
 using BxLib;
 using BxLibCore;
