@@ -166,6 +166,12 @@ namespace BxLibCore
             }
         }
 
+        /// <summary>A value read from a grid or data source: a bool as it is, anything else by its text.</summary>
+        public static bool BoolParse(object value)
+        {
+            return value is bool ? (bool)value : BoolParse(Convert.ToString(value, CultureInfo.InvariantCulture));
+        }
+
         /// <summary>"Y" or "N", the way the database stores a flag.</summary>
         public static string BoolToString(bool value)
         {

@@ -453,7 +453,7 @@ namespace ValmeTor
         /// </summary>
         public static string DATABASEVERSION = "1379";
 
-        public static string DATABASEVERSIONBASEDONHASH = "885AC457D314C9C1F2F26D318BC3C9DA";
+        public static string DATABASEVERSIONBASEDONHASH = "30B12EDBE5C3D179BB3E8E26A368D317";
 
         /// <summary>
         /// Name of a foreign key whose presence signals that FK constraints are installed.

@@ -23,6 +23,12 @@ namespace BxLib
 
         public string UID { get { return mySBOMenuItem.UID; } }
 
+        /// <summary>Activates the entry as if the user chose it.</summary>
+        public void Activate()
+        {
+            mySBOMenuItem.Activate();
+        }
+
         /// <summary>The entry with the given ID directly under this popup, or null.</summary>
         public BxMenuItem SubMenuItem(string uid)
         {

@@ -214,6 +214,11 @@ namespace BxLib
             return IntTryParse(text, out value);
         }
 
+        public string IntToString(int value)
+        {
+            return value.ToString(CultureInfo.InvariantCulture);
+        }
+
         public int IntParse(string text)
         {
             return int.Parse((text ?? "").Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture);

@@ -265,6 +265,18 @@ namespace BxPPSBLLModules
             return (double)ConvertFromBaseTime((decimal)seconds, timeUnit);
         }
 
+        /// <summary>A time in the unit in seconds, for callers that count in double.</summary>
+        public double ConvertToBaseTime(double value, string timeUnit)
+        {
+            return (double)ConvertToBaseTime((decimal)value, timeUnit);
+        }
+
+        /// <summary>A whole number of the unit in seconds (so that an int is no ambiguous argument).</summary>
+        public decimal ConvertToBaseTime(int value, string timeUnit)
+        {
+            return ConvertToBaseTime((decimal)value, timeUnit);
+        }
+
         /// <summary>Whole seconds in the time unit (so that an int is no ambiguous argument).</summary>
         public decimal ConvertFromBaseTime(int seconds, string timeUnit)
         {

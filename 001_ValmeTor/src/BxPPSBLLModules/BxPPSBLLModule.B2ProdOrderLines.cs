@@ -115,7 +115,7 @@ namespace BxPPSBLLModules
             operation.TeardownTimeInSeconds = source.TeardownTimeInSeconds;
             operation.BeforeTimeInSeconds = source.BeforeTimeInSeconds;
             operation.AfterTimeInSeconds = source.AfterTimeInSeconds;
-            operation.TimeBase = source.TimeBase == 0m ? 1 : (int)source.TimeBase;
+            operation.TimeBase = source.TimeBase == 0m ? 1m : source.TimeBase;
             operation.IsParallelOperation = source.IsParallelOperation;
             operation.MaxParallelOperations = source.MaxParallelOperations;
             operation.IsOverlappingOperation = source.IsOverlappingOperation;
@@ -125,7 +125,7 @@ namespace BxPPSBLLModules
             operation.AllocationWindow = source.AllocationWindow;
             operation.AllocationWindowUoM = source.AllocationWindowUoM;
             operation.MinJobQuantity = source.MinJobQuantity;
-            operation.OutsourcingLeadTime = (int)source.OutsourcingLeadTime;
+            operation.OutsourcingLeadTime = source.OutsourcingLeadTime;
 
             operation.ResourceRequirements = new BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectList();
             foreach (BxPPSDataObjectSet.ProductTreeOperationResourceRequirementsObjectRow from in source.ResourceRequirements)

@@ -100,6 +100,14 @@ namespace BxLib
         }
 
         public SAPbouiCOM.Item RightDataEntryItem { get { return myRightItem; } }
+        public string RightDataEntryItemUniqueID { get { return myRightItem.UniqueID; } }
+
+        /// <summary>The right field read as a time of day (null time when empty or no time).</summary>
+        public BxLibCore.BxTime RightValueAsTime
+        {
+            get { return BxLibCore.BxCoreUtility.TimeParse(RightValueAsString); }
+            set { RightValueAsString = value == null || value.IsNull() ? "" : value.SBOInternalFormat; }
+        }
 
         public string RightValueAsString
         {

@@ -423,6 +423,24 @@ namespace BxLib
             return item != null ? item.ValueAsString : GetUDSStringValue(uid);
         }
 
+        /// <summary>Writes a field's value (the field with the UID, else the user data source).</summary>
+        private void SetUDSValue(string uid, string value)
+        {
+            BxLabeledItem item = ItemFor(uid);
+            if (item != null)
+                item.ValueAsString = value;
+            else
+                mySBOForm.DataSources.UserDataSources.Item(uid).ValueEx = value ?? "";
+        }
+
+        public void SetUDSStringValue(string uid, string value) { SetUDSValue(uid, value); }
+        public void SetUDSIntValue(string uid, int value) { SetUDSValue(uid, value.ToString(CultureInfo.InvariantCulture)); }
+        public void SetUDSDecimalValue(string uid, decimal value) { SetUDSValue(uid, value.ToString(CultureInfo.InvariantCulture)); }
+        public void SetUDSDateTimeValue(string uid, DateTime value) { SetUDSValue(uid, BxGridDA.FromDate(value)); }
+        public void SetUDSBoolValue(string uid, bool value) { SetUDSValue(uid, value ? "Y" : "N"); }
+        public int GetUDSIntValue(string uid) { return BxGridDA.ToInt(UDSValue(uid)); }
+        public decimal GetUDSDecimalValue(string uid) { return BxGridDA.ToDecimal(UDSValue(uid)); }
+
         public decimal GetUDSDecimalValue(BxLabeledItem item) { return item.ValueAsDecimal; }
         public void SetUDSDecimalValue(BxLabeledItem item, decimal value) { item.ValueAsDecimal = value; }
         public DateTime GetUDSDateTimeValue(BxLabeledItem item) { return item.ValueAsDateTime; }

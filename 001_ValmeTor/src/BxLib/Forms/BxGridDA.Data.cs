@@ -56,6 +56,10 @@ namespace BxLib
             set { myItem.Visible = value; }
         }
 
+        /// <summary>The pane levels the grid is shown on.</summary>
+        public int FromPane { get { return myItem.FromPane; } set { myItem.FromPane = value; } }
+        public int ToPane { get { return myItem.ToPane; } set { myItem.ToPane = value; } }
+
         /// <summary>Empties the grid without handing each row to the row events.</summary>
         public void EmptyFast()
         {

@@ -155,6 +155,19 @@ namespace BxLib
                 dataType, column.MaxLength > 0 ? column.MaxLength : 0, false));
         }
 
+        /// <summary>A field for the column; bigItem: twice as high, for touch screens.</summary>
+        public BxLabeledItem AddLabeledItemForDataTableColumn(System.Data.DataColumn column, uint flags, BxLinkedObject linkedObject, bool bigItem)
+        {
+            return AddLabeledItemForDataTableColumn(column, flags, linkedObject, null, bigItem);
+        }
+
+        public BxLabeledItem AddLabeledItemForDataTableColumn(System.Data.DataColumn column, uint flags, BxLinkedObject linkedObject, string caption, bool bigItem)
+        {
+            BxLabeledItem item = AddLabeledItemForDataTableColumn(column, flags, linkedObject, caption);
+            item.BigItem = bigItem;
+            return item;
+        }
+
         /// <summary>Like AddLabeledItemForDataTableColumn, without a user data source behind the field.</summary>
         public BxLabeledItem AddLabeledItemForDataTableColumnWithoutUDS(System.Data.DataColumn column)
         {

@@ -226,16 +226,21 @@ namespace BxLib
         {
         }
 
+        /// <summary>The data entry item is twice as high (touch screens).</summary>
+        public bool BigItem { get; set; }
+
         protected internal virtual void Place(int left, int top, int labelWidth, int entryWidth)
         {
             myTop = top;
             if (myLabelItem == null)
-            {
                 SetBounds(myDataEntryItem, left, top, labelWidth + entryWidth);
-                return;
+            else
+            {
+                SetBounds(myLabelItem, left, top, labelWidth - 2);
+                PlaceEntry(left + labelWidth, top, entryWidth);
             }
-            SetBounds(myLabelItem, left, top, labelWidth - 2);
-            PlaceEntry(left + labelWidth, top, entryWidth);
+            if (BigItem)
+                myDataEntryItem.Height = 2 * BxUIComponent.RowHeight;
         }
 
         /// <summary>Places the linked button, the data entry item and the choose-from-list button in the given width.</summary>

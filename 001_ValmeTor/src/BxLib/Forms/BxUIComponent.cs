@@ -67,6 +67,12 @@ namespace BxLib
         {
             return value == null || value.Trim().Length == 0;
         }
+
+        /// <summary>An int is empty when it holds the null integer (BxCoreUtility.NULL_Int).</summary>
+        public static bool IsEmpty(int value)
+        {
+            return BxLibCore.BxCoreUtility.IsEmpty(value);
+        }
     }
 
     /// <summary>
@@ -102,6 +108,7 @@ namespace BxLib
         /// <summary>The framework form the component is on.</summary>
         public SAPbouiCOM.Form SBOForm { get { return ContainerForm.SBOForm; } }
         public SAPbouiCOM.Items SBOFormItems { get { return ContainerForm.SBOFormItems; } }
+        public SAPbouiCOM.ChooseFromListCollection SBOFormChooseFromLists { get { return ContainerForm.SBOFormChooseFromLists; } }
 
         public virtual BxFormUI ContainerForm
         {

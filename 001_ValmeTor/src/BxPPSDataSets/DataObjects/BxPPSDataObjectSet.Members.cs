@@ -173,7 +173,7 @@ namespace BxPPSDataSets.DataObjects
             public string OperationName { get; set; }
             public decimal OperationQuantity { get; set; }
             public string OperationTimeUoM { get; set; }
-            public decimal OutsourcingLeadTime { get; set; }
+            public int OutsourcingLeadTime { get; set; }
             public string OutsourcingUoM { get; set; }
             public decimal OverlappingQuantity { get; set; }
             public List<BxPPSDataSet.ProductTreeOperationParametersRow> Parameters { get; set; } = new List<BxPPSDataSet.ProductTreeOperationParametersRow>();
@@ -338,7 +338,7 @@ namespace BxPPSDataSets.DataObjects
             public string OperationName { get; set; }
             public int OperationQuantity { get; set; }
             public string OperationTimeUoM { get; set; }
-            public decimal OutsourcingLeadTime { get; set; }
+            public int OutsourcingLeadTime { get; set; }
             public string OutsourcingUoM { get; set; }
             public decimal OverlappingQuantity { get; set; }
             public BxPPSDataSet.ProductionOrderOperationParametersDataTable Parameters { get; set; } = new BxPPSDataSet.ProductionOrderOperationParametersDataTable();
@@ -365,7 +365,7 @@ namespace BxPPSDataSets.DataObjects
             public string TeardownGapUoM { get; set; }
             public decimal TeardownTimeConvertedTrans { get; set; }
             public decimal TeardownTimeInSeconds { get; set; }
-            public int TimeBase { get; set; }
+            public decimal TimeBase { get; set; }
             public decimal TotalInHouseAndOutsourcedQuantityTrans { get; set; }
             public bool AllowOvertimeAllocation { get; set; }
             public DateTime BeginTimeReportTrans { get; set; }
@@ -472,7 +472,7 @@ namespace BxPPSDataSets.DataObjects
             public string AllocationMessage { get; set; }
             public BxPPSDataSet.VVProductionOrderAllocationStateEnum AllocationState { get; set; }
             public BxPPSDataSet.VVAllocationStrategyEnum AllocationStrategy { get; set; }
-            public int BaseQuantity { get; set; }
+            public decimal BaseQuantity { get; set; }
             public DateTime BeginDate { get; set; }
             public BxLibCore.BxTime BeginTime { get; set; }
             public decimal CompletedQuantitySBO { get; set; }
