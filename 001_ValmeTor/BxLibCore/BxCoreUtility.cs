@@ -292,14 +292,14 @@ namespace BxLibCore
         }
 
         /// <summary>0 for null, DBNull or empty text; otherwise the value converted.</summary>
-        public static int ToInt(object value)
+        public static int ToInt(this object value)
         {
             if (IsEmpty(value)) return 0;
             if (value is string) return IntParse((string)value);
             return Convert.ToInt32(value, CultureInfo.InvariantCulture);
         }
 
-        public static decimal ToDecimal(object value)
+        public static decimal ToDecimal(this object value)
         {
             if (IsEmpty(value)) return 0m;
             if (value is string) return DecimalParse((string)value);

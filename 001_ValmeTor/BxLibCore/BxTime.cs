@@ -93,6 +93,12 @@ namespace BxLibCore
             return new BxTime(total / 60, total % 60);
         }
 
+        /// <summary>A new time moved back by minutes, wrapping around midnight.</summary>
+        public BxTime SubMinutes(int minutes)
+        {
+            return AddMinutes(-minutes);
+        }
+
         /// <summary>Seconds from one time to the other; a to-time before the from-time is on the next day.</summary>
         public static int GetDifferenceInSeconds(BxTime from, BxTime to)
         {

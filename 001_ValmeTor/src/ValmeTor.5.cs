@@ -453,7 +453,7 @@ namespace ValmeTor
         /// </summary>
         public static string DATABASEVERSION = "1379";
 
-        public static string DATABASEVERSIONBASEDONHASH = "30B12EDBE5C3D179BB3E8E26A368D317";
+        public static string DATABASEVERSIONBASEDONHASH = "3CDF579C486836CFD6C54073A8C6A490";
 
         /// <summary>
         /// Name of a foreign key whose presence signals that FK constraints are installed.

@@ -1680,7 +1680,7 @@ namespace ValmeTor {
             }
         }
 
-        internal void StartSBOProgressBar(String text, int maxSteps, bool hasCancel)
+        internal void StartSBOProgressBar(String text, int maxSteps, bool hasCancel = false)
         {
             try
             {
@@ -1713,7 +1713,7 @@ namespace ValmeTor {
             }
         }
 
-        internal void IncrementSBOProgressBar(int amount)
+        internal void IncrementSBOProgressBar(int amount = 1)
         {
             mySBOProgressBar.Value = mySBOProgressBar.Value + amount;
         }

@@ -41,6 +41,7 @@ namespace SAPbouiCOM
     public enum BoMatrixXmlSelect { mxs_All = 0, mxs_Selected = 1 }
     public enum BoModeVisualBehavior { mvb_False = 0, mvb_True = 1, mvb_Default = 2 }
     public enum BoAutoManagedAttr { ama_Visible = 1, ama_Editable = 2 }
+    public enum BoAutoWindowSize { af_NONE = 0 }
     public enum BoAutoFormMode { afm_Ok = 1, afm_Add = 2, afm_Find = 4, afm_View = 8, afm_All = -1 }
     public enum BoTextStyle { ts_PLAIN = 0, ts_BOLD = 1, ts_ITALIC = 2, ts_UNDERLINE = 4 }
     public enum BoButtonTypes { bt_Caption = 0, bt_Image = 1 }

@@ -184,7 +184,8 @@ namespace SAPbouiCOM
         string ObjectType { get; set; }
         string XmlData { get; set; }
     }
-    public interface Form
+    public interface Form : IForm { }
+    public interface IForm
     {
         string UniqueID { get; }
         string TypeEx { get; }
@@ -302,7 +303,8 @@ namespace SAPbouiCOM
         ValidValue Add(string Value, string Description);
         void Remove(object Index, BoSearchKey SearchKey = BoSearchKey.psk_Index);
     }
-    public interface ComboBox
+    public interface ComboBox : IComboBox { }
+    public interface IComboBox
     {
         string Value { get; }
         ValidValue Selected { get; }
@@ -426,6 +428,9 @@ namespace SAPbouiCOM
         bool Visible { get; set; }
         int Width { get; set; }
         bool RightJustified { get; set; }
+        bool AffectsFormMode { get; set; }
+        int BackColor { get; set; }
+        void Click(int RowIndex, bool DoubleClick = false, int Modifiers = 0);
     }
     public interface GridRows
     {

@@ -429,8 +429,8 @@ namespace ValmeTor.BusinessServiceFramework
         {
             FreeAllocationsForProdOrderInTX(prodOrder, dholder.CapSegManager, VVOperationResourceTypeEnum.WorkCenter, tx);
             FreeAllocationsForProdOrderInTX(prodOrder, dholder.CapSegManagerEmployee, VVOperationResourceTypeEnum.Employee, tx);
-            FreeAllocationsForProdOrderInTX(prodOrder, dholder.CapSegManagerTool, VVOperationResourceTypeEnum.Tool, tx);
-            FreeAllocationsForProdOrderInTX(prodOrder, dholder.CapSegManagerConstraint, VVOperationResourceTypeEnum.Constraint, tx);
+            FreeAllocationsForProdOrderInTX(prodOrder, dholder.CapSegManagerTool, VVOperationResourceTypeEnum.ToolAndMold, tx);
+            FreeAllocationsForProdOrderInTX(prodOrder, dholder.CapSegManagerConstraint, VVOperationResourceTypeEnum.CapacityConstraint, tx);
         }
 
         private static void CommitCapSegManagersChangesIntoDatabase(MRPDataHolder dholder, BxIADONETTransaction tx)
@@ -491,8 +491,8 @@ namespace ValmeTor.BusinessServiceFramework
                     csManager1.ChangeShiftPlanAdvanced(resourceCodes, isTest, out shiftChangeResults, out hasError, newShiftDataSet, year);
                     break;
                 case VVOperationResourceTypeEnum.Employee:
-                case VVOperationResourceTypeEnum.Tool:
-                case VVOperationResourceTypeEnum.Constraint:
+                case VVOperationResourceTypeEnum.ToolAndMold:
+                case VVOperationResourceTypeEnum.CapacityConstraint:
                     var csManager2 = new ResourceCapacitySegmentManagerWithAmount(App, false, resourceType); //无消息显示实例 默认情况下：主线程
                     csManager2.ChangeShiftPlanAdvanced(resourceCodes, isTest, out shiftChangeResults, out hasError, newShiftDataSet, year);
                     break;

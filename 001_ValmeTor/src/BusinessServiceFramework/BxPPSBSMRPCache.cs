@@ -472,7 +472,7 @@ namespace ValmeTor.BusinessServiceFramework
         public bool ItemHasBOMAndPlanningIsMRP(string itemCode)
         {
 			BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ItemsObjectRow item = GetItemRow(itemCode);
-			if (item.PlanningSystemSBO != (int)BxPPSDataSets.BxPPSDataSet.VVPlanningSystemEnum.MRP)
+			if (item.PlanningSystemSBO != BxPPSDataSets.BxPPSDataSet.VVPlanningSystemEnum.MRP)
 				return false;
 			return ItemHasBOM(itemCode);
         }

@@ -30,7 +30,7 @@ namespace BxLib
             EventType = inner.EventType;
             FormUID = inner.FormUID;
             FormTypeEx = inner.FormTypeEx;
-            FormMode = inner.FormMode;
+            FormMode = (BxFormMode)inner.FormMode;
             CharPressed = inner.CharPressed;
             Modifiers = inner.Modifiers;
             InnerEvent = inner.InnerEvent;
@@ -46,7 +46,7 @@ namespace BxLib
         public SAPbouiCOM.BoEventTypes EventType { get; private set; }
         public string FormUID { get; private set; }
         public string FormTypeEx { get; private set; }
-        public int FormMode { get; private set; }
+        public BxFormMode FormMode { get; private set; }
         public int CharPressed { get; private set; }
         public SAPbouiCOM.BoModifiersEnum Modifiers { get; private set; }
         public bool InnerEvent { get; private set; }

@@ -178,6 +178,8 @@ namespace BxPPSBLLModules.QueryParamClasses
         DueDate,
         BeginDate,
         OrderDate,
-        StartDate
+        StartDate,
+        /// <summary>No date filter.</summary>
+        ALLDATES
     }
 }

@@ -113,7 +113,7 @@ namespace BxPPSBLLModules
                 {
                     decimal outsourced = operation.IsOutsourced ? suppliers.Cast<BxPPSDataSet.ProductTreeOperationSuppliersRow>()
                         .Where(s => s.ProductTreeOperationID == operation.Code && !s.IsPlannedQuantityNull()).Sum(s => s.PlannedQuantity) : 0m;
-                    int inHouse = (int)Math.Max(0m, treeQuantity - outsourced);
+                    decimal inHouse = Math.Max(0m, treeQuantity - outsourced);
                     if (operation.IsInHouseQuantityNull() || operation.InHouseQuantity != inHouse)
                         operation.InHouseQuantity = inHouse;
                 }

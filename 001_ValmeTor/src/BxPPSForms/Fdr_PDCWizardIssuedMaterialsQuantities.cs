@@ -540,7 +540,7 @@ namespace ValmeTor.BxPPSForms
 			myItemNameField = itemBox.AddLabeledItemForDataTableColumn(BxPPSDataSet.Me.PDCSerialBatch.ItemNameTransColumn, 0, 0, !App.ServiceManager.ConfigService.IsPDCWizardFor800600Enabled);
 			myItemNameField.Enable = false;
 			myBatchQuantity = itemBox.AddLabeledEditText(BxPPSLocalization.L.BatchQuantity, UID_BATCHQUANTITY, 256, lookAheadLabel: UID_BATCHQUANTITY, dataType: BxDataType.dt_QUANTITY, subType: 18, looksAheadByItemEditTextNumberChooser:true);
-			mySBNumberGrid = new Grd_SerialAndBatchNumbers(App, this, new BxLayoutConditions(11, true, 5), UID_GRDSERIALBATCH, App.ServiceManager.ConfigService.IsPDCWizardFor800600Enabled ? 4 : 5);
+			mySBNumberGrid = new Grd_SerialAndBatchNumbers(App, this, new BxLayoutConditions(11, true, 5), UID_GRDSERIALBATCH, App.ServiceManager.ConfigService.IsPDCWizardFor800600Enabled ? 4 : 5, false);
 			mySBNumberGrid.SelectionMode = BoMatrixSelect.ms_Single;
 
 			// first row

@@ -68,7 +68,7 @@ namespace ValmeTor.BxPPSForms
         // block, even when loading fails.
         App.EnableEvents = false;
         App.IncrementSBOProgressBar(1);
-        myTreeStructure = new BusinessServiceFramework.MRP.BxPPSBoMTreeViewNode(App.DIApplication, itemCode);
+        myTreeStructure = new BusinessServiceFramework.MRP.BxPPSBoMTreeViewNode(App.BxPPSDIApplication, itemCode);
         // BeginUpdate here is paired with EndUpdate in the finally block, which also runs when an
         // exception is thrown before this line.
         myTree.BeginUpdate();
@@ -125,7 +125,7 @@ namespace ValmeTor.BxPPSForms
       myPrintActiveXItem = new UISupport.ExPrint(App, this, new BxLib.BxLayoutConditions(1, true, 5, false), "TXPRNT", 1);
       myPrint = myPrintActiveXItem.Print;
       myPrintActiveXItem.ActiveXItem.Visible = false;
-      SupportedModes = BxLib.BxFormMode.fm_View;
+      SupportedModes = (int)BxLib.BxFormMode.fm_View;
       AddOKButton();
     }
     #endregion

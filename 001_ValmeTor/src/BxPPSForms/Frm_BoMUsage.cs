@@ -107,7 +107,7 @@ namespace ValmeTor.BxPPSForms
       base.InitializeComponent();
       myTreeActiveXItem = new UISupport.ExTree(App, this, new BxLib.BxLayoutConditions(1, true, 5, false), "TXTREE", SBOForm.ClientHeight - 10);
       myTree = myTreeActiveXItem.Tree;
-      SupportedModes = BxLib.BxFormMode.fm_View;
+      SupportedModes = (int)BxLib.BxFormMode.fm_View;
       AddOKButton();
     }
     #endregion

@@ -74,7 +74,7 @@ namespace ValmeTor.BxPPSForms {
 
 		#region Properties
 
-		protected new BxPPSApplication App { get { return (BxPPSApplication)base.App; } }
+		protected new ValmeTor App { get { return (ValmeTor)base.App; } }
 
 		public BxPPSEmployeeFKFieldSet EmployeeFKFieldSet
 		{

@@ -199,7 +199,7 @@ namespace ValmeTor.BxPPSForms
             if (!LoadedFromSRF)
             {
                 var validValues = myDateType.ComboBox.ValidValues;
-                validValues.Add(ALLDATES.ToString(), L.AllDates);
+                validValues.Add(DateType.ALLDATES.ToString(), L.AllDates);
                 validValues.Add(DateType.ReleaseDate.ToString(), L.ReleaseDate);
                 validValues.Add(DateType.DueDate.ToString(), L.DueDate);
                 validValues.Add(DateType.BeginDate.ToString(), L.BeginDate);

@@ -149,7 +149,6 @@ namespace GalnoVik
                 case VVOperationResourceTypeEnum.EmployeeGroup:
                     return GalnoVikResourceType.Employee;
                 case VVOperationResourceTypeEnum.Tool:
-                case VVOperationResourceTypeEnum.ToolAndMold:
                 case VVOperationResourceTypeEnum.ToolGroup:
                 case VVOperationResourceTypeEnum.Device:
                     return GalnoVikResourceType.Tools;

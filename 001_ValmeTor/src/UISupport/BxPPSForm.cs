@@ -38,8 +38,8 @@ namespace ValmeTor.UISupport
 		// +
 
 		public BxPPSForm(
-			BxApplication app, string typeID, string caption, int width, int height, int boxStacks, string udo, 
-			object instanceParam
+			BxApplication app, string typeID, string caption, int width, int height, int boxStacks, string udo = null, 
+			object instanceParam = null
 			):
 			this(app, typeID, caption, width, height, boxStacks, udo, false, instanceParam)
 		{

@@ -23,7 +23,7 @@ namespace ValmeTor.UISupport
     /// choose-from-list handling is passed on to a BxPPSFormCommon instance. The virtual hooks
     /// below let derived forms react to picked values or narrow the lookups.
     /// </summary>
-    public class BxPPSFormDA : BxFormUI, BxIChooseFromListClient
+    public partial class BxPPSFormDA : BxFormUI, BxIChooseFromListClient
     {
         public DataRow myCurrentDataRow;
         
@@ -48,10 +48,10 @@ namespace ValmeTor.UISupport
         /// This overload takes an explicit border style. The next one always uses a resizable
         /// border.
         /// </summary>
-        public BxPPSFormDA(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int width, int height, int boxStacks, string udo, object instanceParam)
+        public BxPPSFormDA(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int width, int height, int boxStacks = 1, string udo = null, object instanceParam = null)
             : base(app, formStyle, typeID, caption, width, height, boxStacks, udo, instanceParam)
         {}
-        public BxPPSFormDA(BxApplication app, string typeID, string caption, int width, int height, int boxStacks, string udo, object instanceParam)
+        public BxPPSFormDA(BxApplication app, string typeID, string caption, int width, int height, int boxStacks, string udo = null, object instanceParam = null)
             : base(app, BxFormBorderStyle.fbsResizable, typeID, caption, width, height, boxStacks, udo, instanceParam)
         {}
         /// <summary>
@@ -415,7 +415,7 @@ namespace ValmeTor.UISupport
         /// The short overloads of each Add...FKFieldSet default withCFLButton to true. They then
         /// call the full overload, so overriding the full overload also covers the short ones.
         /// </summary>
-        public virtual BxPPSItemFKFieldSet AddItemFKFieldSet(BxItemBox box, string uid, string caption, bool bindToUDS, bool isMandatory, bool isOperation)
+        public virtual BxPPSItemFKFieldSet AddItemFKFieldSet(BxItemBox box, string uid, string caption, bool bindToUDS = true, bool isMandatory = false, bool isOperation = false)
         {
             return AddItemFKFieldSet(box, uid, caption, bindToUDS, isMandatory, true, isOperation);
         }
@@ -439,7 +439,7 @@ namespace ValmeTor.UISupport
             return myBxPPSFormCommon.AddItemFKFieldSet(box, leftUid, rightUid, caption, bindToUDS, isMandatory, withCFLButton, isOperation);
         }
 
-        public virtual BxPPSEmployeeFKFieldSet AddEmployeeFKFieldSet(BxItemBox box, string uid, string caption, bool bindToUDS, bool isMandatory)
+        public virtual BxPPSEmployeeFKFieldSet AddEmployeeFKFieldSet(BxItemBox box, string uid, string caption, bool bindToUDS, bool isMandatory = false)
         {
             return AddEmployeeFKFieldSet(box, uid, caption, bindToUDS, isMandatory, true);
         }

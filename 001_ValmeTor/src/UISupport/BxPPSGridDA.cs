@@ -65,7 +65,7 @@ namespace ValmeTor.UISupport {
 		/// <summary>
 		/// Creates instance.
 		/// </summary>
-		public BxPPSGridDA(BxLib.BxApplication app, BxUIComponent parent, BxLayoutConditions layoutConditions, string uid, int rows, bool systemGrid, object instanceParam)
+		public BxPPSGridDA(BxLib.BxApplication app, BxUIComponent parent, BxLayoutConditions layoutConditions, string uid, int rows, bool systemGrid = false, object instanceParam = null)
 			: base(app, parent, layoutConditions, uid, rows, systemGrid, instanceParam) {
 				// The cache starts empty, so the first CFL pick in any cell always raises
 				// OnProdOrderDocNumChanged.

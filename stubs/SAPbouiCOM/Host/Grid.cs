@@ -108,6 +108,10 @@ namespace SAPbouiCOM.Host
         public bool Visible { get; set; } = true;
         public int Width { get; set; } = 40;
         public bool RightJustified { get; set; }
+        /// <summary>Whether editing a cell of the column puts the form into update mode.</summary>
+        public bool AffectsFormMode { get; set; } = true;
+        /// <summary>Background colour of the column's cells (RGB as an int, -1: the grid's).</summary>
+        public int BackColor { get; set; } = -1;
 
         /// <summary>A click on a cell of this column (grid rows from 0); the row header selects the row.</summary>
         public void Click(int RowIndex, bool DoubleClick = false, int Modifiers = 0)

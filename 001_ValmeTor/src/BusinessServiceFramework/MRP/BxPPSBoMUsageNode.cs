@@ -281,7 +281,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
 						// Turns the markers into readable text: " - " before each code and a line
 						// break after it, ending with the repeated code.
 						string pathCSL = (Environment.NewLine + path + " - " + child.ItemCode).Replace("^^^", " - ").Replace("%%%", Environment.NewLine);
-						throw new BxUserException(L.CircularDependencyFoundFormat(pathCSL));
+						throw new BxLib.BxUserException(L.CircularDependencyFoundFormat(pathCSL));
 					}
 
 					BuildTree(child, path + "^^^" + node.ItemCode + "%%%", itemLinesByItemCode);

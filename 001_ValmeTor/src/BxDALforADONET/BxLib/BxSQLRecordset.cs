@@ -26,6 +26,11 @@ namespace BxLib
             DoQuery(sql);
         }
 
+        /// <summary>On the data side of a UI application.</summary>
+        public BxSQLRecordset(BxApplication app) : this(app.DIApplication) { }
+
+        public BxSQLRecordset(BxApplication app, string sql) : this(app.DIApplication, sql) { }
+
         public void DoQuery(string sql)
         {
             using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))

@@ -16,6 +16,12 @@ namespace BxLib
         private readonly List<SAPbouiCOM.Item> myButtons = new List<SAPbouiCOM.Item>();
         private readonly List<bool> myBig = new List<bool>();
 
+        /// <summary>All the buttons in one row, from the left.</summary>
+        public BxPushButtonGroup(BxApplication app, BxUIComponent parent)
+            : this(app, parent, int.MaxValue, HorizontalAlignment.Left)
+        {
+        }
+
         public BxPushButtonGroup(BxApplication app, BxUIComponent parent, int columns, HorizontalAlignment alignment)
             : base(app, parent, new BxLayoutConditions(1, true, 1, true))
         {

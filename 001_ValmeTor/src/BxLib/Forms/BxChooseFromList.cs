@@ -59,7 +59,9 @@ namespace BxLib
             DataTable = dataTable;
         }
 
-        public string Where { get; private set; }
+        /// <summary>The condition; derived params may narrow it in their constructor.</summary>
+        protected string myWhere;
+        public string Where { get { return myWhere; } private set { myWhere = value; } }
         public string OrderBy { get; private set; }
         public DataTable DataTable { get; private set; }
     }

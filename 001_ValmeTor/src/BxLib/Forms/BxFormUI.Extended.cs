@@ -144,6 +144,22 @@ namespace BxLib
         {
         }
 
+        /// <summary>Leaves the find, add or update mode for the OK mode; a form in view mode stays in it.</summary>
+        protected void ChangeToOKOrViewMode()
+        {
+            if (FormMode != BxFormMode.fm_VIEW_MODE && FormMode != BxFormMode.fm_OK_MODE)
+                FormMode = BxFormMode.fm_OK_MODE;
+        }
+
+        /// <summary>Shows the first (true) or the last record, as the client's record navigation menus do.</summary>
+        protected void FindFirstOrLastRecord(bool first)
+        {
+            App.ActivateMenuItem(first ? MENU_FIRST : MENU_LAST);
+        }
+
+        /// <summary>The fields with a number chooser button, by the button's UID.</summary>
+        protected internal readonly Dictionary<string, BxLabeledItem> myNumberChooserLabeledItems = new Dictionary<string, BxLabeledItem>();
+
         /// <summary>A number was picked with the number chooser of an item (of a grid cell: column and row).</summary>
         public virtual void OnNumberChosen(string itemUID, object columnID, int row, decimal chosenNumber)
         {
@@ -450,6 +466,12 @@ namespace BxLib
         public bool GetUDSBoolValue(string uid) { return UDSValue(uid) == "Y"; }
         public short GetUDSShortValue(string uid) { string v = UDSValue(uid); return IsEmpty(v) ? (short)0 : short.Parse(v.Trim(), CultureInfo.InvariantCulture); }
         public DateTime GetUDSDateTimeValue(string uid) { return BxGridDA.ToDate(UDSValue(uid)); }
+        // the user data source named like a data set column (its normalized name)
+        public string GetUDSStringValue(System.Data.DataColumn column) { return GetUDSStringValue(BxGridDA.ColumnUID(column)); }
+        public int GetUDSIntValue(System.Data.DataColumn column) { return GetUDSIntValue(BxGridDA.ColumnUID(column)); }
+        public short GetUDSShortValue(System.Data.DataColumn column) { return GetUDSShortValue(BxGridDA.ColumnUID(column)); }
+        public DateTime GetUDSDateTimeValue(System.Data.DataColumn column) { return GetUDSDateTimeValue(BxGridDA.ColumnUID(column)); }
+        public decimal GetUDSDecimalValue(System.Data.DataColumn column) { return GetUDSDecimalValue(BxGridDA.ColumnUID(column)); }
 
         public int GetFieldValueInt(string uid)
         {

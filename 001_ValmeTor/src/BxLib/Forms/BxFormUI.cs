@@ -50,12 +50,12 @@ namespace BxLib
         /// <summary>Set while the Esc key closes the form (a close by Esc asks nothing).</summary>
         protected bool myIsEscKeyPressed = false;
 
-        public BxFormUI(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int width, int height, int boxStacks, string udo, object instanceParam)
+        public BxFormUI(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int width, int height, int boxStacks = 1, string udo = null, object instanceParam = null)
             : this(app, formStyle, typeID, caption, width, height, boxStacks, BxFormMode.fm_OK_MODE, udo, instanceParam)
         {
         }
 
-        public BxFormUI(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int width, int height, BxFormMode mode, string udo, object instanceParam)
+        public BxFormUI(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int width, int height, BxFormMode mode, string udo = null, object instanceParam = null)
             : this(app, formStyle, typeID, caption, width, height, 1, mode, udo, instanceParam)
         {
         }
@@ -147,9 +147,15 @@ namespace BxLib
             {
                 UnFreeze();
             }
-            mySBOForm.Visible = true;
-            mySBOForm.Select();
+            if (mySetFormVisibleAutoAfterLoad)
+            {
+                mySBOForm.Visible = true;
+                mySBOForm.Select();
+            }
         }
+
+        /// <summary>The form is shown as soon as it is loaded (false: the form shows itself later).</summary>
+        protected bool mySetFormVisibleAutoAfterLoad = true;
 
         #region Properties
 
@@ -372,8 +378,8 @@ namespace BxLib
             return ds.GetValue(alias, ds.Offset);
         }
 
-        /// <summary>Adds a user data source to the host form.</summary>
-        public SAPbouiCOM.UserDataSource CreateUserDataSource(string uid, BoDataType dataType, int length)
+        /// <summary>Adds a user data source to the host form (length 0: the type's own, for numbers and dates).</summary>
+        public SAPbouiCOM.UserDataSource CreateUserDataSource(string uid, BoDataType dataType, int length = 0)
         {
             return mySBOForm.DataSources.UserDataSources.Add(uid, dataType, length);
         }
@@ -494,7 +500,7 @@ namespace BxLib
 
         #region Choose-from-list
 
-        private BxFormUI myServerForm;
+        protected BxFormUI myServerForm;
         private readonly Dictionary<string, string> myCFLTriggers = new Dictionary<string, string>();
 
         /// <summary>The choose-from-list form open for this form (null if none).</summary>

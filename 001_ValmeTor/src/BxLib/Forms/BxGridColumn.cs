@@ -29,6 +29,12 @@ namespace BxLib
         /// <summary>The host grid column.</summary>
         public SAPbouiCOM.GridColumn Column { get { return myGrid.AsGrid.Columns.Item(myUniqueID); } }
 
+        /// <summary>Clicks the column's cell in the row (grid rows from 0), as the person would.</summary>
+        public void Click(int row, bool doubleClick = false, int modifiers = 0)
+        {
+            Column.Click(row, doubleClick, modifiers);
+        }
+
         public string Caption
         {
             get { return Column.TitleObject.Caption; }

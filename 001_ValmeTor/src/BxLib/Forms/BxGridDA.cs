@@ -13,7 +13,7 @@ namespace BxLib
     /// the grid the host events of its item (ItemEvent_...) and the row menus while it is the
     /// active item (MenuEvent_AddRow, ...DeleteRow, ...DuplicateRow).
     /// </summary>
-    public partial class BxGridDA : BxUIComponent
+    public partial class BxGridDA : BxGrid
     {
         private readonly SAPbouiCOM.Item myItem;
         private readonly SAPbouiCOM.DataTable myDataTable;
@@ -78,9 +78,9 @@ namespace BxLib
             return BxCoreUtility.GetNormalizedColumnName(column);
         }
 
-        public BxGridColumn AddColumnForDataColumn(System.Data.DataColumn column, BoLinkedObject linkedObject = BoLinkedObject.lf_None, string linkedObjectKey = null, string caption = null)
+        public BxGridColumn AddColumnForDataColumn(System.Data.DataColumn column, BoLinkedObject linkedObject = BoLinkedObject.lf_None, string linkedObjectKey = null, string title = null)
         {
-            BxGridColumn c = AddColumn(caption ?? (IsEmpty(column.Caption) ? column.ColumnName : column.Caption), ColumnUID(column),
+            BxGridColumn c = AddColumn(title ?? (IsEmpty(column.Caption) ? column.ColumnName : column.Caption), ColumnUID(column),
                 UITypeOf(column.DataType), FieldTypeOf(column.DataType), column.MaxLength > 0 ? column.MaxLength : 0, column, linkedObject);
             LinkedObjectKeys[c.UniqueID] = linkedObjectKey;
             return c;
@@ -205,7 +205,7 @@ namespace BxLib
                 myDataTable.Rows.Add(rowCount);
         }
 
-        public void Empty()
+        public override void Empty()
         {
             InitRows(0);
         }
@@ -291,6 +291,7 @@ namespace BxLib
 
         /// <summary>Any value, written as the grid shows it (Y/N, yyyyMMdd, HHmm, invariant numbers).</summary>
         public void SetValueObject(string columnUID, int row, object value) { SetValueString(row, columnUID, CellText(value)); }
+        public void SetValueObject(System.Data.DataColumn column, int row, object value) { SetValueObject(ColumnUID(column), row, value); }
         public BxTime GetValueTime(string columnUID, int row) { return BxCoreUtility.TimeParse(GetValueString(columnUID, row)); }
         public BxTime GetValueTime(System.Data.DataColumn column, int row) { return GetValueTime(ColumnUID(column), row); }
 
@@ -339,6 +340,12 @@ namespace BxLib
         public void AutoResizeColumnsAndSetRowHeadersWidth()
         {
             AsGrid.AutoResizeColumns();
+            AsGrid.Columns.Item("RowsHeader").Width = 10 + 7 * RowCount.ToString(CultureInfo.InvariantCulture).Length;
+        }
+
+        /// <summary>Fits the row headers to the number of rows.</summary>
+        public void SetRowHeadersWidth()
+        {
             AsGrid.Columns.Item("RowsHeader").Width = 10 + 7 * RowCount.ToString(CultureInfo.InvariantCulture).Length;
         }
 

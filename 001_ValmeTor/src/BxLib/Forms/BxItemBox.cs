@@ -84,24 +84,55 @@ namespace BxLib
             return AddLabeledEditText(caption, uid, flags, linkedObject, dataSourceUID, linkedObjectTable, dataType, 0, false);
         }
 
-        /// <param name="flags">BxLabeledItem.FLAG_* bits.</param>
-        /// <param name="dataSourceUID">The user data source the field is bound to (null: none).</param>
-        /// <param name="linkedObjectTable">Table or view of a TableOrView/user-defined linked object.</param>
-        /// <param name="length">Maximum length of the value (0: the data type's default).</param>
-        /// <param name="readOnly">The field can not be edited.</param>
-        public BxLabeledItem AddLabeledEditText(string caption, string uid, uint flags, BxLinkedObject linkedObject, string dataSourceUID, string linkedObjectTable, BxDataType dataType, int length, bool readOnly = false)
+        /// <param name="big">The field is twice as high (touch screens).</param>
+        public BxLabeledItem AddLabeledEditText(string caption, string uid, uint flags, bool big)
         {
-            return Add(new BxLabeledItem(this, caption, uid, BoFormItemTypes.it_EDIT, flags, linkedObject, dataSourceUID, linkedObjectTable, dataType, length, readOnly));
+            BxLabeledItem item = AddLabeledEditText(caption, uid, flags);
+            item.BigItem = big;
+            return item;
+        }
+
+        /// <param name="uKeyLabel">BxLabeledItem.FLAG_* bits.</param>
+        /// <param name="dataSourceUID">The user data source the field is bound to (omitted: the one named like the field).</param>
+        /// <param name="uidForExpandMatrixRow">The matrix whose rows the field expands; this host has none, it is not used.</param>
+        /// <param name="editSize">Maximum length of the value (0: the data type's default).</param>
+        /// <param name="readOnly">The field can not be edited.</param>
+        /// <param name="lookAheadLabel">A text shown after the field (null: none).</param>
+        /// <param name="subType">The client's edit text sub type; this host shows every edit text alike, it is not used.</param>
+        /// <param name="looksAheadByItemEditTextNumberChooser">A button next to the field picks a number (NumberChooserButton).</param>
+        /// <param name="intWidth">Width of the field in characters (0: the box's column width).</param>
+        /// <param name="itemSize">Width of the field in characters (0: the box's column width).</param>
+        /// <param name="textboxFixedWidth">Width of the field in characters (0: the box's column width).</param>
+        public BxLabeledItem AddLabeledEditText(string caption, string uid, uint uKeyLabel = 0u, BxLinkedObject linkedObject = BxLinkedObject.None, string dataSourceUID = null, string uidForExpandMatrixRow = null, BxDataType dataType = BxDataType.Text, int editSize = 0, bool readOnly = false,
+            string lookAheadLabel = null, int subType = 0, bool looksAheadByItemEditTextNumberChooser = false, int intWidth = 0, int itemSize = 0, int textboxFixedWidth = 0)
+        {
+            BxLabeledItem item = Add(new BxLabeledItem(this, caption, uid, BoFormItemTypes.it_EDIT, uKeyLabel, linkedObject, dataSourceUID ?? uid, null, dataType, editSize, readOnly));
+            item.LookAheadLabel = lookAheadLabel;
+            item.FixedWidthChars = Math.Max(intWidth, Math.Max(itemSize, textboxFixedWidth));
+            if (looksAheadByItemEditTextNumberChooser)
+                item.AddNumberChooserButton();
+            return item;
         }
 
         public BxLabeledItem AddLabeledExtEdit(string caption, string uid)
         {
-            return AddLabeledExtEdit(caption, uid, 0u, BxLinkedObject.None, uid, null, BxDataType.LongText, 0, false);
+            return AddLabeledExtEdit(caption, uid, 0u, 1, BxLinkedObject.None, uid, null, BxDataType.LongText, 0);
         }
 
-        public BxLabeledItem AddLabeledExtEdit(string caption, string uid, uint flags, BxLinkedObject linkedObject, string dataSourceUID, string linkedObjectTable, BxDataType dataType, int length, bool readOnly)
+        /// <param name="uKeyLabel">BxLabeledItem.FLAG_* bits.</param>
+        /// <param name="rows">Lines of text the client shows; this host's extended edit scrolls, it is not used.</param>
+        /// <param name="uidForExpandMatrixRow">The matrix whose rows the field expands; this host has none, it is not used.</param>
+        public BxLabeledItem AddLabeledExtEdit(string caption, string uid, uint uKeyLabel, int rows, BxLinkedObject linkedObject, string dataSourceUID, string uidForExpandMatrixRow, BxDataType dataType, int editSize)
         {
-            return Add(new BxLabeledItem(this, caption, uid, BoFormItemTypes.it_EXTEDIT, flags, linkedObject, dataSourceUID, linkedObjectTable, dataType, length, readOnly));
+            return Add(new BxLabeledItem(this, caption, uid, BoFormItemTypes.it_EXTEDIT, uKeyLabel, linkedObject, dataSourceUID, null, dataType, editSize, false));
+        }
+
+        /// <param name="big">The check box is twice as high (touch screens); it is bound by the caller.</param>
+        public BxLabeledItem AddLabeledCheckbox(string caption, string uid, bool big)
+        {
+            BxLabeledItem item = AddLabeledCheckbox(caption, uid, (string)null);
+            item.BigItem = big;
+            return item;
         }
 
         public BxLabeledItem AddLabeledCheckbox(string caption, string uid, string dataSourceUID)
@@ -135,9 +166,17 @@ namespace BxLib
             return item;
         }
 
-        public BxLabeledItem AddLabeledComboBox(string caption, string uid, uint flags, BxLinkedObject linkedObject, string dataSourceUID, string linkedObjectTable, BxDataType dataType, int length)
+        /// <param name="uidForExpandMatrixRow">The matrix whose rows the field expands; this host has none, it is not used.</param>
+        /// <param name="validValues">The values offered (null: none yet).</param>
+        /// <param name="textboxFixedWidth">Width of the field in characters (0: the box's column width).</param>
+        public BxLabeledItem AddLabeledComboBox(string caption, string uid, uint uKeyLabel = 0u, BxLinkedObject linkedObject = BxLinkedObject.None, string dataSourceUID = null, string uidForExpandMatrixRow = null, BxDataType dataType = BxDataType.ValidValue, int editSize = 0,
+            BxValidValues validValues = null, int textboxFixedWidth = 0)
         {
-            return Add(new BxLabeledItem(this, caption, uid, BoFormItemTypes.it_COMBO_BOX, flags, linkedObject, dataSourceUID, linkedObjectTable, dataType, length, false));
+            BxLabeledItem item = Add(new BxLabeledItem(this, caption, uid, BoFormItemTypes.it_COMBO_BOX, uKeyLabel, linkedObject, dataSourceUID ?? uid, null, dataType, editSize, false));
+            item.FixedWidthChars = textboxFixedWidth;
+            if (validValues != null)
+                item.SetValidValues(validValues, false);
+            return item;
         }
 
         /// <summary>
@@ -165,6 +204,21 @@ namespace BxLib
         {
             BxLabeledItem item = AddLabeledItemForDataTableColumn(column, flags, linkedObject, caption);
             item.BigItem = bigItem;
+            return item;
+        }
+
+        /// <param name="bindToUserDataSource">The field is bound to the user data source named like the column.</param>
+        /// <param name="valueSelectorUID">UID of a combo box shown in place of the label (null: a label).</param>
+        public BxLabeledItem AddLabeledItemForDataTableColumn(System.Data.DataColumn column, uint flags, BxLinkedObject linkedObject, string caption, bool bigItem, bool readOnly,
+            bool bindToUserDataSource, string lookAheadLabel, string linkedObjectTable, bool objEntryEditable, string valueSelectorUID)
+        {
+            BxDataType dataType = DataTypeOf(column.DataType);
+            string uid = UIDFor(column);
+            BxLabeledItem item = Add(new BxLabeledItem(this, caption ?? (IsEmpty(column.Caption) ? column.ColumnName : column.Caption), uid,
+                dataType == BxDataType.Boolean ? BoFormItemTypes.it_CHECK_BOX : BoFormItemTypes.it_EDIT, flags, linkedObject, bindToUserDataSource ? uid : null,
+                linkedObjectTable, dataType, column.MaxLength > 0 ? column.MaxLength : 0, readOnly, valueSelectorUID));
+            item.BigItem = bigItem;
+            item.LookAheadLabel = lookAheadLabel;
             return item;
         }
 

@@ -45,7 +45,7 @@ namespace BxLib
         }
 
         internal BxLabeledItem(BxItemBox box, string caption, string uid, BoFormItemTypes type, uint flags, BxLinkedObject linkedObject,
-            string dataSourceUID, string linkedObjectTable, BxDataType dataType, int length, bool readOnly)
+            string dataSourceUID, string linkedObjectTable, BxDataType dataType, int length, bool readOnly, string valueSelectorUID = null)
             : base(box.App, null, null)
         {
             myBox = box;
@@ -62,8 +62,13 @@ namespace BxLib
             }
             else
             {
-                myLabelItem = box.NewItem("L" + uid, BoFormItemTypes.it_STATIC);
-                ((StaticText)myLabelItem.Specific).Caption = caption ?? "";
+                if (valueSelectorUID != null)
+                    myLabelItem = box.NewItem(valueSelectorUID, BoFormItemTypes.it_COMBO_BOX); // in place of the label: picks e.g. the unit of the value
+                else
+                {
+                    myLabelItem = box.NewItem("L" + uid, BoFormItemTypes.it_STATIC);
+                    ((StaticText)myLabelItem.Specific).Caption = caption ?? "";
+                }
                 myDataEntryItem = box.NewItem(uid, type);
                 myLabelItem.LinkTo = uid;
                 if (type == BoFormItemTypes.it_CHECK_BOX)
@@ -187,7 +192,21 @@ namespace BxLib
                 editable ? BoModeVisualBehavior.mvb_True : BoModeVisualBehavior.mvb_False);
         }
 
-        public string LookAheadLabel { get; private set; }
+        public string LookAheadLabel { get; internal set; }
+
+        /// <summary>Width of the data entry item in characters (0: the width the box gives).</summary>
+        public int FixedWidthChars { get; set; }
+
+        /// <summary>The button next to the field that picks a number (null: none).</summary>
+        public SAPbouiCOM.Item NumberChooserButton { get; private set; }
+
+        /// <summary>Adds the number chooser button; the form finds the field by the button's UID.</summary>
+        internal void AddNumberChooserButton()
+        {
+            NumberChooserButton = myBox.NewItem("N" + myDataEntryItem.UniqueID, BoFormItemTypes.it_BUTTON);
+            ((SAPbouiCOM.Button)NumberChooserButton.Specific).Caption = "#";
+            ContainerForm.myNumberChooserLabeledItems[NumberChooserButton.UniqueID] = this;
+        }
         public SAPbouiCOM.Item LinkedButtonItem { get { return myLinkedButton; } }
         /// <summary>A labeled item is laid out by its box (it is no child component of it).</summary>
         public override BxFormUI ContainerForm { get { return myBox.ContainerForm; } }
@@ -247,7 +266,9 @@ namespace BxLib
         protected void PlaceEntry(int left, int top, int entryWidth)
         {
             int labelWidth = 0;
-            int buttons = (myLinkedButton != null ? ButtonWidth : 0) + (myChooseFromListButton != null ? ButtonWidth : 0);
+            int buttons = (myLinkedButton != null ? ButtonWidth : 0) + (myChooseFromListButton != null ? ButtonWidth : 0) + (NumberChooserButton != null ? ButtonWidth : 0);
+            if (FixedWidthChars > 0)
+                entryWidth = Math.Min(entryWidth, FixedWidthChars * 7 + buttons);
             int x = left + labelWidth;
             if (myLinkedButton != null)
             {
@@ -257,6 +278,8 @@ namespace BxLib
             SetBounds(myDataEntryItem, x, top, entryWidth - buttons);
             if (myChooseFromListButton != null)
                 SetBounds(myChooseFromListButton, x + entryWidth - buttons + 1, top, ButtonWidth - 2);
+            if (NumberChooserButton != null)
+                SetBounds(NumberChooserButton, x + entryWidth - ButtonWidth + 1, top, ButtonWidth - 2);
         }
 
         protected static void SetBounds(SAPbouiCOM.Item item, int left, int top, int width)

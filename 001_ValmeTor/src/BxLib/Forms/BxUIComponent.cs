@@ -37,6 +37,40 @@ namespace BxLib
         {
         }
 
+        /// <summary>The form mode some forms pass as the column count (fm_OK_MODE: one column).</summary>
+        public BxLayoutConditions(SAPbouiCOM.BoFormMode rowItemCount, bool expand, int rows, bool fullPage = false)
+            : this((int)rowItemCount, expand, rows, fullPage)
+        {
+        }
+
+        public BxLayoutConditions(BxItemVerticalStyle style, bool expand, int rows, bool fullPage = false)
+            : this(BxLayoutHeight.FillRemaining, expand, rows, fullPage)
+        {
+        }
+
+        public BxLayoutConditions(BxLayoutPosition position, bool expand, int rows, bool fullPage = false)
+            : this(1, expand, rows, fullPage)
+        {
+        }
+
+        /// <summary>The layout in panel terms: column, new row, height in rows, rest of the row.</summary>
+        public BxLayoutConditions(bool newRow, int panelColumn, int percentualWidth, bool percentualHeight)
+            : this(panelColumn, newRow, percentualWidth, percentualHeight)
+        {
+        }
+
+        /// <summary>The layout in grid terms: columns and rows spanned.</summary>
+        public BxLayoutConditions(bool newRow, int colSpan, int rowSpan)
+            : this(colSpan, newRow, rowSpan, false)
+        {
+        }
+
+        /// <param name="topLayoutModeDefault">The component keeps the default layout of the top of the form; that is the only one here.</param>
+        public BxLayoutConditions(int rowItemCount, bool expand, bool topLayoutModeDefault)
+            : this(rowItemCount, expand, 1, false)
+        {
+        }
+
         /// <summary>A component whose height is given by a rule (BxLayoutHeight), not by a number of rows.</summary>
         /// <summary>A box whose items go in one row (AlonAbscissa) or one under the other (AlonOrdinate).</summary>
         public BxLayoutConditions(ItemBoxLayoutOrientation orientation, bool expand, int rows, bool fullPage = false)
@@ -72,6 +106,18 @@ namespace BxLib
         public static bool IsEmpty(int value)
         {
             return BxLibCore.BxCoreUtility.IsEmpty(value);
+        }
+
+        /// <summary>A quantity is empty when it is zero (nothing entered).</summary>
+        public static bool IsEmpty(decimal value)
+        {
+            return value == 0m;
+        }
+
+        /// <summary>A date is empty when it holds no date (the null or the minimal date).</summary>
+        public static bool IsEmpty(DateTime value)
+        {
+            return BxLibCore.BxCoreUtility.IsNullDate(value);
         }
     }
 

@@ -37,7 +37,7 @@ namespace BxPPSDataSets.DataObjects
             public int SafetyLeadTime { get; set; }
             public string SalesUnitSBO { get; set; }
             public int ToleranceDaysSBO { get; set; }
-            public string UseItemGroupsToleranceDays { get; set; }
+            public bool UseItemGroupsToleranceDays { get; set; }
             public bool IsPhantomSBO { get; set; }
             public decimal ProductionMultiple { get; set; }
             public bool PurchaseItemSBO { get; set; }
@@ -156,7 +156,7 @@ namespace BxPPSDataSets.DataObjects
             public decimal BeforeTimeInSeconds { get; set; }
             public string Code { get; set; }
             public MaCCCostAmountObjectList CostAmounts { get; set; } = new MaCCCostAmountObjectList();
-            public int InHouseQuantity { get; set; }
+            public decimal InHouseQuantity { get; set; }
             public bool IsOutsourced { get; set; }
             public bool IsOverlappingOperation { get; set; }
             public bool IsParallelOperation { get; set; }
@@ -270,7 +270,7 @@ namespace BxPPSDataSets.DataObjects
 
         public partial class ProductTrees_LinesObjectRow : BxPPSDataObjectRow<BxPPSDataSet.ProductTrees_LinesRow>
         {
-            public int BxID { get; set; }
+            public string BxID { get; set; }
             public string ItemCodeSBO { get; set; }
             public int LineNumberSBO { get; set; }
             public BxPPSDataSet.VVMilestoneTypeEnum MilestoneType { get; set; }
@@ -452,9 +452,9 @@ namespace BxPPSDataSets.DataObjects
             public int ProductionOrderDocEntry { get; set; }
             public int ProductionOrderDocNum { get; set; }
             public string ProductionOrderOperationID { get; set; }
-            public int QuantityOnOrderTrans { get; set; }
-            public string QuantityQuotedTrans { get; set; }
-            public string QuantityReceivedTrans { get; set; }
+            public decimal QuantityOnOrderTrans { get; set; }
+            public decimal QuantityQuotedTrans { get; set; }
+            public decimal QuantityReceivedTrans { get; set; }
             public string SupplierCode { get; set; }
             public string SupplierNameTrans { get; set; }
             public decimal SupplierRatio { get; set; }

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Data;
 using DataColumn = System.Data.DataColumn;
 using DataTable = System.Data.DataTable;
-using System.Linq;
 using BxLib;
 using BxPPSBLLModules.MaCC;
 using SAPbouiCOM;
@@ -86,21 +85,6 @@ namespace ValmeTor.BxPPSForms
         public void GetData(DataTable table)
         {
             SaveToDataTable(table);
-        }
-
-        public new int[] GetSelectedRows()
-        {
-            return base.GetSelectedRows().ToArray();
-        }
-
-        public void SetValueDecimal(DataColumn column, int row, decimal value)
-        {
-            SetValueDecimal(row, column, value);
-        }
-
-        public void SetValueBool(DataColumn column, int row, bool value)
-        {
-            SetValueBool(row, column, value);
         }
 
         public override void ItemEvent_MatrixLinkPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
