@@ -10,6 +10,8 @@ namespace SAPbobsCOM
         oUserFields = 152, oUserTables = 153, oProductionOrders = 202, BoRecordset = 300
     }
     public enum BoWfTransOpt { wf_Commit = 0, wf_RollBack = 1 }
+    /// <summary>Client releases a feature check names.</summary>
+    public enum BoSuppSysInfo { ssiSAPBusinessOne90 = 900000 }
     public enum BoYesNoEnum { tNO = 0, tYES = 1 }
     public enum BoStatus { bost_Open = 0, bost_Close = 1, bost_Paid = 2, bost_Delivered = 3 }
     public enum BoProductionOrderStatusEnum { boposPlanned = 0, boposReleased = 1, boposClosed = 2, boposCancelled = 3 }

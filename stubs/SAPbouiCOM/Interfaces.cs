@@ -412,6 +412,14 @@ namespace SAPbouiCOM
         BoMatrixSelect SelectionMode { get; set; }
         void AutoResizeColumns();
         int CollapseLevel { get; set; }
+        /// <summary>The form item the grid is.</summary>
+        Item Item { get; }
+        CommonSetting CommonSetting { get; }
+    }
+    /// <summary>Settings of single cells of a grid (rows and columns from 1).</summary>
+    public interface CommonSetting
+    {
+        void SetCellBackColor(int Row, int Column, int Color);
     }
     public interface GridColumns : IEnumerable
     {

@@ -33,6 +33,8 @@ namespace BxDALInterfaces
         public static implicit operator BxSBOVersionNumber(BxLib.BxPPSSBOVersion value) { return new BxSBOVersionNumber((int)value); }
         public static implicit operator BxSBOVersionNumber(BxLib.BxB1Wizard.BxSuppotedSBOVersions value) { return new BxSBOVersionNumber((int)value); }
         public static implicit operator BxSBOVersionNumber(SBOMajorVersion value) { return new BxSBOVersionNumber((int)value); }
+        /// <summary>The DI API's release 9.0 is 9.0 on the scale.</summary>
+        public static implicit operator BxSBOVersionNumber(SAPbobsCOM.BoSuppSysInfo value) { return new BxSBOVersionNumber((int)BxLib.BoSBOVersion.sbov9); }
         public static explicit operator int(BxSBOVersionNumber value) { return value.myValue; }
 
         public static bool operator <(BxSBOVersionNumber a, BxSBOVersionNumber b) { return a.myValue < b.myValue; }

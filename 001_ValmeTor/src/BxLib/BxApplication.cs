@@ -84,8 +84,8 @@ namespace BxLib
             get { return AddOnIdentifier; }
         }
 
-        /// <summary>0 shows a message box to the user; a button number answers every message box with that button (unattended runs).</summary>
-        public int AutoClickMessageBoxButton { get; set; }
+        /// <summary>Empty shows a message box to the user; a button number ("1".."3") answers every message box with that button (unattended runs).</summary>
+        public string AutoClickMessageBoxButton { get; set; }
 
         /// <summary>False while the add-on itself drives the host: its events are then not handled.</summary>
         public bool EnableEvents { get; set; } = true;
@@ -311,13 +311,24 @@ namespace BxLib
             return active == null ? null : GetBxFormByID(active.UniqueID);
         }
 
-        public BxFormUI FindLastFormForTypeID(string typeID)
+        /// <summary>The host form of the type opened last (a system form as well as one of ours), or null.</summary>
+        public SAPbouiCOM.Form FindLastFormForTypeID(string typeID)
+        {
+            SAPbouiCOM.Form last = null;
+            if (mySBOApplication != null)
+                foreach (SAPbouiCOM.Form form in mySBOApplication.Forms)
+                    if (form.TypeEx == typeID)
+                        last = form;
+            return last;
+        }
+
+        public BxFormUI GetBxFormUIByFormTypeEx(string formTypeEx)
         {
             BxFormUI last = null;
             lock (myForms)
             {
                 foreach (BxFormUI form in myForms.Values)
-                    if (form.SBOForm != null && form.SBOForm.TypeEx == typeID)
+                    if (form.SBOForm != null && form.SBOForm.TypeEx == formTypeEx)
                         last = form;
             }
             return last;
@@ -634,8 +645,9 @@ namespace BxLib
         public int MessageBox(string text, int defaultButton, string button1, string button2, string button3)
         {
             DebugWriteLine("MessageBox: " + text);
-            if (AutoClickMessageBoxButton > 0 || mySBOApplication == null)
-                return AutoClickMessageBoxButton > 0 ? AutoClickMessageBoxButton : defaultButton;
+            int autoButton = BxLibCore.BxCoreUtility.IntParse(AutoClickMessageBoxButton);
+            if (autoButton > 0 || mySBOApplication == null)
+                return autoButton > 0 ? autoButton : defaultButton;
             return mySBOApplication.MessageBox(text, defaultButton, button1, button2, button3);
         }
 
@@ -646,7 +658,7 @@ namespace BxLib
             StartProgressBar(text, maximum, true);
         }
 
-        public void StartProgressBar(string text, int maximum, bool stoppable)
+        public void StartProgressBar(string text, int maximum, bool cancellable)
         {
             StopProgressBar();
             myIsProgressbarStopped = false;
@@ -654,7 +666,7 @@ namespace BxLib
             myProgressBarMaximum = maximum;
             myProgressBarText = text;
             if (mySBOApplication != null)
-                mySBOProgressBar = mySBOApplication.StatusBar.CreateProgressBar(ProgressBarDisplayText, Math.Max(maximum, 1), stoppable);
+                mySBOProgressBar = mySBOApplication.StatusBar.CreateProgressBar(ProgressBarDisplayText, Math.Max(maximum, 1), cancellable);
         }
 
         /// <summary>The text shown: with the advanced progress bar, followed by "position / maximum".</summary>
@@ -728,6 +740,15 @@ namespace BxLib
             IncrementProgressBar(position - myProgressBarPosition);
         }
 
+        /// <summary>A bar whose maximum grows while the work runs: sets the maximum, then the position.</summary>
+        public void UpdateVariableProgressBar(int position, int maximum)
+        {
+            myProgressBarMaximum = maximum;
+            if (mySBOProgressBar != null)
+                mySBOProgressBar.Maximum = maximum;
+            UpdateVariableProgressBar(position);
+        }
+
         public void UpdateVariableProgressBar(int position, string text)
         {
             UpdateVariableProgressBar(position);
@@ -764,10 +785,6 @@ namespace BxLib
             return form;
         }
 
-        public BxFormUI GetBxFormUIByFormTypeEx(string formTypeEx)
-        {
-            return FindLastFormForTypeID(formTypeEx);
-        }
 
         public bool DisableUIEvents
         {

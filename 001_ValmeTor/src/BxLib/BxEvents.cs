@@ -97,8 +97,15 @@ namespace BxLib
         public bool ActionSuccess { get; private set; }
         public string ObjectKey { get; private set; }
         public string Type { get; private set; }
-        /// <summary>The host's object type code of the record (for example 202, production orders).</summary>
-        public string SBOBusinessObjectCode { get { return Type; } }
+        /// <summary>The host's object type of the record (for example 202, production orders); 0 for an add-on's own object type.</summary>
+        public SAPbobsCOM.BoObjectTypes SBOBusinessObjectCode
+        {
+            get
+            {
+                int code;
+                return int.TryParse(Type, out code) ? (SAPbobsCOM.BoObjectTypes)code : 0;
+            }
+        }
     }
 
     /// <summary>The element dropped on a drag-and-relate entry: a value and where it came from.</summary>

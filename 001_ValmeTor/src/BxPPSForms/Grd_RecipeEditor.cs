@@ -391,7 +391,7 @@ namespace ValmeTor.BxPPSForms
 			// If exists recipe for selected item, a new edition form for it will be shown
 			if (recipeRow != null)
 			{
-				App.ServiceManager.UIFactory.NewFrm_RecipeEditor(itemCode, BxFormMode.Find);
+				App.ServiceManager.UIFactory.NewFrm_RecipeEditor(itemCode, recipeRow.Version);
 				bubbleEvent.Value = false;
 			}
 		}

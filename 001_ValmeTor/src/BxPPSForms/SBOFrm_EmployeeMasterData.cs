@@ -92,7 +92,7 @@ namespace ValmeTor.BxPPSForms
                         // plan blocks the save.
                         if (!BxLibCore.BxCoreUtility.IsEmpty(sortPlanCode))
                         {
-                            BxPPSBOImplementations.ShiftPlan shiftPlan = App.BLLModulesManager.GetBLLModule().ShiftPlanGetByCode(App.DBConnectionParams, sortPlanCode);
+                            var shiftPlan = App.BLLModulesManager.GetBLLModule().ShiftPlanGetByCode(App.DBConnectionParams, sortPlanCode);
                             if (shiftPlan == null)
                             {
                                 bShiftPlanValid = false;

@@ -359,7 +359,7 @@ namespace ValmeTor.BxPPSForms
                             ref resourceAllocationRepaired,
                             this.App.ServiceManager.ConfigService.DefaultProdOrderAllocationStrategy);
 
-                        ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(prO.AbsoluteEntrySBO, App, false, out mrpStatistics);
+                        ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(prO.AbsoluteEntrySBO, App, false, ref mrpStatistics);
                     }
                     catch (Exception exc)
                     {

@@ -776,7 +776,7 @@ namespace ValmeTor.BxPPSForms
                         continue;
 
                     if (!myMRPStatistics.Parameters.DisplayItemsWithoutRequirements
-                        && !myMRPStatistics.ItemsHavingRecommendations.Contains(new object[] { itemNo }))
+                        && !myMRPStatistics.ItemsHavingRecommendations.Contains(itemNo))
                     {
                         continue;
                     }
@@ -797,7 +797,7 @@ namespace ValmeTor.BxPPSForms
                         continue;
 
                     if (!myMRPStatistics.Parameters.DisplayItemsWithoutRequirements
-                        && !myMRPStatistics.ItemsHavingRecommendations.Contains(new object[] { itemNo }))
+                        && !myMRPStatistics.ItemsHavingRecommendations.Contains(itemNo))
                     {
                         continue;
                     }

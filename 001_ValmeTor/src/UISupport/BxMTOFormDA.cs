@@ -6,7 +6,7 @@ using System.Data;
 
 namespace ValmeTor.UISupport
 {
-    public class BxMTOFormDA : BxFormUI, BxMTOItemFKFieldSetContainer, BxMTOBusinessPartnerFKFieldSetContainer, BxIChooseFromListClient
+    public partial class BxMTOFormDA : BxFormUI, BxMTOItemFKFieldSetContainer, BxMTOBusinessPartnerFKFieldSetContainer, BxIChooseFromListClient
     {
         #region General
         public const string BxFormPrefix = "BXMTO";

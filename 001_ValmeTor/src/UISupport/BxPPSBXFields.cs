@@ -664,7 +664,7 @@ namespace ValmeTor.UISupport
             }
         }
 
-        public BxPPSFormUI(BxApplication app, BxFormBorderStyle formStyle,  string typeID, string caption, int width, int height, int boxStacks, string udo, object instanceParam)
+        public BxPPSFormUI(BxApplication app, BxFormBorderStyle formStyle,  string typeID, string caption, int width, int height, int boxStacks = 1, string udo = null, object instanceParam = null)
             : base(app, formStyle, typeID, caption, width, height, boxStacks, udo, instanceParam)
         {
         }

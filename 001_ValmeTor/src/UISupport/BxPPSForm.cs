@@ -16,7 +16,7 @@ using SAPbobsCOM;
 
 namespace ValmeTor.UISupport
 {
-	public class BxPPSForm: BxForm,
+	public partial class BxPPSForm: BxForm,
 		BxIChooseFromListClient
 	{
 		// +
@@ -264,7 +264,7 @@ namespace ValmeTor.UISupport
 			BxItemBox box,
 			BxLabeledItem resourceTypeItem,
 			string uid, string caption,
-			bool bindToUDS, bool isMandatory)
+			bool bindToUDS = true, bool isMandatory = false)
 		{
 			return AddResourceFKFieldSet(box, resourceTypeItem, uid, caption, bindToUDS, isMandatory, true);
 		}
@@ -316,7 +316,7 @@ namespace ValmeTor.UISupport
 			BxItemBox box,
 			BxLabeledItem resourceTypeItem,
 			string uid, string caption,
-			bool bindToUDS, bool isMandatory)
+			bool bindToUDS = true, bool isMandatory = false)
 		{
 			return AddResourceFeatureFKFieldSet(box, resourceTypeItem, uid, caption,
 				 bindToUDS, isMandatory, true);

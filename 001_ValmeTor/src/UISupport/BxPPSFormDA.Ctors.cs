@@ -32,9 +32,40 @@ namespace ValmeTor.UISupport
         public BxPPSFormDA(BxApplication app, string typeID, string caption, int width, int height, SAPbouiCOM.BoFormBorderStyle formStyle, string udo, object instanceParam)
             : base(app, (BxFormBorderStyle)formStyle, typeID, caption, width, height, 1, udo, instanceParam)
         {}
+        /// <summary>Every framework form is opened as a new host form, so the open mode adds nothing.</summary>
+        public BxPPSFormDA(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int width, int height, OpenFormModeEnum openMode, string udo, object instanceParam)
+            : base(app, formStyle, typeID, caption, width, height, 1, udo, instanceParam)
+        {}
+        /// <summary>
+        /// A resizable one-stack form. The host client draws at one scale, so the size is taken
+        /// as given whatever the scaling says.
+        /// </summary>
+        public BxPPSFormDA(BxApplication app, string typeID, string caption, int width, int height, Form_DpiScaling scaling)
+            : base(app, BxFormBorderStyle.fbsResizable, typeID, caption, width, height, 1, null, null)
+        {}
         /// <summary>The form's parameters are handed to PreInitialize as its instance parameter.</summary>
         public BxPPSFormDA(BxApplication app, string typeID, string caption, int width, int height, int boxStacks, object formParams)
             : base(app, BxFormBorderStyle.fbsResizable, typeID, caption, width, height, boxStacks, null, formParams)
+        {}
+    }
+
+    public partial class BxMTOFormDA
+    {
+        /// <summary>
+        /// The constructor in panel terms: the size in pixels, the panel columns (box stacks). The
+        /// host keeps the fields' own border, so a field-set border style given here changes nothing.
+        /// </summary>
+        public BxMTOFormDA(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int widthInNewPixel, int heightInNewPixel,
+            int panelColumns, object fieldSetBorderStyleParam, object instanceParam)
+            : base(app, formStyle, typeID, caption, widthInNewPixel, heightInNewPixel, panelColumns, null, instanceParam)
+        {}
+    }
+
+    public partial class BxPPSForm
+    {
+        /// <summary>A form with one box stack and the host's border style.</summary>
+        public BxPPSForm(BxApplication app, string typeID, string caption, int width, int height, SAPbouiCOM.BoFormBorderStyle borderStyle)
+            : base(app, (BxFormBorderStyle)borderStyle, typeID, caption, width, height, 1, null, null)
         {}
     }
 }

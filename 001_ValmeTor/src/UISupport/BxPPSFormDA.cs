@@ -424,7 +424,7 @@ namespace ValmeTor.UISupport
         /// The leftUid/rightUid form names the two UI items of the field set separately. The
         /// single-uid form leaves both names to the helper.
         /// </summary>
-        public virtual BxPPSItemFKFieldSet AddItemFKFieldSet(BxItemBox box, string leftUid, string rightUid, string caption, bool bindToUDS, bool isMandatory, bool isOperation)
+        public virtual BxPPSItemFKFieldSet AddItemFKFieldSet(BxItemBox box, string leftUid, string rightUid, string caption, bool bindToUDS, bool isMandatory, bool isOperation = false)
         {
             return AddItemFKFieldSet(box, leftUid, rightUid, caption, bindToUDS, isMandatory, true, isOperation);
         }

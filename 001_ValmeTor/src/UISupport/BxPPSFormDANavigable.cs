@@ -13,7 +13,7 @@ namespace ValmeTor.UISupport
 	/// </summary>
 	public abstract class BxPPSFormDANavigable : BxPPSFormDA
 	{
-		public BxPPSFormDANavigable(BxApplication app, string typeID, string caption, int width, int height, int boxStacks, string udo, object instanceParam)
+		public BxPPSFormDANavigable(BxApplication app, string typeID, string caption, int width, int height, int boxStacks = 1, string udo = null, object instanceParam = null)
 			: base( app, typeID, caption, width, height, boxStacks, udo, instanceParam )
 		{ }
 

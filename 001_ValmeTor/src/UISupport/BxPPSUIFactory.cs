@@ -773,7 +773,7 @@ namespace ValmeTor.UISupport
 		}
 
 		public virtual Frm_SOLReferences NewFrm_SOLReferences(VVOrderTypeEnum orderType, int orderDocEntry, int orderDocNum,
-			int orderLineNumber, int orderLineVisual, string itemCode, string itemName, Decimal quantity, String uom, DateTime dueDate)
+			int orderLineNumber, int orderLineVisual, string itemCode = null, string itemName = null, Decimal quantity = 0m, String uom = null, DateTime dueDate = default(DateTime))
         {
 			return new Frm_SOLReferences(App,orderType,orderDocEntry,orderDocNum,orderLineNumber,orderLineVisual,itemCode,itemName,quantity,uom,dueDate);
 		}

@@ -30,6 +30,9 @@ namespace SAPbouiCOM.Host
             }
         }
         internal DataTableHost Table { get { return myTable; } }
+        Item Grid.Item { get { return Item; } }
+        internal readonly CommonSettingHost Settings = new CommonSettingHost();
+        public CommonSetting CommonSetting { get { return Settings; } }
         public GridRows Rows { get { return new GridRowsHost(this); } }
         public BoMatrixSelect SelectionMode { get; set; } = BoMatrixSelect.ms_Auto;
         public void AutoResizeColumns() { }
@@ -37,6 +40,13 @@ namespace SAPbouiCOM.Host
         public int CollapseLevel { get; set; }
         /// <summary>Whether the groups are shown collapsed (CollapseAll/ExpandAll); not drawn by the stand-in.</summary>
         public bool Collapsed;
+    }
+
+    public class CommonSettingHost : HostObject, CommonSetting
+    {
+        /// <summary>Background colour (RGB as the client takes it) by row and column.</summary>
+        public readonly Dictionary<Tuple<int, int>, int> CellBackColors = new Dictionary<Tuple<int, int>, int>();
+        public void SetCellBackColor(int Row, int Column, int Color) { lock (CellBackColors) CellBackColors[Tuple.Create(Row, Column)] = Color; }
     }
 
     public class GridRowsHost : HostObject, GridRows

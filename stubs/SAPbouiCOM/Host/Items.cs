@@ -422,7 +422,7 @@ namespace SAPbouiCOM.Host
 
     public class PictureBoxHost : SpecificBase, PictureBox
     {
-        public PictureBoxHost(FormHost form, ItemHost item) : base(form, null, null) { }
+        public PictureBoxHost(FormHost form, ItemHost item, Func<string> get = null, Action<string> set = null) : base(form, get, set) { }
         public string Picture { get { return RawValue; } set { RawValue = value; } }
         public DataBind DataBind { get { return Bind; } }
     }

@@ -250,6 +250,7 @@ namespace SAPbouiCOM.Host
             {
                 case BoFormItemTypes.it_COMBO_BOX: return new ComboBoxHost(Matrix.Form, null, get, myValidValues, set);
                 case BoFormItemTypes.it_CHECK_BOX: return new CheckBoxHost(Matrix.Form, null, get, set);
+                case BoFormItemTypes.it_PICTURE: return new PictureBoxHost(Matrix.Form, null, get, set);
                 default: return new EditTextHost(Matrix.Form, null, get, set);
             }
         }

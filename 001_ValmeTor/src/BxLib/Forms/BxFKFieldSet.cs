@@ -48,7 +48,7 @@ namespace BxLib
         public BxChooseFromListUI CFL2 { get; private set; }
 
         /// <summary>Attaches the choose-from-list to the code field and a second one of the same objects to the description field (CFL2).</summary>
-        public new BxChooseFromListUI AddChooseFromList(BxFormUI form, int objectType, string alias, SAPbouiCOM.Conditions conditions)
+        public new BxChooseFromListUI AddChooseFromList(BxFormUI form, int objectType, string alias, SAPbouiCOM.Conditions conditions = null)
         {
             BxChooseFromListUI cfl = base.AddChooseFromList(form, objectType, alias, conditions);
             ChooseFromListCreationParams cp = (ChooseFromListCreationParams)App.SBOApplication.CreateObject(BoCreatableObjectType.cot_ChooseFromListCreationParams);
@@ -120,6 +120,14 @@ namespace BxLib
         {
             ValueAsString = code;
             RightValueAsString = name;
+        }
+
+        /// <summary>Shows a referenced document: its number, its description and its numbering series.</summary>
+        public void SetValues(string code, string name, int series)
+        {
+            SetValues(code, name);
+            if (SeriesComboBox != null)
+                SeriesComboBox.Select(series.ToString(System.Globalization.CultureInfo.InvariantCulture), BoSearchKey.psk_ByValue);
         }
 
         /// <summary>Clears the name (the code no longer names an object).</summary>

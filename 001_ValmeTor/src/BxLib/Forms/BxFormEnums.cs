@@ -95,6 +95,21 @@ namespace BxLib
         CenteredInScreen = 1,
     }
 
+    /// <summary>How a form is opened when one of its type is already open: always as a new form.</summary>
+    public enum OpenFormModeEnum
+    {
+        AlwaysNew = 0,
+    }
+
+    /// <summary>Which of a form's sizes follow the screen's scaling.</summary>
+    public enum Form_DpiScaling
+    {
+        None = 0,
+        Width = 1,
+        Height = 2,
+        Both = Width | Height,
+    }
+
     /// <summary>Where a new form opened from another form is put.</summary>
     public enum BxFormStartPosition
     {

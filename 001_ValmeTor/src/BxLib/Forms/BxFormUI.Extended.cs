@@ -57,6 +57,37 @@ namespace BxLib
         public virtual System.Data.DataColumn TxUDFFormPrimaryKeyColumn { get { return null; } }
         public virtual BxLabeledItem TxUDFFormPrimaryKeyItem { get { return null; } }
 
+        /// <summary>The host's View > User-Defined Fields menu: opens and closes the side form of a form with UseTxUDFForm.</summary>
+        public const string MENU_VIEW_USERDEFINEDFIELDS = "6913";
+
+        /// <summary>The open user-defined fields side form (null while it is closed).</summary>
+        protected TxUDFForm myTxUDFForm;
+
+        private void ToggleTxUDFForm()
+        {
+            if (myTxUDFForm != null)
+                myTxUDFForm.Close();
+            else
+            {
+                myTxUDFForm = new TxUDFForm(App, this);
+                if (TxUDFFormPrimaryKeyItem != null)
+                    myTxUDFForm.LoadFromDataBase(TxUDFFormPrimaryKeyItem.ValueAsString);
+            }
+        }
+
+        internal void TxUDFFormClosed(TxUDFForm form)
+        {
+            if (myTxUDFForm == form)
+                myTxUDFForm = null;
+        }
+
+        /// <summary>Fills the open side form with the user-defined field values of the record with the key.</summary>
+        public void TxUDFFormLoadFromDataBase(string key)
+        {
+            if (myTxUDFForm != null)
+                myTxUDFForm.LoadFromDataBase(key);
+        }
+
         /// <summary>Fills the category choice of the user-defined fields side form; derived forms add their categories.</summary>
         protected virtual void AddValidValuesToUDFFormCategories(SAPbouiCOM.ComboBox categoriesComboBox)
         {

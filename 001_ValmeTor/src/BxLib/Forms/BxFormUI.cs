@@ -60,6 +60,12 @@ namespace BxLib
         {
         }
 
+        /// <summary>The host's form mode names the mode the form starts in.</summary>
+        public BxFormUI(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int width, int height, SAPbouiCOM.BoFormMode mode, string udo, object instanceParam)
+            : this(app, formStyle, typeID, caption, width, height, (BxFormMode)mode, udo, instanceParam)
+        {
+        }
+
         /// <summary>A form placed on the desktop as the position says.</summary>
         public BxFormUI(BxApplication app, BxFormBorderStyle formStyle, string typeID, string caption, int width, int height, BxFormPosition position, string udo, object instanceParam)
             : this(app, formStyle, typeID, caption, width, height, 1, BxFormMode.fm_OK_MODE, udo, instanceParam, position)
@@ -376,6 +382,12 @@ namespace BxLib
         {
             DBDataSource ds = mySBOForm.DataSources.DBDataSources.Item(tableName);
             return ds.GetValue(alias, ds.Offset);
+        }
+
+        /// <summary>The value of a field of a database data source of the form, in the given record (from 0).</summary>
+        public string GetDBDSValue(string tableName, string alias, int record)
+        {
+            return mySBOForm.DataSources.DBDataSources.Item(tableName).GetValue(alias, record);
         }
 
         /// <summary>Adds a user data source to the host form (length 0: the type's own, for numbers and dates).</summary>
@@ -705,6 +717,10 @@ namespace BxLib
                 case MENU_ADDROW: MenuEvent_AddRow(eventData, bubbleEvent); break;
                 case MENU_DELETEROW: MenuEvent_DeleteRow(eventData, bubbleEvent); break;
                 case MENU_DUPLICATEROW: MenuEvent_DuplicateRow(eventData, bubbleEvent); break;
+                case MENU_VIEW_USERDEFINEDFIELDS:
+                    if (UseTxUDFForm && TxUDFFormPrimaryKeyColumn != null && !eventData.BeforeAction)
+                        ToggleTxUDFForm();
+                    break;
                 case MENU_PRINT:
                 case MENU_PRINTPREVIEW: PrintEventHandler(new BxPrintEvent(UniqueID, eventData.BeforeAction, PrintObjectKey()), bubbleEvent); break;
             }

@@ -25,7 +25,7 @@ namespace BxLib
         public string UniqueID { get { return myUniqueID; } }
         /// <summary>The data set column the grid column shows (null for a column added by UID).</summary>
         public System.Data.DataColumn DataColumn { get; private set; }
-        public BoLinkedObject LinkedObject { get; private set; }
+        public BoLinkedObject LinkedObject { get; set; }
         /// <summary>The host grid column.</summary>
         public SAPbouiCOM.GridColumn Column { get { return myGrid.AsGrid.Columns.Item(myUniqueID); } }
 

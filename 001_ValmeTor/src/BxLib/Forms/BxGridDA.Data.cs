@@ -147,7 +147,7 @@ namespace BxLib
         }
 
         /// <summary>As LoadFromDataTable, but each cell is written to the host grid as it is copied (CopyFromDataRowNew).</summary>
-        public virtual void LoadFromDataTableNew(DataTable table, bool doFreeze, bool setDefaultIfDBNull)
+        public virtual void LoadFromDataTableNew(DataTable table, bool doFreeze, bool setDefaultIfDBNull = false)
         {
             if (doFreeze)
                 ContainerForm.Freeze();

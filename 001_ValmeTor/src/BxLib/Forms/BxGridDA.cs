@@ -13,7 +13,7 @@ namespace BxLib
     /// the grid the host events of its item (ItemEvent_...) and the row menus while it is the
     /// active item (MenuEvent_AddRow, ...DeleteRow, ...DuplicateRow).
     /// </summary>
-    public partial class BxGridDA : BxGrid
+    public partial class BxGridDA : BxGrid, BxMultiRowUIItem
     {
         private readonly SAPbouiCOM.Item myItem;
         private readonly SAPbouiCOM.DataTable myDataTable;
@@ -86,7 +86,7 @@ namespace BxLib
             return c;
         }
 
-        public BxGridColumn AddColumn(string caption, string uid, BoGridColumnType uiType, BoFieldsType fieldType, int length)
+        public BxGridColumn AddColumn(string caption, string uid, BoGridColumnType uiType, BoFieldsType fieldType = BoFieldsType.ft_AlphaNumeric, int length = 254)
         {
             return AddColumn(caption, uid, uiType, fieldType, length, null, BoLinkedObject.lf_None);
         }

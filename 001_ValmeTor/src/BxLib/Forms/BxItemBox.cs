@@ -36,6 +36,14 @@ namespace BxLib
             myLabelRatio = labelRatio <= 0 || labelRatio >= 1 ? 0.5 : labelRatio;
         }
 
+        /// <param name="dataColumnCaption">Fields of data set columns are labeled with the columns' captions (as they always are here).</param>
+        /// <param name="uppercase">Labels in capitals; not supported by this host, labels are shown as given.</param>
+        /// <param name="windowWidthRatio">The part of the box's width the labels take.</param>
+        public BxItemBox(BxApplication app, BxUIComponent parent, BxLayoutConditions layoutConditions, bool dataColumnCaption, bool uppercase, double windowWidthRatio)
+            : this(app, parent, false, false, windowWidthRatio, layoutConditions)
+        {
+        }
+
         public IList<BxLabeledItem> Items { get { return myItems; } }
         public double LabelRatio { get { return myLabelRatio; } }
 
@@ -229,6 +237,14 @@ namespace BxLib
             BoFormItemTypes type = dataType == BxDataType.Boolean ? BoFormItemTypes.it_CHECK_BOX : BoFormItemTypes.it_EDIT;
             return Add(new BxLabeledItem(this, IsEmpty(column.Caption) ? column.ColumnName : column.Caption, UIDFor(column), type, 0u,
                 BxLinkedObject.None, null, null, dataType, column.MaxLength > 0 ? column.MaxLength : 0, false));
+        }
+
+        /// <param name="flags">BxLabeledItem.FLAG_* bits; the caller fills the values.</param>
+        public BxLabeledItem AddLabeledComboBoxForDataColumn(System.Data.DataColumn column, uint flags)
+        {
+            string uid = UIDFor(column);
+            return AddLabeledComboBox(IsEmpty(column.Caption) ? column.ColumnName : column.Caption, uid, flags,
+                BxLinkedObject.None, uid, null, BxDataType.ValidValue, column.MaxLength > 0 ? column.MaxLength : 0);
         }
 
         public BxLabeledItem AddLabeledComboBoxForDataColumn(System.Data.DataColumn column, BxValidValues validValues = null)

@@ -75,7 +75,7 @@ namespace BxLib
                     ((CheckBox)myDataEntryItem.Specific).Caption = "";
                 if (dataSourceUID != null)
                     BindToUserDataSource(dataSourceUID, type);
-                if (readOnly)
+                if (readOnly || (flags & (uint)BxFlags.DataEntryReadOnly) != 0)
                     myDataEntryItem.Enabled = false;
                 if (HasLinkedButton(flags, linkedObject))
                 {
@@ -120,7 +120,7 @@ namespace BxLib
             UserDataSourceUID = dataSourceUID;
         }
 
-        private static BoDataType SBODataType(BxDataType type)
+        internal static BoDataType SBODataType(BxDataType type)
         {
             switch (type)
             {
@@ -221,7 +221,7 @@ namespace BxLib
         /// projects...) to the field: the chosen object's `alias` field is put in; conditions
         /// (null: none) restrict the list.
         /// </summary>
-        public BxChooseFromListUI AddChooseFromList(BxFormUI form, int objectType, string alias, SAPbouiCOM.Conditions conditions)
+        public BxChooseFromListUI AddChooseFromList(BxFormUI form, int objectType, string alias, SAPbouiCOM.Conditions conditions = null)
         {
             ChooseFromListCreationParams cp = (ChooseFromListCreationParams)App.SBOApplication.CreateObject(BoCreatableObjectType.cot_ChooseFromListCreationParams);
             cp.UniqueID = "CFL" + DataEntryItemUniqueID;

@@ -27,4 +27,11 @@ namespace BxLib
         /// <summary>Over the middle of the client's main window.</summary>
         CenterMainForm = 1,
     }
+
+    /// <summary>Flags of a labeled item beyond BxLabeledItem.FLAG_*.</summary>
+    public enum BxFlags : uint
+    {
+        /// <summary>The data entry item can not be edited.</summary>
+        DataEntryReadOnly = 4096u,
+    }
 }

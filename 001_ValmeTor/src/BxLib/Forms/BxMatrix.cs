@@ -8,7 +8,7 @@ namespace BxLib
     /// order): the host's matrix item, taken over as it is. The form hands the matrix the host
     /// events of its item (ItemEvent_...) and the row menus while it is the active item.
     /// </summary>
-    public class BxMatrix : BxUIComponent
+    public class BxMatrix : BxUIComponent, BxMultiRowUIItem
     {
         private readonly SAPbouiCOM.Item myItem;
 
@@ -52,6 +52,23 @@ namespace BxLib
         public string GetCellValue(string columnUID, int row)
         {
             return BxFormUI.GetSpecificValue(Matrix.GetCellSpecific(columnUID, row));
+        }
+
+        /// <summary>Shows the image file in a cell of a picture column.</summary>
+        public void SetPictureInCell(string columnUID, int row, string picture)
+        {
+            ((PictureBox)Matrix.GetCellSpecific(columnUID, row)).Picture = picture;
+        }
+
+        public void SetPictureInCell(SAPbouiCOM.Column column, int row, string picture)
+        {
+            ((PictureBox)column.Cells.Item(row).Specific).Picture = picture;
+        }
+
+        /// <summary>The image file a cell of a picture column shows.</summary>
+        public string GetPictureInCell(SAPbouiCOM.Column column, int row)
+        {
+            return ((PictureBox)column.Cells.Item(row).Specific).Picture;
         }
 
         /// <summary>The matrix with all its rows, as the host writes it in XML.</summary>

@@ -9,6 +9,17 @@ namespace BxLib
     /// the components of a row share its width. A box lays its items out in RowItemCount columns
     /// and is at least Rows item rows high.
     /// </summary>
+    public enum BxLayoutCondition
+    {
+        HorizontalTakeProportionally,
+    }
+
+    /// <summary>A component showing rows (a grid or a matrix).</summary>
+    public interface BxMultiRowUIItem
+    {
+        int RowCount { get; }
+    }
+
     /// <summary>How a box places its items: side by side along the x axis, or one under the other.</summary>
     public enum ItemBoxLayoutOrientation
     {
@@ -38,7 +49,7 @@ namespace BxLib
         }
 
         /// <summary>The form mode some forms pass as the column count (fm_OK_MODE: one column).</summary>
-        public BxLayoutConditions(SAPbouiCOM.BoFormMode rowItemCount, bool expand, int rows, bool fullPage = false)
+        public BxLayoutConditions(SAPbouiCOM.BoFormMode rowItemCount, bool expand = true, int rows = 1, bool fullPage = false)
             : this((int)rowItemCount, expand, rows, fullPage)
         {
         }
@@ -77,6 +88,17 @@ namespace BxLib
             : this(1, expand, rows, fullPage)
         {
             Orientation = orientation;
+        }
+
+        public BxLayoutConditions(BxItemBoxOrientationEnum orientation, bool expand, int rows, bool fullPage = false)
+            : this(orientation == BxItemBoxOrientationEnum.Horizontal ? ItemBoxLayoutOrientation.AlonAbscissa : ItemBoxLayoutOrientation.AlonOrdinate, expand, rows, fullPage)
+        {
+        }
+
+        /// <summary>HorizontalTakeProportionally: the component shares the row's width with the others in it.</summary>
+        public BxLayoutConditions(BxLayoutCondition condition)
+            : this(1, true, 1, false)
+        {
         }
 
         public BxLayoutConditions(BxLayoutHeight height, bool expand, int rows, bool fullPage = false)
@@ -155,6 +177,9 @@ namespace BxLib
         public SAPbouiCOM.Form SBOForm { get { return ContainerForm.SBOForm; } }
         public SAPbouiCOM.Items SBOFormItems { get { return ContainerForm.SBOFormItems; } }
         public SAPbouiCOM.ChooseFromListCollection SBOFormChooseFromLists { get { return ContainerForm.SBOFormChooseFromLists; } }
+
+        /// <summary>The form the component is on, for derived components that hide ContainerForm with a narrower type.</summary>
+        protected BxFormUI myContainerForm { get { return ContainerForm; } }
 
         public virtual BxFormUI ContainerForm
         {

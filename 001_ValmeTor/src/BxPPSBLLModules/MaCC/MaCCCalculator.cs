@@ -350,7 +350,7 @@ namespace BxPPSBLLModules.MaCC
             if (list != null)
                 int.TryParse(PriceListVV.Where(v => v.Value == list.PriceListNameSBO).Select(v => v.Key).FirstOrDefault(), out priceList);
             if (priceList == 0 && job.Tree != null)
-                int.TryParse(job.Tree.PriceListSBO, out priceList);
+                priceList = job.Tree.PriceListSBO;
             if (priceList == 0)
                 priceList = 1;
             string currency;

@@ -112,7 +112,7 @@ namespace BxPPSDataSets.DataObjects
 
         public partial class MaCCCostAmountObjectRow : BxPPSDataObjectRow<BxPPSDataSet.MaCCCostAmountRow>
         {
-            public string ProductionOrder { get; set; }
+            public int ProductionOrder { get; set; }
         }
 
         public partial class MaCCCostSchemaObjectList : BxPPSDataObjectList<MaCCCostSchemaObjectRow, BxPPSDataSet.MaCCCostSchemaRow>
@@ -254,7 +254,7 @@ namespace BxPPSDataSets.DataObjects
             public decimal CalculationBaseQuantity { get; set; }
             public bool IsVirtualTrans { get; set; }
             public BxPPSDataSet.VVMilestoneTypeEnum MilestoneType { get; set; }
-            public string PriceListSBO { get; set; }
+            public int PriceListSBO { get; set; }
             public List<ProductTrees_LinesObjectRow> ProductTrees_Lines { get; set; } = new ProductTrees_LinesObjectList();
             public decimal QuantitySBO { get; set; }
             public int RecipeVersion { get; set; }
@@ -500,7 +500,7 @@ namespace BxPPSDataSets.DataObjects
             public DateTime OrderDateSBO { get; set; }
             public int OriginNumberSBO { get; set; }
             public decimal PlannedQuantitySBO { get; set; }
-            public int PmxProductionLineTrans { get; set; }
+            public string PmxProductionLineTrans { get; set; }
             public string PmxStatusTrans { get; set; }
             public DateTime PreferredBeginDate { get; set; }
             public BxLibCore.BxTime PreferredBeginTime { get; set; }
