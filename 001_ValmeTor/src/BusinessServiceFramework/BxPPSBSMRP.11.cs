@@ -731,7 +731,7 @@ namespace ValmeTor.BusinessServiceFramework
         }
         
         public BxPPSDataSet RunMRPAllocationSimulationProgressBar(
-            ValmeTor appUI, BxPPSMRPStatistics mrpStats, VirtualProductionOrderPinningCache vpoCache)
+            ValmeTor appUI, BxPPSMRPStatistics mrpStats, VirtualProductionOrderPinningCache vpoCache = null)
         {
             return RunMRPAllocationSimulationProgressBar(appUI, mrpStats, false, DateTime.MinValue, (List<string>)null, vpoCache);
         }

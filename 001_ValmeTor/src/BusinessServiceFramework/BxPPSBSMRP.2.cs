@@ -275,7 +275,7 @@ namespace ValmeTor.BusinessServiceFramework
         }
 
         public void RunMRPForScenarioProgressBar(ValmeTor appUI, string scenario, BxPPSMRPStatistics mrpStatistic, 
-            bool showOutputOnScreen )
+            bool showOutputOnScreen = true )
         {
             RunMRPForScenarioProgressBar(appUI, scenario, mrpStatistic, 
                 showOutputOnScreen, false);

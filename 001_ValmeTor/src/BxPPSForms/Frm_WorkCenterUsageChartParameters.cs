@@ -167,7 +167,7 @@ namespace ValmeTor.BxPPSForms
         case ID_PLANNED:
           parameters.SimulatePlannedProductionOrders = true;
 
-          statistics = new BxPPSMRPStatistics(App.DIApplication, notForServerMemory: false);
+          statistics = new BxPPSMRPStatistics(App.DIApplication, false);
           BxPPSBSMRP bsmrp = App.ServiceManager.OpenBxPPSBSMRP();
           parameters.SimulationDataSet = bsmrp.RunMRPAllocationSimulationProgressBar(App, statistics);
           // Only entries of type Error are reported, and each production order at most once. The
@@ -177,7 +177,7 @@ namespace ValmeTor.BxPPSForms
             var allocErrors = new List<int>();
             // A separate statistics object collects just the user-facing allocation errors,
             // leaving the simulation's full statistics untouched.
-            BxPPSMRPStatistics errorLogOnly = new BxPPSMRPStatistics(App.DIApplication, notForServerMemory: true);
+            BxPPSMRPStatistics errorLogOnly = new BxPPSMRPStatistics(App.DIApplication, true);
             foreach (BxPPSMRPStatistics.AllocationLogger.ProdOrderAllocationErrorLogEntry item in statistics.Allocation.ProdOrderAllocationErrors)
             {
               if (item.Type != BxPPSMRPStatistics.AllocationLogger.ProdOrderAllocationLogEntryType.Error)
@@ -194,11 +194,11 @@ namespace ValmeTor.BxPPSForms
                 {
                   allocErrors.Add(item.DocEntry);
                   errorLogOnly.ErrorLogAdd(
-                      errorType: BxPPSDataSet.VVMRPErrorEntryTypeEnum.Error,
+                      mrpErrorEntryType: BxPPSDataSet.VVMRPErrorEntryTypeEnum.Error,
                       message: L.MRPErr_CouldntAllocateProductionOrderProducingFormat(prodOrderRow.DocumentNumberSBO, prodOrderRow.AbsoluteEntrySBO, BxCoreUtility.DecimalToDouble(prodOrderRow.PlannedQuantitySBO), prodOrderRow.ItemNoSBO, prodOrderRow.DueDateSBO),
                       details: msg,
-                      orderNumber: prodOrderRow.DocumentNumberSBO,
-                      absEntry: prodOrderRow.AbsoluteEntrySBO);
+                      prodOrderDocNumber: prodOrderRow.DocumentNumberSBO,
+                      prodOrderDocEntry: prodOrderRow.AbsoluteEntrySBO);
                 }
               }
             }
@@ -232,11 +232,11 @@ namespace ValmeTor.BxPPSForms
             // decision at the end still has one to consult.
             if (runMRPChecked)
             {
-              statistics = new BxPPSMRPStatistics(App.DIApplication, notForServerMemory: false);
+              statistics = new BxPPSMRPStatistics(App.DIApplication, false);
               App.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenarioProgressBar(App, scenarioToLoad.MRPScenarioCodeSBO, statistics);
             }
             else
-              statistics = new BxPPSMRPStatistics(App.DIApplication, notForServerMemory: false);
+              statistics = new BxPPSMRPStatistics(App.DIApplication, false);
             try
             {
               // The bar is set to two steps and advanced once before the load, so it shows as half

@@ -385,6 +385,27 @@ namespace BxLib
             return string.Join(", ", names.ToArray());
         }
 
+        /// <summary>The names of the user-defined fields the grid shows.</summary>
+        public List<string> UDFFieldNames
+        {
+            get
+            {
+                List<string> names = new List<string>();
+                foreach (BxGridColumn c in myUDFColumns)
+                    names.Add(c.UniqueID);
+                return names;
+            }
+        }
+
+        /// <summary>The user-defined field values of a grid row (its Code is left for the caller).</summary>
+        public BxUserTableCustomRow ReadUDFColumnsFromGridRow(int row)
+        {
+            BxUserTableCustomRow result = new BxUserTableCustomRow();
+            foreach (BxGridColumn c in myUDFColumns)
+                result.FieldsValues[c.UniqueID] = GetValueString(c.UniqueID, row);
+            return result;
+        }
+
         /// <summary>The user-defined field values of each row (field -> value), in row order.</summary>
         public List<BxDictionary<string, object>> ReadUDFData()
         {
