@@ -102,10 +102,10 @@ namespace BxPPSBLLModules
                     if (recipe.RowState == DataRowState.Added)
                     {
                         recipe.CreatedDate = now.Date;
-                        recipe.CreatedTime = now.Hour * 100 + now.Minute;
+                        recipe.CreatedTime = new BxTime(now.Hour, now.Minute);
                     }
                     recipe.ModifiedDate = now.Date;
-                    recipe.ModifiedTime = now.Hour * 100 + now.Minute;
+                    recipe.ModifiedTime = new BxTime(now.Hour, now.Minute);
                 }
                 Save(tx, recipes);
                 if (linesToDelete != null && linesToDelete.Count > 0)

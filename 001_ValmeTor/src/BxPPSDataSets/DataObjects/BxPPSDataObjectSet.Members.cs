@@ -160,7 +160,7 @@ namespace BxPPSDataSets.DataObjects
             public bool IsOutsourced { get; set; }
             public bool IsOverlappingOperation { get; set; }
             public bool IsParallelOperation { get; set; }
-            public int ItemsPerOutsourcingUnit { get; set; }
+            public decimal ItemsPerOutsourcingUnit { get; set; }
             public decimal JobTimeInSeconds { get; set; }
             public string MainProductCode { get; set; }
             public string MainProductNameTrans { get; set; }
