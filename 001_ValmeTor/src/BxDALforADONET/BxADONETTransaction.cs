@@ -473,7 +473,7 @@ namespace BxDALforADONET
         /// <summary>The batches of a script: split at lines holding only GO; {0}, {1}... replaced by args.</summary>
         public static List<string> ReadSQLFile(string fileName, params string[] args)
         {
-            string text = File.ReadAllText(fileName);
+            string text = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName));
             if (args != null)
                 for (int i = 0; i < args.Length; i++)
                     text = text.Replace("{" + i + "}", args[i]);
