@@ -35,16 +35,7 @@ namespace ValmeTor
         }
     }
 
-    /// <summary>The application as the shop-floor forms see it: its modules, services, connection and client.</summary>
-    public interface BxPPSApplication
-    {
-        BxPPS_BLL.BxPPS_BLLModulesManager BLLModulesManager { get; }
-        BxDALInterfaces.BxDBConnectionParams DBConnectionParams { get; }
-        SAPbouiCOM.Application SBOApplication { get; }
-        BusinessServiceFramework.BxPPSServiceManager ServiceManager { get; }
-    }
-
-    public partial class ValmeTor : BxPPSApplication
+    public partial class ValmeTor
     {
         /// <summary>Client menu View > System Information: shows technical information in the status bar when checked.</summary>
         public const string MENU_VIEW_SYSTEMINFORMATION = "6657";
