@@ -753,7 +753,6 @@ namespace BxPPSDataSets
             pClosed = Closed,
             Contemplated = 3,
             D_Whorde_PlannedVirtualView = 4,
-            Opened = 5,
             PLANNING = 6,
             [VVCode("P")] Planned = 7,
             ProductionOrderPlanned = Planned,
@@ -763,6 +762,7 @@ namespace BxPPSDataSets
             RELEASED = Released,
             pRelease = Released,
             tp_Released = Released,
+            Opened = Released,
             ProductionOrderMTO = 9,
         }
 
