@@ -363,7 +363,7 @@ namespace SAPbobsCOM
             { BoObjectTypes.oInvoices, new[] { "OINV", "INV1" } }, { BoObjectTypes.oPurchaseInvoices, new[] { "OPCH", "PCH1" } },
             { BoObjectTypes.oInventoryGenEntry, new[] { "OIGN", "IGN1" } }, { BoObjectTypes.oInventoryGenExit, new[] { "OIGE", "IGE1" } },
             { BoObjectTypes.oStockTransfer, new[] { "OWTR", "WTR1" } }, { BoObjectTypes.oPurchaseQuotations, new[] { "OPQT", "PQT1" } },
-            { BoObjectTypes.oPurchaseDeliveryNotes, new[] { "OPDN", "PDN1" } }
+            { BoObjectTypes.oPurchaseDeliveryNotes, new[] { "OPDN", "PDN1" } }, { BoObjectTypes.oPurchaseReturns, new[] { "ORPD", "RPD1" } }
         };
         private readonly BoObjectTypes myType;
         internal Documents(Company co, BoObjectTypes type) : base(co, theTables[type][0], "DocEntry", theTables[type][1], "DocEntry")

@@ -194,6 +194,7 @@ namespace SAPbobsCOM
                 case BoObjectTypes.oStockTransfer:
                 case BoObjectTypes.oPurchaseQuotations:
                 case BoObjectTypes.oPurchaseDeliveryNotes:
+                case BoObjectTypes.oPurchaseReturns:
                     return new Documents(this, Object);
             }
             throw new COMException("Business object not supported: " + Object, -1);

@@ -1,0 +1,123 @@
+using System;
+using BxDALforADONET;
+using BxDALInterfaces;
+using BxPPS_BLL;
+using BxPPSBLLModules;
+using BxPPSDataSets;
+using BxPPSDataSets.DataObjects;
+using Xunit;
+
+namespace AddOnServices.Tests
+{
+    /// <summary>
+    /// A production order of the demo bike with an operation outsourced to a supplier of its own
+    /// (the operation item, the supplier and the order are made per test).
+    /// </summary>
+    public class OutsourcedOperation
+    {
+        public readonly BxDBConnectionParams Params;
+        public readonly BxPPSBLLModule Module;
+        public readonly SAPbobsCOM.Company Company;
+        public readonly string Key = Guid.NewGuid().ToString("N").Substring(0, 10);
+        public readonly string Item, Supplier;
+        public readonly int ProdOrderDocEntry;
+        public readonly BxPPSDataObjectSet.ProductionOrderOperationObjectRow Operation = new BxPPSDataObjectSet.ProductionOrderOperationObjectRow();
+
+        public OutsourcedOperation(BxDBConnectionParams dbParams, decimal quantity)
+        {
+            Params = dbParams;
+            Module = BxPPS_BLLModulesManager.Get(dbParams).GetProdOrderBLLModule();
+            Company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(dbParams);
+            Item = "OP" + Key;
+            Supplier = "V" + Key;
+            SAPbobsCOM.Items item = (SAPbobsCOM.Items)Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+            item.ItemCode = Item;
+            item.ItemName = "Painting " + Key;
+            Assert.Equal(0, item.Add());
+            Sql("INSERT INTO [OCRD] ([CardCode], [CardName], [CardType]) VALUES ('" + Supplier + "', 'Painter " + Key + "', 'S')");
+            SAPbobsCOM.ProductionOrders order = (SAPbobsCOM.ProductionOrders)Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            order.ItemNo = "BIKE";
+            order.PlannedQuantity = (double)quantity;
+            order.DueDate = new DateTime(2031, 9, 1);
+            Assert.Equal(0, order.Add());
+            ProdOrderDocEntry = int.Parse(Company.GetNewObjectKey());
+            Operation.Code = "O" + Key;
+            Operation.Name = Operation.Code;
+            Operation.ProductionOrderDocEntry = ProdOrderDocEntry;
+            Operation.OperationCode = Item;
+            Operation.OperationName = "Painting";
+            Operation.IsOutsourced = true;
+            Operation.PlannedQuantity = quantity;
+            Operation.EndDate = new DateTime(2031, 8, 20);
+            BxPPSDataObjectSet.ProductionOrderOperationObjectList operations = new BxPPSDataObjectSet.ProductionOrderOperationObjectList();
+            operations.Add(Operation);
+            Module.ProductionOrderOperationCreateOrUpdate(dbParams, operations, true, true, false);
+        }
+
+        public void Sql(string sql)
+        {
+            using (BxADONETTransaction tx = new BxADONETTransaction(Params, false))
+            {
+                tx.ExecuteSQL(sql);
+                tx.Commit();
+            }
+        }
+
+        /// <summary>A document of the supplier with one line of the operation item, as the client adds it; its doc entry.</summary>
+        public int AddDocument(SAPbobsCOM.BoObjectTypes type, decimal quantity)
+        {
+            SAPbobsCOM.Documents document = (SAPbobsCOM.Documents)Company.GetBusinessObject(type);
+            document.CardCode = Supplier;
+            document.DocDueDate = new DateTime(2031, 8, 15);
+            document.Lines.ItemCode = Item;
+            document.Lines.Quantity = (double)quantity;
+            Assert.Equal(0, document.Add());
+            return int.Parse(Company.GetNewObjectKey());
+        }
+    }
+
+    /// <summary>
+    /// Jobs "purchase order extension for outsourced operations" (form 142: after add, after update)
+    /// and "goods receipt PO and goods return: outsourcing updates" (forms 143 and 182, after add):
+    /// what the form extensions call.
+    /// </summary>
+    public class OutsourcingPurchaseOrderJobTests : IClassFixture<CompanyDatabase>
+    {
+        private readonly OutsourcedOperation myData;
+
+        public OutsourcingPurchaseOrderJobTests(CompanyDatabase db)
+        {
+            myData = new OutsourcedOperation(db.Params, 6m);
+        }
+
+        [Fact]
+        public void PurchaseOrderOfAnOutsourcedOperationGetsItsExtensionAndReceiptsCountOnIt()
+        {
+            BxPPSBLLModule module = myData.Module;
+            int poDocEntry = myData.AddDocument(SAPbobsCOM.BoObjectTypes.oPurchaseOrders, 6m);
+
+            // SBOFrm_PurchaseOrder.FormDataEvent_Add, after a successful add
+            module.PurchaseOrderLineExtensionCreateForPO(myData.Params, poDocEntry);
+
+            BxPPSDataSet.PurchaseOrderLineExtensionRow extension = module.PurchaseOrderLineExtensionGetByPurchaseOrderDocEntry(myData.Params, poDocEntry);
+            Assert.NotNull(extension);
+            Assert.Equal(myData.Operation.Code, extension.ProductionOrderOperationLineID);
+            Assert.Equal(myData.ProdOrderDocEntry, extension.ProductionOrderDocEntry);
+            Assert.Equal(myData.Supplier, extension.Supplier);
+            Assert.Equal(6m, extension.QuantityOnOrder);
+            // SBOFrm_PurchaseOrder.OnUpdateButtonPressed: the line of the operation, compared with what is on order
+            Assert.Equal(extension.QuantityOnOrder, module.PurchaseOrderLineGetByDocEntryAndItemCode(myData.Params, poDocEntry, extension.OperationCode).QuantitySBO);
+
+            // SBOFrm_GoodsReceiptPO.FormDataEvent_Add, after a successful add
+            int receiptDocEntry = myData.AddDocument(SAPbobsCOM.BoObjectTypes.oPurchaseDeliveryNotes, 4m);
+            module.PurchaseQuotationLineExtensionUpdateForGoodsReceiptPO(myData.Params, receiptDocEntry);
+            module.PurchaseOrderLineExtensionUpdateForGoodsReceiptPO(myData.Params, receiptDocEntry);
+            Assert.Equal(4m, module.PurchaseOrderLineExtensionGetByPurchaseOrderDocEntry(myData.Params, poDocEntry).QuantityReceived);
+
+            // SBOFrm_GoodsReturn.FormDataEvent_Add, after a successful add
+            int returnDocEntry = myData.AddDocument(SAPbobsCOM.BoObjectTypes.oPurchaseReturns, 1m);
+            module.OutsourcingDataUpdateForGoodsReturn(myData.Params, returnDocEntry);
+            Assert.Equal(3m, module.PurchaseOrderLineExtensionGetByPurchaseOrderDocEntry(myData.Params, poDocEntry).QuantityReceived);
+        }
+    }
+}
