@@ -408,6 +408,8 @@ namespace SAPbobsCOM
                     if (l.Has("OpenQty")) l.Values["OpenQty"] = l.Get("Quantity");
                     if (l.Has("LineStatus")) l.Values["LineStatus"] = "O";
                 }
+                if (Head.Has("CardName") && Head.Str("CardName") == "" && Head.Str("CardCode") != "")
+                    Head.Values["CardName"] = Co.Query("SELECT CardName FROM OCRD WHERE CardCode = @c", "@c", Head.Str("CardCode")).Rows.Cast<DataRow>().Select(r => r[0]).FirstOrDefault();
                 int entry = 0;
                 Co.Atomic(() =>
                 {

@@ -11,7 +11,8 @@ namespace AddOnServices.Tests
 {
     /// <summary>
     /// A production order of the demo bike with an operation outsourced to a supplier of its own
-    /// (the operation item, the supplier and the order are made per test).
+    /// (the operation item, the supplier and the order are made per test); the operation is the
+    /// order's line of the operation item and needs the order's frame.
     /// </summary>
     public class OutsourcedOperation
     {
@@ -39,6 +40,17 @@ namespace AddOnServices.Tests
             order.ItemNo = "BIKE";
             order.PlannedQuantity = (double)quantity;
             order.DueDate = new DateTime(2031, 9, 1);
+            // the frame goes to the supplier for the operation (its material), then the operation's own line
+            order.Lines.ItemNo = "FRAME";
+            order.Lines.BaseQuantity = 1;
+            order.Lines.PlannedQuantity = (double)quantity;
+            order.Lines.UserFields.Fields.Item("U_BXPBxID").Value = "M" + Key;
+            order.Lines.UserFields.Fields.Item("U_BXPOperationReference").Value = "O" + Key;
+            order.Lines.Add();
+            order.Lines.ItemNo = Item;
+            order.Lines.BaseQuantity = 1;
+            order.Lines.PlannedQuantity = (double)quantity;
+            order.Lines.UserFields.Fields.Item("U_BXPBxID").Value = "O" + Key;
             Assert.Equal(0, order.Add());
             ProdOrderDocEntry = int.Parse(Company.GetNewObjectKey());
             Operation.Code = "O" + Key;

@@ -28,7 +28,7 @@ namespace BxPPSBLLModules
         private string OutsourcingDocumentCreate(BxDBConnectionParams dbParams, SAPbobsCOM.BoObjectTypes type, BxPPSDataObjectSet.ProductionOrdersObjectRow prodOrder,
             BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation, BxPPSDataObjectSet.ProductionOrderOperationSuppliersObjectRow supplier, decimal quantity)
         {
-            string bxID = Guid.NewGuid().ToString("N");
+            string bxID = Manager.GetSequenceService().GetNextNumber();
             DateTime due = !BxCoreUtility.IsEmpty(operation.EndDate) ? operation.EndDate : prodOrder.DueDateSBO;
             DocumentLine line = new DocumentLine(operation.OperationCode, quantity, prodOrder.WarehouseSBO) { ShipDate = due };
             int docNum;
@@ -139,6 +139,9 @@ namespace BxPPSBLLModules
             row.OperationCode = operation.OperationCode;
             row.ProductionOrderOperationLineID = operation.Code;
             row.ProductionOrderDocEntry = operation.ProductionOrderDocEntry;
+            BxPPSDataSet.ProductionOrders_LinesRow operationLine = ProdOrderLineGetByObjEntry(dbParams, operation.Code);
+            if (operationLine != null)
+                row.ProductionOrderDocLine = operationLine.LineNumberSBO;
             if (order != null)
             {
                 row.ProductionOrderDocNum = order.DocumentNumberSBO;
@@ -313,30 +316,34 @@ namespace BxPPSBLLModules
             Fill(dbParams, t, Q(t.PurchaseOrderDocEntryColumn) + " IN (SELECT [DocEntry] FROM [OPOR] WHERE [CANCELED] <> 'Y' AND [DocStatus] <> 'C')",
                 Q(t.PurchaseOrderDocEntryColumn) + ", " + Q(t.CodeColumn));
             foreach (BxPPSDataSet.PurchaseOrderLineExtensionRow row in t)
-            {
-                BxPPSDataSet.PurchaseOrdersRow po = PurchaseOrderGetByDocEntry(dbParams, row.PurchaseOrderDocEntry);
-                if (po != null)
-                {
-                    row.PurchaseOrderDocDateTrans = po.DocDateSBO;
-                    row.PurchaseOrderDueDateTrans = po.DocDueDateSBO;
-                    row.SupplierNameTrans = po.CardNameSBO;
-                }
-                BxPPSDataObjectSet.ProductionOrdersObjectRow order = ProdOrderGetByDocEntry(dbParams, row.ProductionOrderDocEntry);
-                if (order != null)
-                    row.ProductionOrderDueDateTrans = order.DueDateSBO;
-                BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation = ProdOrderOperationGetByCode(dbParams, row.ProductionOrderOperationLineID);
-                if (operation != null)
-                {
-                    row.OperationNameTrans = operation.OperationName;
-                    row.OperationDueDateTrans = operation.EndDate;
-                    row.PlannedQuantityTrans = operation.PlannedQuantity;
-                }
-                BxPPSDataSet.ItemsRow item = ItemsGetByItemCode(dbParams, row.MainProductCode);
-                if (item != null)
-                    row.MainProductNameTrans = item.ItemNameSBO;
-            }
+                PurchaseOrderLineExtensionFillNames(dbParams, row);
             t.AcceptChanges();
             return t;
+        }
+
+        /// <summary>The names and dates the extension shows: of the supplier and purchase order, the production order, the operation and the main product.</summary>
+        private void PurchaseOrderLineExtensionFillNames(BxDBConnectionParams dbParams, BxPPSDataSet.PurchaseOrderLineExtensionRow row)
+        {
+            BxPPSDataSet.PurchaseOrdersRow po = PurchaseOrderGetByDocEntry(dbParams, row.PurchaseOrderDocEntry);
+            if (po != null)
+            {
+                row.PurchaseOrderDocDateTrans = po.DocDateSBO;
+                row.PurchaseOrderDueDateTrans = po.DocDueDateSBO;
+                row.SupplierNameTrans = po.CardNameSBO;
+            }
+            BxPPSDataObjectSet.ProductionOrdersObjectRow order = ProdOrderGetByDocEntry(dbParams, row.ProductionOrderDocEntry);
+            if (order != null)
+                row.ProductionOrderDueDateTrans = order.DueDateSBO;
+            BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation = ProdOrderOperationGetByCode(dbParams, row.ProductionOrderOperationLineID);
+            if (operation != null)
+            {
+                row.OperationNameTrans = operation.OperationName;
+                row.OperationDueDateTrans = operation.EndDate;
+                row.PlannedQuantityTrans = operation.PlannedQuantity;
+            }
+            BxPPSDataSet.ItemsRow item = ItemsGetByItemCode(dbParams, row.MainProductCode);
+            if (item != null)
+                row.MainProductNameTrans = item.ItemNameSBO;
         }
 
         /// <summary>

@@ -46,7 +46,13 @@ namespace BxPPSBLLModules
         public BxPPSDataSet.PurchaseOrderLineExtensionRow PurchaseOrderLineExtensionGetByPurchaseOrderDocEntry(BxDBConnectionParams dbParams, int docEntry)
         {
             BxPPSDataSet.PurchaseOrderLineExtensionDataTable table = new BxPPSDataSet.PurchaseOrderLineExtensionDataTable();
-            return First<BxPPSDataSet.PurchaseOrderLineExtensionRow>(Fill(dbParams, table, Q(table.PurchaseOrderDocEntryColumn) + " = @0", Q(table.CodeColumn), docEntry));
+            BxPPSDataSet.PurchaseOrderLineExtensionRow row = First<BxPPSDataSet.PurchaseOrderLineExtensionRow>(Fill(dbParams, table, Q(table.PurchaseOrderDocEntryColumn) + " = @0", Q(table.CodeColumn), docEntry));
+            if (row != null)
+            {
+                PurchaseOrderLineExtensionFillNames(dbParams, row);
+                row.AcceptChanges();
+            }
+            return row;
         }
 
         /// <summary>The purchase orders placed for the outsourced operation, inside the caller's transaction.</summary>
