@@ -61,6 +61,7 @@ namespace AddOnServices.Tests
             Operation.IsOutsourced = true;
             Operation.PlannedQuantity = quantity;
             Operation.EndDate = new DateTime(2031, 8, 20);
+            Operation.EndTime = new BxLibCore.BxTime(14, 30);
             BxPPSDataObjectSet.ProductionOrderOperationObjectList operations = new BxPPSDataObjectSet.ProductionOrderOperationObjectList();
             operations.Add(Operation);
             Module.ProductionOrderOperationCreateOrUpdate(dbParams, operations, true, true, false);

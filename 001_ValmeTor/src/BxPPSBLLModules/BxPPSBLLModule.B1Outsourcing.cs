@@ -333,12 +333,18 @@ namespace BxPPSBLLModules
             }
             BxPPSDataObjectSet.ProductionOrdersObjectRow order = ProdOrderGetByDocEntry(dbParams, row.ProductionOrderDocEntry);
             if (order != null)
+            {
                 row.ProductionOrderDueDateTrans = order.DueDateSBO;
+                row.MainProductQuantityTrans = order.PlannedQuantitySBO;
+            }
             BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation = ProdOrderOperationGetByCode(dbParams, row.ProductionOrderOperationLineID);
             if (operation != null)
             {
                 row.OperationNameTrans = operation.OperationName;
                 row.OperationDueDateTrans = operation.EndDate;
+                row.OperationDueTimeTrans = operation.EndTime;
+                row.OperationQuantityTrans = operation.PlannedQuantity;
+                row.InHouseQuantityTrans = operation.InHouseQuantity;
                 row.PlannedQuantityTrans = operation.PlannedQuantity;
             }
             BxPPSDataSet.ItemsRow item = ItemsGetByItemCode(dbParams, row.MainProductCode);
