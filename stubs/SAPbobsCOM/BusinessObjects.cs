@@ -363,7 +363,7 @@ namespace SAPbobsCOM
             { BoObjectTypes.oInvoices, new[] { "OINV", "INV1" } }, { BoObjectTypes.oPurchaseInvoices, new[] { "OPCH", "PCH1" } },
             { BoObjectTypes.oInventoryGenEntry, new[] { "OIGN", "IGN1" } }, { BoObjectTypes.oInventoryGenExit, new[] { "OIGE", "IGE1" } },
             { BoObjectTypes.oStockTransfer, new[] { "OWTR", "WTR1" } }, { BoObjectTypes.oPurchaseQuotations, new[] { "OPQT", "PQT1" } },
-            { BoObjectTypes.oPurchaseDeliveryNotes, new[] { "OPDN", "PDN1" } }
+            { BoObjectTypes.oPurchaseDeliveryNotes, new[] { "OPDN", "PDN1" } }, { BoObjectTypes.oPurchaseReturns, new[] { "ORPD", "RPD1" } }
         };
         private readonly BoObjectTypes myType;
         internal Documents(Company co, BoObjectTypes type) : base(co, theTables[type][0], "DocEntry", theTables[type][1], "DocEntry")
@@ -408,6 +408,8 @@ namespace SAPbobsCOM
                     if (l.Has("OpenQty")) l.Values["OpenQty"] = l.Get("Quantity");
                     if (l.Has("LineStatus")) l.Values["LineStatus"] = "O";
                 }
+                if (Head.Has("CardName") && Head.Str("CardName") == "" && Head.Str("CardCode") != "")
+                    Head.Values["CardName"] = Co.Query("SELECT CardName FROM OCRD WHERE CardCode = @c", "@c", Head.Str("CardCode")).Rows.Cast<DataRow>().Select(r => r[0]).FirstOrDefault();
                 int entry = 0;
                 Co.Atomic(() =>
                 {
