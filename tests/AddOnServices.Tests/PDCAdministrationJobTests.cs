@@ -1,0 +1,136 @@
+using System;
+using System.Linq;
+using BxDALforADONET;
+using BxDALInterfaces;
+using BxPPS_BLL;
+using BxPPSBLLModules;
+using BxPPSDataSets;
+using BxPPSDataSets.DataObjects;
+using Xunit;
+
+namespace AddOnServices.Tests
+{
+    /// <summary>A released BIKE production order with one operation, and bookings on it, made by the PDC job tests.</summary>
+    internal class PDCOrder
+    {
+        public readonly BxDBConnectionParams Params;
+        public readonly BxPPSBLLModule Module;
+        public readonly int DocEntry;
+        public readonly BxPPSDataObjectSet.ProductionOrderOperationObjectRow Operation = new BxPPSDataObjectSet.ProductionOrderOperationObjectRow();
+
+        public PDCOrder(BxDBConnectionParams dbParams, string key)
+        {
+            Params = dbParams;
+            Module = BxPPS_BLLModulesManager.Get(dbParams).GetPDCBLLModule();
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(dbParams);
+            SAPbobsCOM.ProductionOrders document = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            document.ItemNo = "BIKE";
+            document.PlannedQuantity = 3;
+            document.DueDate = new DateTime(2031, 8, 1);
+            Assert.Equal(0, document.Add());
+            DocEntry = int.Parse(company.GetNewObjectKey());
+            Operation.Code = "O" + key;
+            Operation.Name = Operation.Code;
+            Operation.ProductionOrderDocEntry = DocEntry;
+            Operation.OperationCode = "OP-" + key;
+            Operation.PlannedQuantity = 3m;
+            BxPPSDataObjectSet.ProductionOrderOperationObjectList operations = new BxPPSDataObjectSet.ProductionOrderOperationObjectList();
+            operations.Add(Operation);
+            Module.ProductionOrderOperationCreateOrUpdate(dbParams, operations, true, true, false);
+        }
+
+        public BxPPSDataSet.PDCBookingRow NewBooking(BxPPSDataSet.VVPDCPostingCodeEnum postingCode, decimal completed)
+        {
+            BxPPSDataSet.PDCBookingDataTable bookings = BxPPSDataSet.Me.NewPDCBookingDataTable();
+            BxPPSDataSet.PDCBookingRow booking = bookings.NewPDCBookingRow();
+            booking.ProductionOrderDocEntry = DocEntry;
+            booking.ProductionOrderOperationID = Operation.Code;
+            booking.OperationCode = Operation.OperationCode;
+            booking.PostingCode = postingCode;
+            booking.PostingDate = DateTime.Today;
+            booking.CompletedQuantity = completed;
+            booking.RejectedQuantity = 0m;
+            bookings.AddPDCBookingRow(booking);
+            return booking;
+        }
+
+        /// <summary>Books the quantity and uses <paramref name="screws"/> screws, as the office terminal posts a line; the new booking's code.</summary>
+        public string Post(decimal completed, decimal screws)
+        {
+            BxPPSDataSet.PDCBookingRow booking = NewBooking(BxPPSDataSet.VVPDCPostingCodeEnum.Job_Partial, completed);
+            BxPPSDataSet.PDCSerialBatchDataTable serialBatches;
+            BxPPSDataSet.PDCMaterialQuantitiesDataTable materials;
+            BxPPSDataSet.PDCProductQuantitiesDataTable products;
+            Module.PDCBookingGenerateQuantities(Params, booking, out serialBatches, out materials, out products);
+            BxPPSDataSet.PDCMaterialQuantitiesRow screw = materials.NewPDCMaterialQuantitiesRow();
+            screw.Code = Module.TempCode;
+            screw.MaterialCode = "SCREW";
+            screw.UsedQuantity = screws;
+            materials.AddPDCMaterialQuantitiesRow(screw);
+            string processInfo = null, bookingCode = null;
+            Assert.True(Module.PDCBookingCreateAndProcess(Params, booking, serialBatches, materials, products, ref processInfo, ref bookingCode, null), processInfo);
+            return bookingCode;
+        }
+
+        public decimal Booked()
+        {
+            return Module.ProdOrderOperationsQueryForDocEntry(Params, DocEntry).Single().BookedCompletedQuantity;
+        }
+
+        /// <summary>The quantity of the item in the inventory documents (OIGE issues, OIGN receipts) posted for the booking.</summary>
+        public static decimal Posted(BxDBConnectionParams dbParams, string documents, string bookingCode, string itemCode)
+        {
+            using (BxADONETTransaction tx = new BxADONETTransaction(dbParams, true))
+                return Convert.ToDecimal(tx.ExecuteScalar("SELECT COALESCE(SUM(l.[Quantity]), 0) FROM [" + documents + "] d JOIN [" + documents.Replace("O", "") + "1] l ON l.[DocEntry] = d.[DocEntry]"
+                    + " WHERE d.[Comments] LIKE @comment AND l.[ItemCode] = @item", "@comment", "%PDC " + bookingCode + " /%", "@item", itemCode));
+        }
+    }
+
+    /// <summary>Job "PDC administration" (menu BXPPSPDCAdmin): what Frm_PDCAdministration and its edit form call to undo and to change a booking.</summary>
+    public class PDCAdministrationJobTests : IClassFixture<CompanyDatabase>
+    {
+        private readonly BxDBConnectionParams myParams;
+        private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
+
+        public PDCAdministrationJobTests(CompanyDatabase db)
+        {
+            myParams = db.Params;
+        }
+
+        [Fact]
+        public void UndoneBookingIsTakenBackByAnAdjustingBooking()
+        {
+            PDCOrder order = new PDCOrder(myParams, myKey);
+            string code = order.Post(2m, 16m);
+            Assert.Equal(16m, PDCOrder.Posted(myParams, "OIGE", code, "SCREW"));
+            Assert.Equal(2m, order.Booked());
+
+            string adjustingCode;
+            Assert.True(order.Module.PDCBookingUndo(myParams, code, 1, null, out adjustingCode));
+
+            Assert.True(order.Module.PDCBookingGetByCode(myParams, code).IsUndone);
+            BxPPSDataSet.PDCBookingRow adjusting = order.Module.PDCBookingGetByCode(myParams, adjustingCode);
+            Assert.Equal(code, adjusting.OriginalBooking);
+            Assert.Equal(-2m, adjusting.CompletedQuantity);
+            Assert.Equal(0m, order.Booked());
+            Assert.Equal(16m, PDCOrder.Posted(myParams, "OIGN", adjustingCode, "SCREW"));
+            // a second undo of the same booking is refused
+            Assert.False(order.Module.PDCBookingUndo(myParams, code, 1, null, out adjustingCode));
+        }
+
+        [Fact]
+        public void ChangedQuantityOfABookingIsCountedOnItsOperation()
+        {
+            PDCOrder order = new PDCOrder(myParams, myKey);
+            string code = order.Post(2m, 0m);
+
+            BxPPSDataSet.PDCBookingRow booking = order.Module.PDCBookingGetByCode(myParams, code);
+            booking.CompletedQuantity = 3m;
+            order.Module.PDCBookingUpdate(myParams, booking);
+            order.Module.ProdOrderOperationRecalculateStatistics(myParams, booking.ProductionOrderOperationID, true, false);
+
+            Assert.Equal(3m, order.Module.PDCBookingGetByCode(myParams, code).CompletedQuantity);
+            Assert.Equal(3m, order.Booked());
+        }
+    }
+}
