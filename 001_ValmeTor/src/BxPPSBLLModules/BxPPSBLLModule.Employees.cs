@@ -17,10 +17,12 @@ namespace BxPPSBLLModules
 
         /// <summary>
         /// The value of the employee's field that holds the card code (the configured field of OHEM), as
-        /// text; "" when the employee or the field's value is missing.
+        /// text; "" when no field is configured, or the employee or the field's value is missing.
         /// </summary>
         public string EmployeeGetCardCode(BxDBConnectionParams dbParams, int employeeID, string fieldName)
         {
+            if (string.IsNullOrEmpty(fieldName))
+                return "";
             BxPPSDataSet.EmployeesDataTable table = new BxPPSDataSet.EmployeesDataTable();
             return Convert.ToString(Scalar(dbParams, "SELECT \"" + FieldName(fieldName) + "\" FROM " + Q(table) + " WHERE " + Q(table.EmployeeIDSBOColumn) + " = @0", employeeID));
         }
