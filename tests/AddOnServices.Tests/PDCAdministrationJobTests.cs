@@ -54,8 +54,8 @@ namespace AddOnServices.Tests
             return booking;
         }
 
-        /// <summary>Books the quantity and uses <paramref name="screws"/> screws, as the office terminal posts a line; the new booking's code.</summary>
-        public string Post(decimal completed, decimal screws)
+        /// <summary>Books the quantity and uses <paramref name="screws"/> screws (of the order's line with the id, if given), as the office terminal posts a line; the new booking's code.</summary>
+        public string Post(decimal completed, decimal screws, string screwLineID = null)
         {
             BxPPSDataSet.PDCBookingRow booking = NewBooking(BxPPSDataSet.VVPDCPostingCodeEnum.Job_Partial, completed);
             BxPPSDataSet.PDCSerialBatchDataTable serialBatches;
@@ -66,6 +66,8 @@ namespace AddOnServices.Tests
             screw.Code = Module.TempCode;
             screw.MaterialCode = "SCREW";
             screw.UsedQuantity = screws;
+            if (screwLineID != null)
+                screw[materials.ProductionOrderMaterialLineIDColumn] = screwLineID;
             materials.AddPDCMaterialQuantitiesRow(screw);
             string processInfo = null, bookingCode = null;
             Assert.True(Module.PDCBookingCreateAndProcess(Params, booking, serialBatches, materials, products, ref processInfo, ref bookingCode, null), processInfo);
