@@ -440,6 +440,7 @@ namespace SAPbobsCOM
         public string ItemCode { get { return Head.Str("ItemCode"); } set { Head.Set("ItemCode", value); } }
         public string ItemName { get { return Head.Str("ItemName"); } set { Head.Set("ItemName", value); } }
         public int ItemsGroupCode { get { return (int)Head.Num("ItmsGrpCod"); } set { Head.Set("ItmsGrpCod", value); } }
+        public BoProcurementMethod ProcurementMethod { get { return Head.Str("PrcrmntMtd") == "M" ? BoProcurementMethod.bom_Make : BoProcurementMethod.bom_Buy; } set { Head.Set("PrcrmntMtd", value == BoProcurementMethod.bom_Make ? "M" : "B"); } }
         /// <summary>Item properties 1..64 (QryGroupN, Y/N), as Properties[n].</summary>
         public ItemProperties Properties { get { return new ItemProperties(this); } }
         /// <summary>The item's price in each price list of the company (ITM1), as PriceList.SetCurrentLine(n).</summary>

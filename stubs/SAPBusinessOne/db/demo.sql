@@ -6,6 +6,7 @@ INSERT INTO OADM (CompnyName, MainCurncy, SysCurrncy, DfltWhs) VALUES ('Demo Com
 INSERT INTO OUSR (USERID, USER_CODE, U_NAME, SUPERUSER) VALUES (1, 'manager', 'Manager', 'Y');
 INSERT INTO OITB (ItmsGrpCod, ItmsGrpNam, InvntSys) VALUES (100, 'Items', 'A');
 INSERT INTO OWHS (WhsCode, WhsName) VALUES ('01', 'General Warehouse');
+INSERT INTO OPLN (ListNum, ListName) VALUES (1, 'Base Price'), (2, 'Price List 2');
 INSERT INTO OCRD (CardCode, CardName, CardType) VALUES ('C1000', 'Bike Shop Ltd', 'C');
 
 INSERT INTO OITM (ItemCode, ItemName, TreeType, PrcrmntMtd, DfltWH, InvntryUom, OnHand) VALUES

@@ -32,3 +32,5 @@ if [ -n "$created" ]; then
 fi
 # a company database made before OADM had the default warehouse gets one
 mariadb "$db" -e "UPDATE OADM SET DfltWhs = (SELECT MIN(WhsCode) FROM OWHS) WHERE DfltWhs IS NULL"
+# a company database made before OPLN had rows gets the price lists every company has
+mariadb "$db" -e "INSERT IGNORE INTO OPLN (ListNum, ListName) VALUES (1, 'Base Price'), (2, 'Price List 2')"

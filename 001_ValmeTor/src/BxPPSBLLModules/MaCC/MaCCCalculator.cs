@@ -242,8 +242,12 @@ namespace BxPPSBLLModules.MaCC
                     AddCostAmounts(header, null, BxPPSDataSet.MaCCCostAmountRow.ParentEnum.ProductTree, job.Tree.TreeCodeSBO, 0, 0, 0, 1, quantity);
                 }
                 foreach (BxPPSDataObjectSet.MaCCCalculatedObjectLineObjectRow line in result.Lines.Where(l => !l.IsHeaderTrans))
+                {
                     foreach (PropertyInfo p in CostFields)
                         p.SetValue(header, (decimal)p.GetValue(header) + (decimal)p.GetValue(line));
+                    // the header's costs by cost type are those of its lines too (source fields restricted to a cost type)
+                    header.CostTypes.AddRange(line.CostTypes);
+                }
                 foreach (BxPPSDataObjectSet.MaCCCalculatedObjectLineObjectRow line in result.Lines)
                     Totals(line);
 

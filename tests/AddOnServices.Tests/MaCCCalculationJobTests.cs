@@ -1,0 +1,231 @@
+using System;
+using System.Data;
+using System.Linq;
+using BxDALInterfaces;
+using BxPPS_BLL;
+using BxPPSBLLModules;
+using BxPPSBLLModules.MaCC;
+using BxPPSDataSets;
+using BxPPSDataSets.DataObjects;
+using BxPPSLocalization;
+using Xunit;
+
+namespace AddOnServices.Tests
+{
+    /// <summary>
+    /// Cost calculation (MaCC): a product with a bill of materials made here (two bought materials,
+    /// one operation on a profit center), cost types, a cost schema and a price schema; then what
+    /// the calculation forms run after the licence check.
+    /// </summary>
+    public class MaCCCalculationJobTests : IClassFixture<CompanyDatabase>
+    {
+        private readonly BxDBConnectionParams myParams;
+        private readonly BxPPSBLLModule myModule;
+        private readonly SAPbobsCOM.Company myCompany;
+        private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+        private string Product { get { return "P" + myKey; } }
+
+        public MaCCCalculationJobTests(CompanyDatabase db)
+        {
+            myParams = db.Params;
+            myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
+            myCompany = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            // as the add-on's start does (ValmeTor.InstallTimeUnits): the calculator states operation times in seconds
+            myModule.TimeUnitsAddWithADO(myParams, L.SecondsShort, L.Seconds, 1);
+        }
+
+        #region Data made by the test
+
+        private void AddItem(string code, bool make, string costSchema, string priceSchema, decimal basePrice)
+        {
+            SAPbobsCOM.Items item = (SAPbobsCOM.Items)myCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+            item.ItemCode = code;
+            item.ItemName = "Item " + code;
+            item.ProcurementMethod = make ? SAPbobsCOM.BoProcurementMethod.bom_Make : SAPbobsCOM.BoProcurementMethod.bom_Buy;
+            if (costSchema != null)
+                item.UserFields.Fields.Item("U_BXPCostSchema").Value = costSchema;
+            if (priceSchema != null)
+                item.UserFields.Fields.Item("U_BXPPriceSchema").Value = priceSchema;
+            Assert.Equal(0, item.Add());
+            Assert.True(item.GetByKey(code));
+            item.PriceList.SetCurrentLine(0);
+            item.PriceList.Price = (double)basePrice;
+            item.PriceList.Currency = "EUR";
+            Assert.Equal(0, item.Update());
+        }
+
+        private void AddCostType(string code, decimal price)
+        {
+            BxPPSDataSet.MaCCCostTypeDataTable types = BxPPSDataSet.Me.NewMaCCCostTypeDataTable();
+            BxPPSDataSet.MaCCCostTypeRow type = types.NewMaCCCostTypeRow();
+            type.Code = code;
+            type.Name = "Cost type " + code;
+            type.Price = price;
+            types.AddMaCCCostTypeRow(type);
+            string message;
+            Assert.True(myModule.MaCCCostTypeCheckUpdate(myParams, types, null, out message), message);
+            myModule.MaCCCostTypeUpdate(myParams, types, null);
+        }
+
+        /// <summary>Frm_MaCCCostAmountsOf*: the cost amounts of a master data record, checked and stored.</summary>
+        private void SetCostAmount(BxPPSDataSet.MaCCCostAmountRow.ParentEnum parent, string key, string costType, decimal setup, decimal job, decimal quantity, decimal fix)
+        {
+            BxPPSDataObjectSet.MaCCCostAmountObjectList amounts = myModule.MaCCCostAmountQuery(myParams, parent, key);
+            amounts.Add(new BxPPSDataObjectSet.MaCCCostAmountObjectRow
+            {
+                Code = myModule.TempCode, Name = myModule.TempCode, CostType = costType,
+                SetupAmount = setup, JobAmount = job, QuantityAmount = quantity, FixAmount = fix
+            });
+            string error;
+            Assert.True(myModule.MaCCCostAmountCheckUpdate(myParams, amounts, out error), error);
+            myModule.MaCCCostAmountUpdate(myParams, parent, key, amounts);
+        }
+
+        /// <summary>Frm_MaCCCostSchema.Save: the schema row with its lines, checked, then written.</summary>
+        private void AddCostSchema(string code, params Action<BxPPSDataSet.MaCCCostSchemaLineRow>[] lines)
+        {
+            BxPPSDataSet.MaCCCostSchemaDataTable schemas = BxPPSDataSet.Me.NewMaCCCostSchemaDataTable();
+            BxPPSDataSet.MaCCCostSchemaRow schema = schemas.NewMaCCCostSchemaRow();
+            schema.Code = code;
+            schema.Name = "Cost schema " + code;
+            schema.Lines = new BxPPSDataSet.MaCCCostSchemaLineDataTable();
+            foreach (Action<BxPPSDataSet.MaCCCostSchemaLineRow> fill in lines)
+            {
+                BxPPSDataSet.MaCCCostSchemaLineRow line = schema.Lines.NewMaCCCostSchemaLineRow();
+                line.Code = line.Name = myModule.TempCode;
+                fill(line);
+                schema.Lines.AddMaCCCostSchemaLineRow(line);
+            }
+            schemas.AddMaCCCostSchemaRow(schema);
+            BxPPSDataObjectSet.MaCCCostSchemaObjectList objects = new BxPPSDataObjectSet.MaCCCostSchemaObjectList();
+            objects.LoadFromDataTableWithAllProperties(schemas);
+            string message;
+            Assert.True(myModule.MaCCCostSchemaCheckUpdate(myParams, objects[0], out message), message);
+            myModule.MaCCCostSchemaUpdate(myParams, objects);
+        }
+
+        /// <summary>Frm_MaCCPriceSchema: as the cost schema.</summary>
+        private void AddPriceSchema(string code, params Action<BxPPSDataSet.MaCCPriceSchemaLineRow>[] lines)
+        {
+            BxPPSDataSet.MaCCPriceSchemaDataTable schemas = BxPPSDataSet.Me.NewMaCCPriceSchemaDataTable();
+            BxPPSDataSet.MaCCPriceSchemaRow schema = schemas.NewMaCCPriceSchemaRow();
+            schema.Code = code;
+            schema.Name = "Price schema " + code;
+            schema.Lines = new BxPPSDataSet.MaCCPriceSchemaLineDataTable();
+            foreach (Action<BxPPSDataSet.MaCCPriceSchemaLineRow> fill in lines)
+            {
+                BxPPSDataSet.MaCCPriceSchemaLineRow line = schema.Lines.NewMaCCPriceSchemaLineRow();
+                line.Code = line.Name = myModule.TempCode;
+                fill(line);
+                schema.Lines.AddMaCCPriceSchemaLineRow(line);
+            }
+            schemas.AddMaCCPriceSchemaRow(schema);
+            BxPPSDataObjectSet.MaCCPriceSchemaObjectList objects = new BxPPSDataObjectSet.MaCCPriceSchemaObjectList();
+            objects.LoadFromDataTableWithAllProperties(schemas);
+            string message;
+            Assert.True(myModule.MaCCPriceSchemaCheckUpdate(myParams, objects[0], out message), message);
+            myModule.MaCCPriceSchemaUpdate(myParams, objects);
+        }
+
+        /// <summary>
+        /// Product P (2 x M1 at 10, 4 x M2 at 2.50, operation OP: 600 s setup, 1800 s job, on
+        /// profit center PC). Machine cost type CTM at 60 an hour on the manufacturing operation
+        /// (1 setup, 1 job); overhead CTO at 2 on the profit center (1 per piece, 5 fix). Cost
+        /// schema CS: material, machine (by cost type), manufacturing cost = material x 1.1 +
+        /// operation cost, kept as intermediate cost IC.
+        /// </summary>
+        private void MakeProduct(string priceSchema)
+        {
+            AddCostType("CTM" + myKey, 60m);
+            AddCostType("CTO" + myKey, 2m);
+            myModule.MaCCIntermediateCostUpdate(myParams, IntermediateCost("IC" + myKey), null);
+            AddCostSchema("CS" + myKey,
+                l => { l.LineNo = 10; l.LineID = 1; l.Description = "Material"; l.SourceField0 = "MaterialCost"; },
+                l => { l.LineNo = 20; l.LineID = 2; l.Description = "Machine"; l.SourceField0 = "SetupCost"; l.CostType0 = "CTM" + myKey; l.SourceField1 = "JobCost"; l.CostType1 = "CTM" + myKey; },
+                l => { l.LineNo = 30; l.LineID = 3; l.Description = "Manufacturing cost"; l.Formula = "L1 * 1.1 + OperationCost"; l.IntermediateCost = "IC" + myKey; });
+            SetCostAmount(BxPPSDataSet.MaCCCostAmountRow.ParentEnum.ManufacturingOperation, "OP" + myKey, "CTM" + myKey, 1m, 1m, 0m, 0m);
+            SetCostAmount(BxPPSDataSet.MaCCCostAmountRow.ParentEnum.ProfitCenter, "PC" + myKey, "CTO" + myKey, 0m, 0m, 1m, 5m);
+
+            AddItem("M1" + myKey, false, null, null, 10m);
+            AddItem("M2" + myKey, false, null, null, 2.5m);
+            AddItem("OP" + myKey, false, null, null, 0m);
+            AddItem(Product, true, "CS" + myKey, priceSchema, 0m);
+
+            int operationID = Math.Abs(myKey.GetHashCode() % 1000000000) + 1;
+            SAPbobsCOM.ProductTrees tree = (SAPbobsCOM.ProductTrees)myCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductTrees);
+            tree.TreeCode = Product;
+            tree.Items.ItemCode = "M1" + myKey;
+            tree.Items.Quantity = 2;
+            tree.Items.Add();
+            tree.Items.ItemCode = "M2" + myKey;
+            tree.Items.Quantity = 4;
+            tree.Items.Add();
+            tree.Items.ItemCode = "OP" + myKey;
+            tree.Items.Quantity = 1;
+            tree.Items.UserFields.Fields.Item("U_BXPRowType").Value = (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation;
+            tree.Items.UserFields.Fields.Item("U_BXPBxID").Value = operationID;
+            tree.Items.UserFields.Fields.Item("U_BXPProfitCenter").Value = "PC" + myKey;
+            Assert.Equal(0, tree.Add());
+            myModule.ProductTreeOperationCreateOrUpdate(myParams, new BxPPSDataObjectSet.ProductTreeOperationObjectRow
+            {
+                Code = operationID.ToString(), Name = operationID.ToString(), OperationCode = "OP" + myKey, MainProductCode = Product,
+                SetupTimeInSeconds = 600m, JobTimeInSeconds = 1800m, TimeBase = 1m
+            }, true, false, false);
+        }
+
+        private static BxPPSDataSet.MaCCIntermediateCostDataTable IntermediateCost(string code)
+        {
+            BxPPSDataSet.MaCCIntermediateCostDataTable costs = BxPPSDataSet.Me.NewMaCCIntermediateCostDataTable();
+            BxPPSDataSet.MaCCIntermediateCostRow cost = costs.NewMaCCIntermediateCostRow();
+            cost.Code = code;
+            cost.Name = "Manufacturing cost";
+            costs.AddMaCCIntermediateCostRow(cost);
+            return costs;
+        }
+
+        private MaCCCalculator NewCalculator()
+        {
+            return myModule.MaCCNewCalculator(myParams, BxPPS_BLLModulesManager.Get(myParams).GetUnitConversionModule(), false, false);
+        }
+
+        #endregion
+
+        /// <summary>
+        /// J68 (menu BXPPMCCCPT, Frm_MaCCProductTreeCalculationParameters.Calculate) with the cost
+        /// amounts of J72 (profit center) and J63-J65's master data; the result form stores the
+        /// calculation, and the list of calculated bills of materials (J70) shows it.
+        /// </summary>
+        [Fact]
+        public void BillOfMaterialsIsCalculatedThroughItsCostSchemaAndListedWhenStored()
+        {
+            MakeProduct(null);
+            BxPPSDataObjectSet.ProductTreesObjectList trees = myModule.ProductTreeQueryByProductCodeFromTo(myParams, Product, Product);
+            MaCCCalculator calculator = NewCalculator();
+            calculator.Recursively = true;
+            calculator.RecurseSameSchema = false;
+            string error;
+            Assert.True(calculator.AddProductTree(trees.Single(), "", "", out error), error);
+            while (calculator.CalculateOne())
+            {
+            }
+
+            Assert.Equal(0, calculator.ErrorCount);
+            BxPPSDataObjectSet.MaCCCalculatedObjectObjectRow result = calculator.CalculatedObjects.Single();
+            BxPPSDataObjectSet.MaCCCalculatedObjectLineObjectRow header = result.Lines.Single(l => l.IsHeaderTrans);
+            BxPPSDataObjectSet.MaCCCalculatedObjectLineObjectRow operation = result.Lines.Single(l => l.RowType == BxPPSDataSet.VVBOMRowTypeEnum.Operation);
+            Assert.Equal(new[] { 10m, 30m, 2m, 10m }, new[] { operation.SetupCost, operation.JobCost, operation.QuantityCosts, operation.FixCost });
+            Assert.Equal(30m, header.MaterialCost);
+            Assert.Equal(82m, header.TotalCost);
+            Assert.Equal(new[] { 30m, 40m, 85m }, header.CostSchemaLines.Select(l => l.Result).ToArray());
+
+            // Frm_MaCCCalculationResultWithCalculatorBoM stores what it shows; Frm_BoMCalculationList reads it back
+            new BxPPSCalculationSet(myParams, calculator, calculator.CalculatedObjects, myModule.MaCCIntermediateCostQueryAsValidValues(myParams, true), calculator.PriceListVV);
+            BxPPSDataSet.CalcResultsRow listed = myModule.BoMCalculationResultsQuery(myParams, Product, DateTime.Today, DateTime.Today).Cast<BxPPSDataSet.CalcResultsRow>().Single();
+            Assert.Equal("CS" + myKey, listed.CostSchema);
+            BxPPSCalculationSet stored = new BxPPSCalculationSet(myParams, listed.Code);
+            BxPPSDataSet.CalcResStructureRow storedHeader = stored.CalculationResultStructures.Cast<BxPPSDataSet.CalcResStructureRow>().Single(r => r.IsHeader);
+            Assert.Equal(82m, storedHeader.TotalCost);
+            Assert.Equal(85m, stored.GetCostSchemaFor(storedHeader.Code).Cast<BxPPSDataSet.CalcResStructCostSchemaRow>().Single(l => l.LineID == 3).Result);
+        }
+    }
+}
