@@ -227,5 +227,107 @@ namespace AddOnServices.Tests
             Assert.Equal(82m, storedHeader.TotalCost);
             Assert.Equal(85m, stored.GetCostSchemaFor(storedHeader.Code).Cast<BxPPSDataSet.CalcResStructCostSchemaRow>().Single(l => l.LineID == 3).Result);
         }
+
+        /// <summary>
+        /// J67 (menu BXPPMCCCPL, Frm_MaCCPriceListCalculationParameters.Calculate, then
+        /// Frm_MaCCCalculatedPrices): the price schema (J66) makes the prices from the cost of the
+        /// cost schema and its intermediate cost, and Update writes them into the price lists.
+        /// </summary>
+        [Fact]
+        public void PriceListCalculationWritesThePricesOfThePriceSchema()
+        {
+            AddPriceSchema("PS" + myKey,
+                l => { l.LineNo = 10; l.LineID = 1; l.Description = "Sales price"; l.Formula = "ROUND(Cost * 1.2; 2)"; l.PriceList = 1; },
+                l => { l.LineNo = 20; l.LineID = 2; l.Description = "Transfer price"; l.IntermediateCost = "IC" + myKey; l.PriceList = 2; });
+            MakeProduct("PS" + myKey);
+            BxPPSDataObjectSet.ProductTreesObjectList trees = myModule.ProductTreeQueryByProductCodeFromToAndItemGroupAndItems(myParams, Product, Product, 0, new System.Collections.Generic.List<string>());
+            Assert.Equal(BxPPSDataSet.VVProcurementMethodEnum.Make, myModule.ItemsQueryByItemCodes(myParams, new[] { Product }).Cast<BxPPSDataSet.ItemsRow>().Single().ProcurementMethodSBO);
+            using (MaCCCalculator calculator = myModule.MaCCNewCalculator(myParams, BxPPS_BLLModulesManager.Get(myParams).GetUnitConversionModule(), true, false))
+            {
+                string error;
+                Assert.True(calculator.AddProductTree(trees.Single(), null, null, out error), error);
+                while (calculator.CalculateOne())
+                    calculator.ClearLastCalculatedObjectLines();
+                Assert.Equal(0, calculator.ErrorCount);
+
+                BxPPSDataSet.MaCCCalculatedPriceDataTable prices = BxPPSDataSet.Me.NewMaCCCalculatedPriceDataTable();
+                calculator.GetCalculatedPrices().SaveToDataTable(prices);
+                Assert.Equal(new[] { 102m, 85m }, prices.Cast<BxPPSDataSet.MaCCCalculatedPriceRow>().OrderBy(p => p.PriceListTrans).Select(p => p.NewPriceTrans).ToArray());
+                Assert.True(myModule.MaCCPriceListUpdate(myParams, prices, false));
+            }
+            SAPbobsCOM.Items item = (SAPbobsCOM.Items)myCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+            Assert.True(item.GetByKey(Product));
+            item.PriceList.SetCurrentLine(0);
+            Assert.Equal(102.0, item.PriceList.Price);
+            item.PriceList.SetCurrentLine(1);
+            Assert.Equal(85.0, item.PriceList.Price);
+        }
+
+        /// <summary>
+        /// J69 (production order GoTo BXPCPRO, Frm_MaCCProductionOrderCalculationParameters.Calculate):
+        /// pulled from the routing, the order's own lines, operation and cost amounts count; as
+        /// standard, the bill of materials for the planned quantity. The list of calculated
+        /// production orders (J71) shows the stored one.
+        /// </summary>
+        [Fact]
+        public void ProductionOrderIsCalculatedFromItsRoutingOrAsStandard()
+        {
+            MakeProduct(null);
+            int operationID = Math.Abs(("W" + myKey).GetHashCode() % 1000000000) + 1;
+            SAPbobsCOM.ProductionOrders document = (SAPbobsCOM.ProductionOrders)myCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            document.ItemNo = Product;
+            document.PlannedQuantity = 3;
+            document.Lines.ItemNo = "M1" + myKey;
+            document.Lines.PlannedQuantity = 5;
+            document.Lines.Add();
+            document.Lines.ItemNo = "M2" + myKey;
+            document.Lines.PlannedQuantity = 12;
+            document.Lines.Add();
+            document.Lines.ItemNo = "OP" + myKey;
+            document.Lines.PlannedQuantity = 3;
+            document.Lines.UserFields.Fields.Item("U_BXPRowTy").Value = (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation;
+            document.Lines.UserFields.Fields.Item("U_BXPBxID").Value = operationID;
+            Assert.Equal(0, document.Add());
+            int docEntry = int.Parse(myCompany.GetNewObjectKey());
+            BxPPSDataObjectSet.ProductionOrderOperationObjectList operations = new BxPPSDataObjectSet.ProductionOrderOperationObjectList();
+            operations.Add(new BxPPSDataObjectSet.ProductionOrderOperationObjectRow
+            {
+                Code = operationID.ToString(), Name = operationID.ToString(), ProductionOrderDocEntry = docEntry, OperationCode = "OP" + myKey,
+                PlannedQuantity = 3m, SetupTimeInSeconds = 600m, JobTimeInSeconds = 1200m, TimeBase = 1m
+            });
+            myModule.ProductionOrderOperationCreateOrUpdate(myParams, operations, true, true, false);
+            SetCostAmount(BxPPSDataSet.MaCCCostAmountRow.ParentEnum.ProdOrder, docEntry.ToString(), "CTO" + myKey, 0m, 0m, 0m, 3m);
+
+            BxPPSDataObjectSet.ProductionOrdersObjectRow order = myModule.ProdOrderGetByDocEntry(myParams, docEntry);
+            string reason;
+            string costSchema = myModule.MaCCCostSchemaGetDefaultForItem(myParams, order.ItemNoSBO, out reason);
+            Assert.True(myModule.CompanyGetUsePerpetualInventory(myParams));
+            Func<BxPPSDataSet.VVProductionOrderCalculationTypeEnum, MaCCCalculator> calculate = type =>
+            {
+                MaCCCalculator calculator = NewCalculator();
+                calculator.RecurseSameSchema = false;
+                calculator.CalculationType = type;
+                string error = null;
+                Assert.True(calculator.AddProductionOrder(order, "", costSchema, type, true, ref error), error);
+                while (calculator.CalculateOne())
+                {
+                }
+                Assert.Equal(0, calculator.ErrorCount);
+                return calculator;
+            };
+
+            MaCCCalculator routing = calculate(BxPPSDataSet.VVProductionOrderCalculationTypeEnum.PullFromRouting);
+            BxPPSDataObjectSet.MaCCCalculatedObjectLineObjectRow header = routing.CalculatedObjects.Single().Lines.Single(l => l.IsHeaderTrans);
+            Assert.Equal(new[] { 80m, 76m }, new[] { header.MaterialCost, header.OperationCost });
+            Assert.Equal(new[] { 80m, 70m, 164m }, header.CostSchemaLines.Select(l => l.Result).ToArray());
+            header = calculate(BxPPSDataSet.VVProductionOrderCalculationTypeEnum.cltStandard).CalculatedObjects.Single().Lines.Single(l => l.IsHeaderTrans);
+            Assert.Equal(new[] { 90m, 116m, 215m }, new[] { header.MaterialCost, header.OperationCost, header.CostSchemaLines.Last().Result });
+
+            // Frm_MaCCCalculationResultWithCalculatorProdOrder stores it; Frm_CalculationList finds it by the order's number
+            new BxPPSCalculationSet(myParams, routing, routing.CalculatedObjects, myModule.MaCCIntermediateCostQueryAsValidValues(myParams, true), routing.PriceListVV);
+            BxPPSDataSet.CalcResultsRow listed = myModule.CalculationResultsQuery(myParams, order.DocumentNumberSBO, BxPPSDataSet.VVProductionOrderCalculationTypeEnum.PullFromRouting,
+                DateTime.Today, DateTime.Today, Product, Product).Cast<BxPPSDataSet.CalcResultsRow>().Single();
+            Assert.Equal(3m, listed.QuantityProduced);
+        }
     }
 }

@@ -124,8 +124,8 @@ namespace BxPPSBLLModules.MaCC
                     return false;
                 }
             }
-            else
-                job.Order = productionOrder;
+            else // the parameters form reads the order without its lines
+                job.Order = productionOrder.ProductionOrders_Lines.Count > 0 ? productionOrder : myBll.ProdOrderGetByDocEntryWithProdOrderLine(myDB, productionOrder.AbsoluteEntrySBO);
             job.Result.ProductionOrderTrans = productionOrder.DocumentNumberSBO.ToString();
             job.Result.CalculationBaseQuantity = job.Result.QuantityProduced = productionOrder.PlannedQuantitySBO > 0 ? productionOrder.PlannedQuantitySBO : 1m;
             return true;
@@ -201,6 +201,8 @@ namespace BxPPSBLLModules.MaCC
                     foreach (BxPPSDataObjectSet.ProductionOrders_LinesObjectRow line in job.Order.ProductionOrders_Lines)
                     {
                         string hierarchy = "0." + (++n);
+                        if (line.ProductionOrdersOperation == null && line.RowType == BxPPSDataSet.VVBOMRowTypeEnum.Operation) // lines are read without their operations
+                            line.ProductionOrdersOperation = myBll.ProdOrderOperationGetByCode(myDB, line.BxID, true);
                         if (line.ProductionOrdersOperation != null)
                             AddOperationLine(result, hierarchy, line.ProductionOrdersOperation.Code, line.ProductionOrdersOperation.OperationCode,
                                 line.ProductionOrdersOperation.SetupTimeInSeconds, line.ProductionOrdersOperation.JobTimeInSeconds * quantity / Math.Max(1, line.ProductionOrdersOperation.TimeBase),
