@@ -15,9 +15,9 @@ namespace AddOnServices.Tests
     /// <summary>
     /// Cost calculation (MaCC): a product with a bill of materials made here (two bought materials,
     /// one operation on a profit center), cost types, a cost schema and a price schema; then what
-    /// the calculation forms run after the licence check.
+    /// the MaCC forms run after the licence check.
     /// </summary>
-    public class MaCCCalculationJobTests : IClassFixture<CompanyDatabase>
+    public class MaCCJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly BxDBConnectionParams myParams;
         private readonly BxPPSBLLModule myModule;
@@ -25,7 +25,7 @@ namespace AddOnServices.Tests
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
         private string Product { get { return "P" + myKey; } }
 
-        public MaCCCalculationJobTests(CompanyDatabase db)
+        public MaCCJobTests(CompanyDatabase db)
         {
             myParams = db.Params;
             myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
@@ -84,6 +84,12 @@ namespace AddOnServices.Tests
         /// <summary>Frm_MaCCCostSchema.Save: the schema row with its lines, checked, then written.</summary>
         private void AddCostSchema(string code, params Action<BxPPSDataSet.MaCCCostSchemaLineRow>[] lines)
         {
+            string message;
+            Assert.True(SaveCostSchema(code, lines, out message), message);
+        }
+
+        private bool SaveCostSchema(string code, Action<BxPPSDataSet.MaCCCostSchemaLineRow>[] lines, out string message)
+        {
             BxPPSDataSet.MaCCCostSchemaDataTable schemas = BxPPSDataSet.Me.NewMaCCCostSchemaDataTable();
             BxPPSDataSet.MaCCCostSchemaRow schema = schemas.NewMaCCCostSchemaRow();
             schema.Code = code;
@@ -99,9 +105,10 @@ namespace AddOnServices.Tests
             schemas.AddMaCCCostSchemaRow(schema);
             BxPPSDataObjectSet.MaCCCostSchemaObjectList objects = new BxPPSDataObjectSet.MaCCCostSchemaObjectList();
             objects.LoadFromDataTableWithAllProperties(schemas);
-            string message;
-            Assert.True(myModule.MaCCCostSchemaCheckUpdate(myParams, objects[0], out message), message);
+            if (!myModule.MaCCCostSchemaCheckUpdate(myParams, objects[0], out message))
+                return false;
             myModule.MaCCCostSchemaUpdate(myParams, objects);
+            return true;
         }
 
         /// <summary>Frm_MaCCPriceSchema: as the cost schema.</summary>
@@ -328,6 +335,43 @@ namespace AddOnServices.Tests
             BxPPSDataSet.CalcResultsRow listed = myModule.CalculationResultsQuery(myParams, order.DocumentNumberSBO, BxPPSDataSet.VVProductionOrderCalculationTypeEnum.PullFromRouting,
                 DateTime.Today, DateTime.Today, Product, Product).Cast<BxPPSDataSet.CalcResultsRow>().Single();
             Assert.Equal(3m, listed.QuantityProduced);
+        }
+
+        /// <summary>
+        /// J63-J65 (menus BXPPSMaCCT, BXPPSMaCIC, BXPPSMaCCCS), what their Update and Remove run: a
+        /// cost type, intermediate cost or cost schema in use is not removed, one not in use is; a
+        /// schema with a broken formula or a line ID twice is refused; no negative price.
+        /// </summary>
+        [Fact]
+        public void MaCCMasterDataInUseStaysAndBrokenSchemasAreRefused()
+        {
+            MakeProduct(null);
+            AddCostType("CTX" + myKey, 1m);
+            string message;
+            Func<string, BxPPSDataSet.MaCCCostTypeDataTable> costType = code =>
+            {
+                BxPPSDataSet.MaCCCostTypeDataTable types = BxPPSDataSet.Me.NewMaCCCostTypeDataTable();
+                BxPPSDataSet.MaCCCostTypeRow type = types.NewMaCCCostTypeRow();
+                type.Code = type.Name = code;
+                type.Price = -1m;
+                types.AddMaCCCostTypeRow(type);
+                return types;
+            };
+
+            Assert.False(myModule.MaCCCostTypeCheckUpdate(myParams, costType("CTN" + myKey), null, out message));
+            Assert.False(myModule.MaCCCostTypeCheckUpdate(myParams, null, costType("CTM" + myKey), out message));
+            Assert.False(myModule.MaCCIntermediateCostCheckUpdate(myParams, null, IntermediateCost("IC" + myKey), out message));
+            Assert.False(myModule.MaCCCostSchemaCheckDelete(myParams, "CS" + myKey, out message));
+            Assert.False(SaveCostSchema("CB" + myKey, new Action<BxPPSDataSet.MaCCCostSchemaLineRow>[] { l => { l.LineNo = 10; l.Formula = "ROUND(L1 * (2; 2)"; } }, out message));
+            Assert.False(SaveCostSchema("CB" + myKey, new Action<BxPPSDataSet.MaCCCostSchemaLineRow>[] { l => { l.LineNo = 10; l.LineID = 1; }, l => { l.LineNo = 20; l.LineID = 1; } }, out message));
+            Assert.Null(myModule.MaCCCostSchemaGetByCode(myParams, "CB" + myKey));
+
+            BxPPSDataSet.MaCCCostTypeDataTable unused = costType("CTX" + myKey);
+            unused.AcceptChanges();
+            Assert.True(myModule.MaCCCostTypeCheckUpdate(myParams, null, unused, out message), message);
+            myModule.MaCCCostTypeUpdate(myParams, null, unused);
+            Assert.DoesNotContain(myModule.MaCCCostTypeQueryAll(myParams), t => t.Code == "CTX" + myKey);
+            Assert.Contains(myModule.MaCCCostTypeQueryAll(myParams), t => t.Code == "CTM" + myKey);
         }
     }
 }
