@@ -158,7 +158,12 @@ namespace BxPPSBLLModules
         /// <summary>Stores the added and changed features and removes the deleted ones, all or nothing.</summary>
         public void ResourceFeaturesUpdate(BxDBConnectionParams dbParams, BxPPSDataSet.ResourceFeatureDataTable rowsToAddOrUpdate, BxPPSDataSet.ResourceFeatureDataTable rowsToDelete)
         {
-            InTransaction(dbParams, tx => Save(tx, rowsToAddOrUpdate, rowsToDelete));
+            InTransaction(dbParams, tx =>
+            {
+                Save(tx, rowsToAddOrUpdate);
+                if (rowsToDelete != null && rowsToDelete.Rows.Count > 0)
+                    Execute(tx, "DELETE FROM " + Q(rowsToDelete) + " WHERE " + Q(rowsToDelete.CodeColumn) + " IN (@0)", Codes(rowsToDelete));
+            });
         }
 
         #endregion
