@@ -1,0 +1,171 @@
+using System;
+using System.Linq;
+using BxDALforADONET;
+using BxDALInterfaces;
+using BxLibCore;
+using BxPPS_BLL;
+using BxPPSBLLModules;
+using BxPPSDataSets;
+using Xunit;
+
+namespace AddOnServices.Tests
+{
+    /// <summary>Setup jobs (Administration ▸ Setup ▸ Production, Production ▸ manufacturing operations): what the forms call to save and remove.</summary>
+    public class SetupMasterDataJobTests : IClassFixture<CompanyDatabase>
+    {
+        private readonly BxDBConnectionParams myParams;
+        private readonly BxPPSBLLModule myModule;
+        private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
+
+        public SetupMasterDataJobTests(CompanyDatabase db)
+        {
+            myParams = db.Params;
+            myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
+        }
+
+        /// <summary>Job "shift day types" (BXPPSShtD): Frm_ShiftDayType adds a type with its shifts; removal is refused while a shift plan day uses it.</summary>
+        [Fact]
+        public void ShiftDayTypeIsSavedWithItsShiftsAndRemovableOnlyWhenUnreferenced()
+        {
+            string type = "T" + myKey;
+            BxPPSDataSet.ShiftDayTypeDataTable types = BxPPSDataSet.Me.NewShiftDayTypeDataTable();
+            BxPPSDataSet.ShiftDayTypeRow typeRow = types.NewShiftDayTypeRow();
+            typeRow.Code = type;
+            typeRow.Name = "Day " + type;
+            typeRow.TotalTime = 8 * 3600;
+            types.Rows.Add(typeRow);
+            BxCoreUtility.SetRowStateAddedOrModified(typeRow, false);
+            BxPPSDataSet.ShiftDataTable shifts = BxPPSDataSet.Me.NewShiftDataTable();
+            BxPPSDataSet.ShiftRow shift = shifts.NewShiftRow();
+            shift.Code = shift.Name = "H" + myKey;
+            shift.ShiftDayType = type;
+            shift.Shift = "Morning";
+            shift.FromTime = new BxTime(6, 0);
+            shift.ToTime = new BxTime(14, 0);
+            shift.IsProductive = true;
+            shifts.Rows.Add(shift);
+            myModule.ShiftDayTypeUpdate(myParams, types, shifts, null);
+
+            Assert.Equal("Day " + type, myModule.ShiftDayTypeGetByCode(myParams, type).Name);
+            Assert.Equal(new BxTime(14, 0), myModule.ShiftQueryByShiftDayType(myParams, type).Single().ToTime);
+            Assert.False(myModule.ShiftDayTypeIsReferenced(myParams, type));
+
+            BxPPSDataSet.ShiftPlanDayDataTable days = new BxPPSDataSet.ShiftPlanDayDataTable();
+            BxPPSDataSet.ShiftPlanDayRow day = days.NewShiftPlanDayRow();
+            day.Code = myModule.TempCode;
+            day.ShiftPlan = "P" + myKey;
+            day.ShiftDayType = type;
+            day.Date = new DateTime(2032, 5, 5);
+            days.AddShiftPlanDayRow(day);
+            myModule.ShiftPlanDayAdd(days, myParams);
+            Assert.True(myModule.ShiftDayTypeIsReferenced(myParams, type));
+
+            myModule.ShiftPlanDayDeleteByShiftPlanCodeAndYear(myParams, "P" + myKey, 2032);
+            myModule.ShiftDayTypeRemove(myParams, type);
+            Assert.Null(myModule.ShiftDayTypeGetByCode(myParams, type));
+            Assert.Empty(myModule.ShiftQueryByShiftDayType(myParams, type));
+        }
+
+        /// <summary>
+        /// Jobs "resource features" (BXPPSRESFR) and "work centers" (BXPPSWoCe): a feature is saved, a work center is
+        /// added with it (Frm_ResourceAndFeatureBase.AddResource) and read back; the feature form finds the work center
+        /// that blocks the feature's removal, and removes the feature once it is free (rows to delete come from its query).
+        /// </summary>
+        [Fact]
+        public void WorkCenterIsSavedWithItsFeatureAndTheFeatureIsRemovedOnceFree()
+        {
+            string feature = "F" + myKey, workCenter = "W" + myKey;
+            BxPPSDataSet.ResourceFeatureDataTable features = BxPPSDataSet.Me.NewResourceFeatureDataTable();
+            BxPPSDataSet.ResourceFeatureRow featureRow = features.NewResourceFeatureRow();
+            featureRow.Code = feature;
+            featureRow.Name = "Welding " + myKey;
+            featureRow.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
+            features.Rows.Add(featureRow);
+            myModule.ResourceFeaturesUpdate(myParams, features, BxPPSDataSet.Me.NewResourceFeatureDataTable());
+
+            BxPPSDataSet.WorkCenterDataTable centers = BxPPSDataSet.Me.NewWorkCenterDataTable();
+            BxPPSDataSet.WorkCenterRow center = centers.NewWorkCenterRow();
+            center.Code = workCenter;
+            center.Name = "Welding cell " + myKey;
+            center.IsActive = true;
+            centers.AddWorkCenterRow(center);
+            BxPPSDataSet.WorkCenterFeaturesDataTable links = BxPPSDataSet.Me.NewWorkCenterFeaturesDataTable();
+            BxPPSDataSet.WorkCenterFeaturesRow link = links.NewWorkCenterFeaturesRow();
+            link.Code = link.Name = "L" + myKey;
+            link.WorkCenter = workCenter;
+            link.Feature = feature;
+            link.IsActive = true;
+            links.AddWorkCenterFeaturesRow(link);
+            myModule.ResourceUpdate(myParams, BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, centers, links, null, null);
+
+            Assert.Equal("Welding cell " + myKey, myModule.WorkCenterGetByCode(myParams, workCenter).Name);
+            Assert.Equal(feature, myModule.WorkCenterFeaturesQuery(myParams, workCenter).Cast<BxPPSDataSet.WorkCenterFeaturesRow>().Single().Feature);
+            Assert.Equal(workCenter, myModule.WorkCentersQueryForFeature(myParams, feature, false).Cast<BxPPSDataSet.WorkCenterRow>().Single().Code);
+
+            BxPPSDataSet.WorkCenterFeaturesDataTable unlinks = myModule.WorkCenterFeaturesQuery(myParams, workCenter);
+            myModule.ResourceUpdate(myParams, BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, null, null, unlinks, null);
+            Assert.Empty(myModule.WorkCentersQueryForFeature(myParams, feature, false));
+            BxPPSDataSet.ResourceFeatureDataTable toDelete = BxPPSDataSet.Me.NewResourceFeatureDataTable();
+            toDelete.ImportRow(myModule.ResourceFeatureGetByCode(myParams, feature));
+            myModule.ResourceFeaturesUpdate(myParams, BxPPSDataSet.Me.NewResourceFeatureDataTable(), toDelete);
+            Assert.Null(myModule.ResourceFeatureGetByCode(myParams, feature));
+        }
+
+        /// <summary>Job "reason codes" (BXPPSReasons): Frm_Reasons saves a code, refuses to delete it while an allocation uses it, then deletes it.</summary>
+        [Fact]
+        public void ReasonCodeInUseIsFoundAndAFreeOneIsDeleted()
+        {
+            string reason = "R" + myKey;
+            BxPPSDataSet.ReasonCodesDataTable rows = BxPPSDataSet.Me.NewReasonCodesDataTable();
+            BxPPSDataSet.ReasonCodesRow row = rows.NewReasonCodesRow();
+            row.Code = reason;
+            row.Name = "Maintenance " + myKey;
+            rows.Rows.Add(row);
+            BxCoreUtility.SetRowStateAddedOrModified(row, false);
+            myModule.ReasonCodesUpdate(myParams, rows, BxPPSDataSet.Me.NewReasonCodesDataTable());
+            Assert.Equal("Maintenance " + myKey, myModule.ReasonCodeGetByCode(myParams, reason).Name);
+
+            Run("INSERT INTO [@BXPRESOURCEALLOCATION] ([Code], [Name], [U_BXPReasonCode]) VALUES (@c, @c, @r)", "@c", "A" + myKey, "@r", reason);
+            Assert.Single(myModule.ResourceAllocationQueryFKCheckDeleteReason(myParams, reason));
+            Run("DELETE FROM [@BXPRESOURCEALLOCATION] WHERE [Code] = @c", "@c", "A" + myKey);
+            Assert.Empty(myModule.ResourceAllocationQueryFKCheckDeleteReason(myParams, reason));
+
+            BxPPSDataSet.ReasonCodesDataTable fromDB = myModule.ReasonCodesQuery(myParams);
+            foreach (BxPPSDataSet.ReasonCodesRow other in fromDB.Cast<BxPPSDataSet.ReasonCodesRow>().Where(r => r.Code != reason).ToList())
+                fromDB.Rows.Remove(other);
+            myModule.ReasonCodesUpdate(myParams, BxPPSDataSet.Me.NewReasonCodesDataTable(), fromDB);
+            Assert.Null(myModule.ReasonCodeGetByCode(myParams, reason));
+        }
+
+        /// <summary>Job "manufacturing operations" (BXPPSMANOP): Frm_ManufacturingOperation creates the operation item and the operation, then deletes the operation.</summary>
+        [Fact]
+        public void ManufacturingOperationIsSavedWithItsItemAndDeleted()
+        {
+            string code = "OP" + myKey;
+            BxPPSDataSet.ManufacturingOperationDataTable operations = BxPPSDataSet.Me.NewManufacturingOperationDataTable();
+            BxPPSDataSet.ManufacturingOperationRow operation = operations.NewManufacturingOperationRow();
+            operation.Code = myModule.TempCode;
+            operation.Name = code;
+            operation.OperationCode = code;
+            operation.DescriptionTrans = "Drilling " + myKey;
+            operation.JobTimeInSeconds = 90m;
+            operations.AddManufacturingOperationRow(operation);
+            myModule.ManufacturingOperationItemsCreateOrUpdate(myParams, operations, null, null, "01", "A");
+
+            Assert.Equal(90m, myModule.ManufacturingOperationGetByItemCode(myParams, code).JobTimeInSeconds);
+            Assert.Equal("Drilling " + myKey, myModule.ItemsGetByItemCode(myParams, code).ItemNameSBO);
+
+            myModule.ManufacturingOperationDeleteByItemCode(myParams, code);
+            Assert.Null(myModule.ManufacturingOperationGetByItemCode(myParams, code));
+        }
+
+        private void Run(string sql, params object[] parameters)
+        {
+            using (BxADONETTransaction tx = new BxADONETTransaction(myParams, false))
+            {
+                tx.ExecuteSQL(sql, parameters);
+                tx.Commit();
+            }
+        }
+    }
+}
