@@ -1,0 +1,235 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BxDALforADONET;
+using BxDALInterfaces;
+using BxPPSBLLModules;
+using BxPPSDataSets;
+using Xunit;
+
+namespace AddOnServices.Tests
+{
+    /// <summary>Data management jobs (Tools ▸ data management, administrators): what their menu handlers and forms call.</summary>
+    public class DataManagementJobTests : IClassFixture<CompanyDatabase>
+    {
+        private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
+        private readonly BxDBConnectionParams myParams;
+        private readonly BxPPSBLLModule myModule;
+        private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
+
+        public DataManagementJobTests(CompanyDatabase db)
+        {
+            myApp.BrokerConnect(db.Params);
+            myParams = myApp.DBConnectionParams;
+            myModule = myApp.BLLModulesManager.GetBLLModule();
+        }
+
+        private object Scalar(string sql, params object[] parameters)
+        {
+            using (BxADONETTransaction tx = new BxADONETTransaction(myParams, true))
+                return tx.ExecuteScalar(sql, parameters);
+        }
+
+        private void Run(string sql, params object[] parameters)
+        {
+            using (BxADONETTransaction tx = new BxADONETTransaction(myParams, false))
+            {
+                tx.ExecuteSQL(sql, parameters);
+                tx.Commit();
+            }
+        }
+
+        private int Count(string sql, params object[] parameters)
+        {
+            return Convert.ToInt32(Scalar(sql, parameters));
+        }
+
+        private const string UniqueIndexes = "SELECT COUNT(DISTINCT TABLE_NAME, INDEX_NAME) FROM information_schema.STATISTICS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME LIKE '@%' AND LEFT(INDEX_NAME, 3) = 'UX_'";
+
+        /// <summary>Job "remove / reinstall indices" (BXPREMIND, BXPREIIND).</summary>
+        [Fact]
+        public void IndicesAreRemovedAndReinstalled()
+        {
+            int installed = Count(UniqueIndexes);
+            Assert.True(installed > 0);
+            try
+            {
+                myApp.RemoveIndices();
+                Assert.Equal(0, Count(UniqueIndexes));
+            }
+            finally
+            {
+                myApp.ReInstallIndices(false);
+            }
+            Assert.Equal(installed, Count(UniqueIndexes));
+        }
+
+        /// <summary>Job "transaction notification validation" (BXPPSITNT installs, BXPPSITNR removes): the handler's two setups and its flag.</summary>
+        [Fact]
+        public void TransactionNotificationRulesAreInstalledThenRemoved()
+        {
+            Action<bool> setup = install =>
+            {
+                myApp.TxBOTransactions.TransactionNotificationValidation_Setup(myParams, BxPPSDataSet.Me, ValmeTor.ValmeTor.MSGDEST_BXPPS, install);
+                myApp.TxBOTransactions.TransactionNotificationValidation_Setup(myParams, ValmeTor.TransactionNotificationDefinitions.GetBOTransactionNotificationDefinition(), ValmeTor.ValmeTor.MSGDEST_BXPPS, install);
+                myApp.ServiceManager.ConfigService.TransactionNotificationProceduresInstalled = install;
+            };
+            const string rules = "SELECT COUNT(*) FROM [BX_TNVALIDATION] WHERE [AddOnID] = 'BXPPS' AND [ObjectType] = @o";
+            setup(true);
+            Assert.Equal(1, Count(rules, "@o", "ITT1"));
+            Assert.True(Count(rules, "@o", ValmeTor.TransactionNotificationDefinitions.GetBOTransactionNotificationDefinition()[0].ObjectType) > 0);
+            setup(false);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM [BX_TNVALIDATION] WHERE [AddOnID] = 'BXPPS'"));
+            Assert.False(myApp.ServiceManager.ConfigService.TransactionNotificationProceduresInstalled);
+        }
+
+        /// <summary>Job "reinstall user queries" (BXPPSINSUQS): a deleted query of the add-on comes back.</summary>
+        [Fact]
+        public void DeletedUserQueryIsReinstalled()
+        {
+            Run("DELETE FROM [OUQR] WHERE [QName] = 'BXPPS_Recipe_BeforeAddOrUpdate'");
+            myModule.InstallUserQueries(myParams);
+            Assert.True(myModule.UserQueriesExists(myParams, "BXPPS_Recipe_BeforeAddOrUpdate", 0));
+        }
+
+        /// <summary>Job "automatic BoM repair" (BXPPSAutRepB): Frm_BillOfMaterialsRepairParameters finds the bills of the range and repairs them in its transactions.</summary>
+        [Fact]
+        public void BoMLineWithoutBxIDIsRepaired()
+        {
+            string product = "B" + myKey;
+            Run("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p)", "@p", product);
+            Run("INSERT INTO [OITT] ([Code], [TreeType], [Qauntity]) VALUES (@p, 'P', 1)", "@p", product);
+            Run("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity]) VALUES (@p, 0, 0, 'FRAME', 1)", "@p", product);
+
+            var boms = myModule.ProductTreeQueryByProductCodeFromTo(myParams, product, product);
+            Assert.Single(boms);
+            bool modified = false;
+            using (BxPPSDALModules.BxPPSDALModule dal = BxPPS_DAL.BxPPS_DALModulesManager.Get(myParams).GetDALModule())
+            {
+                BxIADONETTransaction tx = myModule.StartADONETReadOnlyTransaction(dal, myParams);
+                BxISBODITransaction diTx = myModule.StartSBODITransaction(dal, myParams, false);
+                myModule.ProductTreeRepairIfBrokenInTransaction(product, "treeviewimg", ref modified, dal, tx, diTx, myParams, "01");
+                diTx.Commit();
+                tx.Commit();
+            }
+
+            Assert.True(modified);
+            Assert.True(Count("SELECT COALESCE([U_BXPBxID], 0) FROM [ITT1] WHERE [Father] = @p", "@p", product) > 0);
+            Assert.Equal((int)BxPPSDataSet.VVBOMRowTypeEnum.Material, Count("SELECT [U_BXPRowType] FROM [ITT1] WHERE [Father] = @p", "@p", product));
+        }
+
+        /// <summary>Jobs "remove unreferenced operations" of production orders and of BoMs (BXPPSRemUnOp, BXPPSRmUnBOp).</summary>
+        [Fact]
+        public void OperationsWithoutTheirLineAreRemoved()
+        {
+            int line = 1700000000 + new Random().Next(100000000);
+            Run("INSERT INTO [@BXPPSPRODORDEROPER] ([Code], [Name], [U_DocEntry]) VALUES (@c, @c, @d)", "@c", "PO" + myKey, "@d", line);
+            Run("INSERT INTO [@BXPPRODTREEOPER] ([Code], [Name]) VALUES (@c, @c)", "@c", line.ToString());
+
+            myModule.RemoveUnreferencedProdOrderOperationsAndRelatedResourceRequirementsAndSuppliers(myParams);
+            myModule.RemoveUnreferencedProdTreeOperationsAndRelatedResourceRequirementsAndSuppliersAndParameters(myParams);
+
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM [@BXPPSPRODORDEROPER] WHERE [Code] = @c", "@c", "PO" + myKey));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM [@BXPPRODTREEOPER] WHERE [Code] = @c", "@c", line.ToString()));
+        }
+
+        /// <summary>Job "free allocations and remove capacity segments" (BxFARCS): allocations go, unavailabilities stay.</summary>
+        [Fact]
+        public void AllocationsAndSegmentsGoButUnavailabilitiesStay()
+        {
+            Run("INSERT INTO [@BXPRESOURCEALLOCATION] ([Code], [Name], [U_BXPAllocationType]) VALUES (@a, @a, @t), (@u, @u, @ut)",
+                "@a", "A" + myKey, "@t", (int)BxPPSDataSet.VVAllocationTypeEnum.ProdOrder, "@u", "U" + myKey, "@ut", (int)BxPPSDataSet.VVAllocationTypeEnum.IsUnavailability);
+            Run("INSERT INTO [@BXPRESOURCECAPACITYSEGMENT] ([Code], [Name]) VALUES (@s, @s)", "@s", "S" + myKey);
+            try
+            {
+                myModule.FreeAllocationsRemoveCapacitySegments(myParams);
+
+                Assert.Equal(0, Count("SELECT COUNT(*) FROM [@BXPRESOURCEALLOCATION] WHERE [Code] = @a", "@a", "A" + myKey));
+                Assert.Equal(1, Count("SELECT COUNT(*) FROM [@BXPRESOURCEALLOCATION] WHERE [Code] = @u", "@u", "U" + myKey));
+                Assert.Equal(0, Count("SELECT COUNT(*) FROM [@BXPRESOURCECAPACITYSEGMENT] WHERE [Code] = @s", "@s", "S" + myKey));
+            }
+            finally
+            {
+                Run("DELETE FROM [@BXPRESOURCEALLOCATION] WHERE [Code] = @u", "@u", "U" + myKey);
+            }
+        }
+
+        /// <summary>Job "automatic validation on/off" (BXPPSEnblDBCV): switched off, the validators run no script, so a broken row goes unreported.</summary>
+        [Fact]
+        public void SwitchedOffValidationReportsNothing()
+        {
+            ValmeTor.BxPPSDICore di = (ValmeTor.BxPPSDICore)myApp.DIApplication;
+            int docEntry = 1500000000 + new Random().Next(100000000);
+            Run("INSERT INTO [@BXPPSPRODORDEROPER] ([Code], [Name], [U_DocEntry]) VALUES (@c, @c, @d)", "@c", "V" + myKey, "@d", docEntry);
+            try
+            {
+                string errors;
+                di.EnableAutomatedDBConsistencyValidation = false;
+                di.ExecuteDBValidatorSQLFile("check_PrO_justForExactDocEntryPart.sql", false, out errors,
+                    "%SQLWOR1WhereClauseForTreeCode", "[DocEntry] = " + docEntry, "%SQLOPERWhereClauseForTreeCode", "[U_DocEntry] = " + docEntry);
+                Assert.Null(errors);
+            }
+            finally
+            {
+                di.EnableAutomatedDBConsistencyValidation = true;
+                Run("DELETE FROM [@BXPPSPRODORDEROPER] WHERE [Code] = @c", "@c", "V" + myKey);
+            }
+        }
+
+        private ValmeTor.ImporterParameters Import(string content, bool onlyValidation)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "import-" + myKey + ".txt");
+            File.WriteAllText(file, content);
+            return new ValmeTor.ImporterParameters(myParams, null, file, ";", "#", false, onlyValidation);
+        }
+
+        /// <summary>Job "data import" of BoMs (BXPPSIBOM, Frm_BoMImporterParameters): a bill is added from the file, a bad line is a format error, an unknown component a content error.</summary>
+        [Fact]
+        public void BoMImporterAddsTheBillOfTheFile()
+        {
+            string product = "I" + myKey, other = "J" + myKey;
+            Run("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p), (@o, @o)", "@p", product, "@o", other);
+            ValmeTor.ImporterParameters p = Import("# product;qty;component;qty\n" + product + ";1;FRAME;1\n" + product + ";1;WHEEL;2;01\n"
+                + other + ";1;NO-SUCH-ITEM;1\nbroken line\n", false);
+            myModule.BoMImporter(p);
+
+            Assert.Equal(product, p.successList.Single().ItemId);
+            Assert.Equal("5", p.formatErrorList.Single().LineRef);
+            Assert.Equal(other, p.contentErrorList.Single().ItemId);
+            Assert.Equal(new[] { "FRAME", "WHEEL" }, myModule.ProductTreeQueryByProductCodeFromTo(myParams, product, product).Single().ProductTrees_Lines.Select(l => l.ItemCodeSBO).ToArray());
+        }
+
+        /// <summary>Job "data import" of manufacturing operations (BXPPSIMANO): times are read in the file's unit and stored in seconds; validation only writes nothing.</summary>
+        [Fact]
+        public void ManOpImporterStoresTimesInSeconds()
+        {
+            string unit = "M" + myKey.Substring(0, 5), code = "IO" + myKey;
+            Run("INSERT INTO [OLGT] ([Code], [Name], [U_BXPSeconds]) VALUES (@u, @u, 60)", "@u", unit);
+            myApp.BLLModulesManager.GetUnitConversionModule().Refresh();
+            string line = code + ";Milling;" + unit + ";2;1.5;0\n";
+
+            ValmeTor.ImporterParameters check = Import(line, true);
+            myModule.ManOpImporter(check);
+            Assert.Single(check.successList);
+            Assert.Null(myModule.ManufacturingOperationGetByItemCode(myParams, code));
+
+            myModule.ManOpImporter(Import(line, false));
+            BxPPSDataSet.ManufacturingOperationRow operation = myModule.ManufacturingOperationGetByItemCode(myParams, code);
+            Assert.Equal(120m, operation.SetupTimeInSeconds);
+            Assert.Equal(90m, operation.JobTimeInSeconds);
+        }
+
+        /// <summary>Job "data import" of production orders (BXPPSIPROR): the order is created and its document given in the result.</summary>
+        [Fact]
+        public void ProdOrderImporterCreatesTheOrder()
+        {
+            ValmeTor.ImporterParameters p = Import("BIKE;4;2031-10-01\nNO-SUCH-ITEM;1;2031-10-01\n", false);
+            myModule.ProdOrderImporter(p);
+
+            Assert.Equal("Unknown item NO-SUCH-ITEM", p.contentErrorList.Single().ResultMsg);
+            int docEntry = int.Parse(p.successList.Single().DocEntry);
+            Assert.Equal(4m, Convert.ToDecimal(Scalar("SELECT [PlannedQty] FROM [OWOR] WHERE [DocEntry] = @d", "@d", docEntry)));
+        }
+    }
+}
