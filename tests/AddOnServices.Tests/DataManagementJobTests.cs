@@ -119,6 +119,35 @@ namespace AddOnServices.Tests
             Assert.Equal((int)BxPPSDataSet.VVBOMRowTypeEnum.Material, Count("SELECT [U_BXPRowType] FROM [ITT1] WHERE [Father] = @p", "@p", product));
         }
 
+        /// <summary>Job "automatic production order repair" (BXPPSAutRepP): Frm_ProductionOrdersRepairParameters repairs the orders of the number range in its transaction.</summary>
+        [Fact]
+        public void ProductionOrderRepairGivesLinesBxIDsAndDropsStrayOperations()
+        {
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            SAPbobsCOM.ProductionOrders document = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            document.ItemNo = "BIKE";
+            document.PlannedQuantity = 1;
+            document.DueDate = new DateTime(2031, 11, 1);
+            Assert.Equal(0, document.Add());
+            int docEntry = int.Parse(company.GetNewObjectKey());
+            Run("UPDATE [WOR1] SET [U_BXPBxID] = NULL WHERE [DocEntry] = @d", "@d", docEntry);
+            Run("INSERT INTO [@BXPPSPRODORDEROPER] ([Code], [Name], [U_DocEntry]) VALUES (@c, @c, @d)", "@c", "R" + myKey, "@d", docEntry);
+            int series = Count("SELECT [Series] FROM [OWOR] WHERE [DocEntry] = @d", "@d", docEntry), docNum = Count("SELECT [DocNum] FROM [OWOR] WHERE [DocEntry] = @d", "@d", docEntry);
+
+            var orders = myModule.ProdOrdersGetByDocNumAndSeries(myParams, series, docNum, series, docNum);
+            bool repaired = false, modifiedItSelf = false;
+            using (BxPPSDALModules.BxPPSDALModule dal = BxPPS_DAL.BxPPS_DALModulesManager.Get(myParams).GetDALModule())
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction(dal, myParams))
+            {
+                myModule.ProdOrderRepairIfBrokenInner(orders.Single(), "treeviewimg", ref repaired, ref modifiedItSelf, dal, tx, myApp.ServiceManager.ConfigService.DefaultProdOrderAllocationStrategy);
+                tx.Commit();
+            }
+
+            Assert.True(repaired);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM [WOR1] WHERE [DocEntry] = @d AND COALESCE([U_BXPBxID], '') = ''", "@d", docEntry));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM [@BXPPSPRODORDEROPER] WHERE [Code] = @c", "@c", "R" + myKey));
+        }
+
         /// <summary>Jobs "remove unreferenced operations" of production orders and of BoMs (BXPPSRemUnOp, BXPPSRmUnBOp).</summary>
         [Fact]
         public void OperationsWithoutTheirLineAreRemoved()

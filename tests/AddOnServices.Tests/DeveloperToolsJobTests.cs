@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using BxDALforADONET;
+using BxPPSLocalization;
+using Xunit;
+
+namespace AddOnServices.Tests
+{
+    /// <summary>Developer tools (Tools ▸ developer tools, administrators): what their menu handlers call.</summary>
+    public class DeveloperToolsJobTests : IClassFixture<CompanyDatabase>
+    {
+        private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
+        private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
+
+        public DeveloperToolsJobTests(CompanyDatabase db)
+        {
+            myApp.BrokerConnect(db.Params);
+        }
+
+        /// <summary>
+        /// Job "translation customization" (BXPPSTCIm imports a CSV and reloads the language files, BXPPSTCEx exports):
+        /// the imported text is what the add-on shows, and the export carries it.
+        /// </summary>
+        [Fact]
+        public void ImportedTranslationIsShownAndExported()
+        {
+            var module = myApp.TranslationCustomizationModule;
+            string table = module.TableFile, saved = File.Exists(table) ? File.ReadAllText(table) : null;
+            string import = Path.Combine(Path.GetTempPath(), "tc-import-" + myKey + ".csv"), export = Path.Combine(Path.GetTempPath(), "tc-export-" + myKey + ".csv");
+            File.WriteAllText(import, "StringTable;Culture;Key;UserCode;OriginalText;Text\n\"BxPPSLocalization.L\";\"\";\"Done\";\"\";\"Done\";\"Fertig " + myKey + "\"\n");
+            try
+            {
+                module.ImportAllFromCSV(import);
+                myApp.SetupResourceManagers();
+                Assert.Equal("Fertig " + myKey, L.Done);
+
+                module.ExportAllToCSV(export);
+                Assert.Contains("\"Fertig " + myKey + "\"", File.ReadAllText(export));
+            }
+            finally
+            {
+                if (saved == null)
+                    File.Delete(table);
+                else
+                    File.WriteAllText(table, saved);
+                myApp.SetupResourceManagers();
+            }
+            Assert.NotEqual("Fertig " + myKey, L.Done);
+        }
+
+        /// <summary>Job "translate user tables and fields" (BXPPSTUUV): the descriptions of the add-on's fields are written in the current language.</summary>
+        [Fact]
+        public void FieldDescriptionsAreWrittenAgain()
+        {
+            const string field = "SELECT [Descr] FROM [CUFD] WHERE [TableID] = '@BXPSHIFT' AND [AliasID] = 'BXPShift'";
+            string expected;
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
+            {
+                expected = (string)tx.ExecuteScalar(field);
+                tx.ExecuteSQL("UPDATE [CUFD] SET [Descr] = 'x' WHERE [TableID] = '@BXPSHIFT' AND [AliasID] = 'BXPShift'");
+                tx.Commit();
+            }
+            myApp.ChangeUTUDVFFDescriptions(BxPPSDataSets.BxPPSDataSet.Me.Tables, "done");
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, true))
+                Assert.Equal(expected, (string)tx.ExecuteScalar(field));
+        }
+    }
+}
