@@ -124,12 +124,12 @@ namespace BxLibCore
             return sb.ToString();
         }
 
-        /// <summary>Null, DBNull, empty text and the null values of int, date and time are empty.</summary>
+        /// <summary>Null, DBNull, empty text, the null values of date and time, and the null int or zero (an empty integer field) are empty.</summary>
         public static bool IsEmpty(this object value)
         {
             if (value == null || value is DBNull) return true;
             if (value is string) return IsEmpty((string)value);
-            if (value is int) return IsNullInt((int)value);
+            if (value is int) return IsEmpty((int)value);
             if (value is DateTime) return IsNullDate((DateTime)value);
             if (value is BxTime) return ((BxTime)value).IsNull();
             return false;
@@ -137,7 +137,7 @@ namespace BxLibCore
 
         public static bool IsEmpty(this int value)
         {
-            return IsNullInt(value);
+            return IsNullInt(value) || value == 0;
         }
 
         /// <summary>Case-insensitive key comparison, for codes the database compares without case.</summary>
