@@ -134,8 +134,8 @@ namespace AddOnServices.Tests
         }
 
         /// <summary>
-        /// Product P (2 x M1 at 10, 4 x M2 at 2.50, operation OP: 600 s setup, 1800 s job, on
-        /// profit center PC). Machine cost type CTM at 60 an hour on the manufacturing operation
+        /// Product P, a bill of materials for 2 pieces (4 x M1 at 10, 8 x M2 at 2.50, operation OP:
+        /// 600 s setup, 1800 s job a piece, on profit center PC). Machine cost type CTM at 60 an hour on the manufacturing operation
         /// (1 setup, 1 job); overhead CTO at 2 on the profit center (1 per piece, 5 fix). Cost
         /// schema CS: material, machine (by cost type), manufacturing cost = material x 1.1 +
         /// operation cost, kept as intermediate cost IC.
@@ -160,11 +160,12 @@ namespace AddOnServices.Tests
             int operationID = Math.Abs(myKey.GetHashCode() % 1000000000) + 1;
             SAPbobsCOM.ProductTrees tree = (SAPbobsCOM.ProductTrees)myCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductTrees);
             tree.TreeCode = Product;
+            tree.Quantity = 2;
             tree.Items.ItemCode = "M1" + myKey;
-            tree.Items.Quantity = 2;
+            tree.Items.Quantity = 4;
             tree.Items.Add();
             tree.Items.ItemCode = "M2" + myKey;
-            tree.Items.Quantity = 4;
+            tree.Items.Quantity = 8;
             tree.Items.Add();
             tree.Items.ItemCode = "OP" + myKey;
             tree.Items.Quantity = 1;
@@ -219,10 +220,11 @@ namespace AddOnServices.Tests
             BxPPSDataObjectSet.MaCCCalculatedObjectObjectRow result = calculator.CalculatedObjects.Single();
             BxPPSDataObjectSet.MaCCCalculatedObjectLineObjectRow header = result.Lines.Single(l => l.IsHeaderTrans);
             BxPPSDataObjectSet.MaCCCalculatedObjectLineObjectRow operation = result.Lines.Single(l => l.RowType == BxPPSDataSet.VVBOMRowTypeEnum.Operation);
-            Assert.Equal(new[] { 10m, 30m, 2m, 10m }, new[] { operation.SetupCost, operation.JobCost, operation.QuantityCosts, operation.FixCost });
-            Assert.Equal(30m, header.MaterialCost);
-            Assert.Equal(82m, header.TotalCost);
-            Assert.Equal(new[] { 30m, 40m, 85m }, header.CostSchemaLines.Select(l => l.Result).ToArray());
+            Assert.Equal(2m, result.CalculationBaseQuantity);
+            Assert.Equal(new[] { 10m, 60m, 4m, 10m }, new[] { operation.SetupCost, operation.JobCost, operation.QuantityCosts, operation.FixCost });
+            Assert.Equal(60m, header.MaterialCost);
+            Assert.Equal(144m, header.TotalCost);
+            Assert.Equal(new[] { 60m, 70m, 150m }, header.CostSchemaLines.Select(l => l.Result).ToArray());
 
             // Frm_MaCCCalculationResultWithCalculatorBoM stores what it shows; Frm_BoMCalculationList reads it back
             new BxPPSCalculationSet(myParams, calculator, calculator.CalculatedObjects, myModule.MaCCIntermediateCostQueryAsValidValues(myParams, true), calculator.PriceListVV);
@@ -230,8 +232,8 @@ namespace AddOnServices.Tests
             Assert.Equal("CS" + myKey, listed.CostSchema);
             BxPPSCalculationSet stored = new BxPPSCalculationSet(myParams, listed.Code);
             BxPPSDataSet.CalcResStructureRow storedHeader = stored.CalculationResultStructures.Cast<BxPPSDataSet.CalcResStructureRow>().Single(r => r.IsHeader);
-            Assert.Equal(82m, storedHeader.TotalCost);
-            Assert.Equal(85m, stored.GetCostSchemaFor(storedHeader.Code).Cast<BxPPSDataSet.CalcResStructCostSchemaRow>().Single(l => l.LineID == 3).Result);
+            Assert.Equal(144m, storedHeader.TotalCost);
+            Assert.Equal(150m, stored.GetCostSchemaFor(storedHeader.Code).Cast<BxPPSDataSet.CalcResStructCostSchemaRow>().Single(l => l.LineID == 3).Result);
         }
 
         /// <summary>
@@ -258,15 +260,15 @@ namespace AddOnServices.Tests
 
                 BxPPSDataSet.MaCCCalculatedPriceDataTable prices = BxPPSDataSet.Me.NewMaCCCalculatedPriceDataTable();
                 calculator.GetCalculatedPrices().SaveToDataTable(prices);
-                Assert.Equal(new[] { 102m, 85m }, prices.Cast<BxPPSDataSet.MaCCCalculatedPriceRow>().OrderBy(p => p.PriceListTrans).Select(p => p.NewPriceTrans).ToArray());
+                Assert.Equal(new[] { 90m, 75m }, prices.Cast<BxPPSDataSet.MaCCCalculatedPriceRow>().OrderBy(p => p.PriceListTrans).Select(p => p.NewPriceTrans).ToArray());
                 Assert.True(myModule.MaCCPriceListUpdate(myParams, prices, false));
             }
             SAPbobsCOM.Items item = (SAPbobsCOM.Items)myCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
             Assert.True(item.GetByKey(Product));
             item.PriceList.SetCurrentLine(0);
-            Assert.Equal(102.0, item.PriceList.Price);
+            Assert.Equal(90.0, item.PriceList.Price);
             item.PriceList.SetCurrentLine(1);
-            Assert.Equal(85.0, item.PriceList.Price);
+            Assert.Equal(75.0, item.PriceList.Price);
         }
 
         /// <summary>
