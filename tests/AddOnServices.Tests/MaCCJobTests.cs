@@ -135,10 +135,10 @@ namespace AddOnServices.Tests
 
         /// <summary>
         /// Product P, a bill of materials for 2 pieces (4 x M1 at 10, 8 x M2 at 2.50, operation OP:
-        /// 600 s setup, 1800 s job a piece, on profit center PC). Machine cost type CTM at 60 an hour on the manufacturing operation
-        /// (1 setup, 1 job); overhead CTO at 2 on the profit center (1 per piece, 5 fix). Cost
-        /// schema CS: material, machine (by cost type), manufacturing cost = material x 1.1 +
-        /// operation cost, kept as intermediate cost IC.
+        /// 600 s setup, 1800 s job a piece, on profit center PC). Machine cost type CTM at 60 an
+        /// hour on the manufacturing operation (1 setup, 1 job); overhead CTO at 2 on the profit
+        /// center (1 per piece, 5 fix). Cost schema CS: material, machine (by cost type),
+        /// manufacturing cost = material x 1.1 + operation cost, kept as intermediate cost IC.
         /// </summary>
         private void MakeProduct(string priceSchema)
         {
