@@ -51,6 +51,9 @@ namespace AddOnServices.Tests
             order.Lines.BaseQuantity = 1;
             order.Lines.PlannedQuantity = (double)quantity;
             order.Lines.UserFields.Fields.Item("U_BXPBxID").Value = "O" + Key;
+            // as the add-on's fix-up of a new order leaves them
+            order.Lines.UserFields.Fields.Item("U_BXPCompletedQuantity").Value = 0;
+            order.Lines.UserFields.Fields.Item("U_BXPCompletedOutsourcedQuantity").Value = 0;
             Assert.Equal(0, order.Add());
             ProdOrderDocEntry = int.Parse(Company.GetNewObjectKey());
             Operation.Code = "O" + Key;
@@ -62,6 +65,8 @@ namespace AddOnServices.Tests
             Operation.PlannedQuantity = quantity;
             Operation.EndDate = new DateTime(2031, 8, 20);
             Operation.EndTime = new BxLibCore.BxTime(14, 30);
+            Operation.OutsourcingUoM = "pcs";
+            Operation.ItemsPerOutsourcingUnit = 1m;
             BxPPSDataObjectSet.ProductionOrderOperationObjectList operations = new BxPPSDataObjectSet.ProductionOrderOperationObjectList();
             operations.Add(Operation);
             Module.ProductionOrderOperationCreateOrUpdate(dbParams, operations, true, true, false);

@@ -126,7 +126,14 @@ namespace BxPPSBLLModules
         public BxPPSDataSet.ProductionOrders_LinesRow ProdOrderLineGetByObjEntry(BxDBConnectionParams dbParams, string bxID)
         {
             BxPPSDataSet.ProductionOrders_LinesDataTable table = new BxPPSDataSet.ProductionOrders_LinesDataTable();
-            return First<BxPPSDataSet.ProductionOrders_LinesRow>(Fill(dbParams, table, Q(table.BxIDColumn) + " = @0", null, bxID));
+            BxPPSDataSet.ProductionOrders_LinesRow line = First<BxPPSDataSet.ProductionOrders_LinesRow>(Fill(dbParams, table, Q(table.BxIDColumn) + " = @0", null, bxID));
+            BxPPSDataObjectSet.ProductionOrdersObjectRow order = line == null ? null : ProdOrderGetByDocEntry(dbParams, line.DocumentAbsoluteEntrySBO);
+            if (order != null)
+            {
+                line.DocNumberTrans = order.DocumentNumberSBO;
+                line.AcceptChanges();
+            }
+            return line;
         }
 
         #endregion
@@ -260,6 +267,8 @@ namespace BxPPSBLLModules
         public void ProductionOrderOperationUpdateOnlyOperInsideTransaction(BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation, BxIADONETTransaction tx)
         {
             BxPPSDataObjectSet.ProductionOrderOperationObjectList list = new BxPPSDataObjectSet.ProductionOrderOperationObjectList();
+            if (operation.RowState == DataRowState.Unchanged)
+                operation.RowState = DataRowState.Modified;
             list.Add(operation);
             SaveOperations(tx, list, false, false, false);
         }

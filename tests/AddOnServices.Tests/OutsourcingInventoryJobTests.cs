@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using BxPPSDataSets;
+using BxPPSDataSets.DataObjects;
+using ValmeTor.BusinessServiceFramework;
+using Xunit;
+
+namespace AddOnServices.Tests
+{
+    /// <summary>
+    /// Jobs "inventory management for outsourcing" (menu BXPPSIMFO, PO GoTo BXPPSInvMgmt) and
+    /// "outsourcing delivery-note reprint" (PO GoTo BXPPSRePrn): what Frm_InventoryManagementForOutsourcing
+    /// calls to load a purchase order placed from the operation, deliver its material and receive
+    /// the operation back, and what the reprint form and its report read of the delivery.
+    /// </summary>
+    public class OutsourcingInventoryJobTests : IClassFixture<CompanyDatabase>
+    {
+        private readonly OutsourcedOperation myData;
+        private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
+        private readonly BxPPSDataSet.PurchaseOrdersRow myOrder;
+        private readonly BxPPSDataSet.PurchaseOrderLineExtensionRow myExtension;
+
+        public OutsourcingInventoryJobTests(CompanyDatabase db)
+        {
+            myData = new OutsourcedOperation(db.Params, 6m);
+            myApp.BrokerConnect(db.Params);
+            BxPPSDataObjectSet.ProductionOrderOperationSuppliersObjectRow supplier = new BxPPSDataObjectSet.ProductionOrderOperationSuppliersObjectRow();
+            supplier.SupplierCode = myData.Supplier;
+            supplier.PlannedQuantity = 6m;
+            myOrder = BxPPSBSMRP.OnCreateNewPurchaseOrder(myApp, supplier, myData.Module.ProdOrderOperationGetByCode(myData.Params, myData.Operation.Code),
+                myData.Module.ProdOrderGetByDocEntry(myData.Params, myData.ProdOrderDocEntry), 6m).Key;
+            // the form's OnPurchaseOrderChanged
+            myExtension = myData.Module.PurchaseOrderLineExtensionGetByPurchaseOrderDocEntry(myData.Params, myOrder.DocEntrySBO);
+        }
+
+        /// <summary>The form's OnUpdateData with "deliver material" checked: the frame issued for the production order from warehouse 01.</summary>
+        private int DeliverFrame(decimal quantity)
+        {
+            BxPPSDataSet.IssueForProductionLineRequestDataTable lines = BxPPSDataSet.Me.NewIssueForProductionLineRequestDataTable();
+            BxPPSDataSet.IssueForProductionLineRequestRow line = lines.NewIssueForProductionLineRequestRow();
+            line.ProductionOrderDocLineTrans = myData.Module.ProdOrderLineGetByObjEntry(myData.Params, "M" + myData.Key).LineNumberSBO;
+            line.ProductionOrderMaterialLineIDTrans = "M" + myData.Key;
+            line.QuantityTrans = quantity;
+            line.WarehouseCodeTrans = "01";
+            line.IsPmxTransactionTrans = false;
+            line.ItemCodeTrans = "FRAME";
+            line.Name = line.Code = "1";
+            lines.AddIssueForProductionLineRequestRow(line);
+            string error = null;
+            int entry = myData.Module.IssueForProduction(myData.Params, lines, BxPPSDataSet.Me.NewIssueReceiptLineSerialBatchRequestDataTable(), null, myData.ProdOrderDocEntry,
+                DateTime.Today, myExtension.Code, myOrder.DocNumSBO.ToString(), myData.Module.BXPREFIX_InventoryManagementMaterialsIssue + "to the painter", null, true, ref error, "01");
+            Assert.Null(error);
+            return entry;
+        }
+
+        [Fact]
+        public void MaterialDeliveredToTheSupplierAndOperationReceivedBack()
+        {
+            // loading the order: its operation line and the remarks' production order number
+            BxPPSDataSet.ProductionOrders_LinesRow operationLine = myData.Module.ProdOrderLineGetByObjEntry(myData.Params, myExtension.ProductionOrderOperationLineID);
+            Assert.Equal(myData.ProdOrderDocEntry, operationLine.DocumentAbsoluteEntrySBO);
+            Assert.Equal(myData.Module.ProdOrderGetByDocEntry(myData.Params, myData.ProdOrderDocEntry).DocumentNumberSBO, operationLine.DocNumberTrans);
+            Assert.Equal(6m, myExtension.QuantityOnOrder - myExtension.QuantityReceived);
+
+            Assert.True(DeliverFrame(6m) > 0);
+            Assert.Equal(6m, myData.Module.PurchaseOrderLineMaterialsQueryByPurchaseOrderLineExtensionCode(myData.Params, myExtension.Code, false)
+                .Cast<BxPPSDataSet.PurchaseOrderLineMaterialsRow>().Single().QuantityDelivered);
+
+            // "products received" with 4 of the operation (no by-products) and "goods receipt PO" checked
+            myData.Module.PurchaseOrderLineExtensionUpdateQuantityReceived(myData.Params, myExtension.Code, 4m);
+            BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation = myData.Module.ProdOrderOperationGetByCode(myData.Params, operationLine.BxID);
+            operation.CompletedQuantity += 4m;
+            myData.Module.ProductionOrderOperationUpdateOnlyOper(myData.Params, operation);
+            BxPPSDataSet.ProductionOrders_LinesRow line = myData.Module.ProdOrderLineGetByObjEntry(myData.Params, operation.Code);
+            line.CompletedOutsourcedQuantity += 4m;
+            line.CompletedQuantity += 4m;
+            myData.Module.ProdOrderLineUpdateCompletedAndRejectedQuantities(myData.Params, line);
+            string error = null;
+            myData.Module.GoodsReceiptPOCreate(myData.Params, myData.Supplier, myOrder.DocEntrySBO, myExtension.OperationCode, Convert.ToDouble(4m * myExtension.ItemsPerOutsourcingUoM),
+                DateTime.Today, null, myData.Module.BXPREFIX_InventoryManagementGoodsReceiptPO, null, null, true, ref error);
+            Assert.Null(error);
+
+            Assert.Equal(4m, myData.Module.PurchaseOrderLineExtensionGetByPurchaseOrderDocEntry(myData.Params, myOrder.DocEntrySBO).QuantityReceived);
+            Assert.Equal(4m, myData.Module.ProdOrderOperationGetByCode(myData.Params, operation.Code).CompletedQuantity);
+            Assert.Equal(4m, myData.Module.ProdOrderLineGetByObjEntry(myData.Params, operation.Code).CompletedOutsourcedQuantity);
+            Assert.Single(myData.Module.GoodsReceiptPODocEntriesByProductionOrderDocEntry(myData.Params, myData.ProdOrderDocEntry));
+        }
+
+        [Fact]
+        public void DeliveryNoteOfTheIssuedMaterialCanBeReprinted()
+        {
+            int issue = DeliverFrame(2m);
+
+            // Frm_OutsourcingDeliveryNoteReprintParameters.AfterLoadCompleted
+            BxPPSDataSet.GoodsIssueRowsDataTable issueLines;
+            BxPPSDataSet.InventoryTransferRowsDataTable transferLines;
+            Assert.Equal(new[] { issue }, myData.Module.GoodsIssueQueryForPurchaseOrderDocNumber(myData.Params, myOrder.DocNumSBO, out issueLines)
+                .Cast<BxPPSDataSet.GoodsIssueRow>().Select(r => r.DocEntrySBO));
+            Assert.Empty(myData.Module.InventoryTransferQueryForPurchaseOrderDocNumber(myData.Params, myOrder.DocNumSBO, out transferLines));
+
+            // the print button: the report of the selected issue
+            DataSet report = new ValmeTor.BxPPSReports.Rpt_OutsourcingDeliveryNote(myApp, new List<KeyValuePair<int, bool>> { new KeyValuePair<int, bool>(issue, false) },
+                myData.Supplier, myOrder.DocNumSBO).GetData();
+            DataRow line = report.Tables[issueLines.TableName].Rows.Cast<DataRow>().Single();
+            Assert.Equal("FRAME", line[issueLines.ItemCodeSBOColumn.ColumnName]);
+            Assert.Equal(2m, Convert.ToDecimal(line[issueLines.QuantitySBOColumn.ColumnName]));
+        }
+    }
+}
