@@ -137,5 +137,25 @@ namespace AddOnServices.Tests
             module.OutsourcingDataUpdateForGoodsReturn(myData.Params, returnDocEntry);
             Assert.Equal(3m, module.PurchaseOrderLineExtensionGetByPurchaseOrderDocEntry(myData.Params, poDocEntry).QuantityReceived);
         }
+
+        [Fact]
+        public void GoodsReceivedWithoutAnOrderCountOnTheOperationsQuotation()
+        {
+            ValmeTor.ValmeTor app = new ValmeTor.ValmeTor();
+            app.BrokerConnect(myData.Params);
+            BxPPSDataObjectSet.ProductionOrderOperationSuppliersObjectRow supplier = new BxPPSDataObjectSet.ProductionOrderOperationSuppliersObjectRow();
+            supplier.SupplierCode = myData.Supplier;
+            supplier.PlannedQuantity = 6m;
+            // the quotation asked for from the operation details (Frm_ProdOrderOperationDetails)
+            BxPPSDataSet.PurchaseQuotationsRow quotation = ValmeTor.BusinessServiceFramework.BxPPSBSMRP.OnCreateNewPurchaseQuotation(app, supplier,
+                myData.Module.ProdOrderOperationGetByCode(myData.Params, myData.Operation.Code), myData.Module.ProdOrderGetByDocEntry(myData.Params, myData.ProdOrderDocEntry), 6m).Key;
+
+            // SBOFrm_GoodsReceiptPO.FormDataEvent_Add, after a successful add
+            int receiptDocEntry = myData.AddDocument(SAPbobsCOM.BoObjectTypes.oPurchaseDeliveryNotes, 2m);
+            myData.Module.PurchaseQuotationLineExtensionUpdateForGoodsReceiptPO(myData.Params, receiptDocEntry);
+            myData.Module.PurchaseOrderLineExtensionUpdateForGoodsReceiptPO(myData.Params, receiptDocEntry);
+
+            Assert.Equal(2m, myData.Module.PurchaseQuotationLineExtensionGetByPurchaseQuotationDocEntry(myData.Params, quotation.DocEntrySBO).QuantityReceivedNoOrder);
+        }
     }
 }
