@@ -58,6 +58,17 @@ namespace AddOnServices.Tests
         [Fact]
         public void MaterialDeliveredToTheSupplierAndOperationReceivedBack()
         {
+            // the purchase order chooser of the supplier (ItemEvent_ChooseFromList): orders with an extension of open production orders
+            BxPPSBLLModules.QueryParamClasses.ProdOrderParams prodOrderParams = new BxPPSBLLModules.QueryParamClasses.ProdOrderParams();
+            prodOrderParams.IsPlanned = true;
+            prodOrderParams.IsReleased = true;
+            List<int> prodOrders = myData.Module.ProdOrdersQueryFilterWithLines(myData.Params, prodOrderParams).Select(o => o.AbsoluteEntrySBO).ToList();
+            List<int> purchaseOrders = myData.Module.PurchaseOrderLineExtensionsGetByProductionOrderDocEntries(myData.Params, prodOrders)
+                .Cast<BxPPSDataSet.PurchaseOrderLineExtensionRow>().Select(e => e.PurchaseOrderDocEntry).ToList();
+            Assert.Equal(new[] { myOrder.DocEntrySBO }, myData.Module.PurchaseOrdersQueryNonCanceled(myData.Params,
+                BxLibCore.BxCoreUtility.ClauseIN<int>(BxPPSDataSet.Me.PurchaseOrders.DocEntrySBOColumn, purchaseOrders), false, false, myData.Supplier, 0)
+                .Cast<BxPPSDataSet.PurchaseOrdersRow>().Select(o => o.DocEntrySBO));
+
             // loading the order: its operation line and the remarks' production order number
             BxPPSDataSet.ProductionOrders_LinesRow operationLine = myData.Module.ProdOrderLineGetByObjEntry(myData.Params, myExtension.ProductionOrderOperationLineID);
             Assert.Equal(myData.ProdOrderDocEntry, operationLine.DocumentAbsoluteEntrySBO);
