@@ -51,6 +51,9 @@ namespace AddOnServices.Tests
             order.Lines.BaseQuantity = 1;
             order.Lines.PlannedQuantity = (double)quantity;
             order.Lines.UserFields.Fields.Item("U_BXPBxID").Value = "O" + Key;
+            // as the add-on's fix-up of a new order leaves them
+            order.Lines.UserFields.Fields.Item("U_BXPCompletedQuantity").Value = 0;
+            order.Lines.UserFields.Fields.Item("U_BXPCompletedOutsourcedQuantity").Value = 0;
             Assert.Equal(0, order.Add());
             ProdOrderDocEntry = int.Parse(Company.GetNewObjectKey());
             Operation.Code = "O" + Key;
@@ -62,6 +65,8 @@ namespace AddOnServices.Tests
             Operation.PlannedQuantity = quantity;
             Operation.EndDate = new DateTime(2031, 8, 20);
             Operation.EndTime = new BxLibCore.BxTime(14, 30);
+            Operation.OutsourcingUoM = "pcs";
+            Operation.ItemsPerOutsourcingUnit = 1m;
             BxPPSDataObjectSet.ProductionOrderOperationObjectList operations = new BxPPSDataObjectSet.ProductionOrderOperationObjectList();
             operations.Add(Operation);
             Module.ProductionOrderOperationCreateOrUpdate(dbParams, operations, true, true, false);
@@ -131,6 +136,26 @@ namespace AddOnServices.Tests
             int returnDocEntry = myData.AddDocument(SAPbobsCOM.BoObjectTypes.oPurchaseReturns, 1m);
             module.OutsourcingDataUpdateForGoodsReturn(myData.Params, returnDocEntry);
             Assert.Equal(3m, module.PurchaseOrderLineExtensionGetByPurchaseOrderDocEntry(myData.Params, poDocEntry).QuantityReceived);
+        }
+
+        [Fact]
+        public void GoodsReceivedWithoutAnOrderCountOnTheOperationsQuotation()
+        {
+            ValmeTor.ValmeTor app = new ValmeTor.ValmeTor();
+            app.BrokerConnect(myData.Params);
+            BxPPSDataObjectSet.ProductionOrderOperationSuppliersObjectRow supplier = new BxPPSDataObjectSet.ProductionOrderOperationSuppliersObjectRow();
+            supplier.SupplierCode = myData.Supplier;
+            supplier.PlannedQuantity = 6m;
+            // the quotation asked for from the operation details (Frm_ProdOrderOperationDetails)
+            BxPPSDataSet.PurchaseQuotationsRow quotation = ValmeTor.BusinessServiceFramework.BxPPSBSMRP.OnCreateNewPurchaseQuotation(app, supplier,
+                myData.Module.ProdOrderOperationGetByCode(myData.Params, myData.Operation.Code), myData.Module.ProdOrderGetByDocEntry(myData.Params, myData.ProdOrderDocEntry), 6m).Key;
+
+            // SBOFrm_GoodsReceiptPO.FormDataEvent_Add, after a successful add
+            int receiptDocEntry = myData.AddDocument(SAPbobsCOM.BoObjectTypes.oPurchaseDeliveryNotes, 2m);
+            myData.Module.PurchaseQuotationLineExtensionUpdateForGoodsReceiptPO(myData.Params, receiptDocEntry);
+            myData.Module.PurchaseOrderLineExtensionUpdateForGoodsReceiptPO(myData.Params, receiptDocEntry);
+
+            Assert.Equal(2m, myData.Module.PurchaseQuotationLineExtensionGetByPurchaseQuotationDocEntry(myData.Params, quotation.DocEntrySBO).QuantityReceivedNoOrder);
         }
     }
 }
