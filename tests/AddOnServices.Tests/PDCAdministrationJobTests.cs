@@ -46,8 +46,10 @@ namespace AddOnServices.Tests
             booking.ProductionOrderDocEntry = DocEntry;
             booking.ProductionOrderOperationID = Operation.Code;
             booking.OperationCode = Operation.OperationCode;
+            booking.WorkCenter = "WC-ASSY";
             booking.PostingCode = postingCode;
             booking.PostingDate = DateTime.Today;
+            booking.PostingTime = new BxLibCore.BxTime(DateTime.Now.Hour, DateTime.Now.Minute);
             booking.CompletedQuantity = completed;
             booking.RejectedQuantity = 0m;
             bookings.AddPDCBookingRow(booking);

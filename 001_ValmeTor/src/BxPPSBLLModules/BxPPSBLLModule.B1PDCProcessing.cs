@@ -447,7 +447,7 @@ namespace BxPPSBLLModules
                 row["QuantityTrans"] = Dec(batch, "Quantity");
                 row["PDCBookingTrans"] = booking.Code;
                 row["DateTrans"] = booking.PostingDate;
-                row["TimeTrans"] = booking.PostingTime.SBOInternalFormatInteger;
+                row["TimeTrans"] = booking.PostingTime;
                 row["EmployeeIDTrans"] = booking["EmployeeID"];
                 row["WorkCenterCodeTrans"] = booking.WorkCenter;
                 row["ProductionOrderDocEntryTrans"] = booking.ProductionOrderDocEntry;
