@@ -15,7 +15,7 @@ namespace AddOnServices.Tests
     {
         public readonly BxDBConnectionParams Params;
         public readonly BxPPSBLLModule Module;
-        public readonly int DocEntry;
+        public readonly int DocEntry, DocNum;
         public readonly BxPPSDataObjectSet.ProductionOrderOperationObjectRow Operation = new BxPPSDataObjectSet.ProductionOrderOperationObjectRow();
 
         public PDCOrder(BxDBConnectionParams dbParams, string key)
@@ -29,6 +29,7 @@ namespace AddOnServices.Tests
             document.DueDate = new DateTime(2031, 8, 1);
             Assert.Equal(0, document.Add());
             DocEntry = int.Parse(company.GetNewObjectKey());
+            DocNum = Module.ProdOrderGetByDocEntry(dbParams, DocEntry).DocumentNumberSBO;
             Operation.Code = "O" + key;
             Operation.Name = Operation.Code;
             Operation.ProductionOrderDocEntry = DocEntry;
@@ -37,6 +38,29 @@ namespace AddOnServices.Tests
             BxPPSDataObjectSet.ProductionOrderOperationObjectList operations = new BxPPSDataObjectSet.ProductionOrderOperationObjectList();
             operations.Add(Operation);
             Module.ProductionOrderOperationCreateOrUpdate(dbParams, operations, true, true, false);
+        }
+
+        /// <summary>Allocates the operation on the work center for two hours a week ahead; the allocation's code.</summary>
+        public string Allocate()
+        {
+            BxPPSDataSet.ResourceAllocationDataTable allocations = BxPPSDataSet.Me.NewResourceAllocationDataTable();
+            BxPPSDataSet.ResourceAllocationRow allocation = allocations.NewResourceAllocationRow();
+            allocation.Code = allocation.Name = Module.TempCode;
+            allocation.ProductionOrderOperationID = Operation.Code;
+            allocation.ProductionOrderDocEntry = DocEntry;
+            allocation.ProductionOrderDocNum = DocNum;
+            allocation.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
+            allocation.WorkCenterCode = "WC-ASSY";
+            allocation.DateFrom = allocation.DateTo = DateTime.Today.AddDays(7);
+            allocation.TimeFrom = new BxLibCore.BxTime(8, 0);
+            allocation.TimeTo = new BxLibCore.BxTime(10, 0);
+            allocations.AddResourceAllocationRow(allocation);
+            using (BxIADONETTransaction tx = Module.StartADONETTransaction())
+            {
+                Module.ResourceAllocationCreateInner(tx, allocation);
+                tx.Commit();
+            }
+            return allocation.Code;
         }
 
         public BxPPSDataSet.PDCBookingRow NewBooking(BxPPSDataSet.VVPDCPostingCodeEnum postingCode, decimal completed)

@@ -23,22 +23,7 @@ namespace AddOnServices.Tests
         public void WaitingEndOfOperationBookingIsProcessedAndFreesTheOperationsAllocation()
         {
             PDCOrder order = new PDCOrder(myParams, myKey);
-            BxPPSDataSet.ResourceAllocationDataTable allocations = BxPPSDataSet.Me.NewResourceAllocationDataTable();
-            BxPPSDataSet.ResourceAllocationRow allocation = allocations.NewResourceAllocationRow();
-            allocation.Code = allocation.Name = order.Module.TempCode;
-            allocation.ProductionOrderOperationID = order.Operation.Code;
-            allocation.ProductionOrderDocEntry = order.DocEntry;
-            allocation.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
-            allocation.WorkCenterCode = "WC-ASSY";
-            allocation.DateFrom = allocation.DateTo = DateTime.Today.AddDays(7);
-            allocation.TimeFrom = new BxLibCore.BxTime(8, 0);
-            allocation.TimeTo = new BxLibCore.BxTime(10, 0);
-            allocations.AddResourceAllocationRow(allocation);
-            using (BxIADONETTransaction tx = order.Module.StartADONETTransaction())
-            {
-                order.Module.ResourceAllocationCreateInner(tx, allocation);
-                tx.Commit();
-            }
+            order.Allocate();
             // a booking stored by a terminal and left waiting for its processing
             BxPPSDataSet.PDCBookingRow booking = order.NewBooking(BxPPSDataSet.VVPDCPostingCodeEnum.EndOfOperation, 3m);
             booking.Code = booking.Name = order.Module.TempCode;
