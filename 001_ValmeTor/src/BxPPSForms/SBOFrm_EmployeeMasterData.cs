@@ -81,7 +81,7 @@ namespace ValmeTor.BxPPSForms
                         // is opened with all categories to read it and then put back as it was.
                         OpenUDFFormAllCategories(out bUDFFormOpen, out originalUDFFormState);
 
-                        sortPlanCode = GetFieldValueFromUDFForm(BxLibCore.BxCoreUtility.DBTableName(BxPPSDataSet.Me.Employees), BxPPSDataSet.Me.Employees.ShiftPlanColumn.ColumnName);
+                        sortPlanCode = GetFieldValueFromUDFForm(BxLibCore.BxCoreUtility.DBTableName(BxPPSDataSet.Me.Employees), BxLibCore.BxCoreUtility.DBColumnName(BxPPSDataSet.Me.Employees.ShiftPlanColumn));
                         sortPlanCode = sortPlanCode.Trim();
 
                         // Restore runs before any early decision so the user's UDF form state is
