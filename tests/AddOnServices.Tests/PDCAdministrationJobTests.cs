@@ -81,7 +81,7 @@ namespace AddOnServices.Tests
         }
 
         /// <summary>Books the quantity and uses <paramref name="screws"/> screws (of the order's line with the id, if given), as the office terminal posts a line; the new booking's code.</summary>
-        public string Post(decimal completed, decimal screws, string screwLineID = null)
+        public string Post(decimal completed, decimal screws, string screwLineID = null, string material = "SCREW", bool posted = true)
         {
             BxPPSDataSet.PDCBookingRow booking = NewBooking(BxPPSDataSet.VVPDCPostingCodeEnum.Job_Partial, completed);
             BxPPSDataSet.PDCSerialBatchDataTable serialBatches;
@@ -90,13 +90,13 @@ namespace AddOnServices.Tests
             Module.PDCBookingGenerateQuantities(Params, booking, out serialBatches, out materials, out products);
             BxPPSDataSet.PDCMaterialQuantitiesRow screw = materials.NewPDCMaterialQuantitiesRow();
             screw.Code = Module.TempCode;
-            screw.MaterialCode = "SCREW";
+            screw.MaterialCode = material;
             screw.UsedQuantity = screws;
             if (screwLineID != null)
                 screw[materials.ProductionOrderMaterialLineIDColumn] = screwLineID;
             materials.AddPDCMaterialQuantitiesRow(screw);
             string processInfo = null, bookingCode = null;
-            Assert.True(Module.PDCBookingCreateAndProcess(Params, booking, serialBatches, materials, products, ref processInfo, ref bookingCode, null), processInfo);
+            Assert.Equal(posted, Module.PDCBookingCreateAndProcess(Params, booking, serialBatches, materials, products, ref processInfo, ref bookingCode, null));
             return bookingCode;
         }
 
@@ -114,7 +114,7 @@ namespace AddOnServices.Tests
         }
     }
 
-    /// <summary>Job "PDC administration" (menu BXPPSPDCAdmin): what Frm_PDCAdministration and its edit form call to undo and to change a booking.</summary>
+    /// <summary>Job "PDC administration" (menu BXPPSPDCAdmin): what Frm_PDCAdministration and its edit form call to undo, redo and change a booking.</summary>
     public class PDCAdministrationJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly BxDBConnectionParams myParams;
@@ -144,6 +144,26 @@ namespace AddOnServices.Tests
             Assert.Equal(16m, PDCOrder.Posted(myParams, "OIGN", adjustingCode, "SCREW"));
             // a second undo of the same booking is refused
             Assert.False(order.Module.PDCBookingUndo(myParams, code, 1, null, out adjustingCode));
+        }
+
+        [Fact]
+        public void FailedPostingIsListedAsAnErrorAndRedoneOnceItsCauseIsMended()
+        {
+            PDCOrder order = new PDCOrder(myParams, myKey);
+            string item = "X" + myKey;
+            string code = order.Post(1m, 4m, null, item, false);
+            Assert.Contains(order.Module.PDCBookingsQueryByManyFilters(myParams, 0, null, null, order.DocNum, order.DocNum, null, null, DateTime.MinValue, null, DateTime.MinValue, null, true, false),
+                b => b.Code == code && b.InventoryProcessError.Contains(item));
+
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            SAPbobsCOM.Items newItem = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+            newItem.ItemCode = item;
+            Assert.Equal(0, newItem.Add());
+            string message = null;
+            Assert.True(order.Module.PDCBookingProcess(myParams, order.Module.PDCBookingGetByCode(myParams, code), ref message, null, 1, 0), message);
+
+            Assert.Equal(BxPPSDataSet.VVPDCProcessStateEnum.InventoryTransactionCreatedInSAP, order.Module.PDCBookingGetByCode(myParams, code).InventoryProcessState);
+            Assert.Equal(4m, PDCOrder.Posted(myParams, "OIGE", code, item));
         }
 
         [Fact]
