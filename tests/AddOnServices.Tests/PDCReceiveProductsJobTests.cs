@@ -8,7 +8,7 @@ using Xunit;
 
 namespace AddOnServices.Tests
 {
-    /// <summary>Job "receive products from production, in house" (menu ID BXPPSRCVP): the receipts Frm_ReceiveProductsFromProduction posts on OK.</summary>
+    /// <summary>Job "receive products from production, in house" (menu ID BXPPSRCVP): the receipt services Frm_ReceiveProductsFromProduction calls on OK, with a requested line the test makes (the form itself hands them empty request tables).</summary>
     public class PDCReceiveProductsJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly BxDBConnectionParams myParams;
