@@ -223,14 +223,22 @@ namespace BxPPSBLLModules
 
         /// <summary>
         /// The work center segments between the dates whose amount is wrong: with <paramref name="amountCheck"/> those
-        /// whose unavailable capacity exceeds their amount, always those with no or a negative amount.
+        /// whose unavailable capacity exceeds their amount, always those with no or a negative amount. Each comes with
+        /// its resource's code and the amount it is repaired to: its maximum amount (1 for a segment without one, as a work center's).
         /// </summary>
         public BxPPSDataSet.ResourceCapacitySegmentDataTable ResourceCapacitySegmentsAmountValidationCheck(BxDBConnectionParams dbParams, DateTime dateFrom, DateTime dateTo, bool amountCheck)
         {
             BxPPSDataSet.ResourceCapacitySegmentDataTable t = new BxPPSDataSet.ResourceCapacitySegmentDataTable();
-            return Fill(dbParams, t, And(Q(t.DateFromColumn) + " >= @0", Q(t.DateFromColumn) + " <= @1", "(" + Q(t.AmountColumn) + " IS NULL OR " + Q(t.AmountColumn) + " < 0"
+            Fill(dbParams, t, And(Q(t.DateFromColumn) + " >= @0", Q(t.DateFromColumn) + " <= @1", "(" + Q(t.AmountColumn) + " IS NULL OR " + Q(t.AmountColumn) + " < 0"
                 + (amountCheck ? " OR COALESCE(" + Q(t.UnavailableCapacityColumn) + ", 0) > " + Q(t.AmountColumn) : "") + ")"),
                 Q(t.WorkCenterCodeColumn) + ", " + Q(t.DateFromColumn) + ", " + Q(t.TimeFromColumn), dateFrom.Date, dateTo.Date);
+            foreach (BxPPSDataSet.ResourceCapacitySegmentRow row in t)
+            {
+                row.ResourceCodeTrans = Convert.ToString(row[ResourceCodeColumn(t, row.ResourceType)]);
+                row.AmountFixedTrans = row.IsMaxAmountNull() || row.MaxAmount == 0m ? 1m : row.MaxAmount;
+            }
+            t.AcceptChanges();
+            return t;
         }
 
         /// <summary>Generates and stores the capacity segments of the resources (by type) for the days from..to that have none yet, from their shift models.</summary>

@@ -373,8 +373,8 @@ namespace BxPPSBLLModules
                         continue;
                     row.PrevCode = prev;
                     row.NextCode = next;
-                    if (i > 0) row.PrevSegmentDate = rows[i - 1].DateFrom; else row.SetPrevSegmentDateNull();
-                    if (i + 1 < rows.Count) row.NextSegmentDate = rows[i + 1].DateFrom; else row.SetNextSegmentDateNull();
+                    row.PrevSegmentDate = i > 0 ? rows[i - 1].DateFrom : BxCoreUtility.NULL_Date;
+                    row.NextSegmentDate = i + 1 < rows.Count ? rows[i + 1].DateFrom : BxCoreUtility.NULL_Date;
                     changed++;
                 }
                 Save(tx, table);
@@ -487,7 +487,12 @@ namespace BxPPSBLLModules
                 toPart = Q(table.DateFromColumn) + " <= @" + args.Count;
                 args.Add(dateTo.Date);
             }
-            return Fill(tx, table, And(string.Join(" OR ", parts), fromPart, toPart), Q(table.DateFromColumn) + ", " + Q(table.TimeFromColumn), args.ToArray());
+            Fill(tx, table, And(string.Join(" OR ", parts), fromPart, toPart), Q(table.DateFromColumn) + ", " + Q(table.TimeFromColumn), args.ToArray());
+            // stored segments carry no unavailable amounts (as new ones, they start at 0)
+            foreach (BxPPSDataSet.ResourceCapacitySegmentRow row in table)
+                row.TotalUnavailableAmountTrans = row.UnavailableNotTakenTrans = 0m;
+            table.AcceptChanges();
+            return table;
         }
 
         public void ResourceCapacitySegmentUpdateAndDelete(BxDBConnectionParams dbParams, BxPPSDataSet.ResourceCapacitySegmentDataTable updateTable, BxPPSDataSet.ResourceCapacitySegmentDataTable deleteTable)
