@@ -148,6 +148,41 @@ namespace AddOnServices.Tests
             Assert.Equal(0, Count("SELECT COUNT(*) FROM [@BXPPSPRODORDEROPER] WHERE [Code] = @c", "@c", "R" + myKey));
         }
 
+        /// <summary>
+        /// Job "resource capacity inconsistencies" (BXPPSCapIn, Frm_ResourceCapacityInconsistency): the chain fix links
+        /// the work center's segments, refresh lists the one with a negative amount (with its resource and fixed amount),
+        /// and repair frees it with the fixed amount.
+        /// </summary>
+        [Fact]
+        public void NegativeCapacitySegmentIsChainedListedAndRepaired()
+        {
+            string workCenter = "C" + myKey;
+            DateTime day = new DateTime(2033, 1, 10).AddDays(new Random().Next(3000));
+            Run("INSERT INTO [@BXPWORKCENTER] ([Code], [Name]) VALUES (@w, @w)", "@w", workCenter);
+            const string segment = "INSERT INTO [@BXPRESOURCECAPACITYSEGMENT] ([Code], [Name], [U_BXPResourceType], [U_BXPWorkCenterCode], [U_BXPDateFrom], [U_BXPDateTo], "
+                + "[U_BXPEmployeeResCode], [U_BXPToolCode], [U_BXPConstraintCode], [U_BXPTimeFrom], [U_BXPTimeTo], [U_BXPDuration], [U_BXPAmount], [U_BXPMaxAmount], [U_BXPIsFree], [U_BXPIsClosed], "
+                + "[U_BXPIsOvertime], [U_BXPIsProductive], [U_BXPProductiveRatio], [U_BXPIsUnlimited], [U_BXPShiftCode], [U_BXPShift], [U_BXPShiftDay], [U_BXPPrevCode], [U_BXPNextCode]) "
+                + "VALUES (@c, @c, @t, @w, @d, @d, '', '', '', @f, @u, 14400, @a, 0, 'Y', 'N', 'N', 'Y', 1, 'N', 'H', 'H', 'D', '', '')";
+            Run(segment, "@c", "S1" + myKey, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, "@w", workCenter, "@d", day, "@f", 800, "@u", 1200, "@a", -1m);
+            Run(segment, "@c", "S2" + myKey, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, "@w", workCenter, "@d", day, "@f", 1200, "@u", 1600, "@a", 1m);
+
+            Assert.Contains(workCenter, myModule.ResourceCodesQueryForResourceFeatures(myParams, BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, null, false));
+            Assert.Equal(2, myModule.ResourceCapacitySegmentReChain(myParams, BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, workCenter));
+
+            BxPPSDataSet.ResourceCapacitySegmentDataTable found = myModule.ResourceCapacitySegmentsAmountValidationCheck(myParams, day, day, false);
+            BxPPSDataSet.ResourceCapacitySegmentRow row = found.Cast<BxPPSDataSet.ResourceCapacitySegmentRow>().Single(r => r.Code == "S1" + myKey);
+            Assert.Equal(workCenter, row.ResourceCodeTrans);
+            Assert.Equal(1m, row.AmountFixedTrans);
+
+            var manager = new ValmeTor.BusinessServiceFramework.MRP.ResourceCapacitySegmentManager((ValmeTor.BxPPSIDICore)myApp.DIApplication, false);
+            var resources = new List<ValmeTor.BusinessObjectFramework.BxPPSResourceIdentifier> { new ValmeTor.BusinessObjectFramework.BxPPSResourceIdentifier(row.ResourceType, row.ResourceCodeTrans) };
+            manager.LoadResourceCapacitySegments(resources, row.DateFrom, row.DateTo);
+            foreach (var capSegment in manager.GetResourceSegmentsForDays(resources, row.DateFrom, row.DateTo).Where(c => c.Code == row.Code))
+                manager.AddToFreeCapacitySegment(capSegment, row.AmountFixedTrans);
+            manager.CommitChangesIntoDatabase();
+            Assert.DoesNotContain(myModule.ResourceCapacitySegmentsAmountValidationCheck(myParams, day, day, false).Cast<BxPPSDataSet.ResourceCapacitySegmentRow>(), r => r.ResourceCodeTrans == workCenter);
+        }
+
         /// <summary>Jobs "remove unreferenced operations" of production orders and of BoMs (BXPPSRemUnOp, BXPPSRmUnBOp).</summary>
         [Fact]
         public void OperationsWithoutTheirLineAreRemoved()
