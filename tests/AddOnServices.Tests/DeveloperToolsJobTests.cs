@@ -64,5 +64,29 @@ namespace AddOnServices.Tests
             using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, true))
                 Assert.Equal(expected, (string)tx.ExecuteScalar(field));
         }
+
+        /// <summary>Developer menu "link production order materials to operations" (BXPPSLPOMO): each material line refers to the operation line after it.</summary>
+        [Fact]
+        public void MaterialsAreLinkedToTheFollowingOperation()
+        {
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myApp.DBConnectionParams);
+            SAPbobsCOM.ProductionOrders document = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            document.ItemNo = "BIKE";
+            document.PlannedQuantity = 1;
+            document.DueDate = new DateTime(2031, 12, 1);
+            Assert.Equal(0, document.Add());
+            int docEntry = int.Parse(company.GetNewObjectKey());
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
+            {
+                tx.ExecuteSQL("UPDATE [WOR1] SET [U_BXPBxID] = CAST(@d * 10 + [LineNum] AS CHAR), [U_BXPOperationReference] = NULL, [U_BXPRowTy] = CASE WHEN [ItemCode] = 'WC-ASSY' THEN @o END WHERE [DocEntry] = @d",
+                    "@d", docEntry, "@o", (int)BxPPSDataSets.BxPPSDataSet.VVBOMRowTypeEnum.Operation);
+                tx.Commit();
+            }
+
+            myApp.ServiceManager.OpenBxPPSBSProductionOrder().FixProdOrderMaterialsAndOperationsChain(myApp, true, docEntry);
+
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, true))
+                Assert.Equal(3, Convert.ToInt32(tx.ExecuteScalar("SELECT COUNT(*) FROM [WOR1] WHERE [DocEntry] = @d AND [ItemCode] <> 'WC-ASSY' AND [U_BXPOperationReference] = CAST(@d * 10 + 3 AS CHAR)", "@d", docEntry)));
+        }
     }
 }

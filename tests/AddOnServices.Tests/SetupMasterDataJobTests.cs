@@ -111,6 +111,38 @@ namespace AddOnServices.Tests
             Assert.Null(myModule.ResourceFeatureGetByCode(myParams, feature));
         }
 
+        /// <summary>Jobs "employee resources", "tools", "constraints" (BXPPSEmpR, BXPPSTool, BXPPSCons): the resource is added with its feature and read back as its form reads it.</summary>
+        [Theory]
+        [InlineData(BxPPSDataSet.VVOperationResourceTypeEnum.Employee)]
+        [InlineData(BxPPSDataSet.VVOperationResourceTypeEnum.Tool)]
+        [InlineData(BxPPSDataSet.VVOperationResourceTypeEnum.Constraint)]
+        public void ResourceIsSavedWithItsFeature(BxPPSDataSet.VVOperationResourceTypeEnum type)
+        {
+            string code = "E" + myKey;
+            System.Data.DataTable resources = (System.Data.DataTable)myModule.ResourcesQuery(myParams, type, "1 = 0");
+            System.Data.DataRow resource = resources.NewRow();
+            resource["Code"] = code;
+            resource["Name"] = "Resource " + myKey;
+            resources.Rows.Add(resource);
+            BxPPSDataSet.IResourceFeatureDataTable links = Features(type, "");
+            BxPPSDataSet.IResourceFeatureRow link = (BxPPSDataSet.IResourceFeatureRow)((System.Data.DataTable)links).NewRow();
+            link.Code = link.Name = "L" + myKey;
+            link.Feature = "F" + myKey;
+            link.Resource = code;
+            link.IsActive = true;
+            ((System.Data.DataTable)links).Rows.Add((System.Data.DataRow)link);
+            myModule.ResourceUpdate(myParams, type, (BxPPSDataSet.IResourceDataTable)resources, links, null, null);
+
+            Assert.Equal("Resource " + myKey, myModule.ResourceGetByCode(myParams, code, type).Name);
+            Assert.Equal("F" + myKey, ((System.Data.DataTable)Features(type, code)).Rows.Cast<BxPPSDataSet.IResourceFeatureRow>().Single().Feature);
+        }
+
+        private BxPPSDataSet.IResourceFeatureDataTable Features(BxPPSDataSet.VVOperationResourceTypeEnum type, string resource)
+        {
+            return type == BxPPSDataSet.VVOperationResourceTypeEnum.Employee ? myModule.EmployeeFeaturesQuery(myParams, resource)
+                : type == BxPPSDataSet.VVOperationResourceTypeEnum.Tool ? myModule.ToolFeaturesQuery(myParams, resource) : myModule.ConstraintFeaturesQuery(myParams, resource);
+        }
+
         /// <summary>Job "reason codes" (BXPPSReasons): Frm_Reasons saves a code, refuses to delete it while an allocation uses it, then deletes it.</summary>
         [Fact]
         public void ReasonCodeInUseIsFoundAndAFreeOneIsDeleted()
