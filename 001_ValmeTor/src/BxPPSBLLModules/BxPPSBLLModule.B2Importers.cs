@@ -84,7 +84,7 @@ namespace BxPPSBLLModules
                 records.Add(new KeyValuePair<int, string[]>(i + 1, line.Split(new[] { p.delimiter }, StringSplitOptions.None).Select(f => f.Trim()).ToArray()));
             }
             if (p.statusDisplay != null)
-                p.statusDisplay(BxPPSStatusDisplayMessageType.MESSAGE, p.fileName, records.Count);
+                p.statusDisplay(BxPPSStatusDisplayMessageType.BeginOperation, p.fileName, records.Count);
             return records;
         }
 
@@ -96,7 +96,13 @@ namespace BxPPSBLLModules
         private static void ImportProgress(global::ValmeTor.ImporterParameters p, string text)
         {
             if (p.statusDisplay != null)
-                p.statusDisplay(BxPPSStatusDisplayMessageType.INCREMENT, text, 1);
+                p.statusDisplay(BxPPSStatusDisplayMessageType.OperationStep, text, 1);
+        }
+
+        private static void ImportDone(global::ValmeTor.ImporterParameters p)
+        {
+            if (p.statusDisplay != null)
+                p.statusDisplay(BxPPSStatusDisplayMessageType.EndOperation, null, 0);
         }
 
         private static string DIError(SAPbobsCOM.Company company)
@@ -186,6 +192,7 @@ namespace BxPPSBLLModules
                 }
                 (error == null ? p.successList : p.contentErrorList).Add(new global::ValmeTor.ImportResultItem(product, lineRef, error ?? (p.isOnlyValidation ? "valid" : exists ? "replaced" : "added")));
             }
+            ImportDone(p);
         }
 
         /// <summary>Imports manufacturing operations (see the file's head for the format) with their operation items.</summary>
@@ -239,6 +246,7 @@ namespace BxPPSBLLModules
                 }
                 (error == null ? p.successList : p.contentErrorList).Add(new global::ValmeTor.ImportResultItem(f[0], record.Key.ToString(), error ?? (p.isOnlyValidation ? "valid" : existing != null ? "replaced" : "added")));
             }
+            ImportDone(p);
         }
 
         /// <summary>Imports production orders (see the file's head for the format) through the DI API; the results carry the new documents.</summary>
@@ -292,6 +300,7 @@ namespace BxPPSBLLModules
                 result.ResultMsg = error ?? (p.isOnlyValidation ? "valid" : "added");
                 (error == null ? p.successList : p.contentErrorList).Add(result);
             }
+            ImportDone(p);
         }
     }
 }
