@@ -241,26 +241,29 @@ namespace AddOnServices.Tests
             }
         }
 
-        private ValmeTor.ImporterParameters Import(string content, bool onlyValidation)
+        private ValmeTor.ImporterParameters Import(string content, bool onlyValidation, BxPPSBLLModule.BxPPSStatusDisplayDelegate statusDisplay = null)
         {
             string file = Path.Combine(Path.GetTempPath(), "import-" + myKey + ".txt");
             File.WriteAllText(file, content);
-            return new ValmeTor.ImporterParameters(myParams, null, file, ";", "#", false, onlyValidation);
+            return new ValmeTor.ImporterParameters(myParams, statusDisplay, file, ";", "#", false, onlyValidation);
         }
 
-        /// <summary>Job "data import" of BoMs (BXPPSIBOM, Frm_BoMImporterParameters): a bill is added from the file, a bad line is a format error, an unknown component a content error.</summary>
+        /// <summary>Job "data import" of BoMs (BXPPSIBOM, Frm_BoMImporterParameters with its progress display): a bill is added from the file, a bad line is a format error, an unknown component a content error.</summary>
         [Fact]
         public void BoMImporterAddsTheBillOfTheFile()
         {
             string product = "I" + myKey, other = "J" + myKey;
             Run("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p), (@o, @o)", "@p", product, "@o", other);
+            List<object> shown = new List<object>();
+            var display = new ValmeTor.UISupport.BxPPSStatusDisplaySimple(myApp, "Import", text => { shown.Add(text); return "Import " + text; });
             ValmeTor.ImporterParameters p = Import("# product;qty;component;qty\n" + product + ";1;FRAME;1\n" + product + ";1;WHEEL;2;01\n"
-                + other + ";1;NO-SUCH-ITEM;1\nbroken line\n", false);
+                + other + ";1;NO-SUCH-ITEM;1\nbroken line\n", false, display.StatusDisplayParam);
             myModule.BoMImporter(p);
 
             Assert.Equal(product, p.successList.Single().ItemId);
             Assert.Equal("5", p.formatErrorList.Single().LineRef);
             Assert.Equal(other, p.contentErrorList.Single().ItemId);
+            Assert.Equal(new object[] { product, other }, shown.ToArray()); // the form's progress display shows each bill
             Assert.Equal(new[] { "FRAME", "WHEEL" }, myModule.ProductTreeQueryByProductCodeFromTo(myParams, product, product).Single().ProductTrees_Lines.Select(l => l.ItemCodeSBO).ToArray());
         }
 
