@@ -105,7 +105,7 @@ namespace DataAccess.Tests
                 tx.Commit();
             }
 
-            var orders = myModule.ProdOrdersGetByDocNumAndSeries(myParams, 1, docNum + 1, 2, docNum);
+            var orders = myModule.ProdOrdersGetByDocNumAndSeries(myParams, docNum + 1, 1, docNum, 2);
 
             Assert.Equal(new[] { docNum + 1, docNum + 2 }, orders.Where(o => o.ItemNoSBO == "I" + myKey).Select(o => o.AbsoluteEntrySBO).ToArray());
         }

@@ -38,8 +38,8 @@ namespace BxPPSBLLModules
                 Q(table.AbsoluteEntrySBOColumn), docNum, series)).FirstOrDefault();
         }
 
-        /// <summary>The production orders from (series, number) to (series, number), both included, in that order.</summary>
-        public BxPPSDataObjectSet.ProductionOrdersObjectList ProdOrdersGetByDocNumAndSeries(BxDBConnectionParams dbParams, int seriesFrom, int docNumFrom, int seriesTo, int docNumTo)
+        /// <summary>The production orders from (number, series) to (number, series), both included, in the order of series and number.</summary>
+        public BxPPSDataObjectSet.ProductionOrdersObjectList ProdOrdersGetByDocNumAndSeries(BxDBConnectionParams dbParams, int docNumFrom, int seriesFrom, int docNumTo, int seriesTo)
         {
             BxPPSDataSet.ProductionOrdersDataTable table = new BxPPSDataSet.ProductionOrdersDataTable();
             string series = Q(table.SeriesSBOColumn), docNum = Q(table.DocumentNumberSBOColumn);
