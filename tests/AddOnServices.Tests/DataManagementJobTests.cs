@@ -134,7 +134,7 @@ namespace AddOnServices.Tests
             Run("INSERT INTO [@BXPPSPRODORDEROPER] ([Code], [Name], [U_DocEntry]) VALUES (@c, @c, @d)", "@c", "R" + myKey, "@d", docEntry);
             int series = Count("SELECT [Series] FROM [OWOR] WHERE [DocEntry] = @d", "@d", docEntry), docNum = Count("SELECT [DocNum] FROM [OWOR] WHERE [DocEntry] = @d", "@d", docEntry);
 
-            var orders = myModule.ProdOrdersGetByDocNumAndSeries(myParams, series, docNum, series, docNum);
+            var orders = myModule.ProdOrdersGetByDocNumAndSeries(myParams, docNum, series, docNum, series); // as the form passes them: number, series
             bool repaired = false, modifiedItSelf = false;
             using (BxPPSDALModules.BxPPSDALModule dal = BxPPS_DAL.BxPPS_DALModulesManager.Get(myParams).GetDALModule())
             using (BxIADONETTransaction tx = myModule.StartADONETTransaction(dal, myParams))
