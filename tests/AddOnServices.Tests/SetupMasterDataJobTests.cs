@@ -111,6 +111,25 @@ namespace AddOnServices.Tests
             Assert.Null(myModule.ResourceFeatureGetByCode(myParams, feature));
         }
 
+        /// <summary>Job "work centers": a work center switched to unlimited loses its allocations and capacity segments (other work centers keep theirs).</summary>
+        [Fact]
+        public void WorkCenterSwitchedToUnlimitedLosesItsAllocationsAndSegments()
+        {
+            int workCenter = (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
+            foreach (string resource in new[] { "U" + myKey, "K" + myKey })
+            {
+                Run("INSERT INTO [@BXPRESOURCEALLOCATION] ([Code], [Name], [U_BXPWorkCenterCode], [U_BXPResourceType]) VALUES (@c, @c, @w, @t)", "@c", "A" + resource, "@w", resource, "@t", workCenter);
+                Run("INSERT INTO [@BXPRESOURCECAPACITYSEGMENT] ([Code], [Name], [U_BXPWorkCenterCode], [U_BXPResourceType]) VALUES (@c, @c, @w, @t)", "@c", "S" + resource, "@w", resource, "@t", workCenter);
+            }
+
+            myModule.ResourceAllocationAndResourceCapacitySegmentsDeleteForUnlimitedWorkCenter(myParams, "U" + myKey);
+
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM [@BXPRESOURCEALLOCATION] WHERE [U_BXPWorkCenterCode] = @w", "@w", "U" + myKey)
+                + Count("SELECT COUNT(*) FROM [@BXPRESOURCECAPACITYSEGMENT] WHERE [U_BXPWorkCenterCode] = @w", "@w", "U" + myKey));
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM [@BXPRESOURCEALLOCATION] WHERE [U_BXPWorkCenterCode] = @w", "@w", "K" + myKey)
+                + Count("SELECT COUNT(*) FROM [@BXPRESOURCECAPACITYSEGMENT] WHERE [U_BXPWorkCenterCode] = @w", "@w", "K" + myKey));
+        }
+
         /// <summary>Jobs "employee resources", "tools", "constraints" (BXPPSEmpR, BXPPSTool, BXPPSCons): the resource is added with its feature and read back as its form reads it.</summary>
         [Theory]
         [InlineData(BxPPSDataSet.VVOperationResourceTypeEnum.Employee)]
@@ -189,6 +208,12 @@ namespace AddOnServices.Tests
 
             myModule.ManufacturingOperationDeleteByItemCode(myParams, code);
             Assert.Null(myModule.ManufacturingOperationGetByItemCode(myParams, code));
+        }
+
+        private int Count(string sql, params object[] parameters)
+        {
+            using (BxADONETTransaction tx = new BxADONETTransaction(myParams, true))
+                return Convert.ToInt32(tx.ExecuteScalar(sql, parameters));
         }
 
         private void Run(string sql, params object[] parameters)
