@@ -52,6 +52,7 @@ namespace AddOnServices.Tests
         public void IndicesAreRemovedAndReinstalled()
         {
             int installed = Count(UniqueIndexes);
+            bool checks = Count("SELECT COUNT(*) FROM information_schema.TABLE_CONSTRAINTS WHERE TABLE_SCHEMA = DATABASE() AND CONSTRAINT_TYPE = 'CHECK'") > 0;
             Assert.True(installed > 0);
             try
             {
@@ -61,6 +62,8 @@ namespace AddOnServices.Tests
             finally
             {
                 myApp.ReInstallIndices(false);
+                if (!checks)
+                    myModule.RemoveCheckConstraints(myParams); // the job installs them too; the other tests' company stays as it was
             }
             Assert.Equal(installed, Count(UniqueIndexes));
         }
@@ -76,12 +79,20 @@ namespace AddOnServices.Tests
                 myApp.ServiceManager.ConfigService.TransactionNotificationProceduresInstalled = install;
             };
             const string rules = "SELECT COUNT(*) FROM [BX_TNVALIDATION] WHERE [AddOnID] = 'BXPPS' AND [ObjectType] = @o";
-            setup(true);
-            Assert.Equal(1, Count(rules, "@o", "ITT1"));
-            Assert.True(Count(rules, "@o", ValmeTor.TransactionNotificationDefinitions.GetBOTransactionNotificationDefinition()[0].ObjectType) > 0);
-            setup(false);
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM [BX_TNVALIDATION] WHERE [AddOnID] = 'BXPPS'"));
-            Assert.False(myApp.ServiceManager.ConfigService.TransactionNotificationProceduresInstalled);
+            bool installed = myApp.ServiceManager.ConfigService.TransactionNotificationProceduresInstalled;
+            try
+            {
+                setup(true);
+                Assert.Equal(1, Count(rules, "@o", "ITT1"));
+                Assert.True(Count(rules, "@o", ValmeTor.TransactionNotificationDefinitions.GetBOTransactionNotificationDefinition()[0].ObjectType) > 0);
+                setup(false);
+                Assert.Equal(0, Count("SELECT COUNT(*) FROM [BX_TNVALIDATION] WHERE [AddOnID] = 'BXPPS'"));
+                Assert.False(myApp.ServiceManager.ConfigService.TransactionNotificationProceduresInstalled);
+            }
+            finally
+            {
+                setup(installed);
+            }
         }
 
         /// <summary>Job "reinstall user queries" (BXPPSINSUQS): a deleted query of the add-on comes back.</summary>
