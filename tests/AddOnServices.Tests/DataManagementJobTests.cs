@@ -52,6 +52,7 @@ namespace AddOnServices.Tests
         public void IndicesAreRemovedAndReinstalled()
         {
             int installed = Count(UniqueIndexes);
+            bool checks = Count("SELECT COUNT(*) FROM information_schema.TABLE_CONSTRAINTS WHERE TABLE_SCHEMA = DATABASE() AND CONSTRAINT_TYPE = 'CHECK'") > 0;
             Assert.True(installed > 0);
             try
             {
@@ -61,6 +62,8 @@ namespace AddOnServices.Tests
             finally
             {
                 myApp.ReInstallIndices(false);
+                if (!checks)
+                    myModule.RemoveCheckConstraints(myParams); // the job installs them too; the other tests' company stays as it was
             }
             Assert.Equal(installed, Count(UniqueIndexes));
         }
@@ -76,12 +79,20 @@ namespace AddOnServices.Tests
                 myApp.ServiceManager.ConfigService.TransactionNotificationProceduresInstalled = install;
             };
             const string rules = "SELECT COUNT(*) FROM [BX_TNVALIDATION] WHERE [AddOnID] = 'BXPPS' AND [ObjectType] = @o";
-            setup(true);
-            Assert.Equal(1, Count(rules, "@o", "ITT1"));
-            Assert.True(Count(rules, "@o", ValmeTor.TransactionNotificationDefinitions.GetBOTransactionNotificationDefinition()[0].ObjectType) > 0);
-            setup(false);
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM [BX_TNVALIDATION] WHERE [AddOnID] = 'BXPPS'"));
-            Assert.False(myApp.ServiceManager.ConfigService.TransactionNotificationProceduresInstalled);
+            bool installed = myApp.ServiceManager.ConfigService.TransactionNotificationProceduresInstalled;
+            try
+            {
+                setup(true);
+                Assert.Equal(1, Count(rules, "@o", "ITT1"));
+                Assert.True(Count(rules, "@o", ValmeTor.TransactionNotificationDefinitions.GetBOTransactionNotificationDefinition()[0].ObjectType) > 0);
+                setup(false);
+                Assert.Equal(0, Count("SELECT COUNT(*) FROM [BX_TNVALIDATION] WHERE [AddOnID] = 'BXPPS'"));
+                Assert.False(myApp.ServiceManager.ConfigService.TransactionNotificationProceduresInstalled);
+            }
+            finally
+            {
+                setup(installed);
+            }
         }
 
         /// <summary>Job "reinstall user queries" (BXPPSINSUQS): a deleted query of the add-on comes back.</summary>
@@ -134,7 +145,7 @@ namespace AddOnServices.Tests
             Run("INSERT INTO [@BXPPSPRODORDEROPER] ([Code], [Name], [U_DocEntry]) VALUES (@c, @c, @d)", "@c", "R" + myKey, "@d", docEntry);
             int series = Count("SELECT [Series] FROM [OWOR] WHERE [DocEntry] = @d", "@d", docEntry), docNum = Count("SELECT [DocNum] FROM [OWOR] WHERE [DocEntry] = @d", "@d", docEntry);
 
-            var orders = myModule.ProdOrdersGetByDocNumAndSeries(myParams, series, docNum, series, docNum);
+            var orders = myModule.ProdOrdersGetByDocNumAndSeries(myParams, docNum, series, docNum, series); // as the form passes them: number, series
             bool repaired = false, modifiedItSelf = false;
             using (BxPPSDALModules.BxPPSDALModule dal = BxPPS_DAL.BxPPS_DALModulesManager.Get(myParams).GetDALModule())
             using (BxIADONETTransaction tx = myModule.StartADONETTransaction(dal, myParams))
@@ -146,6 +157,41 @@ namespace AddOnServices.Tests
             Assert.True(repaired);
             Assert.Equal(0, Count("SELECT COUNT(*) FROM [WOR1] WHERE [DocEntry] = @d AND COALESCE([U_BXPBxID], '') = ''", "@d", docEntry));
             Assert.Equal(0, Count("SELECT COUNT(*) FROM [@BXPPSPRODORDEROPER] WHERE [Code] = @c", "@c", "R" + myKey));
+        }
+
+        /// <summary>
+        /// Job "resource capacity inconsistencies" (BXPPSCapIn, Frm_ResourceCapacityInconsistency): the chain fix links
+        /// the work center's segments, refresh lists the one with a negative amount (with its resource and fixed amount),
+        /// and repair frees it with the fixed amount.
+        /// </summary>
+        [Fact]
+        public void NegativeCapacitySegmentIsChainedListedAndRepaired()
+        {
+            string workCenter = "C" + myKey;
+            DateTime day = new DateTime(2033, 1, 10).AddDays(new Random().Next(3000));
+            Run("INSERT INTO [@BXPWORKCENTER] ([Code], [Name]) VALUES (@w, @w)", "@w", workCenter);
+            const string segment = "INSERT INTO [@BXPRESOURCECAPACITYSEGMENT] ([Code], [Name], [U_BXPResourceType], [U_BXPWorkCenterCode], [U_BXPDateFrom], [U_BXPDateTo], "
+                + "[U_BXPEmployeeResCode], [U_BXPToolCode], [U_BXPConstraintCode], [U_BXPTimeFrom], [U_BXPTimeTo], [U_BXPDuration], [U_BXPAmount], [U_BXPMaxAmount], [U_BXPIsFree], [U_BXPIsClosed], "
+                + "[U_BXPIsOvertime], [U_BXPIsProductive], [U_BXPProductiveRatio], [U_BXPIsUnlimited], [U_BXPShiftCode], [U_BXPShift], [U_BXPShiftDay], [U_BXPPrevCode], [U_BXPNextCode]) "
+                + "VALUES (@c, @c, @t, @w, @d, @d, '', '', '', @f, @u, 14400, @a, 0, 'Y', 'N', 'N', 'Y', 1, 'N', 'H', 'H', 'D', '', '')";
+            Run(segment, "@c", "S1" + myKey, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, "@w", workCenter, "@d", day, "@f", 800, "@u", 1200, "@a", -1m);
+            Run(segment, "@c", "S2" + myKey, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, "@w", workCenter, "@d", day, "@f", 1200, "@u", 1600, "@a", 1m);
+
+            Assert.Contains(workCenter, myModule.ResourceCodesQueryForResourceFeatures(myParams, BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, null, false));
+            Assert.Equal(2, myModule.ResourceCapacitySegmentReChain(myParams, BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, workCenter));
+
+            BxPPSDataSet.ResourceCapacitySegmentDataTable found = myModule.ResourceCapacitySegmentsAmountValidationCheck(myParams, day, day, false);
+            BxPPSDataSet.ResourceCapacitySegmentRow row = found.Cast<BxPPSDataSet.ResourceCapacitySegmentRow>().Single(r => r.Code == "S1" + myKey);
+            Assert.Equal(workCenter, row.ResourceCodeTrans);
+            Assert.Equal(1m, row.AmountFixedTrans);
+
+            var manager = new ValmeTor.BusinessServiceFramework.MRP.ResourceCapacitySegmentManager((ValmeTor.BxPPSIDICore)myApp.DIApplication, false);
+            var resources = new List<ValmeTor.BusinessObjectFramework.BxPPSResourceIdentifier> { new ValmeTor.BusinessObjectFramework.BxPPSResourceIdentifier(row.ResourceType, row.ResourceCodeTrans) };
+            manager.LoadResourceCapacitySegments(resources, row.DateFrom, row.DateTo);
+            foreach (var capSegment in manager.GetResourceSegmentsForDays(resources, row.DateFrom, row.DateTo).Where(c => c.Code == row.Code))
+                manager.AddToFreeCapacitySegment(capSegment, row.AmountFixedTrans);
+            manager.CommitChangesIntoDatabase();
+            Assert.DoesNotContain(myModule.ResourceCapacitySegmentsAmountValidationCheck(myParams, day, day, false).Cast<BxPPSDataSet.ResourceCapacitySegmentRow>(), r => r.ResourceCodeTrans == workCenter);
         }
 
         /// <summary>Jobs "remove unreferenced operations" of production orders and of BoMs (BXPPSRemUnOp, BXPPSRmUnBOp).</summary>
@@ -206,26 +252,29 @@ namespace AddOnServices.Tests
             }
         }
 
-        private ValmeTor.ImporterParameters Import(string content, bool onlyValidation)
+        private ValmeTor.ImporterParameters Import(string content, bool onlyValidation, BxPPSBLLModule.BxPPSStatusDisplayDelegate statusDisplay = null)
         {
             string file = Path.Combine(Path.GetTempPath(), "import-" + myKey + ".txt");
             File.WriteAllText(file, content);
-            return new ValmeTor.ImporterParameters(myParams, null, file, ";", "#", false, onlyValidation);
+            return new ValmeTor.ImporterParameters(myParams, statusDisplay, file, ";", "#", false, onlyValidation);
         }
 
-        /// <summary>Job "data import" of BoMs (BXPPSIBOM, Frm_BoMImporterParameters): a bill is added from the file, a bad line is a format error, an unknown component a content error.</summary>
+        /// <summary>Job "data import" of BoMs (BXPPSIBOM, Frm_BoMImporterParameters with its progress display): a bill is added from the file, a bad line is a format error, an unknown component a content error.</summary>
         [Fact]
         public void BoMImporterAddsTheBillOfTheFile()
         {
             string product = "I" + myKey, other = "J" + myKey;
             Run("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p), (@o, @o)", "@p", product, "@o", other);
+            List<object> shown = new List<object>();
+            var display = new ValmeTor.UISupport.BxPPSStatusDisplaySimple(myApp, "Import", text => { shown.Add(text); return "Import " + text; });
             ValmeTor.ImporterParameters p = Import("# product;qty;component;qty\n" + product + ";1;FRAME;1\n" + product + ";1;WHEEL;2;01\n"
-                + other + ";1;NO-SUCH-ITEM;1\nbroken line\n", false);
+                + other + ";1;NO-SUCH-ITEM;1\nbroken line\n", false, display.StatusDisplayParam);
             myModule.BoMImporter(p);
 
             Assert.Equal(product, p.successList.Single().ItemId);
             Assert.Equal("5", p.formatErrorList.Single().LineRef);
             Assert.Equal(other, p.contentErrorList.Single().ItemId);
+            Assert.Equal(new object[] { product, other }, shown.ToArray()); // the form's progress display shows each bill
             Assert.Equal(new[] { "FRAME", "WHEEL" }, myModule.ProductTreeQueryByProductCodeFromTo(myParams, product, product).Single().ProductTrees_Lines.Select(l => l.ItemCodeSBO).ToArray());
         }
 
