@@ -176,10 +176,11 @@ namespace BxLibCore
             return QDBColumnName(column) + " " + op + " " + ToSQLString(value);
         }
 
-        /// <summary>"[field] = value"; a null value gives "[field] IS NULL".</summary>
+        /// <summary>"[field] = value"; a null value gives "[field] IS NULL"; a column gives the join "[table].[field] = [other].[field]".</summary>
         public static string ClauseEQ(this DataColumn column, object value)
         {
             if (value == null || value is DBNull) return QDBColumnName(column) + " IS NULL";
+            if (value is DataColumn) return QDBTableName(column.Table) + "." + QDBColumnName(column) + " = " + QDBTableName(((DataColumn)value).Table) + "." + QDBColumnName((DataColumn)value);
             return Compare(column, "=", value);
         }
 

@@ -389,11 +389,11 @@ namespace BxDALforADONET
             return value;
         }
 
-        /// <summary>The column's value for what its field stores.</summary>
+        /// <summary>The column's value for what its field stores (an empty time field: the null time, which the code asks with IsNull()).</summary>
         public static object FromDB(DataColumn column, object value)
         {
             if (value == null || value is DBNull)
-                return DBNull.Value;
+                return column.DataType == typeof(BxTime) ? (object)new BxTime() : DBNull.Value;
             Type type = column.DataType;
             if (type == typeof(bool))
             {

@@ -115,7 +115,7 @@ namespace BxDALforADONET
 
         private long Take(int count)
         {
-            if (count < 1)
+            if (count < 0) // a block of none (an order without operations) is empty
                 throw new ArgumentOutOfRangeException("count");
             using (BxADONETTransaction tx = new BxADONETTransaction(myParams, false))
             {

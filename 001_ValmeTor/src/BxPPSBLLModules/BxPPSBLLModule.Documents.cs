@@ -21,7 +21,20 @@ namespace BxPPSBLLModules
         public BxPPSDataSet.SalesOrders_LinesRow SalesOrdersLinesQueryForDocEntryAndLine(BxDBConnectionParams dbParams, int docEntry, int lineNumber)
         {
             BxPPSDataSet.SalesOrders_LinesDataTable table = new BxPPSDataSet.SalesOrders_LinesDataTable();
-            return First<BxPPSDataSet.SalesOrders_LinesRow>(Fill(dbParams, table, And(Q(table.DocEntrySBOColumn) + " = @0", Q(table.LineNumSBOColumn) + " = @1"), null, docEntry, lineNumber));
+            return WithNullDates(First<BxPPSDataSet.SalesOrders_LinesRow>(Fill(dbParams, table, And(Q(table.DocEntrySBOColumn) + " = @0", Q(table.LineNumSBOColumn) + " = @1"), null, docEntry, lineNumber)));
+        }
+
+        /// <summary>The line with its empty fields as the client gives them (texts empty, dates NULL_Date), which the planning reads without asking for null.</summary>
+        private static T WithNullDates<T>(T row) where T : DataRow
+        {
+            if (row != null)
+            {
+                foreach (DataColumn column in row.Table.Columns)
+                    if (row.IsNull(column) && (column.DataType == typeof(DateTime) || column.DataType == typeof(string)))
+                        row[column] = column.DataType == typeof(string) ? (object)string.Empty : BxCoreUtility.NULL_Date;
+                row.AcceptChanges();
+            }
+            return row;
         }
 
         public BxPPSDataSet.SalesQuotationsRow SalesQuotationsGetByDocEntry(BxDBConnectionParams dbParams, int docEntry)
@@ -33,7 +46,7 @@ namespace BxPPSBLLModules
         public BxPPSDataSet.SalesQuotations_LinesRow SalesQuotationsLinesQueryForDocEntryAndLine(BxDBConnectionParams dbParams, int docEntry, int lineNumber)
         {
             BxPPSDataSet.SalesQuotations_LinesDataTable table = new BxPPSDataSet.SalesQuotations_LinesDataTable();
-            return First<BxPPSDataSet.SalesQuotations_LinesRow>(Fill(dbParams, table, And(Q(table.DocEntrySBOColumn) + " = @0", Q(table.LineNumSBOColumn) + " = @1"), null, docEntry, lineNumber));
+            return WithNullDates(First<BxPPSDataSet.SalesQuotations_LinesRow>(Fill(dbParams, table, And(Q(table.DocEntrySBOColumn) + " = @0", Q(table.LineNumSBOColumn) + " = @1"), null, docEntry, lineNumber)));
         }
 
         public BxPPSDataSet.PurchaseOrdersRow PurchaseOrderGetByDocEntry(BxDBConnectionParams dbParams, int docEntry)

@@ -482,7 +482,7 @@ namespace ValmeTor.BusinessServiceFramework
             {
                 BxPPSDataSet.TopOrdersLinesForPickerRow row = table.NewTopOrdersLinesForPickerRow();
                 row["DocEntryTrans"] = r[0];
-                row["DocLineTrans"] = r[1];
+                row["DocLineTrans"] = Convert.ToInt32(r[1]) + 1; // one-based, as the picker reads it
                 row["DocNumberTrans"] = r[2];
                 row["ItemCodeTrans"] = r[3];
                 row["ItemNameTrans"] = r[4];

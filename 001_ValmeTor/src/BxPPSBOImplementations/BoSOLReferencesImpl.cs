@@ -16,7 +16,6 @@ namespace BxPPSBOImplementations
             {
                 case VVOrderTypeEnum.ot_SalesOrder:
                 case VVOrderTypeEnum.Sales:
-                case VVOrderTypeEnum.LineToSalesOrder:
                 case VVOrderTypeEnum.ord_so:
                     return VVOrderTypeEnum.SalesOffer;
                 case VVOrderTypeEnum.Production:

@@ -570,16 +570,13 @@ namespace BxPPSDataSets
 
         public enum VVOrderTypeEnum
         {
-            LineToProductionOrder = 0,
-            LineToSalesOrder = 1,
-            LineToSalesQuotation = 2,
             MS = 3,
             OPUR = 4,
-            Offer = 5,
             [VVCode("202")] ProductionOrder = 6,
             PO_ProductionOrder = ProductionOrder,
             ProductionOrderSBO = ProductionOrder,
             otProductionOrder = ProductionOrder,
+            LineToProductionOrder = ProductionOrder,
             Production = 7,
             vvProduction = Production,
             ProductionOrderCode = 8,
@@ -588,17 +585,20 @@ namespace BxPPSDataSets
             SB_PurchaseQuotation = PurchaseQuotation,
             [VVCode("1470000113")] PurchaseRequest = 11,
             SB_PurchaseRequest = PurchaseRequest,
-            QuotationProd = 12,
             [VVCode("17")] ot_SalesOrder = 13,
             SO_SalesOrder = ot_SalesOrder,
             SalesOrder = ot_SalesOrder,
             otSalesOrder = ot_SalesOrder,
+            LineToSalesOrder = ot_SalesOrder,
             Sales = 14,
             otSales = Sales,
             vvSales = Sales,
             SalesOffer = 15,
             SalesOrderCode = 16,
             [VVCode("23")] SalesQuotation = 17,
+            LineToSalesQuotation = SalesQuotation,
+            Offer = SalesQuotation,
+            QuotationProd = SalesQuotation,
             UnknownOrOriginal = 18,
             ord_prod = 19,
             ord_so = 20,
@@ -683,7 +683,7 @@ namespace BxPPSDataSets
         {
             [VVCode("N")] BOM = 0,
             [VVCode("M")] MRP = 1,
-            [VVCode("M")] PlanningMRP = 2,
+            PlanningMRP = MRP,
         }
 
         public enum VVProcurementMethodEnum
