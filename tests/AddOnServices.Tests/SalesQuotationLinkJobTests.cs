@@ -1,0 +1,72 @@
+using System;
+using BxDALforADONET;
+using BxPPSDataSets;
+using Xunit;
+
+namespace AddOnServices.Tests
+{
+    /// <summary>
+    /// Job "quotation-link cleanup on follow-up documents" (delivery, A/R invoice, reserve invoice, sales order after add):
+    /// what RemoveSalesQuotationRecommendationData calls for the copied quotation whose simulation left a scenario.
+    /// </summary>
+    public class SalesQuotationLinkJobTests : IClassFixture<CompanyDatabase>
+    {
+        private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
+        private readonly string myKey = "Q" + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+        public SalesQuotationLinkJobTests(CompanyDatabase db)
+        {
+            myApp.BrokerConnect(db.Params);
+        }
+
+        [Fact]
+        public void CopiedQuotationLosesItsScenarioWithReferencesAndOpenRecommendations()
+        {
+            SAPbobsCOM.Company company = myApp.DICompany._DICompany;
+            SAPbobsCOM.Documents quotation = (SAPbobsCOM.Documents)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oQuotations);
+            quotation.CardCode = "C1000";
+            quotation.DocDueDate = DateTime.Today.AddDays(20);
+            quotation.Lines.ItemCode = "BIKE";
+            quotation.Lines.Quantity = 3;
+            quotation.Lines.WarehouseCode = "01";
+            Assert.Equal(0, quotation.Add());
+            int docEntry = int.Parse(company.GetNewObjectKey());
+            int scenario = 1000000 + new Random().Next(100000000);
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
+            {
+                tx.ExecuteSQL("INSERT INTO OMRP (AbsEntry, AbsoluteEntry, MRPScenarioCode, Code) VALUES (@a, @a, @c, @c)", "@a", scenario, "@c", myKey);
+                tx.ExecuteSQL("UPDATE QUT1 SET U_BXPMTOSc = @c WHERE DocEntry = @d", "@c", myKey, "@d", docEntry);
+                tx.Commit();
+            }
+            // what the quotation simulation stored for the scenario: a recommendation and its reference to the quotation line
+            BxPPSDataSet simulated = new BxPPSDataSet();
+            BxPPSDataSet.OrderRecommendationRow recommendation = simulated.OrderRecommendation.NewOrderRecommendationRow();
+            recommendation.DocEntrySBO = -1;
+            recommendation.ItemCodeSBO = "BIKE";
+            recommendation.QuantitySBO = 3m;
+            simulated.OrderRecommendation.AddOrderRecommendationRow(recommendation);
+            BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow reference = simulated.OrderRecomTopOrderLinesReference.NewOrderRecomTopOrderLinesReferenceRow();
+            reference.RecommendationDocEntry = -1;
+            reference.TopSalesQuotationDocEntry = docEntry;
+            simulated.OrderRecomTopOrderLinesReference.AddOrderRecomTopOrderLinesReferenceRow(reference);
+            BxPPSDataSet.OrderRecommendationDataTable created;
+            Assert.Equal(scenario, myApp.BusinessTransactions.OrderRecommendations_CreateFromPPS(myApp.DBConnectionParams, myKey, simulated, true, out created));
+
+            // RemoveSalesQuotationRecommendationData
+            string scenarioCode = null;
+            foreach (BxPPSDataSet.SalesQuotations_LinesRow line in myApp.BLLModulesManager.GetMasterDataBLLModule().SalesQuotationsLinesQueryForDocEntry(myApp.DBConnectionParams, docEntry))
+                if (!string.IsNullOrEmpty(line.MTOScenario))
+                    scenarioCode = line.MTOScenario;
+            myApp.BLLModulesManager.GetMasterDataBLLModule().SalesQuotationsLinesRemoveScenario(myApp.DBConnectionParams, docEntry);
+            string error;
+            Assert.True(myApp.BusinessTransactions.MRPScenario_DeleteScenarioAndReferences(myApp.DBConnectionParams, myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, scenarioCode).AbsoluteEntrySBO, out error, true), error);
+
+            Assert.Equal(myKey, scenarioCode);
+            foreach (BxPPSDataSet.SalesQuotations_LinesRow line in myApp.BLLModulesManager.GetMasterDataBLLModule().SalesQuotationsLinesQueryForDocEntry(myApp.DBConnectionParams, docEntry))
+                Assert.True(string.IsNullOrEmpty(line.IsNull("MTOScenario") ? null : line.MTOScenario));
+            Assert.Null(myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey));
+            Assert.Empty(myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, myKey));
+            Assert.Empty(myApp.BusinessTransactions.OrderRecommendations_QueryByScenario(myApp.DBConnectionParams, scenario, true));
+        }
+    }
+}
