@@ -1,7 +1,8 @@
 using System;
-using System.Collections.Generic;
+using System.Linq;
 using BxDALforADONET;
 using BxDALInterfaces;
+using BxLibCore;
 using BxPPS_BLL;
 using BxPPSBLLModules;
 using BxPPSDataSets;
@@ -11,72 +12,131 @@ using Xunit;
 
 namespace AddOnServices.Tests
 {
-    /// <summary>Job "reallocate production orders" (message ReallocPro): what the add-on runs for each released order.</summary>
+    /// <summary>
+    /// Job "reallocate production orders" (message ReallocPro, also run after the production order form
+    /// saves and by the MRP wizard's repair): what the handler runs for each released order.
+    /// </summary>
     public class AllocationJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly BxDBConnectionParams myParams;
+        private readonly BxPPSBLLModule myModule;
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
 
         public AllocationJobTests(CompanyDatabase db)
         {
             myParams = db.Params;
+            myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
+        }
+
+        /// <summary>A work center with the feature "F"+key, working 06:00-22:00 every day of the next 60 days.</summary>
+        private string AddWorkCenterWithShifts()
+        {
+            var dayTypes = new BxPPSDataSet.ShiftDayTypeDataTable();
+            dayTypes.AddShiftDayTypeRow(Fill(dayTypes.NewShiftDayTypeRow(), "T"));
+            var shifts = new BxPPSDataSet.ShiftDataTable();
+            BxPPSDataSet.ShiftRow shift = Fill(shifts.NewShiftRow(), "S");
+            shift.ShiftDayType = "T" + myKey;
+            shift.FromTime = new BxTime(6, 0);
+            shift.ToTime = new BxTime(22, 0);
+            shift.IsProductive = true;
+            shift.ProductiveRatio = 1m;
+            shifts.AddShiftRow(shift);
+            var days = new BxPPSDataSet.ShiftPlanDayDataTable();
+            for (int i = 0; i < 60; i++)
+            {
+                BxPPSDataSet.ShiftPlanDayRow day = Fill(days.NewShiftPlanDayRow(), "D" + i + "_");
+                day.ShiftPlan = "P" + myKey;
+                day.Date = DateTime.Today.AddDays(i);
+                day.ShiftDayType = "T" + myKey;
+                days.AddShiftPlanDayRow(day);
+            }
+            var features = new BxPPSDataSet.ResourceFeatureDataTable();
+            BxPPSDataSet.ResourceFeatureRow feature = Fill(features.NewResourceFeatureRow(), "F");
+            feature.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
+            features.AddResourceFeatureRow(feature);
+            var centers = new BxPPSDataSet.WorkCenterDataTable();
+            BxPPSDataSet.WorkCenterRow center = Fill(centers.NewWorkCenterRow(), "W");
+            center.IsActive = true;
+            center.IsUnlimited = false;
+            center.ShiftModel = "P" + myKey;
+            centers.AddWorkCenterRow(center);
+            var links = new BxPPSDataSet.WorkCenterFeaturesDataTable();
+            BxPPSDataSet.WorkCenterFeaturesRow link = Fill(links.NewWorkCenterFeaturesRow(), "L");
+            link.WorkCenter = center.Code;
+            link.Feature = feature.Code;
+            link.IsActive = true;
+            links.AddWorkCenterFeaturesRow(link);
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.SaveDataTable(dayTypes);
+                tx.SaveDataTable(shifts);
+                tx.SaveDataTable(days);
+                tx.SaveDataTable(features);
+                tx.SaveDataTable(centers);
+                tx.SaveDataTable(links);
+                tx.Commit();
+            }
+            return center.Code;
+        }
+
+        private T Fill<T>(T row, string prefix) where T : System.Data.DataRow
+        {
+            row["Code"] = prefix + myKey;
+            if (row.Table.Columns.Contains("Name"))
+                row["Name"] = prefix + myKey;
+            return row;
+        }
+
+        /// <summary>A released order of BIKE through the DI API whose operation line points at the stored operation "O"+key (one hour on the work center).</summary>
+        internal int AddReleasedOrderWithOperation(string workCenter)
+        {
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            var document = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            document.ItemNo = "BIKE";
+            document.PlannedQuantity = 2;
+            document.DueDate = DateTime.Today.AddDays(30);
+            document.ProductionOrderStatus = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased;
+            document.Lines.ItemNo = "FRAME";
+            document.Lines.BaseQuantity = 1;
+            document.Lines.PlannedQuantity = 2;
+            document.Lines.UserFields.Fields.Item("U_BXPRowTy").Value = (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation;
+            document.Lines.UserFields.Fields.Item("U_BXPBxID").Value = "O" + myKey;
+            Assert.Equal(0, document.Add());
+            int docEntry = int.Parse(company.GetNewObjectKey());
+
+            var operation = new BxPPSDataObjectSet.ProductionOrderOperationObjectRow();
+            operation.Code = operation.Name = "O" + myKey;
+            operation.ProductionOrderDocEntry = docEntry;
+            operation.OperationCode = "OP-" + myKey;
+            operation.PlannedQuantity = 2m;
+            operation.JobTimeInSeconds = 1800m;
+            operation.TimeBase = 1m;
+            var requirement = new BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectRow();
+            requirement.Code = requirement.Name = "R" + myKey;
+            requirement.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
+            requirement.Feature = "F" + myKey;
+            requirement.PreferredWorkCenter = workCenter;
+            requirement.IsNeededForJob = true;
+            operation.ResourceRequirements.Add(requirement);
+            var operations = new BxPPSDataObjectSet.ProductionOrderOperationObjectList();
+            operations.Add(operation);
+            myModule.ProductionOrderOperationCreateOrUpdate(myParams, operations, true, true, false);
+            return docEntry;
         }
 
         [Fact]
         public void ReleasedOrderOperationIsAllocatedToItsWorkCenter()
         {
-            global::ValmeTor.ValmeTor app = new global::ValmeTor.ValmeTor(true);
+            var app = new global::ValmeTor.ValmeTor(true);
             app.BrokerConnect(myParams);
-            BxPPSBLLModule module = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
-            BxPPSDataSet.WorkCenterDataTable centers = new BxPPSDataSet.WorkCenterDataTable();
-            BxPPSDataSet.WorkCenterRow center = centers.NewWorkCenterRow();
-            center.Code = "W" + myKey;
-            center.Name = center.Code;
-            center.IsActive = true;
-            center.IsUnlimited = true;
-            centers.AddWorkCenterRow(center);
-            using (BxIADONETTransaction tx = module.StartADONETTransaction())
-            {
-                tx.SaveDataTable(centers);
-                tx.Commit();
-            }
-            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
-            SAPbobsCOM.ProductionOrders document = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
-            document.ItemNo = "BIKE";
-            document.PlannedQuantity = 2;
-            document.DueDate = DateTime.Today.AddDays(30);
-            Assert.Equal(0, document.Add());
-            int docEntry = int.Parse(company.GetNewObjectKey());
-            Assert.True(document.GetByKey(docEntry));
-            document.Lines.Add();
-            document.Lines.ItemNo = "FRAME";
-            document.Lines.PlannedQuantity = 2;
-            document.Lines.UserFields.Fields.Item("U_BXPRowTy").Value = (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation;
-            document.Lines.UserFields.Fields.Item("U_BXPBxID").Value = "O" + myKey;
-            document.ProductionOrderStatus = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased;
-            Assert.Equal(0, document.Update());
+            string workCenter = AddWorkCenterWithShifts();
+            int docEntry = AddReleasedOrderWithOperation(workCenter);
 
-            BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation = new BxPPSDataObjectSet.ProductionOrderOperationObjectRow();
-            operation.Code = "O" + myKey;
-            operation.Name = operation.Code;
-            operation.ProductionOrderDocEntry = docEntry;
-            operation.OperationCode = "OP-" + myKey;
-            operation.PlannedQuantity = 2m;
-            operation.JobTimeInSeconds = 3600m;
-            BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectRow requirement = new BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectRow();
-            requirement.Code = "R" + myKey;
-            requirement.Name = requirement.Code;
-            requirement.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
-            requirement.PreferredWorkCenter = center.Code;
-            operation.ResourceRequirements.Add(requirement);
-            BxPPSDataObjectSet.ProductionOrderOperationObjectList operations = new BxPPSDataObjectSet.ProductionOrderOperationObjectList();
-            operations.Add(operation);
-            module.ProductionOrderOperationCreateOrUpdate(myParams, operations, true, true, false);
-
-            BxPPSMRPStatistics statistics = new BxPPSMRPStatistics(app.DIApplication, false);
+            var statistics = new BxPPSMRPStatistics(app.DIApplication, false);
             app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, app, false, ref statistics);
 
-            Assert.NotEmpty(module.ResourceAllocationQueryByDateAndResourceIdentifiers(myParams, new List<string> { center.Code }, DateTime.Today.AddYears(-1), DateTime.Today.AddYears(1)));
+            var allocations = myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry }).Cast<BxPPSDataSet.ResourceAllocationRow>().ToList();
+            Assert.Contains(allocations, a => a.WorkCenterCode == workCenter && a.ProductionOrderOperationID == "O" + myKey);
         }
     }
 }

@@ -373,8 +373,8 @@ namespace BxPPSBLLModules
                         continue;
                     row.PrevCode = prev;
                     row.NextCode = next;
-                    if (i > 0) row.PrevSegmentDate = rows[i - 1].DateFrom; else row.SetPrevSegmentDateNull();
-                    if (i + 1 < rows.Count) row.NextSegmentDate = rows[i + 1].DateFrom; else row.SetNextSegmentDateNull();
+                    row.PrevSegmentDate = i > 0 ? rows[i - 1].DateFrom : BxCoreUtility.NULL_Date;
+                    row.NextSegmentDate = i + 1 < rows.Count ? rows[i + 1].DateFrom : BxCoreUtility.NULL_Date;
                     changed++;
                 }
                 Save(tx, table);

@@ -94,7 +94,7 @@ namespace BxPPSDataSets
             Operation = 18,
             mtOperation = Operation,
             rtOperation = Operation,
-            OperationStart = 19,
+            OperationStart = Operation,
             OptionSubproduct = 20,
             PanelPoints = 21,
             Parameter = 22,
