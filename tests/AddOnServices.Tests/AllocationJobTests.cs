@@ -136,6 +136,9 @@ namespace AddOnServices.Tests
             app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, app, false, ref statistics);
 
             var allocations = myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry }).Cast<BxPPSDataSet.ResourceAllocationRow>().ToList();
+            var dbgOp = myModule.ProdOrderOperationGetByCode(myParams, "O" + myKey, true);
+            var dbgOrder = myModule.ProdOrderGetByDocEntryWithProdOrderLine(myParams, docEntry);
+            Assert.True(allocations.Count > 0, "DBG op=" + (dbgOp == null ? "null" : dbgOp.Message + "|" + dbgOp.BeginDate + "|" + dbgOp.State) + " order=" + dbgOrder.AllocationState + "|" + dbgOrder.AllocationStrategy + "|" + dbgOrder.BeginDate + " lines=" + string.Join(",", dbgOrder.ProductionOrders_Lines.Select(l => l.RowType + ":" + l.BxID + ":" + l.MRPResult)) + " stats=" + statistics);
             Assert.Contains(allocations, a => a.WorkCenterCode == workCenter && a.ProductionOrderOperationID == "O" + myKey);
         }
     }

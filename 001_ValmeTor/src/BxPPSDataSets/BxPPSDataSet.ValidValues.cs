@@ -55,13 +55,14 @@ namespace BxPPSDataSets
 
         public enum VVBOMItemTypeEnum
         {
-            [VVCode("4")] FixedItem = 0,
+            // one name for each code the client stores (4 item, 290 resource), the other its spelling
             [VVCode("4")] Item = 1,
+            FixedItem = Item,
             Item_39 = 2,
             Item_Undefined = 3,
             [VVCode("290")] Labour = 4,
             Milestone = 5,
-            [VVCode("290")] Resource = 6,
+            Resource = Labour,
         }
 
         public enum VVBOMRowTypeEnum
@@ -358,8 +359,8 @@ namespace BxPPSDataSets
 
         public enum VVMRPResultEnum
         {
-            Error = 0,
-            OK = 1,
+            OK = 0,
+            Error = 1,
             Warning = 2,
         }
 
@@ -466,7 +467,8 @@ namespace BxPPSDataSets
 
         public enum VVOperationLineStateEnum
         {
-            Closed = 0,
+            // an operation without a state (0) is open
+            Closed = 1,
         }
 
         public enum VVOperationResourceStateEnum
