@@ -65,6 +65,7 @@ namespace AddOnServices.Tests
             link.WorkCenter = center.Code;
             link.Feature = feature.Code;
             link.IsActive = true;
+            link.SetupTimeScale = link.JobTimeScale = link.TeardownTimeScale = 1m;
             links.AddWorkCenterFeaturesRow(link);
             using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
             {
@@ -87,6 +88,29 @@ namespace AddOnServices.Tests
             return row;
         }
 
+        /// <summary>An item that is a manufacturing operation ("M"+key) with its operation record.</summary>
+        private string AddOperationItem()
+        {
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            var item = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+            item.ItemCode = "M" + myKey;
+            item.ItemName = "Assembly " + myKey;
+            item.UserFields.Fields.Item("U_BXPItemRole").Value = (int)BxPPSDataSet.VVItemRoleEnum.ManufacturingOperation;
+            Assert.Equal(0, item.Add());
+            var operations = new BxPPSDataSet.ManufacturingOperationDataTable();
+            BxPPSDataSet.ManufacturingOperationRow operation = Fill(operations.NewManufacturingOperationRow(), "M");
+            operation.OperationCode = "M" + myKey;
+            operation.OperationTimeUoM = "h";
+            operation.TimeBase = 1;
+            operations.AddManufacturingOperationRow(operation);
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.SaveDataTable(operations);
+                tx.Commit();
+            }
+            return "M" + myKey;
+        }
+
         /// <summary>A released order of BIKE through the DI API whose operation line points at the stored operation "O"+key (one hour on the work center).</summary>
         internal int AddReleasedOrderWithOperation(string workCenter)
         {
@@ -96,7 +120,7 @@ namespace AddOnServices.Tests
             document.PlannedQuantity = 2;
             document.DueDate = DateTime.Today.AddDays(30);
             document.ProductionOrderStatus = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased;
-            document.Lines.ItemNo = "FRAME";
+            document.Lines.ItemNo = AddOperationItem();
             document.Lines.BaseQuantity = 1;
             document.Lines.PlannedQuantity = 2;
             document.Lines.UserFields.Fields.Item("U_BXPRowTy").Value = (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation;
@@ -111,6 +135,7 @@ namespace AddOnServices.Tests
             operation.PlannedQuantity = 2m;
             operation.JobTimeInSeconds = 1800m;
             operation.TimeBase = 1m;
+            operation.OperationBreak = BxPPSDataSet.VVOperationBreakTypeEnum.NoSplit;
             var requirement = new BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectRow();
             requirement.Code = requirement.Name = "R" + myKey;
             requirement.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
@@ -136,9 +161,6 @@ namespace AddOnServices.Tests
             app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, app, false, ref statistics);
 
             var allocations = myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry }).Cast<BxPPSDataSet.ResourceAllocationRow>().ToList();
-            var dbgOp = myModule.ProdOrderOperationGetByCode(myParams, "O" + myKey, true);
-            var dbgOrder = myModule.ProdOrderGetByDocEntryWithProdOrderLine(myParams, docEntry);
-            Assert.True(allocations.Count > 0, "DBG op=" + (dbgOp == null ? "null" : dbgOp.Message + "|" + dbgOp.BeginDate + "|" + dbgOp.State) + " order=" + dbgOrder.AllocationState + "|" + dbgOrder.AllocationStrategy + "|" + dbgOrder.BeginDate + " lines=" + string.Join(",", dbgOrder.ProductionOrders_Lines.Select(l => l.RowType + ":" + l.BxID + ":" + l.MRPResult)) + " stats=" + statistics);
             Assert.Contains(allocations, a => a.WorkCenterCode == workCenter && a.ProductionOrderOperationID == "O" + myKey);
         }
     }

@@ -391,10 +391,10 @@ namespace ValmeTor.BusinessServiceFramework
                 if (node.POPosition.ProductionOrdersOperation != null && 
                         node.POPosition.ProductionOrdersOperation.Message != null &&
                         node.POPosition.ProductionOrdersOperation.Message.Length > 
-                            BxPPSDataSet.Me.ProductionOrderOperation.MessageColumn.MaxLength)
+                            BxPPSDataSet.Me.ProductionOrderOperation.MessageColumn.GetDataColumnMaxLength())
                     node.POPosition.ProductionOrdersOperation.Message = 
                         node.POPosition.ProductionOrdersOperation.Message.Substring(0,
-                            BxPPSDataSet.Me.ProductionOrderOperation.MessageColumn.MaxLength - 4) + "..";
+                            BxPPSDataSet.Me.ProductionOrderOperation.MessageColumn.GetDataColumnMaxLength() - 4) + "..";
             }
 
             using (BxPPSDALModule dal = BxPPS_DALModulesManager.Get(App.DBConnectionParams).GetDALModule())
