@@ -1323,6 +1323,7 @@ namespace ValmeTor {
                 if (ServiceManager.ConfigService.OperationTimeUnitsInSecondsInDB == false)
                 {
                     BLLModulesManager.GetBLLModule().UpgradeDBFromVersion1135_ChangeSeconds(DBConnectionParams);
+                    ServiceManager.ConfigService.OperationTimeUnitsInSecondsInDB = true;
                 }
             }
             else

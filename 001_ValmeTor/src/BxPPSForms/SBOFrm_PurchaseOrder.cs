@@ -313,6 +313,13 @@ namespace ValmeTor.BxPPSForms
 
 		private void InitializeComponentExtended()
 		{
+			SAPbouiCOM.Item cancel = SBOFormItems.Item("2");
+			SAPbouiCOM.Item details = SBOFormItems.Add(UID_OutsourcingDetailsButton, SAPbouiCOM.BoFormItemTypes.it_BUTTON);
+			details.Left = cancel.Left + cancel.Width + 5;
+			details.Top = cancel.Top;
+			details.Width = cancel.Width * 2;
+			details.Height = cancel.Height;
+			((SAPbouiCOM.Button)details.Specific).Caption = L.Outsourcing;
 		}
 		#endregion
 
