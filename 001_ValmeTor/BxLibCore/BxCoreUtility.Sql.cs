@@ -173,6 +173,11 @@ namespace BxLibCore
 
         private static string Compare(DataColumn column, string op, object value)
         {
+            // a column compared with a column: a join names both fields with their tables
+            DataColumn other = value as DataColumn;
+            if (other != null)
+                return other.Table == column.Table ? QDBColumnName(column) + " " + op + " " + QDBColumnName(other)
+                    : QDBTableName(column.Table) + "." + QDBColumnName(column) + " " + op + " " + QDBTableName(other.Table) + "." + QDBColumnName(other);
             return QDBColumnName(column) + " " + op + " " + ToSQLString(value);
         }
 

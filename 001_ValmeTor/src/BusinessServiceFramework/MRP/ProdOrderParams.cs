@@ -16,7 +16,7 @@ namespace BxPPSBLLModules.QueryParamClasses
     {
         public DateTime DateFrom = BxCoreUtility.NULL_Date;
         public DateTime DateTo = BxCoreUtility.NULL_Date;
-        public BxPPSDataSet.ProductionOrdersRow.DateTypeEnum DateType;
+        public BxPPSDataSet.ProductionOrdersRow.DateTypeEnum DateType = BxPPSDataSet.ProductionOrdersRow.DateTypeEnum.DueDate;
         public string ProductCodeFrom;
         public string ProductCodeTo;
         public int ProductionOrderFrom = BxCoreUtility.NULL_Int;

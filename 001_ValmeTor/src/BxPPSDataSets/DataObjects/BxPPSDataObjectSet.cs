@@ -101,8 +101,9 @@ namespace BxPPSDataSets.DataObjects
 
             private static object ConvertTo(object value, Type type)
             {
+                // an empty time field is the null time (IsNull), as the typed rows give it
                 if (value == null)
-                    return type.IsValueType ? Activator.CreateInstance(type) : null;
+                    return type.IsValueType || type == typeof(BxLibCore.BxTime) ? Activator.CreateInstance(type) : null;
                 if (type.IsInstanceOfType(value))
                     return value;
                 if (type.IsEnum)
