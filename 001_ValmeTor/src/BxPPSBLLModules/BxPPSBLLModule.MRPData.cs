@@ -33,11 +33,11 @@ namespace BxPPSBLLModules
             return items;
         }
 
-        /// <summary>Every bill of materials line, for the bill of materials usage tree.</summary>
+        /// <summary>Every item line of the bills of materials (not the client's resource lines), for the bill of materials usage tree.</summary>
         public BxPPSDataObjectSet.ProductTrees_LinesObjectList _ProductTreeLinesQueryForBoMNodes(BxDBConnectionParams dbParams)
         {
             using (BxIADONETTransaction tx = StartADONETReadOnlyTransaction(null, dbParams))
-                return TreeLinesWhere(tx, null);
+                return TreeLinesWhere(tx, "[Type] = @0", (int)SAPbobsCOM.ProductionItemType.pit_Item);
         }
 
         /// <summary>
