@@ -140,7 +140,15 @@ namespace BxPPSBLLModules
             Fill(tx, table, where, Q(table.ProductionOrderDocEntryColumn) + ", " + Q(table.CodeColumn), args);
             BxPPSDataObjectSet.ProductionOrderOperationObjectList operations = new BxPPSDataObjectSet.ProductionOrderOperationObjectList();
             operations.LoadFromDataTableWithAllProperties(table);
-            if (operations.Count == 0 || !(withRequirements || withSuppliers))
+            if (operations.Count == 0)
+                return operations;
+            // the operation's main product is the product of its order
+            BxPPSDataSet.ProductionOrdersDataTable orders = new BxPPSDataSet.ProductionOrdersDataTable();
+            Fill(tx, orders, Q(orders.AbsoluteEntrySBOColumn) + " IN (@0)", null, operations.Select(o => o.ProductionOrderDocEntry).Distinct().ToList());
+            foreach (BxPPSDataSet.ProductionOrdersRow order in orders)
+                foreach (BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation in operations.Where(o => o.ProductionOrderDocEntry == order.AbsoluteEntrySBO && string.IsNullOrEmpty(o.MainProductCode)))
+                    operation.MainProductCode = order.ItemNoSBO;
+            if (!(withRequirements || withSuppliers))
                 return operations;
             List<string> codes = operations.Select(o => o.Code).ToList();
             if (withRequirements)

@@ -464,7 +464,8 @@ namespace BxPPSDataSets
 
         public enum VVOperationLineStateEnum
         {
-            Closed = 0,
+            // an operation whose state was never set (0) is open
+            Closed = 1,
         }
 
         public enum VVOperationResourceStateEnum
