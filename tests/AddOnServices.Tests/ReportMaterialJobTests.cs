@@ -21,6 +21,8 @@ namespace AddOnServices.Tests
         {
             App.BrokerConnect(Params);
             Company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(Params);
+            // the minute, as the add-on's database set-up installs it
+            App.BLLModulesManager.GetMasterDataBLLModule().TimeUnitsAddWithADO(Params, "min", "Minutes", 60);
         }
 
         /// <summary>A stock item with the quantity on hand in warehouse 01.</summary>

@@ -26,7 +26,7 @@ namespace AddOnServices.Tests
         }
 
         /// <summary>A released order of P with the operation O: 10 pieces of 60 s each, planned to end today at noon.</summary>
-        private BxPPSDataObjectSet.ProductionOrderOperationObjectRow OrderWithOperation()
+        private BxPPSDataObjectSet.ProductionOrderOperationObjectRow OrderWithOperation(BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectRow requirement = null)
         {
             my.NewItem("O" + myKey, 0);
             my.NewItem("P" + myKey, 0);
@@ -43,6 +43,13 @@ namespace AddOnServices.Tests
             operation.BeginDate = operation.EndDate = DateTime.Today;
             operation.BeginTime = new BxTime(6, 0);
             operation.EndTime = new BxTime(12, 0);
+            operation.OperationTimeUoM = "min";
+            if (requirement != null)
+            {
+                requirement.ProductionOrderOperationID = operation.Code;
+                requirement.OperationCode = operation.OperationCode;
+                operation.ResourceRequirements = new BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectList { requirement };
+            }
             BxPPSDataObjectSet.ProductionOrderOperationObjectList operations = new BxPPSDataObjectSet.ProductionOrderOperationObjectList();
             operations.Add(operation);
             my.App.BLLModulesManager.GetProdOrderBLLModule().ProductionOrderOperationCreateOrUpdate(my.Params, operations, true, true, false);
@@ -78,6 +85,55 @@ namespace AddOnServices.Tests
             Assert.Equal("Item O" + myKey, op["OperationName"]);
             Assert.Equal(myDocEntry, Convert.ToInt32(op["ProductionOrderDocEntry"]));
             Assert.Equal(new[] { 1, 2 }, report.Tables["JobReqReportPrintMultiplier"].Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["CurrentNumberTrans"])));
+        }
+
+        [Fact]
+        public void JobRequirementsOfTheOrderListItsAllocationsWithWorkCenterFeatureAndTimes()
+        {
+            BxPPSBLLModules.BxPPSBLLModule module = my.App.BLLModulesManager.GetBLLModule();
+            BxPPSDataSet.ResourceFeatureDataTable features = new BxPPSDataSet.ResourceFeatureDataTable();
+            BxPPSDataSet.ResourceFeatureRow feature = features.NewResourceFeatureRow();
+            feature.Code = "F" + myKey;
+            feature.Name = "Feature " + myKey;
+            features.AddResourceFeatureRow(feature);
+            module.ResourceFeaturesUpdate(my.Params, features, null);
+            SAPbobsCOM.Recordset rs = (SAPbobsCOM.Recordset)my.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO [@BXPWORKCENTER] (Code, Name) VALUES ('W" + myKey + "', 'Work center " + myKey + "')");
+            BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectRow requirement = new BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectRow();
+            requirement.Code = requirement.Name = "R" + myKey;
+            requirement.Feature = "F" + myKey;
+            requirement.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
+            BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation = OrderWithOperation(requirement);
+            BxPPSDataSet.ResourceAllocationDataTable allocations = new BxPPSDataSet.ResourceAllocationDataTable();
+            BxPPSDataSet.ResourceAllocationRow allocation = allocations.NewResourceAllocationRow();
+            allocation.Code = allocation.Name = "A" + myKey;
+            allocation.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
+            allocation.WorkCenterCode = "W" + myKey;
+            allocation.AllocationType = BxPPSDataSet.VVAllocationTypeEnum.ResourceRequirements;
+            allocation.RequirementCode = requirement.Code;
+            allocation.ProductionOrderOperationID = operation.Code;
+            allocation.ProductionOrderDocEntry = myDocEntry;
+            allocation.DateFrom = allocation.DateTo = DateTime.Today;
+            allocation.TimeFrom = new BxTime(6, 0);
+            allocation.TimeTo = new BxTime(12, 0);
+            allocation.PlannedSetup = allocation.PlannedTeardown = allocation.PlannedSafety = allocation.BookedSetup = allocation.BookedTeardown = 0m;
+            allocation.PlannedJob = allocation.Duration = 600m;
+            allocation.BookedJob = 120m;
+            allocations.AddResourceAllocationRow(allocation);
+            using (BxDALInterfaces.BxIADONETTransaction tx = module.StartADONETReadOnlyTransaction(null, my.Params))
+            {
+                module.ResourceAllocationCreateInner(tx, allocation);
+                tx.Commit();
+            }
+            BxPPSDataSet.QueryParameters par = new BxPPSDataSet.QueryParameters { ProductionOrderDocEntryFrom = myDocEntry, ProductionOrderDocEntryTo = myDocEntry, IncludePlannedProdOrders = true, IsJobRequirements = true };
+
+            DataSet report = new Rpt_JobRequirements(my.App, par).GetData();
+
+            DataRow row = report.Tables["ResourceAllocation"].Rows.Cast<DataRow>().Single();
+            Assert.Equal("Work center " + myKey, row["WorkCenterNameTrans"]);
+            Assert.Equal("Feature " + myKey, row["FeatureNameTrans"]);
+            // 600 s planned, 120 s booked: 8 minutes open
+            Assert.Equal(8m, Convert.ToDecimal(row["ConvertedOpenJobTrans"]));
         }
     }
 }

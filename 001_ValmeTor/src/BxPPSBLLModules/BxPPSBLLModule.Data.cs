@@ -107,6 +107,15 @@ namespace BxPPSBLLModules
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             string sqlWhere = Bind(where, args, parameters);
             tx.Fill(table, sqlWhere, orderBy, Pairs(parameters));
+            // an allocation's resource code (ResourceCodeTrans) is the code field its resource fills
+            BxPPSDataSet.ResourceAllocationDataTable allocations = table as BxPPSDataSet.ResourceAllocationDataTable;
+            if (allocations != null)
+                foreach (BxPPSDataSet.ResourceAllocationRow row in allocations.Rows.Cast<BxPPSDataSet.ResourceAllocationRow>().Where(r => r.RowState == DataRowState.Unchanged))
+                {
+                    row.ResourceCodeTrans = new[] { allocations.WorkCenterCodeColumn, allocations.EmployeeResCodeColumn, allocations.ToolCodeColumn, allocations.ConstraintCodeColumn }
+                        .Select(c => row[c] as string).FirstOrDefault(code => !string.IsNullOrEmpty(code));
+                    row.AcceptChanges();
+                }
             return table;
         }
 
