@@ -33,11 +33,13 @@ namespace BxPPSBLLModules
             return items;
         }
 
-        /// <summary>Every item line of the bills of materials (not the client's resource lines), for the bill of materials usage tree.</summary>
+        /// <summary>Every bill of materials line naming an item (not the client's resource lines), for the bill of materials usage tree.</summary>
         public BxPPSDataObjectSet.ProductTrees_LinesObjectList _ProductTreeLinesQueryForBoMNodes(BxDBConnectionParams dbParams)
         {
+            BxPPSDataSet.ProductTrees_LinesDataTable lines = new BxPPSDataSet.ProductTrees_LinesDataTable();
+            BxPPSDataSet.ItemsDataTable items = new BxPPSDataSet.ItemsDataTable();
             using (BxIADONETTransaction tx = StartADONETReadOnlyTransaction(null, dbParams))
-                return TreeLinesWhere(tx, "[Type] = @0", (int)SAPbobsCOM.ProductionItemType.pit_Item);
+                return TreeLinesWhere(tx, Q(lines.ItemCodeSBOColumn) + " IN (SELECT " + Q(items.ItemCodeSBOColumn) + " FROM " + Q(items) + ")");
         }
 
         /// <summary>
