@@ -119,11 +119,20 @@ namespace AddOnServices.Tests
             order.Lines.ShipDate = DateTime.Today.AddDays(10);
             Assert.Equal(0, order.Add());
 
+            int salesOrder = int.Parse(my.Company.GetNewObjectKey());
+            int productionOrder = ProductOf("M" + myKey, 5, 3, 4, DateTime.Today.AddDays(10));
+
             BxPPSDataSet.ItemShortageReportDataTable shortages = my.App.ServiceManager.OpenBxPPSBSMRP().Run_MissingPartsReportMaterialFlow();
 
-            BxPPSDataSet.ItemShortageReportRow shortage = shortages.Single(r => r.ItemCodeTrans == "S" + myKey);
-            Assert.Equal(int.Parse(my.Company.GetNewObjectKey()), shortage.DocumentEntryTrans);
-            Assert.Equal(5m, shortage.QuantityTrans);
+            BxPPSDataSet.ItemShortageReportRow sold = shortages.Single(r => r.ItemCodeTrans == "S" + myKey);
+            Assert.Equal(salesOrder, sold.DocumentEntryTrans);
+            Assert.Equal(5m, sold.QuantityTrans);
+            // 4 products of 3 materials each need 12 of the 5 in stock
+            BxPPSDataSet.ItemShortageReportRow material = shortages.Single(r => r.ItemCodeTrans == "M" + myKey);
+            Assert.Equal(BxPPSDataSet.VVItemShortageOrderTypeEnum.ProductionOrderLine, material.OrderTypeTrans);
+            Assert.Equal(productionOrder, material.DocumentEntryTrans);
+            Assert.Equal("P" + myKey, material.MainProductCodeTrans);
+            Assert.Equal(7m, material.QuantityTrans);
         }
 
         [Fact]

@@ -512,18 +512,14 @@ namespace ValmeTor.BusinessServiceFramework
                                 lineItemCodes = new SortedList<string, bool>(BxCoreUtility.SortedListComparer);
                                 myProductTreeCodesByLineItemCodes.Add(bomLine.ItemCodeSBO, lineItemCodes);
                             }
-                            // The index entry is keyed by the line's own item code, so it only
-                            // records that the item occurs on some line, not which trees contain
-                            // it.
-                            if (!lineItemCodes.ContainsKey(bomLine.ItemCodeSBO))
-                                lineItemCodes.Add(bomLine.ItemCodeSBO, true);
-                            // The match is case-insensitive and culture-invariant, and the inner
-                            // loop stops at the first match, so a parent tree is listed once even
-                            // if the item appears on several of its lines.
+                            // The index entry of the line's item lists the trees that contain
+                            // it, so later calls for any line item are answered from the index.
+                            lineItemCodes[bomLine.ParentItemSBO] = true;
+                            // The match is case-insensitive and culture-invariant; a parent tree
+                            // is listed once even if the item appears on several of its lines.
                             if (String.Compare(bomLine.ItemCodeSBO, itemCode, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
                             {
                                 itemCodes[bomLine.ParentItemSBO] = true;
-                                break;
                             }
                         }
                     }

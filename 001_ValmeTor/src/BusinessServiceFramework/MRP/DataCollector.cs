@@ -842,8 +842,8 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                             BxPPSDataObjectSet.ProductionOrders_LinesObjectRow childrow = docrow.ProductionOrders_Lines[j];
 
                             // For a material account only lines of the chosen item within the run
-                            // window are kept.
-                            if (mrpParameter.IsForMaterialAccount && childrow.ItemNoSBO != mrpParameter.FromItem)
+                            // window are kept; the missing parts report chooses no item and keeps all.
+                            if (mrpParameter.IsForMaterialAccount && !BxCoreUtility.IsEmpty(mrpParameter.FromItem) && childrow.ItemNoSBO != mrpParameter.FromItem)
                                 continue;
 
                             if (mrpParameter.IsForMaterialAccount && childrow.DueDate > mrpParameter.ToDate)
