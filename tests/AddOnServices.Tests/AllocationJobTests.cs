@@ -163,5 +163,23 @@ namespace AddOnServices.Tests
             var allocations = myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry }).Cast<BxPPSDataSet.ResourceAllocationRow>().ToList();
             Assert.Contains(allocations, a => a.WorkCenterCode == workCenter && a.ProductionOrderOperationID == "O" + myKey);
         }
+
+        /// <summary>Message ClosePrOrdAlloc: the order's allocations are released again (what the handler's thread runs per order).</summary>
+        [Fact]
+        public void ClosingTheAllocationsOfAnOrderReleasesThem()
+        {
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            int docEntry = AddReleasedOrderWithOperation(AddWorkCenterWithShifts());
+            var statistics = new BxPPSMRPStatistics(app.DIApplication, false);
+            app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, app, false, ref statistics);
+            Assert.NotEmpty(myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry }));
+
+            var prodOrder = new BxPPSDataObjectSet.ProductionOrdersObjectRow();
+            prodOrder.LoadFromDataRowWithAllProperties(app.BLLModulesManager.GetMasterDataBLLModule().ProdOrderGetByDocEntryWithProdOrderLines(myParams, docEntry));
+            app.ServiceManager.OpenBxPPSBSMRP().DoDeleteAllocations(prodOrder);
+
+            Assert.Empty(myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry }));
+        }
     }
 }
