@@ -21,6 +21,7 @@ namespace AddOnServices.Tests
         private readonly BxDBConnectionParams myParams;
         private readonly BxPPSBLLModule myModule;
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
+        internal string Key { get { return myKey; } }
 
         public AllocationJobTests(CompanyDatabase db)
         {
@@ -29,7 +30,7 @@ namespace AddOnServices.Tests
         }
 
         /// <summary>A work center with the feature "F"+key, working 06:00-22:00 every day of the next 60 days.</summary>
-        private string AddWorkCenterWithShifts()
+        internal string AddWorkCenterWithShifts()
         {
             var dayTypes = new BxPPSDataSet.ShiftDayTypeDataTable();
             dayTypes.AddShiftDayTypeRow(Fill(dayTypes.NewShiftDayTypeRow(), "T"));
@@ -89,7 +90,7 @@ namespace AddOnServices.Tests
         }
 
         /// <summary>An item that is a manufacturing operation ("M"+key) with its operation record.</summary>
-        private string AddOperationItem()
+        internal string AddOperationItem()
         {
             SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
             var item = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);

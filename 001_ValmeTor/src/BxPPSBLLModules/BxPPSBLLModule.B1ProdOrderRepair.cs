@@ -107,6 +107,10 @@ namespace BxPPSBLLModules
                 bool repaired = false, modified = false;
                 InTransaction(dbParams, tx => ProdOrderRepairIfBrokenInner(prodOrder, null, ref repaired, ref modified, null, tx, prodOrder.AllocationStrategy));
                 ProdOrderUpdateWithProdOrderLines(dbParams, prodOrder, false, null, null);
+                // the operations the service made from the bill of materials for the operation lines
+                BxPPSDataObjectSet.ProductionOrderOperationObjectList operations = new BxPPSDataObjectSet.ProductionOrderOperationObjectList();
+                operations.AddRange(prodOrder.ProductionOrders_Lines.Where(l => l.ProductionOrdersOperation != null).Select(l => l.ProductionOrdersOperation));
+                ProductionOrderOperationCreateOrUpdate(dbParams, operations, true, true, true);
             }
             catch (Exception e)
             {

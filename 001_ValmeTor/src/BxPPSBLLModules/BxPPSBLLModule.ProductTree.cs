@@ -37,6 +37,8 @@ namespace BxPPSBLLModules
             {
                 tree.ProductTrees_Lines = new BxPPSDataObjectSet.ProductTrees_LinesObjectList();
                 tree.ProductTrees_Lines.AddRange(lines.Where(l => l.ParentItemSBO == tree.TreeCodeSBO));
+                // the quantity the tree is for (OITT.Qauntity) is no field of the data set's table
+                tree.QuantitySBO = Convert.ToDecimal(Scalar(tx, "SELECT Qauntity FROM OITT WHERE Code = @0", tree.TreeCodeSBO) ?? 0m);
             }
             return trees;
         }

@@ -106,7 +106,7 @@ namespace BxPPSDataSets
             Product = 26,
             ProductionJobTime = 27,
             RawData = 28,
-            RawMaterial = 29,
+            RawMaterial = Material,
             Resource = 30,
             RowGroup = 31,
             Start = 32,

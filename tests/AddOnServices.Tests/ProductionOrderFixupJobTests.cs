@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BxDALforADONET;
+using BxDALInterfaces;
+using BxPPS_BLL;
+using BxPPSBLLModules;
+using BxPPSDataSets;
+using BxPPSDataSets.DataObjects;
+using Xunit;
+
+namespace AddOnServices.Tests
+{
+    /// <summary>
+    /// Job "post-processing of production orders created by the client" (message InitPrO, also the procurement
+    /// confirmation wizard): an order the client made from a bill of materials gets the BoM's routing.
+    /// </summary>
+    public class ProductionOrderFixupJobTests : IClassFixture<CompanyDatabase>
+    {
+        private readonly BxDBConnectionParams myParams;
+        private readonly BxPPSBLLModule myModule;
+        private readonly AllocationJobTests myPlanning;
+
+        public ProductionOrderFixupJobTests(CompanyDatabase db)
+        {
+            myParams = db.Params;
+            myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
+            myPlanning = new AllocationJobTests(db);
+        }
+
+        /// <summary>Product "P"+key with a BoM of FRAME and the operation "M"+key, whose routing operation (numbered as BoM lines are) needs the work center's feature.</summary>
+        private string AddProductWithRouting(string workCenter, string routingID)
+        {
+            string key = myPlanning.Key, operationItem = myPlanning.AddOperationItem();
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            var item = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+            item.ItemCode = "P" + key;
+            item.ItemName = "Product " + key;
+            item.UserFields.Fields.Item("U_BXPProductionMultiple").Value = 1;
+            Assert.Equal(0, item.Add());
+            var tree = (SAPbobsCOM.ProductTrees)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductTrees);
+            tree.TreeCode = "P" + key;
+            tree.Items.ItemCode = "FRAME";
+            tree.Items.Quantity = 1;
+            tree.Items.UserFields.Fields.Item("U_BXPRowType").Value = (int)BxPPSDataSet.VVBOMRowTypeEnum.Material;
+            tree.Items.Add();
+            tree.Items.ItemCode = operationItem;
+            tree.Items.Quantity = 1;
+            tree.Items.UserFields.Fields.Item("U_BXPRowType").Value = (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation;
+            tree.Items.UserFields.Fields.Item("U_BXPBxID").Value = int.Parse(routingID);
+            Assert.Equal(0, tree.Add());
+
+            var operation = new BxPPSDataObjectSet.ProductTreeOperationObjectRow();
+            operation.Code = operation.Name = routingID;
+            operation.MainProductCode = "P" + key;
+            operation.OperationCode = operationItem;
+            operation.JobTimeInSeconds = 1800m;
+            operation.TimeBase = 1m;
+            operation.OperationBreak = BxPPSDataSet.VVOperationBreakTypeEnum.NoSplit;
+            var requirement = new BxPPSDataObjectSet.ProductTreeOperationResourceRequirementsObjectRow();
+            requirement.Code = requirement.Name = "Q" + key;
+            requirement.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
+            requirement.Feature = "F" + key;
+            requirement.PreferredWorkCenter = workCenter;
+            requirement.IsNeededForJob = true;
+            operation.ResourceRequirements.Add(requirement);
+            myModule.ProductTreeOperationCreateOrUpdate(myParams, operation, true, false, false);
+            return "P" + key;
+        }
+
+        [Fact]
+        public void OrderMadeFromABoMGetsTheRoutingOperation()
+        {
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            string product = AddProductWithRouting(myPlanning.AddWorkCenterWithShifts(), app.ServiceManager.GetNextSequence());
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            var document = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            document.ItemNo = product;
+            document.PlannedQuantity = 3;
+            document.DueDate = DateTime.Today.AddDays(20);
+            Assert.Equal(0, document.Add());
+            int docEntry = int.Parse(company.GetNewObjectKey());
+
+            // what the InitPrO handler runs for each order
+            BxPPSDataObjectSet.ProductionOrdersObjectRow order = myModule.ProdOrdersQueryByDocEntries(myParams, new List<int> { docEntry }, true).Single();
+            app.ServiceManager.OpenBxPPSBSMRP().UpdateSBOCreatedProdOrder(order,
+                myModule.ItemsQueryByItemCodes(myParams, new[] { product }).Cast<BxPPSDataSet.ItemsRow>().Single(),
+                myModule.ProductTreesGetByProductCodes(myParams, new[] { product }).Single(),
+                myModule.ProductTreesLineQueryByProductCode(myParams, product), null);
+
+            BxPPSDataObjectSet.ProductionOrders_LinesObjectRow line = myModule.ProdOrderLinesQueryByDocEntry(myParams, docEntry)
+                .Single(l => l.RowType == BxPPSDataSet.VVBOMRowTypeEnum.Operation);
+            BxPPSDataObjectSet.ProductionOrderOperationObjectRow stored = myModule.ProdOrderOperationGetByCode(myParams, line.BxID, true);
+            Assert.Equal("M" + myPlanning.Key, stored.OperationCode);
+            Assert.Equal(docEntry, stored.ProductionOrderDocEntry);
+            Assert.Contains(stored.ResourceRequirements, r => r.Feature == "F" + myPlanning.Key);
+        }
+    }
+}
