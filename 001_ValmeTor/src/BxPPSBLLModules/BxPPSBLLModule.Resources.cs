@@ -273,20 +273,31 @@ namespace BxPPSBLLModules
         public BxPPSDataSet.ResourceAllocationRow ResourceAllocationGetByCode(BxDBConnectionParams dbParams, string code)
         {
             BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
-            return First<BxPPSDataSet.ResourceAllocationRow>(Fill(dbParams, table, Q(table.CodeColumn) + " = @0", null, code));
+            return WithResourceCode(First<BxPPSDataSet.ResourceAllocationRow>(Fill(dbParams, table, Q(table.CodeColumn) + " = @0", null, code)));
         }
 
         public BxPPSDataSet.ResourceAllocationRow ResourceAllocationGetByCodeInner(BxIADONETTransaction tx, string code)
         {
             BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
-            return First<BxPPSDataSet.ResourceAllocationRow>(Fill(tx, table, Q(table.CodeColumn) + " = @0", null, code));
+            return WithResourceCode(First<BxPPSDataSet.ResourceAllocationRow>(Fill(tx, table, Q(table.CodeColumn) + " = @0", null, code)));
+        }
+
+        /// <summary>The allocation with its resource (the code field of its type) in ResourceCodeTrans, as the capacity managers read it.</summary>
+        private static BxPPSDataSet.ResourceAllocationRow WithResourceCode(BxPPSDataSet.ResourceAllocationRow row)
+        {
+            if (row != null && !row.IsNull(row.Table.Columns["ResourceType"]) && row.IsNull(row.Table.Columns["ResourceCodeTrans"]))
+                row["ResourceCodeTrans"] = row[ResourceCodeColumn(row.Table, row.ResourceType)];
+            return row;
         }
 
         /// <summary>Stores the new allocation row inside the caller's transaction.</summary>
         public void ResourceAllocationCreateInner(BxIADONETTransaction tx, BxPPSDataSet.ResourceAllocationRow allocationRow)
         {
             BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
-            table.ImportRow(allocationRow);
+            table.Rows.Add(allocationRow.ItemArray); // ImportRow would skip a row not yet in a table (as the forms make it)
+            // the forms name the resource in ResourceCodeTrans only; it is stored in the code field of its type
+            if (table.Rows[0].IsNull(ResourceCodeColumn(table, allocationRow.ResourceType)))
+                table.Rows[0][ResourceCodeColumn(table, allocationRow.ResourceType)] = table.Rows[0][table.ResourceCodeTransColumn];
             table.Rows[0].AcceptChanges();
             table.Rows[0].SetAdded();
             Save(tx, table);

@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BxDALInterfaces;
+using BxLibCore;
+using BxPPS_BLL;
+using BxPPSBLLModules;
+using BxPPSDataSets;
+using ValmeTor.BusinessServiceFramework.MRP;
+using Xunit;
+
+namespace AddOnServices.Tests
+{
+    /// <summary>
+    /// Job "resource unavailability management" (menu BXPPSWCUA): what Frm_WorkCenterUnavailable does on OK in add
+    /// mode and Frm_WCUnavailabilityManagement on delete.
+    /// </summary>
+    public class ResourceUnavailabilityJobTests : IClassFixture<CompanyDatabase>
+    {
+        private readonly BxDBConnectionParams myParams;
+        private readonly BxPPSBLLModule myModule;
+        private readonly AllocationJobTests myPlanning;
+
+        public ResourceUnavailabilityJobTests(CompanyDatabase db)
+        {
+            myParams = db.Params;
+            myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
+            myPlanning = new AllocationJobTests(db);
+        }
+
+        private List<BxPPSDataSet.ResourceCapacitySegmentRow> Segments(string workCenter, DateTime day)
+        {
+            var byType = new BxDictionary<BxPPSDataSet.VVOperationResourceTypeEnum, List<string>>();
+            byType.Add(BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, new List<string> { workCenter });
+            return myModule.ResourceCapacitySegmentQueryByDateAndResourceTypeAndIdentifiers(myParams, byType, day, day, false).Cast<BxPPSDataSet.ResourceCapacitySegmentRow>().ToList();
+        }
+
+        [Fact]
+        public void UnavailabilityTakesTheWorkCentersCapacityUntilDeleted()
+        {
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            string workCenter = myPlanning.AddWorkCenterWithShifts();
+            DateTime day = DateTime.Today.AddDays(2);
+            // the work center's capacity of the next days, as an MRP run generates it
+            myModule.ResourceCapacitySegmentsCreate(myParams, new List<KeyValuePair<BxPPSDataSet.VVOperationResourceTypeEnum, List<string>>> {
+                new KeyValuePair<BxPPSDataSet.VVOperationResourceTypeEnum, List<string>>(BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, new List<string> { workCenter }) },
+                DateTime.Today, DateTime.Today.AddDays(5));
+            Assert.Contains(Segments(workCenter, day), s => s.IsFree);
+
+            // as the form fills the row on OK in add mode
+            BxPPSDataSet.ResourceAllocationRow row = BxPPSDataSet.Me.NewResourceAllocationDataTable().NewResourceAllocationRow();
+            row.Amount = 0m;
+            row.DateFrom = row.DateTo = day;
+            row.TimeFrom = new BxTime(8, 0);
+            row.TimeTo = new BxTime(10, 0);
+            row.Duration = 7200m;
+            row.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
+            row.ResourceCodeTrans = workCenter;
+            BxCoreUtility.SetCodeAndName(row, 1, true);
+            row.IsHeader = false;
+            row.IsManual = true;
+            row.OperationState = BxPPSDataSet.VVOperationResourceStateEnum.Occupied;
+            row.AllocationType = BxPPSDataSet.VVAllocationTypeEnum.IsUnavailability;
+            Assert.Empty(app.BLLModulesManager.GetMasterDataBLLModule().ResourceAllocationQueryExistingUnavabilityInTimeRangeandResource(myParams,
+                workCenter, row.ResourceType, day, row.TimeFrom, day, row.TimeTo, null));
+            ResourceCapacitySegmentManagerBase.DoAddUnavailability(app, row);
+
+            Assert.NotEmpty(app.BLLModulesManager.GetMasterDataBLLModule().ResourceAllocationQueryExistingUnavabilityInTimeRangeandResource(myParams,
+                workCenter, row.ResourceType, day, new BxTime(9, 0), day, new BxTime(11, 0), null));
+            Assert.Contains(Segments(workCenter, day), s => !s.IsFree && s.ResourceAllocationCode == row.Code
+                && s.TimeFrom.TotalMinutes == 8 * 60 && s.TimeTo.TotalMinutes == 10 * 60);
+
+            ResourceCapacitySegmentManagerBase.DoDeleteUnavailability(app, row.Code, row.ResourceType);
+
+            Assert.DoesNotContain(Segments(workCenter, day), s => !s.IsFree);
+        }
+    }
+}
