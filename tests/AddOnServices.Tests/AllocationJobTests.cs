@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using BxDALforADONET;
 using BxDALInterfaces;
@@ -90,17 +91,17 @@ namespace AddOnServices.Tests
         }
 
         /// <summary>An item that is a manufacturing operation ("M"+key) with its operation record.</summary>
-        internal string AddOperationItem()
+        internal string AddOperationItem(string suffix = "")
         {
             SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
             var item = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
-            item.ItemCode = "M" + myKey;
+            item.ItemCode = "M" + myKey + suffix;
             item.ItemName = "Assembly " + myKey;
             item.UserFields.Fields.Item("U_BXPItemRole").Value = (int)BxPPSDataSet.VVItemRoleEnum.ManufacturingOperation;
             Assert.Equal(0, item.Add());
             var operations = new BxPPSDataSet.ManufacturingOperationDataTable();
-            BxPPSDataSet.ManufacturingOperationRow operation = Fill(operations.NewManufacturingOperationRow(), "M");
-            operation.OperationCode = "M" + myKey;
+            BxPPSDataSet.ManufacturingOperationRow operation = Fill(operations.NewManufacturingOperationRow(), "M" + suffix);
+            operation.OperationCode = "M" + myKey + suffix;
             operation.OperationTimeUoM = "h";
             operation.TimeBase = 1;
             operations.AddManufacturingOperationRow(operation);
@@ -109,11 +110,11 @@ namespace AddOnServices.Tests
                 tx.SaveDataTable(operations);
                 tx.Commit();
             }
-            return "M" + myKey;
+            return "M" + myKey + suffix;
         }
 
         /// <summary>A released order of BIKE through the DI API whose operation line points at the stored operation "O"+key (one hour on the work center).</summary>
-        internal int AddReleasedOrderWithOperation(string workCenter)
+        internal int AddReleasedOrderWithOperation(string workCenter, string suffix = "")
         {
             SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
             var document = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
@@ -121,24 +122,24 @@ namespace AddOnServices.Tests
             document.PlannedQuantity = 2;
             document.DueDate = DateTime.Today.AddDays(30);
             document.ProductionOrderStatus = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased;
-            document.Lines.ItemNo = AddOperationItem();
+            document.Lines.ItemNo = AddOperationItem(suffix);
             document.Lines.BaseQuantity = 1;
             document.Lines.PlannedQuantity = 2;
             document.Lines.UserFields.Fields.Item("U_BXPRowTy").Value = (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation;
-            document.Lines.UserFields.Fields.Item("U_BXPBxID").Value = "O" + myKey;
+            document.Lines.UserFields.Fields.Item("U_BXPBxID").Value = "O" + myKey + suffix;
             Assert.Equal(0, document.Add());
             int docEntry = int.Parse(company.GetNewObjectKey());
 
             var operation = new BxPPSDataObjectSet.ProductionOrderOperationObjectRow();
-            operation.Code = operation.Name = "O" + myKey;
+            operation.Code = operation.Name = "O" + myKey + suffix;
             operation.ProductionOrderDocEntry = docEntry;
-            operation.OperationCode = "OP-" + myKey;
+            operation.OperationCode = "OP-" + myKey + suffix;
             operation.PlannedQuantity = 2m;
             operation.JobTimeInSeconds = 1800m;
             operation.TimeBase = 1m;
             operation.OperationBreak = BxPPSDataSet.VVOperationBreakTypeEnum.NoSplit;
             var requirement = new BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectRow();
-            requirement.Code = requirement.Name = "R" + myKey;
+            requirement.Code = requirement.Name = "R" + myKey + suffix;
             requirement.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
             requirement.Feature = "F" + myKey;
             requirement.PreferredWorkCenter = workCenter;
@@ -181,6 +182,27 @@ namespace AddOnServices.Tests
             app.ServiceManager.OpenBxPPSBSMRP().DoDeleteAllocations(prodOrder);
 
             Assert.Empty(myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry }));
+        }
+
+        /// <summary>Message ReallocProOneStep: the orders of one item allocated in one run take the work center's capacity one after the other.</summary>
+        [Fact]
+        public void OrdersAllocatedInOneStepDoNotShareCapacity()
+        {
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            string workCenter = AddWorkCenterWithShifts();
+            int first = AddReleasedOrderWithOperation(workCenter, "a"), second = AddReleasedOrderWithOperation(workCenter, "b");
+
+            int step = 1;
+            var statistics = new BxPPSMRPStatistics(app.DIApplication, false);
+            app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntries(new List<int> { first, second }, app, ref step, 2, ref statistics);
+
+            Func<int, BxPPSDataSet.ResourceAllocationRow> allocation = docEntry =>
+                myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry }).Cast<BxPPSDataSet.ResourceAllocationRow>().Single(a => a.WorkCenterCode == workCenter);
+            BxPPSDataSet.ResourceAllocationRow a1 = allocation(first), a2 = allocation(second);
+            DateTime from1 = BxCoreUtility.JoinDateTimeComposite(a1.DateFrom, a1.TimeFrom), to1 = BxCoreUtility.JoinDateTimeComposite(a1.DateTo, a1.TimeTo);
+            DateTime from2 = BxCoreUtility.JoinDateTimeComposite(a2.DateFrom, a2.TimeFrom), to2 = BxCoreUtility.JoinDateTimeComposite(a2.DateTo, a2.TimeTo);
+            Assert.True(to1 <= from2 || to2 <= from1, from1 + "-" + to1 + " overlaps " + from2 + "-" + to2);
         }
     }
 }
