@@ -403,7 +403,7 @@ namespace BxDALforADONET
             if (type == typeof(BxTime))
                 return new BxTime(Convert.ToInt32(value, CultureInfo.InvariantCulture));
             Type enumType = ValidValuesEnum(column);
-            if (enumType != null && !(value is int || value is long || value is short || value is decimal))
+            if (enumType != null && (IsTextField(column) || !(value is int || value is long || value is short || value is decimal)))
             {
                 string code = Convert.ToString(value, CultureInfo.InvariantCulture).Trim();
                 foreach (FieldInfo field in enumType.GetFields(BindingFlags.Public | BindingFlags.Static))

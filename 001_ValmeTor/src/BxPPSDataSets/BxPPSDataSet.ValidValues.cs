@@ -53,13 +53,13 @@ namespace BxPPSDataSets
 
         public enum VVBOMItemTypeEnum
         {
-            [VVCode("4")] FixedItem = 0,
             [VVCode("4")] Item = 1,
+            FixedItem = Item,
             Item_39 = 2,
             Item_Undefined = 3,
             [VVCode("290")] Labour = 4,
             Milestone = 5,
-            [VVCode("290")] Resource = 6,
+            Resource = Labour,
         }
 
         public enum VVBOMRowTypeEnum
@@ -92,7 +92,7 @@ namespace BxPPSDataSets
             Operation = 18,
             mtOperation = Operation,
             rtOperation = Operation,
-            OperationStart = 19,
+            OperationStart = Operation,
             OptionSubproduct = 20,
             PanelPoints = 21,
             Parameter = 22,
@@ -345,13 +345,13 @@ namespace BxPPSDataSets
             vmptSalesOrderRequest = 73,
             vmptTransferReservation = 74,
             Plans = 75,
-            ProductionItems = 76,
+            ProductionItems = ProdOrder,
             ProductionOrders = 77,
             ProductionResources = 78,
             PurchaseItems = 79,
             PurchaseItemsNotPlanning = 80,
             SalesItems = 81,
-            SalesOrders = 82,
+            SalesOrders = SalesOrderProduct,
         }
 
         public enum VVMRPResultEnum
@@ -385,6 +385,8 @@ namespace BxPPSDataSets
             Running = 1,
             Finished = 2,
             Error = 3,
+            PlannedByRule = 4,
+            AllocableInput = 9,
         }
 
         public enum VVMTOOrderTypeEnum
@@ -557,7 +559,7 @@ namespace BxPPSDataSets
             SalesForecast = 13,
             Stock = 14,
             StockMinimal = 15,
-            Generated = 16,
+            Generated = PlannedExternalByRule,
         }
 
         public enum VVOrderRecomSOLRefStatusEnum
