@@ -320,13 +320,15 @@ namespace ValmeTor.BusinessServiceFramework
         #region references
 
         /// <summary>
-        /// The references of the top order (of one line unless it is negative) whose planned date
+        /// The references of the top order (of one line unless it is negative; of all top orders when it is NULL_Int) whose planned date
         /// lies more than <paramref name="lateDays"/> days after, or <paramref name="earlyDays"/>
         /// days before, the top order line's due date.
         /// </summary>
         public BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable SOLReferences_QueryProblems(BxDBConnectionParams dbParams, BxPPSDataSet.VVOrderTypeEnum topOrderType, int docEntry, int lineNumber, int lateDays, int earlyDays)
         {
-            BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable table = SOLReferences_QueryForSalesOrProdOrPurchOrder(dbParams, topOrderType, true, false, docEntry, lineNumber);
+            BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable table = BxCoreUtility.IsNullInt(docEntry) // the menu names no top order: all of them
+                ? Module(dbParams).FillWhere(dbParams, new BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable(), null, "[Code]")
+                : SOLReferences_QueryForSalesOrProdOrPurchOrder(dbParams, topOrderType, true, false, docEntry, lineNumber);
             foreach (BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow row in table.Cast<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow>().ToList())
             {
                 bool problem = !row.IsNull("ScheduledDate") && !row.IsNull("TopOrderLineDueDate")
