@@ -344,14 +344,14 @@ namespace BxPPSDataSets
             vmptReplanning = 72,
             vmptSalesOrderRequest = 73,
             vmptTransferReservation = 74,
-            Plans = 75,
+            Plans = SalesOrderProduct,
             ProductionItems = ProdOrder,
             ProductionOrders = 77,
             ProductionResources = 78,
             PurchaseItems = 79,
             PurchaseItemsNotPlanning = 80,
             SalesItems = 81,
-            SalesOrders = SalesOrderProduct,
+            SalesOrders = 82,
         }
 
         public enum VVMRPResultEnum
