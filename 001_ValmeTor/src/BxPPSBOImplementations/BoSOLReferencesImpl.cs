@@ -15,13 +15,7 @@ namespace BxPPSBOImplementations
             switch (type)
             {
                 case VVOrderTypeEnum.ot_SalesOrder:
-                case VVOrderTypeEnum.Sales:
-                case VVOrderTypeEnum.ord_so:
                     return VVOrderTypeEnum.SalesOffer;
-                case VVOrderTypeEnum.Production:
-                case VVOrderTypeEnum.LineToProductionOrder:
-                case VVOrderTypeEnum.ord_prod:
-                    return VVOrderTypeEnum.ProductionOrder;
                 default:
                     return type;
             }

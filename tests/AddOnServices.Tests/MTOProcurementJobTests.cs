@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using BxPPSBOImplementations;
+using BxPPSDataSets;
+using Xunit;
+
+namespace AddOnServices.Tests
+{
+    /// <summary>
+    /// Job "MTO procurement drill-downs" (go-tos BXMTOPR/BXMTOPG of the sales order, drill-down of the problem report):
+    /// what Frm_ProcurementOrders loads for a top sales order line, named as each caller names it.
+    /// </summary>
+    public class MTOProcurementJobTests : IClassFixture<CompanyDatabase>
+    {
+        private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
+        private readonly string myKey = "R" + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+        public MTOProcurementJobTests(CompanyDatabase db)
+        {
+            myApp.BrokerConnect(db.Params);
+        }
+
+        [Fact]
+        public void SalesOrderLineLeadsToTheProcurementOrdersOfItsScenario()
+        {
+            int docEntry = 1500000000 + new Random().Next(100000000);
+            BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable references = new BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable();
+            foreach (int line in new[] { 0, 1 })
+            {
+                BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow reference = references.NewOrderRecomTopOrderLinesReferenceRow();
+                reference.Code = reference.Name = myKey + line;
+                reference.MTOScenario = myKey;
+                reference.TopOrderType = BxPPSDataSet.VVOrderTypeEnum.SO_SalesOrder;
+                reference.TopSalesOrderDocEntry = docEntry;
+                reference.TopOrderDocLine = line;
+                reference.ProductionOrderDocEntry = docEntry + line;
+                references.AddOrderRecomTopOrderLinesReferenceRow(reference);
+            }
+            myApp.BusinessTransactions.SOLReferences_Create(myApp.DBConnectionParams, references);
+
+            // the sales order go-to names its top order ot_SalesOrder, the problem report's drill-down ord_so
+            foreach (BxPPSDataSet.VVOrderTypeEnum topOrderType in new[] { BxPPSDataSet.VVOrderTypeEnum.ot_SalesOrder, BxPPSDataSet.VVOrderTypeEnum.ord_so })
+            {
+                BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable ofLine = myApp.BusinessTransactions.SOLReferences_QueryForSalesOrProdOrPurchOrder(myApp.DBConnectionParams, topOrderType, true, false, docEntry, 1);
+                BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow first = ofLine.Single();
+                Assert.Equal(docEntry, BoSOLReferencesImpl.GetTopOrderDocEntry(first.TopOrderType, first.TopSalesOrderDocEntry, first.IsNull("TopSalesQuotationDocEntry") ? 0 : first.TopSalesQuotationDocEntry, first.IsNull("TopProductionOrderDocEntry") ? 0 : first.TopProductionOrderDocEntry));
+                Assert.Equal(2, myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, first.MTOScenario).Count);
+            }
+            // a production order of the scenario leads back to its reference (asTopOrder false)
+            Assert.Equal(myKey + "1", myApp.BusinessTransactions.SOLReferences_QueryForSalesOrProdOrPurchOrder(myApp.DBConnectionParams, BxPPSDataSet.VVOrderTypeEnum.Production, false, false, docEntry + 1, -1).Single().Code);
+        }
+    }
+}
