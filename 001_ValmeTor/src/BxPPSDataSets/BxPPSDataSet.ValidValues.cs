@@ -347,8 +347,8 @@ namespace BxPPSDataSets
             vmptReplanning = 72,
             vmptSalesOrderRequest = 73,
             vmptTransferReservation = 74,
-            Plans = 75,
-            ProductionItems = 76,
+            Plans = SalesOrderProduct,
+            ProductionItems = ProdOrder,
             ProductionOrders = 77,
             ProductionResources = 78,
             PurchaseItems = 79,
@@ -388,6 +388,8 @@ namespace BxPPSDataSets
             Running = 1,
             Finished = 2,
             Error = 3,
+            PlannedByRule = 4,
+            AllocableInput = 9,
         }
 
         public enum VVMTOOrderTypeEnum
@@ -561,7 +563,7 @@ namespace BxPPSDataSets
             SalesForecast = 13,
             Stock = 14,
             StockMinimal = 15,
-            Generated = 16,
+            Generated = PlannedExternalByRule,
         }
 
         public enum VVOrderRecomSOLRefStatusEnum
@@ -581,7 +583,7 @@ namespace BxPPSDataSets
             ProductionOrderSBO = ProductionOrder,
             otProductionOrder = ProductionOrder,
             LineToProductionOrder = ProductionOrder,
-            Production = 7,
+            Production = ProductionOrder,
             vvProduction = Production,
             ProductionOrderCode = 8,
             [VVCode("22")] Purchase = 9,
@@ -594,7 +596,7 @@ namespace BxPPSDataSets
             SalesOrder = ot_SalesOrder,
             otSalesOrder = ot_SalesOrder,
             LineToSalesOrder = ot_SalesOrder,
-            Sales = 14,
+            Sales = ot_SalesOrder,
             otSales = Sales,
             vvSales = Sales,
             SalesOffer = 15,
@@ -604,8 +606,8 @@ namespace BxPPSDataSets
             Offer = SalesQuotation,
             QuotationProd = SalesQuotation,
             UnknownOrOriginal = 18,
-            ord_prod = 19,
-            ord_so = 20,
+            ord_prod = ProductionOrder,
+            ord_so = ot_SalesOrder,
             otUndefined = 21,
             [VVCode("MO")] MaintenanceOrder = 22,
         }
