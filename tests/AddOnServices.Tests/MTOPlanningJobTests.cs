@@ -20,20 +20,29 @@ namespace AddOnServices.Tests
             myApp.BrokerConnect(db.Params);
         }
 
+        /// <summary>A made-to-order item (planned by MRP, or by its tree with planning "N") whose tree has a material and an assembly operation of one hour.</summary>
+        internal static void AddMTOItem(ValmeTor.ValmeTor app, string itemCode, int operationID, string planning = "M")
+        {
+            using (BxADONETTransaction tx = new BxADONETTransaction(app.DBConnectionParams, false))
+            {
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, TreeType, PrcrmntMtd, DfltWH, InvntryUom, PlanningSys, U_BXPMTOPlanning) VALUES (@i, @i, 'P', 'M', '01', 'pcs', @p, 'Y')", "@i", itemCode, "@p", planning);
+                tx.ExecuteSQL("INSERT INTO OITT (Code, TreeType, Qauntity, ToWH) VALUES (@i, 'P', 1, '01')", "@i", itemCode);
+                tx.ExecuteSQL("INSERT INTO ITT1 (Father, ChildNum, VisOrder, Code, Quantity, Warehouse, Type, U_BXPRowType) VALUES (@i, 0, 0, 'FRAME', 1, '01', 4, @t)", "@i", itemCode, "@t", (int)BxPPSDataSet.VVBOMRowTypeEnum.RawMaterial);
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, InvntryUom, U_BXPItemRole) VALUES (@o, @o, 'h', @r)", "@o", "O" + itemCode, "@r", (int)BxPPSDataSet.VVItemRoleEnum.ManufacturingOperation);
+                tx.ExecuteSQL("INSERT INTO ITT1 (Father, ChildNum, VisOrder, Code, Quantity, Warehouse, Type, U_BXPRowType, U_BXPBxID) VALUES (@i, 1, 1, @o, 1, '01', 4, @t, @b)", "@i", itemCode, "@o", "O" + itemCode, "@t", (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation, "@b", operationID);
+                tx.ExecuteSQL("INSERT INTO [@BXPMANUFACTURINGOPERATION] (Code, Name, U_BXPOperationCode, U_BXPTimeBase, U_BXPOperationTimeUoM) VALUES (@o, @o, @o, 1, 'h')", "@o", "O" + itemCode);
+                tx.ExecuteSQL("INSERT INTO [@BXPPRODTREEOPER] (Code, Name, U_BXPOperationCode, U_BXPMPCod, U_BXPTimeBase, U_BXPJobTimeInSeconds) VALUES (@b, @b, @o, @i, 1, 3600)", "@i", itemCode, "@o", "O" + itemCode, "@b", operationID.ToString());
+                tx.Commit();
+            }
+        }
+
         [Fact]
         public void PickedSalesOrderLineIsPlannedIntoRecommendationsOfTheScenario()
         {
             int scenario = 1000000 + new Random().Next(100000000);
+            AddMTOItem(myApp, myKey, scenario);
             using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
             {
-                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, TreeType, PrcrmntMtd, DfltWH, InvntryUom, PlanningSys, U_BXPMTOPlanning) VALUES (@i, @i, 'P', 'M', '01', 'pcs', 'M', 'Y')", "@i", myKey);
-                tx.ExecuteSQL("INSERT INTO OITT (Code, TreeType, Qauntity, ToWH) VALUES (@i, 'P', 1, '01')", "@i", myKey);
-                tx.ExecuteSQL("INSERT INTO ITT1 (Father, ChildNum, VisOrder, Code, Quantity, Warehouse, Type, U_BXPRowType) VALUES (@i, 0, 0, 'FRAME', 1, '01', 4, @t)", "@i", myKey, "@t", (int)BxPPSDataSet.VVBOMRowTypeEnum.RawMaterial);
-                // the assembly operation of the tree: an operation item, its line and its record
-                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, InvntryUom, U_BXPItemRole) VALUES (@o, @o, 'h', @r)", "@o", "O" + myKey, "@r", (int)BxPPSDataSet.VVItemRoleEnum.ManufacturingOperation);
-                tx.ExecuteSQL("INSERT INTO ITT1 (Father, ChildNum, VisOrder, Code, Quantity, Warehouse, Type, U_BXPRowType, U_BXPBxID) VALUES (@i, 1, 1, @o, 1, '01', 4, @t, @b)", "@i", myKey, "@o", "O" + myKey, "@t", (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation, "@b", scenario);
-                tx.ExecuteSQL("INSERT INTO [@BXPMANUFACTURINGOPERATION] (Code, Name, U_BXPOperationCode, U_BXPTimeBase, U_BXPOperationTimeUoM) VALUES (@o, @o, @o, 1, 'h')", "@o", "O" + myKey);
-                tx.ExecuteSQL("INSERT INTO [@BXPPRODTREEOPER] (Code, Name, U_BXPOperationCode, U_BXPMPCod, U_BXPTimeBase, U_BXPJobTimeInSeconds) VALUES (@b, @b, @o, @i, 1, 3600)", "@i", myKey, "@o", "O" + myKey, "@b", scenario.ToString());
                 tx.ExecuteSQL("INSERT INTO OMRP (AbsEntry, AbsoluteEntry, MRPScenarioCode, Code) VALUES (@a, @a, @c, @c)", "@a", scenario, "@c", myKey);
                 tx.Commit();
             }

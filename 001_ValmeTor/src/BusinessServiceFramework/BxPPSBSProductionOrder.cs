@@ -2355,7 +2355,7 @@ namespace ValmeTor.BusinessServiceFramework
 			public void AddField(System.Data.DataRow row, System.Data.DataColumn column)
 			{
 				string fieldName = BxCoreUtility.DBColumnName(column);
-				object val = row[column];
+				object val = row[column.ColumnName];
 				AddField(fieldName, val);
 			}
 	

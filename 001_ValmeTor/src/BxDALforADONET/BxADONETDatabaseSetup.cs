@@ -23,6 +23,12 @@ namespace BxDALforADONET
             myParams = dbConnectionParams;
         }
 
+        private static readonly string[][] theMarketingDocuments =
+        {
+            new[] { "ORDR", "OQUT", "ODRF", "OINV", "OPCH", "OPOR", "OPQT", "OPRQ", "OIGN" },
+            new[] { "RDR1", "QUT1", "DRF1", "INV1", "PCH1", "POR1", "PQT1", "PRQ1", "IGN1" },
+        };
+
         /// <summary>Foreign keys are installed for the data set's relations only while this is on.</summary>
         public bool InstallForeignKeys { get; set; }
 
@@ -111,6 +117,12 @@ namespace BxDALforADONET
                     foreach (DataColumn column in BxADONETTransaction.PersistentColumns(table))
                     {
                         string columnName = BxCoreUtility.DBColumnName(column);
+                        // the client keeps one set of user fields for its marketing documents: a field of the
+                        // sales order lines is one of the invoice, purchase order... lines too
+                        if (BxCoreUtility.IsUserDefinedField(column))
+                            foreach (string[] documents in theMarketingDocuments.Where(d => d.Contains(tableName) && !tableName.StartsWith("@")))
+                                foreach (string other in documents.Where(d => d != tableName && ExistingColumns(tx, d).Count > 0 && !ExistingColumns(tx, d).Contains(columnName)))
+                                    Run(tx, done, "ALTER TABLE [" + other + "] ADD " + BxCoreUtility.QDBColumnName(column) + " " + SQLType(column) + " NULL");
                         if (existing.Contains(columnName))
                         {
                             if (BxCoreUtility.IsUserDefinedField(column))

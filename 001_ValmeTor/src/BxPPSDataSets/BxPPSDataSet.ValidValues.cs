@@ -53,6 +53,7 @@ namespace BxPPSDataSets
 
         public enum VVBOMItemTypeEnum
         {
+            // one name for each code the client stores (4 item, 290 resource), the other its spelling
             [VVCode("4")] Item = 1,
             FixedItem = Item,
             Item_39 = 2,
@@ -755,7 +756,6 @@ namespace BxPPSDataSets
             pClosed = Closed,
             Contemplated = 3,
             D_Whorde_PlannedVirtualView = 4,
-            Opened = 5,
             PLANNING = 6,
             [VVCode("P")] Planned = 7,
             ProductionOrderPlanned = Planned,
@@ -765,6 +765,7 @@ namespace BxPPSDataSets
             RELEASED = Released,
             pRelease = Released,
             tp_Released = Released,
+            Opened = Released,
             ProductionOrderMTO = 9,
         }
 

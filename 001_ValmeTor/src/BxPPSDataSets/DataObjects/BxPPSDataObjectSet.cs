@@ -15,6 +15,7 @@ namespace BxPPSDataSets.DataObjects
         internal interface IBxPPSDataObjectRow
         {
             void LoadAll(DataRow row);
+            void SaveAll(DataRow row);
         }
 
         public abstract class BxPPSDataObjectRow<TRow> : BxLibCore.BxDataObjectRow<TRow>, IBxPPSDataObjectRow where TRow : DataRow
@@ -86,6 +87,46 @@ namespace BxPPSDataSets.DataObjects
                     object value = pair.Item2.GetValue(this);
                     row[pair.Item1] = value == null ? DBNull.Value : ConvertTo(value, pair.Item1.DataType);
                 }
+                if (allProperties)
+                    SaveBelongings(row);
+            }
+
+            // And back: the objects and lists become the rows of the same name the typed row holds.
+            private void SaveBelongings(DataRow row)
+            {
+                foreach (PropertyInfo held in row.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                {
+                    PropertyInfo property = GetType().GetProperty(held.Name);
+                    if (property == null || !held.CanWrite || row.Table.Columns.Contains(held.Name))
+                        continue;
+                    object value = property.GetValue(this);
+                    System.Type rowType = held.PropertyType.IsGenericType ? held.PropertyType.GetGenericArguments()[0] : held.PropertyType;
+                    System.Type tableType = typeof(DataTable).IsAssignableFrom(rowType) ? rowType
+                        : rowType.DeclaringType?.GetNestedType(rowType.Name.Substring(0, rowType.Name.Length - 3) + "DataTable");
+                    if (tableType == null)
+                        continue;
+                    var table = (DataTable)Activator.CreateInstance(tableType);
+                    if (value is IBxPPSDataObjectRow && typeof(DataRow).IsAssignableFrom(held.PropertyType))
+                    {
+                        DataRow heldRow = table.NewRow();
+                        ((IBxPPSDataObjectRow)value).SaveAll(heldRow);
+                        held.SetValue(row, heldRow);
+                    }
+                    else if (value != null && value.GetType().GetMethod("SaveToDataTableWithAllProperties") != null)
+                    {
+                        value.GetType().GetMethod("SaveToDataTableWithAllProperties").Invoke(value, new object[] { table });
+                        if (held.PropertyType.IsInstanceOfType(table))
+                            held.SetValue(row, table);
+                        else
+                        {
+                            var rows = (System.Collections.IList)Activator.CreateInstance(held.PropertyType);
+                            foreach (DataRow heldRow in table.Rows)
+                                if (heldRow.RowState != DataRowState.Deleted)
+                                    rows.Add(heldRow);
+                            held.SetValue(row, rows);
+                        }
+                    }
+                }
             }
 
             protected virtual void OnLoaded(DataRow row)
@@ -93,6 +134,7 @@ namespace BxPPSDataSets.DataObjects
             }
 
             void IBxPPSDataObjectRow.LoadAll(DataRow row) { Load(row, true); }
+            void IBxPPSDataObjectRow.SaveAll(DataRow row) { Save(row, true); }
 
             public override void LoadFromDataRow(TRow row) { Load(row, false); }
             public void LoadFromDataRowWithAllProperties(TRow row) { Load(row, true); }
@@ -101,8 +143,9 @@ namespace BxPPSDataSets.DataObjects
 
             private static object ConvertTo(object value, Type type)
             {
+                // a time left empty is the null time (new BxTime()), as the recordset reads it
                 if (value == null)
-                    return type.IsValueType ? Activator.CreateInstance(type) : null;
+                    return type.IsValueType || type == typeof(BxLibCore.BxTime) ? Activator.CreateInstance(type) : null;
                 if (type.IsInstanceOfType(value))
                     return value;
                 if (type.IsEnum)
