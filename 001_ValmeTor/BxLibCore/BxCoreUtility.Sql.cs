@@ -173,14 +173,18 @@ namespace BxLibCore
 
         private static string Compare(DataColumn column, string op, object value)
         {
+            // a column compared with a column: a join names both fields with their tables
+            DataColumn other = value as DataColumn;
+            if (other != null)
+                return other.Table == column.Table ? QDBColumnName(column) + " " + op + " " + QDBColumnName(other)
+                    : QDBTableName(column.Table) + "." + QDBColumnName(column) + " " + op + " " + QDBTableName(other.Table) + "." + QDBColumnName(other);
             return QDBColumnName(column) + " " + op + " " + ToSQLString(value);
         }
 
-        /// <summary>"[field] = value"; a null value gives "[field] IS NULL"; a column gives the join "[table].[field] = [other].[field]".</summary>
+        /// <summary>"[field] = value"; a null value gives "[field] IS NULL".</summary>
         public static string ClauseEQ(this DataColumn column, object value)
         {
             if (value == null || value is DBNull) return QDBColumnName(column) + " IS NULL";
-            if (value is DataColumn) return QDBTableName(column.Table) + "." + QDBColumnName(column) + " = " + QDBTableName(((DataColumn)value).Table) + "." + QDBColumnName((DataColumn)value);
             return Compare(column, "=", value);
         }
 
