@@ -173,11 +173,9 @@ namespace BxLibCore
 
         private static string Compare(DataColumn column, string op, object value)
         {
-            // a column compared with a column: a join names both fields with their tables
-            DataColumn other = value as DataColumn;
-            if (other != null)
-                return other.Table == column.Table ? QDBColumnName(column) + " " + op + " " + QDBColumnName(other)
-                    : QDBTableName(column.Table) + "." + QDBColumnName(column) + " " + op + " " + QDBTableName(other.Table) + "." + QDBColumnName(other);
+            // a field compared with a field of another table (a join): both named with their tables
+            if (value is DataColumn)
+                return QDBTableName(column.Table) + "." + QDBColumnName(column) + " " + op + " " + QDBTableName(((DataColumn)value).Table) + "." + QDBColumnName((DataColumn)value);
             return QDBColumnName(column) + " " + op + " " + ToSQLString(value);
         }
 
