@@ -9,23 +9,25 @@ namespace BxPPSDataSets
     {
         public enum VVAllocationStrategyEnum
         {
-            AsSoonAsPossible = 0,
-            AutomaticForward = 1,
-            Due = 2,
+            // an order stores one of three strategies (the system default when it has none); the
+            // other names are the spellings the code uses for them
+            SystemDefault = 0,
+            pps_Unknown = SystemDefault,
+            Unspecified = SystemDefault,
+            None = SystemDefault,
             Earliest = 3,
-            FIFO = 4,
-            Forward = 5,
-            ForwardRoll = 6,
-            None = 7,
+            AsSoonAsPossible = Earliest,
+            AutomaticForward = Earliest,
+            FIFO = Earliest,
+            Forward = Earliest,
+            ForwardRoll = Earliest,
+            pps_ConsolidationForward = Earliest,
             Preferred = 8,
-            ProductionOrder = 9,
             ReverseScheduling = 10,
-            SystemDefault = 11,
-            ToDuedate = 12,
-            Unspecified = 13,
-            as_Normal = 14,
-            pps_ConsolidationForward = 15,
-            pps_Unknown = 16,
+            Due = ReverseScheduling,
+            ToDuedate = ReverseScheduling,
+            ProductionOrder = 9,
+            as_Normal = Earliest,
         }
 
         public enum VVAllocationTypeEnum
