@@ -237,9 +237,13 @@ namespace ValmeTor.BusinessServiceFramework
         {
         }
 
-        /// <summary>Stores the recommendations and references of an MTO result under the scenario; its absolute entry (0 when there is no such scenario).</summary>
+        /// <summary>Stores the recommendations and references of an MTO result under the scenario (a quotation's made when missing); its absolute entry (0 when there is no such scenario).</summary>
         public int OrderRecommendations_CreateFromPPS(BxDBConnectionParams dbParams, string scenarioCode, BxPPSDataSet result, bool isQuotation, out BxPPSDataSet.OrderRecommendationDataTable created)
         {
+            // a quotation's simulation deletes its scenario before it runs again: the scenario is made anew
+            if (isQuotation && !string.IsNullOrEmpty(scenarioCode) && MRPScenario_GetByScenarioCode(dbParams, scenarioCode) == null)
+                Module(dbParams).ExecuteStatement(dbParams, "INSERT INTO [OMRP] ([AbsEntry], [AbsoluteEntry], [MRPScenarioCode], [Code], [U_BXPIsMTO], [U_BXPIsQuotation]) "
+                    + "SELECT COALESCE(MAX([AbsEntry]), 0) + 1, COALESCE(MAX([AbsEntry]), 0) + 1, @0, @0, 'Y', 'Y' FROM [OMRP]", scenarioCode);
             return Module(dbParams).OrderRecommendationsCreateFromResult(dbParams, MRPScenario_GetByScenarioCode(dbParams, scenarioCode), result, out created);
         }
 

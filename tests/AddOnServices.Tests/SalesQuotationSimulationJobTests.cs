@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BxLibCore;
+using BxPPSBOImplementations;
+using BxPPSDataSets;
+using Xunit;
+
+namespace AddOnServices.Tests
+{
+    /// <summary>Job "sales quotation simulation" (MRP check of the quotation, 149, with MTOAdvRecommendation): what OnMRPCalculateButtonPressed runs and stores.</summary>
+    public class SalesQuotationSimulationJobTests : IClassFixture<CompanyDatabase>
+    {
+        private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
+        private readonly string myKey = "S" + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+        public SalesQuotationSimulationJobTests(CompanyDatabase db)
+        {
+            myApp.BrokerConnect(db.Params);
+        }
+
+        [Fact]
+        public void QuotationLineIsSimulatedIntoItsOwnScenario()
+        {
+            MTOPlanningJobTests.AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
+            SAPbobsCOM.Company company = myApp.DICompany._DICompany;
+            SAPbobsCOM.Documents quotation = (SAPbobsCOM.Documents)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oQuotations);
+            quotation.CardCode = "C1000";
+            quotation.DocDueDate = DateTime.Today.AddDays(30);
+            quotation.Lines.ItemCode = myKey;
+            quotation.Lines.Quantity = 5;
+            quotation.Lines.WarehouseCode = "01";
+            quotation.Lines.ShipDate = DateTime.Today.AddDays(30);
+            Assert.Equal(0, quotation.Add());
+            int docEntry = int.Parse(company.GetNewObjectKey());
+
+            // GetOrderListForMRPCheck, Run_MTOScenario and the storing of the recommendations
+            List<BxOrderReference> lines = new List<BxOrderReference> { new BxOrderReference(BxPPSDataSet.VVOrderTypeEnum.SalesQuotation, docEntry, 0) };
+            BxPPSDataSet result = myApp.ServiceManager.OpenBxPPSBSMRP().Run_MTOScenario(myApp, myKey, lines, new List<string>(), true, BxCoreUtility.NULL_Date);
+            BxPPSDataSet.OrderRecommendationDataTable created;
+            int scenario = myApp.BusinessTransactions.OrderRecommendations_CreateFromPPS(myApp.DBConnectionParams, myKey, result, true, out created);
+
+            Assert.True(scenario > 0);
+            Assert.True(myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).IsQuotation);
+            Assert.Contains(created, r => r.ItemCodeSBO == myKey && r.QuantitySBO == 5m);
+            Assert.Contains(myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, myKey), r => !r.IsNull("TopSalesQuotationDocEntry") && r.TopSalesQuotationDocEntry == docEntry);
+        }
+    }
+}
