@@ -27,7 +27,7 @@ namespace BxPPSDataSets
             Due = ReverseScheduling,
             ToDuedate = ReverseScheduling,
             ProductionOrder = 9,
-            as_Normal = 14,
+            as_Normal = Earliest,
         }
 
         public enum VVAllocationTypeEnum
