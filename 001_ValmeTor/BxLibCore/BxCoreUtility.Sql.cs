@@ -173,6 +173,9 @@ namespace BxLibCore
 
         private static string Compare(DataColumn column, string op, object value)
         {
+            // a field compared with a field of another table (a join): both named with their tables
+            if (value is DataColumn)
+                return QDBTableName(column.Table) + "." + QDBColumnName(column) + " " + op + " " + QDBTableName(((DataColumn)value).Table) + "." + QDBColumnName((DataColumn)value);
             return QDBColumnName(column) + " " + op + " " + ToSQLString(value);
         }
 

@@ -36,7 +36,10 @@ namespace BxPPSBLLModules
             BxPPSDataSet.ItemsDataTable items = new BxPPSDataSet.ItemsDataTable();
             string from = scenario.IsItemsCodesFromSBONull() ? "" : scenario.ItemsCodesFromSBO, to = scenario.IsItemsCodesToSBONull() ? "" : scenario.ItemsCodesToSBO;
             int group = scenario.IsItemsGroupsSBONull() ? 0 : Convert.ToInt32(scenario.ItemsGroupsSBO);
-            int property = scenario.IsItmQryGrpSBONull() ? 0 : Convert.ToInt32(scenario.ItmQryGrpSBO);
+            // the client keeps the property filter as a string of flags (MRPParameters reads it); empty or not a number, no property here
+            int property;
+            if (scenario.IsItmQryGrpSBONull() || !int.TryParse(scenario.ItmQryGrpSBO, out property))
+                property = 0;
             Fill(dbParams, items, And(from.Length == 0 ? null : Q(items.ItemCodeSBOColumn) + " >= @0", to.Length == 0 ? null : Q(items.ItemCodeSBOColumn) + " <= @1",
                 group > 0 ? Q(items.ItemsGroupCodeSBOColumn) + " = @2" : null, property > 0 && property <= 64 ? "\"QryGroup" + property + "\" = 'Y'" : null), Q(items.ItemCodeSBOColumn), from, to, group);
             return items.Cast<BxPPSDataSet.ItemsRow>().Select(i => i.ItemCodeSBO).ToList();

@@ -220,6 +220,10 @@ namespace BxPPSDataSets.DataObjects
                     DataColumn column = row.Table.Columns["Property" + n + "SBO"];
                     properties[n] = column != null && !row.IsNull(column) && (bool)row[column];
                 }
+                // the planning system is stored as its code in the field PlaningSys
+                DataColumn planning = row.Table.Columns["PlaningSys"];
+                if (planning != null && !row.IsNull(planning))
+                    PlanningSystemSBO = BxPPSDataSet.VVPlanningSystem.ToEnum(Convert.ToString(row[planning]));
             }
         }
 
