@@ -196,7 +196,13 @@ namespace SAPBusinessOne
                     Edit(f, "18", "OWOR", "DocNum"); Edit(f, "6", "OWOR", "ItemCode"); Edit(f, "8", "OWOR", "ProdName");
                     Edit(f, "12", "OWOR", "PlannedQty"); Edit(f, "26", "OWOR", "DueDate"); Edit(f, "17", "OWOR", "Warehouse");
                     Combo(f, "10", "OWOR", "Status", ("P", "Planned"), ("R", "Released"), ("L", "Closed"), ("C", "Canceled"));
-                    Matrix(f, "37", "WOR1", ("0", "VisOrder"), ("4", "ItemCode"), ("14", "BaseQty"), ("16", "PlannedQty"), ("10", "wareHouse"));
+                    Matrix(f, "37", "WOR1", ("0", "VisOrder"), ("4", "ItemCode"), ("2", "BaseQty"), ("14", "PlannedQty"), ("10", "wareHouse"),
+                        ("9", "IssueType"), ("11", null), ("1880000002", "ItemType"), ("U_BXPRowImage", "U_BXPRowImage"), ("U_BXPMSTyp", "U_BXPMSTyp"),
+                        ("U_BXPMilestoneGroup", "U_BXPMilestoneGroup"), ("U_BXPRowTy", "U_BXPRowTy"), ("U_BXPOperationReference", "U_BXPOperationReference"),
+                        ("U_BXPOutsourcedQuantityOnOrder", "U_BXPOutsourcedQuantityOnOrder"), ("U_BXPPlannedOutsourcedQuantity", "U_BXPPlannedOutsourcedQuantity"),
+                        ("U_BXPBxID", "U_BXPBxID"), ("U_BXPProfitCenter", "U_BXPProfitCenter"), ("U_BXPRejectedWarehouse", "U_BXPRejectedWarehouse"),
+                        ("U_BXPComment", "U_BXPComment"), ("U_BXPDrawingPosNumber", "U_BXPDrawingPosNumber"), ("U_BXPDueDate", "U_BXPDueDate"),
+                        ("U_BXPDueTime", "U_BXPDueTime"), ("U_BXPMRPResult", "U_BXPMRPResult"));
                     Static(f, "3", "Product No.");
                     break;
                 case "672":
@@ -204,7 +210,10 @@ namespace SAPBusinessOne
                     Db(f, "OITT"); Db(f, "ITT1");
                     Edit(f, "4", "OITT", "Code"); Combo(f, "6", "OITT", "TreeType", ("P", "Production"), ("S", "Sales"), ("A", "Assembly"), ("T", "Template"));
                     Edit(f, "16", "OITT", "ToWH"); Edit(f, "17", "OITT", "Qauntity"); Edit(f, "7", null, null);
-                    Matrix(f, "3", "ITT1", ("0", "VisOrder"), ("1", "Code"), ("2", "Quantity"), ("8", "Warehouse"));
+                    Matrix(f, "3", "ITT1", ("0", "VisOrder"), ("1", "Code"), ("2", "Quantity"), ("3", "Warehouse"),
+                        ("46", "IssueMthd"), ("45", null), ("48", null), ("1880000002", "Type"), ("U_BXPRowImage", "U_BXPRowImage"),
+                        ("U_BXPMilestoneType", "U_BXPMilestoneType"), ("U_BXPRowType", "U_BXPRowType"), ("U_BXPBxID", "U_BXPBxID"),
+                        ("U_BXPProfitCenter", "U_BXPProfitCenter"), ("U_BXPRejectedWarehouse", "U_BXPRejectedWarehouse"), ("U_BXPDrawingPosNumber", "U_BXPDrawingPosNumber"));
                     break;
                 case "150":
                     f.Title = "Item Master Data";
@@ -225,6 +234,9 @@ namespace SAPBusinessOne
                     Edit(f, "4", head, "CardCode"); Edit(f, "8", head, "DocNum"); Edit(f, "10", head, "DocDate"); Edit(f, "12", head, "DocDueDate");
                     Static(f, "29", ""); Static(f, "30", "");
                     Matrix(f, "38", lines, ("0", "VisOrder"), ("1", "ItemCode"), ("11", "Quantity"), ("24", "WhsCode"), ("25", "ShipDate"));
+                    if (type == "149")
+                        foreach (string u in new[] { "U_BXPMRPMrk", "U_BXPMTOSc", "U_BXPMRPBDt", "U_BXPMRPBTm", "U_BXPMRPEDt", "U_BXPMRPETm", "U_BXPDelTm", "U_BXPRdDDt" })
+                            ((SAPbouiCOM.Matrix)f.Items.Item("38").Specific).Columns.Add(u, BoFormItemTypes.it_EDIT).DataBind.SetBound(true, lines, u);
                     break;
                 case "65200":
                     f.Title = "MRP Wizard";
@@ -274,7 +286,7 @@ namespace SAPBusinessOne
             foreach (var c in columns)
             {
                 Column col = m.Columns.Add(c.Item1, BoFormItemTypes.it_EDIT);
-                col.DataBind.SetBound(true, table, c.Item2);
+                if (c.Item2 != null) col.DataBind.SetBound(true, table, c.Item2);
             }
         }
 

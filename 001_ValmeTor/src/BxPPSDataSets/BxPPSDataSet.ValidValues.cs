@@ -834,8 +834,8 @@ namespace BxPPSDataSets
 
         public enum VVThinClientLanguageEnum
         {
-            English = 0,
-            German = 1,
+            [VVCode("en")] English = 0,
+            [VVCode("de")] German = 1,
         }
 
         public enum VVTreeTypesEnum

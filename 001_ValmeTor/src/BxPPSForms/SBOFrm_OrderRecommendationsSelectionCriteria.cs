@@ -53,8 +53,8 @@ namespace ValmeTor.BxPPSForms
         protected override void OnLoadCompleted()
         {
             base.OnLoadCompleted();
-            // An empty scenario entry leaves the form open for manual entry.
-            if (!BxCoreUtility.IsEmpty(myScenarioAbsEntry))
+            // No scenario entry (0, as the PostOffice leaves it) leaves the form open for manual entry.
+            if (myScenarioAbsEntry != 0)
             {
                 Select();
                 ((SAPbouiCOM.ComboBox)(FindItem(UID_OrderType).Specific)).Select(0);
