@@ -351,7 +351,10 @@ namespace SAPbouiCOM.Host
             {
                 switch (key)
                 {
-                    case BoSearchKey.psk_Index: int i = Convert.ToInt32(index); return i >= 0 && i < List.Count ? List[i] : null;
+                    case BoSearchKey.psk_Index:
+                        // A text that is no number is a value (the add-on selects values with the default key).
+                        if (index is string text && !int.TryParse(text, out _)) return List.FirstOrDefault(v => v.Value == text);
+                        int i = Convert.ToInt32(index); return i >= 0 && i < List.Count ? List[i] : null;
                     case BoSearchKey.psk_ByDescription: return List.FirstOrDefault(v => v.Description == Convert.ToString(index));
                     default: return List.FirstOrDefault(v => v.Value == Convert.ToString(index));
                 }

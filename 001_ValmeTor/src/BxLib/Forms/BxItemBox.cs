@@ -261,7 +261,14 @@ namespace BxLib
         internal static string UIDFor(System.Data.DataColumn column)
         {
             string name = column.ColumnName;
-            return name.Length > 10 ? name.Substring(0, 10) : name;
+            if (name.Length <= 10)
+                return name;
+            // Columns sharing their first letters (ConvertedTotal...) are told apart by a check of the whole name.
+            int check = 0;
+            foreach (char c in name)
+                check = (check * 31 + c) % 1296;
+            const string digits = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
+            return name.Substring(0, 8) + digits[check / 36] + digits[check % 36];
         }
 
         internal static BxDataType DataTypeOf(Type type)

@@ -424,7 +424,7 @@ namespace BxLib
             ValidValues vv = DataEntryAsComboBox.ValidValues;
             while (vv.Count > 0)
                 vv.Remove(0, BoSearchKey.psk_Index);
-            if (addEmptyValue)
+            if (addEmptyValue && !validValues.ContainsKey(""))
                 vv.Add("", "");
             foreach (string value in validValues.Keys)
                 vv.Add(value, validValues[value]);
