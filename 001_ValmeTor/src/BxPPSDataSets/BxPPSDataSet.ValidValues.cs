@@ -683,7 +683,7 @@ namespace BxPPSDataSets
         {
             [VVCode("N")] BOM = 0,
             [VVCode("M")] MRP = 1,
-            [VVCode("M")] PlanningMRP = 2,
+            PlanningMRP = MRP,
         }
 
         public enum VVProcurementMethodEnum
