@@ -121,7 +121,7 @@ namespace ValmeTor.BxPPSForms
             // Only scenarios whose MTO column equals the N value are listed, so non-MTO scenarios
             // are the only ones a user can choose.
             myScenariosDataTable = App.BLLModulesManager.GetManufacturingResourceManagementBLLModule().
-                MRPScenarioQuery(App.DBConnectionParams, BxPPSDataSet.Me.MRPScenario.IsMTOColumn.ColumnName +
+                MRPScenarioQuery(App.DBConnectionParams, BxCoreUtility.DBColumnName(BxPPSDataSet.Me.MRPScenario.IsMTOColumn) +
                                  " = " + BxCoreUtility.ToSQLString(BxPPSDataSet.VVBoolean.N));
 
             foreach (BxPPSDataSet.MRPScenarioRow row in myScenariosDataTable)

@@ -257,18 +257,10 @@ namespace BxLib
             return item;
         }
 
-        /// <summary>Host item UIDs are short: the column's name, cut to 10 characters.</summary>
+        /// <summary>A column's field has the column's normalized name as UID: the forms look it up by that name.</summary>
         internal static string UIDFor(System.Data.DataColumn column)
         {
-            string name = column.ColumnName;
-            if (name.Length <= 10)
-                return name;
-            // Columns sharing their first letters (ConvertedTotal...) are told apart by a check of the whole name.
-            int check = 0;
-            foreach (char c in name)
-                check = (check * 31 + c) % 1296;
-            const string digits = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
-            return name.Substring(0, 8) + digits[check / 36] + digits[check % 36];
+            return column.GetNormalizedColumnName();
         }
 
         internal static BxDataType DataTypeOf(Type type)
