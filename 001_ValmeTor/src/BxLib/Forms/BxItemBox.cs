@@ -257,11 +257,10 @@ namespace BxLib
             return item;
         }
 
-        /// <summary>Host item UIDs are short: the column's name, cut to 10 characters.</summary>
+        /// <summary>A column's field has the column's normalized name as UID: the forms look it up by that name.</summary>
         internal static string UIDFor(System.Data.DataColumn column)
         {
-            string name = column.ColumnName;
-            return name.Length > 10 ? name.Substring(0, 10) : name;
+            return column.GetNormalizedColumnName();
         }
 
         internal static BxDataType DataTypeOf(Type type)
