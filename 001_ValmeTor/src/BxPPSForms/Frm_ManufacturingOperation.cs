@@ -1079,7 +1079,7 @@ namespace ValmeTor.BxPPSForms
 
       // Series 0 means none stored, and the first entry is chosen. Any other value is selected by
       // key.
-      if (series != 0)
+      if (!series.IsEmpty())
       {
         myItemSeriesNameItem.ComboBox.Select(series, BoSearchKey.psk_ByValue);
       }

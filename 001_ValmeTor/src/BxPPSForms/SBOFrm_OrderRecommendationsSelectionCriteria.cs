@@ -53,8 +53,8 @@ namespace ValmeTor.BxPPSForms
         protected override void OnLoadCompleted()
         {
             base.OnLoadCompleted();
-            // No scenario entry (0, as the PostOffice leaves it) leaves the form open for manual entry.
-            if (myScenarioAbsEntry != 0)
+            // An empty scenario entry leaves the form open for manual entry.
+            if (!BxCoreUtility.IsEmpty(myScenarioAbsEntry))
             {
                 Select();
                 ((SAPbouiCOM.ComboBox)(FindItem(UID_OrderType).Specific)).Select(0);
