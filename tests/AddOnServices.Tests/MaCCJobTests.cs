@@ -6,7 +6,6 @@ using BxPPSBLLModules;
 using BxPPSBLLModules.MaCC;
 using BxPPSDataSets;
 using BxPPSDataSets.DataObjects;
-using BxPPSLocalization;
 using Xunit;
 
 namespace AddOnServices.Tests
@@ -29,8 +28,6 @@ namespace AddOnServices.Tests
             myParams = db.Params;
             myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
             myCompany = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
-            // as the add-on's start does (ValmeTor.InstallTimeUnits): the calculator states operation times in seconds
-            myModule.TimeUnitsAddWithADO(myParams, L.SecondsShort, L.Seconds, 1);
         }
 
         #region Data made by the test

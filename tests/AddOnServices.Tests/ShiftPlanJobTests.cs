@@ -19,6 +19,8 @@ namespace AddOnServices.Tests
         public CompanyDatabase()
         {
             new BxADONETDatabaseSetup(Params).SetupOrUpgradeFromDataSet(new BxPPSDataSet());
+            // as the add-on's start does (ValmeTor.InstallTimeUnits), before any job reads the time units
+            BxPPS_BLLModulesManager.Get(Params).GetMasterDataBLLModule().TimeUnitsAddWithADO(Params, BxPPSLocalization.L.SecondsShort, BxPPSLocalization.L.Seconds, 1);
         }
     }
 
