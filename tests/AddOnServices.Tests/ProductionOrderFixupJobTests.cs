@@ -20,6 +20,7 @@ namespace AddOnServices.Tests
         private readonly BxDBConnectionParams myParams;
         private readonly BxPPSBLLModule myModule;
         private readonly AllocationJobTests myPlanning;
+        internal AllocationJobTests Planning { get { return myPlanning; } }
 
         public ProductionOrderFixupJobTests(CompanyDatabase db)
         {
@@ -29,7 +30,7 @@ namespace AddOnServices.Tests
         }
 
         /// <summary>Product "P"+key with a BoM of FRAME and the operation "M"+key, whose routing operation (numbered as BoM lines are) needs the work center's feature.</summary>
-        private string AddProductWithRouting(string workCenter, string routingID)
+        internal string AddProductWithRouting(string workCenter, string routingID)
         {
             string key = myPlanning.Key, operationItem = myPlanning.AddOperationItem();
             SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);

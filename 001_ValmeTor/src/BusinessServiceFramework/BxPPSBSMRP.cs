@@ -312,15 +312,15 @@ namespace ValmeTor.BusinessServiceFramework
         }
 
         /// <summary>
-        /// The threshold 0.000001 treats tiny positive rounding remainders of decimal sums as empty
-        /// stock.
+        /// The threshold -0.000001 treats tiny negative rounding remainders of decimal sums as empty
+        /// stock; an empty stock is no shortage.
         /// </summary>
         private bool FindZero_IsNegativeAndMoreThanMin(SResPlan curr, bool managedByWarehouse)
         {
             //Ok, find first one that is negative:
             //If one item is negative in warehouse but the rest is in another warehouse, it does not really matter
-            return ((managedByWarehouse && (curr.WarehouseQuantity < 0.000001m))
-                || ((!managedByWarehouse) && curr.TotalQuantity < 0.000001m))
+            return ((managedByWarehouse && (curr.WarehouseQuantity < -0.000001m))
+                || ((!managedByWarehouse) && curr.TotalQuantity < -0.000001m))
                 ;
         }
 

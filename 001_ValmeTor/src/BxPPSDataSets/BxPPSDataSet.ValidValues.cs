@@ -296,7 +296,7 @@ namespace BxPPSDataSets
             Production = 24,
             ProductionOrder1 = 25,
             ProductionOrderComponent = 26,
-            ProductionOrderEnter = 27,
+            ProductionOrderEnter = ProdOrder,
             ProductionOrderInput = 28,
             ProductionOrderInputLine = 29,
             ProductionOrderIssue = 30,
@@ -846,11 +846,12 @@ namespace BxPPSDataSets
 
         public enum VVTreeTypesEnum
         {
-            [VVCode("N")] Leaf = 0,
+            [VVCode("I")] Leaf = 0,
             [VVCode("P")] ProductionBOM = 1,
             [VVCode("R")] RecipeOrder = 2,
             [VVCode("S")] SalesTree = 3,
             [VVCode("T")] Template = 4,
+            [VVCode("N")] NotATree = 5,
         }
 
         public enum VVUnitConversionTypeEnum

@@ -1,0 +1,74 @@
+using System;
+using System.Linq;
+using BxDALInterfaces;
+using BxPPS_BLL;
+using BxPPSBLLModules;
+using BxPPSDataSets;
+using ValmeTor.BusinessServiceFramework.MRP;
+using Xunit;
+
+namespace AddOnServices.Tests
+{
+    /// <summary>
+    /// Job "BX capacity-based MRP run" (MRP wizard with the BX MRP option, message RunMRP): what the run does for a
+    /// scenario in the caller's thread.
+    /// </summary>
+    public class MRPRunJobTests : IClassFixture<CompanyDatabase>
+    {
+        private readonly BxDBConnectionParams myParams;
+        private readonly BxPPSBLLModule myModule;
+        private readonly ProductionOrderFixupJobTests myProducts;
+
+        public MRPRunJobTests(CompanyDatabase db)
+        {
+            myParams = db.Params;
+            myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
+            myProducts = new ProductionOrderFixupJobTests(db);
+        }
+
+        [Fact]
+        public void SalesOrderOfAProductWithRoutingGetsAProductionRecommendation()
+        {
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), app.ServiceManager.GetNextSequence());
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            var order = (SAPbobsCOM.Documents)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
+            order.CardCode = "C1000";
+            order.DocDueDate = DateTime.Today.AddDays(20);
+            order.Lines.ItemCode = product;
+            order.Lines.Quantity = 2;
+            order.Lines.WarehouseCode = "01";
+            order.Lines.ShipDate = DateTime.Today.AddDays(20);
+            Assert.Equal(0, order.Add());
+            string scenario = "S" + myProducts.Planning.Key;
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                // a product made in house and planned by MRP (item master)
+                tx.ExecuteSQL("UPDATE OITM SET PrcrmntMtd = 'M', U_BXPPlaningSys = 'M' WHERE ItemCode = @p", "@p", product);
+                // a scenario as the client's MRP wizard stores it, with the BX MRP option
+                tx.ExecuteSQL("INSERT INTO OMRP (AbsEntry, AbsoluteEntry, Code, MRPScenarioCode, Description, StartDate, EndDate, ForecastAbsoluteEntry, GroupDataIntoPeriodsOf, " +
+                    "ConsiderPurchaseOrders, ConsiderSalesOrders, ConsiderWorkOrders, ExistStock, HolidaysForProduction, ItemsCodesFrom, ItemsCodesTo, ItemsGroups, " +
+                    "ItemsWithoutRequirement, ItmQryGrp, MinimumStockLevel, RecommendPurchaseOrders, Simulation, SortBy, U_BXPBXMRP, U_BXPIsMTO, U_BXPIsQuotation) " +
+                    "SELECT COALESCE(MAX(AbsEntry), 0) + 1, COALESCE(MAX(AbsEntry), 0) + 1, @s, @s, @s, @f, @t, 0, 0, 'Y', 'Y', 'Y', 'Y', 'N', @p, @p, 0, 'N', '', 'N', 'Y', 'N', 0, 'Y', 'N', 'N' FROM OMRP",
+                    "@s", scenario, "@f", DateTime.Today, "@t", DateTime.Today.AddDays(60), "@p", product);
+                tx.ExecuteSQL("INSERT INTO MRP1 (AbsEntry, WhsCode) SELECT AbsEntry, '01' FROM OMRP WHERE MRPScenarioCode = @s", "@s", scenario);
+                tx.Commit();
+            }
+
+            var statistics = new BxPPSMRPStatistics(app.DIApplication, false);
+            Assert.True(app.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(scenario, null, statistics, null));
+
+            // one recommendation to produce the 2 pieces, begun where its operation (2 x 30 min) fits the work
+            // center's shift (06:00-22:00) before the due date
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                var recommendation = tx.Query("SELECT Quantity, U_BXPBeginDate, U_BXPBeginTime FROM [@BXPORDERRECOMMENDATION] WHERE ItemCode = @i", "@i", product);
+                Assert.Single(recommendation.Rows.Cast<System.Data.DataRow>());
+                Assert.Equal(2m, Convert.ToDecimal(recommendation.Rows[0][0]));
+                Assert.Equal(DateTime.Today.AddDays(19), Convert.ToDateTime(recommendation.Rows[0][1]));
+                Assert.Equal(2100, Convert.ToInt32(recommendation.Rows[0][2]));
+            }
+        }
+    }
+}
