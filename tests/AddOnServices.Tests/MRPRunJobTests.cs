@@ -58,6 +58,7 @@ namespace AddOnServices.Tests
 
             var statistics = new BxPPSMRPStatistics(app.DIApplication, false);
             Assert.True(app.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(scenario, null, statistics, null));
+            Assert.Equal(0, statistics.ErrorLog.Count);
 
             // one recommendation to produce the 2 pieces, begun where its operation (2 x 30 min) fits the work
             // center's shift (06:00-22:00) before the due date

@@ -185,10 +185,17 @@ namespace ValmeTor.BusinessServiceFramework
                         return ret;
                     }
                     // Within the same due time, an entry with a delta below 0.000001 becomes the
-                    // result, so the last such entry wins.
+                    // result, so the last such entry wins; a receipt that brings the balance back
+                    // to zero or above at that time covers the cross.
                     if (curr.DeltaQuantity < 0.000001m)
                     {
                         ret = curr;
+                    }
+                    else if (!FindZero_IsNegativeAndMoreThanMin(curr, managedByWarehouse))
+                    {
+                        ret = null;
+                        if (zeroCrosses != null)
+                            zeroCrosses.Clear();
                     }
                 }
                 else
