@@ -185,10 +185,17 @@ namespace ValmeTor.BusinessServiceFramework
                         return ret;
                     }
                     // Within the same due time, an entry with a delta below 0.000001 becomes the
-                    // result, so the last such entry wins.
+                    // result, so the last such entry wins; a receipt that brings the balance back
+                    // to zero or above at that time covers the cross.
                     if (curr.DeltaQuantity < 0.000001m)
                     {
                         ret = curr;
+                    }
+                    else if (!FindZero_IsNegativeAndMoreThanMin(curr, managedByWarehouse))
+                    {
+                        ret = null;
+                        if (zeroCrosses != null)
+                            zeroCrosses.Clear();
                     }
                 }
                 else
@@ -312,15 +319,15 @@ namespace ValmeTor.BusinessServiceFramework
         }
 
         /// <summary>
-        /// The threshold 0.000001 treats tiny positive rounding remainders of decimal sums as empty
-        /// stock.
+        /// The threshold -0.000001 treats tiny negative rounding remainders of decimal sums as empty
+        /// stock; an empty stock is no shortage.
         /// </summary>
         private bool FindZero_IsNegativeAndMoreThanMin(SResPlan curr, bool managedByWarehouse)
         {
             //Ok, find first one that is negative:
             //If one item is negative in warehouse but the rest is in another warehouse, it does not really matter
-            return ((managedByWarehouse && (curr.WarehouseQuantity < 0.000001m))
-                || ((!managedByWarehouse) && curr.TotalQuantity < 0.000001m))
+            return ((managedByWarehouse && (curr.WarehouseQuantity < -0.000001m))
+                || ((!managedByWarehouse) && curr.TotalQuantity < -0.000001m))
                 ;
         }
 
