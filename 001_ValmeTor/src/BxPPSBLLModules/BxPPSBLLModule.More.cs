@@ -162,8 +162,14 @@ namespace BxPPSBLLModules
         public BxPPSDataSet.ProductionOrdersDataTable ProdOrdersQueryOpened(BxDBConnectionParams dbParams)
         {
             BxPPSDataSet.ProductionOrdersDataTable table = new BxPPSDataSet.ProductionOrdersDataTable();
-            return Fill(dbParams, table, Q(table.ProductionOrderStatusSBOColumn) + " NOT IN (@0)", Q(table.AbsoluteEntrySBOColumn),
+            Fill(dbParams, table, Q(table.ProductionOrderStatusSBOColumn) + " NOT IN (@0)", Q(table.AbsoluteEntrySBOColumn),
                 new[] { BxPPSDataSet.VVProductionOrderStatusEnum.Closed, BxPPSDataSet.VVProductionOrderStatusEnum.Cancelled }.Select(StatusCode).ToList());
+            foreach (BxPPSDataSet.ProductionOrdersRow row in table)
+            {
+                BxPPSDataSet.ItemsRow item = ItemsGetByItemCode(dbParams, row.ItemNoSBO);
+                row.ItemNameTrans = item == null ? "" : item.ItemNameSBO;
+            }
+            return table;
         }
 
         /// <summary>The open production orders that make the item.</summary>
