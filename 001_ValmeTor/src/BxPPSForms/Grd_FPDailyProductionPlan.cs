@@ -69,6 +69,8 @@ namespace ValmeTor.BxPPSForms {
         }
 
         public override void InitializeComponent() {
+            // The base constructor builds the columns, before the constructor's body sets the field.
+            myParentForm = (Frm_FPDailyProductionPlan)Parent;
             AddColumnForDataColumn(BxPPSDataSet.Me.FPDailyPlans.CodeColumn, BoLinkedObject.lf_None).Visible = false;
             AddColumnForDataColumn(BxPPSDataSet.Me.FPDailyPlans.NameColumn, BoLinkedObject.lf_None).Visible = false;
             

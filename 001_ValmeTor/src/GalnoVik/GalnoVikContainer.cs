@@ -209,11 +209,12 @@ namespace GalnoVik
             myStrips.Add(new GalnoVikWorkCenterStrip());
             myStrips.Add(new GalnoVikToolStrip());
             myStrips.Add(new GalnoVikEmployeeStrip());
+            // Every strip knows the panel before any is added: adding one shows it, and a shown
+            // resource strip resizes all of them.
             foreach (GalnoVikStrip strip in myStrips)
-            {
                 strip.ParentGantt = this;
+            foreach (GalnoVikStrip strip in myStrips)
                 Controls.Add(strip);
-            }
             Controls.Add(TimeLineScrollBar);
             Controls.Add(myToolBar);
             ResumeLayout(false);

@@ -37,6 +37,11 @@ namespace BxLib
                 foreach (System.Data.DataRow r in series.Rows)
                     SeriesComboBox.ValidValues.Add(System.Convert.ToString(r["Series"], System.Globalization.CultureInfo.InvariantCulture),
                         System.Convert.ToString(r["SeriesName"], System.Globalization.CultureInfo.InvariantCulture));
+                // Like the client's own documents, the field opens on the object's default series (ONNM).
+                System.Data.DataTable dflt = tx.Query("SELECT \"DfltSeries\" FROM \"ONNM\" WHERE \"ObjectCode\" = @o",
+                    "@o", ((int)seriesObjectType).ToString(System.Globalization.CultureInfo.InvariantCulture));
+                if (dflt.Rows.Count > 0 && !(dflt.Rows[0][0] is System.DBNull))
+                    SeriesComboBox.Select(System.Convert.ToString(dflt.Rows[0][0], System.Globalization.CultureInfo.InvariantCulture), BoSearchKey.psk_ByValue);
                 tx.Commit();
             }
         }

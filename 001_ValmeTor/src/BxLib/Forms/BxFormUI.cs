@@ -390,10 +390,10 @@ namespace BxLib
             return mySBOForm.DataSources.DBDataSources.Item(tableName).GetValue(alias, record);
         }
 
-        /// <summary>Adds a user data source to the host form (length 0: the type's own, for numbers and dates).</summary>
+        /// <summary>Adds a user data source to the host form (length 0: the type's own, for numbers and dates); one a field already bound under the UID is given back.</summary>
         public SAPbouiCOM.UserDataSource CreateUserDataSource(string uid, BoDataType dataType, int length = 0)
         {
-            return mySBOForm.DataSources.UserDataSources.Add(uid, dataType, length);
+            return FindUserDataSource(uid) ?? mySBOForm.DataSources.UserDataSources.Add(uid, dataType, length);
         }
 
         /// <summary>The foreign-key field set whose code item has the UID (null if none).</summary>
