@@ -117,7 +117,7 @@ namespace BxLib
             BxLabeledItem item = Add(new BxLabeledItem(this, caption, uid, BoFormItemTypes.it_EDIT, uKeyLabel, linkedObject, dataSourceUID ?? uid, null, dataType, editSize, readOnly));
             item.LookAheadLabel = lookAheadLabel;
             item.FixedWidthChars = Math.Max(intWidth, Math.Max(itemSize, textboxFixedWidth));
-            if (looksAheadByItemEditTextNumberChooser)
+            if (looksAheadByItemEditTextNumberChooser || (uKeyLabel & BxLabeledItem.FLAG_NUMBERCHOOSER) != 0)
                 item.AddNumberChooserButton();
             return item;
         }

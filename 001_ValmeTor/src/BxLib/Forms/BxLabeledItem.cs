@@ -19,6 +19,8 @@ namespace BxLib
         public const uint FLAG_LINKEDBUTTON = 2u;
         /// <summary>Flag: no choose-from-list button (for field sets, which have one otherwise).</summary>
         public const uint FLAG_NOCHOOSEFROMLIST = 1024u;
+        /// <summary>A button next to the field picks a number (NumberChooserButton), as on the touch terminals.</summary>
+        public const uint FLAG_NUMBERCHOOSER = 256u;
 
         private const int ButtonWidth = 15;
 
