@@ -80,8 +80,10 @@ namespace BxLib
 
         public BxGridColumn AddColumnForDataColumn(System.Data.DataColumn column, BoLinkedObject linkedObject = BoLinkedObject.lf_None, string linkedObjectKey = null, string title = null)
         {
+            // a column of valid values (ClrType VV...Enum) holds their codes as text, as the grids set them
             BxGridColumn c = AddColumn(title ?? (IsEmpty(column.Caption) ? column.ColumnName : column.Caption), ColumnUID(column),
-                UITypeOf(column.DataType), FieldTypeOf(column.DataType), column.MaxLength > 0 ? column.MaxLength : 0, column, linkedObject);
+                UITypeOf(column.DataType), (column.ExtendedProperties["ClrType"] as string ?? "").StartsWith("VV") ? BoFieldsType.ft_AlphaNumeric : FieldTypeOf(column.DataType),
+                column.MaxLength > 0 ? column.MaxLength : 0, column, linkedObject);
             LinkedObjectKeys[c.UniqueID] = linkedObjectKey;
             return c;
         }

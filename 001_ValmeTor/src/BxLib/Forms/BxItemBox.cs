@@ -189,7 +189,8 @@ namespace BxLib
 
         /// <summary>
         /// A field for a column of the add-on's data set: caption from the column's caption, the
-        /// data type from the column's type, the length from its MaxLength, UID from its name.
+        /// data type from the column's type, the length from its MaxLength, UID from its name; a
+        /// column of valid values (ClrType VV...Enum) is a combo box of them.
         /// </summary>
         public BxLabeledItem AddLabeledItemForDataTableColumn(System.Data.DataColumn column, uint flags = 0u, BxLinkedObject linkedObject = BxLinkedObject.None,
             string caption = null, string label = null, string lookAheadLabel = null, int lookAheadLabelLength = 0, bool objEntryEditable = false)
@@ -198,6 +199,12 @@ namespace BxLib
             BoFormItemTypes type = dataType == BxDataType.Boolean ? BoFormItemTypes.it_CHECK_BOX : BoFormItemTypes.it_EDIT;
             string text = caption ?? label ?? (IsEmpty(column.Caption) ? column.ColumnName : column.Caption);
             string uid = UIDFor(column);
+            string clr = column.ExtendedProperties["ClrType"] as string;
+            Type vv = clr != null && clr.StartsWith("VV") && clr.EndsWith("Enum") && column.Table != null && column.Table.GetType().DeclaringType != null
+                ? column.Table.GetType().DeclaringType.GetNestedType(clr.Substring(0, clr.Length - 4)) : null;
+            if (vv != null)
+                return AddLabeledComboBox(text, uid, flags, linkedObject, uid, null, BxDataType.ValidValue, 0,
+                    (BxValidValues)vv.GetField("Me", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.FlattenHierarchy).GetValue(null));
             return Add(new BxLabeledItem(this, text, uid, type, flags, linkedObject, uid, column.Table == null ? null : column.Table.TableName,
                 dataType, column.MaxLength > 0 ? column.MaxLength : 0, false));
         }
