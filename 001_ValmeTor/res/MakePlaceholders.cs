@@ -7,7 +7,10 @@ using System.Windows.Forms;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
-// Writes the .resources files of the add-on's forms with blank placeholders (run with mono).
+// Writes the .resources files of the add-on's forms (res/*.resources, embedded by BxPPSAddOn.csproj under
+// these names) with blank placeholders, as many images as each form indexes. Not part of the build; run with mono:
+//   mcs -r:System.Windows.Forms.dll -r:System.Drawing.dll MakePlaceholders.cs && mono MakePlaceholders.exe 001_ValmeTor/res
+// The image lists' streams are written by hand: mono's ImageListStreamer cannot serialize one made from a list.
 class Gen {
     static Bitmap Blank(int w, int h) {
         var b = new Bitmap(w, h, PixelFormat.Format32bppArgb);
