@@ -1,0 +1,123 @@
+using System;
+using System.Linq;
+using BxDALforADONET;
+using BxDALInterfaces;
+using BxLibCore;
+using BxPPS_BLL;
+using BxPPSBLLModules;
+using BxPPSDataSets;
+using Xunit;
+
+namespace AddOnServices.Tests
+{
+    /// <summary>Jobs of the food module: recipe editor (J22, menu BXRECEDT) and recipe mass release (J23, menu BXREMREL).</summary>
+    public class RecipeJobTests : IClassFixture<CompanyDatabase>
+    {
+        private readonly BxDBConnectionParams myParams;
+        private readonly BxPPSBLLModule myModule;
+        private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
+
+        public RecipeJobTests(CompanyDatabase db)
+        {
+            myParams = db.Params;
+            myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
+        }
+
+        private object Scalar(string sql, params object[] parameters)
+        {
+            using (BxADONETTransaction tx = new BxADONETTransaction(myParams, true))
+                return tx.ExecuteScalar(sql, parameters);
+        }
+
+        /// <summary>As Frm_RecipeEditor's add button: a new recipe (version 1) of a new item with lines of FRAME and WHEEL.</summary>
+        private string AddRecipe(string item)
+        {
+            using (BxADONETTransaction tx = new BxADONETTransaction(myParams, false))
+            {
+                tx.ExecuteSQL("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p)", "@p", item);
+                tx.Commit();
+            }
+            BxPPSDataSet.RecipeDataTable recipes = BxPPSDataSet.Me.NewRecipeDataTable();
+            BxPPSDataSet.RecipeRow recipe = recipes.NewRecipeRow();
+            recipe.Code = recipe.Name = "R" + item;
+            recipe.ItemCode = item;
+            recipe.Version = 1;
+            recipe.Released = false;
+            recipe.Quantity = 10m;
+            recipe.RecipeQuantityMode = BxPPSDataSet.VVRecipeQuantityModeEnum.Absolute;
+            recipes.AddRecipeRow(recipe);
+            int order = 0;
+            foreach (string component in new[] { "FRAME", "WHEEL" })
+            {
+                BxPPSDataSet.RecipeLinesRow line = recipe.RecipeLines.NewRecipeLinesRow();
+                line.Code = line.Name = "L" + order + item;
+                line.ItemCode = component;
+                line.Quantity = 2m + order;
+                line.VisualOrder = order++;
+                recipe.RecipeLines.AddRecipeLinesRow(line);
+            }
+            Assert.True(BxCoreUtility.IsEmpty(myModule.UserQueryExecute_Recipe_BeforeAddOrUpdate(recipe)));
+            myModule.Recipes_Update(recipes, BxPPSDataSet.Me.NewRecipeLinesDataTable());
+            return recipe.Code;
+        }
+
+        /// <summary>
+        /// J22: Frm_RecipeEditor saves a recipe with its lines and reads it back; an edit of a released
+        /// recipe (update button) is saved as a new unreleased version with new codes, the old one stays.
+        /// </summary>
+        [Fact]
+        public void EditedReleasedRecipeIsSavedAsNewVersionWithItsLines()
+        {
+            string item = "RC" + myKey;
+            string code1 = AddRecipe(item);
+
+            BxPPSDataSet.RecipeRow loaded = myModule.Recipe_QueryByItemCodeAndVersion(item, 1, true);
+            Assert.Equal(code1, loaded.Code);
+            Assert.Equal(new[] { "FRAME", "WHEEL" }, loaded.RecipeLines.Select(l => l.ItemCode).ToArray());
+
+            // the update button on a released recipe, as Frm_RecipeEditor.ItemPressed_UpdateButton and AddOrUpdateAndReload
+            loaded.Version = myModule.Recipe_QueryByItemCode(item).Version + 1;
+            loaded.Released = false;
+            loaded.Code = loaded.Name = "N" + item;
+            int i = 0;
+            foreach (BxPPSDataSet.RecipeLinesRow line in loaded.RecipeLines)
+            {
+                line.Code = line.Name = "M" + (i++) + item;
+                line.FatherCode = loaded.Code;
+            }
+            BxCoreUtility.SetRowStateAddedOrModified(loaded, false);
+            BxPPSDataSet.RecipeLinesDataTable stored = myModule.RecipeLines_GetByRecipeCode(loaded.Code);
+            foreach (BxPPSDataSet.RecipeLinesRow line in loaded.RecipeLines)
+                BxCoreUtility.SetRowStateAddedOrModified(line, stored.FindByCode(line.Code) != null);
+            myModule.Recipes_Update(loaded.Table as BxPPSDataSet.RecipeDataTable, BxPPSDataSet.Me.NewRecipeLinesDataTable());
+
+            BxPPSDataSet.RecipeRow latest = myModule.Recipe_QueryByItemCodeAndVersion(item, 0, true);
+            Assert.Equal(2, latest.Version);
+            Assert.Equal("N" + item, latest.Code);
+            Assert.False(latest.Released);
+            Assert.Equal(new[] { 2m, 3m }, latest.RecipeLines.Select(l => l.Quantity).ToArray());
+            Assert.Equal(2, myModule.RecipeLines_GetByRecipeCode(code1).Count);
+        }
+
+        /// <summary>
+        /// J23: Frm_RecipeMassRelease loads the recipes of the product range and releases the selected
+        /// ones to BoMs: the item's tree gets the recipe's lines and version, and the recipe becomes its
+        /// item's released one.
+        /// </summary>
+        [Fact]
+        public void MassReleaseWritesTheBoMAndMarksTheRecipeReleased()
+        {
+            string item = "RM" + myKey;
+            AddRecipe(item);
+
+            BxPPSDataSet.RecipeDataTable recipes = myModule.Recipes_QueryByItemCodeInterval(item, item, true, false);
+            Assert.Single(recipes);
+            myModule.Recipe_ReleaseToBoM(recipes[0], true);
+
+            Assert.True(myModule.Recipe_QueryByItemCode(item).Released);
+            Assert.Equal(1, myModule.ProductTreeGetByProductCode(myParams, item).RecipeVersion);
+            Assert.Equal(10m, Convert.ToDecimal(Scalar("SELECT [Qauntity] FROM [OITT] WHERE [Code] = @p", "@p", item)));
+            Assert.Equal("FRAME,WHEEL", Scalar("SELECT GROUP_CONCAT([Code] ORDER BY [VisOrder]) FROM [ITT1] WHERE [Father] = @p", "@p", item));
+        }
+    }
+}
