@@ -5,6 +5,7 @@ using BxLibCore;
 using BxPPS_BLL;
 using BxPPSBLLModules;
 using BxPPSDataSets;
+using BxPPSLocalization;
 using Xunit;
 
 // the tests of this assembly share one company database
@@ -19,8 +20,13 @@ namespace AddOnServices.Tests
         public CompanyDatabase()
         {
             new BxADONETDatabaseSetup(Params).SetupOrUpgradeFromDataSet(new BxPPSDataSet());
-            // as the add-on's start does (ValmeTor.InstallTimeUnits), before any job reads the time units
-            BxPPS_BLLModulesManager.Get(Params).GetMasterDataBLLModule().TimeUnitsAddWithADO(Params, BxPPSLocalization.L.SecondsShort, BxPPSLocalization.L.Seconds, 1);
+            // the time units, as the add-on's start installs them (ValmeTor.InstallTimeUnits), before any job reads them
+            BxPPSBLLModule module = BxPPS_BLLModulesManager.Get(Params).GetMasterDataBLLModule();
+            module.TimeUnitsAddWithADO(Params, L.SecondsShort, L.Seconds, 1);
+            module.TimeUnitsAddWithADO(Params, L.MinutesShort, L.Minutes, 60);
+            module.TimeUnitsAddWithADO(Params, L.HoursShort, L.Hours, 3600);
+            module.TimeUnitsAddWithADO(Params, L.DaysShort, L.Days, 86400);
+            module.TimeUnitsAddWithADO(Params, L.WeeksShort, L.Weeks, 7 * 86400);
         }
     }
 
