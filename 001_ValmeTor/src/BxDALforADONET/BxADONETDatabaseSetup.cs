@@ -17,7 +17,6 @@ namespace BxDALforADONET
     public class BxADONETDatabaseSetup
     {
         private readonly BxDBConnectionParams myParams;
-        private static readonly string[] theDocumentRowTables = { "RDR1", "INV1", "POR1", "PCH1", "QUT1", "PQT1", "PRQ1", "DRF1" };
 
         public BxADONETDatabaseSetup(BxDBConnectionParams dbConnectionParams)
         {
@@ -145,15 +144,6 @@ namespace BxDALforADONET
                         }
                     }
                     CreateUniqueIndexes(tx, done, table, existing);
-                    // the client keeps one set of user fields for the rows of all its marketing documents
-                    if (theDocumentRowTables.Contains(tableName))
-                        foreach (string rows in theDocumentRowTables.Where(t => t != tableName))
-                        {
-                            HashSet<string> rowColumns = ExistingColumns(tx, rows);
-                            if (rowColumns.Count > 0)
-                                foreach (DataColumn column in BxADONETTransaction.PersistentColumns(table).Where(c => BxCoreUtility.IsUserDefinedField(c) && !rowColumns.Contains(BxCoreUtility.DBColumnName(c))))
-                                    Run(tx, done, "ALTER TABLE [" + rows + "] ADD " + BxCoreUtility.QDBColumnName(column) + " " + SQLType(column) + " NULL");
-                        }
                 }
                 if (InstallForeignKeys)
                     CreateForeignKeys(tx, done, dataSet);

@@ -273,21 +273,13 @@ namespace BxPPSBLLModules
         public BxPPSDataSet.ResourceAllocationRow ResourceAllocationGetByCode(BxDBConnectionParams dbParams, string code)
         {
             BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
-            return WithResourceCode(First<BxPPSDataSet.ResourceAllocationRow>(Fill(dbParams, table, Q(table.CodeColumn) + " = @0", null, code)));
+            return First<BxPPSDataSet.ResourceAllocationRow>(Fill(dbParams, table, Q(table.CodeColumn) + " = @0", null, code));
         }
 
         public BxPPSDataSet.ResourceAllocationRow ResourceAllocationGetByCodeInner(BxIADONETTransaction tx, string code)
         {
             BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
-            return WithResourceCode(First<BxPPSDataSet.ResourceAllocationRow>(Fill(tx, table, Q(table.CodeColumn) + " = @0", null, code)));
-        }
-
-        /// <summary>The allocation with its resource (the code field of its type) in ResourceCodeTrans, as the capacity managers read it.</summary>
-        private static BxPPSDataSet.ResourceAllocationRow WithResourceCode(BxPPSDataSet.ResourceAllocationRow row)
-        {
-            if (row != null && !row.IsNull(row.Table.Columns["ResourceType"]) && row.IsNull(row.Table.Columns["ResourceCodeTrans"]))
-                row["ResourceCodeTrans"] = row[ResourceCodeColumn(row.Table, row.ResourceType)];
-            return row;
+            return First<BxPPSDataSet.ResourceAllocationRow>(Fill(tx, table, Q(table.CodeColumn) + " = @0", null, code));
         }
 
         /// <summary>Stores the new allocation row inside the caller's transaction.</summary>
@@ -498,12 +490,7 @@ namespace BxPPSBLLModules
                 toPart = Q(table.DateFromColumn) + " <= @" + args.Count;
                 args.Add(dateTo.Date);
             }
-            Fill(tx, table, And(string.Join(" OR ", parts), fromPart, toPart), Q(table.DateFromColumn) + ", " + Q(table.TimeFromColumn), args.ToArray());
-            // stored segments carry no unavailable amounts (as new ones, they start at 0)
-            foreach (BxPPSDataSet.ResourceCapacitySegmentRow row in table)
-                row.TotalUnavailableAmountTrans = row.UnavailableNotTakenTrans = 0m;
-            table.AcceptChanges();
-            return table;
+            return Fill(tx, table, And(string.Join(" OR ", parts), fromPart, toPart), Q(table.DateFromColumn) + ", " + Q(table.TimeFromColumn), args.ToArray());
         }
 
         public void ResourceCapacitySegmentUpdateAndDelete(BxDBConnectionParams dbParams, BxPPSDataSet.ResourceCapacitySegmentDataTable updateTable, BxPPSDataSet.ResourceCapacitySegmentDataTable deleteTable)

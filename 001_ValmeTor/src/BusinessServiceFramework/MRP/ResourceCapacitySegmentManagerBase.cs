@@ -2221,9 +2221,8 @@ namespace ValmeTor.BusinessServiceFramework.MRP
 				ShiftDay = dataRow.ShiftDay;
 				PrevSegmentDate = dataRow.PrevSegmentDate;
 				NextSegmentDate = dataRow.NextSegmentDate;
-				// not stored: a segment read from the database starts with none (the amount manager adds its unavailabilities)
-				TotalUnavailableAmount = dataRow.IsTotalUnavailableAmountTransNull() ? 0m : dataRow.TotalUnavailableAmountTrans;
-				UnavailableNotTaken = dataRow.IsUnavailableNotTakenTransNull() ? 0m : dataRow.UnavailableNotTakenTrans;
+				TotalUnavailableAmount = dataRow.TotalUnavailableAmountTrans;
+				UnavailableNotTaken = dataRow.UnavailableNotTakenTrans;
 
 				// For Backward Compatibility we force a default of 'FromBS' type if it's not set.
 				if (!dataRow.IsT_BXPAlTypNull()) AllocationType = dataRow.AllocationTypeTrans;
