@@ -743,15 +743,18 @@ namespace BxLib
         #region Item events
 
         /// <summary>
-        /// Before the host acts on button "1", the press is handed to the handler of the form's
-        /// mode (OnAddButtonPressed, OnUpdateButtonPressed, OnFindButtonPressed, OnOkButtonPressed),
-        /// which may stop it. After a folder is pressed, its pane is shown.
+        /// A press of button "1" is handed to the handler of the form's mode (OnAddButtonPressed,
+        /// OnUpdateButtonPressed, OnFindButtonPressed, OnOkButtonPressed) before the host acts, where
+        /// it may stop it, and again after, to the handler of the mode the press began in, with the
+        /// before phase's result. After a folder is pressed, its pane is shown.
         /// </summary>
         public virtual void ItemEvent_ItemPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
         {
-            if (eventData.ItemUID == OKButtonID && eventData.BeforeAction)
+            if (eventData.ItemUID == OKButtonID)
             {
-                switch (FormMode)
+                if (eventData.BeforeAction)
+                    myPressedMode = FormMode;
+                switch (myPressedMode)
                 {
                     case BxFormMode.fm_ADD_MODE: OnAddButtonPressed(eventData, bubbleEvent); break;
                     case BxFormMode.fm_UPDATE_MODE: OnUpdateButtonPressed(eventData, bubbleEvent); break;
@@ -769,6 +772,8 @@ namespace BxLib
                 }
             }
         }
+
+        private BxFormMode myPressedMode;
 
         private static BxFolderPane FindFolderPane(BxUIComponent component, string itemUID)
         {
