@@ -30,17 +30,34 @@ namespace AddOnServices.Tests
         }
     }
 
-    /// <summary>Job "shift plan maintenance" (menu BXPPSShtP): what Frm_ShiftPlan calls on add/duplicate and on load.</summary>
+    /// <summary>Jobs "shift plan maintenance" (menu BXPPSShtP) and "shift day types" (BXPPSShtD): what Frm_ShiftPlan calls on add/duplicate and on load; the forms as the client sends them.</summary>
+    [Collection(ClientConsole.Collection)]
     public class ShiftPlanJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly BxDBConnectionParams myParams;
         private readonly BxPPSBLLModule myModule;
+        private readonly ClientConsole myClient;
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        public ShiftPlanJobTests(CompanyDatabase db)
+        public ShiftPlanJobTests(CompanyDatabase db, ClientConsole client)
         {
             myParams = db.Params;
             myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
+            myClient = client;
+        }
+
+        /// <summary>Shift day type form: button 1 refuses a type without code with the form's message and adds the typed one.</summary>
+        [Fact]
+        public void ShiftDayTypeFormAddsTheTypedRecordByButtonOne()
+        {
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ShiftDayType());
+            myClient.Send("set " + form + " Name Day" + myKey);
+            Assert.Contains("[smt_Error]: " + L.ShiftDayTypeCodeIsMissing, myClient.Send("click " + form + " 1"));
+            Assert.Null(myModule.ShiftDayTypeGetByCode(myParams, "T" + myKey));
+            myClient.Send("set " + form + " Code T" + myKey);
+            myClient.Send("click " + form + " 1");
+            Assert.Equal("Day" + myKey, myModule.ShiftDayTypeGetByCode(myParams, "T" + myKey).Name);
+            myClient.Send("close " + form);
         }
 
         private void AddPlan(string code, string copyFrom)
