@@ -224,9 +224,9 @@ namespace SAPBusinessOne
                         "items <form>                       list a form's items and values",
                         "set <form> <item> <value>          type a value into an item (or choose a combo value)",
                         "click <form> <item>                click an item (buttons, check boxes, folders...)",
-                        "rows <form> <matrix>               list a matrix's rows",
-                        "setcell <form> <matrix> <col> <row> <value>   type a value into a matrix cell",
-                        "select <form> <matrix> <row> [col] click a matrix row",
+                        "rows <form> <matrix|grid>          list a matrix's rows (from 1) or a grid's rows (from 0)",
+                        "setcell <form> <matrix|grid> <col> <row> <value>   type a value into a cell (check box: Y/N)",
+                        "select <form> <matrix|grid> <row> [col]   click a row (grid: the row header, or the cell)",
                         "rclick <form> <item> [row] [col]   right-click an item",
                         "cfl <form> <item> [key...]         choose objects from the item's choose-from-list (no key: cancel)",
                         "record <formType> <key>            open a system form showing a record (e.g. record 65211 1)",
@@ -251,6 +251,15 @@ namespace SAPBusinessOne
                 case "set": Console.WriteLine(Item(a[1], a[2]).UserSetValue(a[3]) ? "ok" : "value refused by an add-on"); break;
                 case "click": Item(a[1], a[2]).Click(); break;
                 case "rows":
+                    if (Item(a[1], a[2]).Specific is GridHost g)
+                    {
+                        var gcols = g.Columns.Cast<GridColumn>().Where(c => c.UniqueID != GridColumnsHost.RowsHeader).ToList();
+                        var selected = g.Rows.SelectedRows.Cast<int>().ToList();
+                        Console.WriteLine("row | " + string.Join(" | ", gcols.Select(c => c.UniqueID + (c.Type == BoGridColumnType.gct_EditText ? "" : " (" + c.Type.ToString().Substring(4) + ")"))));
+                        for (int r = 0; r < g.Rows.Count; r++)
+                            Console.WriteLine(r + (selected.Contains(r) ? "*" : "") + " | " + string.Join(" | ", gcols.Select(c => GridText(g.DataTable.GetValue(c.UniqueID, r)))));
+                        break;
+                    }
                     var m = (MatrixHost)Item(a[1], a[2]).Specific;
                     var cols = m.ColumnList.ToList();
                     Console.WriteLine("row | " + string.Join(" | ", cols.Select(c => c.UniqueID)));
@@ -258,10 +267,20 @@ namespace SAPBusinessOne
                         Console.WriteLine(r + (m.IsRowSelected(r) ? "*" : "") + " | " + string.Join(" | ", cols.Select(c => Value(c.Cells.Item(r).Specific).Trim(' ', '=', '\''))));
                     break;
                 case "setcell":
+                    if (Item(a[1], a[2]).Specific is GridHost sg)
+                    {
+                        Console.WriteLine(((GridColumnHost)sg.Columns.Item(a[3])).UserSetValue(int.Parse(a[4]), a[5]) ? "ok" : "value refused by an add-on");
+                        break;
+                    }
                     var cell = (CellHost)((MatrixHost)Item(a[1], a[2]).Specific).Columns.Item(a[3]).Cells.Item(int.Parse(a[4]));
                     Console.WriteLine(cell.UserSetValue(a[5]) ? "ok" : "value refused by an add-on");
                     break;
                 case "select":
+                    if (Item(a[1], a[2]).Specific is GridHost cg)
+                    {
+                        cg.Columns.Item(a.Length > 4 ? a[4] : GridColumnsHost.RowsHeader).Click(int.Parse(a[3]));
+                        break;
+                    }
                     var mx = (MatrixHost)Item(a[1], a[2]).Specific;
                     string col = a.Length > 4 ? a[4] : ((ColumnHost)mx.Columns.Item(0)).UniqueID;
                     mx.Columns.Item(col).Cells.Item(int.Parse(a[3])).Click();
@@ -293,6 +312,11 @@ namespace SAPBusinessOne
                 case GridHost g: return " (" + g.Rows.Count + " rows)";
                 default: return "";
             }
+        }
+
+        private static string GridText(object v)
+        {
+            return v is DateTime d ? d.ToString("yyyyMMdd") : System.Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private static void PrintMenus(MenusHost menus, int depth)

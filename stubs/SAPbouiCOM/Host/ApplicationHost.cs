@@ -129,14 +129,58 @@ namespace SAPbouiCOM.Host
             return true;
         }
 
-        /// <summary>Typed keys go to the active edit field of the active form.</summary>
+        /// <summary>
+        /// Typed keys go to the active edit field of the active form. A key in braces ({TAB},
+        /// {ENTER}, {ESC}, {BACKSPACE}; {{} and {}} are the braces) is a key: et_KEY_DOWN before and
+        /// after on the active item; Tab leaves the field (et_VALIDATE, et_LOST_FOCUS) for the next one.
+        /// </summary>
         public void SendKeys(string keys)
         {
             Log("keys: " + keys);
-            FormHost form = Forms.ActiveFormHost;
-            ItemHost item = form?.ActiveItemHost;
+            var text = new System.Text.StringBuilder();
+            for (int i = 0; i < keys.Length; i++)
+            {
+                int end = keys[i] == '{' ? keys.IndexOf('}', i + 2) : -1;
+                if (end < 0) { text.Append(keys[i]); continue; }
+                string key = keys.Substring(i + 1, end - i - 1).ToUpperInvariant();
+                i = end;
+                if (key == "{" || key == "}") { text.Append(key); continue; }
+                TypeText(text);
+                PressKey(key);
+            }
+            TypeText(text);
+        }
+
+        private void TypeText(System.Text.StringBuilder text)
+        {
+            if (text.Length == 0) return;
+            ItemHost item = Forms.ActiveFormHost?.ActiveItemHost;
             if (item != null && item.Specific is SpecificBase sb && sb.AcceptsText)
-                item.UserSetValue(sb.RawValue + keys);
+                item.UserSetValue(sb.RawValue + text);
+            text.Clear();
+        }
+
+        private void PressKey(string key)
+        {
+            FormHost form = Forms.ActiveFormHost;
+            if (form == null) return;
+            ItemHost item = form.ActiveItemHost;
+            string uid = item?.UniqueID ?? "";
+            int code = key == "TAB" ? 9 : key == "ENTER" || key == "~" ? 13 : key == "ESC" ? 27 : key == "BACKSPACE" || key == "BS" ? 8 : 0;
+            if (!form.Raise(BoEventTypes.et_KEY_DOWN, true, uid, charPressed: code)) return;
+            if (code == 8 && item?.Specific is SpecificBase del && del.AcceptsText && del.RawValue.Length > 0)
+                item.UserSetValue(del.RawValue.Substring(0, del.RawValue.Length - 1));
+            if (code == 9 && item != null)
+            {
+                if (!form.Raise(BoEventTypes.et_VALIDATE, true, uid)) return;
+                form.Raise(BoEventTypes.et_VALIDATE, false, uid);
+                form.Raise(BoEventTypes.et_LOST_FOCUS, false, uid);
+                ItemHost[] items = form.ItemsHost.List.ToArray();
+                ItemHost next = items.Skip(Array.IndexOf(items, item) + 1).Concat(items)
+                    .FirstOrDefault(x => x.Visible && x.Enabled && x.Specific is SpecificBase n && n.AcceptsText);
+                if (next != null) form.ActiveItem = next.UniqueID;
+            }
+            form.Raise(BoEventTypes.et_KEY_DOWN, false, uid, charPressed: code);
         }
 
         /// <summary>

@@ -181,13 +181,14 @@ namespace SAPbouiCOM.Host
         public int FreezeCount { get; private set; }
 
         /// <summary>Raises an item event of this form; returns the subscribers' BubbleEvent.</summary>
-        public bool Raise(BoEventTypes type, bool before, string itemUID = "", string colUID = "", int row = -1, bool itemChanged = false, BoModifiersEnum modifiers = BoModifiersEnum.mt_None)
+        public bool Raise(BoEventTypes type, bool before, string itemUID = "", string colUID = "", int row = -1, bool itemChanged = false, BoModifiersEnum modifiers = BoModifiersEnum.mt_None, int charPressed = 0)
         {
             var e = new ItemEventData
             {
                 EventType = type, BeforeAction = before, ActionSuccess = !before, FormUID = UniqueID,
                 FormTypeEx = TypeEx, FormType = Type, FormTypeCount = TypeCount, FormMode = (int)myMode,
-                ItemUID = itemUID ?? "", ColUID = colUID ?? "", Row = row, ItemChanged = itemChanged, Modifiers = modifiers
+                ItemUID = itemUID ?? "", ColUID = colUID ?? "", Row = row, ItemChanged = itemChanged, Modifiers = modifiers,
+                CharPressed = charPressed
             };
             return App.RaiseItemEvent(this, e);
         }

@@ -129,6 +129,7 @@ namespace SAPbouiCOM.Host
             FormHost form = myGrid.Form;
             if (!form.Act(BoEventTypes.et_CLICK, myGrid.Item.UniqueID, UniqueID, RowIndex, () =>
             {
+                form.ActiveItemHost = myGrid.Item;
                 if (UniqueID == GridColumnsHost.RowsHeader && myGrid.SelectionMode != BoMatrixSelect.ms_None)
                 {
                     if ((Modifiers & (int)BoModifiersEnum.mt_CTRL) == 0 || myGrid.SelectionMode == BoMatrixSelect.ms_Single) myGrid.Selection.Clear();
@@ -136,6 +137,45 @@ namespace SAPbouiCOM.Host
                 }
             })) return;
             if (DoubleClick) form.Act(BoEventTypes.et_DOUBLE_CLICK, myGrid.Item.UniqueID, UniqueID, RowIndex, null);
+            else if (Type == BoGridColumnType.gct_CheckBox && Editable)
+                form.Act(BoEventTypes.et_ITEM_PRESSED, myGrid.Item.UniqueID, UniqueID, RowIndex, () =>
+                {
+                    myGrid.Table.SetValue(UniqueID, RowIndex, System.Convert.ToString(myGrid.Table.GetValue(UniqueID, RowIndex)) == "Y" ? "N" : "Y");
+                    if (AffectsFormMode && form.Mode == BoFormMode.fm_OK_MODE) form.Mode = BoFormMode.fm_UPDATE_MODE;
+                }, true);
+        }
+
+        /// <summary>
+        /// A value typed or chosen by the person into a cell (grid rows from 0): et_VALIDATE, or
+        /// et_COMBO_SELECT in a combo box column, before and after; BubbleEvent=false puts the old
+        /// value back. A check box cell takes Y or N: a cell that changes is clicked.
+        /// </summary>
+        public bool UserSetValue(int row, string value)
+        {
+            DataTableHost t = myGrid.Table;
+            if (t == null || row < 0 || row >= t.RowCount) throw Err.Make("Grid - Row out of range [" + row + "]");
+            if (!Editable) throw Err.Make("Grid - Column not editable [" + UniqueID + "]");
+            FormHost form = myGrid.Form;
+            form.ActiveItemHost = myGrid.Item;
+            object old = t.GetValue(UniqueID, row);
+            if (Type == BoGridColumnType.gct_CheckBox)
+            {
+                if (value != "Y" && value != "N") throw Err.Make("Grid - Check box takes Y or N [" + value + "]");
+                if (System.Convert.ToString(old) != value) Click(row);
+                return System.Convert.ToString(t.GetValue(UniqueID, row)) == value;
+            }
+            t.SetValue(UniqueID, row, value);
+            bool changed = !Equals(old, t.GetValue(UniqueID, row));
+            BoEventTypes type = Type == BoGridColumnType.gct_ComboBox ? BoEventTypes.et_COMBO_SELECT : BoEventTypes.et_VALIDATE;
+            if (!form.Raise(type, true, myGrid.Item.UniqueID, UniqueID, row, changed))
+            {
+                t.SetValue(UniqueID, row, old);
+                return false;
+            }
+            if (changed && AffectsFormMode && form.Mode == BoFormMode.fm_OK_MODE) form.Mode = BoFormMode.fm_UPDATE_MODE;
+            form.Raise(type, false, myGrid.Item.UniqueID, UniqueID, row, changed);
+            if (type == BoEventTypes.et_VALIDATE) form.Raise(BoEventTypes.et_LOST_FOCUS, false, myGrid.Item.UniqueID, UniqueID, row);
+            return true;
         }
     }
 

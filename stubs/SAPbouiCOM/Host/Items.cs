@@ -99,7 +99,7 @@ namespace SAPbouiCOM.Host
         {
             Check();
             if (!Form.Act(BoEventTypes.et_CLICK, UniqueID, "", -1, null)) return;
-            if (mySpecific is SpecificBase sb && sb.AcceptsText)
+            if (mySpecific is SpecificBase sb && sb.AcceptsText || mySpecific is GridHost || mySpecific is MatrixHost)
             {
                 Form.ActiveItemHost = this;
                 Form.Raise(BoEventTypes.et_GOT_FOCUS, false, UniqueID);
@@ -112,6 +112,7 @@ namespace SAPbouiCOM.Host
                 case BoFormItemTypes.it_FOLDER: press = ((FolderHost)mySpecific).SelectInGroup; break;
                 case BoFormItemTypes.it_OPTION_BUTTON:
                 case BoFormItemTypes.it_LINKED_BUTTON:
+                case BoFormItemTypes.it_STATIC:
                 case BoFormItemTypes.it_PICTURE: press = () => { }; break;
             }
             if (press != null)
@@ -394,6 +395,7 @@ namespace SAPbouiCOM.Host
                 RawValue = old;
                 return false;
             }
+            if (old != v.Value && myForm.Mode == BoFormMode.fm_OK_MODE) myForm.Mode = BoFormMode.fm_UPDATE_MODE;
             myForm.Raise(BoEventTypes.et_COMBO_SELECT, false, itemUID, colUID, row, old != v.Value);
             return true;
         }

@@ -172,6 +172,7 @@ namespace SAPbouiCOM.Host
             if (!Form.Act(BoEventTypes.et_CLICK, itemUID, col.UniqueID, row, () =>
             {
                 myFocus = new CellHost(col, row);
+                Form.ActiveItemHost = Item;
                 if (SelectionMode != BoMatrixSelect.ms_None) SelectRow(row, true, multi);
             })) return;
             if (type == BoCellClickType.ct_Double) Form.Act(BoEventTypes.et_DOUBLE_CLICK, itemUID, col.UniqueID, row, null);
