@@ -39,7 +39,7 @@ namespace BxLib
         Find = fm_FIND_MODE, FIND = fm_FIND_MODE, FindMode = fm_FIND_MODE, fmFind = fm_FIND_MODE, fmFindMode = fm_FIND_MODE,
         FormMode_FIND = fm_FIND_MODE, Find_None = fm_FIND_MODE,
         Ok = fm_OK_MODE, OK = fm_OK_MODE, OkMode = fm_OK_MODE, OKMode = fm_OK_MODE, ModeOk = fm_OK_MODE, mode_OK = fm_OK_MODE,
-        fmOk = fm_OK_MODE, fmOK = fm_OK_MODE, fmOkMode = fm_OK_MODE, FormMode_OK = fm_OK_MODE, BO_MODE_OK = fm_OK_MODE,
+        fmOk = fm_OK_MODE, fmOK = fm_OK_MODE, fmOkMode = fm_OK_MODE, FormMode_OK = fm_OK_MODE,
         StatusOk = fm_OK_MODE, fm_BROWSE_MODE = fm_OK_MODE,
         Update = fm_UPDATE_MODE, UPDATE = fm_UPDATE_MODE, UpdateMode = fm_UPDATE_MODE, fmUpdate = fm_UPDATE_MODE,
         fmUpdateMode = fm_UPDATE_MODE, FormMode_UPDATE = fm_UPDATE_MODE, MODE_UPDATE = fm_UPDATE_MODE,
@@ -47,7 +47,10 @@ namespace BxLib
         Add = fm_ADD_MODE, ADD = fm_ADD_MODE, ADD_MODE = fm_ADD_MODE, AddMode = fm_ADD_MODE, fmAdd = fm_ADD_MODE,
         fmAddMode = fm_ADD_MODE, MODE_ADD = fm_ADD_MODE,
         fm_View = fm_VIEW_MODE, fmView = fm_VIEW_MODE, ViewMode = fm_VIEW_MODE, Display = fm_VIEW_MODE, READ = fm_VIEW_MODE,
-        FormMode_VIEW = fm_VIEW_MODE, BO_MODE_VIEW = fm_VIEW_MODE,
+        FormMode_VIEW = fm_VIEW_MODE,
+        // The shift plan year form's names: BO_MODE_OK is a year not stored yet, saved by Add; BO_MODE_VIEW a stored
+        // year shown as it is (OK mode: it may be removed, an edit puts it into update mode).
+        BO_MODE_OK = fm_ADD_MODE, BO_MODE_VIEW = fm_OK_MODE,
         PrintMode = fm_PRINT_MODE, FormMode_PRINT = fm_PRINT_MODE,
         EditMode = fm_EDIT_MODE,
     }

@@ -663,11 +663,14 @@ namespace BxLib
             return SBOFormDBDataSources.Item(tableName).Size;
         }
 
-        /// <summary>Empties every field of the form.</summary>
+        /// <summary>Empties every field of the form; a field bound to a user data source through its data source (a combo box need not offer "").</summary>
         public void EmptyAllBxPPSUserDataSources()
         {
             foreach (BxLabeledItem item in myLabeledItems.Values)
-                item.ValueAsString = "";
+                if (item.UserDataSourceUID != null)
+                    mySBOForm.DataSources.UserDataSources.Item(item.UserDataSourceUID).ValueEx = "";
+                else
+                    item.ValueAsString = "";
         }
 
         /// <summary>A time typed into the field must be a time of day (HH:mm or HHmm); otherwise the entry is refused with a message.</summary>

@@ -310,7 +310,7 @@ namespace BxLib
                 string s = ValueAsString.Trim();
                 return s.Length == 0 ? 0 : int.Parse(s, NumberStyles.Integer, CultureInfo.InvariantCulture);
             }
-            set { ValueAsString = value.ToString(CultureInfo.InvariantCulture); }
+            set { ValueAsString = value == BxLibCore.BxCoreUtility.NULL_Int ? "" : value.ToString(CultureInfo.InvariantCulture); }
         }
 
         public decimal ValueAsDecimal
