@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using BxDALforADONET;
 using BxDALInterfaces;
 using BxLibCore;
@@ -68,6 +69,31 @@ namespace AddOnServices.Tests
             plan.Name = "Plan " + code;
             plans.Rows.Add(plan);
             myModule.ShiftPlanAddOrUpdate(myParams, plans, copyFrom);
+        }
+
+        /// <summary>Shift plan form: button 1 adds the plan; its year form (Add new year) saves a new year by button 1 and lets the plan go again.</summary>
+        [Fact]
+        public void ShiftPlanFormAddsThePlanAndItsYearForm()
+        {
+            BxPPSDataSet.ShiftDayTypeDataTable types = BxPPSDataSet.Me.NewShiftDayTypeDataTable();
+            types.Rows.Add(types.NewShiftDayTypeRow());
+            types[0].Code = types[0].Name = "Y" + myKey;
+            myModule.ShiftDayTypeUpdate(myParams, types, BxPPSDataSet.Me.NewShiftDataTable(), null);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ShiftPlan());
+            myClient.Send("set " + form + " Name Plan" + myKey);
+            Assert.Contains("[smt_Error]: " + L.ShiftPlanCodeIsMissing, myClient.Send("click " + form + " 1"));
+            myClient.Send("set " + form + " Code P" + myKey);
+            myClient.Send("click " + form + " 1");
+            Assert.Equal("Plan" + myKey, myModule.ShiftPlanGetByCode(myParams, "P" + myKey).Name);
+            myClient.Send("close " + form);
+
+            form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ShiftPlan("P" + myKey));
+            string year = Regex.Match(myClient.Send("click " + form + " BtnANY"), @"form opened: (\S+)").Groups[1].Value;
+            myClient.Send("set " + year + " Years 2033");
+            myClient.Send("click " + year + " 1");
+            Assert.True(myModule.ShiftPlanDay_IsYearDefined("P" + myKey, 2033, myParams));
+            Assert.Equal("ok", myClient.Send("set " + form + " Name Plan2" + myKey).Split('\n')[1].Trim());
+            myClient.Send("close " + form);
         }
 
         [Fact]
