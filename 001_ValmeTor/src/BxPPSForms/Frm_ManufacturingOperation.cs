@@ -1064,7 +1064,7 @@ namespace ValmeTor.BxPPSForms
       {
         // The chosen default is cached. ItemEvent_Validate can then restore it if the combo loses
         // its selection.
-        myItemGroupItem.ComboBox.Select(defaultGroup, BoSearchKey.psk_ByValue);
+        myItemGroupItem.ComboBox.Select(defaultGroup, BoSearchKey.psk_ByDescription);
         myDefaultGroupCache = defaultGroup;
       }
     }

@@ -631,9 +631,6 @@ namespace BxLib
         /// <summary>Called by the application for every host item or form event of this form.</summary>
         public virtual void ItemEventHandler(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
         {
-            // a server form that has closed (a child form, not only a choose-from-list) holds this form no longer
-            if (myServerForm != null && App.GetBxFormByID(myServerForm.UniqueID) != myServerForm)
-                myServerForm = null;
             if (myServerForm != null && eventData.BeforeAction && eventData.EventType != BoEventTypes.et_FORM_ACTIVATE
                 && eventData.EventType != BoEventTypes.et_FORM_DEACTIVATE && eventData.EventType != BoEventTypes.et_FORM_CLOSE
                 && eventData.EventType != BoEventTypes.et_FORM_UNLOAD)
