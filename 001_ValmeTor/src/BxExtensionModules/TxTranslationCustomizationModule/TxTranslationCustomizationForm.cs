@@ -29,6 +29,8 @@ namespace BxExtensionModules.TxTranslationCustomizationModule
                 matrix.Columns.Add(column, SAPbouiCOM.BoFormItemTypes.it_EDIT);
             ((SAPbouiCOM.Button)myForm.Items.Add("save", SAPbouiCOM.BoFormItemTypes.it_BUTTON).Specific).Caption = "Save";
 
+            // the rows of the client's language (the thread that handles the menu need not have its culture)
+            app.ChangeCultureInfo();
             string culture = Thread.CurrentThread.CurrentUICulture.Name;
             foreach (TxTranslationCustomizationModule.Row row in module.GetAllRows())
                 if (row.Culture == culture || (culture.StartsWith(row.Culture + "-")))
@@ -57,6 +59,7 @@ namespace BxExtensionModules.TxTranslationCustomizationModule
 
         private void Save()
         {
+            myApplication.ChangeCultureInfo();
             SAPbouiCOM.Matrix matrix = (SAPbouiCOM.Matrix)myForm.Items.Item("rows").Specific;
             List<TxTranslationCustomizationModule.Row> changed = new List<TxTranslationCustomizationModule.Row>();
             for (int i = 0; i < myRows.Count; i++)
