@@ -197,12 +197,16 @@ namespace AddOnServices.Tests
             var statistics = new BxPPSMRPStatistics(app.DIApplication, false);
             app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntries(new List<int> { first, second }, app, ref step, 2, ref statistics);
 
-            Func<int, BxPPSDataSet.ResourceAllocationRow> allocation = docEntry =>
-                myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry }).Cast<BxPPSDataSet.ResourceAllocationRow>().Single(a => a.WorkCenterCode == workCenter);
-            BxPPSDataSet.ResourceAllocationRow a1 = allocation(first), a2 = allocation(second);
-            DateTime from1 = BxCoreUtility.JoinDateTimeComposite(a1.DateFrom, a1.TimeFrom), to1 = BxCoreUtility.JoinDateTimeComposite(a1.DateTo, a1.TimeTo);
-            DateTime from2 = BxCoreUtility.JoinDateTimeComposite(a2.DateFrom, a2.TimeFrom), to2 = BxCoreUtility.JoinDateTimeComposite(a2.DateTo, a2.TimeTo);
-            Assert.True(to1 <= from2 || to2 <= from1, from1 + "-" + to1 + " overlaps " + from2 + "-" + to2);
+            // an order's operation may take several pieces (NoSplit continues after a shift's end; whole units per piece)
+            Func<int, List<Tuple<DateTime, DateTime>>> pieces = docEntry =>
+                myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry }).Cast<BxPPSDataSet.ResourceAllocationRow>().Where(a => a.WorkCenterCode == workCenter)
+                    .Select(a => Tuple.Create(BxCoreUtility.JoinDateTimeComposite(a.DateFrom, a.TimeFrom), BxCoreUtility.JoinDateTimeComposite(a.DateTo, a.TimeTo))).ToList();
+            List<Tuple<DateTime, DateTime>> p1 = pieces(first), p2 = pieces(second);
+            Assert.NotEmpty(p1);
+            Assert.NotEmpty(p2);
+            foreach (var a in p1)
+                foreach (var b in p2)
+                    Assert.True(a.Item2 <= b.Item1 || b.Item2 <= a.Item1, a + " overlaps " + b);
         }
     }
 }
