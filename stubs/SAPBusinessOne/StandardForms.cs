@@ -193,6 +193,8 @@ namespace SAPBusinessOne
                     f.Title = "Production Order";
                     Db(f, "OWOR"); Db(f, "WOR1");
                     f.DataSources.DBDataSources.Item("OWOR").SetValue("Status", 0, "P");
+                    f.DataSources.DBDataSources.Item("OWOR").SetValue("Series", 0, DefaultSeries("202"));
+                    f.DataSources.DBDataSources.Item("OWOR").SetValue("Type", 0, "S");
                     Edit(f, "18", "OWOR", "DocNum"); Edit(f, "6", "OWOR", "ItemCode"); Edit(f, "8", "OWOR", "ProdName");
                     Edit(f, "12", "OWOR", "PlannedQty"); Edit(f, "26", "OWOR", "DueDate"); Edit(f, "17", "OWOR", "Warehouse");
                     Combo(f, "10", "OWOR", "Status", ("P", "Planned"), ("R", "Released"), ("L", "Closed"), ("C", "Canceled"));
@@ -204,6 +206,11 @@ namespace SAPBusinessOne
                         ("U_BXPComment", "U_BXPComment"), ("U_BXPDrawingPosNumber", "U_BXPDrawingPosNumber"), ("U_BXPDueDate", "U_BXPDueDate"),
                         ("U_BXPDueTime", "U_BXPDueTime"), ("U_BXPMRPResult", "U_BXPMRPResult"));
                     Static(f, "3", "Product No.");
+                    Combo(f, "20", "OWOR", "Type", ("S", "Standard"), ("P", "Special"), ("D", "Disassembly"));
+                    Combo(f, "22", "OWOR", "Series", Series("202"));
+                    Folder(f, "35", "Components"); Folder(f, "36", "Summary");
+                    ((FolderHost)f.ItemsHost.Get("36").Specific).GroupWith("35");
+                    foreach (string s in new[] { "39", "140", "41", "43", "45", "47" }) Edit(f, s, null, null);
                     break;
                 case "672":
                     f.Title = "Bill of Materials";
@@ -236,7 +243,7 @@ namespace SAPBusinessOne
                     Matrix(f, "38", lines, ("0", "VisOrder"), ("1", "ItemCode"), ("11", "Quantity"), ("24", "WhsCode"), ("25", "ShipDate"));
                     if (type == "149")
                         foreach (string u in new[] { "U_BXPMRPMrk", "U_BXPMTOSc", "U_BXPMRPBDt", "U_BXPMRPBTm", "U_BXPMRPEDt", "U_BXPMRPETm", "U_BXPDelTm", "U_BXPRdDDt" })
-                            ((SAPbouiCOM.Matrix)f.Items.Item("38").Specific).Columns.Add(u, BoFormItemTypes.it_EDIT).DataBind.SetBound(true, lines, u);
+                            Matrix(f, "38", lines, (u, u));
                     break;
                 case "65200":
                     f.Title = "MRP Wizard";
@@ -280,14 +287,52 @@ namespace SAPBusinessOne
             c.DataBind.SetBound(true, table, field);
         }
 
-        private static void Matrix(FormHost f, string uid, string table, params (string, string)[] columns)
+        /// <summary>Values of the standard matrix columns that the client shows as combo boxes, by bound field.</summary>
+        private static readonly Dictionary<string, (string, string)[]> theComboFields = new Dictionary<string, (string, string)[]>
         {
-            var m = (SAPbouiCOM.Matrix)Add(f, uid, BoFormItemTypes.it_MATRIX).Specific;
+            { "IssueType", new[] { ("B", "Backflush"), ("M", "Manual") } }, { "IssueMthd", new[] { ("B", "Backflush"), ("M", "Manual") } },
+            { "ItemType", new[] { ("4", "Item"), ("290", "Resource"), ("-18", "Text") } }, { "Type", new[] { ("4", "Item"), ("290", "Resource"), ("-18", "Text") } }
+        };
+
+        /// <summary>
+        /// A matrix (added, or the existing one extended) whose columns are bound to the table: a
+        /// column is a combo box when its field is one of the client's combo fields or a user field
+        /// with valid values (UFD1), else an edit text.
+        /// </summary>
+        private void Matrix(FormHost f, string uid, string table, params (string, string)[] columns)
+        {
+            ItemHost item = f.ItemsHost.Get(uid) ?? Add(f, uid, BoFormItemTypes.it_MATRIX);
+            var m = (SAPbouiCOM.Matrix)item.Specific;
+            var userValues = new Dictionary<string, List<(string, string)>>();
+            System.Data.DataTable t = myApp.QueryRunner("SELECT c.AliasID, u.FldValue, u.Descr FROM CUFD c JOIN UFD1 u ON u.TableID = c.TableID AND u.FieldID = c.FieldID WHERE c.TableID = @t ORDER BY c.AliasID, u.IndexID",
+                new Dictionary<string, object> { { "@t", table } });
+            foreach (System.Data.DataRow r in t.Rows)
+            {
+                string alias = "U_" + r[0];
+                if (!userValues.ContainsKey(alias)) userValues[alias] = new List<(string, string)>();
+                userValues[alias].Add((Convert.ToString(r[1]), Convert.ToString(r[2])));
+            }
             foreach (var c in columns)
             {
-                Column col = m.Columns.Add(c.Item1, BoFormItemTypes.it_EDIT);
+                (string, string)[] values = c.Item2 == null ? null : theComboFields.TryGetValue(c.Item2, out var v) ? v : userValues.TryGetValue(c.Item2, out var u) ? u.ToArray() : null;
+                Column col = m.Columns.Add(c.Item1, values != null ? BoFormItemTypes.it_COMBO_BOX : BoFormItemTypes.it_EDIT);
+                if (values != null) foreach (var x in values) col.ValidValues.Add(x.Item1, x.Item2);
                 if (c.Item2 != null) col.DataBind.SetBound(true, table, c.Item2);
             }
+        }
+
+        /// <summary>The default numbering series of an object (ONNM), "" when it has none.</summary>
+        private string DefaultSeries(string objectCode)
+        {
+            System.Data.DataTable t = myApp.QueryRunner("SELECT DfltSeries FROM ONNM WHERE ObjectCode = @o", new Dictionary<string, object> { { "@o", objectCode } });
+            return t.Rows.Count == 0 ? "" : Convert.ToString(t.Rows[0][0]);
+        }
+
+        /// <summary>The numbering series of an object (NNM1) as combo values: series number and name.</summary>
+        private (string, string)[] Series(string objectCode)
+        {
+            System.Data.DataTable t = myApp.QueryRunner("SELECT Series, SeriesName FROM NNM1 WHERE ObjectCode = @o ORDER BY Series", new Dictionary<string, object> { { "@o", objectCode } });
+            return t.Rows.Cast<System.Data.DataRow>().Select(r => (Convert.ToString(r[0]), Convert.ToString(r[1]))).ToArray();
         }
 
         // ---- main menu form 169: matrix "6"; column "0" menu UID, "1" row state (bound to a user
