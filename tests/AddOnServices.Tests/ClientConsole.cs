@@ -31,8 +31,10 @@ namespace AddOnServices.Tests
     ///       }
     ///   }
     ///
-    /// Send returns once the client prompts again, every message box is answered and the output is quiet. A message
-    /// box is answered with button BoxAnswer (1 unless the test sets it; 0: the test answers with "click F_n 2").
+    /// Send returns once the client prompts again, every message box is answered and the output is quiet (work the add-on
+    /// goes on with on threads of its own is not waited for: HostWithAddOn.Wait). A message box is answered with button
+    /// BoxAnswer (1 unless the test sets it; 0: the test answers with "click F_n 2"). The mode a form expects comes
+    /// as from the client: "menu 1282" (Add), "menu 1281" (Find); typing into a form in OK mode puts it into update mode.
     /// Run(() => ...) runs add-on code on the add-on's UI thread. Leave no form open.
     /// </summary>
     public sealed class ClientConsole : IDisposable
