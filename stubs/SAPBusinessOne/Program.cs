@@ -37,11 +37,13 @@ namespace SAPBusinessOne
             theApp.Trace += t => Console.WriteLine("  [client] " + t);
             theApp.MenuAction = theForms.OnMenu;
             theApp.AfterItemEvent += theForms.OnAfterItemEvent;
+            theApp.ClientItemAction += theForms.OnClientItemAction;
             theApp.DICompanyFactory = NewDICompany;
             theApp.QueryRunner = RunQuery;
             theApp.ActiveXFactory = CreateActiveX;
             theApp.FormOpener = (formType, objectType, key) => theForms.OpenRecord(formType, key);
             theApp.DataAdder = theForms.AddData;
+            theApp.DataUpdater = theForms.UpdateData;
 
             try { RemotingSetup.Publish(theApp); }
             catch (System.Net.Sockets.SocketException e)

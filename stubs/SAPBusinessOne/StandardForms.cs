@@ -16,7 +16,7 @@ namespace SAPBusinessOne
         public static readonly Dictionary<string, string> MenuForms = new Dictionary<string, string>
         {
             { "2049", "149" }, { "2050", "139" }, { "2305", "142" }, { "3073", "150" },
-            { "4353", "672" }, { "4369", "65211" }, { "4368", "65217" }, { "4370", "65200" }
+            { "4353", "672" }, { "4369", "65211" }, { "4368", "65217" }, { "4370", "65200" }, { "2306", "143" }, { "2307", "182" }
         };
 
         /// <summary>Form type of a business object's form (Application.OpenForm).</summary>
@@ -34,7 +34,16 @@ namespace SAPBusinessOne
             { "150", new[] { "OITM", "ItemCode", null, null, "ItemParams", "ItemCode" } },
             { "139", new[] { "ORDR", "DocEntry", "RDR1", "DocEntry", "DocumentParams", "DocEntry" } },
             { "149", new[] { "OQUT", "DocEntry", "QUT1", "DocEntry", "DocumentParams", "DocEntry" } },
-            { "142", new[] { "OPOR", "DocEntry", "POR1", "DocEntry", "DocumentParams", "DocEntry" } }
+            { "142", new[] { "OPOR", "DocEntry", "POR1", "DocEntry", "DocumentParams", "DocEntry" } },
+            { "143", new[] { "OPDN", "DocEntry", "PDN1", "DocEntry", "DocumentParams", "DocEntry" } },
+            { "182", new[] { "ORPD", "DocEntry", "RPD1", "DocEntry", "DocumentParams", "DocEntry" } }
+        };
+
+        /// <summary>The DI API object of a document form.</summary>
+        private static readonly Dictionary<string, SAPbobsCOM.BoObjectTypes> theDocuments = new Dictionary<string, SAPbobsCOM.BoObjectTypes>
+        {
+            { "139", SAPbobsCOM.BoObjectTypes.oOrders }, { "149", SAPbobsCOM.BoObjectTypes.oQuotations }, { "142", SAPbobsCOM.BoObjectTypes.oPurchaseOrders },
+            { "143", SAPbobsCOM.BoObjectTypes.oPurchaseDeliveryNotes }, { "182", SAPbobsCOM.BoObjectTypes.oPurchaseReturns }
         };
 
         public static string ObjectKeyXml(string formType, string key)
@@ -77,10 +86,24 @@ namespace SAPBusinessOne
             f.DataSources.DBDataSources.Item(table).Query(conditions);
         }
 
-        /// <summary>Stores a new production order from form 65211 through the DI API; returns the ObjectKey XML.</summary>
+        /// <summary>Stores a new production order (65211) or document (139, 149, 142, 143, 182) from its form through the DI API; returns the ObjectKey XML.</summary>
         public string AddData(FormHost f)
         {
+            if (theDocuments.ContainsKey(f.TypeEx)) return WriteDocument(f, false);
             if (f.TypeEx != "65211") return "";
+            return WriteProductionOrder(f, false);
+        }
+
+        /// <summary>Stores the changes of the record shown (update mode, button "1") through the DI API; returns the ObjectKey XML.</summary>
+        public string UpdateData(FormHost f)
+        {
+            if (theDocuments.ContainsKey(f.TypeEx)) return WriteDocument(f, true);
+            if (f.TypeEx != "65211") return "";
+            return WriteProductionOrder(f, true);
+        }
+
+        private string WriteProductionOrder(FormHost f, bool update)
+        {
             var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item("OWOR");
             var matrix = (MatrixHost)f.ItemsHost.Get("37").Specific;
             matrix.FlushToDataSource();
@@ -89,28 +112,104 @@ namespace SAPBusinessOne
             try
             {
                 var order = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+                if (update && !order.GetByKey(int.Parse(head.GetValue("DocEntry", 0)))) throw new Exception(company.GetLastErrorDescription());
                 order.ItemNo = head.GetValue("ItemCode", 0);
+                if (head.GetValue("Series", 0) != "") order.Series = int.Parse(head.GetValue("Series", 0));
                 order.PlannedQuantity = Num(head.GetValue("PlannedQty", 0));
                 string due = head.GetValue("DueDate", 0);
                 if (due != "") order.DueDate = DateTime.ParseExact(due, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
                 if (head.GetValue("Warehouse", 0) != "") order.Warehouse = head.GetValue("Warehouse", 0);
-                if (head.GetValue("Status", 0) == "R") order.ProductionOrderStatus = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased;
-                for (int i = 0, n = 0; i < lines.Size; i++)
+                string status = head.GetValue("Status", 0);
+                if (status != "") order.ProductionOrderStatus = (SAPbobsCOM.BoProductionOrderStatusEnum)"PRLC".IndexOf(status);
+                int n = 0;
+                for (int i = 0; i < lines.Size; i++)
                 {
                     if (lines.GetValue("ItemCode", i) == "") continue;
-                    if (n++ > 0) order.Lines.Add();
+                    NextLine(order.Lines, n++);
                     order.Lines.ItemNo = lines.GetValue("ItemCode", i);
+                    if (lines.GetValue("ItemType", i) != "") order.Lines.ItemType = (SAPbobsCOM.ProductionItemType)int.Parse(lines.GetValue("ItemType", i));
                     order.Lines.PlannedQuantity = Num(lines.GetValue("PlannedQty", i));
                     if (lines.GetValue("BaseQty", i) != "") order.Lines.BaseQuantity = Num(lines.GetValue("BaseQty", i));
+                    if (lines.GetValue("wareHouse", i) != "") order.Lines.Warehouse = lines.GetValue("wareHouse", i);
+                    CopyUserFields(lines, i, order.Lines.UserFields);
                 }
-                if (order.Add() != 0) throw new Exception(company.GetLastErrorDescription());
+                for (; n < order.Lines.Count; n++) { order.Lines.SetCurrentLine(n); order.Lines.ItemNo = ""; }
+                CopyUserFields(head, 0, order.UserFields);
+                if ((update ? order.Update() : order.Add()) != 0) throw new Exception(company.GetLastErrorDescription());
+                if (update) return ObjectKeyXml("65211", head.GetValue("DocEntry", 0));
                 string key = company.GetNewObjectKey();
-                head.Clear(); head.InsertRecord(0); head.SetValue("Status", 0, "P");
+                head.Clear(); head.InsertRecord(0); head.SetValue("Status", 0, "P"); head.SetValue("Type", 0, "S"); head.SetValue("Series", 0, DefaultSeries("202"));
                 lines.Clear(); lines.InsertRecord(0);
                 matrix.Clear();
                 return ObjectKeyXml("65211", key);
             }
             finally { company.Disconnect(); }
+        }
+
+        /// <summary>A document (header and matrix 38 lines) added or updated through the DI API.</summary>
+        private string WriteDocument(FormHost f, bool update)
+        {
+            string[] r = theRecords[f.TypeEx];
+            var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item(r[0]);
+            var matrix = (MatrixHost)f.ItemsHost.Get("38").Specific;
+            matrix.FlushToDataSource();
+            var lines = (DBDataSourceHost)f.DataSources.DBDataSources.Item(r[2]);
+            var company = (SAPbobsCOM.Company)myApp.DICompanyFactory();
+            try
+            {
+                var doc = (SAPbobsCOM.Documents)company.GetBusinessObject(theDocuments[f.TypeEx]);
+                if (update && !doc.GetByKey(int.Parse(head.GetValue("DocEntry", 0)))) throw new Exception(company.GetLastErrorDescription());
+                doc.CardCode = head.GetValue("CardCode", 0);
+                if (head.GetValue("DocDate", 0) != "") doc.DocDate = Date(head.GetValue("DocDate", 0));
+                if (head.GetValue("DocDueDate", 0) != "") doc.DocDueDate = Date(head.GetValue("DocDueDate", 0));
+                if (head.GetValue("Comments", 0) != "") doc.Comments = head.GetValue("Comments", 0);
+                CopyUserFields(head, 0, doc.UserFields);
+                int n = 0;
+                for (int i = 0; i < lines.Size; i++)
+                {
+                    if (lines.GetValue("ItemCode", i) == "") continue;
+                    NextLine(doc.Lines, n++);
+                    doc.Lines.ItemCode = lines.GetValue("ItemCode", i);
+                    doc.Lines.Quantity = Num(lines.GetValue("Quantity", i));
+                    if (lines.GetValue("WhsCode", i) != "") doc.Lines.WarehouseCode = lines.GetValue("WhsCode", i);
+                    if (lines.GetValue("ShipDate", i) != "") doc.Lines.ShipDate = Date(lines.GetValue("ShipDate", i));
+                    if (lines.GetValue("Price", i) != "") doc.Lines.UnitPrice = Num(lines.GetValue("Price", i));
+                    CopyUserFields(lines, i, doc.Lines.UserFields);
+                }
+                for (; n < doc.Lines.Count; n++) { doc.Lines.SetCurrentLine(n); doc.Lines.ItemCode = ""; }
+                if ((update ? doc.Update() : doc.Add()) != 0) throw new Exception(company.GetLastErrorDescription());
+                if (update) return ObjectKeyXml(f.TypeEx, head.GetValue("DocEntry", 0));
+                string key = company.GetNewObjectKey();
+                head.Clear(); head.InsertRecord(0); head.SetValue("Series", 0, DefaultSeries(f.ObjectType));
+                lines.Clear(); lines.InsertRecord(0);
+                matrix.Clear(); matrix.AddRow(1);
+                return ObjectKeyXml(f.TypeEx, key);
+            }
+            finally { company.Disconnect(); }
+        }
+
+        /// <summary>The n-th line of a DI object's lines (from 0): an existing one, else a new one.</summary>
+        private static void NextLine(SAPbobsCOM.StandIn.Lines lines, int n)
+        {
+            if (n < lines.Count) lines.SetCurrentLine(n);
+            else lines.Add();
+        }
+
+        /// <summary>The user fields (U_...) a record of the form holds go to the DI object; empty ones are left as they are.</summary>
+        private static void CopyUserFields(DBDataSourceHost source, int record, SAPbobsCOM.UserFields target)
+        {
+            SAPbobsCOM.Fields fields = target.Fields;
+            for (int i = 0; i < fields.Count; i++)
+            {
+                SAPbobsCOM.Field field = fields.Item(i);
+                string v = source.GetValue(field.Name, record);
+                if (v != "") field.Value = v;
+            }
+        }
+
+        private static DateTime Date(string yyyyMMdd)
+        {
+            return DateTime.ParseExact(yyyyMMdd, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private static double Num(string s)
@@ -136,6 +235,8 @@ namespace SAPBusinessOne
             sales.Add("2050", "Sales Order", BoMenuType.mt_STRING, -1);
             MenusHost purch = Popup(modules, "2304", "Purchasing - A/P");
             purch.Add("2305", "Purchase Order", BoMenuType.mt_STRING, -1);
+            purch.Add("2306", "Goods Receipt PO", BoMenuType.mt_STRING, -1);
+            purch.Add("2307", "Goods Return", BoMenuType.mt_STRING, -1);
             MenusHost inv = Popup(modules, "3072", "Inventory");
             inv.Add("3073", "Item Master Data", BoMenuType.mt_STRING, -1);
             MenusHost prod = Popup(modules, "4352", "Production");
@@ -172,11 +273,12 @@ namespace SAPBusinessOne
             }
             FormHost active = myApp.Forms.ActiveFormHost;
             if (active == null) return;
+            if (uid == "1292" && Types.Contains(active.TypeEx) && active.ItemsHost.Get(active.ActiveItem)?.Specific is MatrixHost rows) rows.AddRow(1);
             if (uid == "1281") active.Mode = BoFormMode.fm_FIND_MODE;
             else if (uid == "1282") active.Mode = BoFormMode.fm_ADD_MODE;
         }
 
-        public static readonly string[] Types = { "169", "65211", "672", "150", "139", "149", "142", "65200", "65217", "65215" };
+        public static readonly string[] Types = { "169", "65211", "672", "150", "139", "149", "142", "143", "182", "65200", "65217", "65215", "540010007" };
 
         /// <summary>Opens a system form of the given type (et_FORM_LOAD to the add-ons); null if one stopped it.</summary>
         public FormHost Open(string type)
@@ -191,6 +293,7 @@ namespace SAPBusinessOne
                 case "169": f.Title = "Main Menu"; BuildMainMenu(f); return;
                 case "65211":
                     f.Title = "Production Order";
+                    f.ObjectType = "202";
                     Db(f, "OWOR"); Db(f, "WOR1");
                     f.DataSources.DBDataSources.Item("OWOR").SetValue("Status", 0, "P");
                     f.DataSources.DBDataSources.Item("OWOR").SetValue("Series", 0, DefaultSeries("202"));
@@ -234,13 +337,20 @@ namespace SAPBusinessOne
                 case "139":
                 case "149":
                 case "142":
-                    string head = type == "139" ? "ORDR" : type == "149" ? "OQUT" : "OPOR";
-                    string lines = type == "139" ? "RDR1" : type == "149" ? "QUT1" : "POR1";
-                    f.Title = type == "139" ? "Sales Order" : type == "149" ? "Sales Quotation" : "Purchase Order";
+                case "143":
+                case "182":
+                    string head = theRecords[type][0], lines = theRecords[type][2];
+                    f.Title = type == "139" ? "Sales Order" : type == "149" ? "Sales Quotation" : type == "142" ? "Purchase Order" : type == "143" ? "Goods Receipt PO" : "Goods Return";
+                    f.ObjectType = ((int)theDocuments[type]).ToString();
                     Db(f, head); Db(f, lines);
+                    f.DataSources.DBDataSources.Item(head).SetValue("Series", 0, DefaultSeries(f.ObjectType));
                     Edit(f, "4", head, "CardCode"); Edit(f, "8", head, "DocNum"); Edit(f, "10", head, "DocDate"); Edit(f, "12", head, "DocDueDate");
+                    Edit(f, "16", head, "Comments");
                     Static(f, "29", ""); Static(f, "30", "");
-                    Matrix(f, "38", lines, ("0", "VisOrder"), ("1", "ItemCode"), ("11", "Quantity"), ("24", "WhsCode"), ("25", "ShipDate"));
+                    Matrix(f, "38", lines, ("0", "VisOrder"), ("1", "ItemCode"), ("11", "Quantity"), ("24", "WhsCode"), ("25", "ShipDate"), ("14", "Price"));
+                    var rowType = ((SAPbouiCOM.Matrix)f.Items.Item("38").Specific).Columns.Add("257", BoFormItemTypes.it_COMBO_BOX);
+                    foreach (var v in new[] { ("", ""), ("T", "Text"), ("S", "Subtotal") }) rowType.ValidValues.Add(v.Item1, v.Item2);
+                    ((MatrixHost)f.ItemsHost.Get("38").Specific).AddRow(1);
                     if (type == "149")
                         foreach (string u in new[] { "U_BXPMRPMrk", "U_BXPMTOSc", "U_BXPMRPBDt", "U_BXPMRPBTm", "U_BXPMRPEDt", "U_BXPMRPETm", "U_BXPDelTm", "U_BXPRdDDt" })
                             Matrix(f, "38", lines, (u, u));
@@ -295,26 +405,29 @@ namespace SAPBusinessOne
         };
 
         /// <summary>
-        /// A matrix (added, or the existing one extended) whose columns are bound to the table: a
-        /// column is a combo box when its field is one of the client's combo fields or a user field
-        /// with valid values (UFD1), else an edit text.
+        /// A matrix (added, or the existing one extended) whose columns are bound to the table, then
+        /// one column per user field of the table (UID U_...), as the client shows them: a column is
+        /// a combo box when its field is one of the client's combo fields or a user field with valid
+        /// values (UFD1), else an edit text.
         /// </summary>
         private void Matrix(FormHost f, string uid, string table, params (string, string)[] columns)
         {
             ItemHost item = f.ItemsHost.Get(uid) ?? Add(f, uid, BoFormItemTypes.it_MATRIX);
             var m = (SAPbouiCOM.Matrix)item.Specific;
             var userValues = new Dictionary<string, List<(string, string)>>();
-            System.Data.DataTable t = myApp.QueryRunner("SELECT c.AliasID, u.FldValue, u.Descr FROM CUFD c JOIN UFD1 u ON u.TableID = c.TableID AND u.FieldID = c.FieldID WHERE c.TableID = @t ORDER BY c.AliasID, u.IndexID",
+            System.Data.DataTable t = myApp.QueryRunner("SELECT c.AliasID, u.FldValue, u.Descr FROM CUFD c LEFT JOIN UFD1 u ON u.TableID = c.TableID AND u.FieldID = c.FieldID WHERE c.TableID = @t ORDER BY c.FieldID, u.IndexID",
                 new Dictionary<string, object> { { "@t", table } });
             foreach (System.Data.DataRow r in t.Rows)
             {
                 string alias = "U_" + r[0];
                 if (!userValues.ContainsKey(alias)) userValues[alias] = new List<(string, string)>();
-                userValues[alias].Add((Convert.ToString(r[1]), Convert.ToString(r[2])));
+                if (r[1] != DBNull.Value) userValues[alias].Add((Convert.ToString(r[1]), Convert.ToString(r[2])));
             }
-            foreach (var c in columns)
+            var all = columns.Concat(userValues.Keys.Select(a => (a, a))).ToList();
+            foreach (var c in all)
             {
-                (string, string)[] values = c.Item2 == null ? null : theComboFields.TryGetValue(c.Item2, out var v) ? v : userValues.TryGetValue(c.Item2, out var u) ? u.ToArray() : null;
+                if (((MatrixHost)m).ColumnList.Any(x => x.UniqueID == c.Item1)) continue;
+                (string, string)[] values = c.Item2 == null ? null : theComboFields.TryGetValue(c.Item2, out var v) ? v : userValues.TryGetValue(c.Item2, out var u) && u.Count > 0 ? u.ToArray() : null;
                 Column col = m.Columns.Add(c.Item1, values != null ? BoFormItemTypes.it_COMBO_BOX : BoFormItemTypes.it_EDIT);
                 if (values != null) foreach (var x in values) col.ValidValues.Add(x.Item1, x.Item2);
                 if (c.Item2 != null) col.DataBind.SetBound(true, table, c.Item2);
@@ -375,6 +488,64 @@ namespace SAPBusinessOne
                 string state = mi.SubMenusHost == null ? "ENTRY" : (top ? "MODULE" : "FOLDER") + (open ? "_ON" : "");
                 rows.Add((mi.UID, state, mi.String));
                 if (open && mi.SubMenusHost != null) Walk(mi.SubMenusHost, false, rows);
+            }
+        }
+
+        /// <summary>
+        /// The client's reaction to a change, before the add-ons hear of it: on a production order in
+        /// add mode, a typed product (item 6) loads its BoM into the components (WOR1, matrix 37)
+        /// and a typed planned quantity (item 12) scales the components' planned quantities.
+        /// </summary>
+        public void OnClientItemAction(FormHost form, ItemEventData e)
+        {
+            if (theDocuments.ContainsKey(form.TypeEx) && e.EventType == BoEventTypes.et_VALIDATE && e.ItemChanged && e.ItemUID == "38" && e.ColUID == "1")
+            {
+                // An item typed into a document row: quantity 1, the item's default warehouse, the
+                // document's due date; an item in the last row opens a new empty row.
+                var m = (MatrixHost)form.ItemsHost.Get("38").Specific;
+                string item = ((EditText)m.GetCellSpecific("1", e.Row)).Value;
+                if (item == "") return;
+                System.Data.DataTable t = myApp.QueryRunner("SELECT DfltWH FROM OITM WHERE ItemCode = @c", new Dictionary<string, object> { { "@c", item } });
+                if (((EditText)m.GetCellSpecific("11", e.Row)).Value == "") m.SetCellWithoutValidation(e.Row, "11", "1");
+                if (t.Rows.Count > 0 && ((EditText)m.GetCellSpecific("24", e.Row)).Value == "") m.SetCellWithoutValidation(e.Row, "24", Convert.ToString(t.Rows[0][0]));
+                if (((EditText)m.GetCellSpecific("25", e.Row)).Value == "") m.SetCellWithoutValidation(e.Row, "25", ((EditText)form.Items.Item("12").Specific).Value);
+                if (e.Row == m.RowCount) m.AddRow(1);
+                return;
+            }
+            if (form.TypeEx != "65211" || e.EventType != BoEventTypes.et_VALIDATE || !e.ItemChanged || form.Mode != BoFormMode.fm_ADD_MODE) return;
+            var head = (DBDataSourceHost)form.DataSources.DBDataSources.Item("OWOR");
+            var lines = (DBDataSourceHost)form.DataSources.DBDataSources.Item("WOR1");
+            var matrix = (MatrixHost)form.ItemsHost.Get("37").Specific;
+            double qty = Num(head.GetValue("PlannedQty", 0));
+            if (e.ItemUID == "6")
+            {
+                System.Data.DataTable t = myApp.QueryRunner("SELECT m.ItemName, t.ToWH, t.Qauntity, l.Code, l.Quantity, l.Warehouse, l.Type, l.IssueMthd FROM OITM m LEFT JOIN OITT t ON t.Code = m.ItemCode " +
+                    "LEFT JOIN ITT1 l ON l.Father = t.Code WHERE m.ItemCode = @c ORDER BY l.VisOrder, l.ChildNum", new Dictionary<string, object> { { "@c", head.GetValue("ItemCode", 0) } });
+                lines.Clear();
+                foreach (System.Data.DataRow r in t.Rows)
+                {
+                    head.SetValue("ProdName", 0, Convert.ToString(r[0]));
+                    if (r[1] != DBNull.Value && head.GetValue("Warehouse", 0) == "") head.SetValue("Warehouse", 0, Convert.ToString(r[1]));
+                    if (r[3] == DBNull.Value) continue;
+                    int n = lines.Size;
+                    lines.InsertRecord(n);
+                    double baseQty = Convert.ToDouble(r[4]) / (r[2] == DBNull.Value || Convert.ToDouble(r[2]) == 0 ? 1 : Convert.ToDouble(r[2]));
+                    lines.SetValue("VisOrder", n, n.ToString());
+                    lines.SetValue("ItemCode", n, Convert.ToString(r[3]));
+                    lines.SetValue("BaseQty", n, baseQty.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                    lines.SetValue("PlannedQty", n, (baseQty * qty).ToString(System.Globalization.CultureInfo.InvariantCulture));
+                    lines.SetValue("wareHouse", n, Convert.ToString(r[5]));
+                    lines.SetValue("ItemType", n, Convert.ToString(r[6]));
+                    lines.SetValue("IssueType", n, Convert.ToString(r[7]));
+                }
+                matrix.LoadFromDataSource();
+            }
+            else if (e.ItemUID == "12")
+            {
+                matrix.FlushToDataSource();
+                for (int i = 0; i < lines.Size; i++)
+                    lines.SetValue("PlannedQty", i, (Num(lines.GetValue("BaseQty", i)) * qty).ToString(System.Globalization.CultureInfo.InvariantCulture));
+                matrix.LoadFromDataSource();
             }
         }
 

@@ -94,6 +94,28 @@ namespace SAPbobsCOM.StandIn
             }
         }
 
+        /// <summary>
+        /// A new object's defaults as the DI API gives them: the default series of its object type
+        /// (ONNM) when none was set, and the user fields' default values (CUFD.Dflt) where none was set.
+        /// </summary>
+        internal void ApplyDefaults(string objectCode)
+        {
+            if (Head.Has("Series") && Head.Num("Series") == 0)
+            {
+                DataTable s = Co.Query("SELECT DfltSeries FROM ONNM WHERE ObjectCode = @o", "@o", objectCode);
+                if (s.Rows.Count > 0 && s.Rows[0][0] != DBNull.Value) Head.Values["Series"] = s.Rows[0][0];
+            }
+            UserFieldDefaults(myHead, new[] { Head });
+            if (myLine != null) UserFieldDefaults(myLine, LineRows);
+        }
+
+        private void UserFieldDefaults(string table, IEnumerable<RowData> rows)
+        {
+            foreach (DataRow f in Co.Query("SELECT AliasID, Dflt FROM CUFD WHERE TableID = @t AND Dflt IS NOT NULL", "@t", table).Rows)
+                foreach (RowData r in rows)
+                    if (r.Has("U_" + f[0]) && r.Get("U_" + f[0]) == null) r.Values["U_" + f[0]] = f[1];
+        }
+
         internal int NextNumber(string table, string column)
         {
             return Convert.ToInt32(Co.Query("SELECT COALESCE(MAX([" + column + "]), 0) + 1 FROM [" + table + "]").Rows[0][0]);
@@ -201,6 +223,7 @@ namespace SAPbobsCOM
                 if (Head.Str("Warehouse") == "" && ItemExists(ItemNo))
                     Head.Values["Warehouse"] = Co.Query("SELECT DfltWH FROM OITM WHERE ItemCode = @c", "@c", ItemNo).Rows[0][0];
                 if (Head.Str("Type") == "S" && !LineRows.Any(IsLine)) ExplodeBoM();
+                ApplyDefaults("202");
                 int rc = Check();
                 if (rc != 0) return rc;
                 int entry = 0;
@@ -410,6 +433,7 @@ namespace SAPbobsCOM
                 }
                 if (Head.Has("CardName") && Head.Str("CardName") == "" && Head.Str("CardCode") != "")
                     Head.Values["CardName"] = Co.Query("SELECT CardName FROM OCRD WHERE CardCode = @c", "@c", Head.Str("CardCode")).Rows.Cast<DataRow>().Select(r => r[0]).FirstOrDefault();
+                ApplyDefaults(((int)myType).ToString());
                 int entry = 0;
                 Co.Atomic(() =>
                 {

@@ -36,3 +36,6 @@ mariadb "$db" -e "INSERT IGNORE INTO OHLD (HldCode, WndFrm, WndTo) VALUES ('DEMO
 mariadb "$db" -e "UPDATE OADM SET DfltWhs = (SELECT MIN(WhsCode) FROM OWHS) WHERE DfltWhs IS NULL"
 # a company database made before OPLN had rows gets the price lists every company has
 mariadb "$db" -e "INSERT IGNORE INTO OPLN (ListNum, ListName) VALUES (1, 'Base Price'), (2, 'Price List 2')"
+# every company has a primary numbering series for its documents, the default of each object (ONNM)
+mariadb "$db" -e "INSERT IGNORE INTO NNM1 (ObjectCode, Series, SeriesName, NextNumber, IsManual) SELECT o, 1, 'Primary', 1, 'N' FROM (SELECT '13' o UNION SELECT '17' UNION SELECT '18' UNION SELECT '20' UNION SELECT '21' UNION SELECT '22' UNION SELECT '23' UNION SELECT '60' UNION SELECT '67' UNION SELECT '112') s;
+  INSERT IGNORE INTO ONNM (ObjectCode, DfltSeries) SELECT o, 1 FROM (SELECT '13' o UNION SELECT '17' UNION SELECT '18' UNION SELECT '20' UNION SELECT '21' UNION SELECT '22' UNION SELECT '23' UNION SELECT '60' UNION SELECT '67' UNION SELECT '112') s"

@@ -31,12 +31,16 @@ namespace SAPbouiCOM.Host
         public Func<BoFormObjectEnum, string, string, Form> FormOpener;
         /// <summary>Stores a new document from a system form in add mode (button "1"); returns its key, throws when refused.</summary>
         public Func<FormHost, string> DataAdder;
+        /// <summary>Stores the changes of the record a system form shows (update mode, button "1"); returns its key, throws when refused.</summary>
+        public Func<FormHost, string> DataUpdater;
         /// <summary>Creates an ActiveX item's object from its ProgID.</summary>
         public Func<string, object> ActiveXFactory;
         /// <summary>When set, answers Application.MessageBox instead of the box form (1-based button), e.g. in a test without a host.</summary>
         public Func<string, int, string[], int> MessageBoxHandler;
         /// <summary>Host-side behaviour that follows an item event (after action), e.g. the main menu form.</summary>
         public event Action<FormHost, ItemEventData> AfterItemEvent;
+        /// <summary>The client's own reaction to an item's change, before the after event reaches the add-ons (e.g. a typed product loads its BoM).</summary>
+        public event Action<FormHost, ItemEventData> ClientItemAction;
         /// <summary>Host-side log of what happens (the console prints it).</summary>
         public event Action<string> Trace;
 
@@ -94,6 +98,7 @@ namespace SAPbouiCOM.Host
 
         public bool RaiseItemEvent(FormHost form, ItemEventData e)
         {
+            if (!e.BeforeAction) ClientItemAction?.Invoke(form, e);
             bool bubble = Dispatch(s => s.OnItemEvent(e.FormUID, e));
             if (!e.BeforeAction) AfterItemEvent?.Invoke(form, e);
             return bubble;

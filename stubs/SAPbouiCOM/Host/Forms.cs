@@ -240,6 +240,23 @@ namespace SAPbouiCOM.Host
             if (ok && App.DataAdder != null) App.StatusBar.SetText("Operation completed successfully", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Success);
         }
 
+        /// <summary>Update mode, button "1": FORM_DATA_UPDATE before, the host stores the changes, FORM_DATA_UPDATE after; OK mode when stored.</summary>
+        internal void UpdateData()
+        {
+            if (!RaiseData(BoEventTypes.et_FORM_DATA_UPDATE, true)) return;
+            string key = "";
+            bool ok = true;
+            try { if (App.DataUpdater != null) key = App.DataUpdater(this); }
+            catch (Exception e)
+            {
+                ok = false;
+                App.StatusBar.SetText(e.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+            }
+            if (ok) Mode = BoFormMode.fm_OK_MODE;
+            RaiseData(BoEventTypes.et_FORM_DATA_UPDATE, false, key, ok);
+            if (ok && key != "") App.StatusBar.SetText("Operation completed successfully", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Success);
+        }
+
         public void Close()
         {
             if (!IsOpen) throw Err.Make("Form - Invalid Form [" + UniqueID + "]");

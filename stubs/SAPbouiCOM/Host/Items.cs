@@ -145,16 +145,7 @@ namespace SAPbouiCOM.Host
                 {
                     case BoFormMode.fm_OK_MODE: myPendingStandardAction = Form.Close; break;
                     case BoFormMode.fm_ADD_MODE: myPendingStandardAction = Form.AddData; break;
-                    case BoFormMode.fm_UPDATE_MODE:
-                        myPendingStandardAction = () =>
-                        {
-                            if (Form.RaiseData(BoEventTypes.et_FORM_DATA_UPDATE, true))
-                            {
-                                Form.Mode = BoFormMode.fm_OK_MODE;
-                                Form.RaiseData(BoEventTypes.et_FORM_DATA_UPDATE, false);
-                            }
-                        };
-                        break;
+                    case BoFormMode.fm_UPDATE_MODE: myPendingStandardAction = Form.UpdateData; break;
                 }
             }
         }
