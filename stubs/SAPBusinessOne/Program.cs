@@ -44,6 +44,7 @@ namespace SAPBusinessOne
             theApp.FormOpener = (formType, objectType, key) => theForms.OpenRecord(formType, key);
             theApp.DataAdder = theForms.AddData;
             theApp.DataUpdater = theForms.UpdateData;
+            theApp.DataFinder = theForms.FindRecord;
 
             try { RemotingSetup.Publish(theApp); }
             catch (System.Net.Sockets.SocketException e)

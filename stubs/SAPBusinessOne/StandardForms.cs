@@ -58,10 +58,49 @@ namespace SAPBusinessOne
             string formType;
             if (!ObjectForms.TryGetValue(type, out formType)) formType = ((int)type).ToString();
             FormHost f = Open(formType);
+            if (f == null || string.IsNullOrEmpty(key) || !theRecords.ContainsKey(formType)) return f;
+            LoadRecord(f, key);
+            return f;
+        }
+
+        /// <summary>Find mode, button "1": the first record whose header matches the values typed into the form's bound fields is loaded.</summary>
+        public void FindRecord(FormHost f)
+        {
             string[] r;
-            if (f == null || string.IsNullOrEmpty(key) || !theRecords.TryGetValue(formType, out r)) return f;
+            if (!theRecords.TryGetValue(f.TypeEx, out r)) return;
+            var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item(r[0]);
+            var conditions = new ConditionsHost();
+            foreach (ItemHost it in f.ItemsHost.List.ToArray())
+            {
+                if (!(it.Specific is SpecificBase sb) || !sb.Bind.DataBound || sb.Bind.TableName != r[0] || sb.RawValue == "") continue;
+                Condition c = conditions.Count == 0 ? conditions.Add() : AndNext(conditions);
+                c.Alias = sb.Bind.Alias;
+                c.Operation = BoConditionOperation.co_EQUAL;
+                c.CondVal = sb.RawValue;
+            }
+            head.Query(conditions);
+            if (head.Size == 0)
+            {
+                head.InsertRecord(0);
+                myApp.StatusBar.SetText("No matching records found", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                return;
+            }
+            LoadRecord(f, head.GetValue(r[1], 0));
+        }
+
+        private static Condition AndNext(Conditions conditions)
+        {
+            conditions.Item(conditions.Count - 1).Relationship = BoConditionRelationship.cr_AND;
+            return conditions.Add();
+        }
+
+        /// <summary>Shows a record in a system form: et_FORM_DATA_LOAD before and after, OK mode.</summary>
+        private void LoadRecord(FormHost f, string key)
+        {
+            string formType = f.TypeEx;
+            string[] r = theRecords[formType];
             string xml = ObjectKeyXml(formType, key);
-            if (!f.RaiseData(BoEventTypes.et_FORM_DATA_LOAD, true, xml)) return f;
+            if (!f.RaiseData(BoEventTypes.et_FORM_DATA_LOAD, true, xml)) return;
             Query(f, r[0], r[1], key);
             if (((DBDataSourceHost)f.DataSources.DBDataSources.Item(r[0])).Size == 0)
                 throw new System.Runtime.InteropServices.COMException("No matching records found [" + r[0] + " " + key + "]", -2028);
@@ -73,7 +112,6 @@ namespace SAPBusinessOne
             }
             f.Mode = BoFormMode.fm_OK_MODE;
             f.RaiseData(BoEventTypes.et_FORM_DATA_LOAD, false, xml);
-            return f;
         }
 
         private static void Query(FormHost f, string table, string keyColumn, string key)
@@ -493,8 +531,8 @@ namespace SAPBusinessOne
 
         /// <summary>
         /// The client's reaction to a change, before the add-ons hear of it: on a production order in
-        /// add mode, a typed product (item 6) loads its BoM into the components (WOR1, matrix 37)
-        /// and a typed planned quantity (item 12) scales the components' planned quantities.
+        /// add mode, a typed product (item 6) loads its BoM into the components (WOR1, matrix 37);
+        /// a typed planned quantity (item 12) scales the components' planned quantities.
         /// </summary>
         public void OnClientItemAction(FormHost form, ItemEventData e)
         {
@@ -512,12 +550,12 @@ namespace SAPBusinessOne
                 if (e.Row == m.RowCount) m.AddRow(1);
                 return;
             }
-            if (form.TypeEx != "65211" || e.EventType != BoEventTypes.et_VALIDATE || !e.ItemChanged || form.Mode != BoFormMode.fm_ADD_MODE) return;
+            if (form.TypeEx != "65211" || e.EventType != BoEventTypes.et_VALIDATE || !e.ItemChanged || form.Mode == BoFormMode.fm_FIND_MODE) return;
             var head = (DBDataSourceHost)form.DataSources.DBDataSources.Item("OWOR");
             var lines = (DBDataSourceHost)form.DataSources.DBDataSources.Item("WOR1");
             var matrix = (MatrixHost)form.ItemsHost.Get("37").Specific;
             double qty = Num(head.GetValue("PlannedQty", 0));
-            if (e.ItemUID == "6")
+            if (e.ItemUID == "6" && form.Mode == BoFormMode.fm_ADD_MODE)
             {
                 System.Data.DataTable t = myApp.QueryRunner("SELECT m.ItemName, t.ToWH, t.Qauntity, l.Code, l.Quantity, l.Warehouse, l.Type, l.IssueMthd FROM OITM m LEFT JOIN OITT t ON t.Code = m.ItemCode " +
                     "LEFT JOIN ITT1 l ON l.Father = t.Code WHERE m.ItemCode = @c ORDER BY l.VisOrder, l.ChildNum", new Dictionary<string, object> { { "@c", head.GetValue("ItemCode", 0) } });

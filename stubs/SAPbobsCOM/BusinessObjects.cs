@@ -111,7 +111,7 @@ namespace SAPbobsCOM.StandIn
 
         private void UserFieldDefaults(string table, IEnumerable<RowData> rows)
         {
-            foreach (DataRow f in Co.Query("SELECT AliasID, Dflt FROM CUFD WHERE TableID = @t AND Dflt IS NOT NULL", "@t", table).Rows)
+            foreach (DataRow f in Co.Query("SELECT AliasID, Dflt FROM CUFD WHERE TableID = @t AND Dflt IS NOT NULL AND Dflt <> ''", "@t", table).Rows)
                 foreach (RowData r in rows)
                     if (r.Has("U_" + f[0]) && r.Get("U_" + f[0]) == null) r.Values["U_" + f[0]] = f[1];
         }

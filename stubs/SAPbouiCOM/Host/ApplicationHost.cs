@@ -33,6 +33,8 @@ namespace SAPbouiCOM.Host
         public Func<FormHost, string> DataAdder;
         /// <summary>Stores the changes of the record a system form shows (update mode, button "1"); returns its key, throws when refused.</summary>
         public Func<FormHost, string> DataUpdater;
+        /// <summary>Loads the record matching the values typed into a system form in find mode (button "1").</summary>
+        public Action<FormHost> DataFinder;
         /// <summary>Creates an ActiveX item's object from its ProgID.</summary>
         public Func<string, object> ActiveXFactory;
         /// <summary>When set, answers Application.MessageBox instead of the box form (1-based button), e.g. in a test without a host.</summary>

@@ -146,6 +146,7 @@ namespace SAPbouiCOM.Host
                     case BoFormMode.fm_OK_MODE: myPendingStandardAction = Form.Close; break;
                     case BoFormMode.fm_ADD_MODE: myPendingStandardAction = Form.AddData; break;
                     case BoFormMode.fm_UPDATE_MODE: myPendingStandardAction = Form.UpdateData; break;
+                    case BoFormMode.fm_FIND_MODE: myPendingStandardAction = () => Form.App.DataFinder?.Invoke(Form); break;
                 }
             }
         }
