@@ -45,6 +45,7 @@ namespace SAPBusinessOne
             theApp.DataAdder = theForms.AddData;
             theApp.DataUpdater = theForms.UpdateData;
             theApp.DataFinder = theForms.FindRecord;
+            theApp.OkButtonAction = theForms.OkButtonAction;
 
             try { RemotingSetup.Publish(theApp); }
             catch (System.Net.Sockets.SocketException e)

@@ -16,7 +16,7 @@ namespace SAPBusinessOne
         public static readonly Dictionary<string, string> MenuForms = new Dictionary<string, string>
         {
             { "2049", "149" }, { "2050", "139" }, { "2305", "142" }, { "3073", "150" },
-            { "4353", "672" }, { "4369", "65211" }, { "4368", "65217" }, { "4370", "65200" }, { "2306", "143" }, { "2307", "182" }
+            { "4353", "672" }, { "4369", "65211" }, { "4368", "65215" }, { "4370", "65200" }, { "4371", "540010007" }, { "2306", "143" }, { "2307", "182" }
         };
 
         /// <summary>Form type of a business object's form (Application.OpenForm).</summary>
@@ -284,6 +284,7 @@ namespace SAPBusinessOne
             MenusHost mrp = Popup(modules, "43543", "MRP");
             mrp.Add("4370", "MRP Wizard", BoMenuType.mt_STRING, -1);
             mrp.Add("4368", "Order Recommendation", BoMenuType.mt_STRING, -1);
+            mrp.Add("4371", "Procurement Confirmation Wizard", BoMenuType.mt_STRING, -1);
             Popup(top, "4864", "Tools");
             Popup(top, "5888", "Window");
             MenusHost help = Popup(top, "6144", "Help");
@@ -394,9 +395,39 @@ namespace SAPBusinessOne
                             Matrix(f, "38", lines, (u, u));
                     break;
                 case "65200":
+                    // Pane 1: the scenario (OMRP: code 6, description 8, dates 10/11, period 13),
+                    // saved by button 77; pane 3: the saved scenarios (matrix 69, code in column 2).
                     f.Title = "MRP Wizard";
-                    foreach (string s in new[] { "54", "56", "69", "77", "1250000166", "1250000167" }) Static(f, s, "");
+                    f.PaneLevel = 1;
+                    Db(f, "OMRP");
+                    foreach (string s in new[] { "54", "56", "1250000166", "1250000167" }) Static(f, s, "");
+                    Edit(f, "6", "OMRP", "MRPScenarioCode"); Edit(f, "8", "OMRP", "Description");
+                    Edit(f, "10", "OMRP", "StartDate"); Edit(f, "11", "OMRP", "EndDate");
+                    f.DataSources.UserDataSources.Add("Period", BoDataType.dt_SHORT_TEXT, 1).ValueEx = "D";
+                    Combo(f, "13", null, "Period", ("D", "Days"), ("W", "Weeks"), ("M", "Months"));
+                    Button(f, "77", "Save Scenario");
+                    var list = (SAPbouiCOM.Matrix)Add(f, "69", BoFormItemTypes.it_MATRIX).Specific;
+                    foreach (string c in new[] { "0", "2", "3" }) list.Columns.Add(c, BoFormItemTypes.it_EDIT);
+                    FillScenarios(f);
                     Button(f, "3", "Run"); Button(f, "74", "Back"); Button(f, "75", "Next");
+                    break;
+                case "65215":
+                    f.Title = "Order Recommendation - Selection Criteria";
+                    Combo(f, "44", null, null, myApp.QueryRunner("SELECT AbsEntry, MRPScenarioCode FROM OMRP ORDER BY AbsEntry", null).Rows.Cast<System.Data.DataRow>()
+                        .Select(r => (Convert.ToString(r[0]), Convert.ToString(r[1]))).ToArray());
+                    Combo(f, "4", null, null, ("", "All"), ("P", "Production Orders"), ("R", "Purchase Orders"));
+                    Combo(f, "18", null, null, new[] { ("", "All") }.Concat(myApp.QueryRunner("SELECT ItmsGrpCod, ItmsGrpNam FROM OITB ORDER BY ItmsGrpCod", null).Rows
+                        .Cast<System.Data.DataRow>().Select(r => (Convert.ToString(r[0]), Convert.ToString(r[1])))).ToArray());
+                    Combo(f, "37", null, null, ("", "All"));
+                    foreach (string s in new[] { "7", "9", "48", "49", "14", "34", "32", "35" }) Edit(f, s, null, null);
+                    break;
+                case "65217":
+                    f.Title = "Order Recommendation";
+                    break;
+                case "540010007":
+                    f.Title = "Procurement Confirmation Wizard";
+                    f.PaneLevel = 1;
+                    Button(f, "_wiz_back_", "Back"); Button(f, "_wiz_next_", "Next");
                     break;
                 default:
                     f.Title = "Form " + type;
@@ -428,11 +459,53 @@ namespace SAPBusinessOne
         private static void Button(FormHost f, string uid, string caption) { ((SAPbouiCOM.Button)Add(f, uid, BoFormItemTypes.it_BUTTON).Specific).Caption = caption; }
         private static void Folder(FormHost f, string uid, string caption) { ((SAPbouiCOM.Folder)Add(f, uid, BoFormItemTypes.it_FOLDER).Specific).Caption = caption; }
 
+        /// <summary>A combo box bound to a DB field (table given) or a user data source (field only), else holding its own value.</summary>
         private static void Combo(FormHost f, string uid, string table, string field, params (string, string)[] values)
         {
             var c = (ComboBox)Add(f, uid, BoFormItemTypes.it_COMBO_BOX).Specific;
             foreach (var v in values) c.ValidValues.Add(v.Item1, v.Item2);
-            c.DataBind.SetBound(true, table, field);
+            if (field != null) c.DataBind.SetBound(true, table ?? "", field);
+        }
+
+        /// <summary>The MRP wizard's list of saved scenarios (matrix 69): number, code, description.</summary>
+        private void FillScenarios(FormHost f)
+        {
+            var m = (MatrixHost)f.ItemsHost.Get("69").Specific;
+            System.Data.DataTable t = myApp.QueryRunner("SELECT AbsEntry, MRPScenarioCode, Description FROM OMRP ORDER BY AbsEntry", null);
+            m.Clear();
+            m.AddRow(t.Rows.Count);
+            for (int r = 0; r < t.Rows.Count; r++)
+                for (int c = 0; c < 3; c++) m.SetCellWithoutValidation(r + 1, new[] { "0", "2", "3" }[c], Convert.ToString(t.Rows[r][c]));
+        }
+
+        /// <summary>
+        /// The MRP wizard's scenario saved (button 77): a new OMRP row from the form's data source,
+        /// which then holds the stored scenario; the button is disabled (the scenario is saved).
+        /// </summary>
+        private void SaveScenario(FormHost f)
+        {
+            var ds = (DBDataSourceHost)f.DataSources.DBDataSources.Item("OMRP");
+            if (ds.GetValue("MRPScenarioCode", 0).Trim() == "")
+            {
+                myApp.StatusBar.SetText("Enter a scenario name", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                return;
+            }
+            int entry = Convert.ToInt32(myApp.QueryRunner("SELECT COALESCE(MAX(AbsEntry), 0) + 1 FROM OMRP", null).Rows[0][0]);
+            Func<string, object> date = v => v == "" ? (object)null : Date(v);
+            myApp.QueryRunner("INSERT INTO OMRP (AbsEntry, Code, AbsoluteEntry, MRPScenarioCode, Description, StartDate, EndDate, GroupDataIntoPeriodsOf) VALUES (@e, @c, @e, @c, @d, @s, @t, @p)",
+                new Dictionary<string, object> { { "@e", entry }, { "@c", ds.GetValue("MRPScenarioCode", 0).Trim() }, { "@d", ds.GetValue("Description", 0) },
+                    { "@s", date(ds.GetValue("StartDate", 0)) }, { "@t", date(ds.GetValue("EndDate", 0)) },
+                    { "@p", "DWM".IndexOf(((UserDataSourceHost)f.DataSources.UserDataSources.Item("Period")).ValueEx) } });
+            Query(f, "OMRP", "AbsEntry", entry.ToString());
+            f.ItemsHost.Get("77").Enabled = false;
+            FillScenarios(f);
+        }
+
+        /// <summary>Button "1" in OK mode: the order recommendation criteria (65215) open the report (65217); other forms close (null).</summary>
+        public Action OkButtonAction(FormHost f)
+        {
+            if (f.TypeEx == "65215") return () => Open("65217");
+            return null;
         }
 
         /// <summary>Values of the standard matrix columns that the client shows as combo boxes, by bound field.</summary>
@@ -530,12 +603,21 @@ namespace SAPBusinessOne
         }
 
         /// <summary>
-        /// The client's reaction to a change, before the add-ons hear of it: on a production order in
+        /// The client's reaction to a change, before the add-ons hear of it: the wizards' pages (MRP
+        /// wizard 65200, procurement confirmation wizard 540010007); on a production order in
         /// add mode, a typed product (item 6) loads its BoM into the components (WOR1, matrix 37);
         /// a typed planned quantity (item 12) scales the components' planned quantities.
         /// </summary>
         public void OnClientItemAction(FormHost form, ItemEventData e)
         {
+            if (e.EventType == BoEventTypes.et_ITEM_PRESSED && (form.TypeEx == "65200" || form.TypeEx == "540010007"))
+            {
+                // The wizards' pages: Back and Next move between the panes; the MRP wizard's 77 saves the scenario.
+                if (e.ItemUID == "74" || e.ItemUID == "_wiz_back_") form.PaneLevel = Math.Max(1, form.PaneLevel - 1);
+                else if (e.ItemUID == "75" || e.ItemUID == "_wiz_next_") form.PaneLevel = Math.Min(8, form.PaneLevel + 1);
+                else if (e.ItemUID == "77" && form.TypeEx == "65200") SaveScenario(form);
+                return;
+            }
             if (theDocuments.ContainsKey(form.TypeEx) && e.EventType == BoEventTypes.et_VALIDATE && e.ItemChanged && e.ItemUID == "38" && e.ColUID == "1")
             {
                 // An item typed into a document row: quantity 1, the item's default warehouse, the

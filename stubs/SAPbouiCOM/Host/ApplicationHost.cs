@@ -35,6 +35,8 @@ namespace SAPbouiCOM.Host
         public Func<FormHost, string> DataUpdater;
         /// <summary>Loads the record matching the values typed into a system form in find mode (button "1").</summary>
         public Action<FormHost> DataFinder;
+        /// <summary>A system form's own action for button "1" in OK mode (null: the form closes).</summary>
+        public Func<FormHost, Action> OkButtonAction;
         /// <summary>Creates an ActiveX item's object from its ProgID.</summary>
         public Func<string, object> ActiveXFactory;
         /// <summary>When set, answers Application.MessageBox instead of the box form (1-based button), e.g. in a test without a host.</summary>

@@ -143,7 +143,7 @@ namespace SAPbouiCOM.Host
             {
                 switch (Form.Mode)
                 {
-                    case BoFormMode.fm_OK_MODE: myPendingStandardAction = Form.Close; break;
+                    case BoFormMode.fm_OK_MODE: myPendingStandardAction = Form.App.OkButtonAction?.Invoke(Form) ?? Form.Close; break;
                     case BoFormMode.fm_ADD_MODE: myPendingStandardAction = Form.AddData; break;
                     case BoFormMode.fm_UPDATE_MODE: myPendingStandardAction = Form.UpdateData; break;
                     case BoFormMode.fm_FIND_MODE: myPendingStandardAction = () => Form.App.DataFinder?.Invoke(Form); break;
