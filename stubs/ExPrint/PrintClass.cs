@@ -2,7 +2,8 @@
 // the COM class behind EXPRINTLib.PrintClass), which cannot run here: there is no COM under Mono.
 // It keeps what callers set (caption, font, orientation, settings, the object to print) and draws
 // the printed object into page bitmaps that Preview shows in a window of its own:
-// - a Windows Forms control is drawn as it shows on screen, scaled down to the printable width
+// - a Windows Forms control is drawn as it shows on screen, with its child controls (a list box with
+//   its items), scaled down to the printable width
 //   (centred with exCenter = 1) and continued on further pages when it is longer than one page;
 // - an IPrintExt draws each page itself: DrawPage gets the page's System.Drawing.Graphics as Options
 //   (hDC is 0, a device handle does not fit in an int here), a PreviewPage with the page number and
@@ -96,6 +97,37 @@ namespace EXPRINTLib
                 page.Height - top - Convert.ToInt32(settings[FieldsEnum.exBottomMargin]));
         }
 
+        /// <summary>
+        /// Paints a control with its children into the image: Mono's DrawToBitmap paints the control
+        /// alone, and a list box that is not on screen shows only its first item, so its items are
+        /// drawn here. A child counts as hidden only while its parent is shown.
+        /// </summary>
+        private static void Draw(Control control, Bitmap image)
+        {
+            control.DrawToBitmap(image, new Rectangle(Point.Empty, image.Size));
+            using (Graphics g = Graphics.FromImage(image))
+            {
+                if (control is ListBox list)
+                {
+                    g.Clear(list.BackColor);
+                    using (var brush = new SolidBrush(list.ForeColor))
+                        for (int i = Math.Max(0, list.TopIndex), y = 0; i < list.Items.Count && y < image.Height; i++, y += list.ItemHeight)
+                            g.DrawString(list.GetItemText(list.Items[i]), list.Font, brush, 2, y);
+                }
+                // back to front: the first child is on top
+                for (int i = control.Controls.Count - 1; i >= 0; i--)
+                {
+                    Control child = control.Controls[i];
+                    if ((!child.Visible && control.Visible) || child.Width <= 0 || child.Height <= 0) continue;
+                    using (var part = new Bitmap(child.Width, child.Height))
+                    {
+                        Draw(child, part);
+                        g.DrawImage(part, child.Left, child.Top);
+                    }
+                }
+            }
+        }
+
         private List<Bitmap> RenderPages()
         {
             var pages = new List<Bitmap>();
@@ -107,7 +139,7 @@ namespace EXPRINTLib
             if (control != null)
             {
                 image = new Bitmap(Math.Max(1, control.Width), Math.Max(1, control.Height));
-                control.DrawToBitmap(image, new Rectangle(Point.Empty, image.Size));
+                Draw(control, image);
             }
             using (var captionFont = new System.Drawing.Font(font.Name, (float)font.Size, font.Bold ? FontStyle.Bold : FontStyle.Regular))
             using (var format = new StringFormat())
