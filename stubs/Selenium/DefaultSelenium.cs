@@ -4,7 +4,8 @@
 // (127.0.0.1/localhost) the chromium driver is started on the server port; any other host is taken
 // to be a WebDriver server at host:port. Every browser string gets chromium, the only browser here.
 // Settings (environment): SELENIUM_CHROMIUM (default /usr/bin/chromium) and SELENIUM_CHROMEDRIVER
-// (default /usr/bin/chromedriver).
+// (default /usr/bin/chromedriver). What a session starts (driver, browser) ends with Stop, or with the
+// process when Stop is not called.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -70,10 +71,20 @@ namespace Selenium
             }
             else
                 driver = new RemoteWebDriver(new Uri("http://" + serverHost + ":" + serverPort + "/wd/hub"), options.ToCapabilities());
+            // What the session started ends with the process when the session is not stopped (a
+            // failing test skips its teardown): a driver and browser left running would keep the
+            // caller's output open.
+            AppDomain.CurrentDomain.ProcessExit += OnProcessExit;
+        }
+
+        private void OnProcessExit(object sender, EventArgs e)
+        {
+            try { Stop(); } catch (Exception) { }
         }
 
         public void Stop()
         {
+            AppDomain.CurrentDomain.ProcessExit -= OnProcessExit;
             try
             {
                 if (driver != null) driver.Quit();
@@ -83,7 +94,25 @@ namespace Selenium
                 driver = null;
                 if (service != null) service.Dispose();
                 service = null;
+                if (profileDir != null) EndBrowser(profileDir);
                 try { if (profileDir != null) Directory.Delete(profileDir, true); } catch (IOException) { }
+            }
+        }
+
+        /// <summary>Ends the browser processes of this session that are still running (known by their own profile folder).</summary>
+        private static void EndBrowser(string profile)
+        {
+            if (!Directory.Exists("/proc")) return;
+            foreach (string dir in Directory.GetDirectories("/proc"))
+            {
+                int pid;
+                if (!int.TryParse(Path.GetFileName(dir), out pid)) continue;
+                try
+                {
+                    if (File.ReadAllText(Path.Combine(dir, "cmdline")).Contains("--user-data-dir=" + profile))
+                        System.Diagnostics.Process.GetProcessById(pid).Kill();
+                }
+                catch (Exception) { }
             }
         }
 
