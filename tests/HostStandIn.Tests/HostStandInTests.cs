@@ -124,6 +124,78 @@ namespace HostStandIn.Tests
             Assert.Equal(new[] { "4369", "4369", "4369", "4369" }, menus);
         }
 
+        private static void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++) Thread.Sleep(100);
+        }
+
+        [Fact]
+        public void ConsoleEditsGridCellsWithTheCellEvents()
+        {
+            SAPbouiCOM.Application app = Connect();
+            var events = new List<string>();
+            app.ItemEvent += (string formUID, ref SAPbouiCOM.ItemEvent e, out bool bubble) =>
+            {
+                bubble = !(e.BeforeAction && e.ColUID == "Name" && e.EventType == SAPbouiCOM.BoEventTypes.et_VALIDATE && formUID == "TSTG" && e.Row == 1);
+                if (formUID == "TSTG" && !e.BeforeAction && (e.EventType == SAPbouiCOM.BoEventTypes.et_VALIDATE || e.EventType == SAPbouiCOM.BoEventTypes.et_ITEM_PRESSED))
+                    lock (events) events.Add(e.EventType + " " + e.ItemUID + "." + e.ColUID + "[" + e.Row + "]" + (e.ItemChanged ? " changed" : ""));
+            };
+            SAPbouiCOM.Form form = app.Forms.Add("TSTG", "TSTG", 0);
+            var grid = (SAPbouiCOM.Grid)form.Items.Add("g", SAPbouiCOM.BoFormItemTypes.it_GRID).Specific;
+            SAPbouiCOM.DataTable table = form.DataSources.DataTables.Add("DT");
+            table.Columns.Add("Name", SAPbouiCOM.BoFieldsType.ft_AlphaNumeric, 20);
+            table.Columns.Add("Chk", SAPbouiCOM.BoFieldsType.ft_AlphaNumeric, 1);
+            table.Rows.Add(2);
+            table.SetValue("Chk", 0, "N");
+            grid.DataTable = table;
+            grid.Columns.Item("Chk").Type = SAPbouiCOM.BoGridColumnType.gct_CheckBox;
+
+            myHost.Host.StandardInput.WriteLine("setcell TSTG g Name 0 Alice");
+            myHost.Host.StandardInput.WriteLine("setcell TSTG g Name 1 Bob");   // refused by the subscriber
+            myHost.Host.StandardInput.WriteLine("setcell TSTG g Chk 0 Y");
+            myHost.Host.StandardInput.WriteLine("select TSTG g 1");
+            WaitFor(() => grid.Rows.SelectedRows.Count > 0);
+
+            Assert.Equal("Alice", table.GetValue("Name", 0));
+            Assert.Equal("", table.GetValue("Name", 1));
+            Assert.Equal("Y", table.GetValue("Chk", 0));
+            Assert.Equal(1, grid.Rows.SelectedRows.Item(0));
+            lock (events) Assert.Equal(new[] { "et_VALIDATE g.Name[0] changed", "et_ITEM_PRESSED g.Chk[0] changed" }, events);
+        }
+
+        [Fact]
+        public void SalesOrderAddedFromItsFormReachesTheFormDataSubscriber()
+        {
+            SAPbouiCOM.Application app = Connect();
+            var data = new List<string>();
+            app.FormDataEvent += (ref SAPbouiCOM.BusinessObjectInfo e, out bool bubble) =>
+            {
+                bubble = true;
+                if (e.FormTypeEx == "139") lock (data) data.Add(e.EventType + (e.BeforeAction ? " before" : " after " + e.ActionSuccess + " " + e.ObjectKey));
+            };
+            app.ActivateMenuItem("2050");
+            SAPbouiCOM.Form form = app.Forms.ActiveForm;
+            ((SAPbouiCOM.EditText)form.Items.Item("4").Specific).Value = "C1000";
+            var lines = (SAPbouiCOM.Matrix)form.Items.Item("38").Specific;
+            ((SAPbouiCOM.EditText)lines.GetCellSpecific("1", 1)).Value = "WHEEL";
+            ((SAPbouiCOM.EditText)lines.GetCellSpecific("11", 1)).Value = "7";
+            form.Items.Item("1").Click();
+
+            var company = (SAPbobsCOM.Company)app.Company.GetDICompany();
+            var rs = (SAPbobsCOM.Recordset)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            try
+            {
+                rs.DoQuery("SELECT MAX([DocEntry]) FROM [ORDR]");
+                string key = Convert.ToString(rs.Fields.Item(0).Value);
+                lock (data) Assert.Equal(new[] { "et_FORM_DATA_ADD before", "et_FORM_DATA_ADD after True " + SAPBusinessOne.StandardForms.ObjectKeyXml("139", key) }, data);
+                rs.DoQuery("SELECT h.[CardCode], l.[ItemCode], l.[Quantity] FROM [ORDR] h JOIN [RDR1] l ON l.[DocEntry] = h.[DocEntry] WHERE h.[DocEntry] = " + int.Parse(key));
+                Assert.Equal("C1000 WHEEL 7", rs.Fields.Item(0).Value + " " + rs.Fields.Item(1).Value + " " + rs.Fields.Item(2).Value);
+                rs.DoQuery("DELETE FROM [RDR1] WHERE [DocEntry] = " + int.Parse(key));
+                rs.DoQuery("DELETE FROM [ORDR] WHERE [DocEntry] = " + int.Parse(key));
+            }
+            finally { company.Disconnect(); }
+        }
+
         [Fact]
         public void DICompanyFromTheClientAddsProductionOrderWithItsBoM()
         {
