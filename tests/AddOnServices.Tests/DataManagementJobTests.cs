@@ -112,6 +112,7 @@ namespace AddOnServices.Tests
             Run("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p)", "@p", product);
             Run("INSERT INTO [OITT] ([Code], [TreeType], [Qauntity]) VALUES (@p, 'P', 1)", "@p", product);
             Run("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity]) VALUES (@p, 0, 0, 'FRAME', 1)", "@p", product);
+            Run("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity], [Type]) VALUES (@p, 1, 1, 'WC-ASSY', 1, 290)", "@p", product);
 
             var boms = myModule.ProductTreeQueryByProductCodeFromTo(myParams, product, product);
             Assert.Single(boms);
@@ -127,7 +128,8 @@ namespace AddOnServices.Tests
 
             Assert.True(modified);
             Assert.True(Count("SELECT COALESCE([U_BXPBxID], 0) FROM [ITT1] WHERE [Father] = @p", "@p", product) > 0);
-            Assert.Equal((int)BxPPSDataSet.VVBOMRowTypeEnum.Material, Count("SELECT [U_BXPRowType] FROM [ITT1] WHERE [Father] = @p", "@p", product));
+            Assert.Equal((int)BxPPSDataSet.VVBOMRowTypeEnum.Material, Count("SELECT [U_BXPRowType] FROM [ITT1] WHERE [Father] = @p AND [ChildNum] = 0", "@p", product));
+            Assert.Null(Scalar("SELECT [U_BXPRowType] FROM [ITT1] WHERE [Father] = @p AND [ChildNum] = 1", "@p", product)); // a resource line is no material
         }
 
         /// <summary>Job "automatic production order repair" (BXPPSAutRepP): Frm_ProductionOrdersRepairParameters repairs the orders of the number range in its transaction.</summary>
