@@ -135,6 +135,12 @@ namespace BxLibCore
             return false;
         }
 
+        /// <summary>Zero is an empty amount or quantity (a grid's empty row, a field left blank).</summary>
+        public static bool IsEmpty(this decimal value)
+        {
+            return value == 0;
+        }
+
         public static bool IsEmpty(this int value)
         {
             return IsNullInt(value) || value == 0;

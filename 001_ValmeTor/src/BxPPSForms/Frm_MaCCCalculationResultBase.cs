@@ -625,9 +625,8 @@ namespace ValmeTor.BxPPSForms
 						}
 						foreach (BxPPSDataObjectSet.MaCCCalculatedObjectLineObjectRow line in result_object.Lines)
 						{
-							// The dictionary indexer is used directly, so a line whose item code
-							// is not returned by the query makes this lookup fail.
-							line.ItemNameTrans = itemcodenamewrk[line.ItemCodeTrans];
+							// A line whose code is no item (a resource line) has no name.
+							line.ItemNameTrans = itemcodenamewrk.ContainsKey(line.ItemCodeTrans) ? itemcodenamewrk[line.ItemCodeTrans] : null;
 						}
 
 						#endregion
