@@ -95,13 +95,16 @@ namespace AddOnServices.Tests
             }
         }
 
-        /// <summary>Job "reinstall user queries" (BXPPSINSUQS): a deleted query of the add-on comes back.</summary>
+        /// <summary>Job "reinstall user queries" (BXPPSINSUQS): a deleted query of the add-on comes back, a changed one gets its text back.</summary>
         [Fact]
         public void DeletedUserQueryIsReinstalled()
         {
+            myModule.InstallUserQueries(myParams);
             Run("DELETE FROM [OUQR] WHERE [QName] = 'BXPPS_Recipe_BeforeAddOrUpdate'");
+            Run("UPDATE [OUQR] SET [QString] = 'SELECT 2' WHERE [QName] = 'BXPPS_Recipe_AfterAddOrUpdate'");
             myModule.InstallUserQueries(myParams);
             Assert.True(myModule.UserQueriesExists(myParams, "BXPPS_Recipe_BeforeAddOrUpdate", 0));
+            Assert.Equal("SELECT 1 AS \"Done\"", Scalar("SELECT [QString] FROM [OUQR] WHERE [QName] = 'BXPPS_Recipe_AfterAddOrUpdate'"));
         }
 
         /// <summary>Job "automatic BoM repair" (BXPPSAutRepB): Frm_BillOfMaterialsRepairParameters finds the bills of the range and repairs them in its transactions.</summary>
@@ -180,6 +183,7 @@ namespace AddOnServices.Tests
             Run(segment, "@c", "S2" + myKey, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, "@w", workCenter, "@d", day, "@f", 1200, "@u", 1600, "@a", 1m);
 
             Assert.Contains(workCenter, myModule.ResourceCodesQueryForResourceFeatures(myParams, BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, null, false));
+            Assert.Empty(myModule.ResourceCodesQueryForResourceFeatures(myParams, BxPPSDataSet.VVOperationResourceTypeEnum.All, null, false)); // the chain fix asks every type of the enum
             Assert.Equal(2, myModule.ResourceCapacitySegmentReChain(myParams, BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, workCenter));
 
             BxPPSDataSet.ResourceCapacitySegmentDataTable found = myModule.ResourceCapacitySegmentsAmountValidationCheck(myParams, day, day, false);

@@ -16,8 +16,8 @@ namespace BxPPSBLLModules
         public const string USERQUERY_CATEGORY = "BXPPS";
 
         /// <summary>
-        /// The add-on's hook queries, by name, that do nothing until the user changes them (they are only
-        /// added when missing); a query BXPPS-GenerateCustomCode is the user's own, when wanted.
+        /// The add-on's hook queries, by name, that do nothing until the user changes them (reinstalling puts
+        /// back their text); a query BXPPS-GenerateCustomCode is the user's own, when wanted.
         /// </summary>
         private static readonly string[][] theUserQueries =
         {
@@ -25,7 +25,7 @@ namespace BxPPSBLLModules
             new[] { "BXPPS_Recipe_AfterAddOrUpdate", "SELECT 1 AS \"Done\"" },
         };
 
-        /// <summary>Adds the add-on's query category and the user queries of it that are missing.</summary>
+        /// <summary>Adds the add-on's query category and its user queries: missing ones are added, changed ones get their text back.</summary>
         public void InstallUserQueries(BxDBConnectionParams dbParams)
         {
             InTransaction(dbParams, tx =>
@@ -40,6 +40,8 @@ namespace BxPPSBLLModules
                     if (Scalar(tx, "SELECT \"IntrnalKey\" FROM \"OUQR\" WHERE \"QName\" = @0", query[0]) == null)
                         Execute(tx, "INSERT INTO \"OUQR\" (\"IntrnalKey\", \"QCategory\", \"QName\", \"QString\") SELECT COALESCE(MAX(\"IntrnalKey\"), 0) + 1, @0, @1, @2 FROM \"OUQR\"",
                             category, query[0], query[1]);
+                    else
+                        Execute(tx, "UPDATE \"OUQR\" SET \"QCategory\" = @0, \"QString\" = @2 WHERE \"QName\" = @1", category, query[0], query[1]);
             });
         }
 

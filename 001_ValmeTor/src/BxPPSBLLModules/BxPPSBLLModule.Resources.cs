@@ -229,9 +229,12 @@ namespace BxPPSBLLModules
             return ConstraintsQueryForFeature(dbParams, feature, null, onlyActive);
         }
 
-        /// <summary>The codes of the resources of the type that have the feature (all of the type when the feature is empty).</summary>
+        /// <summary>The codes of the resources of the type that have the feature (all of the type when the feature is empty); none for a type without resources of its own (All, Any...).</summary>
         public List<string> ResourceCodesQueryForResourceFeatures(BxDBConnectionParams dbParams, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, string feature, bool onlyActive)
         {
+            if (!new[] { BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, BxPPSDataSet.VVOperationResourceTypeEnum.Employee, BxPPSDataSet.VVOperationResourceTypeEnum.LaborResource,
+                BxPPSDataSet.VVOperationResourceTypeEnum.Tool, BxPPSDataSet.VVOperationResourceTypeEnum.Constraint }.Contains(resourceType))
+                return new List<string>();
             DataTable table = ResourcesForFeature(dbParams, NewResourceTable(resourceType), resourceType, feature, null, onlyActive);
             return table.Rows.Cast<DataRow>().Select(r => (string)r["Code"]).ToList();
         }
