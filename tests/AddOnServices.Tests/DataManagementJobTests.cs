@@ -95,6 +95,28 @@ namespace AddOnServices.Tests
             }
         }
 
+        /// <summary>Jobs "install / remove foreign keys" (BXPPSIFKY, BXPPSRFKY) and the validation's FK part: a reference that points nowhere is reported, cleared on install, then refused.</summary>
+        [Fact]
+        public void ForeignKeysAreInstalledThenRemoved()
+        {
+            const string foreignKeys = "SELECT COUNT(*) FROM information_schema.TABLE_CONSTRAINTS WHERE TABLE_SCHEMA = DATABASE() AND CONSTRAINT_TYPE = 'FOREIGN KEY'";
+            const string amount = "INSERT INTO [@BXPMACCCOSTAMOUNT] ([Code], [Name], [U_BXPCostType]) VALUES (@c, @c, 'NO-SUCH-TYPE')";
+            Run(amount, "@c", "F" + myKey);
+            Assert.Contains("@BXPMACCCOSTAMOUNT.U_BXPCostType -> @BXPMACCCOSTTYPE.Code", myModule.ValidateFKConstraints(myParams));
+            try
+            {
+                myModule.InstallFKConstraints(myParams);
+                Assert.True(Count(foreignKeys) >= 3);
+                Assert.Null(Scalar("SELECT [U_BXPCostType] FROM [@BXPMACCCOSTAMOUNT] WHERE [Code] = @c", "@c", "F" + myKey));
+                Assert.ThrowsAny<Exception>(() => Run(amount, "@c", "G" + myKey));
+            }
+            finally
+            {
+                myModule.RemoveFKConstraints(myParams);
+            }
+            Assert.Equal(0, Count(foreignKeys));
+        }
+
         /// <summary>Job "reinstall user queries" (BXPPSINSUQS): a deleted query of the add-on comes back, a changed one gets its text back.</summary>
         [Fact]
         public void DeletedUserQueryIsReinstalled()

@@ -18,8 +18,8 @@ namespace BxLib
     /// </summary>
     public class BxDatabaseManager : BxService
     {
-        /// <summary>Foreign keys for the data set's relations are installed while this is on.</summary>
-        public static bool CheckReferentialIntegrityEnabled = true;
+        /// <summary>Foreign keys for the data set's relations are installed while this is on (off: the add-on's start installs none, its data management job does).</summary>
+        public static bool CheckReferentialIntegrityEnabled = false;
 
         private readonly BxIDIApplication myApp;
         private DataSet myDataSet;
