@@ -293,6 +293,8 @@ namespace BxLib
                 BxFormUI registered;
                 if (myForms.TryGetValue(form.UniqueID, out registered) && registered == form)
                     myForms.Remove(form.UniqueID);
+                foreach (BxFormUI client in myForms.Values)
+                    client.EnableAfterServerForm(form); // a form that waited for this one (DisableForServerForm) takes input again
             }
         }
 

@@ -423,10 +423,14 @@ namespace BxLib
         public virtual void ItemEvent_MatrixCollapsePressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
         public virtual void ItemEvent_ChooseFromList(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
 
-        /// <summary>A new empty row at the end, after the host's menu action.</summary>
+        private int myRowsBeforeAddRow = -1;
+
+        /// <summary>A new empty row at the end, after the host's menu action, unless the grid added its own row before it.</summary>
         public virtual void MenuEvent_AddRow(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)
         {
-            if (!eventData.BeforeAction)
+            if (eventData.BeforeAction)
+                myRowsBeforeAddRow = RowCount;
+            else if (RowCount == myRowsBeforeAddRow)
                 AppendRows(1);
         }
 
