@@ -153,8 +153,18 @@ namespace AddOnServices.Tests
 
             Assert.True(modified);
             Assert.True(Count("SELECT COALESCE([U_BXPBxID], 0) FROM [ITT1] WHERE [Father] = @p", "@p", product) > 0);
-            Assert.Equal((int)BxPPSDataSet.VVBOMRowTypeEnum.Material, Count("SELECT [U_BXPRowType] FROM [ITT1] WHERE [Father] = @p AND [ChildNum] = 0", "@p", product));
-            Assert.Null(Scalar("SELECT [U_BXPRowType] FROM [ITT1] WHERE [Father] = @p AND [ChildNum] = 1", "@p", product)); // a resource line is no material
+            Assert.Equal(2 * (int)BxPPSDataSet.VVBOMRowTypeEnum.Material, Count("SELECT SUM([U_BXPRowType]) FROM [ITT1] WHERE [Father] = @p", "@p", product));
+
+            // the BX MRP of the repaired bill (its resource line now a material line) runs to its end
+            Run("UPDATE [OITM] SET [PrcrmntMtd] = 'M', [U_BXPPlaningSys] = 'M' WHERE [ItemCode] = @p", "@p", product);
+            Run("INSERT INTO OMRP (AbsEntry, AbsoluteEntry, Code, MRPScenarioCode, Description, StartDate, EndDate, ForecastAbsoluteEntry, GroupDataIntoPeriodsOf, ConsiderPurchaseOrders, "
+                + "ConsiderSalesOrders, ConsiderWorkOrders, ExistStock, HolidaysForProduction, ItemsCodesFrom, ItemsCodesTo, ItemsGroups, ItemsWithoutRequirement, ItmQryGrp, MinimumStockLevel, "
+                + "RecommendPurchaseOrders, Simulation, SortBy, U_BXPBXMRP, U_BXPIsMTO, U_BXPIsQuotation) SELECT COALESCE(MAX(AbsEntry), 0) + 1, COALESCE(MAX(AbsEntry), 0) + 1, @p, @p, @p, "
+                + "@f, @t, 0, 0, 'Y', 'Y', 'Y', 'Y', 'N', @p, @p, 0, 'N', '', 'N', 'Y', 'N', 0, 'Y', 'N', 'N' FROM OMRP", "@p", product, "@f", DateTime.Today, "@t", DateTime.Today.AddDays(30));
+            Run("INSERT INTO MRP1 (AbsEntry, WhsCode) SELECT AbsEntry, '01' FROM OMRP WHERE MRPScenarioCode = @p", "@p", product);
+            var statistics = new ValmeTor.BusinessServiceFramework.MRP.BxPPSMRPStatistics(myApp.DIApplication, false);
+            Assert.True(myApp.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(product, null, statistics, null));
+            Assert.Equal(0, statistics.ErrorLog.Count);
         }
 
         /// <summary>Job "automatic production order repair" (BXPPSAutRepP): Frm_ProductionOrdersRepairParameters repairs the orders of the number range in its transaction.</summary>

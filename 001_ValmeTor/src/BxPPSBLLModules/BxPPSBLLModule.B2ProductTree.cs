@@ -214,7 +214,7 @@ namespace BxPPSBLLModules
 
         /// <summary>
         /// Repairs the bill of materials inside the caller's transactions: lines without a BxID (or sharing one)
-        /// get a new one, item lines (no resource lines) without a row type become materials with the material icon, and lines
+        /// get a new one, lines without a row type become materials with the material icon, and lines
         /// without a rejected warehouse get the given one.
         /// </summary>
         public void ProductTreeRepairIfBrokenInTransaction(string productCode, string imageFolder, ref bool modified, BxPPSDALModules.BxPPSDALModule dal, BxIADONETTransaction tx,
@@ -239,7 +239,7 @@ namespace BxPPSBLLModules
                     changes += Execute(tx, "UPDATE " + Q(lines) + " SET " + Q(lines.BxIDColumn) + " = @2 WHERE " + line, productCode, row.LineNumberSBO, next);
                     seen.Add(next);
                 }
-                if (row.IsNull(lines.RowTypeColumn) && (row.IsTypeSBONull() || row.TypeSBO != BxPPSDataSet.VVBOMItemTypeEnum.Resource))
+                if (row.IsNull(lines.RowTypeColumn))
                     changes += Execute(tx, "UPDATE " + Q(lines) + " SET " + Q(lines.RowTypeColumn) + " = @2, " + Q(lines.RowImageColumn) + " = @3 WHERE " + line,
                         productCode, row.LineNumberSBO, BxPPSDataSet.VVBOMRowTypeEnum.Material, MaterialIconPath);
                 if (!BxCoreUtility.IsEmpty(rejectedWarehouse) && (row.IsRejectedWarehouseNull() || row.RejectedWarehouse.Length == 0))
