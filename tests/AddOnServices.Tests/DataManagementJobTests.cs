@@ -95,13 +95,38 @@ namespace AddOnServices.Tests
             }
         }
 
-        /// <summary>Job "reinstall user queries" (BXPPSINSUQS): a deleted query of the add-on comes back.</summary>
+        /// <summary>Jobs "install / remove foreign keys" (BXPPSIFKY, BXPPSRFKY) and the validation's FK part: a reference that points nowhere is reported, cleared on install, then refused.</summary>
+        [Fact]
+        public void ForeignKeysAreInstalledThenRemoved()
+        {
+            const string foreignKeys = "SELECT COUNT(*) FROM information_schema.TABLE_CONSTRAINTS WHERE TABLE_SCHEMA = DATABASE() AND CONSTRAINT_TYPE = 'FOREIGN KEY'";
+            const string amount = "INSERT INTO [@BXPMACCCOSTAMOUNT] ([Code], [Name], [U_BXPCostType]) VALUES (@c, @c, 'NO-SUCH-TYPE')";
+            Run(amount, "@c", "F" + myKey);
+            Assert.Contains("@BXPMACCCOSTAMOUNT.U_BXPCostType -> @BXPMACCCOSTTYPE.Code", myModule.ValidateFKConstraints(myParams));
+            try
+            {
+                myModule.InstallFKConstraints(myParams);
+                Assert.True(Count(foreignKeys) >= 3);
+                Assert.Null(Scalar("SELECT [U_BXPCostType] FROM [@BXPMACCCOSTAMOUNT] WHERE [Code] = @c", "@c", "F" + myKey));
+                Assert.ThrowsAny<Exception>(() => Run(amount, "@c", "G" + myKey));
+            }
+            finally
+            {
+                myModule.RemoveFKConstraints(myParams);
+            }
+            Assert.Equal(0, Count(foreignKeys));
+        }
+
+        /// <summary>Job "reinstall user queries" (BXPPSINSUQS): a deleted query of the add-on comes back, a changed one gets its text back.</summary>
         [Fact]
         public void DeletedUserQueryIsReinstalled()
         {
+            myModule.InstallUserQueries(myParams);
             Run("DELETE FROM [OUQR] WHERE [QName] = 'BXPPS_Recipe_BeforeAddOrUpdate'");
+            Run("UPDATE [OUQR] SET [QString] = 'SELECT 2' WHERE [QName] = 'BXPPS_Recipe_AfterAddOrUpdate'");
             myModule.InstallUserQueries(myParams);
             Assert.True(myModule.UserQueriesExists(myParams, "BXPPS_Recipe_BeforeAddOrUpdate", 0));
+            Assert.Equal("SELECT 1 AS \"Done\"", Scalar("SELECT [QString] FROM [OUQR] WHERE [QName] = 'BXPPS_Recipe_AfterAddOrUpdate'"));
         }
 
         /// <summary>Job "automatic BoM repair" (BXPPSAutRepB): Frm_BillOfMaterialsRepairParameters finds the bills of the range and repairs them in its transactions.</summary>
@@ -112,6 +137,7 @@ namespace AddOnServices.Tests
             Run("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p)", "@p", product);
             Run("INSERT INTO [OITT] ([Code], [TreeType], [Qauntity]) VALUES (@p, 'P', 1)", "@p", product);
             Run("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity]) VALUES (@p, 0, 0, 'FRAME', 1)", "@p", product);
+            Run("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity], [Type]) VALUES (@p, 1, 1, 'WC-ASSY', 1, 290)", "@p", product);
 
             var boms = myModule.ProductTreeQueryByProductCodeFromTo(myParams, product, product);
             Assert.Single(boms);
@@ -127,7 +153,18 @@ namespace AddOnServices.Tests
 
             Assert.True(modified);
             Assert.True(Count("SELECT COALESCE([U_BXPBxID], 0) FROM [ITT1] WHERE [Father] = @p", "@p", product) > 0);
-            Assert.Equal((int)BxPPSDataSet.VVBOMRowTypeEnum.Material, Count("SELECT [U_BXPRowType] FROM [ITT1] WHERE [Father] = @p", "@p", product));
+            Assert.Equal(2 * (int)BxPPSDataSet.VVBOMRowTypeEnum.Material, Count("SELECT SUM([U_BXPRowType]) FROM [ITT1] WHERE [Father] = @p", "@p", product));
+
+            // the BX MRP of the repaired bill (its resource line now a material line) runs to its end
+            Run("UPDATE [OITM] SET [PrcrmntMtd] = 'M', [U_BXPPlaningSys] = 'M' WHERE [ItemCode] = @p", "@p", product);
+            Run("INSERT INTO OMRP (AbsEntry, AbsoluteEntry, Code, MRPScenarioCode, Description, StartDate, EndDate, ForecastAbsoluteEntry, GroupDataIntoPeriodsOf, ConsiderPurchaseOrders, "
+                + "ConsiderSalesOrders, ConsiderWorkOrders, ExistStock, HolidaysForProduction, ItemsCodesFrom, ItemsCodesTo, ItemsGroups, ItemsWithoutRequirement, ItmQryGrp, MinimumStockLevel, "
+                + "RecommendPurchaseOrders, Simulation, SortBy, U_BXPBXMRP, U_BXPIsMTO, U_BXPIsQuotation) SELECT COALESCE(MAX(AbsEntry), 0) + 1, COALESCE(MAX(AbsEntry), 0) + 1, @p, @p, @p, "
+                + "@f, @t, 0, 0, 'Y', 'Y', 'Y', 'Y', 'N', @p, @p, 0, 'N', '', 'N', 'Y', 'N', 0, 'Y', 'N', 'N' FROM OMRP", "@p", product, "@f", DateTime.Today, "@t", DateTime.Today.AddDays(30));
+            Run("INSERT INTO MRP1 (AbsEntry, WhsCode) SELECT AbsEntry, '01' FROM OMRP WHERE MRPScenarioCode = @p", "@p", product);
+            var statistics = new ValmeTor.BusinessServiceFramework.MRP.BxPPSMRPStatistics(myApp.DIApplication, false);
+            Assert.True(myApp.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(product, null, statistics, null));
+            Assert.Equal(0, statistics.ErrorLog.Count);
         }
 
         /// <summary>Job "automatic production order repair" (BXPPSAutRepP): Frm_ProductionOrdersRepairParameters repairs the orders of the number range in its transaction.</summary>
@@ -178,6 +215,7 @@ namespace AddOnServices.Tests
             Run(segment, "@c", "S2" + myKey, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, "@w", workCenter, "@d", day, "@f", 1200, "@u", 1600, "@a", 1m);
 
             Assert.Contains(workCenter, myModule.ResourceCodesQueryForResourceFeatures(myParams, BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, null, false));
+            Assert.Empty(myModule.ResourceCodesQueryForResourceFeatures(myParams, BxPPSDataSet.VVOperationResourceTypeEnum.All, null, false)); // the chain fix asks every type of the enum
             Assert.Equal(2, myModule.ResourceCapacitySegmentReChain(myParams, BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, workCenter));
 
             BxPPSDataSet.ResourceCapacitySegmentDataTable found = myModule.ResourceCapacitySegmentsAmountValidationCheck(myParams, day, day, false);
