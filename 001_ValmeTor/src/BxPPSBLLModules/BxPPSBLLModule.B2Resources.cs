@@ -291,12 +291,12 @@ namespace BxPPSBLLModules
             return Fill(dbParams, t, And(Q(t.ResourceTypeColumn) + " = @0", linked, where), Q(t.CodeColumn), resourceType, resourceCode);
         }
 
-        /// <summary>Fills the data set with what generating the capacity of resources of the type from <paramref name="startDate"/> needs: the shift plan days from then on and all shifts.</summary>
+        /// <summary>Fills the data set with what generating the capacity of resources of the type from <paramref name="startDate"/> needs: the shift plan days from <paramref name="now"/> on (a shift change is compared from now) and all shifts.</summary>
         public void LoadShiftGenerationBaseDataIntoDataSet(BxDBConnectionParams dbParams, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, DateTime now, DateTime startDate, BxPPSDataSet dataSet)
         {
             using (BxIADONETTransaction tx = StartADONETReadOnlyTransaction(null, dbParams))
             {
-                Fill(tx, dataSet.ShiftPlanDay, Q(dataSet.ShiftPlanDay.DateColumn) + " >= @0", Q(dataSet.ShiftPlanDay.DateColumn), startDate.Date);
+                Fill(tx, dataSet.ShiftPlanDay, Q(dataSet.ShiftPlanDay.DateColumn) + " >= @0", Q(dataSet.ShiftPlanDay.DateColumn), now.Date);
                 Fill(tx, dataSet.Shift, null, null);
                 Fill(tx, dataSet.ShiftDayType, null, null);
                 tx.Commit();

@@ -1664,13 +1664,14 @@ namespace ValmeTor.BusinessServiceFramework.MRP
 
 		/// <summary>
 		/// Chain ends that had no loaded neighbour get empty links. A segment outside
-		/// myFromDay..myToDay throws, because its real neighbour could lie outside memory.
+		/// myFromDay..myToDay throws, because its real neighbour could lie outside memory (a null
+		/// myToDay loaded every later segment).
 		/// </summary>
 		protected virtual void RepairFirstLastChains()
 		{
 			foreach (CapacitySegment seg in mySegmentsNeedingLastChaining)
 			{
-				if (seg.ToDateTime.Date > myToDay.Date)
+				if (!BxCoreUtility.IsNullDate(myToDay) && seg.ToDateTime.Date > myToDay.Date)
 					throw new Exception("SegNeedLastChaining is out of range: " + seg);
 				seg.NextCode = "";
 				seg.NextSegmentDate = BxCoreUtility.NULL_Date;
