@@ -127,6 +127,8 @@ namespace BxDALforADONET
                         {
                             if (BxCoreUtility.IsUserDefinedField(column))
                                 WidenIfNeeded(tx, done, table, column);
+                            if (hasCUFD)
+                                SetDefaultIfNeeded(tx, table, column);
                             continue;
                         }
                         // standard fields of the client's tables are not the add-on's to create
@@ -141,6 +143,7 @@ namespace BxDALforADONET
                             tx.ExecuteSQL("INSERT INTO CUFD (TableID, FieldID, AliasID, Descr, TypeID, EditSize, NotNull) VALUES (@t, @f, @a, @d, @ty, @s, 'N')",
                                 "@t", tableName, "@f", fieldID, "@a", BxCoreUtility.ColumnNameWithoutU_Prefix(column), "@d", caption,
                                 "@ty", CUFDType(column), "@s", BxCoreUtility.GetDataColumnMaxLength(column));
+                            SetDefaultIfNeeded(tx, table, column);
                         }
                     }
                     CreateUniqueIndexes(tx, done, table, existing);
@@ -157,6 +160,23 @@ namespace BxDALforADONET
         {
             tx.ExecuteSQL(sql);
             done.Add(sql);
+        }
+
+        /// <summary>
+        /// A user field with a default value (the data set column's default, e.g. an item's role Material): as the
+        /// client does when a field gets its default, the default is recorded (CUFD.Dflt) and written into the rows
+        /// that hold none.
+        /// </summary>
+        private static void SetDefaultIfNeeded(BxADONETTransaction tx, DataTable table, DataColumn column)
+        {
+            if (column.DefaultValue == null || column.DefaultValue == DBNull.Value || !BxCoreUtility.IsUserDefinedField(column))
+                return;
+            string tableName = BxCoreUtility.DBTableName(table), alias = BxCoreUtility.ColumnNameWithoutU_Prefix(column);
+            string dflt = Convert.ToString(column.DefaultValue, CultureInfo.InvariantCulture);
+            if (Convert.ToInt32(tx.ExecuteScalar("SELECT COUNT(*) FROM CUFD WHERE TableID = @t AND AliasID = @a AND Dflt = @d", "@t", tableName, "@a", alias, "@d", dflt), CultureInfo.InvariantCulture) > 0)
+                return;
+            tx.ExecuteSQL("UPDATE CUFD SET Dflt = @d WHERE TableID = @t AND AliasID = @a", "@t", tableName, "@a", alias, "@d", dflt);
+            tx.ExecuteSQL("UPDATE " + BxCoreUtility.QDBTableName(table) + " SET " + BxCoreUtility.QDBColumnName(column) + " = @d WHERE " + BxCoreUtility.QDBColumnName(column) + " IS NULL", "@d", column.DefaultValue);
         }
 
         private static void WidenIfNeeded(BxADONETTransaction tx, List<string> done, DataTable table, DataColumn column)

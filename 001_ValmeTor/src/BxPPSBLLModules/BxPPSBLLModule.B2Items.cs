@@ -123,8 +123,9 @@ namespace BxPPSBLLModules
 
         /// <summary>
         /// Creates (or updates) the operation item of each manufacturing operation through the DI API, with the
-        /// operation's code, description and item group (copying the name of the duplicated item when one is
-        /// given), then saves the operations and, when given, their cost amounts.
+        /// operation's code, description, item group and the operation role (copying the name of the duplicated item
+        /// when one is given), then saves the operations with their requirements and parameters and, when given,
+        /// their cost amounts.
         /// </summary>
         public void ManufacturingOperationItemsCreateOrUpdate(BxDBConnectionParams dbParams, BxPPSDataSet.ManufacturingOperationDataTable operations, BxPPSDataSet.ItemsRow itemToDuplicate,
             BxPPSDataObjectSet.MaCCCostAmountObjectList costAmounts, string warehouseCode, string valuationMethod)
@@ -158,10 +159,14 @@ namespace BxPPSBLLModules
                 }
                 if (!BxCoreUtility.IsEmpty(warehouseCode))
                     InTransaction(dbParams, tx => Execute(tx, "UPDATE \"OITM\" SET \"DfltWH\" = @1 WHERE \"ItemCode\" = @0", operation.OperationCode, warehouseCode));
+                // the operation item plays the operation's role (the item master and the BoM tell operations by it)
+                InTransaction(dbParams, tx => Execute(tx, "UPDATE \"OITM\" SET " + Q(BxPPSDataSet.Me.Items.ItemRoleColumn) + " = @1 WHERE \"ItemCode\" = @0", operation.OperationCode, BxPPSDataSet.VVItemRoleEnum.Operation));
             }
             InTransaction(dbParams, tx =>
             {
                 Save(tx, operations);
+                foreach (BxPPSDataSet.ManufacturingOperationRow operation in operations)
+                    ManufacturingOperationRequirementsSave(tx, operation);
                 if (costAmounts != null)
                 {
                     BxPPSDataSet.MaCCCostAmountDataTable amounts = new BxPPSDataSet.MaCCCostAmountDataTable();
@@ -169,6 +174,62 @@ namespace BxPPSBLLModules
                     Save(tx, amounts);
                 }
             });
+        }
+
+        /// <summary>
+        /// Saves the operation's work-center requirement as the form holds it (its feature, preferred work center and
+        /// mandatory flag), then its other requirements (a removed one carries HasBeenDeleted) and its parameters.
+        /// </summary>
+        private static void ManufacturingOperationRequirementsSave(BxIADONETTransaction tx, BxPPSDataSet.ManufacturingOperationRow operation)
+        {
+            BxPPSDataSet.OperationResourceRequirementsDataTable workCenter = new BxPPSDataSet.OperationResourceRequirementsDataTable();
+            Fill(tx, workCenter, Q(workCenter.OperationCodeColumn) + " = @0 AND " + Q(workCenter.ResourceTypeColumn) + " = @1", null, operation.OperationCode, BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter);
+            if (!operation.IsWorkCenterFeatureTransNull() && operation.WorkCenterFeatureTrans.Length > 0)
+            {
+                BxPPSDataSet.OperationResourceRequirementsRow requirement = workCenter.Count > 0 ? workCenter[0] : workCenter.NewOperationResourceRequirementsRow();
+                requirement.OperationCode = operation.OperationCode;
+                requirement.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
+                requirement.Feature = operation.WorkCenterFeatureTrans;
+                requirement.PreferredWorkCenter = operation.IsPreferredWorkCenterTransNull() ? "" : operation.PreferredWorkCenterTrans;
+                requirement.IsMandatoryResource = !operation.IsIsMandatoryWorkCenterTransNull() && operation.IsMandatoryWorkCenterTrans;
+                requirement.HasBeenDeleted = false;
+                if (workCenter.Count == 0)
+                {
+                    requirement.Code = TEMP_CODE;
+                    workCenter.AddOperationResourceRequirementsRow(requirement);
+                }
+            }
+            Save(tx, workCenter, operation.ResourceRequirements, operation.Parameters);
+        }
+
+        /// <summary>The operations with their requirements (not removed) and parameters; the work-center requirement fills the form's feature, preferred work center and mandatory flag.</summary>
+        private static BxPPSDataSet.ManufacturingOperationDataTable ManufacturingOperationRequirementsRead(BxIADONETTransaction tx, BxPPSDataSet.ManufacturingOperationDataTable operations)
+        {
+            foreach (BxPPSDataSet.ManufacturingOperationRow operation in operations)
+            {
+                BxPPSDataSet.OperationResourceRequirementsDataTable requirements = new BxPPSDataSet.OperationResourceRequirementsDataTable();
+                operation.ResourceRequirements = Fill(tx, requirements, Q(requirements.OperationCodeColumn) + " = @0 AND (" + Q(requirements.HasBeenDeletedColumn) + " IS NULL OR " + Q(requirements.HasBeenDeletedColumn) + " <> 'Y')", Q(requirements.CodeColumn), operation.OperationCode);
+                BxPPSDataSet.ManufacturingOperationParametersDataTable parameters = new BxPPSDataSet.ManufacturingOperationParametersDataTable();
+                operation.Parameters = Fill(tx, parameters, Q(parameters.OperationCodeColumn) + " = @0", Q(parameters.NumberColumn), operation.OperationCode);
+                foreach (BxPPSDataSet.OperationResourceRequirementsRow workCenter in requirements.Cast<BxPPSDataSet.OperationResourceRequirementsRow>().Where(r => r.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter).Take(1))
+                {
+                    operation.WorkCenterFeatureTrans = workCenter.Feature;
+                    operation.PreferredWorkCenterTrans = workCenter.PreferredWorkCenter;
+                    operation.IsMandatoryWorkCenterTrans = workCenter.IsMandatoryResource;
+                    operation.AcceptChanges();
+                }
+            }
+            return operations;
+        }
+
+        private BxPPSDataSet.ManufacturingOperationDataTable ManufacturingOperationRequirementsRead(BxDBConnectionParams dbParams, BxPPSDataSet.ManufacturingOperationDataTable operations)
+        {
+            using (BxIADONETTransaction tx = StartADONETReadOnlyTransaction(null, dbParams))
+            {
+                ManufacturingOperationRequirementsRead(tx, operations);
+                tx.Commit();
+            }
+            return operations;
         }
 
         /// <summary>The manufacturing operation of the operation item; when <paramref name="mustExist"/>, a missing one is an error instead of null.</summary>
@@ -196,6 +257,7 @@ namespace BxPPSBLLModules
             using (BxIADONETTransaction tx = StartADONETReadOnlyTransaction(null, dbParams))
             {
                 tx.Fill(operations, where, Q(operations.OperationCodeColumn));
+                ManufacturingOperationRequirementsRead(tx, operations);
                 if (dataSet != null && operations.Count > 0)
                 {
                     List<string> codes = operations.Cast<BxPPSDataSet.ManufacturingOperationRow>().Select(o => o.OperationCode).ToList();

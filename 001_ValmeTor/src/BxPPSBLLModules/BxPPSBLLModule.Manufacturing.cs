@@ -22,12 +22,12 @@ namespace BxPPSBLLModules
             return Fill(dbParams, table, null, Q(table.OperationCodeColumn));
         }
 
-        /// <summary>The operations whose code matches ("*" and "%" as wildcards; all when empty), by operation code.</summary>
+        /// <summary>The operations whose code matches ("*" and "%" as wildcards; all when empty), by operation code, with their requirements.</summary>
         public BxPPSDataSet.ManufacturingOperationDataTable ManufacturingOperationSearch(BxDBConnectionParams dbParams, string operationCode)
         {
             BxPPSDataSet.ManufacturingOperationDataTable table = new BxPPSDataSet.ManufacturingOperationDataTable();
             string code = (operationCode ?? "").Trim();
-            return Fill(dbParams, table, code.Length == 0 ? null : Q(table.OperationCodeColumn) + " LIKE @0", Q(table.OperationCodeColumn), code.Replace('*', '%'));
+            return ManufacturingOperationRequirementsRead(dbParams, Fill(dbParams, table, code.Length == 0 ? null : Q(table.OperationCodeColumn) + " LIKE @0", Q(table.OperationCodeColumn), code.Replace('*', '%')));
         }
 
         /// <summary>Removes the operation of the item with its resource requirements and parameters, in one transaction.</summary>

@@ -173,7 +173,7 @@ namespace BxPPSBLLModules
         public BxPPSDataSet.ManufacturingOperationRow ManufacturingOperationGetByItemCode(BxDBConnectionParams dbParams, string itemCode)
         {
             BxPPSDataSet.ManufacturingOperationDataTable table = new BxPPSDataSet.ManufacturingOperationDataTable();
-            return First<BxPPSDataSet.ManufacturingOperationRow>(Fill(dbParams, table, Q(table.OperationCodeColumn) + " = @0", null, itemCode));
+            return First<BxPPSDataSet.ManufacturingOperationRow>(ManufacturingOperationRequirementsRead(dbParams, Fill(dbParams, table, Q(table.OperationCodeColumn) + " = @0", null, itemCode)));
         }
 
         public BxPPSDataSet.OperationResourceRequirementsDataTable OperationResourceRequirementsQuery(BxDBConnectionParams dbParams, string where, string orderBy)

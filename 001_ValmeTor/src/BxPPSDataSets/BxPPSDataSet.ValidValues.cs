@@ -437,7 +437,6 @@ namespace BxPPSDataSets
         public enum VVOperationBreakTypeEnum
         {
             None = 0,
-            NoBreak = None,
             SetupBreakInterval = 1,
             JobBreakInterval = 2,
             BreakInterval = 3,
@@ -455,6 +454,7 @@ namespace BxPPSDataSets
             CompleteSplit = 15,
             CompleteSplitPause = 16,
             Continuously = 17,
+            NoBreak = Continuously,
             DevisalViaRework = 18,
             FeatureConstraint = 19,
             FeatureEmployee = 20,

@@ -95,8 +95,10 @@ namespace ValmeTor
                     if (!table.ExtendedProperties.ContainsKey("DBTableName"))
                         continue;
                     string dbTable = BxCoreUtility.DBTableName(table);
+                    // a table without a translation keeps the description the setup gives it (the data set's table name)
+                    string description = BxResourceManagerSet.Me.GetLocalizedString(dbTable.Substring(1));
                     if (dbTable.StartsWith("@"))
-                        tx.ExecuteSQL("UPDATE [OUTB] SET [Descr] = @d WHERE [TableName] = @t", "@d", Cut(BxResourceManagerSet.Me.GetLocalizedString(dbTable.Substring(1))), "@t", dbTable.Substring(1));
+                        tx.ExecuteSQL("UPDATE [OUTB] SET [Descr] = @d WHERE [TableName] = @t", "@d", Cut(description == dbTable.Substring(1) ? table.TableName : description), "@t", dbTable.Substring(1));
                     foreach (DataColumn column in table.Columns)
                         if (!BxCoreUtility.IsTransientColumn(column) && BxCoreUtility.DBColumnName(column).StartsWith("U_"))
                             tx.ExecuteSQL("UPDATE [CUFD] SET [Descr] = @d WHERE [TableID] = @t AND [AliasID] = @f",

@@ -85,8 +85,10 @@ namespace BxExtensionModules.TxLicensingModule
             ((SAPbouiCOM.Button)form.Items.Add("assign", SAPbouiCOM.BoFormItemTypes.it_BUTTON).Specific).Caption = "Assign";
             form.Items.Add("msg", SAPbouiCOM.BoFormItemTypes.it_STATIC);
             FillAdministrationForm(form);
+            // the handler serves every later opening of the form too, so it is added once
+            if (myAdministrationApp == null)
+                app.SBOApplication.ItemEvent += AdministrationForm_ItemEvent;
             myAdministrationApp = app;
-            app.SBOApplication.ItemEvent += AdministrationForm_ItemEvent;
         }
 
         private BxApplication myAdministrationApp;
