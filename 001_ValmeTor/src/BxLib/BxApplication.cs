@@ -293,6 +293,9 @@ namespace BxLib
                 BxFormUI registered;
                 if (myForms.TryGetValue(form.UniqueID, out registered) && registered == form)
                     myForms.Remove(form.UniqueID);
+                // a form that held others while it was open (DisableForServerForm) lets them go
+                foreach (BxFormUI client in myForms.Values)
+                    client.EnableAfterServerForm(form);
             }
         }
 
