@@ -828,7 +828,7 @@ namespace BxPPSDataSets
             Ok = 1,
             OK = Ok,
             Released = 2,
-            SafeChange = 3,
+            SafeChange = Ok,
             Warning = 4,
         }
 
