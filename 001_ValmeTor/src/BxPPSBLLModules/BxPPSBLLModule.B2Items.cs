@@ -164,6 +164,13 @@ namespace BxPPSBLLModules
             }
             InTransaction(dbParams, tx =>
             {
+                // a new row with a stored operation's code (the form updates a copy of the operation it shows) updates it
+                foreach (BxPPSDataSet.ManufacturingOperationRow operation in operations.Cast<BxPPSDataSet.ManufacturingOperationRow>().Where(o => o.RowState == DataRowState.Added && !o.IsCodeNull() && o.Code.Length > 0).ToList())
+                    if (Convert.ToInt32(Scalar(tx, "SELECT COUNT(*) FROM " + Q(operations) + " WHERE " + Q(operations.CodeColumn) + " = @0", operation.Code)) > 0)
+                    {
+                        operation.AcceptChanges();
+                        operation.SetModified();
+                    }
                 Save(tx, operations);
                 foreach (BxPPSDataSet.ManufacturingOperationRow operation in operations)
                     ManufacturingOperationRequirementsSave(tx, operation);
@@ -202,7 +209,7 @@ namespace BxPPSBLLModules
             Save(tx, workCenter, operation.ResourceRequirements, operation.Parameters);
         }
 
-        /// <summary>The operations with their requirements (not removed) and parameters; the work-center requirement fills the form's feature, preferred work center and mandatory flag.</summary>
+        /// <summary>The operations with their requirements (not removed) and parameters; the operation item's name and the work-center requirement fill the form's name, feature, preferred work center and mandatory flag.</summary>
         private static BxPPSDataSet.ManufacturingOperationDataTable ManufacturingOperationRequirementsRead(BxIADONETTransaction tx, BxPPSDataSet.ManufacturingOperationDataTable operations)
         {
             foreach (BxPPSDataSet.ManufacturingOperationRow operation in operations)
@@ -211,13 +218,14 @@ namespace BxPPSBLLModules
                 operation.ResourceRequirements = Fill(tx, requirements, Q(requirements.OperationCodeColumn) + " = @0 AND (" + Q(requirements.HasBeenDeletedColumn) + " IS NULL OR " + Q(requirements.HasBeenDeletedColumn) + " <> 'Y')", Q(requirements.CodeColumn), operation.OperationCode);
                 BxPPSDataSet.ManufacturingOperationParametersDataTable parameters = new BxPPSDataSet.ManufacturingOperationParametersDataTable();
                 operation.Parameters = Fill(tx, parameters, Q(parameters.OperationCodeColumn) + " = @0", Q(parameters.NumberColumn), operation.OperationCode);
+                operation.DescriptionTrans = Convert.ToString(Scalar(tx, "SELECT \"ItemName\" FROM \"OITM\" WHERE \"ItemCode\" = @0", operation.OperationCode));
                 foreach (BxPPSDataSet.OperationResourceRequirementsRow workCenter in requirements.Cast<BxPPSDataSet.OperationResourceRequirementsRow>().Where(r => r.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter).Take(1))
                 {
                     operation.WorkCenterFeatureTrans = workCenter.Feature;
                     operation.PreferredWorkCenterTrans = workCenter.PreferredWorkCenter;
                     operation.IsMandatoryWorkCenterTrans = workCenter.IsMandatoryResource;
-                    operation.AcceptChanges();
                 }
+                operation.AcceptChanges();
             }
             return operations;
         }

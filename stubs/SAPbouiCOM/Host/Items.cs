@@ -113,6 +113,7 @@ namespace SAPbouiCOM.Host
                 case BoFormItemTypes.it_OPTION_BUTTON:
                 case BoFormItemTypes.it_LINKED_BUTTON:
                 case BoFormItemTypes.it_STATIC:
+                case BoFormItemTypes.it_GRID:
                 case BoFormItemTypes.it_PICTURE: press = () => { }; break;
             }
             if (press != null)
