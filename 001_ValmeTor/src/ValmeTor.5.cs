@@ -453,7 +453,7 @@ namespace ValmeTor
         /// </summary>
         public static string DATABASEVERSION = "1379";
 
-        public static string DATABASEVERSIONBASEDONHASH = "3CDF579C486836CFD6C54073A8C6A490";
+        public static string DATABASEVERSIONBASEDONHASH = "ACB197AD329F7164C12810A747F7B0D2";
 
         /// <summary>
         /// Name of a foreign key whose presence signals that FK constraints are installed.

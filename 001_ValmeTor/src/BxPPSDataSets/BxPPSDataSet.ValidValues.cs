@@ -395,6 +395,10 @@ namespace BxPPSDataSets
         public enum VVMTOOrderTypeEnum
         {
             [VVCode("O")] Outsourced = 0,
+            [VVCode("202")] ProductionOrder = 1,
+            [VVCode("22")] Purchase = 2,
+            [VVCode("540000006")] PurchaseQuotation = 3,
+            [VVCode("1470000113")] PurchaseRequest = 4,
         }
 
         public enum VVMilestoneTypeEnum
@@ -577,7 +581,6 @@ namespace BxPPSDataSets
         public enum VVOrderTypeEnum
         {
             MS = 3,
-            OPUR = 4,
             [VVCode("202")] ProductionOrder = 6,
             PO_ProductionOrder = ProductionOrder,
             ProductionOrderSBO = ProductionOrder,
@@ -587,6 +590,7 @@ namespace BxPPSDataSets
             vvProduction = Production,
             ProductionOrderCode = 8,
             [VVCode("22")] Purchase = 9,
+            OPUR = Purchase,
             [VVCode("540000006")] PurchaseQuotation = 10,
             SB_PurchaseQuotation = PurchaseQuotation,
             [VVCode("1470000113")] PurchaseRequest = 11,
@@ -812,7 +816,7 @@ namespace BxPPSDataSets
         {
             [VVCode("O")] Open = 0,
             BOSIO_O = Open,
-            [VVCode("R")] usp_Released = 1,
+            usp_Released = Open,
         }
 
         public enum VVSerialBatchEnum
