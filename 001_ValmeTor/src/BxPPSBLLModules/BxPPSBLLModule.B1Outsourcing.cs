@@ -376,8 +376,12 @@ namespace BxPPSBLLModules
                 BxPPSDataObjectSet.ProductionOrderOperationObjectList operations = new BxPPSDataObjectSet.ProductionOrderOperationObjectList();
                 operations.LoadFromDataTableWithAllProperties(ops);
                 BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation = operations.FirstOrDefault(o => PurchaseOrderLineExtensionsQueryByOperationBxId(dbParams, o.Code).Count == 0);
-                if (operation != null)
-                    PurchaseOrderLineExtensionCreate(dbParams, po, operation, po.CardCodeSBO, Dec(line, "QuantitySBO"));
+                if (operation == null)
+                    continue;
+                PurchaseOrderLineExtensionCreate(dbParams, po, operation, po.CardCodeSBO, Dec(line, "QuantitySBO"));
+                string extensionCode = PurchaseOrderLineExtensionsQueryByOperationBxId(dbParams, operation.Code)[0].Code;
+                PurchaseOrderLineMaterialsCreate(dbParams, MaterialsGetAllRequiredForProdOrderOperation(dbParams, operation.Code), po.CardCodeSBO, operation.Code, extensionCode, 0m, Dec(line, "QuantitySBO"));
+                PurchaseOrderLineProductsCreate(dbParams, ProdOrderProductLinesQueryForOperationCode(dbParams, operation.Code), po.CardCodeSBO, operation.Code, null, extensionCode, 0m, Dec(line, "QuantitySBO"));
             }
         }
 

@@ -118,7 +118,17 @@ namespace ValmeTor.BusinessServiceFramework
                 line = table.PurchaseOrderDocLineColumn;
             }
             string where = And(Q(entry) + " = @0", line != null && lineNumber >= 0 ? Q(line) + " = @1" : null);
-            return Module(dbParams).FillWhere(dbParams, table, where, Q(table.CodeColumn), docEntry, lineNumber);
+            return WithMTOOrderTypes(Module(dbParams).FillWhere(dbParams, table, where, Q(table.CodeColumn), docEntry, lineNumber));
+        }
+
+        /// <summary>The references with their MTO order type: their order type, outsourced for a purchase order made for a production order's operation.</summary>
+        internal static BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable WithMTOOrderTypes(BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable table)
+        {
+            foreach (BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow row in table.Where(r => !r.IsNull("OrderType")))
+                row.MTOOrderTypeTrans = row.OrderType == BxPPSDataSet.VVOrderTypeEnum.Purchase && !BxCoreUtility.IsEmpty(row["ProductionOrderDocEntry"])
+                    ? BxPPSDataSet.VVMTOOrderTypeEnum.Outsourced : BxPPSDataSet.VVMTOOrderType.ToEnum(BxPPSDataSet.VVOrderType.ToString(row.OrderType));
+            table.AcceptChanges();
+            return table;
         }
 
         private static string Q(DataColumn column)

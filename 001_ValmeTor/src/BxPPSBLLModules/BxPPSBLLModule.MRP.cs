@@ -83,7 +83,7 @@ namespace ValmeTor.BusinessServiceFramework
         public BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable SOLReferences_QueryByMRPScenario(BxDBConnectionParams dbParams, string scenarioCode)
         {
             BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable table = new BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable();
-            return Module(dbParams).FillWhere(dbParams, table, BxCoreUtility.QDBColumnName(table.MTOScenarioColumn) + " = @0", BxCoreUtility.QDBColumnName(table.CodeColumn), scenarioCode);
+            return WithMTOOrderTypes(Module(dbParams).FillWhere(dbParams, table, BxCoreUtility.QDBColumnName(table.MTOScenarioColumn) + " = @0", BxCoreUtility.QDBColumnName(table.CodeColumn), scenarioCode));
         }
 
         /// <summary>True when top order line references were made for the scenario (it is an MTO scenario).</summary>

@@ -121,6 +121,9 @@ namespace BxPPSBLLModules
         /// <summary>Stores the added, changed and deleted material rows.</summary>
         public void PurchaseOrderLineMaterialsUpdate(BxDBConnectionParams dbParams, BxPPSDataSet.PurchaseOrderLineMaterialsDataTable materials)
         {
+            // the quantity to transfer that the details form changes is what of the planned quantity is not yet transferred
+            foreach (BxPPSDataSet.PurchaseOrderLineMaterialsRow row in materials)
+                row["QuantityPlanned"] = Dec(row, "QuantityTransfered") + Dec(row, "QuantityToTransferTrans");
             InTransaction(dbParams, tx => Save(tx, materials));
         }
 

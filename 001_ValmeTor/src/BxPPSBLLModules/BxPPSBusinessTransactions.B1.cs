@@ -84,6 +84,16 @@ namespace BxPPSBLLModules
                     int entry;
                     if (!source.IsNull("RecommendationDocEntry") && entries.TryGetValue(source.RecommendationDocEntry, out entry))
                         row.RecommendationDocEntry = entry;
+                    // the reference is planned for its recommendation's due date; the top order line's due date is its delivery date
+                    BxPPSDataSet.OrderRecommendationRow recommendation = row.IsNull("RecommendationDocEntry") ? null : recommendations.FindByDocEntrySBO(row.RecommendationDocEntry);
+                    if (recommendation != null)
+                    {
+                        row["ItemCode"] = recommendation["ItemCodeSBO"];
+                        row["ScheduledDate"] = recommendation["DueDateSBO"];
+                    }
+                    if (!row.IsNull("TopSalesOrderDocEntry") || !row.IsNull("TopSalesQuotationDocEntry"))
+                        row["TopOrderLineDueDate"] = Scalar(tx, "SELECT [ShipDate] FROM " + (row.IsNull("TopSalesOrderDocEntry") ? "[QUT1]" : "[RDR1]") + " WHERE [DocEntry] = @0 AND [LineNum] = @1",
+                            row.IsNull("TopSalesOrderDocEntry") ? row.TopSalesQuotationDocEntry : row.TopSalesOrderDocEntry, row.TopOrderDocLine) ?? DBNull.Value;
                     references.AddOrderRecomTopOrderLinesReferenceRow(row);
                 }
                 Save(tx, recommendations, references);
@@ -237,13 +247,13 @@ namespace ValmeTor.BusinessServiceFramework
         {
         }
 
-        /// <summary>Stores the recommendations and references of an MTO result under the scenario (a quotation's made when missing); its absolute entry (0 when there is no such scenario).</summary>
+        /// <summary>Stores the recommendations and references of an MTO result under the scenario (made when missing); its absolute entry (0 when there is no such scenario).</summary>
         public int OrderRecommendations_CreateFromPPS(BxDBConnectionParams dbParams, string scenarioCode, BxPPSDataSet result, bool isQuotation, out BxPPSDataSet.OrderRecommendationDataTable created)
         {
-            // a quotation's simulation deletes its scenario before it runs again: the scenario is made anew
-            if (isQuotation && !string.IsNullOrEmpty(scenarioCode) && MRPScenario_GetByScenarioCode(dbParams, scenarioCode) == null)
+            // the MTO picker names a new scenario, and a quotation's simulation deletes its scenario before it runs again: the scenario is made
+            if (!string.IsNullOrEmpty(scenarioCode) && MRPScenario_GetByScenarioCode(dbParams, scenarioCode) == null)
                 Module(dbParams).ExecuteStatement(dbParams, "INSERT INTO [OMRP] ([AbsEntry], [AbsoluteEntry], [MRPScenarioCode], [Code], [U_BXPIsMTO], [U_BXPIsQuotation]) "
-                    + "SELECT COALESCE(MAX([AbsEntry]), 0) + 1, COALESCE(MAX([AbsEntry]), 0) + 1, @0, @0, 'Y', 'Y' FROM [OMRP]", scenarioCode);
+                    + "SELECT COALESCE(MAX([AbsEntry]), 0) + 1, COALESCE(MAX([AbsEntry]), 0) + 1, @0, @0, 'Y', @1 FROM [OMRP]", scenarioCode, isQuotation ? "Y" : "N");
             return Module(dbParams).OrderRecommendationsCreateFromResult(dbParams, MRPScenario_GetByScenarioCode(dbParams, scenarioCode), result, out created);
         }
 
@@ -335,7 +345,8 @@ namespace ValmeTor.BusinessServiceFramework
                 : SOLReferences_QueryForSalesOrProdOrPurchOrder(dbParams, topOrderType, true, false, docEntry, lineNumber);
             foreach (BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow row in table.Cast<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow>().ToList())
             {
-                bool problem = !row.IsNull("ScheduledDate") && !row.IsNull("TopOrderLineDueDate")
+                // the report compares the order made for the reference (production or purchase order) with its top order
+                bool problem = !row.IsNull("ScheduledDate") && !row.IsNull("TopOrderLineDueDate") && (!BxCoreUtility.IsEmpty(row["ProductionOrderDocEntry"]) || !BxCoreUtility.IsEmpty(row["PurchaseOrderDocEntry"]))
                     && (row.ScheduledDate > row.TopOrderLineDueDate.AddDays(lateDays) || row.ScheduledDate < row.TopOrderLineDueDate.AddDays(-earlyDays));
                 if (!problem)
                     row.Delete();

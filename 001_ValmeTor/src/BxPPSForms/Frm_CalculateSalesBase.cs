@@ -139,6 +139,7 @@ namespace ValmeTor.BxPPSForms
 					// document before that are included.
 					App.ServiceManager.UIFactory.NewFrm_CalculateSalesResults( Sales_LinesDataTable, DocType, myDocEntry, UseSchemasInRecursiveBoMs, TraceCalculatedValues, OverwriteCalculationBaseQuantityInSubBoMs );
 					Close();
+					bubbleEvent.Value = false;
 					return;
 				}
 			}

@@ -158,8 +158,7 @@ namespace ValmeTor.BxPPSForms
 
         myPurchaseOrderDocNumEditText.ValueAsInt = puoRow.DocNumSBO;
         myPurchaseOrderSeries = puoRow.SeriesSBO;
-        // The series is selected by description, because the combo value and description differ.
-        myPurchaseOrderDocNumEditText.SeriesComboBox.Select(myPurchaseOrderSeries.ToString(), SAPbouiCOM.BoSearchKey.psk_ByDescription);
+        myPurchaseOrderDocNumEditText.SeriesComboBox.Select(myPurchaseOrderSeries.ToString(), SAPbouiCOM.BoSearchKey.psk_ByValue);
 
         OnPurchaseOrderChanged(true, puoRow);
       }
@@ -741,7 +740,7 @@ namespace ValmeTor.BxPPSForms
 
         if (bubbleEvent.Value) // IF EVENT PROCESS FAILED, EXIT!!
         {
-          if (eventData.BeforeAction)
+          if (!eventData.BeforeAction) // the check boxes hold their new value after the press
           {
             if (eventData.ItemUID == myTransferMaterialCheckBox.DataEntryItemUniqueID)
               OnTransferMaterialCheckboxPressed();

@@ -135,6 +135,24 @@ namespace ValmeTor.BxPPSForms
 			}
 		}
 
+		public override void InitializeComponent ()
+		{
+			// the top order and its line (as the procurement orders form shows them), the scenario and the graph
+			BxItemBox itembox = new BxItemBox (App, this, new BxLayoutConditions (1, true, 5, false));
+			myTopOrderDocNumItem = myTopOrderType == BxPPSDataSet.VVOrderTypeEnum.Production ? AddProdOrderDocNumLabeledItem (itembox, L.TopOrder, UID_TopOrderDocNumber, false)
+				: AddSalesOrderDocNumLabeledItem (itembox, L.TopOrder, UID_TopOrderDocNumber, false);
+			myTopOrderDocNumItem.Enable = false;
+			myMTOScenarioItem = itembox.AddLabeledEditText (L.MTOScenario, UID_MTOScenario, 0, 0, UID_MTOScenario, null, BxLib.BxDataType.dt_SHORT_TEXT, 50);
+			myMTOScenarioItem.Enable = false;
+			itembox = new BxItemBox (App, this, new BxLayoutConditions (1, false, 5, true));
+			myTopOrderLineItem = itembox.AddLabeledEditText (L.TopOrderLine, UID_TopOrderLine, 0, 0, UID_TopOrderLine, null, BxLib.BxDataType.dt_SHORT_TEXT, 11);
+			myTopOrderLineItem.Enable = false;
+			myGanttActiveXItem = new ExGantt (App, this, new BxLayoutConditions (BxItemBoxOrientationEnum.Horizontal, true, 5, false), UID_Gantt, SBOForm.ClientHeight - 100);
+			myGantt = myGanttActiveXItem.Gantt;
+			AddOKButton ();
+			base.InitializeComponent ();
+		}
+
 		protected override void AfterLoadCompleted ()
 		{
 			base.AfterLoadCompleted ();

@@ -127,9 +127,7 @@ namespace ValmeTor.BxPPSForms
       SetUDSDecimalValue(myQuantityToOrderItem, myPuOExtensionToLoad.PlannedQuantityTrans);
       SetUDSDecimalValue(myQuantityOnOrderItem, myPuOExtensionToLoad.QuantityOnOrder);
       SetUDSDecimalValue(myQuantityReceivedItem, myPuOExtensionToLoad.QuantityReceived);
-      // The open quantity is not derived from the loaded row; it always starts at zero and the
-      // item is disabled, so the user cannot change it.
-      SetUDSDecimalValue(myQuantityOpenItem, 0.0m);
+      SetUDSDecimalValue(myQuantityOpenItem, myPuOExtensionToLoad.QuantityOnOrder - myPuOExtensionToLoad.QuantityReceived);
       SetUDSIntValue(myPurchaseOrderDocEntryItem, myPuOExtensionToLoad.PurchaseOrderDocEntry);
       SetUDSIntValue(myPurchaseOrderDocNumItem, myPuOExtensionToLoad.PurchaseOrderDocNum);
       SetUDSIntValue(myProdOrderDocEntryItem, myPuOExtensionToLoad.ProductionOrderDocEntry);

@@ -2582,8 +2582,8 @@ public class SBOFrm_ProductionOrder : SBOFrm_BoMOrProdOrder
 					prodOrder.Obj.PlannedQuantity = (double) prodQuantity;
 					prodOrder.Obj.ProductionOrderType = BoProductionOrderTypeEnum.bopotSpecial;
 					prodOrder.Obj.ProductionOrderStatus = BoProductionOrderStatusEnum.boposPlanned;
-					prodOrder.Obj.UserFields.Fields.Item(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders.MTOScenarioColumn.ColumnName).Value = this.myMTOScenarioCode;
-					prodOrder.Obj.UserFields.Fields.Item(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders.CustomCodeColumn.ColumnName).Value = customCode;
+					prodOrder.Obj.UserFields.Fields.Item(BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders.MTOScenarioColumn)).Value = this.myMTOScenarioCode;
+					prodOrder.Obj.UserFields.Fields.Item(BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders.CustomCodeColumn)).Value = customCode;
 					int x = 0;
 					foreach (BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductTrees_LinesObjectRow bomLine in reworkLines)
 					{
@@ -2595,11 +2595,11 @@ public class SBOFrm_ProductionOrder : SBOFrm_BoMOrProdOrder
 						prodOrder.Obj.Lines.PlannedQuantity = (double) bomLine.QuantitySBO;
 						prodOrder.Obj.Lines.Warehouse = bomLine.WarehouseSBO;
 						prodOrder.Obj.Lines.UserFields.Fields.Item(
-							BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders_Lines.RowTypeColumn.ColumnName).Value =(int)bomLine.RowType;
+							BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders_Lines.RowTypeColumn)).Value =(int)bomLine.RowType;
 						prodOrder.Obj.Lines.UserFields.Fields.Item(
-							BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders_Lines.RowImageColumn.ColumnName).Value = bomLine.RowImage;
+							BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders_Lines.RowImageColumn)).Value = bomLine.RowImage;
 						prodOrder.Obj.Lines.UserFields.Fields.Item(
-							BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders_Lines.MilestoneTypeColumn.ColumnName).Value = (int)bomLine.MilestoneType;
+							BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.ProductionOrders_Lines.MilestoneTypeColumn)).Value = (int)bomLine.MilestoneType;
 						prodOrder.Obj.Lines.Add();
 						x++;
 					}
