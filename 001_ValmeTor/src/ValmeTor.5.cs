@@ -453,7 +453,7 @@ namespace ValmeTor
         /// </summary>
         public static string DATABASEVERSION = "1379";
 
-        public static string DATABASEVERSIONBASEDONHASH = "ACB197AD329F7164C12810A747F7B0D2";
+        public static string DATABASEVERSIONBASEDONHASH = "C05D15568B0D3B1C0A5EA751E1E19EC5";
 
         /// <summary>
         /// Name of a foreign key whose presence signals that FK constraints are installed.

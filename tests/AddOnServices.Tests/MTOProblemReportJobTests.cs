@@ -33,6 +33,7 @@ namespace AddOnServices.Tests
                 reference.TopOrderDocLine = 0;
                 reference.TopOrderLineDueDate = due;
                 reference.ScheduledDate = due.AddDays(daysLate);
+                reference.ProductionOrderDocEntry = docEntry; // the order made for it
                 references.AddOrderRecomTopOrderLinesReferenceRow(reference);
             }
             myApp.BusinessTransactions.SOLReferences_Create(myApp.DBConnectionParams, references);
