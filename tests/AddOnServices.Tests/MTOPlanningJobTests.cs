@@ -1,23 +1,28 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using BxDALforADONET;
 using BxLibCore;
 using BxPPSBOImplementations;
 using BxPPSDataSets;
+using BxPPSLocalization;
 using Xunit;
 
 namespace AddOnServices.Tests
 {
-    /// <summary>Job "MTO planning" (menu BxMTOScn, go-to BXMTOPL): what Frm_SOLPicker's CreateMTOScenario and HandleMTOResults call for a picked sales order line.</summary>
+    /// <summary>Job "MTO planning" (menu BxMTOScn, go-to BXMTOPL): the top order picker (Frm_SOLPicker) as the client sends it.</summary>
+    [Collection(ClientConsole.Collection)]
     public class MTOPlanningJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
+        private readonly ClientConsole myClient;
         private readonly string myKey = "M" + Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        public MTOPlanningJobTests(CompanyDatabase db)
+        public MTOPlanningJobTests(CompanyDatabase db, ClientConsole client)
         {
             myApp.BrokerConnect(db.Params);
+            myClient = client;
         }
 
         /// <summary>A made-to-order item (planned by MRP, or by its tree with planning "N") whose tree has a material and an assembly operation of one hour.</summary>
@@ -36,36 +41,39 @@ namespace AddOnServices.Tests
             }
         }
 
+        /// <summary>The picker (BxMTOScn) refuses OK without a picked line; OK on the loaded line of the item plans it into recommendations and references of the new scenario.</summary>
         [Fact]
         public void PickedSalesOrderLineIsPlannedIntoRecommendationsOfTheScenario()
         {
-            int scenario = 1000000 + new Random().Next(100000000);
-            AddMTOItem(myApp, myKey, scenario);
-            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
-            {
-                tx.ExecuteSQL("INSERT INTO OMRP (AbsEntry, AbsoluteEntry, MRPScenarioCode, Code) VALUES (@a, @a, @c, @c)", "@a", scenario, "@c", myKey);
-                tx.Commit();
-            }
+            AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
             SAPbobsCOM.Company company = myApp.DICompany._DICompany;
             SAPbobsCOM.Documents order = (SAPbobsCOM.Documents)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
             order.CardCode = "C1000";
-            order.DocDueDate = DateTime.Today.AddDays(40);
+            order.DocDueDate = new DateTime(2031, 3, 1);
             order.Lines.ItemCode = myKey;
             order.Lines.Quantity = 7;
             order.Lines.WarehouseCode = "01";
-            order.Lines.ShipDate = DateTime.Today.AddDays(40);
+            order.Lines.ShipDate = new DateTime(2031, 3, 1);
             Assert.Equal(0, order.Add());
             int docEntry = int.Parse(company.GetNewObjectKey());
 
-            BxPPSDataSet.TopOrdersLinesForPickerRow picked = myApp.BusinessTransactions.SalesOrders_QueryForPicker(myApp.DBConnectionParams, true, docEntry, -1, null, null, null, BxCoreUtility.NULL_Date, BxCoreUtility.NULL_Date).Single();
-            List<BxOrderReference> topOrders = new List<BxOrderReference> { new BxOrderReference(picked.OrderTypeTrans, picked.DocEntryTrans, picked.DocLineTrans - 1) };
-            BxPPSDataSet result = myApp.ServiceManager.OpenBxPPSBSMRP().Run_MTOScenario(myApp, myKey, topOrders, null, false, BxCoreUtility.NULL_Date);
-            BxPPSDataSet.OrderRecommendationDataTable created;
-            int absEntry = myApp.BusinessTransactions.OrderRecommendations_CreateFromPPS(myApp.DBConnectionParams, myKey, result, false, out created);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLPicker());
+            myClient.Send("set " + form + " MTOScnro " + myKey);
+            Assert.Contains("[smt_Error]: " + L.NoRowsSelectedInTheGrid, myClient.Send("click " + form + " 1"));
+            Assert.Null(myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey));
+            myClient.Send("set " + form + " FLTItmCd " + myKey);
+            myClient.Send("click " + form + " BTLoadSOs");
+            myClient.Send("setcell " + form + " SOLGrid SelectedTrans 0 Y");
+            string answer = myClient.Send("click " + form + " 1");
+            myClient.Send("close " + Regex.Match(answer, @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value);
 
-            Assert.Equal(scenario, absEntry);
-            Assert.Contains(created, r => r.ItemCodeSBO == myKey && r.QuantitySBO == 7m);
-            Assert.Contains(myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, myKey), r => r.TopSalesOrderDocEntry == docEntry);
+            Assert.True(myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).IsMTO);
+            BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow reference = myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, myKey).Cast<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow>().Single();
+            Assert.Equal(docEntry, reference.TopSalesOrderDocEntry);
+            Assert.Equal(myKey, reference.ItemCode);
+            Assert.Equal(7m, reference.Quantity);
+            Assert.Equal(new DateTime(2031, 3, 1), reference.TopOrderLineDueDate);
+            Assert.False(reference.IsNull("ScheduledDate"));
         }
     }
 }

@@ -10,14 +10,62 @@ namespace AddOnServices.Tests
     /// Job "MTO procurement drill-downs" (go-tos BXMTOPR/BXMTOPG of the sales order, drill-down of the problem report):
     /// what Frm_ProcurementOrders loads for a top sales order line, named as each caller names it.
     /// </summary>
+    [Collection(ClientConsole.Collection)]
     public class MTOProcurementJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
+        private readonly ClientConsole myClient;
         private readonly string myKey = "R" + Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        public MTOProcurementJobTests(CompanyDatabase db)
+        public MTOProcurementJobTests(CompanyDatabase db, ClientConsole client)
         {
             myApp.BrokerConnect(db.Params);
+            myClient = client;
+        }
+
+        /// <summary>The sales order's go-to BXMTOPR lists the line's orders by their order type; the purchase order's BXMTOSRF (order type OPUR) opens on its references.</summary>
+        [Fact]
+        public void ProcurementOrdersOfTheLineAndReferencesOfThePurchaseOrderOpen()
+        {
+            int docEntry = 1500000000 + new Random().Next(100000000);
+            SAPbobsCOM.Documents purchase = (SAPbobsCOM.Documents)myApp.DICompany._DICompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oPurchaseOrders);
+            purchase.CardCode = "C1000";
+            purchase.DocDueDate = new DateTime(2031, 2, 1);
+            purchase.Lines.ItemCode = "FRAME";
+            purchase.Lines.Quantity = 2;
+            Assert.Equal(0, purchase.Add());
+            int purchaseEntry = int.Parse(myApp.DICompany._DICompany.GetNewObjectKey());
+            BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable references = new BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable();
+            foreach (BxPPSDataSet.VVOrderTypeEnum orderType in new[] { BxPPSDataSet.VVOrderTypeEnum.ProductionOrder, BxPPSDataSet.VVOrderTypeEnum.Purchase })
+            {
+                BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow reference = references.NewOrderRecomTopOrderLinesReferenceRow();
+                reference.Code = reference.Name = myKey + (int)orderType;
+                reference.MTOScenario = reference.ItemCode = myKey;
+                reference.TopOrderType = BxPPSDataSet.VVOrderTypeEnum.SO_SalesOrder;
+                reference.TopSalesOrderDocEntry = docEntry;
+                reference.TopOrderDocLine = 0;
+                reference.OrderType = orderType;
+                reference.Quantity = 2;
+                reference.IsGrouped = false;
+                if (orderType == BxPPSDataSet.VVOrderTypeEnum.Purchase)
+                {
+                    reference.PurchaseOrderDocEntry = purchaseEntry;
+                    reference.PurchaseOrderDocLine = 0;
+                }
+                references.AddOrderRecomTopOrderLinesReferenceRow(reference);
+            }
+            myApp.BusinessTransactions.SOLReferences_Create(myApp.DBConnectionParams, references);
+
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ProcurementOrders(BxPPSDataSet.VVOrderTypeEnum.ot_SalesOrder, docEntry, 1, 0, 1));
+            string rows = myClient.Send("rows " + form + " ORCMGrid");
+            myClient.Send("close " + form);
+            Assert.Matches(myKey + @" \|  \| 202 \|", rows);
+            Assert.Matches(myKey + @" \|  \| 22 \|", rows);
+
+            form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLReferences(BxPPSDataSet.VVOrderTypeEnum.OPUR, purchaseEntry, 1, 0, 1));
+            rows = myClient.Send("rows " + form + " SORefGrid");
+            myClient.Send("close " + form);
+            Assert.Contains(myKey, rows);
         }
 
         [Fact]

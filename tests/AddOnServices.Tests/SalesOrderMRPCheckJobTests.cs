@@ -1,40 +1,44 @@
 using System;
-using System.Collections.Generic;
-using BxLibCore;
-using ValmeTor.BusinessServiceFramework;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace AddOnServices.Tests
 {
-    /// <summary>Job "sales order extension: MRP delivery-date check" (button of the sales order, 139): what OnMRPCheckButtonPressed runs for the order's lines.</summary>
+    /// <summary>Job "sales order extension: MRP delivery-date check" (sales order 139): its MRP check button as the client sends it.</summary>
+    [Collection(ClientConsole.Collection)]
     public class SalesOrderMRPCheckJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
+        private readonly ClientConsole myClient;
         private readonly string myKey = "C" + Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        public SalesOrderMRPCheckJobTests(CompanyDatabase db)
+        public SalesOrderMRPCheckJobTests(CompanyDatabase db, ClientConsole client)
         {
             myApp.BrokerConnect(db.Params);
+            myClient = client;
         }
 
+        /// <summary>The check of an open order writes the date its lines can be made into the order's MRP date field.</summary>
         [Fact]
-        public void CheckGivesTheDateTheLineCanBeMade()
+        public void CheckGivesTheDateTheLinesCanBeMade()
         {
             MTOPlanningJobTests.AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000), "N");
-            // GetItemListForMRPCheck: each line due tomorrow, the order's start date empty
-            BxPPSBSMRP.MRPCheckItemEntry line = new BxPPSBSMRP.MRPCheckItemEntry();
-            line.ItemCode = myKey;
-            line.Quantity = 4;
-            line.Warehouse = "01";
-            line.DueDate = DateTime.Today.AddDays(1);
-            line.StartDate = BxCoreUtility.NULL_Date;
-            line.AllocationStrategy = BxPPSDataSets.BxPPSDataSet.VVAllocationStrategyEnum.as_Normal;
-            DateTime mrpDate;
+            SAPbobsCOM.Company company = myApp.DICompany._DICompany;
+            SAPbobsCOM.Documents order = (SAPbobsCOM.Documents)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
+            order.CardCode = "C1000";
+            order.DocDueDate = DateTime.Today.AddDays(20);
+            order.Lines.ItemCode = myKey;
+            order.Lines.Quantity = 4;
+            order.Lines.WarehouseCode = "01";
+            order.Lines.ShipDate = DateTime.Today.AddDays(20);
+            Assert.Equal(0, order.Add());
 
-            myApp.ServiceManager.OpenBxPPSBSMRP().RunMRPCheckWithProgressBar(myApp, new List<BxPPSBSMRP.MRPCheckItemEntry> { line }, out mrpDate, null);
+            string form = Regex.Match(myClient.Send("record 139 " + company.GetNewObjectKey()), @"opened (F_\d+)").Groups[1].Value;
+            Assert.DoesNotContain("[smt_Error]", myClient.Send("click " + form + " BXPPS101"));
+            string mrpDate = Regex.Match(myClient.Send("items " + form), @"BXPPS100  it_EDIT = '(\d*)'").Groups[1].Value;
+            myClient.Send("close " + form);
 
-            Assert.False(BxCoreUtility.IsNullDate(mrpDate));
-            Assert.True(mrpDate >= DateTime.Today);
+            Assert.True(DateTime.ParseExact(mrpDate, "yyyyMMdd", null) >= DateTime.Today);
         }
     }
 }
