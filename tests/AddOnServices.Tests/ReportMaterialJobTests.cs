@@ -117,6 +117,11 @@ namespace AddOnServices.Tests
             order.Lines.Quantity = 7;
             order.Lines.WarehouseCode = "01";
             order.Lines.ShipDate = DateTime.Today.AddDays(10);
+            order.Lines.Add();
+            order.Lines.ItemCode = "S" + myKey;
+            order.Lines.Quantity = 3;
+            order.Lines.WarehouseCode = "01";
+            order.Lines.ShipDate = DateTime.Today.AddDays(12);
             Assert.Equal(0, order.Add());
 
             int salesOrder = int.Parse(my.Company.GetNewObjectKey());
@@ -124,9 +129,12 @@ namespace AddOnServices.Tests
 
             BxPPSDataSet.ItemShortageReportDataTable shortages = my.App.ServiceManager.OpenBxPPSBSMRP().Run_MissingPartsReportMaterialFlow();
 
-            BxPPSDataSet.ItemShortageReportRow sold = shortages.Single(r => r.ItemCodeTrans == "S" + myKey);
-            Assert.Equal(salesOrder, sold.DocumentEntryTrans);
-            Assert.Equal(5m, sold.QuantityTrans);
+            // each line is short by what it lacks itself: the first shortage is booked back, not counted again
+            BxPPSDataSet.ItemShortageReportRow[] sold = shortages.Where(r => r.ItemCodeTrans == "S" + myKey).ToArray();
+            Assert.Equal(salesOrder, sold[0].DocumentEntryTrans);
+            Assert.Equal(new[] { 5m, 3m }, sold.Select(r => r.QuantityTrans));
+            // the production order supplies its product, it does not consume it
+            Assert.DoesNotContain(shortages, r => r.ItemCodeTrans == "P" + myKey);
             // 4 products of 3 materials each need 12 of the 5 in stock
             BxPPSDataSet.ItemShortageReportRow material = shortages.Single(r => r.ItemCodeTrans == "M" + myKey);
             Assert.Equal(BxPPSDataSet.VVItemShortageOrderTypeEnum.ProductionOrderLine, material.OrderTypeTrans);

@@ -427,13 +427,14 @@ namespace BxPPSBLLModules
 
         /// <summary>
         /// What an MRP plan does to the stock, in inventory units: receipts (purchase, production,
-        /// stock) add, requirements (sales, forecasts, materials, minimum levels) take away. The
-        /// plans hold inventory units.
+        /// stock, the children a production order gives back, a shortage booked back) add,
+        /// requirements (sales, forecasts, materials, minimum levels) take away. The plans hold
+        /// inventory units.
         /// </summary>
         public void CalculateDeltaQuantity(ref decimal deltaQuantity, decimal quantity, bool isBaseUoM, BxPPSDataSet.VVMRPResourceTypeEnum resourceType, BxPPSDataObjectSet.ItemsObjectRow item)
         {
             string name = resourceType.ToString().ToLowerInvariant();
-            bool isPurchase = name.Contains("purchas") || name == "po" || name.Contains("prapo");
+            bool isPurchase = name.Contains("purchas") || name == "po" || name.Contains("prapo") || name.Contains("createchild") || name == "productionorderissue";
             bool isRequirement = new[] { "sales", "forecast", "material", "component", "issue", "input", "demand", "minim", "consume", "requirement", "sufo", "reservation", "blocker" }
                 .Any(k => name.Contains(k)) && !isPurchase;
             deltaQuantity = (isRequirement ? -1m : 1m) * quantity;

@@ -754,9 +754,9 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                             mrpStats.StatusUpdateCallback.Invoke(BxPPSBLLModule.BxPPSStatusDisplayMessageType.SubStatus, L.CollectingProductionOrdersFormat(le_rdoc, productionOrdersObjectList.Count), 0);
 
                         int lineId = 0;
-                        // Standard-type orders are booked as self-issue at their start date; other
-                        // types as product supply at their due date.
-                        bool IsFromPlannedOrder = (docrow.ProductionOrderTypeSBO == BxPPSDataSet.VVProductionOrderTypeEnum.Standard);
+                        // Disassembly orders take their product at their start date; other
+                        // types supply it at their due date.
+                        bool IsFromPlannedOrder = (docrow.ProductionOrderTypeSBO == BxPPSDataSet.VVProductionOrderTypeEnum.Disassembly);
 
                         SResPlan resourceplan = new SResPlan();
 
@@ -883,7 +883,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                                 BxPPSDataObjectSet.ItemsObjectRow item = dcache.GetItemRow(childrow.ItemNoSBO);
                                 string uomCode = item.InventoryUOMSBO;
 
-                                // Negative planned quantities and all lines of standard-type
+                                // Negative planned quantities and all lines of disassembly
                                 // orders are booked as created child material at the order due
                                 // date, using the absolute quantity; the rest is demand at the
                                 // line due date.
