@@ -1140,16 +1140,16 @@ namespace ValmeTor
 
                                     if (!BxCoreUtility.IsEmpty(orderRecommendationRow.DueTime))
                                     {
-                                        prodOrderFields.Item(BxPPSDataSet.Me.ProductionOrders.DueTimeColumn.ColumnName).Value = orderRecommendationRow.DueTime.AsDateTime;
+                                        prodOrderFields.Item(BxPPSDataSet.Me.ProductionOrders.DueTimeColumn.DBColumnName()).Value = orderRecommendationRow.DueTime.AsDateTime;
                                     }
 
                                     if (!BxCoreUtility.IsEmpty(orderRecommendationRow.BXProductionComments))
                                     {
-                                        prodOrderFields.Item(BxPPSDataSet.Me.ProductionOrders.BXProductionCommentsColumn.ColumnName).Value = orderRecommendationRow.BXProductionComments;
+                                        prodOrderFields.Item(BxPPSDataSet.Me.ProductionOrders.BXProductionCommentsColumn.DBColumnName()).Value = orderRecommendationRow.BXProductionComments;
                                     }
 
-                                    prodOrderFields.Item(BxPPSDataSet.Me.ProductionOrders.AllocationStateColumn.ColumnName).Value = 2;
-                                    prodOrderFields.Item(BxPPSDataSet.Me.ProductionOrders.AllocationMessageColumn.ColumnName).Value = L.NoAllocation;
+                                    prodOrderFields.Item(BxPPSDataSet.Me.ProductionOrders.AllocationStateColumn.DBColumnName()).Value = 2;
+                                    prodOrderFields.Item(BxPPSDataSet.Me.ProductionOrders.AllocationMessageColumn.DBColumnName()).Value = L.NoAllocation;
 
                                     try
                                     {
@@ -1166,7 +1166,7 @@ namespace ValmeTor
                                         }
                                         finally
                                         {
-                                            if (mycount != null)
+                                            if (mycount != null && Marshal.IsComObject(mycount))
                                             {
                                                 Marshal.ReleaseComObject(mycount);
                                                 mycount = null;
@@ -1198,7 +1198,7 @@ namespace ValmeTor
                                             }
                                             finally
                                             {
-                                                if (mycount != null)
+                                                if (mycount != null && Marshal.IsComObject(mycount))
                                                 {
                                                     Marshal.ReleaseComObject(mycount);
                                                     mycount = null;

@@ -97,5 +97,34 @@ namespace AddOnServices.Tests
             Assert.Equal(docEntry, stored.ProductionOrderDocEntry);
             Assert.Contains(stored.ResourceRequirements, r => r.Feature == "F" + myPlanning.Key);
         }
+        [Fact]
+        public void MessageCreateAndFixProdOrdersMakesTheRecommendedOrder()
+        {
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            string product = AddProductWithRouting(myPlanning.AddWorkCenterWithShifts(), app.ServiceManager.GetNextSequence());
+            int recommendation;
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                recommendation = Convert.ToInt32(tx.Query("SELECT COALESCE(MAX(DocEntry), 0) + 1 FROM [@BXPORDERRECOMMENDATION]").Rows[0][0]);
+                tx.ExecuteSQL("INSERT INTO [@BXPORDERRECOMMENDATION] (DocEntry, ItemCode, Quantity, DueDate, U_BXPDueTime, U_BXPBXProductionComments, DocDate, OrderType, Status, Warehouse, ObjAbs, ObjType, Origin) " +
+                    "VALUES (@d, @i, 4, @t, 1200, 'from the test', @t, 0, 'O', '01', 0, 199, 'M')", "@d", recommendation, "@i", product, "@t", DateTime.Today.AddDays(15));
+                tx.Commit();
+            }
+
+            // what the message board hands the CreateAndFixProdOrders handler
+            typeof(global::ValmeTor.ValmeTor).GetMethod("OnMessageBoardProdOrderCreateAndFix", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(app, new object[] { new BXSRFTools.BXBoardMessage(global::ValmeTor.ValmeTor.MSGCODE_CREATEPRODORDERANDFIX, "test", global::ValmeTor.ValmeTor.MSGDEST_BXPPS, "TEST",
+                    global::ValmeTor.ValmeTor.MSGPARM_ORDERRECOMMENDATIONDOCENTRYLIST, recommendation.ToString()) });
+
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                System.Data.DataRow order = tx.Query("SELECT PlannedQty, Status, U_BXPBXProductionComments FROM OWOR WHERE ItemCode = @i", "@i", product).Rows.Cast<System.Data.DataRow>().Single();
+                Assert.Equal(4m, Convert.ToDecimal(order[0]));
+                Assert.Equal("R", order[1]);
+                Assert.Equal("from the test", order[2]);
+                Assert.Equal("D", tx.Query("SELECT Status FROM [@BXPORDERRECOMMENDATION] WHERE DocEntry = @d", "@d", recommendation).Rows[0][0]);
+            }
+        }
     }
 }
