@@ -31,7 +31,8 @@ namespace AddOnServices.Tests
     ///       }
     ///   }
     ///
-    /// Send returns once the client prompts again, every message box is answered and the output is quiet. A message
+    /// Send returns once the client prompts again (or has answered a box a background thread showed after the prompt),
+    /// every message box is answered and the output is quiet. A message
     /// box is answered with button BoxAnswer (1 unless the test sets it; 0: the test answers with "click F_n 2").
     /// Run(() => ...) runs add-on code on the add-on's UI thread. Leave no form open.
     /// </summary>
@@ -125,7 +126,7 @@ namespace AddOnServices.Tests
                 string now;
                 bool answered;
                 lock (myOut) { now = myOut.ToString(mark, myOut.Length - mark); answered = BoxAnswer == 0 || myAnswered >= myBoxes; }
-                if (now == last && answered && now.EndsWith("sbo> "))
+                if (now == last && answered && (now.EndsWith("sbo> ") || Regex.IsMatch(now, @"answered: \d+\s*$")))
                     return now;
                 if (DateTime.Now > end) throw new TimeoutException("client did not finish '" + command + "': " + now);
                 last = now;

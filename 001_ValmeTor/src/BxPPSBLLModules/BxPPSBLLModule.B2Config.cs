@@ -171,15 +171,16 @@ namespace BxPPSBLLModules
 
 namespace BxPPSBLLModules.QueryParamClasses
 {
-    /// <summary>The date a production order filter applies to (in the order of ProductionOrdersRow.DateTypeEnum).</summary>
-    public enum DateType
+    /// <summary>The date a production order filter applies to (the values of ProductionOrdersRow.DateTypeEnum): the
+    /// forms keep it as the number's text in their combos and parse it back.</summary>
+    public static class DateType
     {
-        ReleaseDate,
-        DueDate,
-        BeginDate,
-        OrderDate,
-        StartDate,
+        public const int ReleaseDate = 0;
+        public const int DueDate = 1;
+        public const int BeginDate = 2;
+        public const int OrderDate = 3;
+        public const int StartDate = 4;
         /// <summary>No date filter.</summary>
-        ALLDATES
+        public const int ALLDATES = 5;
     }
 }

@@ -77,10 +77,11 @@ namespace BxPPSBLLModules
             return OperationsWhere(tx, true, true, Q(table.ProductionOrderDocEntryColumn) + " = @0", docEntry);
         }
 
-        /// <summary>The order (with its lines when <paramref name="withLines"/>) inside the caller's transaction.</summary>
-        public BxPPSDataObjectSet.ProductionOrdersObjectRow ProdOrderGetByDocEntryWithProdOrderLineInner(object dal, BxIADONETTransaction tx, int docEntry, bool withLines)
+        /// <summary>The order with its lines inside the caller's transaction (the cockpit recalculates what it returns);
+        /// <paramref name="forUpdate"/> is not needed here.</summary>
+        public BxPPSDataObjectSet.ProductionOrdersObjectRow ProdOrderGetByDocEntryWithProdOrderLineInner(object dal, BxIADONETTransaction tx, int docEntry, bool forUpdate)
         {
-            return OrdersByDocEntries(tx, new[] { docEntry }, withLines).FirstOrDefault();
+            return OrdersByDocEntries(tx, new[] { docEntry }, true).FirstOrDefault();
         }
 
         public BxPPSDataObjectSet.ProductionOrders_LinesObjectRow ProdOrderLinesQueryByDocEntryAndLine(BxDBConnectionParams dbParams, int docEntry, int lineNumber)

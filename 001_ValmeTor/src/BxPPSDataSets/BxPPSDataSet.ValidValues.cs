@@ -746,6 +746,8 @@ namespace BxPPSDataSets
         {
             OnHold = 0,
             Started = 1,
+            /// <summary>An order the warehouse add-on (Produmex) has no status for.</summary>
+            [VVCode("")] None = 2,
         }
 
         public enum VVProductionOrderStatusEnum

@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using BxDALInterfaces;
+using BxPPS_BLL;
+using BxPPSBLLModules;
+using BxPPSDataSets;
+using Xunit;
+
+namespace AddOnServices.Tests
+{
+    /// <summary>Job "production management cockpit" (menu BXPPSPPOAM): the form as the client sends it loads the released order and recalculates it.</summary>
+    [Collection(ClientConsole.Collection)]
+    public class ProductionCockpitJobTests : IClassFixture<CompanyDatabase>
+    {
+        private readonly BxDBConnectionParams myParams;
+        private readonly ClientConsole myClient;
+        private readonly AllocationJobTests myPlanning;
+
+        public ProductionCockpitJobTests(CompanyDatabase db, ClientConsole client)
+        {
+            myParams = db.Params;
+            myClient = client;
+            myPlanning = new AllocationJobTests(db);
+        }
+
+        [Fact]
+        public void CockpitLoadsTheReleasedOrderAndRecalculationAllocatesIt()
+        {
+            string workCenter = myPlanning.AddWorkCenterWithShifts();
+            int docEntry = myPlanning.AddReleasedOrderWithOperation(workCenter);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ProductionOrderAllocationManagement());
+            myClient.Send("click " + form + " BXRLSD");
+            myClient.Send("set " + form + " BXPOF " + docEntry);
+            myClient.Send("set " + form + " BXPOT " + docEntry);
+            myClient.Send("click " + form + " BTLOAD");
+            Assert.Contains("0 | N | N | ", myClient.Send("rows " + form + " GRDPLAPRO"));
+
+            myClient.Send("setcell " + form + " GRDPLAPRO COLSEL 0 Y");
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " BTRECALC"));
+            HostWithAddOn.Wait(() => BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry })
+                .Cast<BxPPSDataSet.ResourceAllocationRow>().Any(a => a.WorkCenterCode == workCenter), 60, "the recalculation allocated nothing");
+            myClient.Send("close " + form);
+        }
+    }
+}
