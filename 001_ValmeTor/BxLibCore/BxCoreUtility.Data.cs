@@ -63,14 +63,15 @@ namespace BxLibCore
 
         /// <summary>
         /// Gives a user-table row its Code and Name (the same value): the unifier itself, or, with
-        /// makeUnique, a time stamp to the millisecond followed by the unifier, so rows made in one
-        /// go stay apart by their unifier and rows made at other times by the stamp.
+        /// makeUnique, a temporary code: "-", a time stamp to the millisecond and the unifier, so rows
+        /// made in one go stay apart by their unifier and rows made at other times by the stamp (the
+        /// forms take a code beginning with "-" as one not stored yet).
         /// </summary>
         public static void SetCodeAndName(this DataRow row, object unifier, bool makeUnique)
         {
             string code = ToString(unifier);
             if (makeUnique)
-                code = DateTime.Now.ToString("yyMMddHHmmssfff", CultureInfo.InvariantCulture) + code;
+                code = "-" + DateTime.Now.ToString("yyMMddHHmmssfff", CultureInfo.InvariantCulture) + code;
             int max = row.Table.Columns["Code"].MaxLength;
             if (max > 0 && code.Length > max) code = code.Substring(code.Length - max);
             row["Code"] = code;

@@ -31,8 +31,8 @@ namespace AddOnServices.Tests
     ///       }
     ///   }
     ///
-    /// Send returns once the client prompts again (or has answered a box a background thread showed after the prompt),
-    /// every message box is answered and the output is quiet. A message
+    /// Send returns once the client has prompted again, every message box is answered and the output is quiet (what a
+    /// background thread of the add-on shows after the prompt may come later: wait for its result). A message
     /// box is answered with button BoxAnswer (1 unless the test sets it; 0: the test answers with "click F_n 2").
     /// Run(() => ...) runs add-on code on the add-on's UI thread. Leave no form open.
     /// </summary>
@@ -126,7 +126,7 @@ namespace AddOnServices.Tests
                 string now;
                 bool answered;
                 lock (myOut) { now = myOut.ToString(mark, myOut.Length - mark); answered = BoxAnswer == 0 || myAnswered >= myBoxes; }
-                if (now == last && answered && (now.EndsWith("sbo> ") || Regex.IsMatch(now, @"answered: \d+\s*$")))
+                if (now == last && answered && now.Contains("sbo> "))
                     return now;
                 if (DateTime.Now > end) throw new TimeoutException("client did not finish '" + command + "': " + now);
                 last = now;

@@ -8,7 +8,9 @@ using Xunit;
 
 namespace AddOnServices.Tests
 {
-    /// <summary>Job "FlexProd daily production plan" (menu BXFPDP): what Frm_FPDailyPlanSave calls on OK to store the week's plan.</summary>
+    /// <summary>Job "FlexProd daily production plan" (menu BXFPDP): the form as the client sends it (a week with blank rows
+    /// saved, calculated, approved into production orders) and what Frm_FPDailyPlanSave calls on OK to store the week's plan.</summary>
+    [Collection(ClientConsole.Collection)]
     public class FlexProdDailyPlanJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly BxDBConnectionParams myParams;
@@ -17,8 +19,13 @@ namespace AddOnServices.Tests
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
         private readonly DateTime myWeek = DateTime.Today.AddDays(21);
 
-        public FlexProdDailyPlanJobTests(CompanyDatabase db)
+        private readonly ClientConsole myClient;
+        private readonly AllocationJobTests myPlanning;
+
+        public FlexProdDailyPlanJobTests(CompanyDatabase db, ClientConsole client)
         {
+            myClient = client;
+            myPlanning = new AllocationJobTests(db);
             myParams = db.Params;
             myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
             myFlexProd = BxPPS_BLLModulesManager.Get(myParams).GetFlexProdModule();
@@ -54,6 +61,34 @@ namespace AddOnServices.Tests
 
             SaveWeek("", 0m);
             Assert.Null(Stored());
+        }
+        [Fact]
+        public void WeekWithBlankRowsIsSavedAndItsApprovedDayBecomesProductionOrders()
+        {
+            string workCenter = myPlanning.AddWorkCenterWithShifts(), team = "T" + myPlanning.Key, reason = "R" + myPlanning.Key;
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO [@BXPEMPRESOURCE] (Code, Name, U_BXPIsActive) VALUES (@c, @c, 'Y')", "@c", team);
+                tx.ExecuteSQL("INSERT INTO [@BXPFPDAILYPLANCHANGEREASONS] (Code, Name) VALUES (@c, 'More orders')", "@c", reason);
+                tx.Commit();
+            }
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_FPDailyProductionPlan());
+            myClient.Send("set " + form + " DPPDtFr " + myWeek.AddDays(35).ToString("yyyyMMdd"));
+            myClient.Send("click " + form + " DPPLoad");
+            foreach (string cell in new[] { "AssemblyWorkCenter " + workCenter, "ItemCode BIKE", "NewQuantityProdUoMTrans 4", "TeamIdentifier " + team, "OrderingSequence 1" })
+                myClient.Send("setcell " + form + " DPPGrid " + cell.Replace(" ", " 0 "));
+            Assert.Contains("[smt_Success]", myClient.Send("click " + form + " 1"));
+            BxPPSDataSet.FPDailyPlansRow saved = myModule.FPDailyPlans_QueryByDateInterval(myParams, myWeek.AddDays(28), myWeek.AddDays(49), false)
+                .Cast<BxPPSDataSet.FPDailyPlansRow>().Single(r => r.AssemblyWorkCenter == workCenter);
+
+            string preview = System.Text.RegularExpressions.Regex.Match(myClient.Send("click " + form + " DPPCalc"), @"form opened: (BXFPDPPW_\d+)").Groups[1].Value;
+            Assert.Contains("[smt_Error]: " + BxPPSLocalization.L.ChangeReasonMustNotBeEmpty, myClient.Send("click " + preview + " DPPWApp"));
+            myClient.Send("set " + preview + " CHGRES " + reason);
+            myClient.Send("click " + preview + " DPPWApp");
+            HostWithAddOn.Wait(() => { using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+                return tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = 'BIKE' AND U_BXPCustomCode = @c", "@c", "FP" + saved.Day.ToString("yyyyMMdd")).Rows.Count > 0; },
+                120, "no production orders generated");
+            myClient.Send("close " + form);
         }
     }
 }

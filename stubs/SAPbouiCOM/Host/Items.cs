@@ -356,7 +356,10 @@ namespace SAPbouiCOM.Host
                         // A text that is no number is a value (the add-on selects values with the default key).
                         if (index is string text && !int.TryParse(text, out _)) return List.FirstOrDefault(v => v.Value == text);
                         int i = Convert.ToInt32(index); return i >= 0 && i < List.Count ? List[i] : null;
-                    case BoSearchKey.psk_ByDescription: return List.FirstOrDefault(v => v.Description == Convert.ToString(index));
+                    case BoSearchKey.psk_ByDescription:
+                        // A number (no text) is a position whatever the key (the add-on selects the first entry so).
+                        if (index is int n) return n >= 0 && n < List.Count ? List[n] : null;
+                        return List.FirstOrDefault(v => v.Description == Convert.ToString(index));
                     default: return List.FirstOrDefault(v => v.Value == Convert.ToString(index));
                 }
             }
