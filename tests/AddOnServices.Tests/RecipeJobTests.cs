@@ -11,14 +11,18 @@ using Xunit;
 namespace AddOnServices.Tests
 {
     /// <summary>Jobs of the food module: recipe editor (J22, menu BXRECEDT) and recipe mass release (J23, menu BXREMREL).</summary>
+    [Collection(ClientConsole.Collection)]
     public class RecipeJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly BxDBConnectionParams myParams;
         private readonly BxPPSBLLModule myModule;
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        public RecipeJobTests(CompanyDatabase db)
+        private readonly ClientConsole myClient;
+
+        public RecipeJobTests(CompanyDatabase db, ClientConsole client)
         {
+            myClient = client;
             myParams = db.Params;
             myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
         }
@@ -44,6 +48,7 @@ namespace AddOnServices.Tests
             recipe.Version = 1;
             recipe.Released = false;
             recipe.Quantity = 10m;
+            recipe.OrderMultipleInProdUoM = 1m;
             recipe.RecipeQuantityMode = BxPPSDataSet.VVRecipeQuantityModeEnum.Absolute;
             recipes.AddRecipeRow(recipe);
             int order = 0;
@@ -53,6 +58,7 @@ namespace AddOnServices.Tests
                 line.Code = line.Name = "L" + order + item;
                 line.ItemCode = component;
                 line.Quantity = 2m + order;
+                line.RowType = BxPPSDataSet.VVBOMRowTypeEnum.Material;
                 line.VisualOrder = order++;
                 recipe.RecipeLines.AddRecipeLinesRow(line);
             }
@@ -118,6 +124,19 @@ namespace AddOnServices.Tests
             Assert.Equal(1, myModule.ProductTreeGetByProductCode(myParams, item).RecipeVersion);
             Assert.Equal(10m, Convert.ToDecimal(Scalar("SELECT [Qauntity] FROM [OITT] WHERE [Code] = @p", "@p", item)));
             Assert.Equal("FRAME,WHEEL", Scalar("SELECT GROUP_CONCAT([Code] ORDER BY [VisOrder]) FROM [ITT1] WHERE [Father] = @p", "@p", item));
+        }
+        /// <summary>J22: the recipe editor opened on a stored recipe (as from the item master) shows it, its order multiple included.</summary>
+        [Fact]
+        public void EditorReloadsTheStoredRecipe()
+        {
+            string item = "RE" + myKey;
+            AddRecipe(item);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_RecipeEditor(item, 1));
+            string items = myClient.Send("items " + form);
+            Assert.Contains("BXPROD  it_EDIT = '" + item + "'", items);
+            Assert.Contains("OrderMultipleInProdUoM  it_COMBO_BOX = '1'", items);
+            Assert.Contains("BXGREEDT  it_GRID (2 rows)", items);
+            myClient.Send("close " + form);
         }
     }
 }

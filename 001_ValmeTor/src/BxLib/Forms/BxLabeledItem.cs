@@ -320,7 +320,8 @@ namespace BxLib
                 string s = ValueAsString.Trim();
                 return s.Length == 0 ? 0m : decimal.Parse(s, NumberStyles.Number, CultureInfo.InvariantCulture);
             }
-            set { ValueAsString = value.ToString(CultureInfo.InvariantCulture); }
+            // without the trailing zeros of the value's scale (a stored 1.000000 is the combo value "1")
+            set { ValueAsString = value.ToString("0.############################", CultureInfo.InvariantCulture); }
         }
 
         public double ValueAsDouble
