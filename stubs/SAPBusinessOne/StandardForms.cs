@@ -16,7 +16,7 @@ namespace SAPBusinessOne
         public static readonly Dictionary<string, string> MenuForms = new Dictionary<string, string>
         {
             { "2049", "149" }, { "2050", "139" }, { "2305", "142" }, { "3073", "150" },
-            { "4353", "672" }, { "4369", "65211" }, { "4368", "65217" }, { "4370", "65200" }
+            { "4353", "672" }, { "4369", "65211" }, { "4368", "65215" }, { "4370", "65200" }, { "4371", "540010007" }, { "2306", "143" }, { "2307", "182" }
         };
 
         /// <summary>Form type of a business object's form (Application.OpenForm).</summary>
@@ -34,7 +34,16 @@ namespace SAPBusinessOne
             { "150", new[] { "OITM", "ItemCode", null, null, "ItemParams", "ItemCode" } },
             { "139", new[] { "ORDR", "DocEntry", "RDR1", "DocEntry", "DocumentParams", "DocEntry" } },
             { "149", new[] { "OQUT", "DocEntry", "QUT1", "DocEntry", "DocumentParams", "DocEntry" } },
-            { "142", new[] { "OPOR", "DocEntry", "POR1", "DocEntry", "DocumentParams", "DocEntry" } }
+            { "142", new[] { "OPOR", "DocEntry", "POR1", "DocEntry", "DocumentParams", "DocEntry" } },
+            { "143", new[] { "OPDN", "DocEntry", "PDN1", "DocEntry", "DocumentParams", "DocEntry" } },
+            { "182", new[] { "ORPD", "DocEntry", "RPD1", "DocEntry", "DocumentParams", "DocEntry" } }
+        };
+
+        /// <summary>The DI API object of a document form.</summary>
+        private static readonly Dictionary<string, SAPbobsCOM.BoObjectTypes> theDocuments = new Dictionary<string, SAPbobsCOM.BoObjectTypes>
+        {
+            { "139", SAPbobsCOM.BoObjectTypes.oOrders }, { "149", SAPbobsCOM.BoObjectTypes.oQuotations }, { "142", SAPbobsCOM.BoObjectTypes.oPurchaseOrders },
+            { "143", SAPbobsCOM.BoObjectTypes.oPurchaseDeliveryNotes }, { "182", SAPbobsCOM.BoObjectTypes.oPurchaseReturns }
         };
 
         public static string ObjectKeyXml(string formType, string key)
@@ -49,10 +58,49 @@ namespace SAPBusinessOne
             string formType;
             if (!ObjectForms.TryGetValue(type, out formType)) formType = ((int)type).ToString();
             FormHost f = Open(formType);
+            if (f == null || string.IsNullOrEmpty(key) || !theRecords.ContainsKey(formType)) return f;
+            LoadRecord(f, key);
+            return f;
+        }
+
+        /// <summary>Find mode, button "1": the first record whose header matches the values typed into the form's bound fields is loaded.</summary>
+        public void FindRecord(FormHost f)
+        {
             string[] r;
-            if (f == null || string.IsNullOrEmpty(key) || !theRecords.TryGetValue(formType, out r)) return f;
+            if (!theRecords.TryGetValue(f.TypeEx, out r)) return;
+            var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item(r[0]);
+            var conditions = new ConditionsHost();
+            foreach (ItemHost it in f.ItemsHost.List.ToArray())
+            {
+                if (!(it.Specific is SpecificBase sb) || !sb.Bind.DataBound || sb.Bind.TableName != r[0] || sb.RawValue == "") continue;
+                Condition c = conditions.Count == 0 ? conditions.Add() : AndNext(conditions);
+                c.Alias = sb.Bind.Alias;
+                c.Operation = BoConditionOperation.co_EQUAL;
+                c.CondVal = sb.RawValue;
+            }
+            head.Query(conditions);
+            if (head.Size == 0)
+            {
+                head.InsertRecord(0);
+                myApp.StatusBar.SetText("No matching records found", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                return;
+            }
+            LoadRecord(f, head.GetValue(r[1], 0));
+        }
+
+        private static Condition AndNext(Conditions conditions)
+        {
+            conditions.Item(conditions.Count - 1).Relationship = BoConditionRelationship.cr_AND;
+            return conditions.Add();
+        }
+
+        /// <summary>Shows a record in a system form: et_FORM_DATA_LOAD before and after, OK mode.</summary>
+        private void LoadRecord(FormHost f, string key)
+        {
+            string formType = f.TypeEx;
+            string[] r = theRecords[formType];
             string xml = ObjectKeyXml(formType, key);
-            if (!f.RaiseData(BoEventTypes.et_FORM_DATA_LOAD, true, xml)) return f;
+            if (!f.RaiseData(BoEventTypes.et_FORM_DATA_LOAD, true, xml)) return;
             Query(f, r[0], r[1], key);
             if (((DBDataSourceHost)f.DataSources.DBDataSources.Item(r[0])).Size == 0)
                 throw new System.Runtime.InteropServices.COMException("No matching records found [" + r[0] + " " + key + "]", -2028);
@@ -64,7 +112,6 @@ namespace SAPBusinessOne
             }
             f.Mode = BoFormMode.fm_OK_MODE;
             f.RaiseData(BoEventTypes.et_FORM_DATA_LOAD, false, xml);
-            return f;
         }
 
         private static void Query(FormHost f, string table, string keyColumn, string key)
@@ -77,10 +124,24 @@ namespace SAPBusinessOne
             f.DataSources.DBDataSources.Item(table).Query(conditions);
         }
 
-        /// <summary>Stores a new production order from form 65211 through the DI API; returns the ObjectKey XML.</summary>
+        /// <summary>Stores a new production order (65211) or document (139, 149, 142, 143, 182) from its form through the DI API; returns the ObjectKey XML.</summary>
         public string AddData(FormHost f)
         {
+            if (theDocuments.ContainsKey(f.TypeEx)) return WriteDocument(f, false);
             if (f.TypeEx != "65211") return "";
+            return WriteProductionOrder(f, false);
+        }
+
+        /// <summary>Stores the changes of the record shown (update mode, button "1") through the DI API; returns the ObjectKey XML.</summary>
+        public string UpdateData(FormHost f)
+        {
+            if (theDocuments.ContainsKey(f.TypeEx)) return WriteDocument(f, true);
+            if (f.TypeEx != "65211") return "";
+            return WriteProductionOrder(f, true);
+        }
+
+        private string WriteProductionOrder(FormHost f, bool update)
+        {
             var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item("OWOR");
             var matrix = (MatrixHost)f.ItemsHost.Get("37").Specific;
             matrix.FlushToDataSource();
@@ -89,28 +150,104 @@ namespace SAPBusinessOne
             try
             {
                 var order = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+                if (update && !order.GetByKey(int.Parse(head.GetValue("DocEntry", 0)))) throw new Exception(company.GetLastErrorDescription());
                 order.ItemNo = head.GetValue("ItemCode", 0);
+                if (head.GetValue("Series", 0) != "") order.Series = int.Parse(head.GetValue("Series", 0));
                 order.PlannedQuantity = Num(head.GetValue("PlannedQty", 0));
                 string due = head.GetValue("DueDate", 0);
                 if (due != "") order.DueDate = DateTime.ParseExact(due, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
                 if (head.GetValue("Warehouse", 0) != "") order.Warehouse = head.GetValue("Warehouse", 0);
-                if (head.GetValue("Status", 0) == "R") order.ProductionOrderStatus = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased;
-                for (int i = 0, n = 0; i < lines.Size; i++)
+                string status = head.GetValue("Status", 0);
+                if (status != "") order.ProductionOrderStatus = (SAPbobsCOM.BoProductionOrderStatusEnum)"PRLC".IndexOf(status);
+                int n = 0;
+                for (int i = 0; i < lines.Size; i++)
                 {
                     if (lines.GetValue("ItemCode", i) == "") continue;
-                    if (n++ > 0) order.Lines.Add();
+                    NextLine(order.Lines, n++);
                     order.Lines.ItemNo = lines.GetValue("ItemCode", i);
+                    if (lines.GetValue("ItemType", i) != "") order.Lines.ItemType = (SAPbobsCOM.ProductionItemType)int.Parse(lines.GetValue("ItemType", i));
                     order.Lines.PlannedQuantity = Num(lines.GetValue("PlannedQty", i));
                     if (lines.GetValue("BaseQty", i) != "") order.Lines.BaseQuantity = Num(lines.GetValue("BaseQty", i));
+                    if (lines.GetValue("wareHouse", i) != "") order.Lines.Warehouse = lines.GetValue("wareHouse", i);
+                    CopyUserFields(lines, i, order.Lines.UserFields);
                 }
-                if (order.Add() != 0) throw new Exception(company.GetLastErrorDescription());
+                for (; n < order.Lines.Count; n++) { order.Lines.SetCurrentLine(n); order.Lines.ItemNo = ""; }
+                CopyUserFields(head, 0, order.UserFields);
+                if ((update ? order.Update() : order.Add()) != 0) throw new Exception(company.GetLastErrorDescription());
+                if (update) return ObjectKeyXml("65211", head.GetValue("DocEntry", 0));
                 string key = company.GetNewObjectKey();
-                head.Clear(); head.InsertRecord(0); head.SetValue("Status", 0, "P");
+                head.Clear(); head.InsertRecord(0); head.SetValue("Status", 0, "P"); head.SetValue("Type", 0, "S"); head.SetValue("Series", 0, DefaultSeries("202"));
                 lines.Clear(); lines.InsertRecord(0);
                 matrix.Clear();
                 return ObjectKeyXml("65211", key);
             }
             finally { company.Disconnect(); }
+        }
+
+        /// <summary>A document (header and matrix 38 lines) added or updated through the DI API.</summary>
+        private string WriteDocument(FormHost f, bool update)
+        {
+            string[] r = theRecords[f.TypeEx];
+            var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item(r[0]);
+            var matrix = (MatrixHost)f.ItemsHost.Get("38").Specific;
+            matrix.FlushToDataSource();
+            var lines = (DBDataSourceHost)f.DataSources.DBDataSources.Item(r[2]);
+            var company = (SAPbobsCOM.Company)myApp.DICompanyFactory();
+            try
+            {
+                var doc = (SAPbobsCOM.Documents)company.GetBusinessObject(theDocuments[f.TypeEx]);
+                if (update && !doc.GetByKey(int.Parse(head.GetValue("DocEntry", 0)))) throw new Exception(company.GetLastErrorDescription());
+                doc.CardCode = head.GetValue("CardCode", 0);
+                if (head.GetValue("DocDate", 0) != "") doc.DocDate = Date(head.GetValue("DocDate", 0));
+                if (head.GetValue("DocDueDate", 0) != "") doc.DocDueDate = Date(head.GetValue("DocDueDate", 0));
+                if (head.GetValue("Comments", 0) != "") doc.Comments = head.GetValue("Comments", 0);
+                CopyUserFields(head, 0, doc.UserFields);
+                int n = 0;
+                for (int i = 0; i < lines.Size; i++)
+                {
+                    if (lines.GetValue("ItemCode", i) == "") continue;
+                    NextLine(doc.Lines, n++);
+                    doc.Lines.ItemCode = lines.GetValue("ItemCode", i);
+                    doc.Lines.Quantity = Num(lines.GetValue("Quantity", i));
+                    if (lines.GetValue("WhsCode", i) != "") doc.Lines.WarehouseCode = lines.GetValue("WhsCode", i);
+                    if (lines.GetValue("ShipDate", i) != "") doc.Lines.ShipDate = Date(lines.GetValue("ShipDate", i));
+                    if (lines.GetValue("Price", i) != "") doc.Lines.UnitPrice = Num(lines.GetValue("Price", i));
+                    CopyUserFields(lines, i, doc.Lines.UserFields);
+                }
+                for (; n < doc.Lines.Count; n++) { doc.Lines.SetCurrentLine(n); doc.Lines.ItemCode = ""; }
+                if ((update ? doc.Update() : doc.Add()) != 0) throw new Exception(company.GetLastErrorDescription());
+                if (update) return ObjectKeyXml(f.TypeEx, head.GetValue("DocEntry", 0));
+                string key = company.GetNewObjectKey();
+                head.Clear(); head.InsertRecord(0); head.SetValue("Series", 0, DefaultSeries(f.ObjectType));
+                lines.Clear(); lines.InsertRecord(0);
+                matrix.Clear(); matrix.AddRow(1);
+                return ObjectKeyXml(f.TypeEx, key);
+            }
+            finally { company.Disconnect(); }
+        }
+
+        /// <summary>The n-th line of a DI object's lines (from 0): an existing one, else a new one.</summary>
+        private static void NextLine(SAPbobsCOM.StandIn.Lines lines, int n)
+        {
+            if (n < lines.Count) lines.SetCurrentLine(n);
+            else lines.Add();
+        }
+
+        /// <summary>The user fields (U_...) a record of the form holds go to the DI object; empty ones are left as they are.</summary>
+        private static void CopyUserFields(DBDataSourceHost source, int record, SAPbobsCOM.UserFields target)
+        {
+            SAPbobsCOM.Fields fields = target.Fields;
+            for (int i = 0; i < fields.Count; i++)
+            {
+                SAPbobsCOM.Field field = fields.Item(i);
+                string v = source.GetValue(field.Name, record);
+                if (v != "") field.Value = v;
+            }
+        }
+
+        private static DateTime Date(string yyyyMMdd)
+        {
+            return DateTime.ParseExact(yyyyMMdd, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private static double Num(string s)
@@ -136,6 +273,8 @@ namespace SAPBusinessOne
             sales.Add("2050", "Sales Order", BoMenuType.mt_STRING, -1);
             MenusHost purch = Popup(modules, "2304", "Purchasing - A/P");
             purch.Add("2305", "Purchase Order", BoMenuType.mt_STRING, -1);
+            purch.Add("2306", "Goods Receipt PO", BoMenuType.mt_STRING, -1);
+            purch.Add("2307", "Goods Return", BoMenuType.mt_STRING, -1);
             MenusHost inv = Popup(modules, "3072", "Inventory");
             inv.Add("3073", "Item Master Data", BoMenuType.mt_STRING, -1);
             MenusHost prod = Popup(modules, "4352", "Production");
@@ -145,6 +284,7 @@ namespace SAPBusinessOne
             MenusHost mrp = Popup(modules, "43543", "MRP");
             mrp.Add("4370", "MRP Wizard", BoMenuType.mt_STRING, -1);
             mrp.Add("4368", "Order Recommendation", BoMenuType.mt_STRING, -1);
+            mrp.Add("4371", "Procurement Confirmation Wizard", BoMenuType.mt_STRING, -1);
             Popup(top, "4864", "Tools");
             Popup(top, "5888", "Window");
             MenusHost help = Popup(top, "6144", "Help");
@@ -172,11 +312,12 @@ namespace SAPBusinessOne
             }
             FormHost active = myApp.Forms.ActiveFormHost;
             if (active == null) return;
+            if (uid == "1292" && Types.Contains(active.TypeEx) && active.ItemsHost.Get(active.ActiveItem)?.Specific is MatrixHost rows) rows.AddRow(1);
             if (uid == "1281") active.Mode = BoFormMode.fm_FIND_MODE;
             else if (uid == "1282") active.Mode = BoFormMode.fm_ADD_MODE;
         }
 
-        public static readonly string[] Types = { "169", "65211", "672", "150", "139", "149", "142", "65200", "65217", "65215" };
+        public static readonly string[] Types = { "169", "65211", "672", "150", "139", "149", "142", "143", "182", "65200", "65217", "65215", "540010007" };
 
         /// <summary>Opens a system form of the given type (et_FORM_LOAD to the add-ons); null if one stopped it.</summary>
         public FormHost Open(string type)
@@ -191,6 +332,7 @@ namespace SAPBusinessOne
                 case "169": f.Title = "Main Menu"; BuildMainMenu(f); return;
                 case "65211":
                     f.Title = "Production Order";
+                    f.ObjectType = "202";
                     Db(f, "OWOR"); Db(f, "WOR1");
                     f.DataSources.DBDataSources.Item("OWOR").SetValue("Status", 0, "P");
                     f.DataSources.DBDataSources.Item("OWOR").SetValue("Series", 0, DefaultSeries("202"));
@@ -234,21 +376,58 @@ namespace SAPBusinessOne
                 case "139":
                 case "149":
                 case "142":
-                    string head = type == "139" ? "ORDR" : type == "149" ? "OQUT" : "OPOR";
-                    string lines = type == "139" ? "RDR1" : type == "149" ? "QUT1" : "POR1";
-                    f.Title = type == "139" ? "Sales Order" : type == "149" ? "Sales Quotation" : "Purchase Order";
+                case "143":
+                case "182":
+                    string head = theRecords[type][0], lines = theRecords[type][2];
+                    f.Title = type == "139" ? "Sales Order" : type == "149" ? "Sales Quotation" : type == "142" ? "Purchase Order" : type == "143" ? "Goods Receipt PO" : "Goods Return";
+                    f.ObjectType = ((int)theDocuments[type]).ToString();
                     Db(f, head); Db(f, lines);
+                    f.DataSources.DBDataSources.Item(head).SetValue("Series", 0, DefaultSeries(f.ObjectType));
                     Edit(f, "4", head, "CardCode"); Edit(f, "8", head, "DocNum"); Edit(f, "10", head, "DocDate"); Edit(f, "12", head, "DocDueDate");
+                    Edit(f, "16", head, "Comments");
                     Static(f, "29", ""); Static(f, "30", "");
-                    Matrix(f, "38", lines, ("0", "VisOrder"), ("1", "ItemCode"), ("11", "Quantity"), ("24", "WhsCode"), ("25", "ShipDate"));
+                    Matrix(f, "38", lines, ("0", "VisOrder"), ("1", "ItemCode"), ("11", "Quantity"), ("24", "WhsCode"), ("25", "ShipDate"), ("14", "Price"));
+                    var rowType = ((SAPbouiCOM.Matrix)f.Items.Item("38").Specific).Columns.Add("257", BoFormItemTypes.it_COMBO_BOX);
+                    foreach (var v in new[] { ("", ""), ("T", "Text"), ("S", "Subtotal") }) rowType.ValidValues.Add(v.Item1, v.Item2);
+                    ((MatrixHost)f.ItemsHost.Get("38").Specific).AddRow(1);
                     if (type == "149")
                         foreach (string u in new[] { "U_BXPMRPMrk", "U_BXPMTOSc", "U_BXPMRPBDt", "U_BXPMRPBTm", "U_BXPMRPEDt", "U_BXPMRPETm", "U_BXPDelTm", "U_BXPRdDDt" })
                             Matrix(f, "38", lines, (u, u));
                     break;
                 case "65200":
+                    // Pane 1: the scenario (OMRP: code 6, description 8, dates 10/11, period 13),
+                    // saved by button 77; pane 3: the saved scenarios (matrix 69, code in column 2).
                     f.Title = "MRP Wizard";
-                    foreach (string s in new[] { "54", "56", "69", "77", "1250000166", "1250000167" }) Static(f, s, "");
+                    f.PaneLevel = 1;
+                    Db(f, "OMRP");
+                    foreach (string s in new[] { "54", "56", "1250000166", "1250000167" }) Static(f, s, "");
+                    Edit(f, "6", "OMRP", "MRPScenarioCode"); Edit(f, "8", "OMRP", "Description");
+                    Edit(f, "10", "OMRP", "StartDate"); Edit(f, "11", "OMRP", "EndDate");
+                    f.DataSources.UserDataSources.Add("Period", BoDataType.dt_SHORT_TEXT, 1).ValueEx = "D";
+                    Combo(f, "13", null, "Period", ("D", "Days"), ("W", "Weeks"), ("M", "Months"));
+                    Button(f, "77", "Save Scenario");
+                    var list = (SAPbouiCOM.Matrix)Add(f, "69", BoFormItemTypes.it_MATRIX).Specific;
+                    foreach (string c in new[] { "0", "2", "3" }) list.Columns.Add(c, BoFormItemTypes.it_EDIT);
+                    FillScenarios(f);
                     Button(f, "3", "Run"); Button(f, "74", "Back"); Button(f, "75", "Next");
+                    break;
+                case "65215":
+                    f.Title = "Order Recommendation - Selection Criteria";
+                    Combo(f, "44", null, null, myApp.QueryRunner("SELECT AbsEntry, MRPScenarioCode FROM OMRP ORDER BY AbsEntry", null).Rows.Cast<System.Data.DataRow>()
+                        .Select(r => (Convert.ToString(r[0]), Convert.ToString(r[1]))).ToArray());
+                    Combo(f, "4", null, null, ("", "All"), ("P", "Production Orders"), ("R", "Purchase Orders"));
+                    Combo(f, "18", null, null, new[] { ("", "All") }.Concat(myApp.QueryRunner("SELECT ItmsGrpCod, ItmsGrpNam FROM OITB ORDER BY ItmsGrpCod", null).Rows
+                        .Cast<System.Data.DataRow>().Select(r => (Convert.ToString(r[0]), Convert.ToString(r[1])))).ToArray());
+                    Combo(f, "37", null, null, ("", "All"));
+                    foreach (string s in new[] { "7", "9", "48", "49", "14", "34", "32", "35" }) Edit(f, s, null, null);
+                    break;
+                case "65217":
+                    f.Title = "Order Recommendation";
+                    break;
+                case "540010007":
+                    f.Title = "Procurement Confirmation Wizard";
+                    f.PaneLevel = 1;
+                    Button(f, "_wiz_back_", "Back"); Button(f, "_wiz_next_", "Next");
                     break;
                 default:
                     f.Title = "Form " + type;
@@ -280,11 +459,53 @@ namespace SAPBusinessOne
         private static void Button(FormHost f, string uid, string caption) { ((SAPbouiCOM.Button)Add(f, uid, BoFormItemTypes.it_BUTTON).Specific).Caption = caption; }
         private static void Folder(FormHost f, string uid, string caption) { ((SAPbouiCOM.Folder)Add(f, uid, BoFormItemTypes.it_FOLDER).Specific).Caption = caption; }
 
+        /// <summary>A combo box bound to a DB field (table given) or a user data source (field only), else holding its own value.</summary>
         private static void Combo(FormHost f, string uid, string table, string field, params (string, string)[] values)
         {
             var c = (ComboBox)Add(f, uid, BoFormItemTypes.it_COMBO_BOX).Specific;
             foreach (var v in values) c.ValidValues.Add(v.Item1, v.Item2);
-            c.DataBind.SetBound(true, table, field);
+            if (field != null) c.DataBind.SetBound(true, table ?? "", field);
+        }
+
+        /// <summary>The MRP wizard's list of saved scenarios (matrix 69): number, code, description.</summary>
+        private void FillScenarios(FormHost f)
+        {
+            var m = (MatrixHost)f.ItemsHost.Get("69").Specific;
+            System.Data.DataTable t = myApp.QueryRunner("SELECT AbsEntry, MRPScenarioCode, Description FROM OMRP ORDER BY AbsEntry", null);
+            m.Clear();
+            m.AddRow(t.Rows.Count);
+            for (int r = 0; r < t.Rows.Count; r++)
+                for (int c = 0; c < 3; c++) m.SetCellWithoutValidation(r + 1, new[] { "0", "2", "3" }[c], Convert.ToString(t.Rows[r][c]));
+        }
+
+        /// <summary>
+        /// The MRP wizard's scenario saved (button 77): a new OMRP row from the form's data source,
+        /// which then holds the stored scenario; the button is disabled (the scenario is saved).
+        /// </summary>
+        private void SaveScenario(FormHost f)
+        {
+            var ds = (DBDataSourceHost)f.DataSources.DBDataSources.Item("OMRP");
+            if (ds.GetValue("MRPScenarioCode", 0).Trim() == "")
+            {
+                myApp.StatusBar.SetText("Enter a scenario name", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                return;
+            }
+            int entry = Convert.ToInt32(myApp.QueryRunner("SELECT COALESCE(MAX(AbsEntry), 0) + 1 FROM OMRP", null).Rows[0][0]);
+            Func<string, object> date = v => v == "" ? (object)null : Date(v);
+            myApp.QueryRunner("INSERT INTO OMRP (AbsEntry, Code, AbsoluteEntry, MRPScenarioCode, Description, StartDate, EndDate, GroupDataIntoPeriodsOf) VALUES (@e, @c, @e, @c, @d, @s, @t, @p)",
+                new Dictionary<string, object> { { "@e", entry }, { "@c", ds.GetValue("MRPScenarioCode", 0).Trim() }, { "@d", ds.GetValue("Description", 0) },
+                    { "@s", date(ds.GetValue("StartDate", 0)) }, { "@t", date(ds.GetValue("EndDate", 0)) },
+                    { "@p", "DWM".IndexOf(((UserDataSourceHost)f.DataSources.UserDataSources.Item("Period")).ValueEx) } });
+            Query(f, "OMRP", "AbsEntry", entry.ToString());
+            f.ItemsHost.Get("77").Enabled = false;
+            FillScenarios(f);
+        }
+
+        /// <summary>Button "1" in OK mode: the order recommendation criteria (65215) open the report (65217); other forms close (null).</summary>
+        public Action OkButtonAction(FormHost f)
+        {
+            if (f.TypeEx == "65215") return () => Open("65217");
+            return null;
         }
 
         /// <summary>Values of the standard matrix columns that the client shows as combo boxes, by bound field.</summary>
@@ -295,26 +516,29 @@ namespace SAPBusinessOne
         };
 
         /// <summary>
-        /// A matrix (added, or the existing one extended) whose columns are bound to the table: a
-        /// column is a combo box when its field is one of the client's combo fields or a user field
-        /// with valid values (UFD1), else an edit text.
+        /// A matrix (added, or the existing one extended) whose columns are bound to the table, then
+        /// one column per user field of the table (UID U_...), as the client shows them: a column is
+        /// a combo box when its field is one of the client's combo fields or a user field with valid
+        /// values (UFD1), else an edit text.
         /// </summary>
         private void Matrix(FormHost f, string uid, string table, params (string, string)[] columns)
         {
             ItemHost item = f.ItemsHost.Get(uid) ?? Add(f, uid, BoFormItemTypes.it_MATRIX);
             var m = (SAPbouiCOM.Matrix)item.Specific;
             var userValues = new Dictionary<string, List<(string, string)>>();
-            System.Data.DataTable t = myApp.QueryRunner("SELECT c.AliasID, u.FldValue, u.Descr FROM CUFD c JOIN UFD1 u ON u.TableID = c.TableID AND u.FieldID = c.FieldID WHERE c.TableID = @t ORDER BY c.AliasID, u.IndexID",
+            System.Data.DataTable t = myApp.QueryRunner("SELECT c.AliasID, u.FldValue, u.Descr FROM CUFD c LEFT JOIN UFD1 u ON u.TableID = c.TableID AND u.FieldID = c.FieldID WHERE c.TableID = @t ORDER BY c.FieldID, u.IndexID",
                 new Dictionary<string, object> { { "@t", table } });
             foreach (System.Data.DataRow r in t.Rows)
             {
                 string alias = "U_" + r[0];
                 if (!userValues.ContainsKey(alias)) userValues[alias] = new List<(string, string)>();
-                userValues[alias].Add((Convert.ToString(r[1]), Convert.ToString(r[2])));
+                if (r[1] != DBNull.Value) userValues[alias].Add((Convert.ToString(r[1]), Convert.ToString(r[2])));
             }
-            foreach (var c in columns)
+            var all = columns.Concat(userValues.Keys.Select(a => (a, a))).ToList();
+            foreach (var c in all)
             {
-                (string, string)[] values = c.Item2 == null ? null : theComboFields.TryGetValue(c.Item2, out var v) ? v : userValues.TryGetValue(c.Item2, out var u) ? u.ToArray() : null;
+                if (((MatrixHost)m).ColumnList.Any(x => x.UniqueID == c.Item1)) continue;
+                (string, string)[] values = c.Item2 == null ? null : theComboFields.TryGetValue(c.Item2, out var v) ? v : userValues.TryGetValue(c.Item2, out var u) && u.Count > 0 ? u.ToArray() : null;
                 Column col = m.Columns.Add(c.Item1, values != null ? BoFormItemTypes.it_COMBO_BOX : BoFormItemTypes.it_EDIT);
                 if (values != null) foreach (var x in values) col.ValidValues.Add(x.Item1, x.Item2);
                 if (c.Item2 != null) col.DataBind.SetBound(true, table, c.Item2);
@@ -375,6 +599,73 @@ namespace SAPBusinessOne
                 string state = mi.SubMenusHost == null ? "ENTRY" : (top ? "MODULE" : "FOLDER") + (open ? "_ON" : "");
                 rows.Add((mi.UID, state, mi.String));
                 if (open && mi.SubMenusHost != null) Walk(mi.SubMenusHost, false, rows);
+            }
+        }
+
+        /// <summary>
+        /// The client's reaction to a change, before the add-ons hear of it: the wizards' pages (MRP
+        /// wizard 65200, procurement confirmation wizard 540010007); on a production order in
+        /// add mode, a typed product (item 6) loads its BoM into the components (WOR1, matrix 37);
+        /// a typed planned quantity (item 12) scales the components' planned quantities.
+        /// </summary>
+        public void OnClientItemAction(FormHost form, ItemEventData e)
+        {
+            if (e.EventType == BoEventTypes.et_ITEM_PRESSED && (form.TypeEx == "65200" || form.TypeEx == "540010007"))
+            {
+                // The wizards' pages: Back and Next move between the panes; the MRP wizard's 77 saves the scenario.
+                if (e.ItemUID == "74" || e.ItemUID == "_wiz_back_") form.PaneLevel = Math.Max(1, form.PaneLevel - 1);
+                else if (e.ItemUID == "75" || e.ItemUID == "_wiz_next_") form.PaneLevel = Math.Min(8, form.PaneLevel + 1);
+                else if (e.ItemUID == "77" && form.TypeEx == "65200") SaveScenario(form);
+                return;
+            }
+            if (theDocuments.ContainsKey(form.TypeEx) && e.EventType == BoEventTypes.et_VALIDATE && e.ItemChanged && e.ItemUID == "38" && e.ColUID == "1")
+            {
+                // An item typed into a document row: quantity 1, the item's default warehouse, the
+                // document's due date; an item in the last row opens a new empty row.
+                var m = (MatrixHost)form.ItemsHost.Get("38").Specific;
+                string item = ((EditText)m.GetCellSpecific("1", e.Row)).Value;
+                if (item == "") return;
+                System.Data.DataTable t = myApp.QueryRunner("SELECT DfltWH FROM OITM WHERE ItemCode = @c", new Dictionary<string, object> { { "@c", item } });
+                if (((EditText)m.GetCellSpecific("11", e.Row)).Value == "") m.SetCellWithoutValidation(e.Row, "11", "1");
+                if (t.Rows.Count > 0 && ((EditText)m.GetCellSpecific("24", e.Row)).Value == "") m.SetCellWithoutValidation(e.Row, "24", Convert.ToString(t.Rows[0][0]));
+                if (((EditText)m.GetCellSpecific("25", e.Row)).Value == "") m.SetCellWithoutValidation(e.Row, "25", ((EditText)form.Items.Item("12").Specific).Value);
+                if (e.Row == m.RowCount) m.AddRow(1);
+                return;
+            }
+            if (form.TypeEx != "65211" || e.EventType != BoEventTypes.et_VALIDATE || !e.ItemChanged || form.Mode == BoFormMode.fm_FIND_MODE) return;
+            var head = (DBDataSourceHost)form.DataSources.DBDataSources.Item("OWOR");
+            var lines = (DBDataSourceHost)form.DataSources.DBDataSources.Item("WOR1");
+            var matrix = (MatrixHost)form.ItemsHost.Get("37").Specific;
+            double qty = Num(head.GetValue("PlannedQty", 0));
+            if (e.ItemUID == "6" && form.Mode == BoFormMode.fm_ADD_MODE)
+            {
+                System.Data.DataTable t = myApp.QueryRunner("SELECT m.ItemName, t.ToWH, t.Qauntity, l.Code, l.Quantity, l.Warehouse, l.Type, l.IssueMthd FROM OITM m LEFT JOIN OITT t ON t.Code = m.ItemCode " +
+                    "LEFT JOIN ITT1 l ON l.Father = t.Code WHERE m.ItemCode = @c ORDER BY l.VisOrder, l.ChildNum", new Dictionary<string, object> { { "@c", head.GetValue("ItemCode", 0) } });
+                lines.Clear();
+                foreach (System.Data.DataRow r in t.Rows)
+                {
+                    head.SetValue("ProdName", 0, Convert.ToString(r[0]));
+                    if (r[1] != DBNull.Value && head.GetValue("Warehouse", 0) == "") head.SetValue("Warehouse", 0, Convert.ToString(r[1]));
+                    if (r[3] == DBNull.Value) continue;
+                    int n = lines.Size;
+                    lines.InsertRecord(n);
+                    double baseQty = Convert.ToDouble(r[4]) / (r[2] == DBNull.Value || Convert.ToDouble(r[2]) == 0 ? 1 : Convert.ToDouble(r[2]));
+                    lines.SetValue("VisOrder", n, n.ToString());
+                    lines.SetValue("ItemCode", n, Convert.ToString(r[3]));
+                    lines.SetValue("BaseQty", n, baseQty.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                    lines.SetValue("PlannedQty", n, (baseQty * qty).ToString(System.Globalization.CultureInfo.InvariantCulture));
+                    lines.SetValue("wareHouse", n, Convert.ToString(r[5]));
+                    lines.SetValue("ItemType", n, Convert.ToString(r[6]));
+                    lines.SetValue("IssueType", n, Convert.ToString(r[7]));
+                }
+                matrix.LoadFromDataSource();
+            }
+            else if (e.ItemUID == "12")
+            {
+                matrix.FlushToDataSource();
+                for (int i = 0; i < lines.Size; i++)
+                    lines.SetValue("PlannedQty", i, (Num(lines.GetValue("BaseQty", i)) * qty).ToString(System.Globalization.CultureInfo.InvariantCulture));
+                matrix.LoadFromDataSource();
             }
         }
 
