@@ -71,5 +71,22 @@ namespace AddOnServices.Tests
                 Assert.Equal(2100, Convert.ToInt32(recommendation.Rows[0][2]));
             }
         }
+        /// <summary>The MRP wizard's BX run first offers to repair the open orders not made by the add-on: the released
+        /// and planned ones it keeps from ProdOrdersNonBX (SBOFrm_MRPWizard.StartAdvancedMRP).</summary>
+        [Fact]
+        public void OrderMadeByTheClientIsOfferedForRepairBeforeTheRun()
+        {
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            var document = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            document.ItemNo = "BIKE";
+            document.PlannedQuantity = 3;
+            document.DueDate = DateTime.Today.AddDays(10);
+            document.ProductionOrderStatus = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased;
+            Assert.Equal(0, document.Add());
+            int docEntry = int.Parse(company.GetNewObjectKey());
+
+            BxPPSDataSet.ProductionOrdersRow order = myModule.ProdOrdersNonBX(myParams).Cast<BxPPSDataSet.ProductionOrdersRow>().Single(o => o.AbsoluteEntrySBO == docEntry);
+            Assert.Equal(BxPPSDataSet.VVProductionOrderStatusEnum.C_Whorde_ReleasedVirtualView, order.ProductionOrderStatusSBO);
+        }
     }
 }

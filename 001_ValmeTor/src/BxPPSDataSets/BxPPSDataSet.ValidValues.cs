@@ -752,7 +752,6 @@ namespace BxPPSDataSets
 
         public enum VVProductionOrderStatusEnum
         {
-            C_Whorde_ReleasedVirtualView = 0,
             [VVCode("C")] Cancelled = 1,
             ProductionOrderCanceled = Cancelled,
             pCancelled = Cancelled,
@@ -760,7 +759,6 @@ namespace BxPPSDataSets
             ProductionOrderClosed = Closed,
             pClosed = Closed,
             Contemplated = 3,
-            D_Whorde_PlannedVirtualView = 4,
             PLANNING = 6,
             [VVCode("P")] Planned = 7,
             ProductionOrderPlanned = Planned,
@@ -771,6 +769,9 @@ namespace BxPPSDataSets
             pRelease = Released,
             tp_Released = Released,
             Opened = Released,
+            // the open orders as the MRP wizard sees them
+            C_Whorde_ReleasedVirtualView = Released,
+            D_Whorde_PlannedVirtualView = Planned,
             ProductionOrderMTO = 9,
         }
 
