@@ -96,6 +96,13 @@ namespace AddOnServices.Tests
             Assert.Equal("M" + myPlanning.Key, stored.OperationCode);
             Assert.Equal(docEntry, stored.ProductionOrderDocEntry);
             Assert.Contains(stored.ResourceRequirements, r => r.Feature == "F" + myPlanning.Key);
+
+            // the consistency check of the order finds its lines' operation references (and the marker '-') in order
+            string errors;
+            var di = (global::ValmeTor.BxPPSDICore)app.DIApplication;
+            di.EnableAutomatedDBConsistencyValidation = true;
+            Assert.False(di.ExecuteDBValidatorSQLFile("check_PrO_justForExactDocEntryPart.sql", false, out errors,
+                "%SQLWOR1WhereClauseForTreeCode", "[DocEntry] = " + docEntry, "%SQLOPERWhereClauseForTreeCode", "[U_DocEntry] = " + docEntry), errors);
         }
         [Fact]
         public void MessageCreateAndFixProdOrdersMakesTheRecommendedOrder()
