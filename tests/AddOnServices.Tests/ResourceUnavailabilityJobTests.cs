@@ -13,16 +13,20 @@ namespace AddOnServices.Tests
 {
     /// <summary>
     /// Job "resource unavailability management" (menu BXPPSWCUA): what Frm_WorkCenterUnavailable does on OK in add
-    /// mode and Frm_WCUnavailabilityManagement on delete.
+    /// mode, Frm_WCUnavailabilityManagement's list as the client shows it, and its delete.
     /// </summary>
+    [Collection(ClientConsole.Collection)]
     public class ResourceUnavailabilityJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly BxDBConnectionParams myParams;
         private readonly BxPPSBLLModule myModule;
         private readonly AllocationJobTests myPlanning;
 
-        public ResourceUnavailabilityJobTests(CompanyDatabase db)
+        private readonly ClientConsole myClient;
+
+        public ResourceUnavailabilityJobTests(CompanyDatabase db, ClientConsole client)
         {
+            myClient = client;
             myParams = db.Params;
             myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
             myPlanning = new AllocationJobTests(db);
@@ -71,6 +75,13 @@ namespace AddOnServices.Tests
             Assert.Contains(Segments(workCenter, day), s => !s.IsFree && s.ResourceAllocationCode == row.Code
                 && s.TimeFrom.TotalMinutes == 8 * 60 && s.TimeTo.TotalMinutes == 10 * 60);
 
+            // the management form (menu BXPPSWCUA) lists it for the typed days, no resource chosen
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WCUnavailabilityManagement());
+            myClient.Send("set " + form + " UnavDatF " + DateTime.Today.ToString("yyyyMMdd"));
+            myClient.Send("set " + form + " UnavDatT " + DateTime.Today.AddDays(5).ToString("yyyyMMdd"));
+            myClient.Send("click " + form + " UnavRfrs");
+            Assert.Contains(" | " + workCenter + " | ", myClient.Send("rows " + form + " UnavGrd"));
+            myClient.Send("close " + form);
             ResourceCapacitySegmentManagerBase.DoDeleteUnavailability(app, row.Code, row.ResourceType);
 
             Assert.DoesNotContain(Segments(workCenter, day), s => !s.IsFree);

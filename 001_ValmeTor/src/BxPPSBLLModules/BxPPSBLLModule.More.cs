@@ -105,11 +105,13 @@ namespace BxPPSBLLModules
             return Fill(dbParams, table, And(Q(table.DateFromColumn) + " >= @0", Q(table.DateFromColumn) + " <= @1"), Q(table.DateFromColumn) + ", " + Q(table.TimeFromColumn), from.Date, to.Date);
         }
 
-        /// <summary>The unavailabilities of the resource that overlap the days from..to.</summary>
+        /// <summary>The unavailabilities of the resource (of every resource of the type without one) that overlap the days from..to.</summary>
         public BxPPSDataSet.ResourceAllocationDataTable ResourceAllocationQueryForUnavability(BxDBConnectionParams dbParams, string resourceCode, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, DateTime dateFrom, DateTime dateTo)
         {
             BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
-            return Fill(dbParams, table, And(Q(table.AllocationTypeColumn) + " = @0", Q(table.ResourceTypeColumn) + " = @1", Q(ResourceCodeColumn(table, resourceType)) + " = @2", Q(table.DateToColumn) + " >= @3", Q(table.DateFromColumn) + " <= @4"),
+            return Fill(dbParams, table, And(Q(table.AllocationTypeColumn) + " = @0", Q(table.ResourceTypeColumn) + " = @1",
+                    string.IsNullOrEmpty(resourceCode) ? null : Q(ResourceCodeColumn(table, resourceType)) + " = @2",
+                    BxCoreUtility.IsEmpty(dateFrom) ? null : Q(table.DateToColumn) + " >= @3", BxCoreUtility.IsEmpty(dateTo) ? null : Q(table.DateFromColumn) + " <= @4"),
                 AllocationOrder(table), BxPPSDataSet.VVAllocationTypeEnum.IsUnavailability, resourceType, resourceCode, dateFrom.Date, dateTo.Date);
         }
 
