@@ -750,11 +750,12 @@ namespace BxPPSDataSets
         {
             OnHold = 0,
             Started = 1,
+            /// <summary>An order the warehouse add-on (Produmex) has no status for.</summary>
+            [VVCode("")] None = 2,
         }
 
         public enum VVProductionOrderStatusEnum
         {
-            C_Whorde_ReleasedVirtualView = 0,
             [VVCode("C")] Cancelled = 1,
             ProductionOrderCanceled = Cancelled,
             pCancelled = Cancelled,
@@ -762,7 +763,6 @@ namespace BxPPSDataSets
             ProductionOrderClosed = Closed,
             pClosed = Closed,
             Contemplated = 3,
-            D_Whorde_PlannedVirtualView = 4,
             PLANNING = 6,
             [VVCode("P")] Planned = 7,
             ProductionOrderPlanned = Planned,
@@ -773,6 +773,9 @@ namespace BxPPSDataSets
             pRelease = Released,
             tp_Released = Released,
             Opened = Released,
+            // the open orders as the MRP wizard sees them
+            C_Whorde_ReleasedVirtualView = Released,
+            D_Whorde_PlannedVirtualView = Planned,
             ProductionOrderMTO = 9,
         }
 
