@@ -290,7 +290,8 @@ namespace BxPPSBLLModules
                     BxPPSDataSet.PDCBookingRow last = bookings.Cast<BxPPSDataSet.PDCBookingRow>().LastOrDefault();
                     DateTime lastPDC = last == null ? now : BxCoreUtility.JoinDateTimeComposite(last.PostingDate, last.PostingTime);
                     DateTime due = BxCoreUtility.JoinDateTimeComposite(op.EndDate, op.EndTime);
-                    Func<DateTime, decimal, decimal> delay = (from, speed) => (decimal)(from.AddSeconds((double)(remaining * speed)) - due).TotalSeconds;
+                    Func<DateTime, decimal, DateTime> end = (from, speed) => from.AddSeconds((double)(remaining * speed));
+                    Func<DateTime, decimal, decimal> delay = (from, speed) => (decimal)(end(from, speed) - due).TotalSeconds;
 
                     BxPPSDataSet.OperationDelayPrognosisReportRow row = report.NewOperationDelayPrognosisReportRow();
                     row.OperationCodeTrans = op.OperationCode;
@@ -312,11 +313,27 @@ namespace BxPPSBLLModules
                     row.OperationDueTimeTrans = op.EndTime;
                     row["PlannedQuantityTrans"] = op.PlannedQuantity;
                     row["CompletedQuantityTrans"] = done;
+                    row.RejectedQuantityTrans = bookings.Cast<BxPPSDataSet.PDCBookingRow>().Sum(r => Dec(r, "RejectedQuantity"));
+                    row.LastPDCBookingTypeTrans = BxPPSDataSet.VVPDCPostingCodeEnum.NotPosted;
                     if (last != null)
                     {
                         row["LastPDCDateTrans"] = last.PostingDate;
+                        row.LastPDCTimeTrans = last.PostingTime;
+                        row.LastPDCBookingTypeTrans = last.PostingCode;
                         row["LastPDCEmployeeIDTrans"] = last.EmployeeID;
+                        row.LastPDCEmployeeNameTrans = last.EmployeeNameTrans;
                     }
+                    row.IsPinnedTrans = op.IsPinned;
+                    row.PinnedStartDateTrans = op.PinnedStartDate;
+                    row.PinnedStartTimeTrans = op.PinnedStartTime;
+                    row.ExpectedPlannedEndDateFromNowTrans = end(now, perPiece).Date;
+                    row.ExpectedPlannedEndTimeFromNowTrans = end(now, perPiece).SplitDateTimeIntoTimePart();
+                    row.ExpectedRealEndDateFromNowTrans = end(now, realPerPiece).Date;
+                    row.ExpectedRealEndTimeFromNowTrans = end(now, realPerPiece).SplitDateTimeIntoTimePart();
+                    row.ExpectedPlannedEndDateFromLastPDCTrans = end(lastPDC, perPiece).Date;
+                    row.ExpectedPlannedEndTimeFromLastPDCTrans = end(lastPDC, perPiece).SplitDateTimeIntoTimePart();
+                    row.ExpectedRealEndDateFromLastPDCTrans = end(lastPDC, realPerPiece).Date;
+                    row.ExpectedRealEndTimeFromLastPDCTrans = end(lastPDC, realPerPiece).SplitDateTimeIntoTimePart();
                     row.DelayWithPlannedPerformanceFromNowSecondsTrans = delay(now, perPiece);
                     row.DelayWithRealPerformanceFromNowSecondsTrans = delay(now, realPerPiece);
                     row.DelayWithPlannedPerformanceFromLastPDCSecondsTrans = delay(lastPDC, perPiece);

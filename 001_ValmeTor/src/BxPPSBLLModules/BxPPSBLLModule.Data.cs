@@ -116,6 +116,26 @@ namespace BxPPSBLLModules
                         .Select(c => row[c] as string).FirstOrDefault(code => !string.IsNullOrEmpty(code));
                     row.AcceptChanges();
                 }
+            // an order line carries its order's number (DocNumberTrans), and the order's due date where it has none of its own
+            BxPPSDataSet.ProductionOrders_LinesDataTable lines = table as BxPPSDataSet.ProductionOrders_LinesDataTable;
+            if (lines != null && lines.Rows.Count > 0)
+            {
+                BxPPSDataSet.ProductionOrdersDataTable orders = new BxPPSDataSet.ProductionOrdersDataTable();
+                Fill(tx, orders, Q(orders.AbsoluteEntrySBOColumn) + " IN (@0)", null, lines.Select(l => l.DocumentAbsoluteEntrySBO).Distinct().ToList());
+                foreach (BxPPSDataSet.ProductionOrders_LinesRow line in lines)
+                {
+                    BxPPSDataSet.ProductionOrdersRow order = orders.FirstOrDefault(o => o.AbsoluteEntrySBO == line.DocumentAbsoluteEntrySBO);
+                    if (order == null)
+                        continue;
+                    line.DocNumberTrans = order.DocumentNumberSBO;
+                    if (line.IsNull(lines.DueDateColumn))
+                    {
+                        line.DueDate = order.DueDateSBO;
+                        line.DueTime = order.DueTime;
+                    }
+                    line.AcceptChanges();
+                }
+            }
             return table;
         }
 

@@ -45,9 +45,12 @@ namespace ValmeTor.BxPPSForms {
                 // gets only the non-work-centre rows.
                 var wcRow = prodOrderOp.ResourceRequirements.FindRowByResourceTypeWorkCenter();
 
-                myFeature.SetValues(wcRow.Feature, wcRow.FeatureNameTrans);
-                myIsMandatoryResource.ValueAsBool = wcRow.IsMandatoryResource;
-                myPreferredResource.SetValues(wcRow.PreferredWorkCenter, wcRow.PreferredResourceNameTrans);
+                if (wcRow != null)
+                {
+                    myFeature.SetValues(wcRow.Feature, wcRow.FeatureNameTrans);
+                    myIsMandatoryResource.ValueAsBool = wcRow.IsMandatoryResource;
+                    myPreferredResource.SetValues(wcRow.PreferredWorkCenter, wcRow.PreferredResourceNameTrans);
+                }
                 var requirements = prodOrderOp.ResourceRequirements.FindRowsByResourceTypeNotWorkCenter(false);
                 // The grid exists only when multi-dimension allocation is enabled, so every grid
                 // access is guarded by a null check.

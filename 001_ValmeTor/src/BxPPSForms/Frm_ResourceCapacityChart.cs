@@ -276,6 +276,13 @@ namespace ValmeTor.BxPPSForms
             base.AddBelowBoxes(boxLeft, boxRight);
         }
 
+        protected override void AddMainElement()
+        {
+            myGanttActiveXItem = new ExGantt(App, this, new BxLayoutConditions(2, true, 1, false), UID_ResVisualizer, SBOForm.Height - VisualizerHeightSubtractFromForm);
+            myGantt = myGanttActiveXItem.Gantt;
+            myGantItems = myGantt.Items;
+        }
+
         #region ChooseFromList
         /// <summary>
         /// Once a resource is chosen, the feature list is limited to features linked to that

@@ -160,7 +160,7 @@ namespace ValmeTor.BxPPSForms
 				BxUnitConversionModule mUnitConversion = App.BLLModulesManager.GetUnitConversionModule();
 
 				var code = BxCoreUtility.GetNormalizedColumnName(myAllocations.CodeColumn);
-				var allocType = BxCoreUtility.GetNormalizedColumnName(myAllocations.AllocationTypeColumn);
+				var allocType = UID_AllocationType;
 
 				var workCenterCode = BxCoreUtility.GetNormalizedColumnName(myAllocations.WorkCenterCodeColumn);
 				var workCenterName = BxCoreUtility.GetNormalizedColumnName(myAllocations.WorkCenterNameTransColumn);

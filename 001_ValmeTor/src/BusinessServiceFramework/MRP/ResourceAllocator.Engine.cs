@@ -278,6 +278,8 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                     {
                         stats.Allocation.LogAllocationError(node, cursor, cursor, error);
                         stats.Allocation.LogProdOrderOperationAllocationErrorMessage(node, error, strategy);
+                        if (save)
+                            stats.AddMissingCapacity(MissingCapacity(prodOrder, node, op, strategy, opForward ? opStart : now, opForward ? mrpParams.ToDate : opStart, opStart));
                     }
                     // The operation keeps a zero-length slot so the following ones still get dates.
                     opBegin = opEnd = opStart;
@@ -323,6 +325,37 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                 prodOrder.EndTime = end.SplitDateTimeIntoTimePart();
                 prodOrder.AllocationState = hasError ? VVProductionOrderAllocationStateEnum.Problem : VVProductionOrderAllocationStateEnum.Normal;
             }
+        }
+
+        /// <summary>The missing capacity of an operation that could not be allocated between from and to: all of its time (in hours) on its work center feature.</summary>
+        protected static MissingCapacityReportObjectRow MissingCapacity(ProductionOrdersObjectRow prodOrder, ProdOrderRPTreeNode node, ProductionOrderOperationObjectRow op,
+            VVAllocationStrategyEnum strategy, DateTime from, DateTime to, DateTime schedule)
+        {
+            ProductionOrderOperationResourceRequirementsObjectRow wcReq = op.ResourceRequirements.FindRowByResourceTypeWorkCenter();
+            decimal hours = (node.ResPlan.SetupDuration + node.ResPlan.JobQuantity * node.ResPlan.JobTime + node.ResPlan.TeardownDuration) / 3600m;
+            return new MissingCapacityReportObjectRow
+            {
+                AllocationStrategy = strategy,
+                EstimatedCapacityNeededHours = hours,
+                MissingCapacityHours = hours,
+                Feature = wcReq == null ? null : wcReq.Feature,
+                ResourceType = VVOperationResourceTypeEnum.WorkCenter,
+                OperationCode = op.OperationCode,
+                OperationName = op.OperationName,
+                PlannedQuantity = op.PlannedQuantity,
+                ProductCode = prodOrder.ItemNoSBO,
+                ProductionOrderDocEntry = prodOrder.AbsoluteEntrySBO,
+                ProductionOrderDocNumber = prodOrder.DocumentNumberSBO,
+                ProductionOrderDocLine = node.POPosition.LineNumberSBO,
+                ProductionOrderDueDate = prodOrder.DueDateSBO,
+                ProductionOrderDueTime = prodOrder.DueTime,
+                FromDate = from.Date,
+                FromTime = from.SplitDateTimeIntoTimePart(),
+                ToDate = to.Date,
+                ToTime = to.SplitDateTimeIntoTimePart(),
+                ScheduleDate = schedule.Date,
+                ScheduleTime = schedule.SplitDateTimeIntoTimePart()
+            };
         }
 
         /// <summary>
@@ -453,7 +486,8 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                 ResourceAllocationRow row = dholder.NewResourceAllocationRow();
                 row.Code = dcache.GetNextMRPSequence();
                 row.Name = row.Code;
-                row.AllocationType = VVAllocationTypeEnum.Operation;
+                row.AllocationType = VVAllocationTypeEnum.ResourceRequirements;
+                row.OperationState = VVOperationResourceStateEnum.Plan;
                 row.ResourceType = seg.ResourceTypeEn;
                 row.WorkCenterCode = seg.WorkCenterCode;
                 row.EmployeeResCode = seg.EmployeeResCode;

@@ -199,12 +199,9 @@ namespace BxLib
             BoFormItemTypes type = dataType == BxDataType.Boolean ? BoFormItemTypes.it_CHECK_BOX : BoFormItemTypes.it_EDIT;
             string text = caption ?? label ?? (IsEmpty(column.Caption) ? column.ColumnName : column.Caption);
             string uid = UIDFor(column);
-            string clr = column.ExtendedProperties["ClrType"] as string;
-            Type vv = clr != null && clr.StartsWith("VV") && clr.EndsWith("Enum") && column.Table != null && column.Table.GetType().DeclaringType != null
-                ? column.Table.GetType().DeclaringType.GetNestedType(clr.Substring(0, clr.Length - 4)) : null;
+            BxValidValues vv = ValidValuesOf(column);
             if (vv != null)
-                return AddLabeledComboBox(text, uid, flags, linkedObject, uid, null, BxDataType.ValidValue, 0,
-                    (BxValidValues)vv.GetField("Me", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.FlattenHierarchy).GetValue(null));
+                return AddLabeledComboBox(text, uid, flags, linkedObject, uid, null, BxDataType.ValidValue, 0, vv);
             return Add(new BxLabeledItem(this, text, uid, type, flags, linkedObject, uid, column.Table == null ? null : column.Table.TableName,
                 dataType, column.MaxLength > 0 ? column.MaxLength : 0, false));
         }
@@ -237,13 +234,26 @@ namespace BxLib
             return item;
         }
 
-        /// <summary>Like AddLabeledItemForDataTableColumn, without a user data source behind the field.</summary>
+        /// <summary>The valid values of a data-set column of valid values (VV...Enum), else null.</summary>
+        private static BxValidValues ValidValuesOf(System.Data.DataColumn column)
+        {
+            string clr = column.ExtendedProperties["ClrType"] as string;
+            Type vv = clr != null && clr.StartsWith("VV") && clr.EndsWith("Enum") && column.Table != null && column.Table.GetType().DeclaringType != null
+                ? column.Table.GetType().DeclaringType.GetNestedType(clr.Substring(0, clr.Length - 4)) : null;
+            return vv == null ? null : (BxValidValues)vv.GetField("Me", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.FlattenHierarchy).GetValue(null);
+        }
+
+        /// <summary>Like AddLabeledItemForDataTableColumn (a column of valid values is a combo box of them), without a user data source behind the field.</summary>
         public BxLabeledItem AddLabeledItemForDataTableColumnWithoutUDS(System.Data.DataColumn column)
         {
             BxDataType dataType = DataTypeOf(column.DataType);
-            BoFormItemTypes type = dataType == BxDataType.Boolean ? BoFormItemTypes.it_CHECK_BOX : BoFormItemTypes.it_EDIT;
-            return Add(new BxLabeledItem(this, IsEmpty(column.Caption) ? column.ColumnName : column.Caption, UIDFor(column), type, 0u,
-                BxLinkedObject.None, null, null, dataType, column.MaxLength > 0 ? column.MaxLength : 0, false));
+            BxValidValues vv = ValidValuesOf(column);
+            BoFormItemTypes type = vv != null ? BoFormItemTypes.it_COMBO_BOX : dataType == BxDataType.Boolean ? BoFormItemTypes.it_CHECK_BOX : BoFormItemTypes.it_EDIT;
+            BxLabeledItem item = Add(new BxLabeledItem(this, IsEmpty(column.Caption) ? column.ColumnName : column.Caption, UIDFor(column), type, 0u,
+                BxLinkedObject.None, null, null, vv != null ? BxDataType.ValidValue : dataType, vv != null ? 0 : column.MaxLength > 0 ? column.MaxLength : 0, false));
+            if (vv != null)
+                item.SetValidValues(vv, false);
+            return item;
         }
 
         /// <param name="flags">BxLabeledItem.FLAG_* bits; the caller fills the values.</param>

@@ -54,12 +54,10 @@ namespace BxLib
             return BxGridDA.ColumnUID(column);
         }
 
-        /// <summary>Sets a cell; the column is given by position and UID, and they must agree.</summary>
+        /// <summary>Sets a cell; the cell is the one of the column UID (the position is the order of the caller's cells).</summary>
         public void AddCell(int row, int column, string columnUID, string value)
         {
-            if (myColumns.IndexOf(columnUID) != column)
-                throw new ArgumentException("Column " + column + " of the grid is not " + columnUID + ".");
-            myRows[row][column] = value ?? "";
+            myRows[row][ColumnIndex(columnUID)] = value ?? "";
         }
 
         public string GetValueString(int row, string columnUID) { return myRows[row][ColumnIndex(columnUID)]; }

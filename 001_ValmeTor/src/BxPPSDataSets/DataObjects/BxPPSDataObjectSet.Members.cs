@@ -141,7 +141,26 @@ namespace BxPPSDataSets.DataObjects
 
         public partial class MissingCapacityReportObjectRow : BxPPSDataObjectRow<BxPPSDataSet.MissingCapacityReportRow>
         {
+            public BxPPSDataSet.VVAllocationStrategyEnum AllocationStrategy { get; set; }
+            public decimal EstimatedCapacityNeededHours { get; set; }
+            public string Feature { get; set; }
+            public DateTime FromDate { get; set; }
+            public BxLibCore.BxTime FromTime { get; set; }
+            public decimal MissingCapacityHours { get; set; }
+            public string OperationCode { get; set; }
+            public string OperationName { get; set; }
+            public decimal PlannedQuantity { get; set; }
+            public string ProductCode { get; set; }
             public int ProductionOrderDocEntry { get; set; }
+            public int ProductionOrderDocLine { get; set; }
+            public int ProductionOrderDocNumber { get; set; }
+            public DateTime ProductionOrderDueDate { get; set; }
+            public BxLibCore.BxTime ProductionOrderDueTime { get; set; }
+            public BxPPSDataSet.VVOperationResourceTypeEnum ResourceType { get; set; }
+            public DateTime ScheduleDate { get; set; }
+            public BxLibCore.BxTime ScheduleTime { get; set; }
+            public DateTime ToDate { get; set; }
+            public BxLibCore.BxTime ToTime { get; set; }
         }
 
         public partial class ProductTreeOperationObjectList : BxPPSDataObjectList<ProductTreeOperationObjectRow, BxPPSDataSet.ProductTreeOperationRow>
