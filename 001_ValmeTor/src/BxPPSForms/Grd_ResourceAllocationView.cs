@@ -50,7 +50,7 @@ namespace ValmeTor.BxPPSForms
 			var tbl = BxPPSDataSet.Me.ResourceAllocation;
 
 			AddColumnForDataColumn(tbl.CodeColumn, BoLinkedObject.lf_None, L.AllocID).ComboDisplayDescription = true;
-			myAllocastionType = AddColumn(D.BXPRESALLOCATION_BXPAlTyp, UID_AllocationType, BoGridColumnType.gct_ComboBox, BoFieldsType.ft_Integer, 20, BoLinkedObject.lf_None);
+			myAllocastionType = AddColumn(D.BXPRESALLOCATION_BXPAlTyp, UID_AllocationType, BoGridColumnType.gct_ComboBox, BoFieldsType.ft_AlphaNumeric, 40, BoLinkedObject.lf_None);
 			myResourceType = AddColumn(D.BXPRESFEAT_BXPResTy, UID_ResourceType, BoGridColumnType.gct_ComboBox, BoFieldsType.ft_Integer, 11, BoLinkedObject.lf_None);
 			myResourceType.ValidValues = BxPPSDataSet.VVOperationResourceType.Me;
 			myResourceType.ComboDisplayDescription = true;
