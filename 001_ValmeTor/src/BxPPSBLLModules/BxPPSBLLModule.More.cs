@@ -108,7 +108,9 @@ namespace BxPPSBLLModules
         public BxPPSDataSet.ResourceAllocationDataTable ResourceAllocationQueryForUnavability(BxDBConnectionParams dbParams, string resourceCode, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, DateTime dateFrom, DateTime dateTo)
         {
             BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
-            return Fill(dbParams, table, And(Q(table.AllocationTypeColumn) + " = @0", Q(table.ResourceTypeColumn) + " = @1", Q(ResourceCodeColumn(table, resourceType)) + " = @2", Q(table.DateToColumn) + " >= @3", Q(table.DateFromColumn) + " <= @4"),
+            // an empty resource code or date does not restrict the list
+            return Fill(dbParams, table, And(Q(table.AllocationTypeColumn) + " = @0", Q(table.ResourceTypeColumn) + " = @1", BxCoreUtility.IsEmpty(resourceCode) ? null : Q(ResourceCodeColumn(table, resourceType)) + " = @2",
+                BxCoreUtility.IsEmpty(dateFrom) ? null : Q(table.DateToColumn) + " >= @3", BxCoreUtility.IsEmpty(dateTo) ? null : Q(table.DateFromColumn) + " <= @4"),
                 AllocationOrder(table), BxPPSDataSet.VVAllocationTypeEnum.IsUnavailability, resourceType, resourceCode, dateFrom.Date, dateTo.Date);
         }
 

@@ -666,8 +666,12 @@ namespace BxLib
         /// <summary>Empties every field of the form.</summary>
         public void EmptyAllBxPPSUserDataSources()
         {
+            // a field's user data source is emptied (a combo box has no empty value to select)
             foreach (BxLabeledItem item in myLabeledItems.Values)
-                item.ValueAsString = "";
+                if (item.UserDataSourceUID != null)
+                    mySBOForm.DataSources.UserDataSources.Item(item.UserDataSourceUID).ValueEx = "";
+                else
+                    item.ValueAsString = "";
         }
 
         /// <summary>A time typed into the field must be a time of day (HH:mm or HHmm); otherwise the entry is refused with a message.</summary>
