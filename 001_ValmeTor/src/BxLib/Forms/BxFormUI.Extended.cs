@@ -666,6 +666,7 @@ namespace BxLib
         /// <summary>Empties every field of the form; a field bound to a user data source through its data source (a combo box need not offer "").</summary>
         public void EmptyAllBxPPSUserDataSources()
         {
+            // a field's user data source is emptied (a combo box has no empty value to select)
             foreach (BxLabeledItem item in myLabeledItems.Values)
                 if (item.UserDataSourceUID != null)
                     mySBOForm.DataSources.UserDataSources.Item(item.UserDataSourceUID).ValueEx = "";
