@@ -17,10 +17,11 @@ namespace BxPPSBLLModules
             string code;
             if (Manager.SequenceToLong(max) > 0)
             {
-                if (Manager.SequenceToLong(max) <= Manager.SequenceToLong(start))
+                if (Manager.SequenceToLong(max) < Manager.SequenceToLong(start))
                     throw new Exception(BxPPSLocalization.L.SequenceMaximumIsReachedForSequenceStartFormat(max, start));
-                Manager.IncrementSequence(ref start);
                 code = start;
+                Manager.IncrementSequence(ref start);
+                next = start;
             }
             else
             {

@@ -84,10 +84,10 @@ namespace SAPbouiCOM.Host
             AutoManaged[Attribute + "/" + AutoManagedMode] = Value;
         }
 
-        private void Check()
+        private void Check(bool byCode = false)
         {
             if (!Form.IsOpen) throw Err.Make("Form - Invalid Form [" + Form.UniqueID + "]");
-            if (!Visible || !Enabled) throw Err.Make("Item - Can't set focus [" + UniqueID + "]");
+            if (!Visible || (!Enabled && !byCode)) throw Err.Make("Item - Can't set focus [" + UniqueID + "]");
         }
 
         /// <summary>
@@ -95,9 +95,12 @@ namespace SAPbouiCOM.Host
         /// item's own action between its before and after event. A subscriber's BubbleEvent=false
         /// in a before event stops the rest.
         /// </summary>
-        public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular)
+        public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular) { Click(ClickType, false); }
+
+        /// <summary>byCode: the add-on selects a folder whose tab it disabled for the person (Folder.Select).</summary>
+        internal void Click(BoCellClickType ClickType, bool byCode)
         {
-            Check();
+            Check(byCode);
             if (!Form.Act(BoEventTypes.et_CLICK, UniqueID, "", -1, null)) return;
             if (mySpecific is SpecificBase sb && sb.AcceptsText)
             {
@@ -408,7 +411,7 @@ namespace SAPbouiCOM.Host
         public bool Selected { get; private set; }
         public DataBind DataBind { get { return Bind; } }
         /// <summary>Selecting a folder is pressing it (the add-on's pressed handler sets the pane).</summary>
-        public void Select() { myItem.Click(); }
+        public void Select() { myItem.Click(BoCellClickType.ct_Regular, true); }
         public void GroupWith(string FolderUID)
         {
             var other = myForm.ItemsHost.Get(FolderUID)?.Specific as FolderHost;

@@ -104,17 +104,18 @@ namespace BxLib
         /// <param name="dataSourceUID">The user data source the field is bound to (omitted: the one named like the field).</param>
         /// <param name="uidForExpandMatrixRow">The matrix whose rows the field expands; this host has none, it is not used.</param>
         /// <param name="editSize">Maximum length of the value (0: the data type's default).</param>
-        /// <param name="readOnly">The field can not be edited.</param>
+        /// <param name="big">The field is twice as high (the touch-screen wizard's fields).</param>
         /// <param name="lookAheadLabel">A text shown after the field (null: none).</param>
         /// <param name="subType">The client's edit text sub type; this host shows every edit text alike, it is not used.</param>
         /// <param name="looksAheadByItemEditTextNumberChooser">A button next to the field picks a number (NumberChooserButton).</param>
         /// <param name="intWidth">Width of the field in characters (0: the box's column width).</param>
         /// <param name="itemSize">Width of the field in characters (0: the box's column width).</param>
         /// <param name="textboxFixedWidth">Width of the field in characters (0: the box's column width).</param>
-        public BxLabeledItem AddLabeledEditText(string caption, string uid, uint uKeyLabel = 0u, BxLinkedObject linkedObject = BxLinkedObject.None, string dataSourceUID = null, string uidForExpandMatrixRow = null, BxDataType dataType = BxDataType.Text, int editSize = 0, bool readOnly = false,
+        public BxLabeledItem AddLabeledEditText(string caption, string uid, uint uKeyLabel = 0u, BxLinkedObject linkedObject = BxLinkedObject.None, string dataSourceUID = null, string uidForExpandMatrixRow = null, BxDataType dataType = BxDataType.Text, int editSize = 0, bool big = false,
             string lookAheadLabel = null, int subType = 0, bool looksAheadByItemEditTextNumberChooser = false, int intWidth = 0, int itemSize = 0, int textboxFixedWidth = 0)
         {
-            BxLabeledItem item = Add(new BxLabeledItem(this, caption, uid, BoFormItemTypes.it_EDIT, uKeyLabel, linkedObject, dataSourceUID ?? uid, null, dataType, editSize, readOnly));
+            BxLabeledItem item = Add(new BxLabeledItem(this, caption, uid, BoFormItemTypes.it_EDIT, uKeyLabel, linkedObject, dataSourceUID ?? uid, null, dataType, editSize, false));
+            item.BigItem = big;
             item.LookAheadLabel = lookAheadLabel;
             item.FixedWidthChars = Math.Max(intWidth, Math.Max(itemSize, textboxFixedWidth));
             if (looksAheadByItemEditTextNumberChooser || (uKeyLabel & BxLabeledItem.FLAG_NUMBERCHOOSER) != 0)
