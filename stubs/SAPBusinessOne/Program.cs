@@ -225,7 +225,7 @@ namespace SAPBusinessOne
                         "set <form> <item> <value>          type a value into an item (or choose a combo value)",
                         "click <form> <item>                click an item (buttons, check boxes, folders...)",
                         "rows <form> <matrix|grid>          list a matrix's rows (from 1) or a grid's rows (from 0)",
-                        "setcell <form> <matrix|grid> <col> <row> <value>   type a value into a cell (check box: Y/N)",
+                        "setcell <form> <matrix|grid> <col> <row> <value>   type a value into a cell (check box: Y/N; grid: value{TAB} leaves it by Tab)",
                         "select <form> <matrix|grid> <row> [col]   click a row (grid: the row header, or the cell)",
                         "rclick <form> <item> [row] [col]   right-click an item",
                         "cfl <form> <item> [key...]         choose objects from the item's choose-from-list (no key: cancel)",

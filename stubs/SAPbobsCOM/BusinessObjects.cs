@@ -209,6 +209,8 @@ namespace SAPbobsCOM
                     entry = NextNumber("OWOR", "DocEntry");
                     Head.Values["DocEntry"] = entry;
                     Head.Values["DocNum"] = NextNumber("OWOR", "DocNum");
+                    // the client numbers an order in the default series of production orders when none is given
+                    if (Head.Num("Series") == 0) Head.Values["Series"] = Co.Query("SELECT DfltSeries FROM ONNM WHERE ObjectCode = @o", "@o", "202").Rows.Cast<DataRow>().Select(r => r[0]).FirstOrDefault() ?? 0;
                     if (Head.Get("DueDate") == null) Head.Values["DueDate"] = DateTime.Today;
                     if (Head.Get("StartDate") == null) Head.Values["StartDate"] = Head.Get("PostDate");
                     foreach (RowData l in LineRows.Where(IsLine))

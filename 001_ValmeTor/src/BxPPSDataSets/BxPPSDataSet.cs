@@ -231,6 +231,20 @@ namespace BxPPSDataSets
             }
         }
 
+        public partial class PDCBookingDataTable
+        {
+            /// <summary>A booking's setup and teardown flags follow its posting code (the wizard and the booked setup/teardown times read them).</summary>
+            protected override void OnColumnChanged(System.Data.DataColumnChangeEventArgs e)
+            {
+                base.OnColumnChanged(e);
+                if (e.Column != PostingCodeColumn || e.Row.IsNull(e.Column))
+                    return;
+                string code = ((VVPDCPostingCodeEnum)System.Convert.ToInt32(e.Row[e.Column])).ToString();
+                e.Row[IsSetupBookingColumn] = code.StartsWith("Setup") || code == "BookingIndependentSetup";
+                e.Row[IsTeardownBookingColumn] = code.StartsWith("Teardown") || code == "BookingIndependentTeardown";
+            }
+        }
+
         public partial class MaCCCostAmountRow
         {
             /// <summary>The kind of master data a cost amount belongs to.</summary>

@@ -148,10 +148,14 @@ namespace SAPbouiCOM.Host
         /// <summary>
         /// A value typed or chosen by the person into a cell (grid rows from 0): et_VALIDATE, or
         /// et_COMBO_SELECT in a combo box column, before and after; BubbleEvent=false puts the old
-        /// value back. A check box cell takes Y or N: a cell that changes is clicked.
+        /// value back. A check box cell takes Y or N: a cell that changes is clicked. A value ending in
+        /// {TAB} is left by Tab: et_KEY_DOWN (char 9) on the cell before the validate; BubbleEvent=false
+        /// there keeps the typed value and stops (the add-on opened its own list).
         /// </summary>
         public bool UserSetValue(int row, string value)
         {
+            bool tab = value.EndsWith("{TAB}");
+            if (tab) value = value.Substring(0, value.Length - 5);
             DataTableHost t = myGrid.Table;
             if (t == null || row < 0 || row >= t.RowCount) throw Err.Make("Grid - Row out of range [" + row + "]");
             if (!Editable) throw Err.Make("Grid - Column not editable [" + UniqueID + "]");
@@ -165,6 +169,7 @@ namespace SAPbouiCOM.Host
                 return System.Convert.ToString(t.GetValue(UniqueID, row)) == value;
             }
             t.SetValue(UniqueID, row, value);
+            if (tab && !form.Raise(BoEventTypes.et_KEY_DOWN, true, myGrid.Item.UniqueID, UniqueID, row, charPressed: 9)) return true;
             bool changed = !Equals(old, t.GetValue(UniqueID, row));
             BoEventTypes type = Type == BoGridColumnType.gct_ComboBox ? BoEventTypes.et_COMBO_SELECT : BoEventTypes.et_VALIDATE;
             if (!form.Raise(type, true, myGrid.Item.UniqueID, UniqueID, row, changed))

@@ -300,7 +300,14 @@ namespace BxLib
         public string ValueAsString
         {
             get { return BxFormUI.GetSpecificValue(myDataEntryItem.Specific) ?? ""; }
-            set { BxFormUI.SetSpecificValue(myDataEntryItem.Specific, value); }
+            set
+            {
+                // a combo's user data source takes any value, as the client's does (the PDC wizard empties its posting codes)
+                if (UserDataSourceUID != null && myDataEntryItem.Specific is ComboBox)
+                    myBox.ContainerForm.SBOForm.DataSources.UserDataSources.Item(UserDataSourceUID).ValueEx = value ?? "";
+                else
+                    BxFormUI.SetSpecificValue(myDataEntryItem.Specific, value);
+            }
         }
 
         public int ValueAsInt
