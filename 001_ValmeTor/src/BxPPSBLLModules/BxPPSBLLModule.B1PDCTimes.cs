@@ -208,7 +208,7 @@ namespace BxPPSBLLModules
             BxPPSDataSet.ProductionOrders_LinesDataTable l = BxPPSDataSet.Me.ProductionOrders_Lines;
             BxPPSDataSet.ProductionOrderOperationDataTable p = BxPPSDataSet.Me.ProductionOrderOperation;
             Fill(dbParams, a, And(Q(a.ResourceTypeColumn) + " = @0",
-                Q(a.ProductionOrderDocEntryColumn) + " IN (SELECT " + Q(o.AbsoluteEntrySBOColumn) + " FROM " + Q(o) + " WHERE " + And(Q(o.ProductionOrderStatusSBOColumn) + " = @1", prodOrderDocNum >= 0 ? Q(o.DocumentNumberSBOColumn) + " = @2" : null) + ")",
+                Q(a.ProductionOrderDocEntryColumn) + " IN (SELECT " + Q(o.AbsoluteEntrySBOColumn) + " FROM " + Q(o) + " WHERE " + And(Q(o.ProductionOrderStatusSBOColumn) + " = @1", prodOrderDocNum > 0 ? Q(o.DocumentNumberSBOColumn) + " = @2" : null) + ")",
                 Q(a.ProductionOrderOperationIDColumn) + " IN (SELECT " + Q(l.BxIDColumn) + " FROM " + Q(l) + " WHERE " + Q(l.MilestoneTypeColumn) + " = @3)",
                 Q(a.ProductionOrderOperationIDColumn) + " NOT IN (SELECT " + Q(p.CodeColumn) + " FROM " + Q(p) + " WHERE " + Q(p.StateColumn) + " = @4)"),
                 Q(a.DateFromColumn) + ", " + Q(a.TimeFromColumn), BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, StatusCode(BxPPSDataSet.VVProductionOrderStatusEnum.Released),

@@ -376,7 +376,7 @@ namespace BxLib
                 && column != null && column.TriggerCFLEvents && eventData.Row >= 0 && eventData.Row < RowCount)
             {
                 string text = GetValueString(column.UniqueID, eventData.Row);
-                bool popup = !IsEmpty(text);
+                bool popup = false; // the grids ask for the list where the typed code is not found
                 OnChooseFromListBeingTriggered(column.UniqueID, eventData.Row, true, (eventData.Modifiers & BoModifiersEnum.mt_CTRL) != 0, ref text, ref popup);
                 if (popup)
                 {
