@@ -118,6 +118,8 @@ namespace ValmeTor.BusinessServiceFramework.MRP
 
             foreach (var line in bomItems)
             {
+                if (line.TypeSBO == BxPPSDataSet.VVBOMItemTypeEnum.Resource)
+                    continue; // a resource line (ITT1.Type 290) is no item to plan
                 switch (line.RowType)
                 {
                     // Self-issue material is recorded with its edge but not expanded further down.
