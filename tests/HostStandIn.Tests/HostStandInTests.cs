@@ -23,8 +23,8 @@ namespace HostStandIn.Tests
             int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
             Settings = Path.Combine(Path.GetTempPath(), "sbo-test-" + Guid.NewGuid().ToString("N") + ".xml");
-            string original = File.ReadAllText(Path.Combine(dir, "SAPBusinessOne.settings.xml"));
-            File.WriteAllText(Settings, original.Replace("port=\"30300\"", "port=\"" + port + "\""));
+            string original = File.ReadAllText(Environment.GetEnvironmentVariable("SBO_SETTINGS") ?? Path.Combine(dir, "SAPBusinessOne.settings.xml"));
+            File.WriteAllText(Settings, System.Text.RegularExpressions.Regex.Replace(original, "(<uiApi[^>]*port=\")[0-9]+", "${1}" + port));
             Environment.SetEnvironmentVariable("SBO_SETTINGS", Settings);
             var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "SAPBusinessOne.exe") + "\" --serve --no-addon")
             {
