@@ -48,7 +48,7 @@ namespace AddOnServices.Tests
             Assert.NotEqual("Fertig " + myKey, L.Done);
         }
 
-        /// <summary>Job "translate user tables and fields" (BXPPSTUUV): the descriptions of the add-on's fields are written in the current language.</summary>
+        /// <summary>Job "translate user tables and fields" (BXPPSTUUV): the descriptions of the add-on's fields and tables are written in the current language.</summary>
         [Fact]
         public void FieldDescriptionsAreWrittenAgain()
         {
@@ -58,11 +58,17 @@ namespace AddOnServices.Tests
             {
                 expected = (string)tx.ExecuteScalar(field);
                 tx.ExecuteSQL("UPDATE [CUFD] SET [Descr] = 'x' WHERE [TableID] = '@BXPSHIFT' AND [AliasID] = 'BXPShift'");
+                tx.ExecuteSQL("UPDATE [OUTB] SET [Descr] = 'x' WHERE [TableName] IN ('BXPABSENCEREASONS', 'BXPSHIFTPLAN')");
                 tx.Commit();
             }
             myApp.ChangeUTUDVFFDescriptions(BxPPSDataSets.BxPPSDataSet.Me.Tables, "done");
             using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, true))
+            {
                 Assert.Equal(expected, (string)tx.ExecuteScalar(field));
+                // a table with a translation gets it, one without keeps the setup's description (not its raw name)
+                Assert.Equal(D.BXPSHIFTPLAN, (string)tx.ExecuteScalar("SELECT [Descr] FROM [OUTB] WHERE [TableName] = 'BXPSHIFTPLAN'"));
+                Assert.Equal("AbsenceReasons", (string)tx.ExecuteScalar("SELECT [Descr] FROM [OUTB] WHERE [TableName] = 'BXPABSENCEREASONS'"));
+            }
         }
 
         /// <summary>Developer menu "link production order materials to operations" (BXPPSLPOMO): each material line refers to the operation line after it.</summary>

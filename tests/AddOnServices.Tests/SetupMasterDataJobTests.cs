@@ -6,21 +6,102 @@ using BxLibCore;
 using BxPPS_BLL;
 using BxPPSBLLModules;
 using BxPPSDataSets;
+using BxPPSLocalization;
 using Xunit;
 
 namespace AddOnServices.Tests
 {
-    /// <summary>Setup jobs (Administration ▸ Setup ▸ Production, Production ▸ manufacturing operations): what the forms call to save and remove.</summary>
+    /// <summary>Setup jobs (Administration ▸ Setup ▸ Production, Production ▸ manufacturing operations): what the forms call to save and remove, and the forms as the client sends them.</summary>
+    [Collection(ClientConsole.Collection)]
     public class SetupMasterDataJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly BxDBConnectionParams myParams;
         private readonly BxPPSBLLModule myModule;
+        private readonly ClientConsole myClient;
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        public SetupMasterDataJobTests(CompanyDatabase db)
+        public SetupMasterDataJobTests(CompanyDatabase db, ClientConsole client)
         {
             myParams = db.Params;
             myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
+            myClient = client;
+        }
+
+        /// <summary>A shift plan with an 8-hour day type on the given days from today on.</summary>
+        private void AddShiftPlan(string plan, params int[] days)
+        {
+            BxPPSDataSet.ShiftDayTypeDataTable types = BxPPSDataSet.Me.NewShiftDayTypeDataTable();
+            if (myModule.ShiftDayTypeGetByCode(myParams, "D" + myKey) == null)
+            {
+                BxPPSDataSet.ShiftDayTypeRow type = types.NewShiftDayTypeRow();
+                type.Code = type.Name = "D" + myKey;
+                types.Rows.Add(type);
+                BxCoreUtility.SetRowStateAddedOrModified(type, false);
+                BxPPSDataSet.ShiftDataTable shifts = BxPPSDataSet.Me.NewShiftDataTable();
+                BxPPSDataSet.ShiftRow shift = shifts.NewShiftRow();
+                shift.Code = shift.Name = shift.ShiftDayType = "D" + myKey;
+                shift.Shift = "Day";
+                shift.FromTime = new BxTime(6, 0);
+                shift.ToTime = new BxTime(14, 0);
+                shift.IsProductive = true;
+                shifts.Rows.Add(shift);
+                myModule.ShiftDayTypeUpdate(myParams, types, shifts, null);
+            }
+            BxPPSDataSet.ShiftPlanDataTable plans = BxPPSDataSet.Me.NewShiftPlanDataTable();
+            BxPPSDataSet.ShiftPlanRow planRow = plans.NewShiftPlanRow();
+            planRow.Code = planRow.Name = plan;
+            plans.Rows.Add(planRow);
+            myModule.ShiftPlanAddOrUpdate(myParams, plans, null);
+            BxPPSDataSet.ShiftPlanDayDataTable dayRows = new BxPPSDataSet.ShiftPlanDayDataTable();
+            foreach (int day in days)
+            {
+                BxPPSDataSet.ShiftPlanDayRow row = dayRows.NewShiftPlanDayRow();
+                row.Code = myModule.TempCode;
+                row.ShiftPlan = plan;
+                row.ShiftDayType = "D" + myKey;
+                row.Date = DateTime.Today.AddDays(day);
+                dayRows.AddShiftPlanDayRow(row);
+            }
+            myModule.ShiftPlanDayAdd(dayRows, myParams);
+        }
+
+        private int Segments(string workCenter)
+        {
+            return Count("SELECT COUNT(*) FROM [@BXPRESOURCECAPACITYSEGMENT] WHERE [U_BXPWorkCenterCode] = @w", "@w", workCenter);
+        }
+
+        /// <summary>
+        /// Job "work centers" (BXPPSWoCe) through its form: button 1 refuses a work center without shift plan, adds it with
+        /// one; an update of the work center without capacity yet gives it the capacity of its plan's days, and a change
+        /// of its shift plan keeps the capacity of the days the new plan has (after the shift change report is confirmed).
+        /// </summary>
+        [Fact]
+        public void WorkCenterFormGivesCapacityOnUpdateAndFollowsAShiftPlanChange()
+        {
+            string code = "W" + myKey;
+            AddShiftPlan("P" + myKey, 1, 2, 3, 4);
+            AddShiftPlan("Q" + myKey, 1, 3);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WorkCenter());
+            myClient.Send("set " + form + " Code " + code);
+            myClient.Send("set " + form + " Name Saw" + myKey);
+            Assert.Contains("[smt_Error]: " + L.ShiftPlanCodeIsMissing, myClient.Send("click " + form + " 1"));
+            Assert.Null(myModule.WorkCenterGetByCode(myParams, code));
+            myClient.Send("set " + form + " ShiftModel P" + myKey);
+            myClient.Send("click " + form + " 1");
+            Assert.Equal("P" + myKey, myModule.WorkCenterGetByCode(myParams, code).ShiftModel);
+            myClient.Send("close " + form);
+
+            form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WorkCenter(code));
+            foreach (string change in new[] { " Name Cell" + myKey, " ShiftModel Q" + myKey })
+            {
+                myClient.Send("set " + form + change);
+                string report = System.Text.RegularExpressions.Regex.Match(myClient.Send("click " + form + " 1"), @"form opened: (BXPSHCRP_\d+)").Groups[1].Value;
+                myClient.Send("click " + report + " BXPCONF");
+                myClient.Send("click " + report + " BXPRBUT");
+                Assert.Equal(change.Contains("Name") ? 4 : 2, Segments(code));
+            }
+            Assert.Equal(DateTime.Today.AddDays(3), myModule.WorkCenterGetByCode(myParams, code).LastCapacityDate);
+            myClient.Send("close " + form);
         }
 
         /// <summary>Job "shift day types" (BXPPSShtD): Frm_ShiftDayType adds a type with its shifts; removal is refused while a shift plan day uses it.</summary>
@@ -208,6 +289,63 @@ namespace AddOnServices.Tests
 
             myModule.ManufacturingOperationDeleteByItemCode(myParams, code);
             Assert.Null(myModule.ManufacturingOperationGetByItemCode(myParams, code));
+        }
+
+        /// <summary>
+        /// Job "manufacturing operations" (BXPPSMANOP) through its form: Add with "No break" and a work-center feature
+        /// without work center is refused with the form's message; with a linked feature it stores the operation, its
+        /// feature requirement and its item as an operation; Find shows the feature again.
+        /// </summary>
+        [Fact]
+        public void ManufacturingOperationFormStoresNoBreakAndTheFeatureAndFindsIt()
+        {
+            string code = "OP" + myKey, feature = "F" + myKey;
+            foreach (string f in new[] { feature, "G" + myKey })
+                Run("INSERT INTO [@BXPRESOURCEFEATURE] ([Code], [Name], [U_BXPResourceType]) VALUES (@c, @c, @t)", "@c", f, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter);
+            Run("INSERT INTO [@BXPWORKCENTER] ([Code], [Name], [U_BXPIsActive]) VALUES (@c, @c, 'Y')", "@c", "W" + myKey);
+            Run("INSERT INTO [@BXPWORKCENTERFEATURES] ([Code], [Name], [U_BXPWorkCenter], [U_BXPFeature], [U_BXPIsActive]) VALUES (@c, @c, @w, @f, 'Y')", "@c", "L" + myKey, "@w", "W" + myKey, "@f", feature);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ManufacturingOperation());
+            myClient.Send("menu 1282");
+            foreach (string value in new[] { "Name " + code, "DescriptionTrans Drill" + myKey, "JobTimeConvertedTrans 60", "OperationBreak \"No break\"", "WorkCenterFeatureTrans G" + myKey })
+                myClient.Send("set " + form + " " + value);
+            Assert.Contains("[smt_Error]: " + L.ResourceFeatureDoesntHaveLinkedWorkCenterFormat("G" + myKey), myClient.Send("click " + form + " 1"));
+            Assert.Null(myModule.ManufacturingOperationGetByItemCode(myParams, code));
+            myClient.Send("set " + form + " WorkCenterFeatureTrans " + feature);
+            myClient.Send("click " + form + " 1");
+            BxPPSDataSet.ManufacturingOperationRow operation = myModule.ManufacturingOperationGetByItemCode(myParams, code);
+            Assert.Equal(BxPPSDataSet.VVOperationBreakTypeEnum.NoBreak, operation.OperationBreak);
+            Assert.Equal(feature, operation.ResourceRequirements.Cast<BxPPSDataSet.OperationResourceRequirementsRow>().Single().Feature);
+            Assert.Equal(BxPPSDataSet.VVItemRoleEnum.Operation, myModule.ItemsGetByItemCode(myParams, code).ItemRole);
+
+            myClient.Send("menu 1281");
+            myClient.Send("set " + form + " Name " + code);
+            myClient.Send("click " + form + " 1");
+            Assert.Contains("WorkCenterFeatureTrans  it_EDIT = '" + feature + "'", myClient.Send("items " + form));
+            myClient.Send("close " + form);
+            myModule.ManufacturingOperationDeleteByItemCode(myParams, code);
+        }
+
+        /// <summary>The client's existing items hold the add-on's default item role (Material) once the add-on's fields are set up.</summary>
+        [Fact]
+        public void ExistingItemsGetTheMaterialRoleWhenTheFieldGetsItsDefault()
+        {
+            Run("UPDATE [OITM] SET [U_BXPItemRole] = NULL WHERE [ItemCode] = 'SCREW'");
+            Run("UPDATE [CUFD] SET [Dflt] = NULL WHERE [TableID] = 'OITM' AND [AliasID] = 'BXPItemRole'");
+            new BxADONETDatabaseSetup(myParams).SetupOrUpgradeFromDataSet(new BxPPSDataSet());
+            Assert.Equal(BxPPSDataSet.VVItemRoleEnum.Material, myModule.ItemsGetByItemCode(myParams, "SCREW").ItemRole);
+        }
+
+        /// <summary>Job "licence administration" (BXPPSLCADMX): Assign asks the store once, also after the form is opened again, and the store refuses.</summary>
+        [Fact]
+        public void LicenceAdministrationAssignsOnceAfterReopeningAndIsRefused()
+        {
+            foreach (int opening in new[] { 1, 2 })
+            {
+                myClient.Send("menu BXPPSLCADMX");
+                string answer = myClient.Send("click TxLicAdm1 assign");
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(answer, "smt_Error\\]: No license"));
+                myClient.Send("close TxLicAdm1");
+            }
         }
 
         private int Count(string sql, params object[] parameters)
