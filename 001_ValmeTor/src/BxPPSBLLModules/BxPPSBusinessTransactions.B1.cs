@@ -138,7 +138,11 @@ namespace ValmeTor.BusinessServiceFramework
     {
         #region upgrades
 
-        /// <summary>Moves the add-on's sequence above the highest numeric code of its tables, so new codes never meet old ones.</summary>
+        /// <summary>
+        /// Moves the add-on's sequence above the highest numeric code of its tables that the sequence can have given (up to
+        /// nine digits: its numbers go into int fields such as a routing's BxID; the time-stamped codes of SetCodeAndName,
+        /// e.g. a shift plan year's days, are no sequence numbers), so new codes never meet old ones.
+        /// </summary>
         public void InitializeSequenceServiceFromExisting(BxADONETSequenceService sequenceService)
         {
             BxDBConnectionParams dbParams = sequenceService.DBConnectionParams;
@@ -150,7 +154,7 @@ namespace ValmeTor.BusinessServiceFramework
                 object exists = Module(dbParams).ScalarValue(dbParams, "SELECT COUNT(*) FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = @0", table.DBTableName());
                 if (exists == null || Convert.ToInt64(exists) == 0)
                     continue;
-                object max = Module(dbParams).ScalarValue(dbParams, "SELECT MAX(CAST([Code] AS DECIMAL(20,0))) FROM " + table.QDBTableName() + " WHERE [Code] REGEXP @0", "^[0-9]+$");
+                object max = Module(dbParams).ScalarValue(dbParams, "SELECT MAX(CAST([Code] AS DECIMAL(20,0))) FROM " + table.QDBTableName() + " WHERE [Code] REGEXP @0", "^[0-9]{1,9}$");
                 if (max != null)
                     highest = Math.Max(highest, Convert.ToInt64(max));
             }
