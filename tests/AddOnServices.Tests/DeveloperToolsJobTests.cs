@@ -1,5 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
 using BxDALforADONET;
 using BxPPSLocalization;
 using Xunit;
@@ -7,14 +10,34 @@ using Xunit;
 namespace AddOnServices.Tests
 {
     /// <summary>Developer tools (Tools ▸ developer tools, administrators): what their menu handlers call.</summary>
+    [Collection(ClientConsole.Collection)]
     public class DeveloperToolsJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
+        private readonly ClientConsole myClient;
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        public DeveloperToolsJobTests(CompanyDatabase db)
+        public DeveloperToolsJobTests(CompanyDatabase db, ClientConsole client)
         {
             myApp.BrokerConnect(db.Params);
+            myClient = client;
+        }
+
+        /// <summary>Job "translation customization" (BXPPSTRCUS) through its form: the rows of the client's language whatever the culture of the thread, Save writes the typed text.</summary>
+        [Fact]
+        public void TranslationCustomizationFormSavesTheTypedText()
+        {
+            string table = Path.Combine(Path.GetTempPath(), "tc-" + myKey + ".csv");
+            var module = new BxExtensionModules.TxTranslationCustomizationModule.TxTranslationCustomizationModule(myClient.AddOn, table);
+            module.InsertOrUpdateAllRowsForFileAndCulture(AppDomain.CurrentDomain.BaseDirectory, typeof(D), CultureInfo.GetCultureInfo("en"));
+            myClient.Run(() => { Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture; return new BxExtensionModules.TxTranslationCustomizationModule.TxTranslationCustomizationForm(myClient.AddOn, module); });
+            string form = Regex.Match(myClient.Send("forms"), @"TxTrCust\S+").Value;
+            string row = Regex.Match(myClient.Send("rows " + form + " rows"), @"(\d+) \| BxPPSLocalization\.D \| BXPSHIFTPLAN \|").Groups[1].Value;
+            myClient.Send("setcell " + form + " rows text " + row + " Calendar" + myKey);
+            myClient.Send("click " + form + " save");
+            myClient.Send("close " + form);
+            Assert.Contains("\"Calendar" + myKey + "\"", File.ReadAllText(table));
+            File.Delete(table);
         }
 
         /// <summary>
