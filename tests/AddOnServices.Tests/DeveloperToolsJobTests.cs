@@ -1,5 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
 using BxDALforADONET;
 using BxPPSLocalization;
 using Xunit;
@@ -7,14 +10,34 @@ using Xunit;
 namespace AddOnServices.Tests
 {
     /// <summary>Developer tools (Tools ▸ developer tools, administrators): what their menu handlers call.</summary>
+    [Collection(ClientConsole.Collection)]
     public class DeveloperToolsJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
+        private readonly ClientConsole myClient;
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        public DeveloperToolsJobTests(CompanyDatabase db)
+        public DeveloperToolsJobTests(CompanyDatabase db, ClientConsole client)
         {
             myApp.BrokerConnect(db.Params);
+            myClient = client;
+        }
+
+        /// <summary>Job "translation customization" (BXPPSTRCUS) through its form: the rows of the client's language whatever the culture of the thread, Save writes the typed text.</summary>
+        [Fact]
+        public void TranslationCustomizationFormSavesTheTypedText()
+        {
+            string table = Path.Combine(Path.GetTempPath(), "tc-" + myKey + ".csv");
+            var module = new BxExtensionModules.TxTranslationCustomizationModule.TxTranslationCustomizationModule(myClient.AddOn, table);
+            module.InsertOrUpdateAllRowsForFileAndCulture(AppDomain.CurrentDomain.BaseDirectory, typeof(D), CultureInfo.GetCultureInfo("en"));
+            myClient.Run(() => { Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture; return new BxExtensionModules.TxTranslationCustomizationModule.TxTranslationCustomizationForm(myClient.AddOn, module); });
+            string form = Regex.Match(myClient.Send("forms"), @"TxTrCust\S+").Value;
+            string row = Regex.Match(myClient.Send("rows " + form + " rows"), @"(\d+) \| BxPPSLocalization\.D \| BXPSHIFTPLAN \|").Groups[1].Value;
+            myClient.Send("setcell " + form + " rows text " + row + " Calendar" + myKey);
+            myClient.Send("click " + form + " save");
+            myClient.Send("close " + form);
+            Assert.Contains("\"Calendar" + myKey + "\"", File.ReadAllText(table));
+            File.Delete(table);
         }
 
         /// <summary>
@@ -48,7 +71,7 @@ namespace AddOnServices.Tests
             Assert.NotEqual("Fertig " + myKey, L.Done);
         }
 
-        /// <summary>Job "translate user tables and fields" (BXPPSTUUV): the descriptions of the add-on's fields are written in the current language.</summary>
+        /// <summary>Job "translate user tables and fields" (BXPPSTUUV): the descriptions of the add-on's fields and tables are written in the current language.</summary>
         [Fact]
         public void FieldDescriptionsAreWrittenAgain()
         {
@@ -58,11 +81,17 @@ namespace AddOnServices.Tests
             {
                 expected = (string)tx.ExecuteScalar(field);
                 tx.ExecuteSQL("UPDATE [CUFD] SET [Descr] = 'x' WHERE [TableID] = '@BXPSHIFT' AND [AliasID] = 'BXPShift'");
+                tx.ExecuteSQL("UPDATE [OUTB] SET [Descr] = 'x' WHERE [TableName] IN ('BXPABSENCEREASONS', 'BXPSHIFTPLAN')");
                 tx.Commit();
             }
             myApp.ChangeUTUDVFFDescriptions(BxPPSDataSets.BxPPSDataSet.Me.Tables, "done");
             using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, true))
+            {
                 Assert.Equal(expected, (string)tx.ExecuteScalar(field));
+                // a table with a translation gets it, one without keeps the setup's description (not its raw name)
+                Assert.Equal(D.BXPSHIFTPLAN, (string)tx.ExecuteScalar("SELECT [Descr] FROM [OUTB] WHERE [TableName] = 'BXPSHIFTPLAN'"));
+                Assert.Equal("AbsenceReasons", (string)tx.ExecuteScalar("SELECT [Descr] FROM [OUTB] WHERE [TableName] = 'BXPABSENCEREASONS'"));
+            }
         }
 
         /// <summary>Developer menu "link production order materials to operations" (BXPPSLPOMO): each material line refers to the operation line after it.</summary>
