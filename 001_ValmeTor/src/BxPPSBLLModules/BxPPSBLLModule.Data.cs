@@ -116,6 +116,15 @@ namespace BxPPSBLLModules
                         .Select(c => row[c] as string).FirstOrDefault(code => !string.IsNullOrEmpty(code));
                     row.AcceptChanges();
                 }
+            // and so is a capacity segment's
+            BxPPSDataSet.ResourceCapacitySegmentDataTable segments = table as BxPPSDataSet.ResourceCapacitySegmentDataTable;
+            if (segments != null)
+                foreach (BxPPSDataSet.ResourceCapacitySegmentRow row in segments.Rows.Cast<BxPPSDataSet.ResourceCapacitySegmentRow>().Where(r => r.RowState == DataRowState.Unchanged))
+                {
+                    row.ResourceCodeTrans = new[] { segments.WorkCenterCodeColumn, segments.EmployeeResCodeColumn, segments.ToolCodeColumn, segments.ConstraintCodeColumn }
+                        .Select(c => row[c] as string).FirstOrDefault(code => !string.IsNullOrEmpty(code));
+                    row.AcceptChanges();
+                }
             // an order line carries its order's number (DocNumberTrans), and the order's due date where it has none of its own
             BxPPSDataSet.ProductionOrders_LinesDataTable lines = table as BxPPSDataSet.ProductionOrders_LinesDataTable;
             if (lines != null && lines.Rows.Count > 0)
