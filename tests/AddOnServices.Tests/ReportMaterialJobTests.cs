@@ -104,6 +104,9 @@ namespace AddOnServices.Tests
             DataRow line = report.Tables["ProductionOrders_Lines"].Rows.Cast<DataRow>().Single();
             Assert.Equal("M" + myKey, line["ItemNoSBO"]);
             Assert.Equal(12m, Convert.ToDecimal(line["PlannedQuantitySBO"]));
+            // the order's number and due date
+            Assert.Equal(my.App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(my.Params, docEntry).DocumentNumberSBO, Convert.ToInt32(line["DocNumberTrans"]));
+            Assert.Equal(DateTime.Today.AddDays(10), Convert.ToDateTime(line["DueDate"]));
         }
 
         [Fact]

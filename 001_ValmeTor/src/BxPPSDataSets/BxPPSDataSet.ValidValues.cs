@@ -470,6 +470,7 @@ namespace BxPPSDataSets
         public enum VVOperationLineStateEnum
         {
             // an operation without a state (0) is open
+            Open = 0,
             Closed = 1,
         }
 

@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using BxLibCore;
+using BxPPSDataSets;
+using BxPPSDataSets.DataObjects;
+using BxPPSLocalization;
+using ValmeTor.BusinessServiceFramework.MRP;
+using Xunit;
+
+namespace AddOnServices.Tests
+{
+    /// <summary>
+    /// Allocation and report forms driven through the client stand-in: work center allocations (BXPPSREAL), capacity
+    /// usage (BXPPSRECW), delay prognosis (BXPPSOPDPR), missing parts (BXPPSOPRO), unavailability (BXPPSWCUA),
+    /// operation details (BXPPSPO2) and the missing capacity of an order that cannot be allocated (BXPPSMCP).
+    /// </summary>
+    [Collection(ClientConsole.Collection)]
+    public class AllocationReportsJobTests : IClassFixture<ReportAddOn>
+    {
+        private readonly ReportAddOn my;
+        private readonly ClientConsole myClient;
+        private readonly AllocationJobTests myPlanning;
+
+        public AllocationReportsJobTests(ReportAddOn db, ClientConsole client)
+        {
+            my = db;
+            myClient = client;
+            myPlanning = new AllocationJobTests(db);
+        }
+
+        private string Key { get { return myPlanning.Key; } }
+
+        /// <summary>A released order of BIKE with one hour on a new work center, allocated as the order form has it allocated.</summary>
+        private string AllocatedWorkCenter(out int docEntry, out BxPPSMRPStatistics statistics)
+        {
+            string workCenter = myPlanning.AddWorkCenterWithShifts();
+            int order = docEntry = myPlanning.AddReleasedOrderWithOperation(workCenter);
+            statistics = myClient.Run(() =>
+            {
+                var stats = new BxPPSMRPStatistics(myClient.AddOn.DIApplication, false);
+                myClient.AddOn.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(order, myClient.AddOn, false, ref stats);
+                return stats;
+            });
+            return workCenter;
+        }
+
+        /// <summary>The values of a column in the client's "rows" answer.</summary>
+        private static List<string> Column(string rows, string column)
+        {
+            string[] lines = rows.Split('\n').Select(l => l.Trim()).Where(l => l.Contains(" | ")).ToArray();
+            int index = Array.FindIndex(lines[0].Split('|').Select(c => c.Trim()).ToArray(), c => c.StartsWith(column));
+            return lines.Skip(1).Select(l => l.Split('|')[index].Trim()).ToList();
+        }
+
+        [Fact]
+        public void WorkCenterAllocationsListTheOperationsRequirementAllocations()
+        {
+            int docEntry;
+            BxPPSMRPStatistics statistics;
+            string workCenter = AllocatedWorkCenter(out docEntry, out statistics);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ResourceAllocationView());
+            myClient.Send("set " + form + " WorkCenterCode " + workCenter);
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " BTRfrs"));
+            string rows = myClient.Send("rows " + form + " WCAGrd");
+            myClient.Send("close " + form);
+            Assert.NotEmpty(Column(rows, "AlTyp"));
+            Assert.All(Column(rows, "AlTyp"), t => Assert.Equal("Resource requirements", t));
+            Assert.All(Column(rows, "Code"), c => Assert.NotEqual("", c));
+            Assert.All(Column(rows, "ProductionOrderOperationID"), o => Assert.Equal("O" + Key, o));
+        }
+
+        [Fact]
+        public void CapacityUsageCountsTheAllocatedHour()
+        {
+            int docEntry;
+            BxPPSMRPStatistics statistics;
+            string workCenter = AllocatedWorkCenter(out docEntry, out statistics);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ResourceCapacityView());
+            myClient.Send("set " + form + " WorkCenterCode " + workCenter);
+            myClient.Send("set " + form + " DateTo " + DateTime.Today.AddDays(3).ToString("yyyyMMdd"));
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " BTRfrs"));
+            string rows = myClient.Send("rows " + form + " GPYGrd");
+            myClient.Send("close " + form);
+            // two pieces of 1800 s, on one day or over two (capacity unit: seconds)
+            Assert.Equal(3600m, Column(rows, "AllocatedCapacityTrans").Sum(v => decimal.Parse(v, System.Globalization.CultureInfo.InvariantCulture)));
+        }
+
+        [Fact]
+        public void DelayPrognosisListsTheAllocatedOperation()
+        {
+            int docEntry;
+            BxPPSMRPStatistics statistics;
+            AllocatedWorkCenter(out docEntry, out statistics);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_OperationDelayPrognosis());
+            string rows = myClient.Send("rows " + form + " GRDOPDEL");
+            myClient.Send("close " + form);
+            Assert.Contains("O" + Key, Column(rows, "ProductionOrderOperationIDTrans"));
+        }
+
+        [Fact]
+        public void MissingCapacityOfAnOrderThatCannotBeAllocatedIsReported()
+        {
+            // the operation's feature is one no work center has
+            var other = new AllocationJobTests(my);
+            int docEntry = other.AddReleasedOrderWithOperation("W" + other.Key);
+            BxPPSMRPStatistics statistics = myClient.Run(() =>
+            {
+                myClient.AddOn.ServiceManager.ConfigService.ProdOrderUseMissingCapacityReport = true;
+                var stats = new BxPPSMRPStatistics(myClient.AddOn.DIApplication, false);
+                myClient.AddOn.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, myClient.AddOn, false, ref stats);
+                return stats;
+            });
+            var stored = my.App.BLLModulesManager.GetBLLModule().MissingCapacityReportByProdOrderDocEntry(my.Params, docEntry, true).Cast<BxPPSDataSet.MissingCapacityReportRow>().Single();
+            Assert.Equal("OP-" + other.Key, stored.OperationCode);
+            Assert.Equal(1m, stored.MissingCapacityHours);
+            Assert.Single(statistics.GetMissingCapacity());
+        }
+
+        [Fact]
+        public void MissingPartsShowTheOrderNumberAndDueDate()
+        {
+            DateTime due = DateTime.Today.AddDays(9);
+            my.NewItem("X" + Key, 1);
+            my.NewItem("P" + Key, 0);
+            my.NewTree("P" + Key, Tuple.Create("X" + Key, 2.0));
+            int docEntry = my.NewOrder("P" + Key, 3, due);
+            int docNum = my.App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(my.Params, docEntry).DocumentNumberSBO;
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_OpenProductionOrders());
+            int row = Column(myClient.Send("rows " + form + " GRDPRO"), "DocumentNumberSBO").IndexOf(docNum.ToString());
+            myClient.Send("setcell " + form + " GRDPRO COLSEL " + row + " Y");
+            string report = Regex.Match(myClient.Send("click " + form + " BTREPORT"), @"form opened: (\S+)").Groups[1].Value;
+            string rows = myClient.Send("rows " + report + " GRDMISPAR");
+            myClient.Send("close " + report);
+            myClient.Send("close " + form);
+            // 6 needed, 1 on stock: the order's line, then the summary
+            Assert.Contains("X" + Key + " |  | Item X" + Key + " | 3 | " + docNum + " | 1 | " + due.ToString("yyyyMMdd") + " | 6 ", rows);
+        }
+
+        [Fact]
+        public void UnavailabilityIsAddedFromTheListAndListed()
+        {
+            string workCenter = myPlanning.AddWorkCenterWithShifts();
+            var reasons = new BxPPSDataSet.ReasonCodesDataTable();
+            BxPPSDataSet.ReasonCodesRow reason = reasons.NewReasonCodesRow();
+            reason.Code = reason.Name = "R" + Key;
+            reasons.AddReasonCodesRow(reason);
+            using (var tx = my.App.BLLModulesManager.GetBLLModule().StartADONETTransaction()) { tx.SaveDataTable(reasons); tx.Commit(); }
+            string list = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WCUnavailabilityManagement());
+            string form = Regex.Match(myClient.Send("click " + list + " UnavAddN"), @"form opened: (\S+)").Groups[1].Value;
+            Assert.Contains("[smt_Error]: " + L.ResourceCodeIsAMandatoryField, myClient.Send("click " + form + " 1"));
+            string day = DateTime.Today.AddDays(2).ToString("yyyyMMdd");
+            foreach (string value in new[] { "WorkCenterCode " + workCenter, "ReasonCode R" + Key, "DateFrom " + day, "TimeFrom 0800", "DateTo " + day, "TimeTo 1000" })
+                myClient.Send("set " + form + " " + value);
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
+            myClient.Send("set " + list + " UnavWCCd " + workCenter);
+            myClient.Send("set " + list + " UnavDatF " + day);
+            myClient.Send("click " + list + " UnavRfrs");
+            string rows = myClient.Send("rows " + list + " UnavGrd");
+            myClient.Send("close " + list);
+            Assert.Matches(workCenter + @" \| [^|]* \| [^|]* \| 08:00 \|", rows);
+        }
+
+        [Fact]
+        public void OperationDetailsOfAnOperationWithoutWorkCenterOpenWithItsState()
+        {
+            int docEntry = my.NewOrder("BIKE", 1, DateTime.Today.AddDays(5));
+            var operation = new BxPPSDataObjectSet.ProductionOrderOperationObjectRow { Code = "Q" + Key, Name = "Q" + Key, ProductionOrderDocEntry = docEntry, OperationCode = "FRAME", PlannedQuantity = 1m, TimeBase = 1m, OperationTimeUoM = "min" };
+            my.App.BLLModulesManager.GetProdOrderBLLModule().ProductionOrderOperationCreateOrUpdate(my.Params, new BxPPSDataObjectSet.ProductionOrderOperationObjectList { operation }, true, true, false);
+            ((SAPbobsCOM.Recordset)my.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset)).DoQuery("UPDATE WOR1 SET U_BXPBxID = 'Q" + Key + "' WHERE LineNum = 0 AND DocEntry = " + docEntry);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ProdOrderOperationDetails("Q" + Key));
+            myClient.Send("click " + form + " BXFDROPPDC");
+            string items = myClient.Send("items " + form);
+            myClient.Send("close " + form);
+            Assert.Contains("State  it_COMBO_BOX = '0'", items);
+        }
+    }
+}
