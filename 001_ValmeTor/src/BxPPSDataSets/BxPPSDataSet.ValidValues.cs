@@ -395,6 +395,10 @@ namespace BxPPSDataSets
         public enum VVMTOOrderTypeEnum
         {
             [VVCode("O")] Outsourced = 0,
+            [VVCode("202")] ProductionOrder = 1,
+            [VVCode("22")] Purchase = 2,
+            [VVCode("540000006")] PurchaseQuotation = 3,
+            [VVCode("1470000113")] PurchaseRequest = 4,
         }
 
         public enum VVMilestoneTypeEnum
@@ -437,7 +441,6 @@ namespace BxPPSDataSets
         public enum VVOperationBreakTypeEnum
         {
             None = 0,
-            NoBreak = None,
             SetupBreakInterval = 1,
             JobBreakInterval = 2,
             BreakInterval = 3,
@@ -455,6 +458,7 @@ namespace BxPPSDataSets
             CompleteSplit = 15,
             CompleteSplitPause = 16,
             Continuously = 17,
+            NoBreak = Continuously,
             DevisalViaRework = 18,
             FeatureConstraint = 19,
             FeatureEmployee = 20,
@@ -578,7 +582,6 @@ namespace BxPPSDataSets
         public enum VVOrderTypeEnum
         {
             MS = 3,
-            OPUR = 4,
             [VVCode("202")] ProductionOrder = 6,
             PO_ProductionOrder = ProductionOrder,
             ProductionOrderSBO = ProductionOrder,
@@ -588,6 +591,7 @@ namespace BxPPSDataSets
             vvProduction = Production,
             ProductionOrderCode = 8,
             [VVCode("22")] Purchase = 9,
+            OPUR = Purchase,
             [VVCode("540000006")] PurchaseQuotation = 10,
             SB_PurchaseQuotation = PurchaseQuotation,
             [VVCode("1470000113")] PurchaseRequest = 11,
@@ -747,11 +751,12 @@ namespace BxPPSDataSets
         {
             OnHold = 0,
             Started = 1,
+            /// <summary>An order the warehouse add-on (Produmex) has no status for.</summary>
+            [VVCode("")] None = 2,
         }
 
         public enum VVProductionOrderStatusEnum
         {
-            C_Whorde_ReleasedVirtualView = 0,
             [VVCode("C")] Cancelled = 1,
             ProductionOrderCanceled = Cancelled,
             pCancelled = Cancelled,
@@ -759,7 +764,6 @@ namespace BxPPSDataSets
             ProductionOrderClosed = Closed,
             pClosed = Closed,
             Contemplated = 3,
-            D_Whorde_PlannedVirtualView = 4,
             PLANNING = 6,
             [VVCode("P")] Planned = 7,
             ProductionOrderPlanned = Planned,
@@ -770,6 +774,9 @@ namespace BxPPSDataSets
             pRelease = Released,
             tp_Released = Released,
             Opened = Released,
+            // the open orders as the MRP wizard sees them
+            C_Whorde_ReleasedVirtualView = Released,
+            D_Whorde_PlannedVirtualView = Planned,
             ProductionOrderMTO = 9,
         }
 
@@ -813,7 +820,7 @@ namespace BxPPSDataSets
         {
             [VVCode("O")] Open = 0,
             BOSIO_O = Open,
-            [VVCode("R")] usp_Released = 1,
+            usp_Released = Open,
         }
 
         public enum VVSerialBatchEnum
@@ -829,7 +836,7 @@ namespace BxPPSDataSets
             Ok = 1,
             OK = Ok,
             Released = 2,
-            SafeChange = 3,
+            SafeChange = Ok,
             Warning = 4,
         }
 

@@ -84,10 +84,10 @@ namespace SAPbouiCOM.Host
             AutoManaged[Attribute + "/" + AutoManagedMode] = Value;
         }
 
-        private void Check()
+        private void Check(bool byCode = false)
         {
             if (!Form.IsOpen) throw Err.Make("Form - Invalid Form [" + Form.UniqueID + "]");
-            if (!Visible || !Enabled) throw Err.Make("Item - Can't set focus [" + UniqueID + "]");
+            if (!Visible || (!Enabled && !byCode)) throw Err.Make("Item - Can't set focus [" + UniqueID + "]");
         }
 
         /// <summary>
@@ -95,9 +95,12 @@ namespace SAPbouiCOM.Host
         /// item's own action between its before and after event. A subscriber's BubbleEvent=false
         /// in a before event stops the rest.
         /// </summary>
-        public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular)
+        public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular) { Click(ClickType, false); }
+
+        /// <summary>byCode: the add-on selects a folder whose tab it disabled for the person (Folder.Select).</summary>
+        internal void Click(BoCellClickType ClickType, bool byCode)
         {
-            Check();
+            Check(byCode);
             if (!Form.Act(BoEventTypes.et_CLICK, UniqueID, "", -1, null)) return;
             if (mySpecific is SpecificBase sb && sb.AcceptsText || mySpecific is GridHost || mySpecific is MatrixHost)
             {
@@ -113,6 +116,7 @@ namespace SAPbouiCOM.Host
                 case BoFormItemTypes.it_OPTION_BUTTON:
                 case BoFormItemTypes.it_LINKED_BUTTON:
                 case BoFormItemTypes.it_STATIC:
+                case BoFormItemTypes.it_GRID:
                 case BoFormItemTypes.it_PICTURE: press = () => { }; break;
             }
             if (press != null)
@@ -143,18 +147,10 @@ namespace SAPbouiCOM.Host
             {
                 switch (Form.Mode)
                 {
-                    case BoFormMode.fm_OK_MODE: myPendingStandardAction = Form.Close; break;
+                    case BoFormMode.fm_OK_MODE: myPendingStandardAction = Form.App.OkButtonAction?.Invoke(Form) ?? Form.Close; break;
                     case BoFormMode.fm_ADD_MODE: myPendingStandardAction = Form.AddData; break;
-                    case BoFormMode.fm_UPDATE_MODE:
-                        myPendingStandardAction = () =>
-                        {
-                            if (Form.RaiseData(BoEventTypes.et_FORM_DATA_UPDATE, true))
-                            {
-                                Form.Mode = BoFormMode.fm_OK_MODE;
-                                Form.RaiseData(BoEventTypes.et_FORM_DATA_UPDATE, false);
-                            }
-                        };
-                        break;
+                    case BoFormMode.fm_UPDATE_MODE: myPendingStandardAction = Form.UpdateData; break;
+                    case BoFormMode.fm_FIND_MODE: myPendingStandardAction = () => Form.App.DataFinder?.Invoke(Form); break;
                 }
             }
         }
@@ -356,7 +352,10 @@ namespace SAPbouiCOM.Host
                         // A text that is no number is a value (the add-on selects values with the default key).
                         if (index is string text && !int.TryParse(text, out _)) return List.FirstOrDefault(v => v.Value == text);
                         int i = Convert.ToInt32(index); return i >= 0 && i < List.Count ? List[i] : null;
-                    case BoSearchKey.psk_ByDescription: return List.FirstOrDefault(v => v.Description == Convert.ToString(index));
+                    case BoSearchKey.psk_ByDescription:
+                        // A number (no text) is a position whatever the key (the add-on selects the first entry so).
+                        if (index is int n) return n >= 0 && n < List.Count ? List[n] : null;
+                        return List.FirstOrDefault(v => v.Description == Convert.ToString(index));
                     default: return List.FirstOrDefault(v => v.Value == Convert.ToString(index));
                 }
             }
@@ -410,7 +409,7 @@ namespace SAPbouiCOM.Host
         public bool Selected { get; private set; }
         public DataBind DataBind { get { return Bind; } }
         /// <summary>Selecting a folder is pressing it (the add-on's pressed handler sets the pane).</summary>
-        public void Select() { myItem.Click(); }
+        public void Select() { myItem.Click(BoCellClickType.ct_Regular, true); }
         public void GroupWith(string FolderUID)
         {
             var other = myForm.ItemsHost.Get(FolderUID)?.Specific as FolderHost;

@@ -663,7 +663,7 @@ namespace BxLib
             return SBOFormDBDataSources.Item(tableName).Size;
         }
 
-        /// <summary>Empties every field of the form.</summary>
+        /// <summary>Empties every field of the form; a field bound to a user data source through its data source (a combo box need not offer "").</summary>
         public void EmptyAllBxPPSUserDataSources()
         {
             // a field's user data source is emptied (a combo box has no empty value to select)

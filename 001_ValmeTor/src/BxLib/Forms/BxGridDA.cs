@@ -376,7 +376,7 @@ namespace BxLib
                 && column != null && column.TriggerCFLEvents && eventData.Row >= 0 && eventData.Row < RowCount)
             {
                 string text = GetValueString(column.UniqueID, eventData.Row);
-                bool popup = !IsEmpty(text);
+                bool popup = false; // the grids ask for the list where the typed code is not found
                 OnChooseFromListBeingTriggered(column.UniqueID, eventData.Row, true, (eventData.Modifiers & BoModifiersEnum.mt_CTRL) != 0, ref text, ref popup);
                 if (popup)
                 {
@@ -423,10 +423,14 @@ namespace BxLib
         public virtual void ItemEvent_MatrixCollapsePressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
         public virtual void ItemEvent_ChooseFromList(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
 
-        /// <summary>A new empty row at the end, after the host's menu action.</summary>
+        private int myRowsBeforeAddRow = -1;
+
+        /// <summary>A new empty row at the end, after the host's menu action, unless the grid added its own row before it.</summary>
         public virtual void MenuEvent_AddRow(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)
         {
-            if (!eventData.BeforeAction)
+            if (eventData.BeforeAction)
+                myRowsBeforeAddRow = RowCount;
+            else if (RowCount == myRowsBeforeAddRow)
                 AppendRows(1);
         }
 

@@ -300,7 +300,14 @@ namespace BxLib
         public string ValueAsString
         {
             get { return BxFormUI.GetSpecificValue(myDataEntryItem.Specific) ?? ""; }
-            set { BxFormUI.SetSpecificValue(myDataEntryItem.Specific, value); }
+            set
+            {
+                // a combo's user data source takes any value, as the client's does (the PDC wizard empties its posting codes)
+                if (UserDataSourceUID != null && myDataEntryItem.Specific is ComboBox)
+                    myBox.ContainerForm.SBOForm.DataSources.UserDataSources.Item(UserDataSourceUID).ValueEx = value ?? "";
+                else
+                    BxFormUI.SetSpecificValue(myDataEntryItem.Specific, value);
+            }
         }
 
         public int ValueAsInt
@@ -310,7 +317,7 @@ namespace BxLib
                 string s = ValueAsString.Trim();
                 return s.Length == 0 ? 0 : int.Parse(s, NumberStyles.Integer, CultureInfo.InvariantCulture);
             }
-            set { ValueAsString = value.ToString(CultureInfo.InvariantCulture); }
+            set { ValueAsString = value == BxLibCore.BxCoreUtility.NULL_Int ? "" : value.ToString(CultureInfo.InvariantCulture); }
         }
 
         public decimal ValueAsDecimal
@@ -320,7 +327,8 @@ namespace BxLib
                 string s = ValueAsString.Trim();
                 return s.Length == 0 ? 0m : decimal.Parse(s, NumberStyles.Number, CultureInfo.InvariantCulture);
             }
-            set { ValueAsString = value.ToString(CultureInfo.InvariantCulture); }
+            // without the trailing zeros of the value's scale (a stored 1.000000 is the combo value "1")
+            set { ValueAsString = value.ToString("0.############################", CultureInfo.InvariantCulture); }
         }
 
         public double ValueAsDouble

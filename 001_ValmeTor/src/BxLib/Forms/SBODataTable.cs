@@ -54,7 +54,7 @@ namespace BxLib
             return BxGridDA.ColumnUID(column);
         }
 
-        /// <summary>Sets a cell; the cell is the one of the column UID (the position is the order of the caller's cells).</summary>
+        /// <summary>Sets a cell; the column is the one of the UID (the callers' positions count the cells they fill).</summary>
         public void AddCell(int row, int column, string columnUID, string value)
         {
             myRows[row][ColumnIndex(columnUID)] = value ?? "";
