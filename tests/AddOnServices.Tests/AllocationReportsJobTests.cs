@@ -166,11 +166,12 @@ namespace AddOnServices.Tests
         [Fact]
         public void OperationDetailsOfAnOperationWithoutWorkCenterOpenWithItsState()
         {
-            int docEntry = my.NewOrder("BIKE", 1, DateTime.Today.AddDays(5));
-            var operation = new BxPPSDataObjectSet.ProductionOrderOperationObjectRow { Code = "Q" + Key, Name = "Q" + Key, ProductionOrderDocEntry = docEntry, OperationCode = "FRAME", PlannedQuantity = 1m, TimeBase = 1m, OperationTimeUoM = "min" };
-            my.App.BLLModulesManager.GetProdOrderBLLModule().ProductionOrderOperationCreateOrUpdate(my.Params, new BxPPSDataObjectSet.ProductionOrderOperationObjectList { operation }, true, true, false);
-            ((SAPbobsCOM.Recordset)my.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset)).DoQuery("UPDATE WOR1 SET U_BXPBxID = 'Q" + Key + "' WHERE LineNum = 0 AND DocEntry = " + docEntry);
-            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ProdOrderOperationDetails("Q" + Key));
+            myPlanning.AddReleasedOrderWithOperation("W" + Key);
+            // the operation keeps no work-center requirement, and has a break the form offers and its time unit
+            var rs = (SAPbobsCOM.Recordset)my.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            rs.DoQuery("DELETE FROM [@BXPPRODUCTIONORDEROPERATIONRESOURCEREQUIREMENTS] WHERE U_BXPProductionOrderOperationID = 'O" + Key + "'");
+            rs.DoQuery("UPDATE [@BXPPSPRODORDEROPER] SET U_BXPOperationBreak = 0, U_BXPOperationTimeUoM = 'h' WHERE Code = 'O" + Key + "'");
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ProdOrderOperationDetails("O" + Key));
             myClient.Send("click " + form + " BXFDROPPDC");
             string items = myClient.Send("items " + form);
             myClient.Send("close " + form);
