@@ -12,8 +12,8 @@ using Xunit;
 namespace AddOnServices.Tests
 {
     /// <summary>
-    /// Allocation and report forms driven through the client stand-in: work center allocations (BXPPSREAL), capacity
-    /// usage (BXPPSRECW), delay prognosis (BXPPSOPDPR), missing parts (BXPPSOPRO), unavailability (BXPPSWCUA),
+    /// Allocation and report forms driven through the client stand-in: work center allocations (BXPPSREAL), job
+    /// requirements (BXPPSJBRQ), capacity usage (BXPPSRECW), delay prognosis (BXPPSOPDPR), missing parts (BXPPSOPRO), unavailability (BXPPSWCUA),
     /// operation details (BXPPSPO2) and the missing capacity of an order that cannot be allocated (BXPPSMCP).
     /// </summary>
     [Collection(ClientConsole.Collection)]
@@ -69,6 +69,25 @@ namespace AddOnServices.Tests
             Assert.All(Column(rows, "AlTyp"), t => Assert.Equal("Resource requirements", t));
             Assert.All(Column(rows, "Code"), c => Assert.NotEqual("", c));
             Assert.All(Column(rows, "ProductionOrderOperationID"), o => Assert.Equal("O" + Key, o));
+        }
+
+        [Fact]
+        public void JobRequirementsReportOfTheWorkCenterPrintsItsAllocations()
+        {
+            int docEntry;
+            BxPPSMRPStatistics statistics;
+            string workCenter = AllocatedWorkCenter(out docEntry, out statistics);
+            // the operation is its item's, with its time unit
+            ((SAPbobsCOM.Recordset)my.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset)).DoQuery("UPDATE [@BXPPSPRODORDEROPER] SET U_BXPOperationTimeUoM = 'h', U_BXPOperationCode = 'M" + Key + "' WHERE Code = 'O" + Key + "'");
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_JobRequirementReportParameters(true));
+            myClient.Send("set " + form + " BXPPS100 " + workCenter);
+            myClient.Send("set " + form + " BXPPS101 " + workCenter);
+            string file = Regex.Match(myClient.Send("click " + form + " ok"), @"\[smt_Success\]: (\S+\.xml)").Groups[1].Value;
+            myClient.Send("close " + form);
+            var report = new System.Data.DataSet();
+            report.ReadXml(file);
+            Assert.NotEmpty(report.Tables["ResourceAllocation"].Rows.Cast<System.Data.DataRow>().Where(r => (string)r["WorkCenterCode"] == workCenter));
+            Assert.Equal("O" + Key, report.Tables["ProductionOrderOperation"].Rows.Cast<System.Data.DataRow>().Single()["Code"]);
         }
 
         [Fact]
