@@ -236,9 +236,6 @@ namespace SAPbobsCOM
                     if (Head.Num("Series") == 0) Head.Values["Series"] = Co.Query("SELECT DfltSeries FROM ONNM WHERE ObjectCode = @o", "@o", "202").Rows.Cast<DataRow>().Select(r => r[0]).FirstOrDefault() ?? 0;
                     if (Head.Get("DueDate") == null) Head.Values["DueDate"] = DateTime.Today;
                     if (Head.Get("StartDate") == null) Head.Values["StartDate"] = Head.Get("PostDate");
-                    // an order given no series is numbered in the default series of production orders
-                    DataTable series = Head.Get("Series") == null ? Co.Query("SELECT DfltSeries FROM ONNM WHERE ObjectCode = @o", "@o", "202") : null;
-                    if (series != null && series.Rows.Count > 0) Head.Values["Series"] = series.Rows[0][0];
                     foreach (RowData l in LineRows.Where(IsLine))
                         if (l.Get("wareHouse") == null) l.Values["wareHouse"] = Head.Get("Warehouse");
                     Insert("OWOR", Head);
