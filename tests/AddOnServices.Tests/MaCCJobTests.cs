@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using BxDALInterfaces;
 using BxPPS_BLL;
 using BxPPSBLLModules;
@@ -15,16 +16,19 @@ namespace AddOnServices.Tests
     /// one operation on a profit center), cost types, a cost schema and a price schema; then what
     /// the MaCC forms run after the licence check.
     /// </summary>
+    [Collection(ClientConsole.Collection)]
     public class MaCCJobTests : IClassFixture<CompanyDatabase>
     {
+        private readonly ClientConsole myClient;
         private readonly BxDBConnectionParams myParams;
         private readonly BxPPSBLLModule myModule;
         private readonly SAPbobsCOM.Company myCompany;
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
         private string Product { get { return "P" + myKey; } }
 
-        public MaCCJobTests(CompanyDatabase db)
+        public MaCCJobTests(CompanyDatabase db, ClientConsole client)
         {
+            myClient = client;
             myParams = db.Params;
             myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
             myCompany = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
@@ -370,6 +374,87 @@ namespace AddOnServices.Tests
             myModule.MaCCCostTypeUpdate(myParams, null, unused);
             Assert.DoesNotContain(myModule.MaCCCostTypeQueryAll(myParams), t => t.Code == "CTX" + myKey);
             Assert.Contains(myModule.MaCCCostTypeQueryAll(myParams), t => t.Code == "CTM" + myKey);
+        }
+
+        private int Stored(string sql, string key)
+        {
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+                return Convert.ToInt32(tx.ExecuteScalar(sql, "@k", key));
+        }
+
+        /// <summary>J72 (Frm_MaCCCostAmountsOfProfitCenter, as the client sends it): an amount without cost type is refused; the grid's empty last row is no amount.</summary>
+        [Fact]
+        public void CostAmountsFormStoresTheFilledRowsOnly()
+        {
+            AddCostType("CTA" + myKey, 10m);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_MaCCCostAmountsOfProfitCenter("PA" + myKey));
+            myClient.Send("click " + form + " BxPMCCCA");
+            myClient.Send("menu 1292");
+            myClient.Send("setcell " + form + " BxPMCCCA SetupAmount 0 1.5");
+            myClient.Send("menu 1292");
+            Assert.Contains("[smt_Error]: A cost amount has no cost type", myClient.Send("click " + form + " 1"));
+            const string amounts = "SELECT COUNT(*) FROM [@BXPMACCCOSTAMOUNT] WHERE [U_BXPProfitCenter] = @k";
+            Assert.Equal(0, Stored(amounts, "PA" + myKey));
+            myClient.Send("setcell " + form + " BxPMCCCA CostType 0 CTA" + myKey);
+            myClient.Send("click " + form + " 1");
+            myClient.Send("close " + form);
+            Assert.Equal(1, Stored(amounts, "PA" + myKey));
+        }
+
+        /// <summary>J65 (Frm_MaCCCostSchema, as the client sends it): a schema without code is refused; added rows are numbered once and the empty last row is no line.</summary>
+        [Fact]
+        public void CostSchemaFormStoresItsLinesWithoutTheEmptyRow()
+        {
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_MaCCCostSchema());
+            myClient.Send("menu 1282");
+            myClient.Send("menu 1292");
+            myClient.Send("setcell " + form + " BxPMCCCSG LineID 0 1");
+            myClient.Send("setcell " + form + " BxPMCCCSG SourceField0 0 MaterialCost");
+            myClient.Send("menu 1292");
+            myClient.Send("set " + form + " Name Schema" + myKey);
+            Assert.Contains("[smt_Error]: The schema needs a code", myClient.Send("click " + form + " 1"));
+            myClient.Send("set " + form + " Code CF" + myKey);
+            myClient.Send("click " + form + " 1");
+            myClient.Send("close " + form);
+            Assert.Equal(1, Stored("SELECT COUNT(*) FROM [@BXPMACCCOSTSCHEMALINE] WHERE [U_BXPCostSchema] = @k AND [U_BXPLineNo] = 1", "CF" + myKey));
+            Assert.Equal(1, Stored("SELECT COUNT(*) FROM [@BXPMACCCOSTSCHEMALINE] WHERE [U_BXPCostSchema] = @k", "CF" + myKey));
+        }
+
+        /// <summary>
+        /// J68 (menu BXPPMCCCPT, as the client sends it): a bill with a resource line (no item) is calculated, the result
+        /// form shows it and, once its warnings are closed, saves the ticked price into the price list.
+        /// </summary>
+        [Fact]
+        public void ProductTreeCalculationFormShowsTheResultAndSavesThePrice()
+        {
+            AddPriceSchema("PR" + myKey, l => { l.LineNo = 10; l.LineID = 1; l.Description = "Sales price"; l.Formula = "ROUND(Cost * 1.2; 2)"; l.PriceList = 1; });
+            MakeProduct("PR" + myKey);
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity], [Type]) VALUES (@p, 9, 9, 'WC-ASSY', 1, 290)", "@p", Product);
+                tx.Commit();
+            }
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_MaCCProductTreeCalculationParameters());
+            foreach (string field in new[] { "BXPPrdFr ", "BXPPrdTo " })
+                myClient.Send("set " + form + " " + field + Product);
+            myClient.Send("set " + form + " BXPCsSch CS" + myKey);
+            myClient.Send("set " + form + " BXPPrSch PR" + myKey);
+            string opened;
+            try { opened = myClient.Send("click " + form + " BXPMCalc", 10); }
+            catch (TimeoutException e) { opened = e.Message; } // the forms the press opens are told after the client's prompt
+            string result = Regex.Match(opened, @"form opened: (\S+) \(type BXPMCCRB\)").Groups[1].Value;
+            Match warnings = Regex.Match(opened, @"form opened: (\S+) \(type BXPMACCEL\)");
+            Assert.Contains("| WC-ASSY |", myClient.Send("rows " + result + " BXPLineGrd"));
+            Assert.Contains("value refused", myClient.Send("setcell " + result + " BXPSchmGrd BXPSVPRC 0 Y")); // the warnings' form is open
+            myClient.Send("click " + warnings.Groups[1].Value + " 1");
+            myClient.Send("setcell " + result + " BXPSchmGrd BXPSVPRC 0 Y");
+            Assert.Contains("[smt_Success]", myClient.Send("click " + result + " BXPSvPrc"));
+            myClient.Send("close " + result);
+            myClient.Send("close " + form);
+            SAPbobsCOM.Items item = (SAPbobsCOM.Items)myCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+            Assert.True(item.GetByKey(Product));
+            item.PriceList.SetCurrentLine(0);
+            Assert.Equal(90.0, item.PriceList.Price);
         }
     }
 }
