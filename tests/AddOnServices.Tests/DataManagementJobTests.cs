@@ -11,15 +11,18 @@ using Xunit;
 namespace AddOnServices.Tests
 {
     /// <summary>Data management jobs (Tools ▸ data management, administrators): what their menu handlers and forms call.</summary>
+    [Collection(ClientConsole.Collection)]
     public class DataManagementJobTests : IClassFixture<CompanyDatabase>
     {
+        private readonly ClientConsole myClient;
         private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
         private readonly BxDBConnectionParams myParams;
         private readonly BxPPSBLLModule myModule;
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        public DataManagementJobTests(CompanyDatabase db)
+        public DataManagementJobTests(CompanyDatabase db, ClientConsole client)
         {
+            myClient = client;
             myApp.BrokerConnect(db.Params);
             myParams = myApp.DBConnectionParams;
             myModule = myApp.BLLModulesManager.GetBLLModule();
@@ -197,8 +200,8 @@ namespace AddOnServices.Tests
         }
 
         /// <summary>
-        /// Job "resource capacity inconsistencies" (BXPPSCapIn, Frm_ResourceCapacityInconsistency): the chain fix links
-        /// the work center's segments, refresh lists the one with a negative amount (with its resource and fixed amount),
+        /// Job "resource capacity inconsistencies" (BXPPSCapIn, Frm_ResourceCapacityInconsistency): the chain fix (its
+        /// button, for every resource type) links the work center's segments, refresh lists the one with a negative amount (with its resource and fixed amount),
         /// and repair frees it with the fixed amount.
         /// </summary>
         [Fact]
@@ -214,9 +217,10 @@ namespace AddOnServices.Tests
             Run(segment, "@c", "S1" + myKey, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, "@w", workCenter, "@d", day, "@f", 800, "@u", 1200, "@a", -1m);
             Run(segment, "@c", "S2" + myKey, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, "@w", workCenter, "@d", day, "@f", 1200, "@u", 1600, "@a", 1m);
 
-            Assert.Contains(workCenter, myModule.ResourceCodesQueryForResourceFeatures(myParams, BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, null, false));
-            Assert.Empty(myModule.ResourceCodesQueryForResourceFeatures(myParams, BxPPSDataSet.VVOperationResourceTypeEnum.All, null, false)); // the chain fix asks every type of the enum
-            Assert.Equal(2, myModule.ResourceCapacitySegmentReChain(myParams, BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, workCenter));
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ResourceCapacityInconsistency());
+            Assert.Contains("Chain fix result", myClient.Send("click " + form + " ChnFx", 300)); // its question answered Yes
+            myClient.Send("close " + form);
+            Assert.Equal("S2" + myKey, Scalar("SELECT [U_BXPNextCode] FROM [@BXPRESOURCECAPACITYSEGMENT] WHERE [Code] = @c", "@c", "S1" + myKey));
 
             BxPPSDataSet.ResourceCapacitySegmentDataTable found = myModule.ResourceCapacitySegmentsAmountValidationCheck(myParams, day, day, false);
             BxPPSDataSet.ResourceCapacitySegmentRow row = found.Cast<BxPPSDataSet.ResourceCapacitySegmentRow>().Single(r => r.Code == "S1" + myKey);
