@@ -73,12 +73,13 @@ namespace AddOnServices.Tests
                 tx.Commit();
             }
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_FPDailyProductionPlan());
-            myClient.Send("set " + form + " DPPDtFr " + myWeek.AddDays(35).ToString("yyyyMMdd"));
+            DateTime week = myWeek.AddDays(7 * new Random().Next(5, 500));   // a week no earlier run has orders in
+            myClient.Send("set " + form + " DPPDtFr " + week.ToString("yyyyMMdd"));
             myClient.Send("click " + form + " DPPLoad");
             foreach (string cell in new[] { "AssemblyWorkCenter " + workCenter, "ItemCode BIKE", "NewQuantityProdUoMTrans 4", "TeamIdentifier " + team, "OrderingSequence 1" })
                 myClient.Send("setcell " + form + " DPPGrid " + cell.Replace(" ", " 0 "));
             Assert.Contains("[smt_Success]", myClient.Send("click " + form + " 1"));
-            BxPPSDataSet.FPDailyPlansRow saved = myModule.FPDailyPlans_QueryByDateInterval(myParams, myWeek.AddDays(28), myWeek.AddDays(49), false)
+            BxPPSDataSet.FPDailyPlansRow saved = myModule.FPDailyPlans_QueryByDateInterval(myParams, week.AddDays(-7), week.AddDays(14), false)
                 .Cast<BxPPSDataSet.FPDailyPlansRow>().Single(r => r.AssemblyWorkCenter == workCenter);
 
             string preview = System.Text.RegularExpressions.Regex.Match(myClient.Send("click " + form + " DPPCalc"), @"form opened: (BXFPDPPW_\d+)").Groups[1].Value;

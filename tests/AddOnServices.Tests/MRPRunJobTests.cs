@@ -88,5 +88,71 @@ namespace AddOnServices.Tests
             BxPPSDataSet.ProductionOrdersRow order = myModule.ProdOrdersNonBX(myParams).Cast<BxPPSDataSet.ProductionOrdersRow>().Single(o => o.AbsoluteEntrySBO == docEntry);
             Assert.Equal(BxPPSDataSet.VVProductionOrderStatusEnum.C_Whorde_ReleasedVirtualView, order.ProductionOrderStatusSBO);
         }
+        /// <summary>
+        /// A released order of the product covers its sales order (it supplies the product, it does not consume it) and
+        /// each of its material lines gets its purchase recommendation.
+        /// </summary>
+        [Fact]
+        public void ReleasedOrderCoversTheDemandAndEveryMaterialLineIsPurchased()
+        {
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            string key = myProducts.Planning.Key, product = "Q" + key;
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            var tree = (SAPbobsCOM.ProductTrees)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductTrees);
+            tree.TreeCode = product;
+            foreach (string item in new[] { product, "C1" + key, "C2" + key, "C3" + key })
+            {
+                var master = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+                master.ItemCode = master.ItemName = item;
+                Assert.Equal(0, master.Add());
+                if (item == product) continue;
+                tree.Items.ItemCode = item;
+                tree.Items.Quantity = item.StartsWith("C1") ? 1 : item.StartsWith("C2") ? 2 : 8;
+                tree.Items.Warehouse = "01";
+                tree.Items.UserFields.Fields.Item("U_BXPRowType").Value = (int)BxPPSDataSet.VVBOMRowTypeEnum.Material;
+                tree.Items.Add();
+            }
+            Assert.Equal(0, tree.Add());
+            var released = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            released.ItemNo = product;
+            released.PlannedQuantity = 12;
+            released.DueDate = DateTime.Today.AddDays(10);
+            released.Warehouse = "01";
+            released.ProductionOrderStatus = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased;
+            Assert.Equal(0, released.Add());
+            var order = (SAPbobsCOM.Documents)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
+            order.CardCode = "C1000";
+            order.DocDueDate = DateTime.Today.AddDays(20);
+            order.Lines.ItemCode = product;
+            order.Lines.Quantity = 5;
+            order.Lines.WarehouseCode = "01";
+            order.Lines.ShipDate = DateTime.Today.AddDays(20);
+            Assert.Equal(0, order.Add());
+            string scenario = "S" + key;
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("UPDATE WOR1 SET U_BXPRowTy = @t WHERE DocEntry IN (SELECT DocEntry FROM OWOR WHERE ItemCode = @p)", "@t", (int)BxPPSDataSet.VVBOMRowTypeEnum.Material, "@p", product);
+                tx.ExecuteSQL("UPDATE OITM SET PrcrmntMtd = 'M', U_BXPPlaningSys = 'M' WHERE ItemCode = @p", "@p", product);
+                tx.ExecuteSQL("UPDATE OITM SET PrcrmntMtd = 'B', U_BXPPlaningSys = 'M' WHERE ItemCode LIKE @c", "@c", "C_" + key);
+                tx.ExecuteSQL("INSERT INTO OMRP (AbsEntry, AbsoluteEntry, Code, MRPScenarioCode, Description, StartDate, EndDate, ForecastAbsoluteEntry, GroupDataIntoPeriodsOf, " +
+                    "ConsiderPurchaseOrders, ConsiderSalesOrders, ConsiderWorkOrders, ExistStock, HolidaysForProduction, ItemsCodesFrom, ItemsCodesTo, ItemsGroups, " +
+                    "ItemsWithoutRequirement, ItmQryGrp, MinimumStockLevel, RecommendPurchaseOrders, Simulation, SortBy, U_BXPBXMRP, U_BXPIsMTO, U_BXPIsQuotation) " +
+                    "SELECT COALESCE(MAX(AbsEntry), 0) + 1, COALESCE(MAX(AbsEntry), 0) + 1, @s, @s, @s, @f, @t, 0, 0, 'Y', 'Y', 'Y', 'Y', 'N', @a, @b, 0, 'N', '', 'N', 'Y', 'N', 0, 'Y', 'N', 'N' FROM OMRP",
+                    "@s", scenario, "@f", DateTime.Today, "@t", DateTime.Today.AddDays(60), "@a", "C1" + key, "@b", product);
+                tx.ExecuteSQL("INSERT INTO MRP1 (AbsEntry, WhsCode) SELECT AbsEntry, '01' FROM OMRP WHERE MRPScenarioCode = @s", "@s", scenario);
+                tx.Commit();
+            }
+
+            var statistics = new BxPPSMRPStatistics(app.DIApplication, false);
+            Assert.True(app.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(scenario, null, statistics, null));
+
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                var recommended = tx.Query("SELECT ItemCode, SUM(Quantity) FROM [@BXPORDERRECOMMENDATION] WHERE ObjAbs = (SELECT AbsEntry FROM OMRP WHERE MRPScenarioCode = @s) AND ItemCode LIKE @k GROUP BY ItemCode ORDER BY ItemCode", "@s", scenario, "@k", "%" + key)
+                    .Rows.Cast<System.Data.DataRow>().Select(r => r[0] + "=" + Convert.ToDecimal(r[1]).ToString("0")).ToArray();
+                Assert.Equal(new[] { "C1" + key + "=12", "C2" + key + "=24", "C3" + key + "=96" }, recommended);
+            }
+        }
     }
 }

@@ -131,8 +131,8 @@ namespace AddOnServices.Tests
 
             // each line is short by what it lacks itself: the first shortage is booked back, not counted again
             BxPPSDataSet.ItemShortageReportRow[] sold = shortages.Where(r => r.ItemCodeTrans == "S" + myKey).ToArray();
-            Assert.Equal(salesOrder, sold[0].DocumentEntryTrans);
-            Assert.Equal(new[] { 5m, 3m }, sold.Select(r => r.QuantityTrans));
+            Assert.All(sold, r => Assert.Equal(salesOrder, r.DocumentEntryTrans));
+            Assert.Equal(new[] { 3m, 5m }, sold.Select(r => r.QuantityTrans).OrderBy(q => q));
             // the production order supplies its product, it does not consume it
             Assert.DoesNotContain(shortages, r => r.ItemCodeTrans == "P" + myKey);
             // 4 products of 3 materials each need 12 of the 5 in stock

@@ -429,14 +429,16 @@ namespace BxPPSBLLModules
         /// What an MRP plan does to the stock, in inventory units: receipts (purchase, production,
         /// stock, the children a production order gives back, a shortage booked back) add,
         /// requirements (sales, forecasts, materials, minimum levels) take away. The plans hold
-        /// inventory units.
+        /// inventory units. Every name of the type counts (ToString gives any one of a value's names,
+        /// e.g. Plans for SalesOrderProduct).
         /// </summary>
         public void CalculateDeltaQuantity(ref decimal deltaQuantity, decimal quantity, bool isBaseUoM, BxPPSDataSet.VVMRPResourceTypeEnum resourceType, BxPPSDataObjectSet.ItemsObjectRow item)
         {
-            string name = resourceType.ToString().ToLowerInvariant();
-            bool isPurchase = name.Contains("purchas") || name == "po" || name.Contains("prapo") || name.Contains("createchild") || name == "productionorderissue";
-            bool isRequirement = new[] { "sales", "forecast", "material", "component", "issue", "input", "demand", "minim", "consume", "requirement", "sufo", "reservation", "blocker" }
-                .Any(k => name.Contains(k)) && !isPurchase;
+            string[] names = Enum.GetNames(typeof(BxPPSDataSet.VVMRPResourceTypeEnum))
+                .Where(n => Enum.Parse(typeof(BxPPSDataSet.VVMRPResourceTypeEnum), n).Equals(resourceType)).Select(n => n.ToLowerInvariant()).ToArray();
+            bool isPurchase = names.Any(name => name.Contains("purchas") || name == "po" || name.Contains("prapo") || name.Contains("createchild") || name == "productionorderissue");
+            bool isRequirement = names.Any(name => new[] { "sales", "forecast", "material", "component", "issue", "input", "demand", "minim", "consume", "requirement", "sufo", "reservation", "blocker" }
+                .Any(k => name.Contains(k))) && !isPurchase;
             deltaQuantity = (isRequirement ? -1m : 1m) * quantity;
         }
 

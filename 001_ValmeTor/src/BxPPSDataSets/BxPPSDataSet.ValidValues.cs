@@ -351,7 +351,7 @@ namespace BxPPSDataSets
             ProductionItems = ProdOrder,
             ProductionOrders = 77,
             ProductionResources = 78,
-            PurchaseItems = 79,
+            PurchaseItems = PurchaseOrderLine,
             PurchaseItemsNotPlanning = 80,
             SalesItems = 81,
             SalesOrders = 82,
@@ -550,7 +550,7 @@ namespace BxPPSDataSets
 
         public enum VVOrderOriginEnum
         {
-            AutoMRP = 0,
+            AutoMRP = PlannedExternalByRule,
             FromOrder = 1,
             Initial = 2,
             MRP_recommendation = 3,
