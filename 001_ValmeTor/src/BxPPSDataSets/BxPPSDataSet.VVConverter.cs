@@ -63,14 +63,19 @@ namespace BxPPSDataSets
                 return code == null ? Convert.ToInt32(field.GetValue(null)).ToString() : code.Code;
             }
 
+            /// <summary>The number stored for <paramref name="value"/>: its SAP code where that is a number (4 for an item line), else its number.</summary>
             public static int ToInt(TEnum value)
             {
-                FieldOf(Convert.ToInt32(value));
-                return Convert.ToInt32(value);
+                int code;
+                return int.TryParse(CodeOf(FieldOf(Convert.ToInt32(value))), out code) ? code : Convert.ToInt32(value);
             }
 
+            /// <summary>The value stored as the number <paramref name="value"/>: the one whose SAP code it is, else the one it is.</summary>
             public static TEnum ToEnum(int value)
             {
+                foreach (FieldInfo field in fields.Values)
+                    if (CodeOf(field) == value.ToString())
+                        return (TEnum)field.GetValue(null);
                 return (TEnum)FieldOf(value).GetValue(null);
             }
 

@@ -19,20 +19,44 @@ namespace BxLib
         {
         }
 
-        /// <summary>Before the host adds the form's record: ValidateFormData, then OnAddNewDbRecord.</summary>
+        /// <summary>Before the host adds the form's record: ValidateFormData; OnAddNewDbRecord follows the press of
+        /// button 1 that added it (the production order form stores its routing for the key of the added order).</summary>
         public override void FormDataEvent_Add(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent)
         {
             base.FormDataEvent_Add(eventData, bubbleEvent);
             if (eventData.BeforeAction)
                 StoreRecord(eventData, bubbleEvent, false);
+            else
+                myStoredRecord = eventData;
         }
 
-        /// <summary>Before the host updates the form's record: ValidateFormData, then OnUpdateDbRecord.</summary>
+        /// <summary>Before the host updates the form's record: ValidateFormData; OnUpdateDbRecord follows the press of
+        /// button 1 that updated it.</summary>
         public override void FormDataEvent_Update(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent)
         {
             base.FormDataEvent_Update(eventData, bubbleEvent);
             if (eventData.BeforeAction)
                 StoreRecord(eventData, bubbleEvent, true);
+            else
+                myStoredRecord = eventData;
+        }
+
+        private BxBusinessObjectInfo myStoredRecord;
+
+        public override void OnAddButtonPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            base.OnAddButtonPressed(eventData, bubbleEvent);
+            if (!eventData.BeforeAction && eventData.ActionSuccess && myStoredRecord != null)
+                OnAddNewDbRecord(new BxUTObject(this, myStoredRecord), bubbleEvent);
+            myStoredRecord = null;
+        }
+
+        public override void OnUpdateButtonPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
+        {
+            base.OnUpdateButtonPressed(eventData, bubbleEvent);
+            if (!eventData.BeforeAction && eventData.ActionSuccess && myStoredRecord != null)
+                OnUpdateDbRecord(new BxUTObject(this, myStoredRecord), bubbleEvent);
+            myStoredRecord = null;
         }
 
         private void StoreRecord(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent, bool forUpdate)
@@ -48,12 +72,7 @@ namespace BxLib
             {
                 DisplayValidationException(ex);
                 bubbleEvent.Value = false;
-                return;
             }
-            if (forUpdate)
-                OnUpdateDbRecord(bo, bubbleEvent);
-            else
-                OnAddNewDbRecord(bo, bubbleEvent);
         }
 
         /// <summary>Checks the record before it is stored; a BxValidationException stops the store with its message.</summary>
