@@ -28,8 +28,8 @@ namespace AddOnServices.Tests
             string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
             myClient.Send("menu 4369");
             string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 65211").Groups[1].Value;
-            myClient.Send("set " + form + " 6 " + product);
             myClient.Send("set " + form + " 12 3");
+            myClient.Send("set " + form + " 6 " + product);
             myClient.Send("set " + form + " 26 " + DateTime.Today.AddDays(20).ToString("yyyyMMdd"));
             Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())

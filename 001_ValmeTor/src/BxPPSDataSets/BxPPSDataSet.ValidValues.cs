@@ -58,8 +58,8 @@ namespace BxPPSDataSets
             // one name for each code the client stores (4 item, 290 resource), the other its spelling
             [VVCode("4")] Item = 1,
             FixedItem = Item,
-            Item_39 = 2,
-            Item_Undefined = 3,
+            Item_39 = Item,
+            [VVCode("-18")] Item_Undefined = 3,
             [VVCode("290")] Labour = 4,
             Milestone = 5,
             Resource = Labour,
