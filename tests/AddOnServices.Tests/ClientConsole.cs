@@ -127,7 +127,7 @@ namespace AddOnServices.Tests
                 string now;
                 bool answered;
                 lock (myOut) { now = myOut.ToString(mark, myOut.Length - mark); answered = BoxAnswer == 0 || myAnswered >= myBoxes; }
-                if (now == last && answered && now.Contains("sbo> "))
+                if (now == last && answered && now.EndsWith("sbo> "))
                     return now;
                 if (DateTime.Now > end) throw new TimeoutException("client did not finish '" + command + "': " + now);
                 last = now;

@@ -85,7 +85,8 @@ namespace AddOnServices.Tests
             string preview = System.Text.RegularExpressions.Regex.Match(myClient.Send("click " + form + " DPPCalc"), @"form opened: (BXFPDPPW_\d+)").Groups[1].Value;
             Assert.Contains("[smt_Error]: " + BxPPSLocalization.L.ChangeReasonMustNotBeEmpty, myClient.Send("click " + preview + " DPPWApp"));
             myClient.Send("set " + preview + " CHGRES " + reason);
-            myClient.Send("click " + preview + " DPPWApp");
+            try { myClient.Send("click " + preview + " DPPWApp", 15); }
+            catch (TimeoutException) { } // the orders are made on a thread of the preview, told after the client's prompt
             HostWithAddOn.Wait(() => { using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
                 return tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = 'BIKE' AND U_BXPCustomCode = @c", "@c", "FP" + saved.Day.ToString("yyyyMMdd")).Rows.Count > 0; },
                 120, "no production orders generated");

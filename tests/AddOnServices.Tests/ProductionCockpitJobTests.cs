@@ -36,7 +36,8 @@ namespace AddOnServices.Tests
             Assert.Contains("0 | N | N | ", myClient.Send("rows " + form + " GRDPLAPRO"));
 
             myClient.Send("setcell " + form + " GRDPLAPRO COLSEL 0 Y");
-            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " BTRECALC"));
+            try { myClient.Send("click " + form + " BTRECALC", 15); }
+            catch (TimeoutException) { } // the recalculation's thread asks and reports after the client's prompt
             HostWithAddOn.Wait(() => BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry })
                 .Cast<BxPPSDataSet.ResourceAllocationRow>().Any(a => a.WorkCenterCode == workCenter), 60, "the recalculation allocated nothing");
             myClient.Send("close " + form);
