@@ -73,18 +73,20 @@ namespace AddOnServices.Tests
                 tx.Commit();
             }
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_FPDailyProductionPlan());
-            myClient.Send("set " + form + " DPPDtFr " + myWeek.AddDays(35).ToString("yyyyMMdd"));
+            DateTime week = myWeek.AddDays(7 * new Random().Next(5, 500));   // a week no earlier run has orders in
+            myClient.Send("set " + form + " DPPDtFr " + week.ToString("yyyyMMdd"));
             myClient.Send("click " + form + " DPPLoad");
             foreach (string cell in new[] { "AssemblyWorkCenter " + workCenter, "ItemCode BIKE", "NewQuantityProdUoMTrans 4", "TeamIdentifier " + team, "OrderingSequence 1" })
                 myClient.Send("setcell " + form + " DPPGrid " + cell.Replace(" ", " 0 "));
             Assert.Contains("[smt_Success]", myClient.Send("click " + form + " 1"));
-            BxPPSDataSet.FPDailyPlansRow saved = myModule.FPDailyPlans_QueryByDateInterval(myParams, myWeek.AddDays(28), myWeek.AddDays(49), false)
+            BxPPSDataSet.FPDailyPlansRow saved = myModule.FPDailyPlans_QueryByDateInterval(myParams, week.AddDays(-7), week.AddDays(14), false)
                 .Cast<BxPPSDataSet.FPDailyPlansRow>().Single(r => r.AssemblyWorkCenter == workCenter);
 
             string preview = System.Text.RegularExpressions.Regex.Match(myClient.Send("click " + form + " DPPCalc"), @"form opened: (BXFPDPPW_\d+)").Groups[1].Value;
             Assert.Contains("[smt_Error]: " + BxPPSLocalization.L.ChangeReasonMustNotBeEmpty, myClient.Send("click " + preview + " DPPWApp"));
             myClient.Send("set " + preview + " CHGRES " + reason);
-            myClient.Send("click " + preview + " DPPWApp");
+            try { myClient.Send("click " + preview + " DPPWApp", 15); }
+            catch (TimeoutException) { } // the orders are made on a thread of the preview, told after the client's prompt
             HostWithAddOn.Wait(() => { using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
                 return tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = 'BIKE' AND U_BXPCustomCode = @c", "@c", "FP" + saved.Day.ToString("yyyyMMdd")).Rows.Count > 0; },
                 120, "no production orders generated");
