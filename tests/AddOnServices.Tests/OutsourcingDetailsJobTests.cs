@@ -1,57 +1,46 @@
-using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using BxPPSDataSets;
-using BxPPSDataSets.DataObjects;
-using ValmeTor.BusinessServiceFramework;
 using Xunit;
 
 namespace AddOnServices.Tests
 {
     /// <summary>
     /// Job "outsourced-manufacturing PO details" (the outsourcing-details button of form 142):
-    /// the extension row the button hands to Frm_PurchaseOrderForOutsourcedManufacturingDetails and
-    /// the materials and products the form loads, for a purchase order placed from the operation.
+    /// Frm_PurchaseOrderForOutsourcedManufacturingDetails as the client sends it, for a purchase
+    /// order of the operation entered in the client.
     /// </summary>
+    [Collection(ClientConsole.Collection)]
     public class OutsourcingDetailsJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly OutsourcedOperation myData;
-        private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
+        private readonly ClientConsole myClient;
 
-        public OutsourcingDetailsJobTests(CompanyDatabase db)
+        public OutsourcingDetailsJobTests(CompanyDatabase db, ClientConsole client)
         {
             myData = new OutsourcedOperation(db.Params, 6m);
-            myApp.BrokerConnect(db.Params);
+            myClient = client;
         }
 
+        /// <summary>The details show what is open of the order and its material; a changed quantity to transfer is saved by button 1.</summary>
         [Fact]
-        public void DetailsOfAnOutsourcingPurchaseOrderShowItsOperationAndMaterials()
+        public void DetailsShowTheOpenQuantityAndSaveAChangedMaterialQuantity()
         {
-            BxPPSDataObjectSet.ProductionOrderOperationSuppliersObjectRow supplier = new BxPPSDataObjectSet.ProductionOrderOperationSuppliersObjectRow();
-            supplier.SupplierCode = myData.Supplier;
-            supplier.PlannedQuantity = 6m;
-            BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation = myData.Module.ProdOrderOperationGetByCode(myData.Params, myData.Operation.Code);
-            KeyValuePair<BxPPSDataSet.PurchaseOrdersRow, BxPPSDataSet.PurchaseOrderLineExtensionRow> placed = BxPPSBSMRP.OnCreateNewPurchaseOrder(
-                myApp, supplier, operation, myData.Module.ProdOrderGetByDocEntry(myData.Params, myData.ProdOrderDocEntry), 6m);
-            Assert.NotNull(placed.Key);
+            int poDocEntry = OutsourcingPurchaseOrderJobTests.EnterDocument(myClient, myData, "142", 6m);
+            string order = Regex.Match(myClient.Send("record 142 " + poDocEntry), @"opened (F_\d+)").Groups[1].Value;
+            string form = Regex.Match(myClient.Send("click " + order + " OutsDetBtn"), @"form opened: (\S+) \(type BXPPSPOOMD\)").Groups[1].Value;
+            string items = myClient.Send("items " + form);
+            Assert.Contains("OperationNameTrans  it_EDIT = 'Painting'", items);
+            Assert.Contains("BXQTYOPEN  it_EDIT = '6", items);
+            Assert.Contains("| FRAME | Bike frame | 6 | 6", myClient.Send("rows " + form + " BXPUODMAT"));
 
-            // SBOFrm_PurchaseOrder.OnOutsourcingDetailsButtonPressed, then the form's FillForm
-            BxPPSDataSet.PurchaseOrderLineExtensionRow extension = myData.Module.PurchaseOrderLineExtensionGetByPurchaseOrderDocEntry(myData.Params, placed.Key.DocEntrySBO);
-            Assert.Equal("Painter " + myData.Key, extension.SupplierNameTrans);
-            Assert.Equal("Painting", extension.OperationNameTrans);
-            Assert.Equal(6m, extension.PlannedQuantityTrans);
-            Assert.Equal(6m, extension.QuantityOnOrder);
-            Assert.Equal(0m, extension.QuantityReceived);
-            Assert.Equal(1, extension.ProductionOrderDocLine);
-            Assert.Equal(myData.Operation.Code, extension.ProductionOrderOperationLineID);
+            myClient.Send("setcell " + form + " BXPUODMAT QuantityToTransferTrans 0 5");
+            myClient.Send("click " + form + " 1");
+            myClient.Send("close " + form);
+            myClient.Send("close " + order);
 
-            // the form's OnLoadCompleted: the materials grid
-            BxPPSDataSet.PurchaseOrderLineMaterialsRow material = myData.Module.PurchaseOrderLineMaterialsQueryByPurchaseOrderLineExtensionCode(myData.Params, extension.Code, true)
-                .Cast<BxPPSDataSet.PurchaseOrderLineMaterialsRow>().Single();
-            Assert.Equal("FRAME", material.MaterialCode);
-            Assert.Equal("Bike frame", material.MaterialNameTrans);
-            Assert.Equal(6m, material.QuantityPlanned);
-            Assert.Equal(6m, material.QuantityToTransferTrans);
-            Assert.Empty(myData.Module.PurchaseOrderLineProductsQueryByPurchaseOrderLineExtensionCode(myData.Params, extension.Code));
+            string extension = myData.Module.PurchaseOrderLineExtensionGetByPurchaseOrderDocEntry(myData.Params, poDocEntry).Code;
+            Assert.Equal(5m, myData.Module.PurchaseOrderLineMaterialsQueryByPurchaseOrderLineExtensionCode(myData.Params, extension, false).Cast<BxPPSDataSet.PurchaseOrderLineMaterialsRow>().Single().QuantityPlanned);
         }
     }
 }

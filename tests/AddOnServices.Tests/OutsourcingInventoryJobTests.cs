@@ -15,15 +15,18 @@ namespace AddOnServices.Tests
     /// calls to load a purchase order placed from the operation, deliver its material and receive
     /// the operation back, and what the reprint form and its report read of the delivery.
     /// </summary>
+    [Collection(ClientConsole.Collection)]
     public class OutsourcingInventoryJobTests : IClassFixture<CompanyDatabase>
     {
+        private readonly ClientConsole myClient;
         private readonly OutsourcedOperation myData;
         private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
         private readonly BxPPSDataSet.PurchaseOrdersRow myOrder;
         private readonly BxPPSDataSet.PurchaseOrderLineExtensionRow myExtension;
 
-        public OutsourcingInventoryJobTests(CompanyDatabase db)
+        public OutsourcingInventoryJobTests(CompanyDatabase db, ClientConsole client)
         {
+            myClient = client;
             myData = new OutsourcedOperation(db.Params, 6m);
             myApp.BrokerConnect(db.Params);
             BxPPSDataObjectSet.ProductionOrderOperationSuppliersObjectRow supplier = new BxPPSDataObjectSet.ProductionOrderOperationSuppliersObjectRow();
@@ -53,6 +56,20 @@ namespace AddOnServices.Tests
                 DateTime.Today, myExtension.Code, myOrder.DocNumSBO.ToString(), myData.Module.BXPREFIX_InventoryManagementMaterialsIssue + "to the painter", null, true, ref error, "01");
             Assert.Null(error);
             return entry;
+        }
+
+        /// <summary>The purchase order's go-to opens the form on the order (its series chosen); "deliver material" proposes the delivery note and button 1 issues the frame to the supplier.</summary>
+        [Fact]
+        public void FormOpensOnThePurchaseOrderAndDeliversItsMaterial()
+        {
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_InventoryManagementForOutsourcing(myData.Supplier, myOrder.DocEntrySBO));
+            myClient.Send("set " + form + " BXPPSJRNLM frames");
+            myClient.Send("click " + form + " BXPPSDVMAT");
+            Assert.Contains("BXPPSPRDEL  it_CHECK_BOX = checked", myClient.Send("items " + form));
+            myClient.Send("click " + form + " 1");
+            myClient.Send("close " + form);
+
+            Assert.Equal(6m, myData.Module.PurchaseOrderLineMaterialsQueryByPurchaseOrderLineExtensionCode(myData.Params, myExtension.Code, false).Cast<BxPPSDataSet.PurchaseOrderLineMaterialsRow>().Single().QuantityDelivered);
         }
 
         [Fact]

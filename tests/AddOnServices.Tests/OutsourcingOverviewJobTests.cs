@@ -9,39 +9,33 @@ namespace AddOnServices.Tests
     /// Job "outsourced manufacturing overview" (menus BXPPSOMOM, BXPPSOMOCH): what the grid's
     /// RefreshData and the chart read of an open outsourcing purchase order.
     /// </summary>
+    [Collection(ClientConsole.Collection)]
     public class OutsourcingOverviewJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly OutsourcedOperation myData;
 
-        public OutsourcingOverviewJobTests(CompanyDatabase db)
+        private readonly ClientConsole myClient;
+
+        public OutsourcingOverviewJobTests(CompanyDatabase db, ClientConsole client)
         {
             myData = new OutsourcedOperation(db.Params, 5m);
+            myClient = client;
         }
 
+        /// <summary>Refresh lists the open outsourcing order with its operation and dates, each in its column.</summary>
         [Fact]
         public void OverviewShowsTheOpenOutsourcingOrderWithItsOperationAndDates()
         {
-            int poDocEntry = myData.AddDocument(SAPbobsCOM.BoObjectTypes.oPurchaseOrders, 5m);
-            myData.Module.PurchaseOrderLineExtensionCreateForPO(myData.Params, poDocEntry);
+            int poDocEntry = OutsourcingPurchaseOrderJobTests.EnterDocument(myClient, myData, "142", 5m);
 
-            BxPPSDataSet.PurchaseOrderLineExtensionRow row = myData.Module.PurchaseOrderLineExtensionQueryOutsourcedManufacturingOverview(myData.Params)
-                .Cast<BxPPSDataSet.PurchaseOrderLineExtensionRow>().Single(r => r.PurchaseOrderDocEntry == poDocEntry);
-            Assert.Equal("BIKE", row.MainProductCode);
-            Assert.Equal("City bike", row.MainProductNameTrans);
-            Assert.Equal(5m, row.MainProductQuantityTrans);
-            Assert.Equal(new DateTime(2031, 9, 1), row.ProductionOrderDueDateTrans);
-            Assert.Equal(2, myData.Module.ProdOrderLineGetVisualLineNumberByObjEntry(myData.Params, row.ProductionOrderOperationLineID));
-            Assert.Equal("Painting", row.OperationNameTrans);
-            Assert.Equal(new DateTime(2031, 8, 20), row.OperationDueDateTrans);
-            Assert.Equal(new BxLibCore.BxTime(14, 30).SBODisplayFormat, row.OperationDueTimeTrans.SBODisplayFormat);
-            Assert.Equal(5m, row.OperationQuantityTrans);
-            Assert.Equal(0m, row.InHouseQuantityTrans);
-            Assert.Equal("Painter " + myData.Key, row.SupplierNameTrans);
-            Assert.Equal(5m, row.PlannedQuantityTrans);
-            Assert.Equal(5m, row.QuantityOnOrder);
-            Assert.Equal(0m, row.QuantityReceived);
-            Assert.Equal(new DateTime(2031, 8, 15), row.PurchaseOrderDueDateTrans);
-            Assert.Equal(DateTime.Today, row.PurchaseOrderDocDateTrans);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_OutsourcedManufacturingOverview());
+            myClient.Send("click " + form + " OMORefrsh");
+            string rows = myClient.Send("rows " + form + " OMOGRD");
+            myClient.Send("close " + form);
+
+            // product, its quantity and due date, production order and line, purchase order, operation, its due date and time, quantities, supplier
+            Assert.Contains("| BIKE | City bike | 5 | 09/01/2031 00:00:00 | " + myData.ProdOrderDocEntry + " | 2 | " + poDocEntry + " | " + myData.Item + " | Painting | O" + myData.Key
+                + " | 08/20/2031 00:00:00 | 14:30 | 5 | 0 | " + myData.Supplier + " | Painter " + myData.Key + " | 5 | 5 | 0 | 08/15/2031 00:00:00 |", rows);
         }
     }
 }

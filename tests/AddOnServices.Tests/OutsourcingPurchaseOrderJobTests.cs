@@ -1,4 +1,7 @@
 using System;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
 using BxDALforADONET;
 using BxDALInterfaces;
 using BxPPS_BLL;
@@ -97,44 +100,55 @@ namespace AddOnServices.Tests
     /// <summary>
     /// Jobs "purchase order extension for outsourced operations" (form 142: after add, after update)
     /// and "goods receipt PO and goods return: outsourcing updates" (forms 143 and 182, after add):
-    /// what the form extensions call.
+    /// the documents entered in the client's forms.
     /// </summary>
+    [Collection(ClientConsole.Collection)]
     public class OutsourcingPurchaseOrderJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly OutsourcedOperation myData;
+        private readonly ClientConsole myClient;
 
-        public OutsourcingPurchaseOrderJobTests(CompanyDatabase db)
+        public OutsourcingPurchaseOrderJobTests(CompanyDatabase db, ClientConsole client)
         {
             myData = new OutsourcedOperation(db.Params, 6m);
+            myClient = client;
         }
 
+        /// <summary>Enters a document of the supplier with one line of the item in its client form (142, 143, 182) and adds it; its doc entry.</summary>
+        internal static int EnterDocument(ClientConsole client, OutsourcedOperation data, string formType, decimal quantity)
+        {
+            string form = Regex.Match(client.Send("open " + formType), @"opened (F_\d+)").Groups[1].Value;
+            client.Send("set " + form + " 4 " + data.Supplier);
+            client.Send("set " + form + " 12 20310815");
+            client.Send("setcell " + form + " 38 1 1 " + data.Item);
+            client.Send("setcell " + form + " 38 11 1 " + quantity.ToString(CultureInfo.InvariantCulture));
+            Assert.Contains("[smt_Success]", client.Send("click " + form + " 1"));
+            client.Send("close " + form);
+            SAPbobsCOM.Recordset last = (SAPbobsCOM.Recordset)data.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            last.DoQuery("SELECT MAX(DocEntry) FROM " + (formType == "142" ? "OPOR" : formType == "143" ? "OPDN" : "ORPD") + " WHERE CardCode = '" + data.Supplier + "'");
+            return Convert.ToInt32(last.Fields.Item(0).Value);
+        }
+
+        /// <summary>The purchase order of the operation gets its extension with the operation's material; a goods receipt and a return count on it.</summary>
         [Fact]
         public void PurchaseOrderOfAnOutsourcedOperationGetsItsExtensionAndReceiptsCountOnIt()
         {
             BxPPSBLLModule module = myData.Module;
-            int poDocEntry = myData.AddDocument(SAPbobsCOM.BoObjectTypes.oPurchaseOrders, 6m);
-
-            // SBOFrm_PurchaseOrder.FormDataEvent_Add, after a successful add
-            module.PurchaseOrderLineExtensionCreateForPO(myData.Params, poDocEntry);
+            int poDocEntry = EnterDocument(myClient, myData, "142", 6m);
 
             BxPPSDataSet.PurchaseOrderLineExtensionRow extension = module.PurchaseOrderLineExtensionGetByPurchaseOrderDocEntry(myData.Params, poDocEntry);
-            Assert.NotNull(extension);
             Assert.Equal(myData.Operation.Code, extension.ProductionOrderOperationLineID);
             Assert.Equal(myData.ProdOrderDocEntry, extension.ProductionOrderDocEntry);
             Assert.Equal(myData.Supplier, extension.Supplier);
             Assert.Equal(6m, extension.QuantityOnOrder);
-            // SBOFrm_PurchaseOrder.OnUpdateButtonPressed: the line of the operation, compared with what is on order
-            Assert.Equal(extension.QuantityOnOrder, module.PurchaseOrderLineGetByDocEntryAndItemCode(myData.Params, poDocEntry, extension.OperationCode).QuantitySBO);
+            BxPPSDataSet.PurchaseOrderLineMaterialsRow material = module.PurchaseOrderLineMaterialsQueryByPurchaseOrderLineExtensionCode(myData.Params, extension.Code, false)
+                .Cast<BxPPSDataSet.PurchaseOrderLineMaterialsRow>().Single();
+            Assert.Equal("FRAME", material.MaterialCode);
+            Assert.Equal(6m, material.QuantityPlanned);
 
-            // SBOFrm_GoodsReceiptPO.FormDataEvent_Add, after a successful add
-            int receiptDocEntry = myData.AddDocument(SAPbobsCOM.BoObjectTypes.oPurchaseDeliveryNotes, 4m);
-            module.PurchaseQuotationLineExtensionUpdateForGoodsReceiptPO(myData.Params, receiptDocEntry);
-            module.PurchaseOrderLineExtensionUpdateForGoodsReceiptPO(myData.Params, receiptDocEntry);
+            EnterDocument(myClient, myData, "143", 4m);
             Assert.Equal(4m, module.PurchaseOrderLineExtensionGetByPurchaseOrderDocEntry(myData.Params, poDocEntry).QuantityReceived);
-
-            // SBOFrm_GoodsReturn.FormDataEvent_Add, after a successful add
-            int returnDocEntry = myData.AddDocument(SAPbobsCOM.BoObjectTypes.oPurchaseReturns, 1m);
-            module.OutsourcingDataUpdateForGoodsReturn(myData.Params, returnDocEntry);
+            EnterDocument(myClient, myData, "182", 1m);
             Assert.Equal(3m, module.PurchaseOrderLineExtensionGetByPurchaseOrderDocEntry(myData.Params, poDocEntry).QuantityReceived);
         }
 
