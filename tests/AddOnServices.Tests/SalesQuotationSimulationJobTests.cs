@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using BxLibCore;
 using BxPPSBOImplementations;
 using BxPPSDataSets;
@@ -9,14 +10,17 @@ using Xunit;
 namespace AddOnServices.Tests
 {
     /// <summary>Job "sales quotation simulation" (MRP check of the quotation, 149, with MTOAdvRecommendation): what OnMRPCalculateButtonPressed runs and stores.</summary>
+    [Collection(ClientConsole.Collection)]
     public class SalesQuotationSimulationJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
+        private readonly ClientConsole myClient;
         private readonly string myKey = "S" + Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        public SalesQuotationSimulationJobTests(CompanyDatabase db)
+        public SalesQuotationSimulationJobTests(CompanyDatabase db, ClientConsole client)
         {
             myApp.BrokerConnect(db.Params);
+            myClient = client;
         }
 
         [Fact]
@@ -33,6 +37,10 @@ namespace AddOnServices.Tests
             quotation.Lines.ShipDate = DateTime.Today.AddDays(30);
             Assert.Equal(0, quotation.Add());
             int docEntry = int.Parse(company.GetNewObjectKey());
+            // the quotation loads into its extended form with the extension's line fields
+            string loaded = myClient.Send("record 149 " + docEntry);
+            Assert.DoesNotContain("error", loaded);
+            myClient.Send("close " + Regex.Match(loaded, @"opened (F_\d+)").Groups[1].Value);
 
             // GetOrderListForMRPCheck, Run_MTOScenario and the storing of the recommendations
             List<BxOrderReference> lines = new List<BxOrderReference> { new BxOrderReference(BxPPSDataSet.VVOrderTypeEnum.SalesQuotation, docEntry, 0) };
