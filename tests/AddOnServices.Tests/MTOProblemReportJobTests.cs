@@ -1,50 +1,68 @@
 using System;
-using System.Linq;
-using BxLibCore;
+using System.Text.RegularExpressions;
 using BxPPSDataSets;
 using Xunit;
 
 namespace AddOnServices.Tests
 {
-    /// <summary>Job "MTO problem report" (menu BxMTOPRB, go-to BXPROB of the sales order): what Frm_MTOProblemReport queries on load.</summary>
+    /// <summary>Job "MTO problem report" (menu BxMTOPRB, go-to BXPROB of the sales order): Frm_MTOProblemReport as the client shows it.</summary>
+    [Collection(ClientConsole.Collection)]
     public class MTOProblemReportJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
+        private readonly ClientConsole myClient;
         private readonly string myKey = "P" + Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        public MTOProblemReportJobTests(CompanyDatabase db)
+        public MTOProblemReportJobTests(CompanyDatabase db, ClientConsole client)
         {
             myApp.BrokerConnect(db.Params);
+            myClient = client;
         }
 
+        /// <summary>The production order made for the sales order line is due 30 days after the line: an error of 30 days delay; the one on time is no problem, nor a recommendation not yet ordered.</summary>
         [Fact]
-        public void LateReferenceIsAProblemOfItsSalesOrderLineAndOfTheMenuReport()
+        public void LateProductionOrderOfASalesOrderLineIsAProblem()
         {
-            int docEntry = 1500000000 + new Random().Next(100000000);
             DateTime due = new DateTime(2031, 5, 10);
+            SAPbobsCOM.Company company = myApp.DICompany._DICompany;
+            SAPbobsCOM.Documents order = (SAPbobsCOM.Documents)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
+            order.CardCode = "C1000";
+            order.DocDueDate = due;
+            order.Lines.ItemCode = "BIKE";
+            order.Lines.Quantity = 2;
+            order.Lines.ShipDate = due;
+            Assert.Equal(0, order.Add());
+            int docEntry = int.Parse(company.GetNewObjectKey());
             BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable references = new BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable();
-            foreach (int daysLate in new[] { 0, 30 })
+            foreach (int daysLate in new[] { 0, 30, 40 })
             {
+                SAPbobsCOM.ProductionOrders made = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+                made.ItemNo = "BIKE";
+                made.PlannedQuantity = 1;
+                made.DueDate = due.AddDays(daysLate);
+                Assert.Equal(0, made.Add());
                 BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow reference = references.NewOrderRecomTopOrderLinesReferenceRow();
                 reference.Code = reference.Name = myKey + daysLate;
-                reference.MTOScenario = myKey;
+                reference.MTOScenario = reference.ItemCode = myKey;
                 reference.TopOrderType = BxPPSDataSet.VVOrderTypeEnum.ot_SalesOrder;
                 reference.TopSalesOrderDocEntry = docEntry;
                 reference.TopOrderDocLine = 0;
                 reference.TopOrderLineDueDate = due;
                 reference.ScheduledDate = due.AddDays(daysLate);
-                reference.ProductionOrderDocEntry = docEntry; // the order made for it
+                if (daysLate < 40)
+                    reference.ProductionOrderDocEntry = reference.ProductionOrderDocNumber = int.Parse(company.GetNewObjectKey());
+                reference.OrderType = BxPPSDataSet.VVOrderTypeEnum.ProductionOrder;
                 references.AddOrderRecomTopOrderLinesReferenceRow(reference);
             }
             myApp.BusinessTransactions.SOLReferences_Create(myApp.DBConnectionParams, references);
-            int late = myApp.ServiceManager.ConfigService.MTODelayLateErrorTreshold, early = myApp.ServiceManager.ConfigService.MTODelayEarlyErrorTreshold;
 
-            BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable ofLine = myApp.BusinessTransactions.SOLReferences_QueryProblems(myApp.DBConnectionParams, BxPPSDataSet.VVOrderTypeEnum.ot_SalesOrder, docEntry, 0, late, early);
-            BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable ofMenu = myApp.BusinessTransactions.SOLReferences_QueryProblems(myApp.DBConnectionParams, BxPPSDataSet.VVOrderTypeEnum.UnknownOrOriginal, BxCoreUtility.NULL_Int, BxCoreUtility.NULL_Int, late, early);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_MTOProblemReport(BxPPSDataSet.VVOrderTypeEnum.ot_SalesOrder, docEntry, 0));
+            string rows = myClient.Send("rows " + form + " ProbGrid");
+            myClient.Send("close " + form);
 
-            Assert.Equal(new[] { myKey + "30" }, ofLine.Select(r => r.Code).ToArray());
-            Assert.Contains(ofMenu, r => r.Code == myKey + "30");
-            Assert.DoesNotContain(ofMenu, r => r.Code == myKey + "0");
+            Assert.Single(Regex.Matches(rows, "\\| " + myKey + " \\|"));
+            Assert.Contains("| 13 | " + docEntry + " | 0 | 1 | Error | 0 | " + myKey + " |", rows);
+            Assert.Contains("| 20310510 | 20310510 | 20310609 | 30 | " + BxPPSLocalization.L.ProductionOrderDueDateIsLaterThanSalesOrderLineDeliveryDate, rows);
         }
     }
 }
