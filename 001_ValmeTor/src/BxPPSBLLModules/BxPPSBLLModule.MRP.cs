@@ -93,9 +93,15 @@ namespace ValmeTor.BusinessServiceFramework
             return scenario != null && SOLReferences_QueryByMRPScenario(dbParams, scenario.MRPScenarioCodeSBO).Count > 0;
         }
 
-        /// <summary>Stores the new top order line references.</summary>
+        /// <summary>Stores the new top order line references (rows read and changed, as the rework order's copies, are stored as new ones).</summary>
         public void SOLReferences_Create(BxDBConnectionParams dbParams, BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable references)
         {
+            foreach (DataRow copy in references.Rows.Cast<DataRow>().Where(r => r.RowState == DataRowState.Modified).ToList())
+            {
+                copy.AcceptChanges();
+                copy.SetAdded();
+                copy["Code"] = copy["Name"] = BxPPSBLLModule.TEMP_CODE;
+            }
             Module(dbParams).SaveAll(dbParams, references);
         }
     }
