@@ -34,7 +34,8 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
 
             // product, its quantity and due date, production order and line, purchase order, operation, its due date and time, quantities, supplier
-            Assert.Contains("| BIKE | City bike | 5 | 09/01/2031 00:00:00 | " + myData.ProdOrderDocEntry + " | 2 | " + poDocEntry + " | " + myData.Item + " | Painting | O" + myData.Key
+            Assert.Contains("| BIKE | City bike | 5 | 09/01/2031 00:00:00 | " + myData.Module.ProdOrderGetByDocEntry(myData.Params, myData.ProdOrderDocEntry).DocumentNumberSBO
+                + " | 2 | " + myData.Module.PurchaseOrderGetByDocEntry(myData.Params, poDocEntry).DocNumSBO + " | " + myData.Item + " | Painting | O" + myData.Key
                 + " | 08/20/2031 00:00:00 | 14:30 | 5 | 0 | " + myData.Supplier + " | Painter " + myData.Key + " | 5 | 5 | 0 | 08/15/2031 00:00:00 |", rows);
         }
     }
