@@ -183,7 +183,7 @@ namespace SAPBusinessOne
             }
         }
 
-        /// <summary>An ActiveX item's object by ProgID: a registered COM class, else a .NET class with that ProgId (or full name) in the host's or add-on's folder.</summary>
+        /// <summary>An ActiveX item's object by ProgID: a registered COM class, else a .NET class with that ProgId (or full name) in the host's folder, the launched add-on's or the settings' add-on's.</summary>
         private static object CreateActiveX(string progId)
         {
             Type t = null;
@@ -192,8 +192,10 @@ namespace SAPBusinessOne
             {
                 var dirs = new List<string> { AppDomain.CurrentDomain.BaseDirectory };
                 if (theAddOn != null) dirs.Add(theAddOn.StartInfo.WorkingDirectory);
+                // an add-on that connected by itself: the folder of the add-on named in the settings
+                if (theApp.Settings.AddOnPath != "") dirs.Add(Path.GetDirectoryName(theApp.Settings.AddOnPath));
                 var assemblies = AppDomain.CurrentDomain.GetAssemblies().ToList();
-                foreach (string dir in dirs)
+                foreach (string dir in dirs.Distinct().Where(Directory.Exists))
                     foreach (string dll in Directory.GetFiles(dir, "*.dll"))
                         try { assemblies.Add(Assembly.LoadFrom(dll)); } catch (Exception) { }
                 foreach (Assembly a in assemblies)
@@ -227,7 +229,7 @@ namespace SAPBusinessOne
                         "open <formType>                    open a system form (" + string.Join(", ", StandardForms.Types) + ")",
                         "items <form>                       list a form's items and values",
                         "set <form> <item> <value>          type a value into an item (or choose a combo value)",
-                        "click <form> <item>                click an item (buttons, check boxes, folders...)",
+                        "click <form> <item> [col]          click an item (buttons, check boxes, folders...; grid: the column's header)",
                         "rows <form> <matrix|grid>          list a matrix's rows (from 1) or a grid's rows (from 0)",
                         "setcell <form> <matrix|grid> <col> <row> <value>   type a value into a cell (check box: Y/N; grid: value{TAB} leaves it by Tab)",
                         "select <form> <matrix|grid> <row> [col]   click a row (grid: the row header, or the cell)",
@@ -253,7 +255,10 @@ namespace SAPBusinessOne
                     foreach (ItemHost it in Form(a[1]).ItemsHost.List.ToArray()) Console.WriteLine(it.UniqueID + "  " + it.Type + Value(it.Specific));
                     break;
                 case "set": Console.WriteLine(Item(a[1], a[2]).UserSetValue(a[3]) ? "ok" : "value refused by an add-on"); break;
-                case "click": Item(a[1], a[2]).Click(); break;
+                case "click":
+                    if (a.Length > 3) ((GridHost)Item(a[1], a[2]).Specific).Columns.Item(a[3]).Click(-1);
+                    else Item(a[1], a[2]).Click();
+                    break;
                 case "rows":
                     if (Item(a[1], a[2]).Specific is GridHost g)
                     {

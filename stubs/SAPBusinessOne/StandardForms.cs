@@ -262,8 +262,9 @@ namespace SAPBusinessOne
             MenusHost top = myApp.Menus;
             Popup(top, "512", "File");
             MenusHost data = Popup(top, "1280", "Data");
-            foreach (var e in new[] { ("1281", "Find"), ("1282", "Add"), ("1288", "Next Record"), ("1289", "Previous Record"),
-                ("1290", "First Data Record"), ("1291", "Last Data Record"), ("1292", "Add Row"), ("1293", "Delete Row"), ("1304", "Refresh") })
+            foreach (var e in new[] { ("1281", "Find"), ("1282", "Add"), ("1283", "Remove"), ("1284", "Cancel"), ("1285", "Restore"),
+                ("1286", "Close"), ("1287", "Duplicate"), ("1288", "Next Record"), ("1289", "Previous Record"), ("1290", "First Data Record"),
+                ("1291", "Last Data Record"), ("1292", "Add Row"), ("1293", "Delete Row"), ("1294", "Duplicate Row"), ("1304", "Refresh") })
                 data.Add(e.Item1, e.Item2, BoMenuType.mt_STRING, -1);
             MenusHost modules = Popup(top, "43520", "Modules");
             MenusHost admin = Popup(modules, "3328", "Administration");

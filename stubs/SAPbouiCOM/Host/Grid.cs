@@ -123,7 +123,7 @@ namespace SAPbouiCOM.Host
         /// <summary>Background colour of the column's cells (RGB as an int, -1: the grid's).</summary>
         public int BackColor { get; set; } = -1;
 
-        /// <summary>A click on a cell of this column (grid rows from 0); the row header selects the row.</summary>
+        /// <summary>A click on a cell of this column (grid rows from 0; -1: the column's header, pressed); the row header selects the row.</summary>
         public void Click(int RowIndex, bool DoubleClick = false, int Modifiers = 0)
         {
             FormHost form = myGrid.Form;
@@ -137,6 +137,7 @@ namespace SAPbouiCOM.Host
                 }
             })) return;
             if (DoubleClick) form.Act(BoEventTypes.et_DOUBLE_CLICK, myGrid.Item.UniqueID, UniqueID, RowIndex, null);
+            else if (RowIndex == -1) form.Act(BoEventTypes.et_ITEM_PRESSED, myGrid.Item.UniqueID, UniqueID, -1, null);
             else if (Type == BoGridColumnType.gct_CheckBox && Editable)
                 form.Act(BoEventTypes.et_ITEM_PRESSED, myGrid.Item.UniqueID, UniqueID, RowIndex, () =>
                 {
