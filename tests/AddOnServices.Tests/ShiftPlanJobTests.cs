@@ -47,9 +47,9 @@ namespace AddOnServices.Tests
             myClient = client;
         }
 
-        /// <summary>Shift day type form: button 1 refuses a type without code with the form's message and adds the typed one.</summary>
+        /// <summary>Shift day type form: button 1 refuses a type without code with the form's message and adds the typed one; the found one is removed by Data > Remove (1283).</summary>
         [Fact]
-        public void ShiftDayTypeFormAddsTheTypedRecordByButtonOne()
+        public void ShiftDayTypeFormAddsTheTypedRecordByButtonOneAndRemovesIt()
         {
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ShiftDayType());
             myClient.Send("set " + form + " Name Day" + myKey);
@@ -58,6 +58,11 @@ namespace AddOnServices.Tests
             myClient.Send("set " + form + " Code T" + myKey);
             myClient.Send("click " + form + " 1");
             Assert.Equal("Day" + myKey, myModule.ShiftDayTypeGetByCode(myParams, "T" + myKey).Name);
+            myClient.Send("menu 1281");
+            myClient.Send("set " + form + " Code T" + myKey);
+            myClient.Send("click " + form + " 1");
+            Assert.Contains(L.RemoveOperationEndedSuccessfully, myClient.Send("menu 1283"));
+            Assert.Null(myModule.ShiftDayTypeGetByCode(myParams, "T" + myKey));
             myClient.Send("close " + form);
         }
 
@@ -96,6 +101,7 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
         }
 
+        /// <summary>Shift plan form: Data > Duplicate (1287) of a shown plan adds the typed copy with the source's years.</summary>
         [Fact]
         public void DuplicatedShiftPlanIsReadBackWithTheYearOfItsSource()
         {
@@ -108,9 +114,14 @@ namespace AddOnServices.Tests
             days.AddShiftPlanDayRow(day);
             myModule.ShiftPlanDayAdd(days, myParams);
 
-            AddPlan("D" + myKey, "S" + myKey);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ShiftPlan("S" + myKey));
+            myClient.Send("menu 1287");
+            myClient.Send("set " + form + " Code D" + myKey);
+            myClient.Send("set " + form + " Name Plan_D" + myKey);
+            myClient.Send("click " + form + " 1");
+            myClient.Send("close " + form);
 
-            Assert.Equal("Plan D" + myKey, myModule.ShiftPlanGetByCode(myParams, "D" + myKey).Name);
+            Assert.Equal("Plan_D" + myKey, myModule.ShiftPlanGetByCode(myParams, "D" + myKey).Name);
             Assert.True(myModule.ShiftPlanDay_IsYearDefined("D" + myKey, 2031, myParams));
             Assert.False(myModule.ShiftPlanDay_IsYearDefined("D" + myKey, 2030, myParams));
         }
