@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using BxDALInterfaces;
 using BxLibCore;
 
@@ -128,7 +129,10 @@ namespace BxDALforADONET
                             if (BxCoreUtility.IsUserDefinedField(column))
                                 WidenIfNeeded(tx, done, table, column);
                             if (hasCUFD)
+                            {
                                 SetDefaultIfNeeded(tx, table, column);
+                                SetValidValuesIfNeeded(tx, table, column);
+                            }
                             continue;
                         }
                         // standard fields of the client's tables are not the add-on's to create
@@ -144,6 +148,7 @@ namespace BxDALforADONET
                                 "@t", tableName, "@f", fieldID, "@a", BxCoreUtility.ColumnNameWithoutU_Prefix(column), "@d", caption,
                                 "@ty", CUFDType(column), "@s", BxCoreUtility.GetDataColumnMaxLength(column));
                             SetDefaultIfNeeded(tx, table, column);
+                            SetValidValuesIfNeeded(tx, table, column);
                         }
                     }
                     CreateUniqueIndexes(tx, done, table, existing);
@@ -177,6 +182,25 @@ namespace BxDALforADONET
                 return;
             tx.ExecuteSQL("UPDATE CUFD SET Dflt = @d WHERE TableID = @t AND AliasID = @a", "@t", tableName, "@a", alias, "@d", dflt);
             tx.ExecuteSQL("UPDATE " + BxCoreUtility.QDBTableName(table) + " SET " + BxCoreUtility.QDBColumnName(column) + " = @d WHERE " + BxCoreUtility.QDBColumnName(column) + " IS NULL", "@d", column.DefaultValue);
+        }
+
+        /// <summary>
+        /// A user field of a valid-value enum (VV...Enum): its values, each stored value once with its first name,
+        /// are recorded as the field's valid values (UFD1), which the client shows as a combo box.
+        /// </summary>
+        private static void SetValidValuesIfNeeded(BxADONETTransaction tx, DataTable table, DataColumn column)
+        {
+            Type enumType = BxADONETTransaction.ValidValuesEnum(column);
+            if (enumType == null || !BxCoreUtility.IsUserDefinedField(column))
+                return;
+            string tableName = BxCoreUtility.DBTableName(table);
+            object fieldID = tx.ExecuteScalar("SELECT FieldID FROM CUFD WHERE TableID = @t AND AliasID = @a", "@t", tableName, "@a", BxCoreUtility.ColumnNameWithoutU_Prefix(column));
+            if (fieldID == null || Convert.ToInt32(tx.ExecuteScalar("SELECT COUNT(*) FROM UFD1 WHERE TableID = @t AND FieldID = @f", "@t", tableName, "@f", fieldID), CultureInfo.InvariantCulture) > 0)
+                return;
+            int index = 0;
+            foreach (var value in enumType.GetFields(BindingFlags.Public | BindingFlags.Static).GroupBy(f => Convert.ToInt32(f.GetValue(null), CultureInfo.InvariantCulture)).OrderBy(g => g.Key))
+                tx.ExecuteSQL("INSERT INTO UFD1 (TableID, FieldID, IndexID, FldValue, Descr) VALUES (@t, @f, @i, @v, @d)", "@t", tableName, "@f", fieldID, "@i", index++,
+                    "@v", Convert.ToString(BxADONETTransaction.ToDB(column, value.Key), CultureInfo.InvariantCulture), "@d", value.First().Name);
         }
 
         private static void WidenIfNeeded(BxADONETTransaction tx, List<string> done, DataTable table, DataColumn column)

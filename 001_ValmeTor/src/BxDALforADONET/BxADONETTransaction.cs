@@ -428,7 +428,7 @@ namespace BxDALforADONET
         private static readonly Dictionary<string, Type> theEnumTypes = new Dictionary<string, Type>();
 
         /// <summary>The valid-value enum of a column (ExtendedProperties ClrType "VV...Enum"), or null.</summary>
-        private static Type ValidValuesEnum(DataColumn column)
+        internal static Type ValidValuesEnum(DataColumn column)
         {
             object clr = column.ExtendedProperties["ClrType"];
             if (clr == null || !clr.ToString().StartsWith("VV"))
