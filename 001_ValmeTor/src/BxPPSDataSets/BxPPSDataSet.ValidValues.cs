@@ -67,8 +67,9 @@ namespace BxPPSDataSets
 
         public enum VVBOMRowTypeEnum
         {
+            // a material row is stored as 1 (the production order's transaction notification reads U_BXPRowTy = 1 so)
             BxExtLogicComponent = 0,
-            ByProduct = 1,
+            ByProduct = 11,
             VVbref_ByProduct = ByProduct,
             mtByProduct = ByProduct,
             mtCost = 2,
@@ -82,7 +83,7 @@ namespace BxPPSDataSets
             ItemOutputUnfinishedProductSBO = 8,
             Manual = 9,
             ManualIndependentMaterial = 10,
-            Material = 11,
+            Material = 1,
             Materials = Material,
             VVbref_Material = Material,
             mtMaterial = Material,
@@ -403,12 +404,13 @@ namespace BxPPSDataSets
 
         public enum VVMilestoneTypeEnum
         {
-            CoProductMilestone = 0,
-            Empty = 1,
+            // no milestone is stored as 0 (U_BXPMSTyp != 0 is a milestone) and is spelled Empty, None and No_Milestone
+            CoProductMilestone = 1,
+            Empty = 0,
             File = 2,
             MaterialByBOM = 3,
             Milestone = 4,
-            None = 5,
+            None = Empty,
             No_Milestone = None,
             NonOperation = 6,
             OperationMilestone = 7,
@@ -416,7 +418,7 @@ namespace BxPPSDataSets
             ProductionBatchStart = 9,
             ProductsMilestone = 10,
             ReworkProductMilestone = 11,
-            ShavingDisassembly = 12,
+            ShavingDisassembly = 5,
         }
 
         public enum VVMissingPartsOrderTypeEnum
