@@ -193,14 +193,15 @@ namespace BxPPSDataSets
 
         public enum VVItemRoleEnum
         {
+            // the operation role has two spellings (manufacturing operations store Operation, the BoM and order checks read both)
             ItemOperation = 0,
-            ManufacturingOperation = 1,
+            Resource = 1,
             Material = 2,
             Operation = 3,
             PackingLine = 4,
             Product = 5,
             Regular = 6,
-            Resource = 7,
+            ManufacturingOperation = Operation,
         }
 
         public enum VVItemShortageOrderTypeEnum
