@@ -388,8 +388,7 @@ namespace AddOnServices.Tests
         {
             AddCostType("CTA" + myKey, 10m);
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_MaCCCostAmountsOfProfitCenter("PA" + myKey));
-            myClient.Send("click " + form + " BxPMCCCA");
-            myClient.Send("menu 1292");
+            myClient.Send("click " + form + " BxPMCCCA"); // the press on the grid adds its empty entry row
             myClient.Send("setcell " + form + " BxPMCCCA SetupAmount 0 1.5");
             myClient.Send("menu 1292");
             Assert.Contains("[smt_Error]: A cost amount has no cost type", myClient.Send("click " + form + " 1"));

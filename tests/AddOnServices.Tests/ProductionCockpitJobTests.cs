@@ -30,8 +30,9 @@ namespace AddOnServices.Tests
             int docEntry = myPlanning.AddReleasedOrderWithOperation(workCenter);
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ProductionOrderAllocationManagement());
             myClient.Send("click " + form + " BXRLSD");
-            myClient.Send("set " + form + " BXPOF " + docEntry);
-            myClient.Send("set " + form + " BXPOT " + docEntry);
+            int docNum = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().ProdOrderGetByDocEntry(myParams, docEntry).DocumentNumberSBO; // the fields take order numbers
+            myClient.Send("set " + form + " BXPOF " + docNum);
+            myClient.Send("set " + form + " BXPOT " + docNum);
             myClient.Send("click " + form + " BTLOAD");
             Assert.Contains("0 | N | N | ", myClient.Send("rows " + form + " GRDPLAPRO"));
 
