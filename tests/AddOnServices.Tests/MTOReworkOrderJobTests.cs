@@ -59,7 +59,7 @@ namespace AddOnServices.Tests
                 BxLib.BxFormUI wrapper = myClient.AddOn.GetBxFormByID(form);
                 const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
                 wrapper.GetType().GetMethod("EnableMTOMenu", flags).Invoke(wrapper, null);   // the right-click that shows the go-to
-                wrapper.GetType().GetMethod("CreateReworkOrder", flags).Invoke(wrapper, new object[] { "FRAME", 3m, baseOrder, baseOrder, "" });
+                wrapper.GetType().GetMethod("CreateReworkOrder", flags).Invoke(wrapper, new object[] { "BIKE", 3m, baseOrder, baseOrder, "" }); // the order's product, made by its BoM
                 return myClient.AddOn.DICompany._DICompany.GetNewObjectKey();
             });
             foreach (Match orderForm in Regex.Matches(myClient.Send("forms"), @"(F_\d+)  type 65211"))

@@ -135,7 +135,8 @@ namespace BxPPSBLLModules
             BxPPSDataSet.PurchaseOrderLineExtensionDataTable t = new BxPPSDataSet.PurchaseOrderLineExtensionDataTable();
             BxPPSDataObjectSet.ProductionOrdersObjectRow order = ProdOrderGetByDocEntry(dbParams, operation.ProductionOrderDocEntry);
             BxPPSDataSet.PurchaseOrderLineExtensionRow row = t.NewPurchaseOrderLineExtensionRow();
-            row.Code = TEMP_CODE;
+            // a sequence number, as the quotation's: the two extensions' materials share one table under their codes
+            row.Code = Manager.GetSequenceService().GetNextNumber();
             row.OperationCode = operation.OperationCode;
             row.ProductionOrderOperationLineID = operation.Code;
             row.ProductionOrderDocEntry = operation.ProductionOrderDocEntry;
@@ -165,7 +166,8 @@ namespace BxPPSBLLModules
         {
             BxPPSDataSet.PurchaseQuotationLineExtensionDataTable t = new BxPPSDataSet.PurchaseQuotationLineExtensionDataTable();
             BxPPSDataSet.PurchaseQuotationLineExtensionRow row = t.NewPurchaseQuotationLineExtensionRow();
-            row.Code = TEMP_CODE;
+            // a sequence number, as the purchase order's: the two extensions' materials share one table under their codes
+            row.Code = Manager.GetSequenceService().GetNextNumber();
             row.PurchaseQuotationDocEntry = quotation.DocEntrySBO;
             row.PurchaseQuotationDocNum = quotation.DocNumSBO;
             row["PurchaseQuotationID"] = quotation.Table.Columns.Contains("BxID") && !quotation.IsNull("BxID") ? quotation["BxID"] : DBNull.Value;
