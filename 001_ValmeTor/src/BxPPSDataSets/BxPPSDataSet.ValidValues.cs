@@ -42,10 +42,11 @@ namespace BxPPSDataSets
             Planned = 7,
             Planned_And_Released = 8,
             ProdOrder = 9,
-            ProductionOrders = 10,
             RelatedSupplierSourcingResources = 11,
             Released = 12,
             ResourceRequirements = 13,
+            // an allocation of a production order's resource requirement (the office terminal books on it)
+            ProductionOrders = ResourceRequirements,
             SubsequentSupplierSourcingResources = 14,
             Unavailable = 15,
             Undefined = 16,
