@@ -137,6 +137,7 @@ namespace AddOnServices.Tests
             operation.PlannedQuantity = 2m;
             operation.JobTimeInSeconds = 1800m;
             operation.TimeBase = 1m;
+            operation.OperationTimeUoM = "h";
             operation.OperationBreak = BxPPSDataSet.VVOperationBreakTypeEnum.NoSplit;
             var requirement = new BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectRow();
             requirement.Code = requirement.Name = "R" + myKey + suffix;

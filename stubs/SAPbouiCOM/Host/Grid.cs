@@ -23,9 +23,9 @@ namespace SAPbouiCOM.Host
             get { return myTable; }
             set
             {
-                if (myTable != null) myTable.Changed -= ColumnsHost.Rebuild;
+                if (myTable != null) { myTable.Changed -= ColumnsHost.Rebuild; myTable.RowRemoved -= Selection.RowRemoved; }
                 myTable = (DataTableHost)value;
-                if (myTable != null) myTable.Changed += ColumnsHost.Rebuild;
+                if (myTable != null) { myTable.Changed += ColumnsHost.Rebuild; myTable.RowRemoved += Selection.RowRemoved; }
                 ColumnsHost.Rebuild();
             }
         }
@@ -75,6 +75,12 @@ namespace SAPbouiCOM.Host
         /// <summary>Removes the selection at a position (from 0, in row order).</summary>
         public void Remove(int Index) { myRows.Remove(Item(Index)); }
         public void Clear() { myRows.Clear(); }
+        /// <summary>A row of the grid's table was removed (-1: all were): its selection goes, the rows after it move up.</summary>
+        internal void RowRemoved(int row)
+        {
+            if (row < 0) myRows.Clear();
+            else for (int i = myRows.Count - 1; i >= 0; i--) if (myRows[i] == row) myRows.RemoveAt(i); else if (myRows[i] > row) myRows[i]--;
+        }
         /// <summary>The selected row indexes in row order (a copy, so it crosses to the add-on's process by value).</summary>
         public IEnumerator GetEnumerator() { return myRows.OrderBy(r => r).ToList().GetEnumerator(); }
     }
@@ -211,6 +217,7 @@ namespace SAPbouiCOM.Host
         private readonly DataColumnsHost myColumns;
         internal int RowCount;
         internal event Action Changed;
+        internal event Action<int> RowRemoved;
 
         public DataTableHost(ApplicationHost app, string uid) { myApp = app; UniqueID = uid; myColumns = new DataColumnsHost(this); }
 
@@ -279,12 +286,14 @@ namespace SAPbouiCOM.Host
         {
             foreach (DataColumnHost c in ColumnList) c.Values.Clear();
             RowCount = 0;
+            RowRemoved?.Invoke(-1);
         }
         internal void RemoveRow(int index)
         {
             CheckRow(index);
             foreach (DataColumnHost c in ColumnList) c.Values.RemoveAt(index);
             RowCount--;
+            RowRemoved?.Invoke(index);
         }
     }
 
