@@ -1,6 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using BxDALforADONET;
 using BxDALInterfaces;
 using BxPPSDataSets;
@@ -8,48 +8,73 @@ using Xunit;
 
 namespace AddOnServices.Tests
 {
-    /// <summary>Job "managing rejected batch PDC transactions" (menu BXPPSMRB): the list of rejected batches, and undoing a batch's issue from it.</summary>
+    /// <summary>Job "managing rejected batch PDC transactions" (menu BXPPSMRB): a rejected batch listed on the form, and undoing part of its issue from there.</summary>
+    [Collection(ClientConsole.Collection)]
     public class PDCRejectedBatchJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly BxDBConnectionParams myParams;
+        private readonly ClientConsole myClient;
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        public PDCRejectedBatchJobTests(CompanyDatabase db)
+        public PDCRejectedBatchJobTests(CompanyDatabase db, ClientConsole client)
         {
             myParams = db.Params;
+            myClient = client;
         }
 
-        [Fact]
-        public void RejectedBatchIsListedAndItsIssueUndone()
+        /// <summary>Books a rejected batch of screws; a used material the company lacks makes the booking's posting fail. The booking's code.</summary>
+        private string Book(PDCOrder order, decimal quantity, string material)
         {
-            PDCOrder order = new PDCOrder(myParams, myKey);
             BxPPSDataSet.PDCBookingRow booking = order.NewBooking(BxPPSDataSet.VVPDCPostingCodeEnum.Job_Partial, 1m);
             BxPPSDataSet.PDCSerialBatchDataTable batches = BxPPSDataSet.Me.NewPDCSerialBatchDataTable();
             BxPPSDataSet.PDCSerialBatchRow batch = batches.NewPDCSerialBatchRow();
             batch.Code = order.Module.TempCode;
             batch.ItemCode = "SCREW";
             batch.SerialBatchNo = "B" + myKey;
-            batch.Quantity = 5m;
+            batch.Quantity = quantity;
             batch.IsRejected = true;
             batch.IsForMaterial = true;
             batches.AddPDCSerialBatchRow(batch);
+            BxPPSDataSet.PDCMaterialQuantitiesDataTable materials = BxPPSDataSet.Me.NewPDCMaterialQuantitiesDataTable();
+            if (material != null)
+            {
+                BxPPSDataSet.PDCMaterialQuantitiesRow used = materials.NewPDCMaterialQuantitiesRow();
+                used.Code = order.Module.TempCode;
+                used.MaterialCode = material;
+                used.UsedQuantity = 1m;
+                materials.AddPDCMaterialQuantitiesRow(used);
+            }
             string processInfo = null, code = null;
-            Assert.True(order.Module.PDCBookingCreateAndProcess(myParams, booking, batches, BxPPSDataSet.Me.NewPDCMaterialQuantitiesDataTable(),
-                BxPPSDataSet.Me.NewPDCProductQuantitiesDataTable(), ref processInfo, ref code, null));
+            Assert.Equal(material == null, order.Module.PDCBookingCreateAndProcess(myParams, booking, batches, materials, BxPPSDataSet.Me.NewPDCProductQuantitiesDataTable(), ref processInfo, ref code, null));
+            return code;
+        }
 
-            BxPPSDataSet.PDCManagingRejectedBatchPDCTransactionsRow listed = order.Module.PDCManagingRejectedBatchPDCTransactionsQuery(myParams, BxLib.SBODIVVLanguageEnum.English, "01")
-                .Cast<BxPPSDataSet.PDCManagingRejectedBatchPDCTransactionsRow>().Single(r => (string)r["BatchNumberTrans"] == "B" + myKey);
-            Assert.Equal(code, listed["PDCBookingTrans"]);
-            Assert.Equal(order.DocEntry, Convert.ToInt32(listed["ProductionOrderDocEntryTrans"]));
-            Assert.Equal(5m, Convert.ToDecimal(listed["QuantityTrans"]));
+        /// <summary>A posted booking's batch is listed beside a failed one of the same batch that day; Undo gives back part of what the posted one issued.</summary>
+        [Fact]
+        public void RejectedBatchIsListedAndItsIssueUndone()
+        {
+            PDCOrder order = new PDCOrder(myParams, myKey);
+            string code = Book(order, 5m, null);
+            Book(order, 1m, "X" + myKey);
 
-            string error;
-            Assert.True(order.Module.PDCUndoForItemAndBatchNumbers(myParams, new Dictionary<string, decimal> { { "B" + myKey, 3m } }, new List<string> { code }, "SCREW", out error, "BATCHFIX " + myKey), error);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_PDCManagingRejectedBatchPDCTransactions());
+            Assert.DoesNotContain("-2147483648", myClient.Send("items " + form));
+            string rows = myClient.Send("rows " + form + " GRDPDCMRB");
+            Match row = Regex.Match(rows, @"(?m)^(\d+) \|.*\| B" + myKey + @" \| \d+ \| Y \|");
+            Assert.True(row.Success, rows);
+            myClient.Send("select " + form + " GRDPDCMRB " + row.Groups[1].Value);
+            Assert.Contains("BXPCHITM  it_EDIT = 'SCREW'", myClient.Send("items " + form));
+            myClient.Send("click " + form + " BXPPSUNDO");
+            string undo = Regex.Match(myClient.Send("forms"), @"(BXPPSUBI_\d+)").Groups[1].Value;
+            myClient.Send("setcell " + undo + " GRDUBI U_BXPUDQ 0 3");
+            myClient.Send("set " + undo + " BXPPSCMT F" + myKey);
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + undo + " 1"));
+            myClient.Send("close " + form);
 
             Assert.Equal(2m, order.Module.PDCSerialBatchQueryForPDCBookingCodesAndItemCodeAndBatchNumber(myParams, new[] { code }, "SCREW", "B" + myKey).Single().Quantity);
             using (BxADONETTransaction tx = new BxADONETTransaction(myParams, true))
                 Assert.Equal(3m, Convert.ToDecimal(tx.ExecuteScalar("SELECT SUM(l.[Quantity]) FROM [OIGN] d JOIN [IGN1] l ON l.[DocEntry] = d.[DocEntry]"
-                    + " WHERE d.[Comments] = @comment AND l.[ItemCode] = 'SCREW'", "@comment", "BATCHFIX " + myKey)));
+                    + " WHERE d.[Comments] LIKE @comment AND l.[ItemCode] = 'SCREW'", "@comment", "%F" + myKey + "%")));
         }
     }
 }

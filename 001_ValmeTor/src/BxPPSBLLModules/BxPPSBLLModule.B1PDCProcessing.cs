@@ -422,7 +422,8 @@ namespace BxPPSBLLModules
 
         /// <summary>
         /// The rejected batches booked by the not undone bookings, one row each with its booking,
-        /// production order, employee, inventory state and the warehouse they are kept in.
+        /// production order, employee, inventory state and the warehouse they are kept in; the item is
+        /// named "code: name", as the form takes the name from it.
         /// </summary>
         public BxPPSDataSet.PDCManagingRejectedBatchPDCTransactionsDataTable PDCManagingRejectedBatchPDCTransactionsQuery(BxDBConnectionParams dbParams, BxLib.SBODIVVLanguageEnum language, string warehouse)
         {
@@ -443,7 +444,7 @@ namespace BxPPSBLLModules
                 row["Code"] = row["Name"] = batch.Code;
                 row["BatchNumberTrans"] = batch.SerialBatchNo;
                 row["ItemCodeTrans"] = batch.ItemCode;
-                row["ItemNameTrans"] = item == null ? "" : item.ItemNameSBO;
+                row["ItemNameTrans"] = batch.ItemCode + ": " + (item == null ? "" : item.ItemNameSBO);
                 row["QuantityTrans"] = Dec(batch, "Quantity");
                 row["PDCBookingTrans"] = booking.Code;
                 row["DateTrans"] = booking.PostingDate;
