@@ -1,47 +1,47 @@
 using System;
+using System.Text.RegularExpressions;
 using BxDALforADONET;
 using BxDALInterfaces;
-using BxPPS_BLL;
-using BxPPSBLLModules;
-using BxPPSDataSets;
 using Xunit;
 
 namespace AddOnServices.Tests
 {
-    /// <summary>Job "receive products from production, in house" (menu ID BXPPSRCVP): the receipt services Frm_ReceiveProductsFromProduction calls on OK, with a requested line the test makes (the form itself hands them empty request tables).</summary>
+    /// <summary>Job "receive products from production, in house" (menu ID BXPPSRCVP): the form's OK on a released order, refused for a later posting date.</summary>
+    [Collection(ClientConsole.Collection)]
     public class PDCReceiveProductsJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly BxDBConnectionParams myParams;
-        private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
+        private readonly ClientConsole myClient;
+        private readonly AllocationJobTests myPlanning;
 
-        public PDCReceiveProductsJobTests(CompanyDatabase db)
+        public PDCReceiveProductsJobTests(CompanyDatabase db, ClientConsole client)
         {
             myParams = db.Params;
+            myClient = client;
+            myPlanning = new AllocationJobTests(db);
         }
 
         [Fact]
-        public void RequestedProductIsReceivedWithTheTextsOfTheForm()
+        public void ReceiptWithALaterPostingDateIsRefusedAndWithAnEarlierOneConfirmed()
         {
-            BxPPSBLLModule module = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
-            BxPPSDataSet.ReceiptFromProductionLineRequestDataTable products = BxPPSDataSet.Me.NewReceiptFromProductionLineRequestDataTable();
-            BxPPSDataSet.ReceiptFromProductionLineRequestRow line = products.NewReceiptFromProductionLineRequestRow();
-            line.ProductCodeTrans = "BIKE";
-            line.QuantityTrans = 2m;
-            line.WarehouseCodeTrans = "01";
-            products.AddReceiptFromProductionLineRequestRow(line);
-            string error = null;
-
-            module.ReceiptFromProductionMainProductInHouse(myParams, products, null, null, DateTime.Today, "R" + myKey, "comments", null, true, ref error);
-            // the form's second call, for by-products, with none requested posts nothing
-            module.ReceiptFromProductionByOrUfProductInHouse(myParams, BxPPSDataSet.Me.NewReceiptFromProductionLineRequestDataTable(), null, null, DateTime.Today, "R" + myKey, "comments", null, true, ref error);
-
-            Assert.Null(error);
+            int docEntry = myPlanning.AddReleasedOrderWithOperation("WC-ASSY");
+            object docNum;
             using (BxADONETTransaction tx = new BxADONETTransaction(myParams, true))
-            {
-                Assert.Equal(1L, Convert.ToInt64(tx.ExecuteScalar("SELECT COUNT(*) FROM [OIGN] WHERE [Comments] = @comment", "@comment", "comments R" + myKey)));
-                Assert.Equal(2m, Convert.ToDecimal(tx.ExecuteScalar("SELECT SUM(l.[Quantity]) FROM [OIGN] d JOIN [IGN1] l ON l.[DocEntry] = d.[DocEntry]"
-                    + " WHERE d.[Comments] = @comment AND l.[ItemCode] = 'BIKE' AND l.[WhsCode] = '01'", "@comment", "comments R" + myKey)));
-            }
+                docNum = tx.ExecuteScalar("SELECT [DocNum] FROM [OWOR] WHERE [DocEntry] = @entry", "@entry", docEntry);
+
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ReceiptProductsFromProduction());
+            myClient.Send("set " + form + " DocumentNumberSBO " + docNum);
+            myClient.Send("set " + form + " BXPPSCOMM R" + myPlanning.Key);
+            myClient.Send("set " + form + " BXPPSDOCDA " + DateTime.Today.AddDays(2).ToString("yyyyMMdd"));
+            Assert.Contains("Posting date later than system date", myClient.Send("click " + form + " 1"));
+            myClient.Send("set " + form + " BXPPSDOCDA " + DateTime.Today.AddDays(-1).ToString("yyyyMMdd"));
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            Assert.Matches(form + @"  type \w+  '[^']*'  mode fm_OK_MODE", myClient.Send("forms"));
+            myClient.Send("close " + form);
+
+            // the form hands the receipt services no requested line: nothing is received
+            using (BxADONETTransaction tx = new BxADONETTransaction(myParams, true))
+                Assert.Equal(0L, Convert.ToInt64(tx.ExecuteScalar("SELECT COUNT(*) FROM [OIGN] WHERE [Comments] LIKE @comment", "@comment", "%R" + myPlanning.Key + "%")));
         }
     }
 }
