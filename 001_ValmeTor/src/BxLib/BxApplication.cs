@@ -378,7 +378,7 @@ namespace BxLib
                     MessageBoardEventHandler();
                     return;
                 }
-                BxItemEvent eventData = new BxItemEvent(pVal);
+                BxItemEvent eventData = pVal is SAPbouiCOM.IChooseFromListEvent ? new BxChooseFromListEvent(pVal, ((SAPbouiCOM.IChooseFromListEvent)pVal).SelectedObjects) : new BxItemEvent(pVal);
                 if (TraceItemEvents)
                     DebugWriteLine("ItemEvent " + pVal.EventType + (pVal.BeforeAction ? " before " : " after ") + FormUID + "/" + pVal.ItemUID + " row " + pVal.Row);
                 if (pVal.EventType == SAPbouiCOM.BoEventTypes.et_CLICK && pVal.BeforeAction)

@@ -89,16 +89,46 @@ namespace BxPPSBLLModules
         public BxPPSDataSet.AttendanceLogDataTable AttendanceLogQueryByParameters(BxDBConnectionParams dbParams, int employeeID, int department, DateTime dateFrom, DateTime dateTo, bool withoutCanceled)
         {
             BxPPSDataSet.AttendanceLogDataTable table = new BxPPSDataSet.AttendanceLogDataTable();
-            return Fill(dbParams, table, AttendanceLogWhere(table, employeeID, department, dateFrom, dateTo, withoutCanceled ? Q(table.CanceledColumn) + " <> 'Y'" : null), Q(table.TimeStampColumn) + ", " + Q(table.CodeColumn),
-                employeeID, department, AttendanceLogDateTimeToTimeStamp(dateFrom.Date), AttendanceLogDateTimeToTimeStamp(dateTo.Date.AddDays(1)));
+            return AttendanceLogFillShown(dbParams, Fill(dbParams, table, AttendanceLogWhere(table, employeeID, department, dateFrom, dateTo, withoutCanceled ? Q(table.CanceledColumn) + " <> 'Y'" : null), Q(table.TimeStampColumn) + ", " + Q(table.CodeColumn),
+                employeeID, department, AttendanceLogDateTimeToTimeStamp(dateFrom.Date), AttendanceLogDateTimeToTimeStamp(dateTo.Date.AddDays(1))));
         }
 
-        /// <summary>The bookings with an error (an error code) of the employee, department and days, as in AttendanceLogQueryByParameters.</summary>
+        /// <summary>Fills what the journal's grids show beside the stored fields: the employee's name and department, the booked and the original day and time, the reason's name.</summary>
+        private BxPPSDataSet.AttendanceLogDataTable AttendanceLogFillShown(BxDBConnectionParams dbParams, BxPPSDataSet.AttendanceLogDataTable table)
+        {
+            BxPPSDataSet.DepartmentsDataTable departments = DepartmentsQueryAll(dbParams);
+            BxPPSDataSet.AbsenceReasonsDataTable reasons = AbsenceReasonsQueryAll(dbParams);
+            foreach (BxPPSDataSet.AttendanceLogRow row in table)
+            {
+                BxPPSDataSet.EmployeesRow employee = EmployeeGetByBadgeID(dbParams, row.EmployeeID);
+                if (employee != null)
+                {
+                    row.EmployeeNameTrans = BxDALforSBODIAPI.BxUtility.ConcatenateFullName(employee.FirstNameSBO, employee.MiddleNameSBO, employee.LastNameSBO, null);
+                    row.DepartmentNameTrans = departments.Cast<BxPPSDataSet.DepartmentsRow>().Where(d => d.CodeSBO == employee.DepartmentSBO).Select(d => d.NameSBO).FirstOrDefault();
+                }
+                row.ReasonNameTrans = reasons.Cast<BxPPSDataSet.AbsenceReasonsRow>().Where(r => r.Code == row.ReasonCode).Select(r => r.Reason).FirstOrDefault();
+                DateTime at = AttendanceLogTimeStampToDateTime(row.TimeStamp), original = AttendanceLogTimeStampToDateTime(row.TimeStampOriginal);
+                row.PostingDateTrans = at.Date;
+                row.PostingTimeTrans = new BxTime(at.Hour, at.Minute);
+                row.OriginalPostingDateTrans = original.Date;
+                row.OriginalPostingTimeTrans = new BxTime(original.Hour, original.Minute);
+            }
+            table.AcceptChanges();
+            return table;
+        }
+
+        /// <summary>
+        /// The bookings with an error (an error code) or an integrity error (changed outside the add-on: the signature
+        /// no longer matches) of the employee, department and days, as in AttendanceLogQueryByParameters.
+        /// </summary>
         public BxPPSDataSet.AttendanceLogDataTable AttendanceLogQueryForErrorReport(BxDBConnectionParams dbParams, int employeeID, int department, DateTime dateFrom, DateTime dateTo)
         {
-            BxPPSDataSet.AttendanceLogDataTable table = new BxPPSDataSet.AttendanceLogDataTable();
-            return Fill(dbParams, table, AttendanceLogWhere(table, employeeID, department, dateFrom, dateTo, Q(table.ErrorCodeColumn) + " IS NOT NULL AND " + Q(table.ErrorCodeColumn) + " <> ''"), Q(table.TimeStampColumn) + ", " + Q(table.CodeColumn),
-                employeeID, department, AttendanceLogDateTimeToTimeStamp(dateFrom.Date), AttendanceLogDateTimeToTimeStamp(dateTo.Date.AddDays(1)));
+            BxPPSDataSet.AttendanceLogDataTable table = AttendanceLogQueryByParameters(dbParams, employeeID, department, dateFrom, dateTo, false);
+            foreach (BxPPSDataSet.AttendanceLogRow row in table.Cast<BxPPSDataSet.AttendanceLogRow>().ToList())
+                if (string.IsNullOrEmpty(row.ErrorCode) && row.IntegritySignature == AttendanceLogGenerateSignature(row))
+                    row.Delete();
+            table.AcceptChanges();
+            return table;
         }
 
         /// <summary>The WHERE text of the journal queries, with @0 employee, @1 department, @2 from, @3 to (exclusive).</summary>

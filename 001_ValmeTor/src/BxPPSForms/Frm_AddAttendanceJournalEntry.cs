@@ -150,7 +150,7 @@ namespace ValmeTor.BxPPSForms {
                 myEmployee.SetValues("", "");
                 myDate.ValueAsString = "";
                 myTime.ValueAsString = "";
-                myReason.SetSelectedComboBoxValue("-");
+                myReason.SetSelectedComboBoxValue("");
                 myAction.SetSelectedComboBoxValue("N");
             } finally {
                 UnFreeze();

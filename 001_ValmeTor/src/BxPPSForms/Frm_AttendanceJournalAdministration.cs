@@ -165,7 +165,7 @@ namespace ValmeTor.BxPPSForms
             finally
             {
                 // Runs even if GetCurrentUser throws, releasing the COM object.
-                Marshal.ReleaseComObject(user);
+                if (Marshal.IsComObject(user)) Marshal.ReleaseComObject(user);
                 user = null;
             }
 
