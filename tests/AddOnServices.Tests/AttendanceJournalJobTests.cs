@@ -1,15 +1,21 @@
 using System;
+using System.Text.RegularExpressions;
 using BxDALforADONET;
 using BxLibCore;
 using BxPPSBLLModules;
 using BxPPSDataSets;
+using BxPPSLocalization;
 using Xunit;
 
 namespace AddOnServices.Tests
 {
-    /// <summary>An employee on a shift plan of their own, and attendance entries added for them as Frm_AddAttendanceJournalEntry adds them.</summary>
+    /// <summary>
+    /// An employee in a department of their own, on a shift plan of their own whose every day of 2025 has a shift from 8:00
+    /// to 16:00, and attendance entries added for them as Frm_AddAttendanceJournalEntry adds them.
+    /// </summary>
     internal class AttendanceEmployee
     {
+        public static readonly DateTime Day = new DateTime(2025, 3, 4);
         private readonly ValmeTor.ValmeTor myApp;
         private readonly BxPPSBLLModule myModule;
         public readonly int EmployeeID = 1000000 + new Random().Next(900000000);
@@ -18,23 +24,46 @@ namespace AddOnServices.Tests
         {
             myApp = app;
             myModule = app.BLLModulesManager.GetMasterDataBLLModule();
+            string code = "A" + EmployeeID;
+            BxPPSDataSet.ShiftDayTypeDataTable types = BxPPSDataSet.Me.NewShiftDayTypeDataTable();
+            types.Rows.Add(types.NewShiftDayTypeRow());
+            types[0].Code = types[0].Name = code;
+            BxPPSDataSet.ShiftDataTable shifts = BxPPSDataSet.Me.NewShiftDataTable();
+            BxPPSDataSet.ShiftRow shift = shifts.NewShiftRow();
+            shift.Code = shift.Name = shift.ShiftDayType = code;
+            shift.Shift = "Day";
+            shift.FromTime = new BxTime(8, 0);
+            shift.ToTime = new BxTime(16, 0);
+            shift.IsProductive = true;
+            shift.IsOvertime = false;
+            shift.ProductiveRatio = 100m;
+            shifts.Rows.Add(shift);
+            myModule.ShiftDayTypeUpdate(app.DBConnectionParams, types, shifts, null);
             BxPPSDataSet.ShiftPlanDataTable plans = BxPPSDataSet.Me.NewShiftPlanDataTable();
             BxPPSDataSet.ShiftPlanRow plan = plans.NewShiftPlanRow();
-            plan.Code = plan.Name = "A" + EmployeeID;
+            plan.Code = plan.Name = code;
             plans.Rows.Add(plan);
             myModule.ShiftPlanAddOrUpdate(app.DBConnectionParams, plans, null);
+            BxPPSDataSet.ShiftPlanDayDataTable days = new BxPPSDataSet.ShiftPlanDayDataTable();
+            for (DateTime date = new DateTime(2025, 1, 1); date.Year == 2025; date = date.AddDays(1))
+            {
+                BxPPSDataSet.ShiftPlanDayRow day = days.NewShiftPlanDayRow();
+                day.Code = myModule.TempCode;
+                day.ShiftPlan = day.ShiftDayType = code;
+                day.Date = date;
+                days.AddShiftPlanDayRow(day);
+            }
+            myModule.ShiftPlanDayAdd(days, app.DBConnectionParams);
             using (BxADONETTransaction tx = new BxADONETTransaction(app.DBConnectionParams, false))
             {
-                tx.ExecuteSQL("INSERT INTO [OHEM] ([empID], [firstName], [lastName], [U_BXPShiftPlan]) VALUES (@id, 'Ann', 'Clock', @plan)", "@id", EmployeeID, "@plan", plan.Code);
+                tx.ExecuteSQL("INSERT INTO [OUDP] ([Code], [Name]) VALUES (@id, @name)", "@id", EmployeeID, "@name", "D" + EmployeeID);
+                tx.ExecuteSQL("INSERT INTO [OHEM] ([empID], [firstName], [lastName], [dept], [U_BXPShiftPlan]) VALUES (@id, 'Ann', 'Clock', @id, @plan)", "@id", EmployeeID, "@plan", code);
                 tx.Commit();
             }
         }
 
         public void Add(DateTime at, bool comingIn)
         {
-            string shiftPlan;
-            Assert.True(myModule.AttendanceLogIsEmployeeCanBook(myApp.DBConnectionParams, EmployeeID, myApp.ServiceManager.ConfigService.DefaultAttendanceModel, out shiftPlan));
-            Assert.Null(myModule.AttendanceLogGetByEmployeeAndDateTime(myApp.DBConnectionParams, EmployeeID, at));
             BxPPSDataSet.AttendanceLogDataTable t = BxPPSDataSet.Me.NewAttendanceLogDataTable();
             BxPPSDataSet.AttendanceLogRow r = t.NewAttendanceLogRow();
             r.Action = comingIn;
@@ -55,41 +84,46 @@ namespace AddOnServices.Tests
         }
     }
 
-    /// <summary>Job "attendance journal administration" (menu BXPAJA): an entry added by the administrator, then canceled.</summary>
+    /// <summary>Job "attendance journal administration" (menu BXPAJA): the administration form and its entry form as the client sends them.</summary>
+    [Collection(ClientConsole.Collection)]
     public class AttendanceJournalJobTests : IClassFixture<CompanyDatabase>
     {
-        private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
+        private readonly ClientConsole myClient;
 
-        public AttendanceJournalJobTests(CompanyDatabase db)
+        public AttendanceJournalJobTests(CompanyDatabase db, ClientConsole client)
         {
-            myApp.BrokerConnect(db.Params);
+            myClient = client;
         }
 
-        [Fact]
-        public void AddedEntryIsListedAndLeftOutOnceCanceled()
+        private string AddEntry(string form, int employeeID)
         {
-            BxPPSBLLModule module = myApp.BLLModulesManager.GetMasterDataBLLModule();
-            AttendanceEmployee employee = new AttendanceEmployee(myApp);
-            DateTime day = DateTime.Today.AddDays(-1);
-            employee.Add(day.AddHours(7.5), true);
+            myClient.Send("cfl " + form + " BXPEmp " + employeeID);
+            myClient.Send("set " + form + " BXPDate 20250304");
+            myClient.Send("set " + form + " BXPTime 730");
+            myClient.Send("set " + form + " BXPAct Y");
+            return myClient.Send("click " + form + " BXPAdd");
+        }
 
-            BxPPSDataSet.AttendanceLogDataTable listed = module.AttendanceLogQueryByParameters(myApp.DBConnectionParams, employee.EmployeeID, int.MinValue, day, day, false);
-            Assert.Single(listed);
-            Assert.Equal(day.AddHours(7.5), module.AttendanceLogTimeStampToDateTime(listed[0].TimeStamp));
+        /// <summary>An entry added by the entry form is listed, the same time again is refused with the form's message, and the listed entry is canceled.</summary>
+        [Fact]
+        public void EntryAddedByTheFormIsListedRefusedTwiceAndCanceled()
+        {
+            BxPPSBLLModule module = myClient.AddOn.BLLModulesManager.GetMasterDataBLLModule();
+            AttendanceEmployee employee = new AttendanceEmployee(myClient.AddOn);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_AttendanceJournalAdministration());
+            myClient.Send("cfl " + form + " BXPEmp " + employee.EmployeeID);
+            string entry = Regex.Match(myClient.Send("click " + form + " BXPAdd"), @"form opened: (\S+)").Groups[1].Value;
+            AddEntry(entry, employee.EmployeeID);
+            Assert.Contains(" | " + employee.EmployeeID + " | Ann Clock | D" + employee.EmployeeID + " | 20250304 | 0730 | 20250304 | 0730 | Y |", myClient.Send("rows " + form + " BXPGrid"));
+            Assert.Contains("[smt_Error]: " + L.ThereIsABookingOnAttendanceJournalWithTheSameTime, AddEntry(entry, employee.EmployeeID));
+            myClient.Send("close " + entry);
 
-            // cancel as Frm_AttendanceJournalAdministration does
-            BxPPSDataSet.AttendanceLogRow row = module.AttendanceLogGetByKey(myApp.DBConnectionParams, listed[0].Code);
-            row.Canceled = true;
-            row.AdministratorUser = "manager";
-            row.IntegritySignature = module.AttendanceLogGenerateSignature(row);
-            BxPPSDataSet.AttendanceLogDataTable log = BxPPSDataSet.Me.NewAttendanceLogDataTable();
-            log.ImportRow(row);
-            module.AttendanceLogUpdate(myApp.DBConnectionParams, log);
-
-            BxPPSDataSet.AttendanceLogDataTable all = module.AttendanceLogQueryByParameters(myApp.DBConnectionParams, employee.EmployeeID, int.MinValue, day, day, false);
-            Assert.True(all[0].Canceled);
+            myClient.Send("select " + form + " BXPGrid 0");
+            Assert.Contains(L.RowsCanceledFormat(1), myClient.Send("click " + form + " BXPCn"));
+            myClient.Send("close " + form);
+            BxPPSDataSet.AttendanceLogDataTable all = module.AttendanceLogQueryByParameters(myClient.AddOn.DBConnectionParams, employee.EmployeeID, int.MinValue, AttendanceEmployee.Day, AttendanceEmployee.Day, false);
+            Assert.True(Assert.Single(all).Canceled);
             Assert.Equal(module.AttendanceLogGenerateSignature(all[0]), all[0].IntegritySignature);
-            Assert.Empty(module.AttendanceLogQueryByParameters(myApp.DBConnectionParams, employee.EmployeeID, int.MinValue, day, day, true));
         }
     }
 }

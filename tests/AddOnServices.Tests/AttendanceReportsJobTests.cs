@@ -1,48 +1,69 @@
 using System;
-using BxLibCore;
+using System.Text.RegularExpressions;
+using BxDALforADONET;
+using BxPPSLocalization;
 using Xunit;
-using Attendance = ValmeTor.BxPPSForms.Frm_AttendanceTimeAccountReport.AttendanceDescriptor;
 
 namespace AddOnServices.Tests
 {
-    /// <summary>Jobs "attendance journal reports" (menus BXPATAR, BXPATL): the day's attendance the time account report and the attendance list read from the journal.</summary>
+    /// <summary>Jobs "attendance journal reports" (menus BXPATAR, BXPATL, BXPAJER): the reports of a day of the journal, as the client sends them.</summary>
+    [Collection(ClientConsole.Collection)]
     public class AttendanceReportsJobTests : IClassFixture<CompanyDatabase>
     {
-        private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
+        private readonly ClientConsole myClient;
 
-        public AttendanceReportsJobTests(CompanyDatabase db)
+        public AttendanceReportsJobTests(CompanyDatabase db, ClientConsole client)
         {
-            myApp.BrokerConnect(db.Params);
+            myClient = client;
         }
 
-        private static int Minutes(BxTime time)
+        private void SetTimeStamp(int employeeID, string from, string to)
         {
-            return time.Hour * 60 + time.Minute;
+            using (BxADONETTransaction tx = new BxADONETTransaction(myClient.AddOn.DBConnectionParams, false))
+            {
+                tx.ExecuteSQL("UPDATE [@BXPATTENDANCELOG] SET [U_BXPTimeStamp] = @to WHERE [U_BXPEmployeeID] = @id AND [U_BXPTimeStamp] = @from", "@to", to, "@id", employeeID, "@from", from);
+                tx.Commit();
+            }
         }
 
+        /// <summary>
+        /// The time account report gives the day's plan, attendance and break; the attendance list shows the employee in at
+        /// 14:00; an entry changed outside the add-on makes the time account report open the error report, which lists it.
+        /// </summary>
         [Fact]
-        public void DayOfTheJournalGivesFirstInLastOutWorkAndBreak()
+        public void ReportsShowTheDayOfTheJournalAndTheErrorReportAChangedEntry()
         {
-            AttendanceEmployee employee = new AttendanceEmployee(myApp);
-            DateTime day = DateTime.Today.AddDays(-2);
-            employee.Add(day.AddHours(8), true);
+            AttendanceEmployee employee = new AttendanceEmployee(myClient.AddOn);
+            DateTime day = AttendanceEmployee.Day;
+            employee.Add(day.AddHours(7.5), true);
             employee.Add(day.AddHours(12), false);
             employee.Add(day.AddHours(12.5), true);
             employee.Add(day.AddHours(16), false);
 
-            Attendance attendance = new Attendance(myApp, employee.EmployeeID, day, new BxTime(23, 59));
-            Assert.True(attendance.HasValidData);
-            Assert.True(attendance.HasBookAtEnd);
-            Assert.Equal(8 * 60, Minutes(attendance.FirstIn));
-            Assert.Equal(16 * 60, Minutes(attendance.LastOut));
-            Assert.Equal(7 * 60 + 30, Minutes(attendance.Duration));
-            Assert.Equal(30, Minutes(attendance.Break));
+            string report = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_AttendanceTimeAccountReport());
+            myClient.Send("cfl " + report + " BXPEmp " + employee.EmployeeID);
+            myClient.Send("set " + report + " BXPDtFr 20250304");
+            myClient.Send("click " + report + " BXPRfrsh");
+            // plan in, out, break, duration; actual in, out, break, duration; calculated in, out, break, duration; difference
+            Assert.Contains("| 08:00 | 16:00 | 00:00 | 08:00 | 07:30 | 16:00 | 00:30 | 08:00 | 08:00 | 16:00 | 00:00 | 08:00 | 00:00",
+                Regex.Match(myClient.Send("rows " + report + " BXPJava"), @"\| 4#" + employee.EmployeeID + " \\|.*").Value);
 
-            // up to 14:00 the employee is still in since 12:30: the day is closed at the bound
-            Attendance untilTwo = new Attendance(myApp, employee.EmployeeID, day, new BxTime(14, 0));
-            Assert.False(untilTwo.HasBookAtEnd);
-            Assert.Equal(14 * 60, Minutes(untilTwo.LastOut));
-            Assert.Equal(5 * 60 + 30, Minutes(untilTwo.Duration));
+            string list = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_AttendanceList());
+            myClient.Send("set " + list + " BXPDep " + employee.EmployeeID);
+            myClient.Send("set " + list + " BXPDt 20250304");
+            myClient.Send("set " + list + " BXPTm 1400");
+            myClient.Send("click " + list + " BXPRfrsh");
+            Assert.Matches(@"\| " + employee.EmployeeID + @" \| Ann Clock \| \S*GreenFlag.bmp \|  \|  \| 0730 \|  \| 0730 \|  \| 0800 \| 1600 \|", myClient.Send("rows " + list + " BXPGrid"));
+            myClient.Send("close " + list);
+
+            SetTimeStamp(employee.EmployeeID, "20250304073000", "20250304071500");
+            string answer = myClient.Send("click " + report + " BXPRfrsh");
+            SetTimeStamp(employee.EmployeeID, "20250304071500", "20250304073000");
+            Assert.Contains(L.ThereWereIntegrityErrorsInAttendanceLog, answer);
+            string errors = Regex.Match(answer, @"form opened: (BXPPAJER\S*)").Groups[1].Value;
+            Assert.Contains(" | " + employee.EmployeeID + " | Ann Clock | Y | 20250304 | 0715 |", myClient.Send("rows " + errors + " BXPGrid"));
+            myClient.Send("close " + errors);
+            myClient.Send("close " + report);
         }
     }
 }

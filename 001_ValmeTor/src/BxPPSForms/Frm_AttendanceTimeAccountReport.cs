@@ -230,7 +230,7 @@ namespace ValmeTor.BxPPSForms
 
 							// A shift code whose descriptor has no valid data still reaches the
 							// calculated descriptor, which then falls back to the booked times.
-							CalculatedDescriptor calculated = new CalculatedDescriptor(row.AttendancePlanTrans == null
+							CalculatedDescriptor calculated = new CalculatedDescriptor(BxCoreUtility.IsEmpty(row.AttendancePlanTrans)
 								? null : shiftDayTypeDescriptors[row.AttendancePlanTrans], attendance);
 
 							if (calculated.HasValidData)
@@ -245,7 +245,7 @@ namespace ValmeTor.BxPPSForms
 
 							// A day with neither a valid plan nor any booking gets no difference,
 							// so free days show an empty cell instead of 00:00.
-							if ((row.AttendancePlanTrans != null && shiftDayTypeDescriptors[row.AttendancePlanTrans].HasValidData)
+							if ((!BxCoreUtility.IsEmpty(row.AttendancePlanTrans) && shiftDayTypeDescriptors[row.AttendancePlanTrans].HasValidData)
 								|| attendance.HasValidData)
 							{
 								row.DifferenceTrans = this.IntToTimeString(plannedMinus);

@@ -223,6 +223,13 @@ namespace SAPbouiCOM.Host
             }
         }
 
+        /// <summary>Whether typing into the item puts the form into update mode (Item.AffectsFormMode).</summary>
+        protected bool AffectsFormMode(string itemUID)
+        {
+            ItemHost item = myForm.ItemsHost.Get(itemUID);
+            return item == null || item.AffectsFormMode;
+        }
+
         internal virtual bool UserSet(string value, string itemUID, string colUID, int row)
         {
             string old = RawValue;
@@ -233,7 +240,7 @@ namespace SAPbouiCOM.Host
                 RawValue = old;
                 return false;
             }
-            if (changed && myForm.Mode == BoFormMode.fm_OK_MODE) myForm.Mode = BoFormMode.fm_UPDATE_MODE;
+            if (changed && AffectsFormMode(itemUID) && myForm.Mode == BoFormMode.fm_OK_MODE) myForm.Mode = BoFormMode.fm_UPDATE_MODE;
             myForm.Raise(BoEventTypes.et_VALIDATE, false, itemUID, colUID, row, changed);
             myForm.Raise(BoEventTypes.et_LOST_FOCUS, false, itemUID, colUID, row);
             return true;
@@ -394,7 +401,7 @@ namespace SAPbouiCOM.Host
                 RawValue = old;
                 return false;
             }
-            if (old != v.Value && myForm.Mode == BoFormMode.fm_OK_MODE) myForm.Mode = BoFormMode.fm_UPDATE_MODE;
+            if (old != v.Value && AffectsFormMode(itemUID) && myForm.Mode == BoFormMode.fm_OK_MODE) myForm.Mode = BoFormMode.fm_UPDATE_MODE;
             myForm.Raise(BoEventTypes.et_COMBO_SELECT, false, itemUID, colUID, row, old != v.Value);
             return true;
         }
