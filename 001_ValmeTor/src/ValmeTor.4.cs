@@ -841,6 +841,7 @@ namespace ValmeTor
                 BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductionOrdersObjectList virtualProductionOrdersTemp = new BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductionOrdersObjectList();
                 virtualProductionOrdersTemp.LoadFromDataTableWithAllProperties(bxPpsDataSetTemp.ProductionOrders);
                 bxPpsDataSetTemp.Clear();
+                bxPpsDataSetTemp.Relations.Clear();
                 bxPpsDataSetTemp.Tables.Clear();
                 bxPpsDataSetTemp.Dispose();
                 bxPpsDataSetTemp = null;
