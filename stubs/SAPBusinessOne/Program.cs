@@ -43,6 +43,7 @@ namespace SAPBusinessOne
             theApp.ActiveXFactory = CreateActiveX;
             theApp.FormOpener = (formType, objectType, key) => theForms.OpenRecord(formType, key);
             theApp.DataAdder = theForms.AddData;
+            theApp.NewRecord = theForms.NewRecord;
             theApp.DataUpdater = theForms.UpdateData;
             theApp.DataFinder = theForms.FindRecord;
             theApp.OkButtonAction = theForms.OkButtonAction;
@@ -315,6 +316,7 @@ namespace SAPBusinessOne
                 case ComboBox c: return " = '" + c.Value + "'";
                 case CheckBox c: return " = " + (c.Checked ? "checked" : "unchecked");
                 case StaticText s: return " '" + s.Caption + "'";
+                case PictureBox p: return " '" + p.Picture + "'";
                 case SAPbouiCOM.Button b: return " '" + b.Caption + "'";
                 case Folder f: return " '" + f.Caption + "'" + (f.Selected ? " (selected)" : "");
                 case MatrixHost m: return " (" + m.RowCount + " rows)";

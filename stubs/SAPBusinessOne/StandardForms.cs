@@ -108,7 +108,7 @@ namespace SAPBusinessOne
             {
                 Query(f, r[2], r[3], key);
                 foreach (ItemHost it in f.ItemsHost.List.ToArray())
-                    if (it.Specific is MatrixHost m) m.LoadFromDataSource();
+                    if (it.Specific is MatrixHost m) { m.LoadFromDataSource(); if (formType == "672") m.AddRow(1); }
             }
             f.Mode = BoFormMode.fm_OK_MODE;
             f.RaiseData(BoEventTypes.et_FORM_DATA_LOAD, false, xml);
@@ -124,10 +124,11 @@ namespace SAPBusinessOne
             f.DataSources.DBDataSources.Item(table).Query(conditions);
         }
 
-        /// <summary>Stores a new production order (65211) or document (139, 149, 142, 143, 182) from its form through the DI API; returns the ObjectKey XML.</summary>
+        /// <summary>Stores a new production order (65211), BoM (672) or document (139, 149, 142, 143, 182) from its form through the DI API; returns the ObjectKey XML.</summary>
         public string AddData(FormHost f)
         {
             if (theDocuments.ContainsKey(f.TypeEx)) return WriteDocument(f, false);
+            if (f.TypeEx == "672") return WriteProductTree(f, false);
             if (f.TypeEx != "65211") return "";
             return WriteProductionOrder(f, false);
         }
@@ -136,6 +137,7 @@ namespace SAPBusinessOne
         public string UpdateData(FormHost f)
         {
             if (theDocuments.ContainsKey(f.TypeEx)) return WriteDocument(f, true);
+            if (f.TypeEx == "672") return WriteProductTree(f, true);
             if (f.TypeEx != "65211") return "";
             return WriteProductionOrder(f, true);
         }
@@ -174,12 +176,7 @@ namespace SAPBusinessOne
                 for (; n < order.Lines.Count; n++) { order.Lines.SetCurrentLine(n); order.Lines.ItemNo = ""; }
                 CopyUserFields(head, 0, order.UserFields);
                 if ((update ? order.Update() : order.Add()) != 0) throw new Exception(company.GetLastErrorDescription());
-                if (update) return ObjectKeyXml("65211", head.GetValue("DocEntry", 0));
-                string key = company.GetNewObjectKey();
-                head.Clear(); head.InsertRecord(0); head.SetValue("Status", 0, "P"); head.SetValue("Type", 0, "S"); head.SetValue("Series", 0, DefaultSeries("202"));
-                lines.Clear(); lines.InsertRecord(0);
-                matrix.Clear();
-                return ObjectKeyXml("65211", key);
+                return ObjectKeyXml("65211", update ? head.GetValue("DocEntry", 0) : company.GetNewObjectKey());
             }
             finally { company.Disconnect(); }
         }
@@ -216,14 +213,57 @@ namespace SAPBusinessOne
                 }
                 for (; n < doc.Lines.Count; n++) { doc.Lines.SetCurrentLine(n); doc.Lines.ItemCode = ""; }
                 if ((update ? doc.Update() : doc.Add()) != 0) throw new Exception(company.GetLastErrorDescription());
-                if (update) return ObjectKeyXml(f.TypeEx, head.GetValue("DocEntry", 0));
-                string key = company.GetNewObjectKey();
-                head.Clear(); head.InsertRecord(0); head.SetValue("Series", 0, DefaultSeries(f.ObjectType));
-                lines.Clear(); lines.InsertRecord(0);
-                matrix.Clear(); matrix.AddRow(1);
-                return ObjectKeyXml(f.TypeEx, key);
+                return ObjectKeyXml(f.TypeEx, update ? head.GetValue("DocEntry", 0) : company.GetNewObjectKey());
             }
             finally { company.Disconnect(); }
+        }
+
+        /// <summary>A BoM (header and matrix 3 lines) added or updated through the DI API.</summary>
+        private string WriteProductTree(FormHost f, bool update)
+        {
+            var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item("OITT");
+            ((MatrixHost)f.ItemsHost.Get("3").Specific).FlushToDataSource();
+            var lines = (DBDataSourceHost)f.DataSources.DBDataSources.Item("ITT1");
+            var company = (SAPbobsCOM.Company)myApp.DICompanyFactory();
+            try
+            {
+                var tree = (SAPbobsCOM.ProductTrees)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductTrees);
+                if (update && !tree.GetByKey(head.GetValue("Code", 0))) throw new Exception(company.GetLastErrorDescription());
+                tree.TreeCode = head.GetValue("Code", 0);
+                if (head.GetValue("Qauntity", 0) != "") tree.Quantity = Num(head.GetValue("Qauntity", 0));
+                if (head.GetValue("ToWH", 0) != "") tree.Warehouse = head.GetValue("ToWH", 0);
+                CopyUserFields(head, 0, tree.UserFields);
+                int n = 0;
+                for (int i = 0; i < lines.Size; i++)
+                {
+                    if (lines.GetValue("Code", i) == "") continue;
+                    NextLine(tree.Items, n++);
+                    tree.Items.ItemCode = lines.GetValue("Code", i);
+                    tree.Items.Quantity = Num(lines.GetValue("Quantity", i));
+                    if (lines.GetValue("Warehouse", i) != "") tree.Items.Warehouse = lines.GetValue("Warehouse", i);
+                    if (lines.GetValue("Type", i) != "") tree.Items.ItemType = (SAPbobsCOM.ProductionItemType)int.Parse(lines.GetValue("Type", i));
+                    CopyUserFields(lines, i, tree.Items.UserFields);
+                }
+                for (; n < tree.Items.Count; n++) { tree.Items.SetCurrentLine(n); tree.Items.ItemCode = ""; }
+                if ((update ? tree.Update() : tree.Add()) != 0) throw new Exception(company.GetLastErrorDescription());
+                return ObjectKeyXml("672", tree.TreeCode);
+            }
+            finally { company.Disconnect(); }
+        }
+
+        /// <summary>After a record is added (and the add-ons heard of it): the form is empty for the next one, as the client leaves it.</summary>
+        public void NewRecord(FormHost f)
+        {
+            string[] r;
+            if (!theRecords.TryGetValue(f.TypeEx, out r) || r[2] == null) return;
+            var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item(r[0]);
+            head.Clear(); head.InsertRecord(0);
+            if (f.TypeEx == "65211") { head.SetValue("Status", 0, "P"); head.SetValue("Type", 0, "S"); }
+            if (f.ObjectType != "") head.SetValue("Series", 0, DefaultSeries(f.ObjectType));
+            ((DBDataSourceHost)f.DataSources.DBDataSources.Item(r[2])).Clear(); ((DBDataSourceHost)f.DataSources.DBDataSources.Item(r[2])).InsertRecord(0);
+            var matrix = (MatrixHost)f.ItemsHost.Get(f.TypeEx == "65211" ? "37" : f.TypeEx == "672" ? "3" : "38").Specific;
+            matrix.Clear();
+            if (f.TypeEx != "65211") matrix.AddRow(1);
         }
 
         /// <summary>The n-th line of a DI object's lines (from 0): an existing one, else a new one.</summary>
@@ -364,6 +404,7 @@ namespace SAPBusinessOne
                         ("46", "IssueMthd"), ("45", null), ("48", null), ("1880000002", "Type"), ("U_BXPRowImage", "U_BXPRowImage"),
                         ("U_BXPMilestoneType", "U_BXPMilestoneType"), ("U_BXPRowType", "U_BXPRowType"), ("U_BXPBxID", "U_BXPBxID"),
                         ("U_BXPProfitCenter", "U_BXPProfitCenter"), ("U_BXPRejectedWarehouse", "U_BXPRejectedWarehouse"), ("U_BXPDrawingPosNumber", "U_BXPDrawingPosNumber"));
+                    ((MatrixHost)f.ItemsHost.Get("3").Specific).AddRow(1);
                     break;
                 case "150":
                     f.Title = "Item Master Data";
@@ -520,7 +561,7 @@ namespace SAPBusinessOne
         /// A matrix (added, or the existing one extended) whose columns are bound to the table, then
         /// one column per user field of the table (UID U_...), as the client shows them: a column is
         /// a combo box when its field is one of the client's combo fields or a user field with valid
-        /// values (UFD1), else an edit text.
+        /// values (UFD1), a picture for the row image (U_BXPRowImage, an image field), else an edit text.
         /// </summary>
         private void Matrix(FormHost f, string uid, string table, params (string, string)[] columns)
         {
@@ -540,7 +581,7 @@ namespace SAPBusinessOne
             {
                 if (((MatrixHost)m).ColumnList.Any(x => x.UniqueID == c.Item1)) continue;
                 (string, string)[] values = c.Item2 == null ? null : theComboFields.TryGetValue(c.Item2, out var v) ? v : userValues.TryGetValue(c.Item2, out var u) && u.Count > 0 ? u.ToArray() : null;
-                Column col = m.Columns.Add(c.Item1, values != null ? BoFormItemTypes.it_COMBO_BOX : BoFormItemTypes.it_EDIT);
+                Column col = m.Columns.Add(c.Item1, values != null ? BoFormItemTypes.it_COMBO_BOX : c.Item2 == "U_BXPRowImage" ? BoFormItemTypes.it_PICTURE : BoFormItemTypes.it_EDIT);
                 if (values != null) foreach (var x in values) col.ValidValues.Add(x.Item1, x.Item2);
                 if (c.Item2 != null) col.DataBind.SetBound(true, table, c.Item2);
             }
@@ -630,6 +671,19 @@ namespace SAPBusinessOne
                 if (((EditText)m.GetCellSpecific("11", e.Row)).Value == "") m.SetCellWithoutValidation(e.Row, "11", "1");
                 if (t.Rows.Count > 0 && ((EditText)m.GetCellSpecific("24", e.Row)).Value == "") m.SetCellWithoutValidation(e.Row, "24", Convert.ToString(t.Rows[0][0]));
                 if (((EditText)m.GetCellSpecific("25", e.Row)).Value == "") m.SetCellWithoutValidation(e.Row, "25", ((EditText)form.Items.Item("12").Specific).Value);
+                if (e.Row == m.RowCount) m.AddRow(1);
+                return;
+            }
+            if (form.TypeEx == "672" && e.EventType == BoEventTypes.et_VALIDATE && e.ItemChanged && e.ItemUID == "3" && e.ColUID == "1")
+            {
+                // An item typed into a BoM row: quantity 1, the item's default warehouse, manual issue, item type;
+                // an item in the last row opens a new empty row.
+                var m = (MatrixHost)form.ItemsHost.Get("3").Specific;
+                string item = ((EditText)m.GetCellSpecific("1", e.Row)).Value;
+                if (item == "") return;
+                System.Data.DataTable t = myApp.QueryRunner("SELECT DfltWH FROM OITM WHERE ItemCode = @c", new Dictionary<string, object> { { "@c", item } });
+                foreach (var d in new[] { ("2", "1"), ("3", t.Rows.Count > 0 ? Convert.ToString(t.Rows[0][0]) : ""), ("46", "M"), ("1880000002", "4") })
+                    if (((SpecificBase)m.GetCellSpecific(d.Item1, e.Row)).RawValue == "") m.SetCellWithoutValidation(e.Row, d.Item1, d.Item2);
                 if (e.Row == m.RowCount) m.AddRow(1);
                 return;
             }

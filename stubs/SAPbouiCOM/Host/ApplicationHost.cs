@@ -31,6 +31,8 @@ namespace SAPbouiCOM.Host
         public Func<BoFormObjectEnum, string, string, Form> FormOpener;
         /// <summary>Stores a new document from a system form in add mode (button "1"); returns its key, throws when refused.</summary>
         public Func<FormHost, string> DataAdder;
+        /// <summary>Empties a system form for the next record once an added one is stored and the add-ons heard of it.</summary>
+        public Action<FormHost> NewRecord;
         /// <summary>Stores the changes of the record a system form shows (update mode, button "1"); returns its key, throws when refused.</summary>
         public Func<FormHost, string> DataUpdater;
         /// <summary>Loads the record matching the values typed into a system form in find mode (button "1").</summary>

@@ -224,7 +224,7 @@ namespace SAPbouiCOM.Host
             });
         }
 
-        /// <summary>Add mode, button "1": FORM_DATA_ADD before, the host stores the document, FORM_DATA_ADD after.</summary>
+        /// <summary>Add mode, button "1": FORM_DATA_ADD before, the host stores the document, FORM_DATA_ADD after (the form still shows it), the form empties.</summary>
         internal void AddData()
         {
             if (!RaiseData(BoEventTypes.et_FORM_DATA_ADD, true)) return;
@@ -237,6 +237,7 @@ namespace SAPbouiCOM.Host
                 App.StatusBar.SetText(e.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
             RaiseData(BoEventTypes.et_FORM_DATA_ADD, false, key, ok);
+            if (ok) App.NewRecord?.Invoke(this);
             if (ok && App.DataAdder != null) App.StatusBar.SetText("Operation completed successfully", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Success);
         }
 

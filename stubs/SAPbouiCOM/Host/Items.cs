@@ -123,7 +123,7 @@ namespace SAPbouiCOM.Host
             {
                 Form.App.Log("pressed " + Form.UniqueID + "." + UniqueID);
                 Form.Act(BoEventTypes.et_ITEM_PRESSED, UniqueID, "", -1, press);
-                // The standard buttons act after their event: "1" (OK/Add/Update), "2" (Cancel).
+                // The standard buttons act after their event: "1" in OK or find mode, "2" (Cancel).
                 if (Type == BoFormItemTypes.it_BUTTON && myPendingStandardAction != null)
                 {
                     Action a = myPendingStandardAction;
@@ -148,8 +148,9 @@ namespace SAPbouiCOM.Host
                 switch (Form.Mode)
                 {
                     case BoFormMode.fm_OK_MODE: myPendingStandardAction = Form.App.OkButtonAction?.Invoke(Form) ?? Form.Close; break;
-                    case BoFormMode.fm_ADD_MODE: myPendingStandardAction = Form.AddData; break;
-                    case BoFormMode.fm_UPDATE_MODE: myPendingStandardAction = Form.UpdateData; break;
+                    // The record is stored within the press: ITEM_PRESSED after follows the form data events, as in the client.
+                    case BoFormMode.fm_ADD_MODE: Form.AddData(); break;
+                    case BoFormMode.fm_UPDATE_MODE: Form.UpdateData(); break;
                     case BoFormMode.fm_FIND_MODE: myPendingStandardAction = () => Form.App.DataFinder?.Invoke(Form); break;
                 }
             }
