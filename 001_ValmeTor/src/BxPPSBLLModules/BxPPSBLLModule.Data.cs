@@ -65,8 +65,8 @@ namespace BxPPSBLLModules
 
         /// <summary>
         /// Gives the added rows of an add-on table that have no code yet (empty or the temporary
-        /// code) the next numbers above the table's highest numeric code; their Name too when it
-        /// is empty or temporary.
+        /// code) numbers of the add-on's sequence, as its other codes (allocations) are numbered;
+        /// their Name too when it is empty or temporary.
         /// </summary>
         private static void AssignCodes(BxIADONETTransaction tx, DataTable table)
         {
@@ -76,8 +76,9 @@ namespace BxPPSBLLModules
             List<DataRow> rows = table.Rows.Cast<DataRow>().Where(r => r.RowState == DataRowState.Added && (r.IsNull(code) || ((string)r[code]).Length == 0 || (string)r[code] == TEMP_CODE)).ToList();
             if (rows.Count == 0)
                 return;
-            object max = Scalar(tx, "SELECT MAX(CAST(" + Q(code) + " AS DECIMAL(20,0))) FROM " + Q(table) + " WHERE " + Q(code) + " REGEXP @0", "^[0-9]+$");
-            decimal next = (max == null ? 0m : Convert.ToDecimal(max)) + 1;
+            string first, last;
+            BxPPS_BLL.BxPPS_BLLModulesManager.Get(tx.DBConnectionParams).GetSequenceService().GetBlock(rows.Count, out first, out last);
+            decimal next = decimal.Parse(first);
             DataColumn name = table.Columns["Name"];
             foreach (DataRow row in rows)
             {
