@@ -16,7 +16,7 @@ namespace SAPBusinessOne
         public static readonly Dictionary<string, string> MenuForms = new Dictionary<string, string>
         {
             { "2049", "149" }, { "2050", "139" }, { "2305", "142" }, { "3073", "150" },
-            { "4353", "672" }, { "4369", "65211" }, { "4368", "65215" }, { "4370", "65200" }, { "4371", "540010007" }, { "2306", "143" }, { "2307", "182" }
+            { "4353", "672" }, { "4369", "65211" }, { "4368", "65215" }, { "4370", "65200" }, { "4371", "540010007" }, { "2306", "143" }, { "2307", "182" }, { "3590", "60100" }
         };
 
         /// <summary>Form type of a business object's form (Application.OpenForm).</summary>
@@ -36,7 +36,8 @@ namespace SAPBusinessOne
             { "149", new[] { "OQUT", "DocEntry", "QUT1", "DocEntry", "DocumentParams", "DocEntry" } },
             { "142", new[] { "OPOR", "DocEntry", "POR1", "DocEntry", "DocumentParams", "DocEntry" } },
             { "143", new[] { "OPDN", "DocEntry", "PDN1", "DocEntry", "DocumentParams", "DocEntry" } },
-            { "182", new[] { "ORPD", "DocEntry", "RPD1", "DocEntry", "DocumentParams", "DocEntry" } }
+            { "182", new[] { "ORPD", "DocEntry", "RPD1", "DocEntry", "DocumentParams", "DocEntry" } },
+            { "60100", new[] { "OHEM", "empID", null, null, "EmployeeInfoParams", "EmployeeID" } }
         };
 
         /// <summary>The DI API object of a document form.</summary>
@@ -128,6 +129,7 @@ namespace SAPBusinessOne
         public string AddData(FormHost f)
         {
             if (theDocuments.ContainsKey(f.TypeEx)) return WriteDocument(f, false);
+            if (f.TypeEx == "60100") return WriteEmployee(f, false);
             if (f.TypeEx != "65211") return "";
             return WriteProductionOrder(f, false);
         }
@@ -136,6 +138,7 @@ namespace SAPBusinessOne
         public string UpdateData(FormHost f)
         {
             if (theDocuments.ContainsKey(f.TypeEx)) return WriteDocument(f, true);
+            if (f.TypeEx == "60100") return WriteEmployee(f, true);
             if (f.TypeEx != "65211") return "";
             return WriteProductionOrder(f, true);
         }
@@ -226,6 +229,27 @@ namespace SAPBusinessOne
             finally { company.Disconnect(); }
         }
 
+        /// <summary>An employee (60100: names and user fields) added or updated through the DI API.</summary>
+        private string WriteEmployee(FormHost f, bool update)
+        {
+            var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item("OHEM");
+            var company = (SAPbobsCOM.Company)myApp.DICompanyFactory();
+            try
+            {
+                var employee = (SAPbobsCOM.EmployeesInfo)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oEmployeesInfo);
+                if (update && !employee.GetByKey(int.Parse(head.GetValue("empID", 0)))) throw new Exception(company.GetLastErrorDescription());
+                employee.FirstName = head.GetValue("firstName", 0);
+                employee.LastName = head.GetValue("lastName", 0);
+                CopyUserFields(head, 0, employee.UserFields);
+                if ((update ? employee.Update() : employee.Add()) != 0) throw new Exception(company.GetLastErrorDescription());
+                if (update) return ObjectKeyXml("60100", head.GetValue("empID", 0));
+                string key = company.GetNewObjectKey();
+                head.Clear(); head.InsertRecord(0);
+                return ObjectKeyXml("60100", key);
+            }
+            finally { company.Disconnect(); }
+        }
+
         /// <summary>The n-th line of a DI object's lines (from 0): an existing one, else a new one.</summary>
         private static void NextLine(SAPbobsCOM.StandIn.Lines lines, int n)
         {
@@ -286,6 +310,8 @@ namespace SAPBusinessOne
             mrp.Add("4370", "MRP Wizard", BoMenuType.mt_STRING, -1);
             mrp.Add("4368", "Order Recommendation", BoMenuType.mt_STRING, -1);
             mrp.Add("4371", "Procurement Confirmation Wizard", BoMenuType.mt_STRING, -1);
+            MenusHost hr = Popup(modules, "3584", "Human Resources");
+            hr.Add("3590", "Employee Master Data", BoMenuType.mt_STRING, -1);
             Popup(top, "4864", "Tools");
             Popup(top, "5888", "Window");
             MenusHost help = Popup(top, "6144", "Help");
@@ -318,7 +344,7 @@ namespace SAPBusinessOne
             else if (uid == "1282") active.Mode = BoFormMode.fm_ADD_MODE;
         }
 
-        public static readonly string[] Types = { "169", "65211", "672", "150", "139", "149", "142", "143", "182", "65200", "65217", "65215", "540010007" };
+        public static readonly string[] Types = { "169", "65211", "672", "150", "139", "149", "142", "143", "182", "65200", "65217", "65215", "540010007", "60100" };
 
         /// <summary>Opens a system form of the given type (et_FORM_LOAD to the add-ons); null if one stopped it.</summary>
         public FormHost Open(string type)
@@ -373,6 +399,14 @@ namespace SAPBusinessOne
                     Combo(f, "49", "OITM", "PrcrmntMtd", ("B", "Buy"), ("M", "Make"));
                     foreach (string s in new[] { "93", "124", "174", "100", "102", "103", "163", "303" }) Static(f, s, "");
                     Folder(f, "BPFDR0", "General");
+                    break;
+                case "60100":
+                    // the add-on's shift plan field is typed here, not in the user-defined fields' side form
+                    f.Title = "Employee Master Data";
+                    f.ObjectType = "171";
+                    Db(f, "OHEM");
+                    Edit(f, "33", "OHEM", "empID"); Edit(f, "firstName", "OHEM", "firstName"); Edit(f, "lastName", "OHEM", "lastName");
+                    Edit(f, "U_BXPShiftPlan", "OHEM", "U_BXPShiftPlan");
                     break;
                 case "139":
                 case "149":

@@ -1,6 +1,6 @@
 // Stand-in for the SAP Business One DI API (SAPbobsCOM): business objects on the SAP tables of
 // the company database (production orders OWOR/WOR1, product trees OITT/ITT1, marketing
-// documents ORDR/RDR1..., items OITM with their price-list prices ITM1, item groups OITB, users OUSR).
+// documents ORDR/RDR1..., items OITM with their price-list prices ITM1, item groups OITB, users OUSR, employees OHEM).
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -601,5 +601,39 @@ namespace SAPbobsCOM
         public string UserCode { get { return Head.Str("USER_CODE"); } }
         public string UserName { get { return Head.Str("U_NAME"); } set { Head.Set("U_NAME", value); } }
         public bool GetByKey(int UserID) { return Load(UserID, null); }
+    }
+
+    /// <summary>Stands in for the DI API's EmployeesInfo: an employee (OHEM) with its user fields; a new one gets the next number.</summary>
+    public class EmployeesInfo : BusinessObject
+    {
+        internal EmployeesInfo(Company co) : base(co, "OHEM", "empID") { }
+        public int EmployeeID { get { return (int)Head.Num("empID"); } }
+        public string FirstName { get { return Head.Str("firstName"); } set { Head.Set("firstName", value); } }
+        public string LastName { get { return Head.Str("lastName"); } set { Head.Set("lastName", value); } }
+        public bool GetByKey(int EmployeeID) { return Load(EmployeeID, null); }
+        public int Update()
+        {
+            return Run(() =>
+            {
+                if (!Loaded) return Co.Fail(-5002, "No employee read (GetByKey)");
+                UpdateHead();
+                return 0;
+            });
+        }
+        public int Add()
+        {
+            return Run(() =>
+            {
+                int id = 0;
+                Co.Atomic(() =>
+                {
+                    id = NextNumber("OHEM", "empID");
+                    Head.Values["empID"] = id;
+                    Insert("OHEM", Head);
+                });
+                Co.SetNewObject(id.ToString(), "171");
+                return 0;
+            });
+        }
     }
 }

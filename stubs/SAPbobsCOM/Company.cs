@@ -181,6 +181,7 @@ namespace SAPbobsCOM
                 case BoObjectTypes.oItems: return new Items(this);
                 case BoObjectTypes.oItemGroups: return new ItemGroups(this);
                 case BoObjectTypes.oUsers: return new Users(this);
+                case BoObjectTypes.oEmployeesInfo: return new EmployeesInfo(this);
                 case BoObjectTypes.oUserFields: return new UserFieldsMD(this);
                 case BoObjectTypes.oUserTables: return new UserTablesMD(this);
                 case BoObjectTypes.oOrders:

@@ -385,7 +385,13 @@ namespace BxLib
                     LastItemClicked = eventData;
                 BxFormUI form = GetBxFormByID(FormUID);
                 if (form == null && pVal.EventType == SAPbouiCOM.BoEventTypes.et_FORM_LOAD && !pVal.BeforeAction)
+                {
                     OnFormLoadEvent(mySBOApplication.Forms.Item(FormUID), ref eventData, bubbleEvent);
+                    // the form the add-on wrapped the host's form in gets the load too (FormEvent_FormLoad)
+                    form = GetBxFormByID(FormUID);
+                    if (form != null && bubbleEvent.Value)
+                        form.ItemEventHandler(eventData, bubbleEvent);
+                }
                 else if (form != null)
                     form.ItemEventHandler(eventData, bubbleEvent);
             }

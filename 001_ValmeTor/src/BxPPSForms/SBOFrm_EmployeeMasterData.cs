@@ -21,12 +21,12 @@ namespace ValmeTor.BxPPSForms
 
         public override string CancelButtonID
         {
-            get { return "1"; }
+            get { return "2"; }
         }
 
         public override string OKButtonID
         {
-            get { return "2"; }
+            get { return "1"; }
         }
 
         private int myEmployeeIDToLoad;
