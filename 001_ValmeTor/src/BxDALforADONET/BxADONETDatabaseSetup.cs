@@ -170,37 +170,52 @@ namespace BxDALforADONET
         /// <summary>
         /// A user field with a default value (the data set column's default, e.g. an item's role Material): as the
         /// client does when a field gets its default, the default is recorded (CUFD.Dflt) and written into the rows
-        /// that hold none.
+        /// that hold none. A yes/no field of the client's tables without a default of its own defaults to N.
         /// </summary>
         private static void SetDefaultIfNeeded(BxADONETTransaction tx, DataTable table, DataColumn column)
         {
-            if (column.DefaultValue == null || column.DefaultValue == DBNull.Value || !BxCoreUtility.IsUserDefinedField(column))
+            object value = YesNo(table, column) && (column.DefaultValue == null || column.DefaultValue == DBNull.Value) ? false : column.DefaultValue;
+            if (value == null || value == DBNull.Value || !BxCoreUtility.IsUserDefinedField(column))
                 return;
             string tableName = BxCoreUtility.DBTableName(table), alias = BxCoreUtility.ColumnNameWithoutU_Prefix(column);
-            string dflt = Convert.ToString(column.DefaultValue, CultureInfo.InvariantCulture);
+            string dflt = Convert.ToString(BxADONETTransaction.ToDB(column, value), CultureInfo.InvariantCulture);
             if (Convert.ToInt32(tx.ExecuteScalar("SELECT COUNT(*) FROM CUFD WHERE TableID = @t AND AliasID = @a AND Dflt = @d", "@t", tableName, "@a", alias, "@d", dflt), CultureInfo.InvariantCulture) > 0)
                 return;
             tx.ExecuteSQL("UPDATE CUFD SET Dflt = @d WHERE TableID = @t AND AliasID = @a", "@t", tableName, "@a", alias, "@d", dflt);
-            tx.ExecuteSQL("UPDATE " + BxCoreUtility.QDBTableName(table) + " SET " + BxCoreUtility.QDBColumnName(column) + " = @d WHERE " + BxCoreUtility.QDBColumnName(column) + " IS NULL", "@d", column.DefaultValue);
+            tx.ExecuteSQL("UPDATE " + BxCoreUtility.QDBTableName(table) + " SET " + BxCoreUtility.QDBColumnName(column) + " = @d WHERE " + BxCoreUtility.QDBColumnName(column) + " IS NULL", "@d", dflt);
         }
 
         /// <summary>
         /// A user field of a valid-value enum (VV...Enum): its values, each stored value once with its first name,
-        /// are recorded as the field's valid values (UFD1), which the client shows as a combo box.
+        /// are recorded as the field's valid values (UFD1), which the client shows as a combo box; a yes/no user
+        /// field of the client's tables gets Y and N.
         /// </summary>
         private static void SetValidValuesIfNeeded(BxADONETTransaction tx, DataTable table, DataColumn column)
         {
             Type enumType = BxADONETTransaction.ValidValuesEnum(column);
-            if (enumType == null || !BxCoreUtility.IsUserDefinedField(column))
+            if ((enumType == null && !YesNo(table, column)) || !BxCoreUtility.IsUserDefinedField(column))
                 return;
             string tableName = BxCoreUtility.DBTableName(table);
             object fieldID = tx.ExecuteScalar("SELECT FieldID FROM CUFD WHERE TableID = @t AND AliasID = @a", "@t", tableName, "@a", BxCoreUtility.ColumnNameWithoutU_Prefix(column));
             if (fieldID == null || Convert.ToInt32(tx.ExecuteScalar("SELECT COUNT(*) FROM UFD1 WHERE TableID = @t AND FieldID = @f", "@t", tableName, "@f", fieldID), CultureInfo.InvariantCulture) > 0)
                 return;
             int index = 0;
+            if (enumType == null)
+            {
+                foreach (bool value in new[] { true, false })
+                    tx.ExecuteSQL("INSERT INTO UFD1 (TableID, FieldID, IndexID, FldValue, Descr) VALUES (@t, @f, @i, @v, @d)", "@t", tableName, "@f", fieldID, "@i", index++,
+                        "@v", BxADONETTransaction.ToDB(column, value), "@d", value ? "Yes" : "No");
+                return;
+            }
             foreach (var value in enumType.GetFields(BindingFlags.Public | BindingFlags.Static).GroupBy(f => Convert.ToInt32(f.GetValue(null), CultureInfo.InvariantCulture)).OrderBy(g => g.Key))
                 tx.ExecuteSQL("INSERT INTO UFD1 (TableID, FieldID, IndexID, FldValue, Descr) VALUES (@t, @f, @i, @v, @d)", "@t", tableName, "@f", fieldID, "@i", index++,
                     "@v", Convert.ToString(BxADONETTransaction.ToDB(column, value.Key), CultureInfo.InvariantCulture), "@d", value.First().Name);
+        }
+
+        /// <summary>A yes/no (boolean) field of a client's table, which the client shows as a combo box of Y and N.</summary>
+        private static bool YesNo(DataTable table, DataColumn column)
+        {
+            return column.DataType == typeof(bool) && !BxCoreUtility.DBTableName(table).StartsWith("@");
         }
 
         private static void WidenIfNeeded(BxADONETTransaction tx, List<string> done, DataTable table, DataColumn column)
