@@ -462,6 +462,7 @@ namespace SAPBusinessOne
                         .Cast<System.Data.DataRow>().Select(r => (Convert.ToString(r[0]), Convert.ToString(r[1])))).ToArray());
                     Combo(f, "37", null, null, ("", "All"));
                     foreach (string s in new[] { "7", "9", "48", "49", "14", "34", "32", "35" }) Edit(f, s, null, null);
+                    foreach (ItemHost it in f.ItemsHost.List) it.AffectsFormMode = false;   // selection criteria: the form stays in OK mode
                     break;
                 case "65217":
                     f.Title = "Order Recommendation";

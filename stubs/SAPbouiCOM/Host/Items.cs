@@ -234,7 +234,7 @@ namespace SAPbouiCOM.Host
                 RawValue = old;
                 return false;
             }
-            if (changed && myForm.Mode == BoFormMode.fm_OK_MODE) myForm.Mode = BoFormMode.fm_UPDATE_MODE;
+            if (changed && myForm.Mode == BoFormMode.fm_OK_MODE && myForm.ItemsHost.Get(itemUID)?.AffectsFormMode != false) myForm.Mode = BoFormMode.fm_UPDATE_MODE;
             myForm.Raise(BoEventTypes.et_VALIDATE, false, itemUID, colUID, row, changed);
             myForm.Raise(BoEventTypes.et_LOST_FOCUS, false, itemUID, colUID, row);
             return true;
@@ -395,7 +395,7 @@ namespace SAPbouiCOM.Host
                 RawValue = old;
                 return false;
             }
-            if (old != v.Value && myForm.Mode == BoFormMode.fm_OK_MODE) myForm.Mode = BoFormMode.fm_UPDATE_MODE;
+            if (old != v.Value && myForm.Mode == BoFormMode.fm_OK_MODE && myForm.ItemsHost.Get(itemUID)?.AffectsFormMode != false) myForm.Mode = BoFormMode.fm_UPDATE_MODE;
             myForm.Raise(BoEventTypes.et_COMBO_SELECT, false, itemUID, colUID, row, old != v.Value);
             return true;
         }
