@@ -168,10 +168,17 @@ namespace HostStandIn.Tests
         {
             SAPbouiCOM.Application app = Connect();
             var data = new List<string>();
+            app.ItemEvent += (string formUID, ref SAPbouiCOM.ItemEvent e, out bool bubble) =>
+            {
+                bubble = true;
+                if (e.FormTypeEx == "139" && e.ItemUID == "1" && e.EventType == SAPbouiCOM.BoEventTypes.et_ITEM_PRESSED) lock (data) data.Add(e.EventType + (e.BeforeAction ? " before" : " after"));
+            };
             app.FormDataEvent += (ref SAPbouiCOM.BusinessObjectInfo e, out bool bubble) =>
             {
                 bubble = true;
-                if (e.FormTypeEx == "139") lock (data) data.Add(e.EventType + (e.BeforeAction ? " before" : " after " + e.ActionSuccess + " " + e.ObjectKey));
+                // the form still shows the document when the add-ons hear that it was added
+                if (e.FormTypeEx == "139") lock (data) data.Add(e.EventType + (e.BeforeAction ? " before" : " after " + e.ActionSuccess + " " + e.ObjectKey + " " +
+                    ((SAPbouiCOM.EditText)app.Forms.Item(e.FormUID).Items.Item("4").Specific).Value));
             };
             app.ActivateMenuItem("2050");
             SAPbouiCOM.Form form = app.Forms.ActiveForm;
@@ -187,7 +194,9 @@ namespace HostStandIn.Tests
             {
                 rs.DoQuery("SELECT MAX([DocEntry]) FROM [ORDR]");
                 string key = Convert.ToString(rs.Fields.Item(0).Value);
-                lock (data) Assert.Equal(new[] { "et_FORM_DATA_ADD before", "et_FORM_DATA_ADD after True " + SAPBusinessOne.StandardForms.ObjectKeyXml("139", key) }, data);
+                lock (data) Assert.Equal(new[] { "et_ITEM_PRESSED before", "et_FORM_DATA_ADD before", "et_FORM_DATA_ADD after True " + SAPBusinessOne.StandardForms.ObjectKeyXml("139", key) + " C1000",
+                    "et_ITEM_PRESSED after" }, data);
+                Assert.Equal("", ((SAPbouiCOM.EditText)form.Items.Item("4").Specific).Value);
                 rs.DoQuery("SELECT h.[CardCode], l.[ItemCode], l.[Quantity] FROM [ORDR] h JOIN [RDR1] l ON l.[DocEntry] = h.[DocEntry] WHERE h.[DocEntry] = " + int.Parse(key));
                 Assert.Equal("C1000 WHEEL 7", rs.Fields.Item(0).Value + " " + rs.Fields.Item(1).Value + " " + rs.Fields.Item(2).Value);
                 rs.DoQuery("DELETE FROM [RDR1] WHERE [DocEntry] = " + int.Parse(key));
