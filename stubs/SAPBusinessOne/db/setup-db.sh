@@ -31,7 +31,7 @@ if [ -n "$created" ]; then
   echo "company database $db created"
 fi
 # a company without a holiday table gets one (the client gives every company one; planning counts its working days)
-mariadb "$db" -e "INSERT IGNORE INTO OHLD (HldCode, WndFrm, WndTo) VALUES ('DEMO', '7', '1'); UPDATE OADM SET HldCode = 'DEMO' WHERE HldCode IS NULL"
+mariadb "$db" -e "INSERT IGNORE INTO OHLD (HldCode, WndFrm, WndTo) VALUES ('DEMO', '6', '7'); UPDATE OADM SET HldCode = 'DEMO' WHERE HldCode IS NULL"
 # a company database made before OADM had the default warehouse gets one
 mariadb "$db" -e "UPDATE OADM SET DfltWhs = (SELECT MIN(WhsCode) FROM OWHS) WHERE DfltWhs IS NULL"
 # a company database made before OPLN had rows gets the price lists every company has
