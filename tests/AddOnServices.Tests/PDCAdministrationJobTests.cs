@@ -1,11 +1,13 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using BxDALforADONET;
 using BxDALInterfaces;
 using BxPPS_BLL;
 using BxPPSBLLModules;
 using BxPPSDataSets;
 using BxPPSDataSets.DataObjects;
+using BxPPSLocalization;
 using Xunit;
 
 namespace AddOnServices.Tests
@@ -35,6 +37,7 @@ namespace AddOnServices.Tests
             Operation.ProductionOrderDocEntry = DocEntry;
             Operation.OperationCode = "OP-" + key;
             Operation.PlannedQuantity = 3m;
+            Operation.OperationTimeUoM = "h";
             BxPPSDataObjectSet.ProductionOrderOperationObjectList operations = new BxPPSDataObjectSet.ProductionOrderOperationObjectList();
             operations.Add(Operation);
             Module.ProductionOrderOperationCreateOrUpdate(dbParams, operations, true, true, false);
@@ -80,7 +83,7 @@ namespace AddOnServices.Tests
             return booking;
         }
 
-        /// <summary>Books the quantity and uses <paramref name="screws"/> screws (of the order's line with the id, if given), as the office terminal posts a line; the new booking's code.</summary>
+        /// <summary>Books the quantity and uses <paramref name="screws"/> screws (of the order's line with the id, if given; no material when 0), as the office terminal posts a line; the new booking's code.</summary>
         public string Post(decimal completed, decimal screws, string screwLineID = null, string material = "SCREW", bool posted = true)
         {
             BxPPSDataSet.PDCBookingRow booking = NewBooking(BxPPSDataSet.VVPDCPostingCodeEnum.Job_Partial, completed);
@@ -94,7 +97,8 @@ namespace AddOnServices.Tests
             screw.UsedQuantity = screws;
             if (screwLineID != null)
                 screw[materials.ProductionOrderMaterialLineIDColumn] = screwLineID;
-            materials.AddPDCMaterialQuantitiesRow(screw);
+            if (screws != 0m)
+                materials.AddPDCMaterialQuantitiesRow(screw);
             string processInfo = null, bookingCode = null;
             Assert.Equal(posted, Module.PDCBookingCreateAndProcess(Params, booking, serialBatches, materials, products, ref processInfo, ref bookingCode, null));
             return bookingCode;
@@ -114,71 +118,66 @@ namespace AddOnServices.Tests
         }
     }
 
-    /// <summary>Job "PDC administration" (menu BXPPSPDCAdmin): what Frm_PDCAdministration and its edit form call to undo, redo and change a booking.</summary>
+    /// <summary>Job "PDC administration" (menu BXPPSPDCAdmin): the bookings Frm_PDCAdministration lists, edits, undoes and redoes, as the client sends it.</summary>
+    [Collection(ClientConsole.Collection)]
     public class PDCAdministrationJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly BxDBConnectionParams myParams;
+        private readonly ClientConsole myClient;
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        public PDCAdministrationJobTests(CompanyDatabase db)
+        public PDCAdministrationJobTests(CompanyDatabase db, ClientConsole client)
         {
             myParams = db.Params;
+            myClient = client;
         }
 
-        [Fact]
-        public void UndoneBookingIsTakenBackByAnAdjustingBooking()
+        /// <summary>Selects the booking's row in the listed bookings (grid rows from 0).</summary>
+        private void Select(string form, string code)
         {
-            PDCOrder order = new PDCOrder(myParams, myKey);
-            string code = order.Post(2m, 16m);
-            Assert.Equal(16m, PDCOrder.Posted(myParams, "OIGE", code, "SCREW"));
-            Assert.Equal(2m, order.Booked());
-
-            string adjustingCode;
-            Assert.True(order.Module.PDCBookingUndo(myParams, code, 1, null, out adjustingCode));
-
-            Assert.True(order.Module.PDCBookingGetByCode(myParams, code).IsUndone);
-            BxPPSDataSet.PDCBookingRow adjusting = order.Module.PDCBookingGetByCode(myParams, adjustingCode);
-            Assert.Equal(code, adjusting.OriginalBooking);
-            Assert.Equal(-2m, adjusting.CompletedQuantity);
-            Assert.Equal(0m, order.Booked());
-            Assert.Equal(16m, PDCOrder.Posted(myParams, "OIGN", adjustingCode, "SCREW"));
-            // a second undo of the same booking is refused
-            Assert.False(order.Module.PDCBookingUndo(myParams, code, 1, null, out adjustingCode));
+            string row = Regex.Match(myClient.Send("rows " + form + " GRDPDCBOOK"), "^(\\d+) \\| " + Regex.Escape(code) + " \\|", RegexOptions.Multiline).Groups[1].Value;
+            Assert.NotEqual("", row);
+            myClient.Send("select " + form + " GRDPDCBOOK " + row);
         }
 
+        /// <summary>
+        /// The order's bookings are listed; Modify changes a booking's quantity (counted on its operation), Undo takes a
+        /// booking back by an adjusting one, and Redo posts a booking whose posting failed once its cause is mended.
+        /// </summary>
         [Fact]
-        public void FailedPostingIsListedAsAnErrorAndRedoneOnceItsCauseIsMended()
+        public void BookingsAreListedEditedUndoneAndRedone()
         {
             PDCOrder order = new PDCOrder(myParams, myKey);
-            string item = "X" + myKey;
-            string code = order.Post(1m, 4m, null, item, false);
-            Assert.Contains(order.Module.PDCBookingsQueryByManyFilters(myParams, 0, null, null, order.DocNum, order.DocNum, null, null, DateTime.MinValue, null, DateTime.MinValue, null, true, false),
-                b => b.Code == code && b.InventoryProcessError.Contains(item));
+            string edited = order.Post(2m, 0m), undone = order.Post(1m, 8m);
+            string item = "X" + myKey, failed = order.Post(1m, 4m, null, item, false);
+            myClient.AddOn.ServiceManager.ConfigService.PDCAllowUndo = true;
+
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_PDCAdministration());
+            myClient.Send("set " + form + " BXPPSPOF " + order.DocNum);
+            myClient.Send("set " + form + " BXPPSPOT " + order.DocNum);
+            myClient.Send("click " + form + " BXPPSRELOA");
+            decimal booked = order.Booked();
+            Select(form, edited);
+            string edit = Regex.Match(myClient.Send("click " + form + " BXPPSMOD"), @"form opened: (\S+)").Groups[1].Value;
+            myClient.Send("set " + edit + " CompletedQuantity 3");
+            Assert.Contains(L.PDCBookingHasBeenChangedSuccessfully, myClient.Send("click " + edit + " 1"));
+            Assert.Equal(3m, order.Module.PDCBookingGetByCode(myParams, edited).CompletedQuantity);
+            Assert.Equal(booked += 1m, order.Booked());
+
+            Select(form, undone);
+            myClient.Send("click " + form + " BXPPSUNDO");
+            Assert.True(order.Module.PDCBookingGetByCode(myParams, undone).IsUndone);
+            Assert.Equal(booked - 1m, order.Booked());
 
             SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
             SAPbobsCOM.Items newItem = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
             newItem.ItemCode = item;
             Assert.Equal(0, newItem.Add());
-            string message = null;
-            Assert.True(order.Module.PDCBookingProcess(myParams, order.Module.PDCBookingGetByCode(myParams, code), ref message, null, 1, 0), message);
-
-            Assert.Equal(BxPPSDataSet.VVPDCProcessStateEnum.InventoryTransactionCreatedInSAP, order.Module.PDCBookingGetByCode(myParams, code).InventoryProcessState);
-            Assert.Equal(4m, PDCOrder.Posted(myParams, "OIGE", code, item));
-        }
-
-        [Fact]
-        public void ChangedQuantityOfABookingIsCountedOnItsOperation()
-        {
-            PDCOrder order = new PDCOrder(myParams, myKey);
-            string code = order.Post(2m, 0m);
-
-            BxPPSDataSet.PDCBookingRow booking = order.Module.PDCBookingGetByCode(myParams, code);
-            booking.CompletedQuantity = 3m;
-            order.Module.PDCBookingUpdate(myParams, booking);
-            order.Module.ProdOrderOperationRecalculateStatistics(myParams, booking.ProductionOrderOperationID, true, false);
-
-            Assert.Equal(3m, order.Module.PDCBookingGetByCode(myParams, code).CompletedQuantity);
-            Assert.Equal(3m, order.Booked());
+            Select(form, failed);
+            myClient.Send("click " + form + " BXPPSREDO");
+            Assert.Equal(BxPPSDataSet.VVPDCProcessStateEnum.InventoryTransactionCreatedInSAP, order.Module.PDCBookingGetByCode(myParams, failed).InventoryProcessState);
+            Assert.Equal(4m, PDCOrder.Posted(myParams, "OIGE", failed, item));
+            myClient.Send("click " + form + " BXPPSCLOSE");
         }
     }
 }

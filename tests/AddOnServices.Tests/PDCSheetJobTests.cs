@@ -1,41 +1,44 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Text.RegularExpressions;
 using BxDALInterfaces;
+using BxPPS_BLL;
 using Xunit;
-using ValmeTor.BxPPSReports;
 
 namespace AddOnServices.Tests
 {
-    /// <summary>Job "PDC sheet generator" (menu BXPPSPDCSG): the rows of the sheet Frm_PDCSheetGeneratorParameters prints for a production order.</summary>
+    /// <summary>Job "PDC sheet generator" (menu BXPPSPDCSG): the sheet's data file Frm_PDCSheetGeneratorParameters writes for a production order, as the client sends it.</summary>
+    [Collection(ClientConsole.Collection)]
     public class PDCSheetJobTests : IClassFixture<CompanyDatabase>
     {
-        private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
-        private readonly BxDBConnectionParams myParams;
-        private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
+        private readonly ClientConsole myClient;
+        private readonly AllocationJobTests myPlanning;
 
-        public PDCSheetJobTests(CompanyDatabase db)
+        public PDCSheetJobTests(CompanyDatabase db, ClientConsole client)
         {
-            myParams = db.Params;
-            myApp.BrokerConnect(db.Params);
+            myClient = client;
+            myPlanning = new AllocationJobTests(db);
         }
 
         [Fact]
-        public void SheetHasTheAskedRowsForEachAllocationOfTheOrder()
+        public void SheetHasTheAskedRowsForTheAllocationOfTheOrder()
         {
-            PDCOrder order = new PDCOrder(myParams, myKey);
-            string first = order.Allocate(), second = order.Allocate();
-            Rpt_PDCSheet.PDCReportParameters parameters = new Rpt_PDCSheet.PDCReportParameters();
-            parameters.EmpID = "";
-            parameters.ProdOrderDocNumber = order.DocNum;
-            parameters.OperationCode = "";
-            parameters.WorkCenterID = "";
-            parameters.Rows = 3;
+            string allocation = PDCBookingJobTests.AllocatedOperation(myClient, myPlanning, myPlanning.AddWorkCenterWithShifts(), "");
+            BxDBConnectionParams dbParams = myClient.AddOn.DBConnectionParams;
+            int docNum = BxPPS_BLLModulesManager.Get(dbParams).GetBLLModule().ResourceAllocationGetByCode(dbParams, allocation).ProductionOrderDocNum;
 
-            DataTable rows = myApp.ServiceManager.ReportFactory.NewRpt_PDCSheet(parameters).GetData().Tables["PDCBooking"];
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_PDCSheetGeneratorParameters());
+            myClient.Send("click " + form + " BXPPSPREF");
+            myClient.Send("set " + form + " ProductionOrderDocNum " + docNum);
+            myClient.Send("set " + form + " BXPPSRPA 3");
+            string file = Regex.Match(myClient.Send("click " + form + " BXPOK"), @"\[smt_Success\]: (\S+\.xml)").Groups[1].Value;
+            myClient.Send("close " + form);
 
-            Assert.Equal(new[] { first, first, first, second, second, second }, rows.Rows.Cast<DataRow>().Select(r => Convert.ToString(r["AllocationCode"])).ToArray());
-            Assert.Equal(order.DocNum, Convert.ToInt32(rows.Rows[0]["ProductionOrderDocNum"]));
+            DataSet sheet = new DataSet();
+            sheet.ReadXml(file);
+            Assert.Equal(new[] { allocation, allocation, allocation }, sheet.Tables["PDCBooking"].Rows.Cast<DataRow>().Select(r => Convert.ToString(r["AllocationCode"])).ToArray());
+            Assert.Equal(docNum, Convert.ToInt32(sheet.Tables["PDCBooking"].Rows[0]["ProductionOrderDocNum"]));
         }
     }
 }

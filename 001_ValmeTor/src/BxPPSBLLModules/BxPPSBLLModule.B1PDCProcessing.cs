@@ -37,6 +37,7 @@ namespace BxPPSBLLModules
                 BxPPSDataSet.PDCMaterialQuantitiesRow row = materials.NewPDCMaterialQuantitiesRow();
                 row.Code = TEMP_CODE;
                 row.MaterialCode = line.ItemNoSBO;
+                row.MaterialType = line.RowType;
                 row[materials.ProductionOrderMaterialLineIDColumn] = line.BxID;
                 row["ProductionOrderOperationID"] = booking.ProductionOrderOperationID;
                 row.UsedQuantity = line.BaseQuantitySBO * (good + rejected);

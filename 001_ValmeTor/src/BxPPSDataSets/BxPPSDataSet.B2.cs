@@ -7,6 +7,9 @@ namespace BxPPSDataSets
         {
             /// <summary>The operation parameters entered with the booking (null when none were).</summary>
             public PDCOperationParametersDataTable OperationParameters { get; set; }
+
+            /// <summary>The booking's posting code.</summary>
+            public VVPDCPostingCodeEnum PostingCodeAsEnumValue { get { return PostingCode; } }
         }
 
         public partial class RecipeRow

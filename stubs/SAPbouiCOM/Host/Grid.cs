@@ -123,7 +123,7 @@ namespace SAPbouiCOM.Host
         /// <summary>Background colour of the column's cells (RGB as an int, -1: the grid's).</summary>
         public int BackColor { get; set; } = -1;
 
-        /// <summary>A click on a cell of this column (grid rows from 0; -1: the column's header, pressed); the row header selects the row.</summary>
+        /// <summary>A click on a cell of this column (grid rows from 0; -1: the column's header), pressed after the click; the row header selects the row.</summary>
         public void Click(int RowIndex, bool DoubleClick = false, int Modifiers = 0)
         {
             FormHost form = myGrid.Form;
@@ -144,6 +144,7 @@ namespace SAPbouiCOM.Host
                     myGrid.Table.SetValue(UniqueID, RowIndex, System.Convert.ToString(myGrid.Table.GetValue(UniqueID, RowIndex)) == "Y" ? "N" : "Y");
                     if (AffectsFormMode && form.Mode == BoFormMode.fm_OK_MODE) form.Mode = BoFormMode.fm_UPDATE_MODE;
                 }, true);
+            else form.Act(BoEventTypes.et_ITEM_PRESSED, myGrid.Item.UniqueID, UniqueID, RowIndex, null);
         }
 
         /// <summary>
