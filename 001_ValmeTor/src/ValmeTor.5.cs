@@ -453,7 +453,7 @@ namespace ValmeTor
         /// </summary>
         public static string DATABASEVERSION = "1379";
 
-        public static string DATABASEVERSIONBASEDONHASH = "C05D15568B0D3B1C0A5EA751E1E19EC5";
+        public static string DATABASEVERSIONBASEDONHASH = "AD52948C29B764A11EA3699FD372A6AF";
 
         /// <summary>
         /// Name of a foreign key whose presence signals that FK constraints are installed.
