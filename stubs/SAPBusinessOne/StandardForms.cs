@@ -540,7 +540,7 @@ namespace SAPBusinessOne
             {
                 if (((MatrixHost)m).ColumnList.Any(x => x.UniqueID == c.Item1)) continue;
                 (string, string)[] values = c.Item2 == null ? null : theComboFields.TryGetValue(c.Item2, out var v) ? v : userValues.TryGetValue(c.Item2, out var u) && u.Count > 0 ? u.ToArray() : null;
-                Column col = m.Columns.Add(c.Item1, values != null ? BoFormItemTypes.it_COMBO_BOX : BoFormItemTypes.it_EDIT);
+                Column col = m.Columns.Add(c.Item1, values != null ? BoFormItemTypes.it_COMBO_BOX : c.Item1 == "U_BXPRowImage" ? BoFormItemTypes.it_PICTURE : BoFormItemTypes.it_EDIT);
                 if (values != null) foreach (var x in values) col.ValidValues.Add(x.Item1, x.Item2);
                 if (c.Item2 != null) col.DataBind.SetBound(true, table, c.Item2);
             }

@@ -60,6 +60,7 @@ namespace AddOnServices.Tests
             operation.OperationBreak = BxPPSDataSet.VVOperationBreakTypeEnum.NoSplit;
             var requirement = new BxPPSDataObjectSet.ProductTreeOperationResourceRequirementsObjectRow();
             requirement.Code = requirement.Name = "Q" + key;
+            requirement.OperationCode = operationItem;
             requirement.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
             requirement.Feature = "F" + key;
             requirement.PreferredWorkCenter = workCenter;

@@ -36,5 +36,36 @@ namespace AddOnServices.Tests
                 Assert.Equal(1, tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product).Rows.Count);
             myClient.Send("close " + form);
         }
+
+        /// <summary>A bill with the resource line WC-ASSY (ITT1.Type 290): typing the product loads its lines, button 1 stores the
+        /// order; the item line gets its row type and BxID, the resource line is no item to look up.</summary>
+        [Fact]
+        public void OrderOfABillWithAResourceLineIsStored()
+        {
+            string product = "R" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p)", "@p", product);
+                tx.ExecuteSQL("INSERT INTO [OITT] ([Code], [TreeType], [Qauntity]) VALUES (@p, 'P', 1)", "@p", product);
+                tx.ExecuteSQL("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity], [Warehouse], [Type], [U_BXPRowType]) VALUES (@p, 0, 0, 'FRAME', 1, '01', 4, 1)", "@p", product);
+                tx.ExecuteSQL("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity], [Type]) VALUES (@p, 1, 1, 'WC-ASSY', 1.5, 290)", "@p", product);
+                tx.Commit();
+            }
+            myClient.Send("menu 4369");
+            string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 65211").Groups[1].Value;
+            myClient.Send("set " + form + " 12 3");
+            Assert.DoesNotContain("smt_Error", myClient.Send("set " + form + " 6 " + product));
+            myClient.Send("set " + form + " 26 " + DateTime.Today.AddDays(20).ToString("yyyyMMdd"));
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                var lines = tx.Query("SELECT l.ItemCode, l.U_BXPRowTy, l.U_BXPBxID FROM WOR1 l JOIN OWOR o ON o.DocEntry = l.DocEntry WHERE o.ItemCode = @p ORDER BY l.LineNum", "@p", product).Rows;
+                Assert.Equal(2, lines.Count);
+                Assert.Equal("1", Convert.ToString(lines[0][1]));
+                Assert.NotEqual("", Convert.ToString(lines[0][2]));
+                Assert.Equal("WC-ASSY", lines[1][0]);
+            }
+            myClient.Send("close " + form);
+        }
     }
 }

@@ -35,7 +35,7 @@ namespace BxPPSBLLModules
         /// Fills the production order line from the bill of materials line. The header, when given, must have a
         /// base and planned quantity above 0 (quantities are per header base quantity). With <paramref name="allocSeqs"/>
         /// the line keeps <paramref name="objEntry"/> as its BxID (when it is a sequence number) and the operation's
-        /// requirements and suppliers take numbers from <paramref name="firstSeqCode"/>; otherwise all numbers come
+        /// requirements and suppliers take the next numbers of the add-on's sequence; otherwise all numbers come
         /// from the range objEntry..seqMax when seqMax is set. With <paramref name="fillDescriptions"/> the names of
         /// features, preferred resources and suppliers are read too. Cost and phantom lines stop after the line
         /// values; an unknown row type is an error.
@@ -132,7 +132,7 @@ namespace BxPPSBLLModules
             foreach (BxPPSDataObjectSet.ProductTreeOperationResourceRequirementsObjectRow from in source.ResourceRequirements)
             {
                 BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectRow requirement = new BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectRow();
-                requirement.Name = requirement.Code = allocSeqs ? NextSequenceCode(ref seqStart, null, ref firstSeqCode) : NextSequenceCode(ref seqStart, seqMax, ref firstSeqCode);
+                requirement.Name = requirement.Code = allocSeqs ? Manager.GetSequenceService().GetNextNumber() : NextSequenceCode(ref seqStart, seqMax, ref firstSeqCode);
                 requirement.ProductionOrderOperationID = operation.Code;
                 requirement.OperationCode = from.OperationCode;
                 requirement.ResourceType = from.ResourceType;
@@ -175,7 +175,7 @@ namespace BxPPSBLLModules
                 foreach (BxPPSDataObjectSet.ProductTreeOperationSuppliersObjectRow from in source.Suppliers)
                 {
                     BxPPSDataObjectSet.ProductionOrderOperationSuppliersObjectRow supplier = new BxPPSDataObjectSet.ProductionOrderOperationSuppliersObjectRow();
-                    supplier.Name = supplier.Code = allocSeqs ? NextSequenceCode(ref seqStart, null, ref firstSeqCode) : NextSequenceCode(ref seqStart, seqMax, ref firstSeqCode);
+                    supplier.Name = supplier.Code = allocSeqs ? Manager.GetSequenceService().GetNextNumber() : NextSequenceCode(ref seqStart, seqMax, ref firstSeqCode);
                     supplier.SupplierRatio = from.PlannedQuantity / baseQuantity;
                     supplier.PlannedQuantity = from.PlannedQuantity / baseQuantity;
                     supplier.SupplierCode = from.SupplierCode;

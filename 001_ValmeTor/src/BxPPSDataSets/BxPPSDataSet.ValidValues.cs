@@ -60,9 +60,9 @@ namespace BxPPSDataSets
             FixedItem = Item,
             Item_39 = Item,
             [VVCode("-18")] Item_Undefined = 3,
-            [VVCode("290")] Labour = 4,
+            Labour = Item,
+            [VVCode("290")] Resource = 4,
             Milestone = 5,
-            Resource = Labour,
         }
 
         public enum VVBOMRowTypeEnum
@@ -105,7 +105,7 @@ namespace BxPPSDataSets
             PhantomItem = 24,
             PhantomMaterial = 25,
             Product = 26,
-            ProductionJobTime = 27,
+            ProductionJobTime = Operation,
             RawData = 28,
             RawMaterial = Material,
             Resource = 30,
@@ -193,8 +193,7 @@ namespace BxPPSDataSets
 
         public enum VVItemRoleEnum
         {
-            // the operation role has two spellings (manufacturing operations store Operation, the BoM and order checks read both)
-            ItemOperation = 0,
+            // the operation role has three spellings (manufacturing operations store Operation, the BoM and order checks read the others)
             Resource = 1,
             Material = 2,
             Operation = 3,
@@ -202,6 +201,7 @@ namespace BxPPSDataSets
             Product = 5,
             Regular = 6,
             ManufacturingOperation = Operation,
+            ItemOperation = Operation,
         }
 
         public enum VVItemShortageOrderTypeEnum
@@ -458,19 +458,19 @@ namespace BxPPSDataSets
             BeforeSafetyTime = 12,
             BeforeSetupTime = 13,
             BeforeTeardownTime = 14,
-            CompleteSplit = 15,
-            CompleteSplitPause = 16,
+            CompleteSplit = JobBreakInterval,
             Continuously = 17,
             NoBreak = Continuously,
+            CompleteSplitPause = Continuously,
             DevisalViaRework = 18,
-            FeatureConstraint = 19,
-            FeatureEmployee = 20,
-            Job = 21,
-            NoSplit = 22,
-            NoSplitPause = 23,
-            NoSplitPauseUnlimited = 24,
-            NormalBreak = 25,
-            SpecialBreak = 26,
+            FeatureConstraint = TeardownBreakInterval,
+            FeatureEmployee = JobActivityBreakInterval,
+            Job = JobBreakInterval,
+            NoSplit = BreakInterval,
+            NoSplitPause = SetupBreakInterval,
+            NoSplitPauseUnlimited = JobActivityBreakInterval,
+            NormalBreak = BreakInterval,
+            SpecialBreak = JobBreakInterval,
             Unknown = 27,
         }
 
