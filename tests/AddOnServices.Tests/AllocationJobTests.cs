@@ -113,18 +113,18 @@ namespace AddOnServices.Tests
             return "M" + myKey + suffix;
         }
 
-        /// <summary>A released order of BIKE through the DI API whose operation line points at the stored operation "O"+key (one hour on the work center).</summary>
-        internal int AddReleasedOrderWithOperation(string workCenter, string suffix = "")
+        /// <summary>A released order of BIKE through the DI API whose operation line points at the stored operation "O"+key (by default 2 half-hour pieces, one hour on the work center).</summary>
+        internal int AddReleasedOrderWithOperation(string workCenter, string suffix = "", BxPPSDataSet.VVOperationBreakTypeEnum breakType = BxPPSDataSet.VVOperationBreakTypeEnum.NoSplit, decimal quantity = 2m)
         {
             SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
             var document = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
             document.ItemNo = "BIKE";
-            document.PlannedQuantity = 2;
+            document.PlannedQuantity = (double)quantity;
             document.DueDate = DateTime.Today.AddDays(30);
             document.ProductionOrderStatus = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased;
             document.Lines.ItemNo = AddOperationItem(suffix);
             document.Lines.BaseQuantity = 1;
-            document.Lines.PlannedQuantity = 2;
+            document.Lines.PlannedQuantity = (double)quantity;
             document.Lines.UserFields.Fields.Item("U_BXPRowTy").Value = (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation;
             document.Lines.UserFields.Fields.Item("U_BXPBxID").Value = "O" + myKey + suffix;
             Assert.Equal(0, document.Add());
@@ -134,10 +134,10 @@ namespace AddOnServices.Tests
             operation.Code = operation.Name = "O" + myKey + suffix;
             operation.ProductionOrderDocEntry = docEntry;
             operation.OperationCode = "OP-" + myKey + suffix;
-            operation.PlannedQuantity = 2m;
+            operation.PlannedQuantity = quantity;
             operation.JobTimeInSeconds = 1800m;
             operation.TimeBase = 1m;
-            operation.OperationBreak = BxPPSDataSet.VVOperationBreakTypeEnum.NoSplit;
+            operation.OperationBreak = breakType;
             var requirement = new BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectRow();
             requirement.Code = requirement.Name = "R" + myKey + suffix;
             requirement.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;

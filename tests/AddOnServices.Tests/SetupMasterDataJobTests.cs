@@ -19,12 +19,14 @@ namespace AddOnServices.Tests
         private readonly BxPPSBLLModule myModule;
         private readonly ClientConsole myClient;
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
+        private readonly AllocationJobTests myPlanning;
 
         public SetupMasterDataJobTests(CompanyDatabase db, ClientConsole client)
         {
             myParams = db.Params;
             myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
             myClient = client;
+            myPlanning = new AllocationJobTests(db);
         }
 
         /// <summary>A shift plan with an 8-hour day type on the given days from today on.</summary>
@@ -323,6 +325,32 @@ namespace AddOnServices.Tests
             Assert.Contains("WorkCenterFeatureTrans  it_EDIT = '" + feature + "'", myClient.Send("items " + form));
             myClient.Send("close " + form);
             myModule.ManufacturingOperationDeleteByItemCode(myParams, code);
+        }
+
+        /// <summary>
+        /// An operation saved from the manufacturing operations form (BXPPSMANOP) with the break type the form sets for a new one (Break
+        /// interval) is allocated: an order of 40 half-hour pieces of it (20 h) runs over the work center's shift end.
+        /// </summary>
+        [Fact]
+        public void OperationSavedFromTheFormIsAllocatedOverTheShiftEnd()
+        {
+            string workCenter = myPlanning.AddWorkCenterWithShifts(), code = "OA" + myKey;
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ManufacturingOperation());
+            myClient.Send("menu 1282");
+            foreach (string value in new[] { "Name " + code, "DescriptionTrans Assembly" + myKey, "JobTimeConvertedTrans 30", "WorkCenterFeatureTrans F" + myPlanning.Key })
+                myClient.Send("set " + form + " " + value);
+            myClient.Send("click " + form + " 1");
+            myClient.Send("close " + form);
+            BxPPSDataSet.VVOperationBreakTypeEnum offered = myModule.ManufacturingOperationGetByItemCode(myParams, code).OperationBreak;
+            Assert.Equal(BxPPSDataSet.VVOperationBreakTypeEnum.BreakInterval, offered);
+
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            int docEntry = myPlanning.AddReleasedOrderWithOperation(workCenter, "", offered, 40m);
+            var statistics = new ValmeTor.BusinessServiceFramework.MRP.BxPPSMRPStatistics(app.DIApplication, false);
+            app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, app, false, ref statistics);
+            var allocations = myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry }).Cast<BxPPSDataSet.ResourceAllocationRow>().ToList();
+            Assert.True(allocations.Count(a => a.WorkCenterCode == workCenter) > 1, "allocations: " + allocations.Count);
         }
 
         /// <summary>The client's existing items hold the add-on's default item role (Material) once the add-on's fields are set up.</summary>
