@@ -122,12 +122,15 @@ namespace AddOnServices.Tests
             lock (myOut) mark = myOut.Length;
             Write(command);
             string last = null;
+            DateTime changed = DateTime.Now;
             for (DateTime end = DateTime.Now.AddSeconds(seconds); ; Thread.Sleep(300))
             {
                 string now;
                 bool answered;
                 lock (myOut) { now = myOut.ToString(mark, myOut.Length - mark); answered = BoxAnswer == 0 || myAnswered >= myBoxes; }
-                if (now == last && answered && now.EndsWith("sbo> "))
+                if (now != last) changed = DateTime.Now;
+                // the prompt last, or (the add-on's own threads told more after it) quiet for two seconds
+                if (now == last && answered && (now.EndsWith("sbo> ") || (now.Contains("sbo> ") && DateTime.Now - changed > TimeSpan.FromSeconds(2))))
                     return now;
                 if (DateTime.Now > end) throw new TimeoutException("client did not finish '" + command + "': " + now);
                 last = now;
