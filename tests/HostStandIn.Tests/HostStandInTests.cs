@@ -154,13 +154,13 @@ namespace HostStandIn.Tests
             myHost.Host.StandardInput.WriteLine("setcell TSTG g Name 1 Bob");   // refused by the subscriber
             myHost.Host.StandardInput.WriteLine("setcell TSTG g Chk 0 Y");
             myHost.Host.StandardInput.WriteLine("select TSTG g 1");
-            WaitFor(() => grid.Rows.SelectedRows.Count > 0);
+            WaitFor(() => { lock (events) return events.Count >= 3; });
 
             Assert.Equal("Alice", table.GetValue("Name", 0));
             Assert.Equal("", table.GetValue("Name", 1));
             Assert.Equal("Y", table.GetValue("Chk", 0));
             Assert.Equal(1, grid.Rows.SelectedRows.Item(0));
-            lock (events) Assert.Equal(new[] { "et_VALIDATE g.Name[0] changed", "et_ITEM_PRESSED g.Chk[0] changed" }, events);
+            lock (events) Assert.Equal(new[] { "et_VALIDATE g.Name[0] changed", "et_ITEM_PRESSED g.Chk[0] changed", "et_ITEM_PRESSED g.RowsHeader[1]" }, events);
         }
 
         [Fact]
