@@ -16,7 +16,7 @@ namespace SAPBusinessOne
         public static readonly Dictionary<string, string> MenuForms = new Dictionary<string, string>
         {
             { "2049", "149" }, { "2050", "139" }, { "2305", "142" }, { "3073", "150" },
-            { "4353", "672" }, { "4369", "65211" }, { "4368", "65215" }, { "4370", "65200" }, { "4371", "540010007" }, { "2306", "143" }, { "2307", "182" }, { "3590", "60100" }
+            { "4353", "672" }, { "4369", "65211" }, { "4368", "65215" }, { "4370", "65200" }, { "4371", "540010007" }, { "2306", "143" }, { "2307", "182" }, { "3590", "60100" }, { "4372", "65214" }
         };
 
         /// <summary>Form type of a business object's form (Application.OpenForm).</summary>
@@ -37,6 +37,7 @@ namespace SAPBusinessOne
             { "142", new[] { "OPOR", "DocEntry", "POR1", "DocEntry", "DocumentParams", "DocEntry" } },
             { "143", new[] { "OPDN", "DocEntry", "PDN1", "DocEntry", "DocumentParams", "DocEntry" } },
             { "182", new[] { "ORPD", "DocEntry", "RPD1", "DocEntry", "DocumentParams", "DocEntry" } },
+            { "65214", new[] { "OIGN", "DocEntry", "IGN1", "DocEntry", "DocumentParams", "DocEntry" } },
             { "60100", new[] { "OHEM", "empID", null, null, "EmployeeInfoParams", "EmployeeID" } }
         };
 
@@ -44,7 +45,7 @@ namespace SAPBusinessOne
         private static readonly Dictionary<string, SAPbobsCOM.BoObjectTypes> theDocuments = new Dictionary<string, SAPbobsCOM.BoObjectTypes>
         {
             { "139", SAPbobsCOM.BoObjectTypes.oOrders }, { "149", SAPbobsCOM.BoObjectTypes.oQuotations }, { "142", SAPbobsCOM.BoObjectTypes.oPurchaseOrders },
-            { "143", SAPbobsCOM.BoObjectTypes.oPurchaseDeliveryNotes }, { "182", SAPbobsCOM.BoObjectTypes.oPurchaseReturns }
+            { "143", SAPbobsCOM.BoObjectTypes.oPurchaseDeliveryNotes }, { "182", SAPbobsCOM.BoObjectTypes.oPurchaseReturns }, { "65214", SAPbobsCOM.BoObjectTypes.oInventoryGenEntry }
         };
 
         public static string ObjectKeyXml(string formType, string key)
@@ -125,7 +126,7 @@ namespace SAPBusinessOne
             f.DataSources.DBDataSources.Item(table).Query(conditions);
         }
 
-        /// <summary>Stores a new production order (65211), BoM (672) or document (139, 149, 142, 143, 182) from its form through the DI API; returns the ObjectKey XML.</summary>
+        /// <summary>Stores a new production order (65211), BoM (672) or document (139, 149, 142, 143, 182, 65214) from its form through the DI API; returns the ObjectKey XML.</summary>
         public string AddData(FormHost f)
         {
             if (theDocuments.ContainsKey(f.TypeEx)) return WriteDocument(f, false);
@@ -184,12 +185,12 @@ namespace SAPBusinessOne
             finally { company.Disconnect(); }
         }
 
-        /// <summary>A document (header and matrix 38 lines) added or updated through the DI API.</summary>
+        /// <summary>A document (header and matrix 38 lines; a receipt from production: matrix 13, lines on their production order) added or updated through the DI API.</summary>
         private string WriteDocument(FormHost f, bool update)
         {
             string[] r = theRecords[f.TypeEx];
             var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item(r[0]);
-            var matrix = (MatrixHost)f.ItemsHost.Get("38").Specific;
+            var matrix = (MatrixHost)f.ItemsHost.Get(f.TypeEx == "65214" ? "13" : "38").Specific;
             matrix.FlushToDataSource();
             var lines = (DBDataSourceHost)f.DataSources.DBDataSources.Item(r[2]);
             var company = (SAPbobsCOM.Company)myApp.DICompanyFactory();
@@ -212,6 +213,7 @@ namespace SAPBusinessOne
                     if (lines.GetValue("WhsCode", i) != "") doc.Lines.WarehouseCode = lines.GetValue("WhsCode", i);
                     if (lines.GetValue("ShipDate", i) != "") doc.Lines.ShipDate = Date(lines.GetValue("ShipDate", i));
                     if (lines.GetValue("Price", i) != "") doc.Lines.UnitPrice = Num(lines.GetValue("Price", i));
+                    if (f.TypeEx == "65214" && lines.GetValue("BaseEntry", i) != "") { doc.Lines.BaseType = int.Parse(lines.GetValue("BaseType", i)); doc.Lines.BaseEntry = int.Parse(lines.GetValue("BaseEntry", i)); }
                     CopyUserFields(lines, i, doc.Lines.UserFields);
                 }
                 for (; n < doc.Lines.Count; n++) { doc.Lines.SetCurrentLine(n); doc.Lines.ItemCode = ""; }
@@ -285,7 +287,7 @@ namespace SAPBusinessOne
             if (f.TypeEx == "65211") { head.SetValue("Status", 0, "P"); head.SetValue("Type", 0, "S"); }
             if (f.ObjectType != "") head.SetValue("Series", 0, DefaultSeries(f.ObjectType));
             ((DBDataSourceHost)f.DataSources.DBDataSources.Item(r[2])).Clear(); ((DBDataSourceHost)f.DataSources.DBDataSources.Item(r[2])).InsertRecord(0);
-            var matrix = (MatrixHost)f.ItemsHost.Get(f.TypeEx == "65211" ? "37" : f.TypeEx == "672" ? "3" : "38").Specific;
+            var matrix = (MatrixHost)f.ItemsHost.Get(f.TypeEx == "65211" ? "37" : f.TypeEx == "672" ? "3" : f.TypeEx == "65214" ? "13" : "38").Specific;
             matrix.Clear();
             if (f.TypeEx != "65211") matrix.AddRow(1);
         }
@@ -345,6 +347,7 @@ namespace SAPBusinessOne
             MenusHost prod = Popup(modules, "4352", "Production");
             prod.Add("4353", "Bill of Materials", BoMenuType.mt_STRING, -1);
             prod.Add("4369", "Production Order", BoMenuType.mt_STRING, -1);
+            prod.Add("4372", "Receipt from Production", BoMenuType.mt_STRING, -1);
             Popup(prod, "43542", "Production Reports");
             MenusHost mrp = Popup(modules, "43543", "MRP");
             mrp.Add("4370", "MRP Wizard", BoMenuType.mt_STRING, -1);
@@ -384,7 +387,7 @@ namespace SAPBusinessOne
             else if (uid == "1282") active.Mode = BoFormMode.fm_ADD_MODE;
         }
 
-        public static readonly string[] Types = { "169", "65211", "672", "150", "139", "149", "142", "143", "182", "65200", "65217", "65215", "540010007", "60100" };
+        public static readonly string[] Types = { "169", "65211", "672", "150", "139", "149", "142", "143", "182", "65214", "65200", "65217", "65215", "540010007", "60100" };
 
         /// <summary>Opens a system form of the given type (et_FORM_LOAD to the add-ons); null if one stopped it.</summary>
         public FormHost Open(string type)
@@ -469,6 +472,18 @@ namespace SAPBusinessOne
                     if (type == "149")
                         foreach (string u in new[] { "U_BXPMRPMrk", "U_BXPMTOSc", "U_BXPMRPBDt", "U_BXPMRPBTm", "U_BXPMRPEDt", "U_BXPMRPETm", "U_BXPDelTm", "U_BXPRdDDt" })
                             Matrix(f, "38", lines, (u, u));
+                    break;
+                case "65214":
+                    // lines: the production order's number (61), its type (69: complete or reject) and quantity (9)
+                    f.Title = "Receipt from Production";
+                    f.ObjectType = "59";
+                    Db(f, "OIGN"); Db(f, "IGN1");
+                    f.DataSources.DBDataSources.Item("OIGN").SetValue("Series", 0, DefaultSeries("59"));
+                    Edit(f, "7", "OIGN", "DocNum");
+                    Matrix(f, "13", "IGN1", ("0", "VisOrder"), ("61", "BaseRef"), ("1", "ItemCode"), ("9", "Quantity"), ("15", "WhsCode"));
+                    var tranType = ((SAPbouiCOM.Matrix)f.Items.Item("13").Specific).Columns.Add("69", BoFormItemTypes.it_COMBO_BOX);
+                    foreach (var v in new[] { ("C", "Complete"), ("R", "Reject") }) tranType.ValidValues.Add(v.Item1, v.Item2);
+                    ((MatrixHost)f.ItemsHost.Get("13").Specific).AddRow(1);
                     break;
                 case "65200":
                     // Pane 1: the scenario (OMRP: code 6, description 8, dates 10/11, period 13),
@@ -706,6 +721,24 @@ namespace SAPBusinessOne
                 if (((EditText)m.GetCellSpecific("11", e.Row)).Value == "") m.SetCellWithoutValidation(e.Row, "11", "1");
                 if (t.Rows.Count > 0 && ((EditText)m.GetCellSpecific("24", e.Row)).Value == "") m.SetCellWithoutValidation(e.Row, "24", Convert.ToString(t.Rows[0][0]));
                 if (((EditText)m.GetCellSpecific("25", e.Row)).Value == "") m.SetCellWithoutValidation(e.Row, "25", ((EditText)form.Items.Item("12").Specific).Value);
+                if (e.Row == m.RowCount) m.AddRow(1);
+                return;
+            }
+            if (form.TypeEx == "65214" && e.EventType == BoEventTypes.et_VALIDATE && e.ItemChanged && e.ItemUID == "13" && e.ColUID == "61")
+            {
+                // A production order's number typed into a receipt row: its product, warehouse and
+                // entry (base document 202), type complete; a new empty row after the last one.
+                var m = (MatrixHost)form.ItemsHost.Get("13").Specific;
+                System.Data.DataTable t = myApp.QueryRunner("SELECT DocEntry, ItemCode, Warehouse FROM OWOR WHERE DocNum = @n",
+                    new Dictionary<string, object> { { "@n", ((EditText)m.GetCellSpecific("61", e.Row)).Value } });
+                if (t.Rows.Count == 0) return;
+                m.SetCellWithoutValidation(e.Row, "1", Convert.ToString(t.Rows[0][1]));
+                m.SetCellWithoutValidation(e.Row, "15", Convert.ToString(t.Rows[0][2]));
+                if (((SpecificBase)m.GetCellSpecific("69", e.Row)).RawValue == "") m.SetCellWithoutValidation(e.Row, "69", "C");
+                m.FlushToDataSource();
+                var receiptLines = (DBDataSourceHost)form.DataSources.DBDataSources.Item("IGN1");
+                receiptLines.SetValue("BaseType", e.Row - 1, "202");
+                receiptLines.SetValue("BaseEntry", e.Row - 1, Convert.ToString(t.Rows[0][0]));
                 if (e.Row == m.RowCount) m.AddRow(1);
                 return;
             }

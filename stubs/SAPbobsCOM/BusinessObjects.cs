@@ -432,6 +432,8 @@ namespace SAPbobsCOM
                     if (l.Num("Quantity") <= 0) return Co.Fail(-10, "Quantity must be greater than zero");
                     if (l.Has("OpenQty")) l.Values["OpenQty"] = l.Get("Quantity");
                     if (l.Has("LineStatus")) l.Values["LineStatus"] = "O";
+                    if (l.Has("BaseRef") && l.Num("BaseType") == 202)
+                        l.Values["BaseRef"] = Co.Query("SELECT DocNum FROM OWOR WHERE DocEntry = @e", "@e", l.Get("BaseEntry")).Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])).FirstOrDefault();
                 }
                 if (Head.Has("CardName") && Head.Str("CardName") == "" && Head.Str("CardCode") != "")
                     Head.Values["CardName"] = Co.Query("SELECT CardName FROM OCRD WHERE CardCode = @c", "@c", Head.Str("CardCode")).Rows.Cast<DataRow>().Select(r => r[0]).FirstOrDefault();
@@ -460,6 +462,9 @@ namespace SAPbobsCOM
         public string WarehouseCode { get { return L.Str("WhsCode"); } set { L.Set("WhsCode", value); } }
         public DateTime ShipDate { get { return L.Date("ShipDate"); } set { L.Set("ShipDate", value); } }
         public double UnitPrice { get { return L.Num("Price"); } set { L.Set("Price", value); } }
+        /// <summary>The base document (202: production order) and its DocEntry; Add fills the line's BaseRef with the base's DocNum.</summary>
+        public int BaseType { get { return (int)L.Num("BaseType"); } set { L.Set("BaseType", value); } }
+        public int BaseEntry { get { return (int)L.Num("BaseEntry"); } set { L.Set("BaseEntry", value); } }
     }
 
     public class Items : BusinessObject

@@ -181,3 +181,7 @@ ALTER TABLE OITW ADD COLUMN IF NOT EXISTS MinStock DECIMAL(19,6) DEFAULT 0;
 -- read by the add-on: an item's stock managed by warehouse, a business partner's price list
 ALTER TABLE OITM ADD COLUMN IF NOT EXISTS ByWh CHAR(1) DEFAULT 'N';
 ALTER TABLE OCRD ADD COLUMN IF NOT EXISTS ListNum INT DEFAULT 1;
+-- a receipt from production's lines refer to their production order (read by the add-on after the receipt is added)
+ALTER TABLE IGN1 ADD COLUMN IF NOT EXISTS BaseType INT DEFAULT -1;
+ALTER TABLE IGN1 ADD COLUMN IF NOT EXISTS BaseEntry INT;
+ALTER TABLE IGN1 ADD COLUMN IF NOT EXISTS BaseRef VARCHAR(16);
