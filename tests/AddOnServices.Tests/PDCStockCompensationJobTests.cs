@@ -1,19 +1,23 @@
 using System;
+using System.Text.RegularExpressions;
 using BxDALforADONET;
 using BxDALInterfaces;
 using Xunit;
 
 namespace AddOnServices.Tests
 {
-    /// <summary>Job "receipt from production: stock compensation" (SAP form 65214): what SBOFrm_ReceiptFromProduction calls once the receipt is added.</summary>
+    /// <summary>Job "receipt from production: stock compensation" (SAP form 65214): a receipt entered in the client's form, after which SBOFrm_ReceiptFromProduction compensates stock.</summary>
+    [Collection(ClientConsole.Collection)]
     public class PDCStockCompensationJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly BxDBConnectionParams myParams;
+        private readonly ClientConsole myClient;
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        public PDCStockCompensationJobTests(CompanyDatabase db)
+        public PDCStockCompensationJobTests(CompanyDatabase db, ClientConsole client)
         {
             myParams = db.Params;
+            myClient = client;
         }
 
         [Fact]
@@ -28,10 +32,12 @@ namespace AddOnServices.Tests
             order.Post(2m, 16m, "L" + myKey);
 
             // one bike received backflushes 8 screws, which the booking already issued
-            string error;
-            order.Module.CompensateStocksForPDCAndOutsourcedLines(myParams, order.DocEntry, 1m, out error);
+            string form = Regex.Match(myClient.Send("open 65214"), @"opened (F_\d+)").Groups[1].Value;
+            myClient.Send("setcell " + form + " 13 61 1 " + order.DocNum);
+            myClient.Send("setcell " + form + " 13 9 1 1");
+            Assert.Contains("[smt_Success]", myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
 
-            Assert.Null(error);
             using (BxADONETTransaction tx = new BxADONETTransaction(myParams, true))
                 Assert.Equal(8m, Convert.ToDecimal(tx.ExecuteScalar("SELECT SUM(l.[Quantity]) FROM [OIGN] d JOIN [IGN1] l ON l.[DocEntry] = d.[DocEntry]"
                     + " WHERE d.[Comments] = @comment AND l.[ItemCode] = 'SCREW'", "@comment", "BX compensation " + order.DocEntry)));
