@@ -28,28 +28,15 @@ namespace AddOnServices.Tests
             string product = "M" + Guid.NewGuid().ToString("N").Substring(0, 10);
             using (BxADONETTransaction tx = new BxADONETTransaction(myParams, false))
             {
-                tx.ExecuteSQL("INSERT INTO [OITM] ([ItemCode], [ItemName], [PrcrmntMtd], [U_BXPPlaningSys]) VALUES (@p, @p, 'M', 'M')", "@p", product);
+                tx.ExecuteSQL("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p)", "@p", product);
                 tx.ExecuteSQL("INSERT INTO [OITT] ([Code], [TreeType], [Qauntity]) VALUES (@p, 'P', 1)", "@p", product);
                 tx.ExecuteSQL("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity]) VALUES (@p, 0, 0, 'FRAME', 1)", "@p", product);
                 tx.ExecuteSQL("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity], [Type]) VALUES (@p, 1, 1, 'WC-ASSY', 1, 290)", "@p", product);
-                tx.ExecuteSQL("INSERT INTO OMRP (AbsEntry, AbsoluteEntry, Code, MRPScenarioCode, Description, StartDate, EndDate, ForecastAbsoluteEntry, GroupDataIntoPeriodsOf, ConsiderPurchaseOrders, "
-                    + "ConsiderSalesOrders, ConsiderWorkOrders, ExistStock, HolidaysForProduction, ItemsCodesFrom, ItemsCodesTo, ItemsGroups, ItemsWithoutRequirement, ItmQryGrp, MinimumStockLevel, "
-                    + "RecommendPurchaseOrders, Simulation, SortBy, U_BXPBXMRP, U_BXPIsMTO, U_BXPIsQuotation) SELECT COALESCE(MAX(AbsEntry), 0) + 1, COALESCE(MAX(AbsEntry), 0) + 1, @p, @p, @p, "
-                    + "@f, @t, 0, 0, 'Y', 'Y', 'Y', 'Y', 'N', @p, @p, 0, 'N', '', 'N', 'Y', 'N', 0, 'Y', 'N', 'N' FROM OMRP", "@p", product, "@f", DateTime.Today, "@t", DateTime.Today.AddDays(60));
-                tx.ExecuteSQL("INSERT INTO MRP1 (AbsEntry, WhsCode) SELECT AbsEntry, '01' FROM OMRP WHERE MRPScenarioCode = @p", "@p", product);
                 tx.Commit();
             }
             bool modified = false;
             myClient.AddOn.BLLModulesManager.GetBLLModule().ProductTreeRepairIfBroken(myParams, product, "treeviewimg", ref modified);
-            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
-            var order = (SAPbobsCOM.Documents)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
-            order.CardCode = "C1000";
-            order.DocDueDate = DateTime.Today.AddDays(20);
-            order.Lines.ItemCode = product;
-            order.Lines.Quantity = 3;
-            order.Lines.WarehouseCode = "01";
-            order.Lines.ShipDate = DateTime.Today.AddDays(20);
-            Assert.Equal(0, order.Add());
+            MRPRunJobTests.AddSalesOrderAndScenario(myClient.AddOn.BLLModulesManager.GetBLLModule(), product, 3, product);
             return product;
         }
 

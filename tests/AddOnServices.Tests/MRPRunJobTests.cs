@@ -26,23 +26,19 @@ namespace AddOnServices.Tests
             myProducts = new ProductionOrderFixupJobTests(db);
         }
 
-        [Fact]
-        public void SalesOrderOfAProductWithRoutingGetsAProductionRecommendation()
+        /// <summary>A sales order of C1000 for the product, due in 20 days, and a scenario of it with the BX MRP option.</summary>
+        internal static void AddSalesOrderAndScenario(BxPPSBLLModule module, string product, int quantity, string scenario)
         {
-            var app = new global::ValmeTor.ValmeTor(true);
-            app.BrokerConnect(myParams);
-            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), app.ServiceManager.GetNextSequence());
-            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(module.DBConnectionParams);
             var order = (SAPbobsCOM.Documents)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
             order.CardCode = "C1000";
             order.DocDueDate = DateTime.Today.AddDays(20);
             order.Lines.ItemCode = product;
-            order.Lines.Quantity = 2;
+            order.Lines.Quantity = quantity;
             order.Lines.WarehouseCode = "01";
             order.Lines.ShipDate = DateTime.Today.AddDays(20);
             Assert.Equal(0, order.Add());
-            string scenario = "S" + myProducts.Planning.Key;
-            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            using (BxIADONETTransaction tx = module.StartADONETTransaction())
             {
                 // a product made in house and planned by MRP (item master)
                 tx.ExecuteSQL("UPDATE OITM SET PrcrmntMtd = 'M', U_BXPPlaningSys = 'M' WHERE ItemCode = @p", "@p", product);
@@ -55,6 +51,16 @@ namespace AddOnServices.Tests
                 tx.ExecuteSQL("INSERT INTO MRP1 (AbsEntry, WhsCode) SELECT AbsEntry, '01' FROM OMRP WHERE MRPScenarioCode = @s", "@s", scenario);
                 tx.Commit();
             }
+        }
+
+        [Fact]
+        public void SalesOrderOfAProductWithRoutingGetsAProductionRecommendation()
+        {
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), app.ServiceManager.GetNextSequence());
+            string scenario = "S" + myProducts.Planning.Key;
+            AddSalesOrderAndScenario(myModule, product, 2, scenario);
 
             var statistics = new BxPPSMRPStatistics(app.DIApplication, false);
             Assert.True(app.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(scenario, null, statistics, null));
