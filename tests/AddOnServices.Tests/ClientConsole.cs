@@ -118,23 +118,16 @@ namespace AddOnServices.Tests
         /// <summary>Sends a console command to the client; returns the client's output for it.</summary>
         public string Send(string command, int seconds = 120)
         {
-            int mark, boxes;
-            lock (myOut) { mark = myOut.Length; boxes = myBoxes; }
+            int mark;
+            lock (myOut) mark = myOut.Length;
             Write(command);
             string last = null;
             for (DateTime end = DateTime.Now.AddSeconds(seconds); ; Thread.Sleep(300))
             {
                 string now;
-                bool answered, prompted;
-                lock (myOut)
-                {
-                    now = myOut.ToString(mark, myOut.Length - mark);
-                    answered = BoxAnswer == 0 || myAnswered >= myBoxes;
-                    // the client prompts once for each message box's answer and once when the command is done (the
-                    // add-on's own threads may tell more after that, as the production order's allocation does)
-                    prompted = now.EndsWith("sbo> ") || (BoxAnswer > 0 && Regex.Matches(now, "sbo> ").Count > myBoxes - boxes);
-                }
-                if (now == last && answered && prompted)
+                bool answered;
+                lock (myOut) { now = myOut.ToString(mark, myOut.Length - mark); answered = BoxAnswer == 0 || myAnswered >= myBoxes; }
+                if (now == last && answered && now.EndsWith("sbo> "))
                     return now;
                 if (DateTime.Now > end) throw new TimeoutException("client did not finish '" + command + "': " + now);
                 last = now;

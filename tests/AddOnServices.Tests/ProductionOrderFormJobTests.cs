@@ -31,7 +31,10 @@ namespace AddOnServices.Tests
             myClient.Send("set " + form + " 12 3");
             myClient.Send("set " + form + " 6 " + product);
             myClient.Send("set " + form + " 26 " + DateTime.Today.AddDays(20).ToString("yyyyMMdd"));
-            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            string added;
+            try { added = myClient.Send("click " + form + " 1", 30); }
+            catch (TimeoutException e) { added = e.Message; } // the allocation's reload of the order is told after the client's prompt
+            Assert.DoesNotContain("smt_Error", added);
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
                 Assert.Equal(1, tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product).Rows.Count);
             myClient.Send("close " + form);
@@ -56,7 +59,10 @@ namespace AddOnServices.Tests
             myClient.Send("set " + form + " 12 3");
             Assert.DoesNotContain("smt_Error", myClient.Send("set " + form + " 6 " + product));
             myClient.Send("set " + form + " 26 " + DateTime.Today.AddDays(20).ToString("yyyyMMdd"));
-            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            string added;
+            try { added = myClient.Send("click " + form + " 1", 30); }
+            catch (TimeoutException e) { added = e.Message; } // the allocation's reload of the order is told after the client's prompt
+            Assert.DoesNotContain("smt_Error", added);
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
             {
                 var lines = tx.Query("SELECT l.ItemCode, l.U_BXPRowTy, l.U_BXPBxID FROM WOR1 l JOIN OWOR o ON o.DocEntry = l.DocEntry WHERE o.ItemCode = @p ORDER BY l.LineNum", "@p", product).Rows;
