@@ -198,6 +198,7 @@ namespace SAPbouiCOM.Host
         /// Shows a message box and waits for its answer: while it waits, the box is an open form of
         /// type "0" with the text (item "7") and a button item "1", "2", "3" per caption given;
         /// clicking one answers with its number. Closed without a button, it answers with its last one.
+        /// The console is told of it once the add-ons have handled its load, so that an answer can't close it before.
         /// </summary>
         public int MessageBox(string text, int defaultBtn, string btn1, string btn2, string btn3)
         {
@@ -215,9 +216,9 @@ namespace SAPbouiCOM.Host
                 last = i + 1;
             }
             box.DefButton = defaultBtn.ToString();
-            Log("message box " + box.UniqueID + ": " + text + "  (buttons: " + string.Join(", ", captions.Where(c => !string.IsNullOrEmpty(c))) + "; answer with: click " + box.UniqueID + " <1-" + last + ">)");
             box.Raise(BoEventTypes.et_FORM_LOAD, false);
             box.Raise(BoEventTypes.et_FORM_ACTIVATE, false);
+            Log("message box " + box.UniqueID + ": " + text + "  (buttons: " + string.Join(", ", captions.Where(c => !string.IsNullOrEmpty(c))) + "; answer with: click " + box.UniqueID + " <1-" + last + ">)");
             while (box.IsOpen) System.Threading.Thread.Sleep(50);
             int answer = box.MessageBoxAnswer > 0 ? box.MessageBoxAnswer : last;
             Log("message box " + box.UniqueID + " answered: " + answer);
