@@ -612,7 +612,6 @@ namespace SAPbobsCOM
     public class EmployeesInfo : BusinessObject
     {
         internal EmployeesInfo(Company co) : base(co, "OHEM", "empID") { }
-        public int EmployeeID { get { return (int)Head.Num("empID"); } }
         public string FirstName { get { return Head.Str("firstName"); } set { Head.Set("firstName", value); } }
         public string LastName { get { return Head.Str("lastName"); } set { Head.Set("lastName", value); } }
         public bool GetByKey(int EmployeeID) { return Load(EmployeeID, null); }

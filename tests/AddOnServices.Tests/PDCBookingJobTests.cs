@@ -35,7 +35,7 @@ namespace AddOnServices.Tests
                 .Cast<BxPPSDataSet.ResourceAllocationRow>().First().Code;
         }
 
-        private string Row(string form, int row, string employee, string allocation, string time, BxPPSDataSet.VVPDCPostingCodeEnum code, decimal completed)
+        private void Row(string form, int row, string employee, string allocation, string time, BxPPSDataSet.VVPDCPostingCodeEnum code, decimal completed)
         {
             string grid = " GRDPDCMDC ";
             if (employee != null)
@@ -46,7 +46,7 @@ namespace AddOnServices.Tests
             myClient.Send("setcell " + form + grid + "PostingTime " + row + " " + time + "{TAB}");
             myClient.Send("setcell " + form + grid + "PostingCode " + row + " " + (int)code);
             myClient.Send("setcell " + form + grid + "CompletedQuantity " + row + " " + completed + "{TAB}");
-            return myClient.Send("setcell " + form + grid + "ConvertedPersonDurationTrans " + row + " 0.5{TAB}");
+            myClient.Send("setcell " + form + grid + "ConvertedPersonDurationTrans " + row + " 0.5{TAB}");
         }
 
         /// <summary>

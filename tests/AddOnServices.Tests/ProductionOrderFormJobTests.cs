@@ -2,6 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using BxDALInterfaces;
 using BxPPS_BLL;
+using BxPPSLocalization;
 using Xunit;
 
 namespace AddOnServices.Tests
@@ -21,20 +22,27 @@ namespace AddOnServices.Tests
             myProducts = new ProductionOrderFixupJobTests(db);
         }
 
-        /// <summary>Button 1 adds the order of a product with routing; the add-on's part (item types of the lines, the added order's key) raises no error.</summary>
-        [Fact]
-        public void OrderAddedOnTheFormIsStoredWithoutError()
+        /// <summary>Enters an order of 3 of the product on form 65211 (menu 4369), due in 20 days, and adds it by button 1 without error; the form's UID.</summary>
+        private string AddOnTheForm(string product)
         {
-            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
             myClient.Send("menu 4369");
             string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 65211").Groups[1].Value;
             myClient.Send("set " + form + " 12 3");
-            myClient.Send("set " + form + " 6 " + product);
+            Assert.DoesNotContain("smt_Error", myClient.Send("set " + form + " 6 " + product));
             myClient.Send("set " + form + " 26 " + DateTime.Today.AddDays(20).ToString("yyyyMMdd"));
             string added;
             try { added = myClient.Send("click " + form + " 1", 30); }
             catch (TimeoutException e) { added = e.Message; } // the allocation's reload of the order is told after the client's prompt
             Assert.DoesNotContain("smt_Error", added);
+            return form;
+        }
+
+        /// <summary>Button 1 adds the order of a product with routing; the add-on's part (item types of the lines, the added order's key) raises no error.</summary>
+        [Fact]
+        public void OrderAddedOnTheFormIsStoredWithoutError()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            string form = AddOnTheForm(product);
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
                 Assert.Equal(1, tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product).Rows.Count);
             myClient.Send("close " + form);
@@ -54,15 +62,7 @@ namespace AddOnServices.Tests
                 tx.ExecuteSQL("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity], [Type]) VALUES (@p, 1, 1, 'WC-ASSY', 1.5, 290)", "@p", product);
                 tx.Commit();
             }
-            myClient.Send("menu 4369");
-            string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 65211").Groups[1].Value;
-            myClient.Send("set " + form + " 12 3");
-            Assert.DoesNotContain("smt_Error", myClient.Send("set " + form + " 6 " + product));
-            myClient.Send("set " + form + " 26 " + DateTime.Today.AddDays(20).ToString("yyyyMMdd"));
-            string added;
-            try { added = myClient.Send("click " + form + " 1", 30); }
-            catch (TimeoutException e) { added = e.Message; } // the allocation's reload of the order is told after the client's prompt
-            Assert.DoesNotContain("smt_Error", added);
+            string form = AddOnTheForm(product);
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
             {
                 var lines = tx.Query("SELECT l.ItemCode, l.U_BXPRowTy, l.U_BXPBxID FROM WOR1 l JOIN OWOR o ON o.DocEntry = l.DocEntry WHERE o.ItemCode = @p ORDER BY l.LineNum", "@p", product).Rows;
@@ -71,6 +71,12 @@ namespace AddOnServices.Tests
                 Assert.NotEqual("", Convert.ToString(lines[0][2]));
                 Assert.Equal("WC-ASSY", lines[1][0]);
             }
+            // the add-on repairs the added order on a thread of its own and reloads the form, told after the client's prompt
+            HostWithAddOn.Wait(() =>
+            {
+                try { return myClient.Send("status", 10).Contains(L.ProductionOrderHasBeenAutomaticallyRecoveredFromInconsistantState); }
+                catch (TimeoutException e) { return e.Message.Contains(L.ProductionOrderHasBeenAutomaticallyRecoveredFromInconsistantState); }
+            }, 120, "the added order was not reloaded");
             myClient.Send("close " + form);
         }
     }
