@@ -37,5 +37,25 @@ namespace AddOnServices.Tests
             Assert.Equal("Late" + myKey, BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().ReasonCodeGetByCode(myParams, "A" + myKey).Name);
             myClient.Send("close " + form);
         }
+
+        /// <summary>A row deleted alone (Delete Row, 1293) puts the form into update mode: button 1 removes it from the table.</summary>
+        [Fact]
+        public void ReasonsFormStoresADeletedRow()
+        {
+            BxPPSBLLModules.BxPPSBLLModule module = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_Reasons());
+            int last = myClient.Send("rows " + form + " 9Reasn").Split('\n').Length - 4;
+            myClient.Send("setcell " + form + " 9Reasn Code " + last + " D" + myKey);
+            myClient.Send("setcell " + form + " 9Reasn Name " + last + " Gone" + myKey);
+            myClient.Send("click " + form + " 1");
+            Assert.NotNull(module.ReasonCodeGetByCode(myParams, "D" + myKey));
+
+            string row = Array.Find(myClient.Send("rows " + form + " 9Reasn").Split('\n'), r => r.Contains("| D" + myKey + " |"));
+            myClient.Send("select " + form + " 9Reasn " + row.Split('|')[0].Trim());
+            myClient.Send("menu 1293");
+            myClient.Send("click " + form + " 1");
+            Assert.Null(module.ReasonCodeGetByCode(myParams, "D" + myKey));
+            myClient.Send("close " + form);
+        }
     }
 }

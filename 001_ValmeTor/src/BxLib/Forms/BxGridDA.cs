@@ -434,7 +434,7 @@ namespace BxLib
                 AppendRows(1);
         }
 
-        /// <summary>The selected rows are deleted, from the last one up, after the host's menu action.</summary>
+        /// <summary>The selected rows are deleted, from the last one up, after the host's menu action; a deleted row puts a form in OK mode into update mode, as a typed cell does.</summary>
         public virtual void MenuEvent_DeleteRow(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)
         {
             if (eventData.BeforeAction)
@@ -448,6 +448,8 @@ namespace BxLib
                 if (!bubble)
                     continue;
                 DeleteRow(rows[i]);
+                if (ContainerForm.FormMode == BxFormMode.fm_OK_MODE)
+                    ContainerForm.FormMode = BxFormMode.fm_UPDATE_MODE;
                 GridEvent_DeleteRow(rows[i], false, ref bubble);
             }
         }
