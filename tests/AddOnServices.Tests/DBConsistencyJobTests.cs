@@ -1,17 +1,21 @@
 using System;
+using System.Reflection;
 using BxDALforADONET;
 using Xunit;
 
 namespace AddOnServices.Tests
 {
-    /// <summary>Job "validate data consistency" (menu BXPPSVLDDB): the production order check reports a broken row.</summary>
+    /// <summary>Job "validate data consistency" (menu BXPPSVLDDB): the production order check reports a broken row; the user sees the findings.</summary>
+    [Collection(ClientConsole.Collection)]
     public class DBConsistencyJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
+        private readonly ClientConsole myClient;
 
-        public DBConsistencyJobTests(CompanyDatabase db)
+        public DBConsistencyJobTests(CompanyDatabase db, ClientConsole client)
         {
             myApp.BrokerConnect(db.Params);
+            myClient = client;
         }
 
         private bool Check(int docEntry, out string errors)
@@ -47,6 +51,30 @@ namespace AddOnServices.Tests
             finally
             {
                 Run("DELETE FROM [@BXPPSPRODORDEROPER] WHERE [Code] = '" + code + "'");
+            }
+        }
+
+        /// <summary>The menu's validation with a cost amount of a missing cost type: the client shows the FK finding under the outer message.</summary>
+        [Fact]
+        public void ValidationShowsItsFindings()
+        {
+            string code = "V" + new Random().Next(100000000);
+            Run("INSERT INTO [@BXPMACCCOSTAMOUNT] ([Code], [Name], [U_BXPCostType]) VALUES ('" + code + "', '" + code + "', 'N" + code + "')");
+            try
+            {
+                myClient.Run(() =>
+                {
+                    try { typeof(ValmeTor.ValmeTor).GetMethod("ValidateDBConsistency", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(myClient.AddOn, null); }
+                    catch (TargetInvocationException e) { myClient.AddOn.HandleException(e.InnerException); }   // as the client's menu event reaches it
+                    return 0;
+                });
+                string status = myClient.Send("status");
+                Assert.Contains("Error in ValidateDBConsistency, ", status);
+                Assert.Contains("@BXPMACCCOSTAMOUNT.U_BXPCostType -> @BXPMACCCOSTTYPE.Code", status);
+            }
+            finally
+            {
+                Run("DELETE FROM [@BXPMACCCOSTAMOUNT] WHERE [Code] = '" + code + "'");
             }
         }
     }

@@ -540,9 +540,13 @@ namespace BxLib
         public virtual void HandleException(Exception ex)
         {
             DebugWriteLine(ex.ToString());
-            ShowErrorText(ex.Message);
+            // the inner exceptions' messages follow the outer one (as the first commit's handlers join them)
+            string message = ex.Message;
+            for (Exception inner = ex.InnerException; inner != null; inner = inner.InnerException)
+                message = message + ", " + inner.Message;
+            ShowErrorText(message);
             if (EnableShowExceptionWindow)
-                MessageBox(ex.Message);
+                MessageBox(message);
         }
 
         // ---- menus --------------------------------------------------------------
