@@ -421,7 +421,8 @@ namespace AddOnServices.Tests
 
         /// <summary>
         /// J68 (menu BXPPMCCCPT, as the client sends it): a bill with a resource line (no item) is calculated, the result
-        /// form shows it and, once its warnings are closed, saves the ticked price into the price list.
+        /// form shows it and every cost schema line (the last with its intermediate cost) and, once its warnings are closed,
+        /// saves the ticked price into the price list.
         /// </summary>
         [Fact]
         public void ProductTreeCalculationFormShowsTheResultAndSavesThePrice()
@@ -444,6 +445,7 @@ namespace AddOnServices.Tests
             string result = Regex.Match(opened, @"form opened: (\S+) \(type BXPMCCRB\)").Groups[1].Value;
             Match warnings = Regex.Match(opened, @"form opened: (\S+) \(type BXPMACCEL\)");
             Assert.Contains("| WC-ASSY |", myClient.Send("rows " + result + " BXPLineGrd"));
+            Assert.Contains("| 30 | 3 | Manufacturing cost | 150 | IC" + myKey + " |", myClient.Send("rows " + result + " BXPLnScGrd")); // a line with an intermediate cost
             Assert.Contains("value refused", myClient.Send("setcell " + result + " BXPSchmGrd BXPSVPRC 0 Y")); // the warnings' form is open
             myClient.Send("click " + warnings.Groups[1].Value + " 1");
             myClient.Send("setcell " + result + " BXPSchmGrd BXPSVPRC 0 Y");

@@ -227,7 +227,7 @@ namespace ValmeTor.BxPPSForms
 				myIntermediateCostColumn = myPriceSchemaGrid.AddColumn(BxResourceManagerSet.Me.GetDataColumnCaption(CalcResPriceSchemaTable.IntermediateCostColumn, true)
 					, BxCoreUtility.GetNormalizedColumnName(CalcResPriceSchemaTable.IntermediateCostColumn)
 					, BoGridColumnType.gct_ComboBox
-					, BoFieldsType.ft_Integer
+					, BoFieldsType.ft_AlphaNumeric
 					, 11
 					);
 				myIntermediateCostColumn.ComboDisplayDescription = true;
@@ -312,7 +312,7 @@ namespace ValmeTor.BxPPSForms
 				myIntermediateCostInCostSchemaColumn = myCostSchemaGrid.AddColumn(BxResourceManagerSet.Me.GetDataColumnCaption(CalcResStructureCostSchemaTable.IntermadiateCostColumn, true)
 					, BxCoreUtility.GetNormalizedColumnName(CalcResStructureCostSchemaTable.IntermadiateCostColumn)
 					, BoGridColumnType.gct_ComboBox
-					, BoFieldsType.ft_Integer
+					, BoFieldsType.ft_AlphaNumeric
 					, 11
 					);
 				myIntermediateCostInCostSchemaColumn.ComboDisplayDescription = true;
