@@ -43,5 +43,21 @@ namespace AddOnServices.Tests
                 Assert.True(Convert.ToInt32(lines.Rows[0][2]) > 0);
             }
         }
+
+        /// <summary>The form's right-click entries (BoM calculation BXPCPTRS) are under the Data menu only after a right click on it, until another form's right click or its close.</summary>
+        [Fact]
+        public void RightClickShowsOnlyTheFormsEntries()
+        {
+            string bom = Regex.Match(myClient.Send("open 672"), @"opened (F_\d+)").Groups[1].Value;
+            string order = Regex.Match(myClient.Send("open 139"), @"opened (F_\d+)").Groups[1].Value;
+            myClient.Send("rclick " + bom + " 4");
+            Assert.Contains(" BXPCPTRS ", myClient.Send("menus"));
+            myClient.Send("rclick " + order + " 4");
+            Assert.DoesNotContain(" BXPCPTRS ", myClient.Send("menus"));
+            myClient.Send("rclick " + bom + " 4");
+            myClient.Send("close " + bom);
+            Assert.DoesNotContain(" BXPCPTRS ", myClient.Send("menus"));
+            myClient.Send("close " + order);
+        }
     }
 }

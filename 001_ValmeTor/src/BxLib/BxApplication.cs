@@ -293,6 +293,7 @@ namespace BxLib
                 BxFormUI registered;
                 if (myForms.TryGetValue(form.UniqueID, out registered) && registered == form)
                     myForms.Remove(form.UniqueID);
+                BxFormUI.RemoveRightClickMenus(this);
                 // a form that held others while it was open (DisableForServerForm) lets them go
                 foreach (BxFormUI client in myForms.Values)
                     client.EnableAfterServerForm(form);
@@ -427,6 +428,8 @@ namespace BxLib
             BxBubbleEvent bubbleEvent = new BxBubbleEvent();
             try
             {
+                if (eventInfo.BeforeAction)
+                    BxFormUI.RemoveRightClickMenus(this);
                 BxFormUI form = GetBxFormByID(eventInfo.FormUID);
                 if (form != null)
                     form.RightClickEventHandler(eventInfo, bubbleEvent);

@@ -99,7 +99,8 @@ namespace BxLib
 
         private string myLastObjectKey;
         private readonly List<KeyValuePair<string, string>> myGotoMenus = new List<KeyValuePair<string, string>>();
-        private readonly List<string> myRightClickMenus = new List<string>();
+        /// <summary>The entries of the last right click, on whichever form.</summary>
+        private static readonly List<string> myRightClickMenus = new List<string>();
 
         /// <summary>Loads the add-on's own data for the record the host has just loaded.</summary>
         protected virtual void LoadExtendedData(BxBusinessObjectInfo eventData, BxBubbleEvent bubbleEvent)
@@ -149,16 +150,21 @@ namespace BxLib
             myRightClickMenus.Add(menuUID);
         }
 
-        /// <summary>A right click on the form: the entries of the last one are removed, the form's own are added.</summary>
+        /// <summary>A right click on the form: the form's own entries are added (the application has removed those of the last one).</summary>
         public virtual void RightClickEventHandler(SAPbouiCOM.ContextMenuInfo eventInfo, BxBubbleEvent bubbleEvent)
         {
             if (!eventInfo.BeforeAction)
                 return;
-            foreach (string uid in myRightClickMenus)
-                if (App.MenuExists(uid))
-                    App.SBOApplication.Menus.RemoveEx(uid);
-            myRightClickMenus.Clear();
             ExtendFormRightClickMenu();
+        }
+
+        /// <summary>Removes the entries of the last right click (on any form): before each right click and when a form closes.</summary>
+        internal static void RemoveRightClickMenus(BxApplication app)
+        {
+            foreach (string uid in myRightClickMenus)
+                if (app.MenuExists(uid))
+                    app.SBOApplication.Menus.RemoveEx(uid);
+            myRightClickMenus.Clear();
         }
 
         #endregion
