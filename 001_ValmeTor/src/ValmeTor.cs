@@ -1184,7 +1184,7 @@ namespace ValmeTor {
             }
             finally
             {
-                Marshal.FinalReleaseComObject(productionOrder);
+                if (Marshal.IsComObject(productionOrder)) Marshal.FinalReleaseComObject(productionOrder);
                 productionOrder = null;
             }
             int errNo;

@@ -117,5 +117,24 @@ namespace AddOnServices.Tests
             using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, true))
                 Assert.Equal(3, Convert.ToInt32(tx.ExecuteScalar("SELECT COUNT(*) FROM [WOR1] WHERE [DocEntry] = @d AND [ItemCode] <> 'WC-ASSY' AND [U_BXPOperationReference] = CAST(@d * 10 + 3 AS CHAR)", "@d", docEntry)));
         }
+
+        /// <summary>Developer menu BXPPSTST4BERT (TestZoty314Stuff): the production order for item p1 is added through the DI API and SUCCESS shown.</summary>
+        [Fact]
+        public void BertTestAddsAProductionOrderForP1()
+        {
+            const string orders = "SELECT COUNT(*) FROM [OWOR] WHERE [ItemCode] = 'p1'";
+            int before;
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
+            {
+                if (Convert.ToInt32(tx.ExecuteScalar("SELECT COUNT(*) FROM [OITM] WHERE [ItemCode] = 'p1'")) == 0)
+                    tx.ExecuteSQL("INSERT INTO [OITM] ([ItemCode], [ItemName], [PrcrmntMtd], [DfltWH], [InvntryUom]) VALUES ('p1', 'p1', 'M', '01', 'pcs')");
+                before = Convert.ToInt32(tx.ExecuteScalar(orders));
+                tx.Commit();
+            }
+            myClient.Run(() => { myClient.AddOn.TestZoty314Stuff(); return 0; });
+            Assert.Contains("[smt_Success]: SUCCESS", myClient.Send("status"));
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, true))
+                Assert.Equal(before + 1, Convert.ToInt32(tx.ExecuteScalar(orders)));
+        }
     }
 }
