@@ -104,7 +104,7 @@ namespace BxPPSDALModules
             row.Duration = BxCoreUtility.DoubleToDecimal((toDateTime - fromDateTime).TotalSeconds);
             row.IsOvertime = !shift.IsNull(shift.Table.Columns["IsOvertime"]) && shift.IsOvertime;
             row.IsProductive = shift.IsNull(shift.Table.Columns["IsProductive"]) || shift.IsProductive;
-            row.ProductiveRatio = shift.IsNull(shift.Table.Columns["ProductiveRatio"]) ? 1m : shift.ProductiveRatio;
+            row.ProductiveRatio = shift.IsNull(shift.Table.Columns["ProductiveRatio"]) ? 1m : shift.ProductiveRatio / 100m; // the shift's ratio is a percentage, the segment's a factor
             row.IsUnlimited = resRow.Table.Columns.Contains("IsUnlimited") && !resRow.IsNull(resRow.Table.Columns["IsUnlimited"]) && resRow.IsUnlimited;
             row.IsFree = true;
             row.IsClosed = false;
