@@ -73,9 +73,15 @@ namespace BxLib
                 DisplayValidationException(ex);
                 bubbleEvent.Value = false;
             }
+            catch (Exception)
+            {
+                bubbleEvent.Value = false;
+                throw;
+            }
         }
 
-        /// <summary>Checks the record before it is stored; a BxValidationException stops the store with its message.</summary>
+        /// <summary>Checks the record before it is stored; an exception stops the store (a BxValidationException with its message
+        /// on the status bar, any other as the application shows an exception).</summary>
         public virtual void ValidateFormData(BxUTObject boToValidate, bool forUpdate)
         {
         }
