@@ -159,8 +159,9 @@ namespace BxPPSBLLModules
                 }
                 if (!BxCoreUtility.IsEmpty(warehouseCode))
                     InTransaction(dbParams, tx => Execute(tx, "UPDATE \"OITM\" SET \"DfltWH\" = @1 WHERE \"ItemCode\" = @0", operation.OperationCode, warehouseCode));
-                // the operation item plays the operation's role (the item master and the BoM tell operations by it)
-                InTransaction(dbParams, tx => Execute(tx, "UPDATE \"OITM\" SET " + Q(BxPPSDataSet.Me.Items.ItemRoleColumn) + " = @1 WHERE \"ItemCode\" = @0", operation.OperationCode, BxPPSDataSet.VVItemRoleEnum.Operation));
+                // the operation item plays the operation's role (the item master and the BoM tell operations by it); its
+                // inventory unit is the operation's time unit (a BoM line's quantity is the job time in it)
+                InTransaction(dbParams, tx => Execute(tx, "UPDATE \"OITM\" SET " + Q(BxPPSDataSet.Me.Items.ItemRoleColumn) + " = @1, " + Q(BxPPSDataSet.Me.Items.InventoryUOMSBOColumn) + " = @2 WHERE \"ItemCode\" = @0", operation.OperationCode, BxPPSDataSet.VVItemRoleEnum.Operation, operation.OperationTimeUoM));
             }
             InTransaction(dbParams, tx =>
             {
@@ -199,6 +200,7 @@ namespace BxPPSBLLModules
                 requirement.Feature = operation.WorkCenterFeatureTrans;
                 requirement.PreferredWorkCenter = operation.IsPreferredWorkCenterTransNull() ? "" : operation.PreferredWorkCenterTrans;
                 requirement.IsMandatoryResource = !operation.IsIsMandatoryWorkCenterTransNull() && operation.IsMandatoryWorkCenterTrans;
+                requirement.IsNeededForSetup = requirement.IsNeededForJob = requirement.IsNeededForTeardown = true; // as the requirements grid gives a new row
                 requirement.HasBeenDeleted = false;
                 if (workCenter.Count == 0)
                 {
