@@ -155,8 +155,8 @@ namespace BxDALforADONET
         {
             DataTable result = new DataTable();
             using (MySqlCommand cmd = CreateCommand(sql, parameters))
-            using (MySqlDataReader reader = cmd.ExecuteReader())
-                result.Load(reader);
+            using (MySqlDataAdapter adapter = new MySqlDataAdapter(cmd))
+                adapter.Fill(result);
             return result;
         }
 

@@ -8,6 +8,7 @@ using BxDALInterfaces;
 using BxLib;
 using BxLibCore;
 using BxPPSDataSets;
+using BxPPSDataSets.DataObjects;
 
 namespace BxPPSBLLModules
 {
@@ -135,7 +136,7 @@ namespace BxPPSBLLModules
             BxPPSDataSet.ProductionOrderOperationResourceRequirementsDataTable requirements = new BxPPSDataSet.ProductionOrderOperationResourceRequirementsDataTable();
             BxPPSDataSet.ProductionOrdersDataTable orders = new BxPPSDataSet.ProductionOrdersDataTable();
             BxPPSDataSet.ProductionOrders_LinesDataTable lines = new BxPPSDataSet.ProductionOrders_LinesDataTable();
-            return Fill(dbParams, t, And(
+            Fill(dbParams, t, And(
                     Q(t.ResourceTypeColumn) + " = @0",
                     BxCoreUtility.IsEmpty(resourceCode) ? null : Q(ResourceCodeColumn(t, resourceType)) + " = @1",
                     BxCoreUtility.IsEmpty(dateTo) ? null : Q(t.DateFromColumn) + " <= @3",
@@ -147,6 +148,31 @@ namespace BxPPSBLLModules
                         + " = @6 AND " + Q(lines.LineNumberSBOColumn) + " = @7)",
                     BxCoreUtility.IsEmpty(operationCode) ? null : Q(t.ProductionOrderOperationIDColumn) + " IN (SELECT " + Q(operations.CodeColumn) + " FROM " + Q(operations) + " WHERE " + Q(operations.OperationCodeColumn) + " = @8)"),
                 AllocationOrder(t), resourceType, resourceCode, dateFrom.Date, dateTo.Date, featureCode, productCode, docEntry, docLine, operationCode);
+            // what the view shows beside the allocation: the resource's name, its requirement's feature, the operation (its item's name) and its order's product
+            foreach (BxPPSDataSet.ResourceAllocationRow row in t)
+            {
+                BxPPSDataSet.IResourceRow resource = BxCoreUtility.IsEmpty(row.ResourceCodeTrans) ? null : ResourceGetByCode(dbParams, row.ResourceCodeTrans, row.ResourceType);
+                if (resource != null)
+                    row[row.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter ? t.WorkCenterNameTransColumn : row.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.EmpResource ? t.EmpResourceNameTransColumn
+                        : row.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Tool ? t.ToolNameTransColumn : t.ConstraintNameTransColumn] = ((DataRow)resource)["Name"];
+                BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectRow requirement = row.IsRequirementCodeNull() ? null : ProdOrderOperationResourceRequirementsGetByCode(dbParams, row.RequirementCode);
+                BxPPSDataSet.ResourceFeatureRow feature = requirement == null ? null : ResourceFeatureGetByCode(dbParams, requirement.Feature);
+                if (feature != null)
+                {
+                    row.FeatureTrans = feature.Code;
+                    row[t.FeatureNameTransColumn] = feature[feature.Table.Columns["Name"]];
+                }
+                BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation = row.IsProductionOrderOperationIDNull() ? null : ProdOrderOperationGetByCode(dbParams, row.ProductionOrderOperationID);
+                if (operation != null)
+                {
+                    BxPPSDataSet.ItemsRow item = ItemsGetByItemCode(dbParams, operation.OperationCode);
+                    row.OperationCodeTrans = operation.OperationCode;
+                    row.OperationNameTrans = item == null ? "" : item.ItemNameSBO;
+                    row.MainProductCodeTrans = operation.MainProductCode;
+                }
+            }
+            t.AcceptChanges();
+            return t;
         }
 
         /// <summary>The allocations of the segments' work centers that are unavailabilities or belong to one of the segments.</summary>

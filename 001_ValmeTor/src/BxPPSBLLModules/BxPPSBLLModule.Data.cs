@@ -138,7 +138,7 @@ namespace BxPPSBLLModules
                     if (order == null)
                         continue;
                     line.DocNumberTrans = order.DocumentNumberSBO;
-                    if (line.IsNull(lines.DueDateColumn))
+                    if (line.IsNull(lines.DueDateColumn) || BxCoreUtility.IsNullDate(line.DueDate))
                     {
                         line.DueDate = order.DueDateSBO;
                         line.DueTime = order.DueTime;

@@ -79,7 +79,8 @@ namespace BxLib
 
     /// <summary>
     /// Option buttons of which one is selected, in rows of `columns`; each option has a value and a
-    /// caption, Selected is the value of the selected one. The option items are uid + number.
+    /// caption, Selected is the value of the selected one. Each option item is named by its value; all are
+    /// bound to the group's data source, which holds the selected value (choosing one clears the others).
     /// </summary>
     public class BxOptionButtonGroup : BxUIComponent
     {
@@ -102,8 +103,9 @@ namespace BxLib
 
         public SAPbouiCOM.Item Add(string value, string caption)
         {
-            SAPbouiCOM.Item item = AddSBOItem(myUID + myItems.Count, BoFormItemTypes.it_CHECK_BOX);
+            SAPbouiCOM.Item item = AddSBOItem(value, BoFormItemTypes.it_CHECK_BOX);
             CheckBox option = (CheckBox)item.Specific;
+            option.DataBind.SetBound(true, "", myDataSourceUID);
             option.Caption = caption;
             option.ValOn = value;
             option.ValOff = "";
@@ -126,8 +128,7 @@ namespace BxLib
             }
             set
             {
-                for (int i = 0; i < myItems.Count; i++)
-                    ((CheckBox)myItems[i].Specific).Checked = myValues[i] == value;
+                ContainerForm.SBOForm.DataSources.UserDataSources.Item(myDataSourceUID).ValueEx = value ?? "";
             }
         }
 
