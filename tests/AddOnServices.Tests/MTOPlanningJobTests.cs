@@ -41,7 +41,7 @@ namespace AddOnServices.Tests
             }
         }
 
-        /// <summary>The picker (BxMTOScn) refuses OK without a picked line; OK on the loaded line of the item plans it into recommendations and references of the new scenario.</summary>
+        /// <summary>The picker (BxMTOScn) refuses OK without a picked line; OK on the loaded line of the item plans it into recommendations and references of the new scenario and opens their report.</summary>
         [Fact]
         public void PickedSalesOrderLineIsPlannedIntoRecommendationsOfTheScenario()
         {
@@ -65,7 +65,9 @@ namespace AddOnServices.Tests
             myClient.Send("click " + form + " BTLoadSOs");
             myClient.Send("setcell " + form + " SOLGrid SelectedTrans 0 Y");
             string answer = myClient.Send("click " + form + " 1");
-            myClient.Send("close " + Regex.Match(answer, @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value);
+            string report = Regex.Match(answer, @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value;
+            Assert.Contains("BXMTOGRPB", myClient.Send("items " + report)); // the report knows its scenario
+            myClient.Send("close " + report);
 
             Assert.True(myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).IsMTO);
             BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow reference = myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, myKey).Cast<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow>().Single();

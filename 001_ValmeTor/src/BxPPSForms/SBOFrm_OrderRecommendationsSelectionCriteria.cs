@@ -68,7 +68,7 @@ namespace ValmeTor.BxPPSForms
                 SetFieldValue(UID_VendorCodeFrom, "");
                 SetFieldValue(UID_VendroCodeTo, "");
                 ((SAPbouiCOM.ComboBox)(FindItem(UID_VendroGroup).Specific)).Select(0);
-                ((SAPbouiCOM.ComboBox)(FindItem(UID_Scenario).Specific)).Select(myScenarioAbsEntry.ToString());
+                ((SAPbouiCOM.ComboBox)(FindItem(UID_Scenario).Specific)).Select(myScenarioAbsEntry.ToString(), SAPbouiCOM.BoSearchKey.psk_ByValue);
                 // OK runs the press handler below, which posts the scenario and refresh data
                 // before the form is closed.
                 ClickOKButton();  
