@@ -48,7 +48,7 @@ namespace AddOnServices.Tests
                 reference.TopSalesOrderDocEntry = docEntry;
                 reference.TopOrderDocLine = 0;
                 reference.TopOrderLineDueDate = due;
-                reference.ScheduledDate = due.AddDays(daysLate);
+                reference.ScheduledDate = due; // as planned: the made order's own date counts
                 if (daysLate < 40)
                     reference.ProductionOrderDocEntry = reference.ProductionOrderDocNumber = int.Parse(company.GetNewObjectKey());
                 reference.OrderType = BxPPSDataSet.VVOrderTypeEnum.ProductionOrder;

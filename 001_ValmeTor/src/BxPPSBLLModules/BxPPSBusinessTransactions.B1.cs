@@ -347,11 +347,15 @@ namespace ValmeTor.BusinessServiceFramework
             BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable table = BxCoreUtility.IsNullInt(docEntry) // the menu names no top order: all of them
                 ? Module(dbParams).FillWhere(dbParams, new BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable(), null, "[Code]")
                 : SOLReferences_QueryForSalesOrProdOrPurchOrder(dbParams, topOrderType, true, false, docEntry, lineNumber);
+            SOLReferences_QueryRelatedDocuments(dbParams, table, out _, out _, out BxPPSDataSet.PurchaseOrders_LinesDataTable purchaseOrderLines, out BxPPSDataSet.ProductionOrdersDataTable productionOrders);
             foreach (BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow row in table.Cast<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow>().ToList())
             {
-                // the report compares the order made for the reference (production or purchase order) with its top order
-                bool problem = !row.IsNull("ScheduledDate") && !row.IsNull("TopOrderLineDueDate") && (!BxCoreUtility.IsEmpty(row["ProductionOrderDocEntry"]) || !BxCoreUtility.IsEmpty(row["PurchaseOrderDocEntry"]))
-                    && (row.ScheduledDate > row.TopOrderLineDueDate.AddDays(lateDays) || row.ScheduledDate < row.TopOrderLineDueDate.AddDays(-earlyDays));
+                // the report compares the order made for the reference (its purchase order line, else its production order) with its top order, by the made order's date as the report's grid does
+                BxPPSDataSet.PurchaseOrders_LinesRow purchaseLine = purchaseOrderLines.FindRowByDocEntryAndLineNumber(row.PurchaseOrderDocEntry, row.PurchaseOrderDocLine);
+                BxPPSDataSet.ProductionOrdersRow made = productionOrders.FindRowByDocEntry(row.ProductionOrderDocEntry);
+                DateTime madeDate = purchaseLine != null ? purchaseLine.RowDeliveryDateSBO : made != null ? made.DueDateSBO : BxCoreUtility.NULL_Date;
+                bool problem = !BxCoreUtility.IsEmpty(madeDate) && !row.IsNull("TopOrderLineDueDate")
+                    && (madeDate > row.TopOrderLineDueDate.AddDays(lateDays) || madeDate < row.TopOrderLineDueDate.AddDays(-earlyDays));
                 if (!problem)
                     row.Delete();
             }
