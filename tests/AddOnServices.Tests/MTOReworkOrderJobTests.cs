@@ -70,6 +70,7 @@ namespace AddOnServices.Tests
             Assert.Equal(SAPbobsCOM.BoProductionOrderTypeEnum.bopotSpecial, order.ProductionOrderType);
             Assert.Equal(myKey, order.UserFields.Fields.Item("U_BXPMTOScenario").Value);
             Assert.Equal("SCREW", order.Lines.ItemNo);
+            Assert.Equal(SAPbobsCOM.ProductionItemType.pit_Item, order.Lines.ItemType); // a type the add-on's readers know
             BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow[] scenario = myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, myKey).Cast<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow>().ToArray();
             Assert.Contains(scenario, r => r.ProductionOrderDocEntry == baseOrder && r.IsNull("ParentProdOrderDocEntry"));
             Assert.Contains(scenario, r => r.ProductionOrderDocEntry == rework && r.ParentProdOrderDocEntry == baseOrder && r.ItemCode == myKey);

@@ -2590,7 +2590,7 @@ public class SBOFrm_ProductionOrder : SBOFrm_BoMOrProdOrder
 						// Each line is filled at the current index and then Add appends the next
 						// one.
 						prodOrder.Obj.Lines.SetCurrentLine(x);
-						prodOrder.Obj.Lines.ItemType = default(SAPbobsCOM.ProductionItemType);
+						prodOrder.Obj.Lines.ItemType = SAPbobsCOM.ProductionItemType.pit_Item;
 						prodOrder.Obj.Lines.ItemNo = bomLine.ItemCodeSBO;
 						prodOrder.Obj.Lines.PlannedQuantity = (double) bomLine.QuantitySBO;
 						prodOrder.Obj.Lines.Warehouse = bomLine.WarehouseSBO;
