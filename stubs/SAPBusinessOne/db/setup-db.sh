@@ -39,3 +39,5 @@ mariadb "$db" -e "INSERT IGNORE INTO OPLN (ListNum, ListName) VALUES (1, 'Base P
 # every company has a primary numbering series for its documents, the default of each object (ONNM)
 mariadb "$db" -e "INSERT IGNORE INTO NNM1 (ObjectCode, Series, SeriesName, NextNumber, IsManual) SELECT o, 1, 'Primary', 1, 'N' FROM (SELECT '13' o UNION SELECT '17' UNION SELECT '18' UNION SELECT '20' UNION SELECT '21' UNION SELECT '22' UNION SELECT '23' UNION SELECT '60' UNION SELECT '67' UNION SELECT '112') s;
   INSERT IGNORE INTO ONNM (ObjectCode, DfltSeries) SELECT o, 1 FROM (SELECT '13' o UNION SELECT '17' UNION SELECT '18' UNION SELECT '20' UNION SELECT '21' UNION SELECT '22' UNION SELECT '23' UNION SELECT '60' UNION SELECT '67' UNION SELECT '112') s"
+# a business partner made before OCRD had the currency trades in the company's local currency
+mariadb "$db" -e "UPDATE OCRD SET Currency = (SELECT MainCurncy FROM OADM) WHERE Currency IS NULL"
