@@ -1,4 +1,5 @@
 using System;
+using BxDALforADONET;
 using System.Text.RegularExpressions;
 using BxLibCore;
 using BxPPSDataSets;
@@ -19,14 +20,28 @@ namespace AddOnServices.Tests
             myClient = client;
         }
 
-        /// <summary>OK of the parameter form (go-to BXCSO) closes it and shows the calculation of the order's lines.</summary>
+        /// <summary>OK of the parameter form (go-to BXCSO) closes it and shows the price the item's price schema makes of the cost of its tree (2 x 40 material, cost + 50 %); Accept prices writes it into the order.</summary>
         [Fact]
         public void ParameterFormGivesWayToTheResultsOfTheLines()
         {
+            string key = "C" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
+            {
+                tx.ExecuteSQL("INSERT INTO [@BXPMACCCOSTSCHEMA] (Code, Name) VALUES (@k, @k)", "@k", key);
+                tx.ExecuteSQL("INSERT INTO [@BXPMACCCOSTSCHEMALINE] (Code, Name, U_BXPCostSchema, U_BXPDescription, U_BXPLineID, U_BXPLineNo, U_BXPSourceField0) VALUES (@k, @k, @k, 'Material', 1, 10, 'MaterialCost')", "@k", key);
+                tx.ExecuteSQL("INSERT INTO [@BXPMACCPRICESCHEMA] (Code, Name) VALUES (@k, @k)", "@k", key);
+                tx.ExecuteSQL("INSERT INTO [@BXPMACCPRICESCHEMALINE] (Code, Name, U_BXPPriceSchema, U_BXPDescription, U_BXPFormula, U_BXPLineID, U_BXPLineNo, U_BXPPriceList) VALUES (@k, @k, @k, 'Sales price', 'ROUND(Cost * 1.5; 2)', 1, 10, 1)", "@k", key);
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, TreeType, PrcrmntMtd, DfltWH, InvntryUom, U_BXPCostSchema, U_BXPPriceSchema) VALUES (@k, @k, 'P', 'M', '01', 'pcs', @k, @k)", "@k", key);
+                tx.ExecuteSQL("INSERT INTO OITT (Code, TreeType, Qauntity, ToWH) VALUES (@k, 'P', 1, '01')", "@k", key);
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, InvntryUom) VALUES (@m, @m, 'pcs')", "@m", "M" + key);
+                tx.ExecuteSQL("INSERT INTO ITM1 (ItemCode, PriceList, Price, Currency) VALUES (@m, 1, 40, 'EUR')", "@m", "M" + key);
+                tx.ExecuteSQL("INSERT INTO ITT1 (Father, ChildNum, VisOrder, Code, Quantity, Warehouse, Type, U_BXPRowType) VALUES (@k, 0, 0, @m, 2, '01', 4, 1)", "@k", key, "@m", "M" + key);
+                tx.Commit();
+            }
             SAPbobsCOM.Documents order = (SAPbobsCOM.Documents)myApp.DICompany._DICompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
             order.CardCode = "C1000";
             order.DocDueDate = DateTime.Today.AddDays(10);
-            order.Lines.ItemCode = "BIKE";
+            order.Lines.ItemCode = key;
             order.Lines.Quantity = 2;
             Assert.Equal(0, order.Add());
             int docEntry = int.Parse(myApp.DICompany._DICompany.GetNewObjectKey());
@@ -37,10 +52,12 @@ namespace AddOnServices.Tests
             Assert.Contains("form closed: " + form, answer);
             Assert.DoesNotContain("[smt_Error]", answer);
             string lines = "";
-            for (int wait = 0; wait < 60 && !lines.Contains("| BIKE |"); wait++, System.Threading.Thread.Sleep(500))
+            for (int wait = 0; wait < 60 && !lines.Contains("| " + key + " |"); wait++, System.Threading.Thread.Sleep(500))
                 lines = myClient.Send("rows " + results + " BXPCSGRD"); // the results calculate in a thread of their own
-            Assert.Contains("| BIKE | City bike | 2 |", lines);
-            myClient.Send("close " + results);
+            Assert.Contains("| " + key + " | " + key + " | 2 |  | 2 | Base Price | 120 | EUR | Y | Calculated |", lines);
+            Assert.Contains("form closed: " + results, myClient.Send("click " + results + " BXPBTNAP"));
+            Assert.True(order.GetByKey(docEntry));
+            Assert.Equal(120d, order.Lines.UnitPrice, 4);
         }
 
         [Fact]
