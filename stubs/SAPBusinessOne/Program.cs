@@ -38,6 +38,7 @@ namespace SAPBusinessOne
             theApp.MenuAction = theForms.OnMenu;
             theApp.AfterItemEvent += theForms.OnAfterItemEvent;
             theApp.ClientItemAction += theForms.OnClientItemAction;
+            theApp.ClientItemAction += theForms.OnMoreClientItemAction;
             theApp.DICompanyFactory = NewDICompany;
             theApp.QueryRunner = RunQuery;
             theApp.ActiveXFactory = CreateActiveX;

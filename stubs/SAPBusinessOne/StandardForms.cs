@@ -8,7 +8,7 @@ using SAPbouiCOM.Host;
 
 namespace SAPBusinessOne
 {
-    public class StandardForms
+    public partial class StandardForms
     {
         private readonly ApplicationHost myApp;
 
@@ -190,7 +190,7 @@ namespace SAPBusinessOne
         {
             string[] r = theRecords[f.TypeEx];
             var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item(r[0]);
-            var matrix = (MatrixHost)f.ItemsHost.Get(f.TypeEx == "65214" ? "13" : "38").Specific;
+            var matrix = (MatrixHost)f.ItemsHost.Get(LinesMatrix(f.TypeEx)).Specific;
             matrix.FlushToDataSource();
             var lines = (DBDataSourceHost)f.DataSources.DBDataSources.Item(r[2]);
             var company = (SAPbobsCOM.Company)myApp.DICompanyFactory();
@@ -203,6 +203,7 @@ namespace SAPBusinessOne
                 if (head.GetValue("DocDueDate", 0) != "") doc.DocDueDate = Date(head.GetValue("DocDueDate", 0));
                 if (head.GetValue("Comments", 0) != "") doc.Comments = head.GetValue("Comments", 0);
                 CopyUserFields(head, 0, doc.UserFields);
+                if (f.TypeEx == "60091" || f.TypeEx == "60092") doc.ReserveInvoice = SAPbobsCOM.BoYesNoEnum.tYES;
                 int n = 0;
                 for (int i = 0; i < lines.Size; i++)
                 {
@@ -214,6 +215,7 @@ namespace SAPBusinessOne
                     if (lines.GetValue("ShipDate", i) != "") doc.Lines.ShipDate = Date(lines.GetValue("ShipDate", i));
                     if (lines.GetValue("Price", i) != "") doc.Lines.UnitPrice = Num(lines.GetValue("Price", i));
                     if (f.TypeEx == "65214" && lines.GetValue("BaseEntry", i) != "") { doc.Lines.BaseType = int.Parse(lines.GetValue("BaseType", i)); doc.Lines.BaseEntry = int.Parse(lines.GetValue("BaseEntry", i)); }
+                    if (f.TypeEx == "65213" && lines.GetValue("BaseEntry", i) != "") { doc.Lines.BaseType = 202; doc.Lines.BaseEntry = int.Parse(lines.GetValue("BaseEntry", i)); doc.Lines.BaseLine = int.Parse(lines.GetValue("BaseLine", i)); }
                     CopyUserFields(lines, i, doc.Lines.UserFields);
                 }
                 for (; n < doc.Lines.Count; n++) { doc.Lines.SetCurrentLine(n); doc.Lines.ItemCode = ""; }
@@ -287,7 +289,7 @@ namespace SAPBusinessOne
             if (f.TypeEx == "65211") { head.SetValue("Status", 0, "P"); head.SetValue("Type", 0, "S"); }
             if (f.ObjectType != "") head.SetValue("Series", 0, DefaultSeries(f.ObjectType));
             ((DBDataSourceHost)f.DataSources.DBDataSources.Item(r[2])).Clear(); ((DBDataSourceHost)f.DataSources.DBDataSources.Item(r[2])).InsertRecord(0);
-            var matrix = (MatrixHost)f.ItemsHost.Get(f.TypeEx == "65211" ? "37" : f.TypeEx == "672" ? "3" : f.TypeEx == "65214" ? "13" : "38").Specific;
+            var matrix = (MatrixHost)f.ItemsHost.Get(f.TypeEx == "65211" ? "37" : f.TypeEx == "672" ? "3" : LinesMatrix(f.TypeEx)).Specific;
             matrix.Clear();
             if (f.TypeEx != "65211") matrix.AddRow(1);
         }
@@ -359,6 +361,7 @@ namespace SAPBusinessOne
             Popup(top, "5888", "Window");
             MenusHost help = Popup(top, "6144", "Help");
             help.Add(DemoMessageBoxMenu, "Message Box (stand-in demo)", BoMenuType.mt_STRING, -1);
+            BuildMoreMenus();
         }
 
         /// <summary>Stand-in's own entry: shows a message box (for trying a script's or a person's answer to one).</summary>
@@ -387,7 +390,8 @@ namespace SAPBusinessOne
             else if (uid == "1282") active.Mode = BoFormMode.fm_ADD_MODE;
         }
 
-        public static readonly string[] Types = { "169", "65211", "672", "150", "139", "149", "142", "143", "182", "65214", "65200", "65217", "65215", "540010007", "60100" };
+        public static readonly string[] Types = { "169", "65211", "672", "150", "139", "149", "142", "143", "182", "65214", "65200", "65217", "65215", "540010007", "60100",
+            "65213", "133", "140", "60091", "60092", "10022", "540000988", "1470000200", "940", "1470000002", "810" };
 
         /// <summary>Opens a system form of the given type (et_FORM_LOAD to the add-ons); null if one stopped it.</summary>
         public FormHost Open(string type)
@@ -457,6 +461,7 @@ namespace SAPBusinessOne
                 case "142":
                 case "143":
                 case "182":
+                case "133": case "140": case "60091": case "60092": case "540000988": case "1470000200":
                     string head = theRecords[type][0], lines = theRecords[type][2];
                     f.Title = type == "139" ? "Sales Order" : type == "149" ? "Sales Quotation" : type == "142" ? "Purchase Order" : type == "143" ? "Goods Receipt PO" : "Goods Return";
                     f.ObjectType = ((int)theDocuments[type]).ToString();
@@ -525,6 +530,7 @@ namespace SAPBusinessOne
                     f.Title = "Form " + type;
                     break;
             }
+            BuildMore(f, type);
             if (type != "169")
             {
                 Button(f, "1", "OK");
@@ -597,6 +603,7 @@ namespace SAPBusinessOne
         public Action OkButtonAction(FormHost f)
         {
             if (f.TypeEx == "65215") return () => Open("65217");
+            if (f.TypeEx == "10022") return () => ChooseDocument(f);
             return null;
         }
 

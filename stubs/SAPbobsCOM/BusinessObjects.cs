@@ -388,7 +388,8 @@ namespace SAPbobsCOM
             { BoObjectTypes.oInvoices, new[] { "OINV", "INV1" } }, { BoObjectTypes.oPurchaseInvoices, new[] { "OPCH", "PCH1" } },
             { BoObjectTypes.oInventoryGenEntry, new[] { "OIGN", "IGN1" } }, { BoObjectTypes.oInventoryGenExit, new[] { "OIGE", "IGE1" } },
             { BoObjectTypes.oStockTransfer, new[] { "OWTR", "WTR1" } }, { BoObjectTypes.oPurchaseQuotations, new[] { "OPQT", "PQT1" } },
-            { BoObjectTypes.oPurchaseDeliveryNotes, new[] { "OPDN", "PDN1" } }, { BoObjectTypes.oPurchaseReturns, new[] { "ORPD", "RPD1" } }
+            { BoObjectTypes.oPurchaseDeliveryNotes, new[] { "OPDN", "PDN1" } }, { BoObjectTypes.oPurchaseReturns, new[] { "ORPD", "RPD1" } },
+            { BoObjectTypes.oDeliveryNotes, new[] { "ODLN", "DLN1" } }, { BoObjectTypes.oPurchaseRequest, new[] { "OPRQ", "PRQ1" } }
         };
         private readonly BoObjectTypes myType;
         internal Documents(Company co, BoObjectTypes type) : base(co, theTables[type][0], "DocEntry", theTables[type][1], "DocEntry")
@@ -407,6 +408,8 @@ namespace SAPbobsCOM
         public BoStatus DocumentStatus { get { return Head.Str("DocStatus") == "C" ? BoStatus.bost_Close : BoStatus.bost_Open; } }
         public BoYesNoEnum Cancelled { get { return Head.Str("CANCELED") == "Y" ? BoYesNoEnum.tYES : BoYesNoEnum.tNO; } }
         public Document_Lines Lines { get { return new Document_Lines(this); } }
+        /// <summary>A reserve invoice (A/R in OINV, A/P in OPCH) is an invoice with isIns 'Y'.</summary>
+        public BoYesNoEnum ReserveInvoice { get { return Head.Str("isIns") == "Y" ? BoYesNoEnum.tYES : BoYesNoEnum.tNO; } set { Head.Set("isIns", value == BoYesNoEnum.tYES ? "Y" : "N"); } }
         public bool GetByKey(int DocEntry) { return Load(DocEntry, "LineNum"); }
 
         private static bool IsLine(RowData l) { return l.Str("ItemCode") != ""; }
@@ -465,6 +468,8 @@ namespace SAPbobsCOM
         /// <summary>The base document (202: production order) and its DocEntry; Add fills the line's BaseRef with the base's DocNum.</summary>
         public int BaseType { get { return (int)L.Num("BaseType"); } set { L.Set("BaseType", value); } }
         public int BaseEntry { get { return (int)L.Num("BaseEntry"); } set { L.Set("BaseEntry", value); } }
+        /// <summary>The base document's line (an issue for production: the production order's component line, WOR1.LineNum).</summary>
+        public int BaseLine { get { return (int)L.Num("BaseLine"); } set { L.Set("BaseLine", value); } }
     }
 
     public class Items : BusinessObject

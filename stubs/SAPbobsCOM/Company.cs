@@ -196,6 +196,8 @@ namespace SAPbobsCOM
                 case BoObjectTypes.oPurchaseQuotations:
                 case BoObjectTypes.oPurchaseDeliveryNotes:
                 case BoObjectTypes.oPurchaseReturns:
+                case BoObjectTypes.oDeliveryNotes:
+                case BoObjectTypes.oPurchaseRequest:
                     return new Documents(this, Object);
             }
             throw new COMException("Business object not supported: " + Object, -1);

@@ -7,7 +7,8 @@ namespace SAPbobsCOM
         oBusinessPartners = 2, oItems = 4, oUsers = 12, oInvoices = 13, oPurchaseInvoices = 18, oOrders = 17,
         oPurchaseOrders = 22, oQuotations = 23, oItemGroups = 52, oInventoryGenEntry = 59, oProductTrees = 66,
         oDrafts = 112, oPurchaseDeliveryNotes = 20, oPurchaseReturns = 21, oInventoryGenExit = 60, oStockTransfer = 67, oPurchaseQuotations = 540000006,
-        oUserFields = 152, oUserTables = 153, oEmployeesInfo = 171, oProductionOrders = 202, BoRecordset = 300
+        oUserFields = 152, oUserTables = 153, oEmployeesInfo = 171, oProductionOrders = 202, BoRecordset = 300,
+        oDeliveryNotes = 15, oPurchaseRequest = 1470000113
     }
     public enum BoWfTransOpt { wf_Commit = 0, wf_RollBack = 1 }
     /// <summary>Client releases a feature check names.</summary>
