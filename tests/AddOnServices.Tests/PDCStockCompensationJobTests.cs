@@ -2,11 +2,12 @@ using System;
 using System.Text.RegularExpressions;
 using BxDALforADONET;
 using BxDALInterfaces;
+using BxPPSLocalization;
 using Xunit;
 
 namespace AddOnServices.Tests
 {
-    /// <summary>Job "receipt from production: stock compensation" (SAP form 65214): a receipt entered in the client's form, after which SBOFrm_ReceiptFromProduction compensates stock.</summary>
+    /// <summary>Job "receipt from production: stock compensation" (SAP form 65214): a receipt entered in the client's form, after which SBOFrm_ReceiptFromProduction compensates stock; the issue for production (65213) extended alike.</summary>
     [Collection(ClientConsole.Collection)]
     public class PDCStockCompensationJobTests : IClassFixture<CompanyDatabase>
     {
@@ -41,6 +42,24 @@ namespace AddOnServices.Tests
             using (BxADONETTransaction tx = new BxADONETTransaction(myParams, true))
                 Assert.Equal(8m, Convert.ToDecimal(tx.ExecuteScalar("SELECT SUM(l.[Quantity]) FROM [OIGN] d JOIN [IGN1] l ON l.[DocEntry] = d.[DocEntry]"
                     + " WHERE d.[Comments] = @comment AND l.[ItemCode] = 'SCREW'", "@comment", "BX compensation " + order.DocEntry)));
+        }
+
+        /// <summary>The issue for production (65213, menu 4373) opens extended by SBOFrm_IssueForProduction; an issue typed on an order's component line is stored on that line.</summary>
+        [Fact]
+        public void IssueForProductionIsExtendedAndStoredOnItsOrderLine()
+        {
+            PDCOrder order = new PDCOrder(myParams, myKey);
+            string form = Regex.Match(myClient.Send("menu 4373"), @"form opened: (F_\d+)").Groups[1].Value;
+            Assert.Contains(form + "  type 65213  'Issue for Production" + L.ExtendedByMelnomexBX + "'", myClient.Send("forms"));
+            myClient.Send("setcell " + form + " 13 61 1 " + order.DocNum);
+            myClient.Send("setcell " + form + " 13 60 1 2");
+            myClient.Send("setcell " + form + " 13 9 1 5");
+            Assert.Contains("[smt_Success]", myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
+
+            using (BxADONETTransaction tx = new BxADONETTransaction(myParams, true))
+                Assert.Equal("SCREW 5", Convert.ToString(tx.ExecuteScalar("SELECT CONCAT([ItemCode], ' ', ROUND([Quantity])) FROM [IGE1] WHERE [BaseType] = 202 AND [BaseEntry] = @entry AND [BaseLine] = 2",
+                    "@entry", order.DocEntry)));
         }
     }
 }
