@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using BxPPSBOImplementations;
 using BxPPSDataSets;
 using Xunit;
@@ -66,6 +68,39 @@ namespace AddOnServices.Tests
             rows = myClient.Send("rows " + form + " SORefGrid");
             myClient.Send("close " + form);
             Assert.Contains(myKey, rows);
+        }
+
+        /// <summary>
+        /// The purchase quotation (540000988, menu 39698) opens on the number left in the post office (SBOFrm_PurchaseQuotation);
+        /// what its go-to BXMTOSRF calls after its licence check opens the references on the selected row's line.
+        /// </summary>
+        [Fact]
+        public void PurchaseQuotationOpensOnItsNumberAndItsRowLeadsToItsReferences()
+        {
+            SAPbobsCOM.Documents quotation = (SAPbobsCOM.Documents)myApp.DICompany._DICompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oPurchaseQuotations);
+            quotation.CardCode = "C1000";
+            quotation.Lines.ItemCode = "FRAME";
+            quotation.Lines.Quantity = 2;
+            Assert.Equal(0, quotation.Add());
+            quotation.GetByKey(int.Parse(myApp.DICompany._DICompany.GetNewObjectKey()));
+
+            myClient.Run(() => myClient.AddOn.ServiceManager.PostOffice.PuQ_PurchaseQuotationDocNumToDisplayWhenPuQFormOpened = quotation.DocNum);
+            string form = Regex.Match(myClient.Send("menu 39698"), @"form opened: (F_\d+)").Groups[1].Value;
+            Assert.Contains("8  it_EDIT = '" + quotation.DocNum + "'", myClient.Send("items " + form));
+            myClient.Send("select " + form + " 38 1");
+            string references = myClient.Open(() =>
+            {
+                BxLib.BxFormUI wrapper = myClient.AddOn.GetBxFormByID(form);
+                const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+                int row = ((SAPbouiCOM.Matrix)wrapper.GetType().GetProperty("Matrix", flags).GetValue(wrapper)).GetNextSelectedRow();
+                int line = (int)wrapper.GetType().GetMethod("GetLineNumberFromGridRowNumber", flags).Invoke(wrapper, new object[] { quotation.DocEntry, row });
+                return myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLReferences(BxPPSDataSet.VVOrderTypeEnum.SB_PurchaseQuotation, quotation.DocEntry, quotation.DocNum, line, row, "FRAME", "", 2m, "", DateTime.Today);
+            });
+            string items = myClient.Send("items " + references);
+            myClient.Send("close " + references);
+            myClient.Send("close " + form);
+            Assert.Contains("ProcOrdNo  it_EDIT = '" + quotation.DocNum + "'", items);
+            Assert.Contains("ProcOrdLn  it_EDIT = '1'", items);
         }
 
         [Fact]
