@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using BxDALInterfaces;
 using BxPPS_BLL;
@@ -398,6 +399,31 @@ namespace AddOnServices.Tests
             myClient.Send("click " + form + " 1");
             myClient.Send("close " + form);
             Assert.Equal(1, Stored(amounts, "PA" + myKey));
+        }
+
+        /// <summary>J72 from the profit center (810, menu 1793) opened on the code left in the post office: what its go-to BXPMCCPCCA calls after its licence check opens that profit center's cost amounts.</summary>
+        [Fact]
+        public void ProfitCenterOpensOnItsCodeAndLeadsToItsCostAmounts()
+        {
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO OPRC (PrcCode, PrcName) VALUES (@k, @k)", "@k", myKey);
+                tx.Commit();
+            }
+            myClient.Run(() => myClient.AddOn.ServiceManager.PostOffice.PrC_ProfitCenterToDisplayWhenPrCFormOpened = myKey);
+            string form = Regex.Match(myClient.Send("menu 1793"), @"form opened: (F_\d+)").Groups[1].Value;
+            Assert.Contains("6  it_EDIT = '" + myKey + "'", myClient.Send("items " + form));
+            myClient.Send("rclick " + form + " 5");
+            Assert.Contains("BXPMCCPCCA", myClient.Send("menus"));   // the go-to, refused by the licence check
+            string answer = myClient.Run(() =>
+            {
+                BxLib.BxFormUI wrapper = myClient.AddOn.GetBxFormByID(form);
+                wrapper.GetType().GetMethod("OnOpenCostAmountFormButtonPressed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(wrapper, null);
+                return myClient.AddOn.SBOApplication.Forms.ActiveForm.Title;
+            });
+            foreach (Match opened in Regex.Matches(myClient.Send("forms"), @"(\S+)  type (810|BxPMCCPCCA) "))
+                myClient.Send("close " + opened.Groups[1].Value);
+            Assert.EndsWith(": " + myKey, answer);
         }
 
         /// <summary>J65 (Frm_MaCCCostSchema, as the client sends it): a schema without code is refused; added rows are numbered once and the empty last row is no line.</summary>
