@@ -236,6 +236,7 @@ namespace SAPBusinessOne
                         "select <form> <matrix|grid> <row> [col]   click a row (grid: the row header, or the cell)",
                         "rclick <form> <item> [row] [col]   right-click an item",
                         "cfl <form> <item> [key...]         choose objects from the item's choose-from-list (no key: cancel)",
+                        "cfl <form> <matrix> <col> <row> [key...]   the same for a matrix cell (the first key goes into the cell)",
                         "record <formType> <key>            open a system form showing a record (e.g. record 65211 1)",
                         "close <form>                       close a form",
                         "status                             show the status bar",
@@ -296,7 +297,12 @@ namespace SAPBusinessOne
                     mx.Columns.Item(col).Cells.Item(int.Parse(a[3])).Click();
                     break;
                 case "close": Form(a[1]).Close(); break;
-                case "cfl": Console.WriteLine(Item(a[1], a[2]).ChooseFromList(a.Skip(3).ToArray()) ? "ok" : "list stopped by an add-on"); break;
+                case "cfl":
+                    bool listed = Item(a[1], a[2]).Specific is MatrixHost lm
+                        ? ((CellHost)lm.Columns.Item(a[3]).Cells.Item(int.Parse(a[4]))).ChooseFromList(a.Skip(5).ToArray())
+                        : Item(a[1], a[2]).ChooseFromList(a.Skip(3).ToArray());
+                    Console.WriteLine(listed ? "ok" : "list stopped by an add-on");
+                    break;
                 case "rclick": Form(a[1]).RightClick(a[2], a.Length > 4 ? a[4] : "", a.Length > 3 ? int.Parse(a[3]) : -1); break;
                 case "record":
                     var byType = StandardForms.ObjectForms.FirstOrDefault(x => x.Value == a[1]);

@@ -285,6 +285,7 @@ namespace SAPBusinessOne
             var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item(r[0]);
             head.Clear(); head.InsertRecord(0);
             if (f.TypeEx == "65211") { head.SetValue("Status", 0, "P"); head.SetValue("Type", 0, "S"); }
+            if (f.TypeEx == "672") head.SetValue("TreeType", 0, "P");
             if (f.ObjectType != "") head.SetValue("Series", 0, DefaultSeries(f.ObjectType));
             ((DBDataSourceHost)f.DataSources.DBDataSources.Item(r[2])).Clear(); ((DBDataSourceHost)f.DataSources.DBDataSources.Item(r[2])).InsertRecord(0);
             var matrix = (MatrixHost)f.ItemsHost.Get(f.TypeEx == "65211" ? "37" : f.TypeEx == "672" ? "3" : f.TypeEx == "65214" ? "13" : "38").Specific;
@@ -427,6 +428,7 @@ namespace SAPBusinessOne
                 case "672":
                     f.Title = "Bill of Materials";
                     Db(f, "OITT"); Db(f, "ITT1");
+                    f.DataSources.DBDataSources.Item("OITT").SetValue("TreeType", 0, "P");   // a new BoM is a production BoM
                     Edit(f, "4", "OITT", "Code"); Combo(f, "6", "OITT", "TreeType", ("P", "Production"), ("S", "Sales"), ("A", "Assembly"), ("T", "Template"));
                     Edit(f, "16", "OITT", "ToWH"); Edit(f, "17", "OITT", "Qauntity"); Edit(f, "7", null, null);
                     Matrix(f, "3", "ITT1", ("0", "VisOrder"), ("1", "Code"), ("2", "Quantity"), ("3", "Warehouse"),
@@ -434,6 +436,10 @@ namespace SAPBusinessOne
                         ("U_BXPMilestoneType", "U_BXPMilestoneType"), ("U_BXPRowType", "U_BXPRowType"), ("U_BXPBxID", "U_BXPBxID"),
                         ("U_BXPProfitCenter", "U_BXPProfitCenter"), ("U_BXPRejectedWarehouse", "U_BXPRejectedWarehouse"), ("U_BXPDrawingPosNumber", "U_BXPDrawingPosNumber"));
                     ((MatrixHost)f.ItemsHost.Get("3").Specific).AddRow(1);
+                    // the item number column chooses from the items' list (object 4)
+                    f.ChooseFromLists.Add(new ChooseFromListCreationParamsHost { UniqueID = "CFL_3", ObjectType = "4" });
+                    ((SAPbouiCOM.Matrix)f.Items.Item("3").Specific).Columns.Item("1").ChooseFromListUID = "CFL_3";
+                    ((SAPbouiCOM.Matrix)f.Items.Item("3").Specific).Columns.Item("1").ChooseFromListAlias = "ItemCode";
                     break;
                 case "150":
                     f.Title = "Item Master Data";

@@ -2,6 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using BxDALInterfaces;
 using BxPPS_BLL;
+using BxPPSDataSets;
 using Xunit;
 
 namespace AddOnServices.Tests
@@ -42,6 +43,36 @@ namespace AddOnServices.Tests
                 Assert.Equal("SCREW 4", lines.Rows[0][0] + " " + Convert.ToDecimal(lines.Rows[0][1]).ToString("0"));
                 Assert.True(Convert.ToInt32(lines.Rows[0][2]) > 0);
             }
+        }
+
+        /// <summary>An operation item typed into a row raises the item list's choose-from-list: the add-on makes the row a BoM operation, stored with the BoM.</summary>
+        [Fact]
+        public void OperationItemTypedIntoARowBecomesABoMOperation()
+        {
+            string operation = "O" + myKey;
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, PrcrmntMtd, DfltWH, InvntryUom) VALUES (@i, @i, 'M', '01', 'pcs')", "@i", myKey);
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, InvntryUom, U_BXPItemRole) VALUES (@o, @o, 'h', @r)", "@o", operation, "@r", (int)BxPPSDataSet.VVItemRoleEnum.Operation);
+                tx.ExecuteSQL("INSERT INTO [@BXPMANUFACTURINGOPERATION] (Code, Name, U_BXPOperationCode, U_BXPOperationTimeUoM, U_BXPTimeBase, U_BXPJobTimeInSeconds, U_BXPOperationBreak, " +
+                    "U_BXPBeforeTimeInSeconds, U_BXPAfterTimeInSeconds, U_BXPSetupTimeInSeconds, U_BXPTeardownTimeInSeconds, U_BXPSafetyTimeInSeconds, U_BXPMaxParallelOperations, U_BXPMinJobQuantity, U_BXPAllocationWindow, U_BXPIsParallelOperation) " +
+                    "VALUES (@o, @o, @o, 'h', 1, 3600, 0, 0, 0, 0, 0, 0, 1, 0, 0, 'N')", "@o", operation);
+                tx.ExecuteSQL("INSERT INTO [@BXPRESOURCEFEATURE] (Code, Name, U_BXPResourceType) VALUES (@o, @o, @t)", "@o", operation, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter);
+                tx.ExecuteSQL("INSERT INTO [@BXPOPERATIONRESOURCEREQUIREMENTS] (Code, Name, U_BXPOperationCode, U_BXPFeature, U_BXPResourceType, U_BXPAmount, U_BXPIsNeededForJob, " +
+                    "U_BXPIsNeededForSetup, U_BXPIsNeededForTeardown, U_BXPIsMandatoryResource, U_BXPHasBeenDeleted) VALUES (@o, @o, @o, @o, @t, 1, 'Y', 'N', 'N', 'N', 'N')",
+                    "@o", operation, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter);
+                tx.Commit();
+            }
+            myClient.Send("menu 4353");
+            string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 672").Groups[1].Value;
+            myClient.Send("set " + form + " 4 " + myKey);
+            myClient.Send("setcell " + form + " 3 1 1 " + operation);
+            HostWithAddOn.Wait(() => myClient.Send("rows " + form + " 3").Contains("OperationIcon"), 30, "the operation row was not made");
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                Assert.Equal(1, tx.Query("SELECT o.Code FROM [@BXPPRODTREEOPER] o JOIN ITT1 l ON l.U_BXPBxID = o.Code WHERE l.Father = @p AND o.U_BXPOperationCode = @o",
+                    "@p", myKey, "@o", operation).Rows.Count);
         }
     }
 }

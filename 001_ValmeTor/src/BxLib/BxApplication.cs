@@ -115,6 +115,7 @@ namespace BxLib
             OnServiceManagerCreated();
             if (!DoNotStartAddOn)
                 OnDatabaseSetupOrUpgradeIfNeeded();
+            myEventDelayer = new BxEventDelayer(this);   // on the add-on's UI thread, whose loop replays the events
             SetupEventHandlers();
             ConstructMenus(Language);
             OnApplicationConnected();

@@ -12,7 +12,8 @@ namespace BxLib
 
     /// <summary>
     /// Holds item events that a form cannot handle now (its host form is not selected) and hands them to the
-    /// form again, marked Delayed, once the form is selected. Runs on the add-on's message loop.
+    /// form again, marked Delayed, once the form is selected. Runs on the add-on's message loop: the
+    /// loop of the thread that made the delayer (BxApplication.Connect), whatever thread an event comes on.
     /// </summary>
     public class BxEventDelayer
     {
@@ -30,18 +31,23 @@ namespace BxLib
         private readonly BxApplication myApplication;
         private readonly Queue<DelayedEvent> myEvents = new Queue<DelayedEvent>();
         private readonly System.Windows.Forms.Timer myTimer = new System.Windows.Forms.Timer();
+        private readonly System.Windows.Forms.Control myLoop = new System.Windows.Forms.Control();
 
         public BxEventDelayer(BxApplication app)
         {
             myApplication = app;
+            IntPtr handle = myLoop.Handle;
             myTimer.Interval = 100;
             myTimer.Tick += delegate { ReplayEvents(); };
         }
 
         public void Add(BxEventTypes type, bool beforeAction, string formTypeEx, BxItemEvent eventData)
         {
-            myEvents.Enqueue(new DelayedEvent { Type = type, BeforeAction = beforeAction, FormTypeEx = formTypeEx, EventData = eventData });
-            myTimer.Start();
+            myLoop.BeginInvoke((System.Windows.Forms.MethodInvoker)delegate
+            {
+                myEvents.Enqueue(new DelayedEvent { Type = type, BeforeAction = beforeAction, FormTypeEx = formTypeEx, EventData = eventData });
+                myTimer.Start();
+            });
         }
 
         /// <summary>Hands each waiting event to its form if the form is selected now; events of closed forms, or waiting too long, are dropped.</summary>

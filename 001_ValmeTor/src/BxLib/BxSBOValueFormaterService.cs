@@ -172,11 +172,11 @@ namespace BxLib
             return Math.Round(value, decimals, MidpointRounding.AwayFromZero).ToString((myThousandsSeparator.Length > 0 ? "N" : "F") + decimals, DisplayFormat);
         }
 
-        /// <summary>The number as the client stores it in a field (a point, no grouping); None: all its digits.</summary>
+        /// <summary>The number as the client stores it in a field (a point, no grouping); None: all its digits, no trailing zeros (1.0 and 1 are "1").</summary>
         public string DecimalToStringInternalFormat(decimal value, BxNumberType type)
         {
             if (type == BxNumberType.None)
-                return value.ToString(CultureInfo.InvariantCulture);
+                return value.ToString("0.############################", CultureInfo.InvariantCulture);
             return Math.Round(value, Decimals(type), MidpointRounding.AwayFromZero).ToString("F" + Decimals(type), CultureInfo.InvariantCulture);
         }
 

@@ -217,8 +217,9 @@ namespace BxPPSDataSets
 
         public enum VVItemTypeEnum
         {
-            Item = 0,
-            Material = 1,
+            // the client's item type I (items, OITM.ItemType): the production order's checks call it Item, the BoM's Material
+            [VVCode("I")] Item = 0,
+            Material = Item,
         }
 
         public enum VVLeadTimeTypeEnum

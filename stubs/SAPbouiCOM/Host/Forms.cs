@@ -193,14 +193,14 @@ namespace SAPbouiCOM.Host
             return App.RaiseItemEvent(this, e);
         }
 
-        /// <summary>Raises et_CHOOSE_FROM_LIST for an item; returns the subscribers' BubbleEvent.</summary>
-        internal bool RaiseChooseFromList(bool before, string itemUID, string cflUID, DataTableHost chosen)
+        /// <summary>Raises et_CHOOSE_FROM_LIST for an item (or a matrix cell); returns the subscribers' BubbleEvent.</summary>
+        internal bool RaiseChooseFromList(bool before, string itemUID, string cflUID, DataTableHost chosen, string colUID = "", int row = -1)
         {
             var e = new ChooseFromListEventData
             {
                 EventType = BoEventTypes.et_CHOOSE_FROM_LIST, BeforeAction = before, ActionSuccess = !before, FormUID = UniqueID,
                 FormTypeEx = TypeEx, FormType = Type, FormTypeCount = TypeCount, FormMode = (int)myMode,
-                ItemUID = itemUID, ChooseFromListUID = cflUID, SelectedObjects = chosen
+                ItemUID = itemUID, ColUID = colUID, Row = row, ChooseFromListUID = cflUID, SelectedObjects = chosen
             };
             return App.RaiseItemEvent(this, e);
         }

@@ -163,6 +163,23 @@ namespace SAPbouiCOM.Host
             return "<?xml version=\"1.0\" encoding=\"UTF-16\"?>" + doc.OuterXml;
         }
 
+        /// <summary>
+        /// A choice from a cell's choose-from-list (its column's ChooseFromListUID) as by the person:
+        /// et_CHOOSE_FROM_LIST before (a subscriber may stop the list), after with the chosen objects'
+        /// rows (keys of the list's object type; none = cancelled, null); the client then writes the
+        /// first chosen key into the cell, validated as typed.
+        /// </summary>
+        internal bool ChooseFromList(ColumnHost col, int row, string[] keys)
+        {
+            CheckRow(row);
+            if (col.ChooseFromListUID == "") throw Err.Make("Column - No choose from list [" + col.UniqueID + "]");
+            var cfl = (ChooseFromListHost)Form.ChooseFromLists.Item(col.ChooseFromListUID);
+            DataTableHost chosen = keys.Length == 0 ? null : cfl.Rows(Form.App, keys);
+            if (!Form.RaiseChooseFromList(true, Item.UniqueID, cfl.UniqueID, null, col.UniqueID, row)) return false;
+            Form.RaiseChooseFromList(false, Item.UniqueID, cfl.UniqueID, chosen, col.UniqueID, row);
+            return chosen == null || ((SpecificBase)col.CellSpecific(row)).UserSet(keys[0], Item.UniqueID, col.UniqueID, row);
+        }
+
         /// <summary>A click on a cell as by the person: et_CLICK (selects the row), and the double-click or link event.</summary>
         internal void ClickCell(ColumnHost col, int row, BoCellClickType type, int modifiers)
         {
@@ -286,11 +303,25 @@ namespace SAPbouiCOM.Host
         {
             myColumn.Matrix.ClickCell(myColumn, myRow, ClickType, modifiers);
         }
-        /// <summary>A value typed by the person into the cell (validated; BubbleEvent=false restores it).</summary>
+        /// <summary>
+        /// A value typed by the person into the cell (validated; BubbleEvent=false restores it). In a
+        /// column with a choose-from-list, a value that is the key of one of the list's objects picks
+        /// that object as the client does (the list's events, then the validation); another value is taken as typed.
+        /// </summary>
         public bool UserSetValue(string value)
         {
             if (!myColumn.Editable) throw Err.Make("Cell - Not editable [" + myColumn.UniqueID + "]");
+            if (myColumn.ChooseFromListUID != "" && value != "" && IsListKey(value)) return ChooseFromList(value);
             return ((SpecificBase)Specific).UserSet(value, myColumn.Matrix.Item.UniqueID, myColumn.UniqueID, myRow);
+        }
+
+        /// <summary>A choice from the cell's choose-from-list (no key: cancelled).</summary>
+        public bool ChooseFromList(params string[] keys) { return myColumn.Matrix.ChooseFromList(myColumn, myRow, keys); }
+
+        private bool IsListKey(string value)
+        {
+            try { ((ChooseFromListHost)myColumn.Matrix.Form.ChooseFromLists.Item(myColumn.ChooseFromListUID)).Rows(myColumn.Matrix.Form.App, new[] { value }); return true; }
+            catch (System.Runtime.InteropServices.COMException) { return false; }
         }
     }
 }
