@@ -331,7 +331,7 @@ namespace SAPbobsCOM
             foreach (RowData l in LineRows.Where(IsLine))
             {
                 if (l.Str("Code") == TreeCode) return Co.Fail(-10, "An item cannot be a component of itself [ITT1.Code]");
-                if (!ItemExists(l.Str("Code"))) return Co.Fail(-10, "Invalid item number [ITT1.Code] '" + l.Str("Code") + "'");
+                if (l.Num("Type") != (int)ProductionItemType.pit_Resource && !ItemExists(l.Str("Code"))) return Co.Fail(-10, "Invalid item number [ITT1.Code] '" + l.Str("Code") + "'");
             }
             return 0;
         }

@@ -74,5 +74,27 @@ namespace AddOnServices.Tests
                 Assert.Equal(1, tx.Query("SELECT o.Code FROM [@BXPPRODTREEOPER] o JOIN ITT1 l ON l.U_BXPBxID = o.Code WHERE l.Father = @p AND o.U_BXPOperationCode = @o",
                     "@p", myKey, "@o", operation).Rows.Count);
         }
+
+        /// <summary>A BoM with a resource line (type 290) is updated from its form: the DI API stores it with the resource.</summary>
+        [Fact]
+        public void BoMWithAResourceLineIsUpdatedOnTheForm()
+        {
+            var sequence = myClient.AddOn.BLLModulesManager.GetSequenceService();
+            string a = sequence.GetNextNumber(), b = sequence.GetNextNumber();
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, PrcrmntMtd, DfltWH, InvntryUom, TreeType) VALUES (@i, @i, 'M', '01', 'pcs', 'P')", "@i", myKey);
+                tx.ExecuteSQL("INSERT INTO OITT (Code, TreeType, Qauntity, ToWH) VALUES (@i, 'P', 1, '01')", "@i", myKey);
+                tx.ExecuteSQL("INSERT INTO ITT1 (Father, ChildNum, VisOrder, Code, Quantity, Warehouse, Type, U_BXPBxID, U_BXPRowType) VALUES (@i, 0, 0, 'SCREW', 4, '01', 4, @a, @m), (@i, 1, 1, 'WC-ASSY', 1, '', 290, @b, @m)",
+                    "@i", myKey, "@a", a, "@b", b, "@m", (int)BxPPSDataSet.VVBOMRowTypeEnum.Material);
+                tx.Commit();
+            }
+            string form = Regex.Match(myClient.Send("record 672 " + myKey), @"opened (F_\d+)").Groups[1].Value;
+            myClient.Send("setcell " + form + " 3 2 2 3");
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                Assert.Equal(3m, Convert.ToDecimal(tx.Query("SELECT Quantity FROM ITT1 WHERE Father = @p AND Code = 'WC-ASSY'", "@p", myKey).Rows[0][0]));
+        }
     }
 }
