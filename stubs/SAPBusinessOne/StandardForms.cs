@@ -293,6 +293,19 @@ namespace SAPBusinessOne
             if (f.TypeEx != "65211") matrix.AddRow(1);
         }
 
+        /// <summary>Find mode: a system form's fields are empty (no add mode defaults), so that only what is typed is searched for.</summary>
+        private static void EmptyRecord(FormHost f)
+        {
+            string[] r;
+            if (!theRecords.TryGetValue(f.TypeEx, out r)) return;
+            foreach (string table in new[] { r[0], r[2] }.Where(t => t != null))
+            {
+                var ds = (DBDataSourceHost)f.DataSources.DBDataSources.Item(table);
+                ds.Clear(); ds.InsertRecord(0);
+            }
+            foreach (ItemHost it in f.ItemsHost.List.ToArray()) if (it.Specific is MatrixHost m) m.Clear();
+        }
+
         /// <summary>The n-th line of a DI object's lines (from 0): an existing one, else a new one.</summary>
         private static void NextLine(SAPbobsCOM.StandIn.Lines lines, int n)
         {
@@ -384,7 +397,7 @@ namespace SAPBusinessOne
             FormHost active = myApp.Forms.ActiveFormHost;
             if (active == null) return;
             if (uid == "1292" && Types.Contains(active.TypeEx) && active.ItemsHost.Get(active.ActiveItem)?.Specific is MatrixHost rows) rows.AddRow(1);
-            if (uid == "1281") active.Mode = BoFormMode.fm_FIND_MODE;
+            if (uid == "1281") { EmptyRecord(active); active.Mode = BoFormMode.fm_FIND_MODE; }
             else if (uid == "1282") active.Mode = BoFormMode.fm_ADD_MODE;
         }
 

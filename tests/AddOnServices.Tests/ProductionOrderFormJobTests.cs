@@ -48,6 +48,26 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
         }
 
+        /// <summary>Find mode (menu 1281) starts from an empty form, without the add mode's status and type: a special order is found by its number.</summary>
+        [Fact]
+        public void SpecialOrderIsFoundByItsNumber()
+        {
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            var order = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            order.ItemNo = "BIKE";
+            order.PlannedQuantity = 1;
+            order.ProductionOrderType = SAPbobsCOM.BoProductionOrderTypeEnum.bopotSpecial;
+            Assert.Equal(0, order.Add());
+            order.GetByKey(int.Parse(company.GetNewObjectKey()));
+            myClient.Send("menu 4369");
+            string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 65211").Groups[1].Value;
+            myClient.Send("menu 1281");
+            myClient.Send("set " + form + " 18 " + order.DocumentNumber);
+            myClient.Send("click " + form + " 1");
+            Assert.Contains("20  it_COMBO_BOX = 'P'", myClient.Send("items " + form));
+            myClient.Send("close " + form);
+        }
+
         /// <summary>A bill with the resource line WC-ASSY (ITT1.Type 290): typing the product loads its lines, button 1 stores the
         /// order; the item line gets its row type and BxID, the resource line is no item to look up.</summary>
         [Fact]
