@@ -484,12 +484,12 @@ namespace SAPBusinessOne
                     Edit(f, "4", head, "CardCode"); Edit(f, "8", head, "DocNum"); Edit(f, "10", head, "DocDate"); Edit(f, "12", head, "DocDueDate");
                     Edit(f, "16", head, "Comments");
                     Static(f, "29", ""); Static(f, "30", "");
-                    Matrix(f, "38", lines, ("0", "VisOrder"), ("1", "ItemCode"), ("11", "Quantity"), ("24", "WhsCode"), ("25", "ShipDate"), ("14", "Price"));
+                    Matrix(f, "38", lines, ("0", "VisOrder"), ("1", "ItemCode"), ("11", "Quantity"), ("24", "WhsCode"), ("25", "ShipDate"), ("14", "Price"), ("110", "LineNum"));
                     var rowType = ((SAPbouiCOM.Matrix)f.Items.Item("38").Specific).Columns.Add("257", BoFormItemTypes.it_COMBO_BOX);
                     foreach (var v in new[] { ("", ""), ("T", "Text"), ("S", "Subtotal") }) rowType.ValidValues.Add(v.Item1, v.Item2);
                     ((MatrixHost)f.ItemsHost.Get("38").Specific).AddRow(1);
                     if (type == "149")
-                        foreach (string u in new[] { "U_BXPMRPMrk", "U_BXPMTOSc", "U_BXPMRPBDt", "U_BXPMRPBTm", "U_BXPMRPEDt", "U_BXPMRPETm", "U_BXPDelTm", "U_BXPRdDDt" })
+                        foreach (string u in new[] { "U_BXPMRPMrk", "U_BXPMTOSc", "U_BXPMRPBDt", "U_BXPMRPBTm", "U_BXPMRPEDt", "U_BXPMRPETm", "U_BXPDelTm", "U_BXPRdDDt", "U_BXPRdDTm" })
                             Matrix(f, "38", lines, (u, u));
                     break;
                 case "65214":

@@ -37,16 +37,20 @@ namespace AddOnServices.Tests
             quotation.Lines.ShipDate = DateTime.Today.AddDays(30);
             Assert.Equal(0, quotation.Add());
             int docEntry = int.Parse(company.GetNewObjectKey());
-            // the quotation loads into its extended form with the extension's line fields
+            // the quotation loads into its extended form with the extension's line fields; its MRP calculation
+            // (what the simulation parameters form calls) takes the lines by their number (column 110)
             string loaded = myClient.Send("record 149 " + docEntry);
             Assert.DoesNotContain("error", loaded);
-            myClient.Send("close " + Regex.Match(loaded, @"opened (F_\d+)").Groups[1].Value);
-
-            // GetOrderListForMRPCheck, Run_MTOScenario and the storing of the recommendations
-            List<BxOrderReference> lines = new List<BxOrderReference> { new BxOrderReference(BxPPSDataSet.VVOrderTypeEnum.SalesQuotation, docEntry, 0) };
-            BxPPSDataSet result = myApp.ServiceManager.OpenBxPPSBSMRP().Run_MTOScenario(myApp, myKey, lines, new List<string>(), true, BxCoreUtility.NULL_Date);
-            BxPPSDataSet.OrderRecommendationDataTable created;
-            int scenario = myApp.BusinessTransactions.OrderRecommendations_CreateFromPPS(myApp.DBConnectionParams, myKey, result, true, out created);
+            string form = Regex.Match(loaded, @"opened (F_\d+)").Groups[1].Value;
+            myClient.Run(() =>
+            {
+                ((ValmeTor.BxPPSForms.SBOFrm_SalesQuotation)myClient.AddOn.GetBxFormByID(form)).OnMRPCalculateButtonPressed(false, myKey, new List<KeyValuePair<BxPPSDataSet.MRPScenarioRow, bool>>(), false);
+                return 0;
+            });
+            foreach (Match open in Regex.Matches(myClient.Send("forms"), @"(F_\d+)  type (149|65215|65217) "))
+                myClient.Send("close " + open.Groups[1].Value);
+            int scenario = myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).AbsoluteEntrySBO;
+            BxPPSDataSet.OrderRecommendationDataTable created = myApp.BusinessTransactions.OrderRecommendations_QueryByScenario(myApp.DBConnectionParams, scenario, true);
 
             Assert.True(scenario > 0);
             Assert.True(myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).IsQuotation);
