@@ -287,11 +287,25 @@ namespace SAPBusinessOne
             var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item(r[0]);
             head.Clear(); head.InsertRecord(0);
             if (f.TypeEx == "65211") { head.SetValue("Status", 0, "P"); head.SetValue("Type", 0, "S"); }
+            if (f.TypeEx == "672") head.SetValue("TreeType", 0, "P");
             if (f.ObjectType != "") head.SetValue("Series", 0, DefaultSeries(f.ObjectType));
             ((DBDataSourceHost)f.DataSources.DBDataSources.Item(r[2])).Clear(); ((DBDataSourceHost)f.DataSources.DBDataSources.Item(r[2])).InsertRecord(0);
             var matrix = (MatrixHost)f.ItemsHost.Get(f.TypeEx == "65211" ? "37" : f.TypeEx == "672" ? "3" : LinesMatrix(f.TypeEx)).Specific;
             matrix.Clear();
             if (f.TypeEx != "65211") matrix.AddRow(1);
+        }
+
+        /// <summary>Find mode: a system form's fields are empty (no add mode defaults), so that only what is typed is searched for.</summary>
+        private static void EmptyRecord(FormHost f)
+        {
+            string[] r;
+            if (!theRecords.TryGetValue(f.TypeEx, out r)) return;
+            foreach (string table in new[] { r[0], r[2] }.Where(t => t != null))
+            {
+                var ds = (DBDataSourceHost)f.DataSources.DBDataSources.Item(table);
+                ds.Clear(); ds.InsertRecord(0);
+            }
+            foreach (ItemHost it in f.ItemsHost.List.ToArray()) if (it.Specific is MatrixHost m) m.Clear();
         }
 
         /// <summary>The n-th line of a DI object's lines (from 0): an existing one, else a new one.</summary>
@@ -386,7 +400,7 @@ namespace SAPBusinessOne
             FormHost active = myApp.Forms.ActiveFormHost;
             if (active == null) return;
             if (uid == "1292" && Types.Contains(active.TypeEx) && active.ItemsHost.Get(active.ActiveItem)?.Specific is MatrixHost rows) rows.AddRow(1);
-            if (uid == "1281") active.Mode = BoFormMode.fm_FIND_MODE;
+            if (uid == "1281") { EmptyRecord(active); active.Mode = BoFormMode.fm_FIND_MODE; }
             else if (uid == "1282") active.Mode = BoFormMode.fm_ADD_MODE;
         }
 
@@ -431,6 +445,7 @@ namespace SAPBusinessOne
                 case "672":
                     f.Title = "Bill of Materials";
                     Db(f, "OITT"); Db(f, "ITT1");
+                    f.DataSources.DBDataSources.Item("OITT").SetValue("TreeType", 0, "P");   // a new BoM is a production BoM
                     Edit(f, "4", "OITT", "Code"); Combo(f, "6", "OITT", "TreeType", ("P", "Production"), ("S", "Sales"), ("A", "Assembly"), ("T", "Template"));
                     Edit(f, "16", "OITT", "ToWH"); Edit(f, "17", "OITT", "Qauntity"); Edit(f, "7", null, null);
                     Matrix(f, "3", "ITT1", ("0", "VisOrder"), ("1", "Code"), ("2", "Quantity"), ("3", "Warehouse"),
@@ -438,6 +453,10 @@ namespace SAPBusinessOne
                         ("U_BXPMilestoneType", "U_BXPMilestoneType"), ("U_BXPRowType", "U_BXPRowType"), ("U_BXPBxID", "U_BXPBxID"),
                         ("U_BXPProfitCenter", "U_BXPProfitCenter"), ("U_BXPRejectedWarehouse", "U_BXPRejectedWarehouse"), ("U_BXPDrawingPosNumber", "U_BXPDrawingPosNumber"));
                     ((MatrixHost)f.ItemsHost.Get("3").Specific).AddRow(1);
+                    // the item number column chooses from the items' list (object 4)
+                    f.ChooseFromLists.Add(new ChooseFromListCreationParamsHost { UniqueID = "CFL_3", ObjectType = "4" });
+                    ((SAPbouiCOM.Matrix)f.Items.Item("3").Specific).Columns.Item("1").ChooseFromListUID = "CFL_3";
+                    ((SAPbouiCOM.Matrix)f.Items.Item("3").Specific).Columns.Item("1").ChooseFromListAlias = "ItemCode";
                     break;
                 case "150":
                     f.Title = "Item Master Data";
@@ -470,12 +489,12 @@ namespace SAPBusinessOne
                     Edit(f, "4", head, "CardCode"); Edit(f, "8", head, "DocNum"); Edit(f, "10", head, "DocDate"); Edit(f, "12", head, "DocDueDate");
                     Edit(f, "16", head, "Comments");
                     Static(f, "29", ""); Static(f, "30", "");
-                    Matrix(f, "38", lines, ("0", "VisOrder"), ("1", "ItemCode"), ("11", "Quantity"), ("24", "WhsCode"), ("25", "ShipDate"), ("14", "Price"));
+                    Matrix(f, "38", lines, ("0", "VisOrder"), ("1", "ItemCode"), ("11", "Quantity"), ("24", "WhsCode"), ("25", "ShipDate"), ("14", "Price"), ("110", "LineNum"));
                     var rowType = ((SAPbouiCOM.Matrix)f.Items.Item("38").Specific).Columns.Add("257", BoFormItemTypes.it_COMBO_BOX);
                     foreach (var v in new[] { ("", ""), ("T", "Text"), ("S", "Subtotal") }) rowType.ValidValues.Add(v.Item1, v.Item2);
                     ((MatrixHost)f.ItemsHost.Get("38").Specific).AddRow(1);
                     if (type == "149")
-                        foreach (string u in new[] { "U_BXPMRPMrk", "U_BXPMTOSc", "U_BXPMRPBDt", "U_BXPMRPBTm", "U_BXPMRPEDt", "U_BXPMRPETm", "U_BXPDelTm", "U_BXPRdDDt" })
+                        foreach (string u in new[] { "U_BXPMRPMrk", "U_BXPMTOSc", "U_BXPMRPBDt", "U_BXPMRPBTm", "U_BXPMRPEDt", "U_BXPMRPETm", "U_BXPDelTm", "U_BXPRdDDt", "U_BXPRdDTm" })
                             Matrix(f, "38", lines, (u, u));
                     break;
                 case "65214":

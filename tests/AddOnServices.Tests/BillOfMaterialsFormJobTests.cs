@@ -2,6 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using BxDALInterfaces;
 using BxPPS_BLL;
+using BxPPSDataSets;
 using Xunit;
 
 namespace AddOnServices.Tests
@@ -58,6 +59,58 @@ namespace AddOnServices.Tests
             myClient.Send("close " + bom);
             Assert.DoesNotContain(" BXPCPTRS ", myClient.Send("menus"));
             myClient.Send("close " + order);
+        }
+
+        /// <summary>An operation item typed into a row raises the item list's choose-from-list: the add-on makes the row a BoM operation, stored with the BoM.</summary>
+        [Fact]
+        public void OperationItemTypedIntoARowBecomesABoMOperation()
+        {
+            string operation = "O" + myKey;
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, PrcrmntMtd, DfltWH, InvntryUom) VALUES (@i, @i, 'M', '01', 'pcs')", "@i", myKey);
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, InvntryUom, U_BXPItemRole) VALUES (@o, @o, 'h', @r)", "@o", operation, "@r", (int)BxPPSDataSet.VVItemRoleEnum.Operation);
+                tx.ExecuteSQL("INSERT INTO [@BXPMANUFACTURINGOPERATION] (Code, Name, U_BXPOperationCode, U_BXPOperationTimeUoM, U_BXPTimeBase, U_BXPJobTimeInSeconds, U_BXPOperationBreak, " +
+                    "U_BXPBeforeTimeInSeconds, U_BXPAfterTimeInSeconds, U_BXPSetupTimeInSeconds, U_BXPTeardownTimeInSeconds, U_BXPSafetyTimeInSeconds, U_BXPMaxParallelOperations, U_BXPMinJobQuantity, U_BXPAllocationWindow, U_BXPIsParallelOperation) " +
+                    "VALUES (@o, @o, @o, 'h', 1, 3600, 0, 0, 0, 0, 0, 0, 1, 0, 0, 'N')", "@o", operation);
+                tx.ExecuteSQL("INSERT INTO [@BXPRESOURCEFEATURE] (Code, Name, U_BXPResourceType) VALUES (@o, @o, @t)", "@o", operation, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter);
+                tx.ExecuteSQL("INSERT INTO [@BXPOPERATIONRESOURCEREQUIREMENTS] (Code, Name, U_BXPOperationCode, U_BXPFeature, U_BXPResourceType, U_BXPAmount, U_BXPIsNeededForJob, " +
+                    "U_BXPIsNeededForSetup, U_BXPIsNeededForTeardown, U_BXPIsMandatoryResource, U_BXPHasBeenDeleted) VALUES (@o, @o, @o, @o, @t, 1, 'Y', 'N', 'N', 'N', 'N')",
+                    "@o", operation, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter);
+                tx.Commit();
+            }
+            myClient.Send("menu 4353");
+            string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 672").Groups[1].Value;
+            myClient.Send("set " + form + " 4 " + myKey);
+            myClient.Send("setcell " + form + " 3 1 1 " + operation);
+            HostWithAddOn.Wait(() => myClient.Send("rows " + form + " 3").Contains("OperationIcon"), 30, "the operation row was not made");
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                Assert.Equal(1, tx.Query("SELECT o.Code FROM [@BXPPRODTREEOPER] o JOIN ITT1 l ON l.U_BXPBxID = o.Code WHERE l.Father = @p AND o.U_BXPOperationCode = @o",
+                    "@p", myKey, "@o", operation).Rows.Count);
+        }
+
+        /// <summary>A BoM with a resource line (type 290) is updated from its form: the DI API stores it with the resource.</summary>
+        [Fact]
+        public void BoMWithAResourceLineIsUpdatedOnTheForm()
+        {
+            var sequence = myClient.AddOn.BLLModulesManager.GetSequenceService();
+            string a = sequence.GetNextNumber(), b = sequence.GetNextNumber();
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, PrcrmntMtd, DfltWH, InvntryUom, TreeType) VALUES (@i, @i, 'M', '01', 'pcs', 'P')", "@i", myKey);
+                tx.ExecuteSQL("INSERT INTO OITT (Code, TreeType, Qauntity, ToWH) VALUES (@i, 'P', 1, '01')", "@i", myKey);
+                tx.ExecuteSQL("INSERT INTO ITT1 (Father, ChildNum, VisOrder, Code, Quantity, Warehouse, Type, U_BXPBxID, U_BXPRowType) VALUES (@i, 0, 0, 'SCREW', 4, '01', 4, @a, @m), (@i, 1, 1, 'WC-ASSY', 1, '', 290, @b, @m)",
+                    "@i", myKey, "@a", a, "@b", b, "@m", (int)BxPPSDataSet.VVBOMRowTypeEnum.Material);
+                tx.Commit();
+            }
+            string form = Regex.Match(myClient.Send("record 672 " + myKey), @"opened (F_\d+)").Groups[1].Value;
+            myClient.Send("setcell " + form + " 3 2 2 3");
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                Assert.Equal(3m, Convert.ToDecimal(tx.Query("SELECT Quantity FROM ITT1 WHERE Father = @p AND Code = 'WC-ASSY'", "@p", myKey).Rows[0][0]));
         }
     }
 }
