@@ -41,7 +41,7 @@ namespace AddOnServices.Tests
             shift.FromTime = new BxTime(6, 0);
             shift.ToTime = new BxTime(22, 0);
             shift.IsProductive = true;
-            shift.ProductiveRatio = 1m;
+            shift.ProductiveRatio = 100m; // a percentage, as the shift grid gives a new shift
             shifts.AddShiftRow(shift);
             var days = new BxPPSDataSet.ShiftPlanDayDataTable();
             for (int i = 0; i < 60; i++)
@@ -165,6 +165,9 @@ namespace AddOnServices.Tests
 
             var allocations = myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry }).Cast<BxPPSDataSet.ResourceAllocationRow>().ToList();
             Assert.Contains(allocations, a => a.WorkCenterCode == workCenter && a.ProductionOrderOperationID == "O" + myKey);
+            // 2 pieces of 30 min on a shift of productive ratio 100 %
+            Assert.Equal(3600d, allocations.Where(a => a.WorkCenterCode == workCenter)
+                .Sum(a => (BxCoreUtility.JoinDateTimeComposite(a.DateTo, a.TimeTo) - BxCoreUtility.JoinDateTimeComposite(a.DateFrom, a.TimeFrom)).TotalSeconds));
         }
 
         /// <summary>Message ClosePrOrdAlloc: the order's allocations are released again (what the handler's thread runs per order).</summary>

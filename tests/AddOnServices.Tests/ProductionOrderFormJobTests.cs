@@ -48,6 +48,30 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
         }
 
+        /// <summary>A bill whose operation line has no BoM operation (no BxID): the add-on refuses the order on button 1 with its
+        /// message ("No obj entry defined for row"), and the client does not store it.</summary>
+        [Fact]
+        public void OrderRefusedByTheAddOnIsNotStored()
+        {
+            string product = "N" + Guid.NewGuid().ToString("N").Substring(0, 10), operation = myProducts.Planning.AddOperationItem("n");
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p)", "@p", product);
+                tx.ExecuteSQL("INSERT INTO [OITT] ([Code], [TreeType], [Qauntity]) VALUES (@p, 'P', 1)", "@p", product);
+                tx.ExecuteSQL("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity], [Warehouse], [Type], [U_BXPRowType]) VALUES (@p, 0, 0, @o, 0.5, '01', 4, 18)", "@p", product, "@o", operation);
+                tx.Commit();
+            }
+            myClient.Send("menu 4369");
+            string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 65211").Groups[1].Value;
+            myClient.Send("set " + form + " 12 3");
+            myClient.Send("set " + form + " 6 " + product);
+            myClient.Send("set " + form + " 26 " + DateTime.Today.AddDays(20).ToString("yyyyMMdd"));
+            Assert.Contains(L.NoObjEntryDefinedForRowFormat(1), myClient.Send("click " + form + " 1", 30));
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                Assert.Equal(0, tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product).Rows.Count);
+            myClient.Send("close " + form);
+        }
+
         /// <summary>A bill with the resource line WC-ASSY (ITT1.Type 290): typing the product loads its lines, button 1 stores the
         /// order; the item line gets its row type and BxID, the resource line is no item to look up.</summary>
         [Fact]
