@@ -172,7 +172,7 @@ namespace BxLib
             return Math.Round(value, decimals, MidpointRounding.AwayFromZero).ToString((myThousandsSeparator.Length > 0 ? "N" : "F") + decimals, DisplayFormat);
         }
 
-        /// <summary>The number as the client stores it in a field (a point, no grouping); None: all its digits, without trailing zeros.</summary>
+        /// <summary>The number as the client stores it in a field (a point, no grouping); None: all its digits, no trailing zeros (1.0 and 1 are "1").</summary>
         public string DecimalToStringInternalFormat(decimal value, BxNumberType type)
         {
             if (type == BxNumberType.None)
