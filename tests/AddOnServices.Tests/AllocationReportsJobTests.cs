@@ -69,6 +69,53 @@ namespace AddOnServices.Tests
             Assert.All(Column(rows, "AlTyp"), t => Assert.Equal("Resource requirements", t));
             Assert.All(Column(rows, "Code"), c => Assert.NotEqual("", c));
             Assert.All(Column(rows, "ProductionOrderOperationID"), o => Assert.Equal("O" + Key, o));
+            // the names beside the codes: the work center's, the requirement's feature, the operation and the order's product
+            Assert.All(Column(rows, "WorkCenterNameTrans"), n => Assert.Equal("W" + Key, n));
+            Assert.All(Column(rows, "FeatureNameTrans"), n => Assert.Equal("F" + Key, n));
+            Assert.All(Column(rows, "OperationCodeTrans"), c => Assert.Equal("OP-" + Key, c));
+            Assert.All(Column(rows, "MainProductCodeTrans"), p => Assert.Equal("BIKE", p));
+        }
+
+        [Fact]
+        public void WorkCenterTimeDiagramShowsTheAllocatedOrder()
+        {
+            int docEntry;
+            BxPPSMRPStatistics statistics;
+            string workCenter = AllocatedWorkCenter(out docEntry, out statistics);
+            int docNum = my.App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(my.Params, docEntry).DocumentNumberSBO;
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WorkCenterTimeDiagramParameters());
+            myClient.Send("set " + form + " BxWCFK " + workCenter);
+            string answer = myClient.Send("click " + form + " 1");
+            string chart = Regex.Match(answer, @"form opened: (\S+)").Groups[1].Value;
+            // the tips of the bars of the work center's row as the chart shows them (bar keys count from 1)
+            List<string> tips = myClient.Run(() =>
+            {
+                var gantt = (EXGANTTLib.Gantt)((SAPbouiCOM.ActiveX)myClient.AddOn.SBOApplication.Forms.Item(chart).Items.Item("WCCV1").Specific).Object;
+                int item = gantt.Items.get_ItemByIndex(0);
+                var found = new List<string>();
+                try { for (int key = 1; ; key++) found.Add(Convert.ToString(gantt.Items.get_ItemBar(item, key, EXGANTTLib.ItemBarPropertyEnum.exBarToolTip))); }
+                catch (Exception) { }
+                return found;
+            });
+            myClient.Send("close " + chart);
+            myClient.Send("close " + form);
+            Assert.DoesNotContain("smt_Error", answer);
+            Assert.Contains(tips, t => t.Contains(": " + docNum + ", BIKE, "));
+        }
+
+        [Fact]
+        public void UsageChartTakesTheChosenDataSource()
+        {
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WorkCenterUsageChartParameters());
+            myClient.Send("click " + form + " BXPPSOC");
+            string items = myClient.Send("items " + form);
+            string answer = myClient.Send("click " + form + " 1");
+            myClient.Send("close " + form);
+            // the MRP recommendations replace the released orders; with no scenario chosen there is none to load and no chart
+            Assert.Contains("BXPPSOR  it_CHECK_BOX = unchecked", items);
+            Assert.Contains("BXPPSOC  it_CHECK_BOX = checked", items);
+            Assert.Contains("[smt_Error]: " + L.CannotLoadScenarioFormat(""), answer);
+            Assert.DoesNotContain("form opened", answer);
         }
 
         [Fact]
@@ -145,6 +192,8 @@ namespace AddOnServices.Tests
             my.NewItem("P" + Key, 0);
             my.NewTree("P" + Key, Tuple.Create("X" + Key, 2.0));
             int docEntry = my.NewOrder("P" + Key, 3, due);
+            // the empty date that the add-on's set-up of an order stores on a line without an operation
+            ((SAPbobsCOM.Recordset)my.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset)).DoQuery("UPDATE WOR1 SET U_BXPDueDate = '1899-12-30' WHERE DocEntry = " + docEntry);
             int docNum = my.App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(my.Params, docEntry).DocumentNumberSBO;
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_OpenProductionOrders());
             int row = Column(myClient.Send("rows " + form + " GRDPRO"), "DocumentNumberSBO").IndexOf(docNum.ToString());

@@ -163,11 +163,13 @@ namespace AddOnServices.Tests
         public void MaterialWaitersAreTheOrdersStillNeedingTheMaterial()
         {
             int docEntry = ProductOf("M" + myKey, 0, 3, 4, DateTime.Today.AddDays(10));
+            // a second order, whose line has the same line number
+            int second = my.NewOrder("P" + myKey, 2, DateTime.Today.AddDays(12));
 
-            BxPPSDataSet.MaterialWaitersReportRow waiter = my.App.BLLModulesManager.GetBLLModule().MaterialWaitersQueryByItemCode(my.Params, "M" + myKey).Single();
+            BxPPSDataSet.MaterialWaitersReportRow[] waiters = my.App.BLLModulesManager.GetBLLModule().MaterialWaitersQueryByItemCode(my.Params, "M" + myKey).ToArray();
 
-            Assert.Equal(my.App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(my.Params, docEntry).DocumentNumberSBO, waiter.ProductionOrderDocNumTrans);
-            Assert.Equal(12m, waiter.QuantityTrans);
+            Assert.Equal(new[] { docEntry, second }.Select(d => my.App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(my.Params, d).DocumentNumberSBO), waiters.Select(w => w.ProductionOrderDocNumTrans).OrderBy(n => n));
+            Assert.Equal(new[] { 6m, 12m }, waiters.Select(w => w.QuantityTrans).OrderBy(q => q));
         }
     }
 }

@@ -73,7 +73,8 @@ namespace ValmeTor.BxPPSForms
         protected SortedDictionary<DateTime, decimal[]> CalculateUsage()
         {
             DateTime from = myParameters.FromDate.Date, to = myParameters.ToDate.Date;
-            BxPPSDataSet.ResourceCapacitySegmentDataTable segments = myParameters.SimulationDataSet != null
+            // a simulation that changed no capacity segment leaves the database's
+            BxPPSDataSet.ResourceCapacitySegmentDataTable segments = myParameters.SimulationDataSet != null && myParameters.SimulationDataSet.ResourceCapacitySegment.Count > 0
                 ? myParameters.SimulationDataSet.ResourceCapacitySegment
                 : App.BLLModulesManager.GetBLLModule().ResourceCapacitySegmentQueryByDate(App.DBConnectionParams, from, to.AddDays(1));
             List<string> resources = null;
