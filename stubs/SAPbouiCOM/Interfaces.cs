@@ -217,6 +217,7 @@ namespace SAPbouiCOM
         void Freeze(bool newVal);
         void Update();
         void Refresh();
+        string GetAsXML();
     }
 
     // ---- items ----

@@ -117,5 +117,49 @@ namespace AddOnServices.Tests
             using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, true))
                 Assert.Equal(3, Convert.ToInt32(tx.ExecuteScalar("SELECT COUNT(*) FROM [WOR1] WHERE [DocEntry] = @d AND [ItemCode] <> 'WC-ASSY' AND [U_BXPOperationReference] = CAST(@d * 10 + 3 AS CHAR)", "@d", docEntry)));
         }
+
+        /// <summary>
+        /// Jobs "SRF file management" (BXPPSLDSRF switches, BXPPSRMSRFs removes the files): while on, the reasons form writes its
+        /// SRF file, opens again from it and still saves its rows; removing the files removes it; while off no file is written.
+        /// </summary>
+        [Fact]
+        public void FormIsSavedToAndLoadedFromItsSRFFileWhileSwitchedOn()
+        {
+            ValmeTor.ValmeTor app = myClient.AddOn;
+            string file = Path.Combine(app.SRFDirectory, "BXPPSRsn.srf");
+            bool load = app.LoadFromSRFWhenAvailable, save = app.SaveToSRF;
+            Action menu = () => { app.LoadFromSRFWhenAvailable = !app.LoadFromSRFWhenAvailable; app.SaveToSRF = app.LoadFromSRFWhenAvailable; };
+            BxLib.BxFormUI opened = null;
+            Func<string> open = () => myClient.Open(() => opened = app.ServiceManager.UIFactory.NewFrm_Reasons());
+            try
+            {
+                if (!app.LoadFromSRFWhenAvailable)
+                    menu();
+                app.RemoveSRFFiles();
+                myClient.Send("close " + open());
+                Assert.True(File.Exists(file));
+
+                string form = open();
+                Assert.True(opened.LoadedFromSRF);
+                int last = myClient.Send("rows " + form + " 9Reasn").Split('\n').Length - 4;
+                myClient.Send("setcell " + form + " 9Reasn Code " + last + " S" + myKey);
+                myClient.Send("setcell " + form + " 9Reasn Name " + last + " Cached" + myKey);
+                myClient.Send("click " + form + " 1");
+                myClient.Send("close " + form);
+                Assert.Equal("Cached" + myKey, BxPPS_BLL.BxPPS_BLLModulesManager.Get(myApp.DBConnectionParams).GetBLLModule().ReasonCodeGetByCode(myApp.DBConnectionParams, "S" + myKey).Name);
+
+                app.RemoveSRFFiles();
+                Assert.False(File.Exists(file));
+                menu();
+                myClient.Send("close " + open());
+                Assert.False(opened.LoadedFromSRF);
+                Assert.False(File.Exists(file));
+            }
+            finally
+            {
+                app.LoadFromSRFWhenAvailable = load;
+                app.SaveToSRF = save;
+            }
+        }
     }
 }

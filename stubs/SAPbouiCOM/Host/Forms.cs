@@ -40,6 +40,7 @@ namespace SAPbouiCOM.Host
             FormHost f = Create(CreationPackage.UniqueID, CreationPackage.FormType);
             f.BorderStyle = CreationPackage.BorderStyle;
             f.ObjectType = CreationPackage.ObjectType;
+            if (!string.IsNullOrEmpty(CreationPackage.XmlData)) FormXml.Read(f, CreationPackage.XmlData);
             return f;
         }
 
@@ -277,6 +278,9 @@ namespace SAPbouiCOM.Host
             App.Forms.ActiveFormHost = this;
             Raise(BoEventTypes.et_FORM_ACTIVATE, false);
         }
+
+        /// <summary>The form's definition as XML (FormCreationParams.XmlData creates a form from it).</summary>
+        public string GetAsXML() { return FormXml.Write(this); }
 
         // Drawing is not done by the stand-in; freezing only counts.
         public void Freeze(bool newVal) { FreezeCount += newVal ? 1 : (FreezeCount > 0 ? -1 : 0); }

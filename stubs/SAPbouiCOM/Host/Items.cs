@@ -416,6 +416,8 @@ namespace SAPbouiCOM.Host
         public string Caption { get; set; } = "";
         public bool Selected { get; private set; }
         public DataBind DataBind { get { return Bind; } }
+        /// <summary>The folder the group is known by (its first folder).</summary>
+        internal string Group { get { return myGroup; } }
         /// <summary>Selecting a folder is pressing it (the add-on's pressed handler sets the pane).</summary>
         public void Select() { myItem.Click(BoCellClickType.ct_Regular, true); }
         public void GroupWith(string FolderUID)

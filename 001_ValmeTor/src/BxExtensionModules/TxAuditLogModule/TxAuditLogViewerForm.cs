@@ -24,13 +24,14 @@ namespace BxExtensionModules.TxAuditLogModule
 
         public override void InitializeComponent()
         {
-            SAPbouiCOM.Item item = SBOFormItems.Add(UID_Grid, BoFormItemTypes.it_GRID);
+            SAPbouiCOM.Item item = AddSBOItem(UID_Grid, BoFormItemTypes.it_GRID);
             item.Left = 5;
             item.Top = 5;
             item.Width = SBOForm.ClientWidth - 10;
             item.Height = SBOForm.ClientHeight - 40;
             Grid grid = (Grid)item.Specific;
-            grid.DataTable = SBOForm.DataSources.DataTables.Add(UID_Grid);
+            if (!CreatedFromSRFFile)
+                grid.DataTable = SBOForm.DataSources.DataTables.Add(UID_Grid);
             TxAuditLogModule.EnsureLogTable(App.DBConnectionParams);
             grid.DataTable.ExecuteQuery("SELECT [LogDate], [UserCode], [TableName], [Action], [KeyValue], [Details] FROM [" + TxAuditLogModule.AUDITLOGTABLE +
                 "] WHERE [AddOnID] = '" + myAddOnID.Replace("'", "''") + "' ORDER BY [LogDate] DESC");

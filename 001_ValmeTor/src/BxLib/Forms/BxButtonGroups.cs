@@ -95,7 +95,7 @@ namespace BxLib
             myColumns = Math.Max(1, columns);
             myUID = uid;
             myDataSourceUID = "O" + uid;
-            ContainerForm.SBOForm.DataSources.UserDataSources.Add(myDataSourceUID, BoDataType.dt_SHORT_TEXT, 254);
+            ContainerForm.CreateUserDataSource(myDataSourceUID, BoDataType.dt_SHORT_TEXT, 254);
         }
 
         public string UniqueID { get { return myUID; } }

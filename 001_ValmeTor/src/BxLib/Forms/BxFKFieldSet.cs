@@ -34,9 +34,10 @@ namespace BxLib
             {
                 System.Data.DataTable series = tx.Query("SELECT \"Series\", \"SeriesName\" FROM \"NNM1\" WHERE \"ObjectCode\" = @o ORDER BY \"Series\"",
                     "@o", ((int)seriesObjectType).ToString(System.Globalization.CultureInfo.InvariantCulture));
-                foreach (System.Data.DataRow r in series.Rows)
-                    SeriesComboBox.ValidValues.Add(System.Convert.ToString(r["Series"], System.Globalization.CultureInfo.InvariantCulture),
-                        System.Convert.ToString(r["SeriesName"], System.Globalization.CultureInfo.InvariantCulture));
+                if (!box.ContainerForm.CreatedFromSRFFile)
+                    foreach (System.Data.DataRow r in series.Rows)
+                        SeriesComboBox.ValidValues.Add(System.Convert.ToString(r["Series"], System.Globalization.CultureInfo.InvariantCulture),
+                            System.Convert.ToString(r["SeriesName"], System.Globalization.CultureInfo.InvariantCulture));
                 // Like the client's own documents, the field opens on the object's default series (ONNM).
                 System.Data.DataTable dflt = tx.Query("SELECT \"DfltSeries\" FROM \"ONNM\" WHERE \"ObjectCode\" = @o",
                     "@o", ((int)seriesObjectType).ToString(System.Globalization.CultureInfo.InvariantCulture));

@@ -97,6 +97,7 @@ namespace BxLib
             cp.BorderStyle = (BoFormBorderStyle)formStyle;
             if (udo != null)
                 cp.ObjectType = udo;
+            cp.XmlData = ReadSRFFile();
             mySBOForm = app.SBOApplication.Forms.AddEx(cp);
             mySBOForm.Title = caption;
             mySBOForm.Width = width;
@@ -148,6 +149,7 @@ namespace BxLib
                 NotifyLoadCompleted(this);
                 OnLoadCompleted();
                 AfterLoadCompleted();
+                SaveToSRFFile();
             }
             finally
             {
@@ -177,7 +179,7 @@ namespace BxLib
         public string UDO { get { return myUDO; } }
         public int BoxStacks { get { return myBoxStacks; } }
         public BxFormBorderStyle BorderStyle { get { return myBorderStyle; } }
-        /// <summary>True for a host form the framework wraps rather than builds.</summary>
+        /// <summary>True for a host form the framework wraps rather than builds, and for one created from its SRF file.</summary>
         public bool LoadedFromSRF { get; private set; }
 
         public virtual BxFormMode FormMode
@@ -260,7 +262,7 @@ namespace BxLib
         /// <summary>Adds a button below the components of the form.</summary>
         public SAPbouiCOM.Item AddButton(string caption, string uid)
         {
-            SAPbouiCOM.Item item = mySBOForm.Items.Add(uid, BoFormItemTypes.it_BUTTON);
+            SAPbouiCOM.Item item = AddSBOItem(uid, BoFormItemTypes.it_BUTTON);
             ((SAPbouiCOM.Button)item.Specific).Caption = caption;
             myButtons.Add(item);
             return item;

@@ -58,7 +58,7 @@ namespace BxLib
 
         public override void InitializeComponent()
         {
-            SAPbouiCOM.Item text = SBOForm.Items.Add(UID_TEXT, BoFormItemTypes.it_EXTEDIT);
+            SAPbouiCOM.Item text = AddSBOItem(UID_TEXT, BoFormItemTypes.it_EXTEDIT);
             text.Left = 5;
             text.Top = 5;
             text.Width = SBOForm.ClientWidth - 10;

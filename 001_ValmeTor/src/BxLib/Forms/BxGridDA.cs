@@ -101,7 +101,12 @@ namespace BxLib
         private BxGridColumn AddColumn(string caption, string uid, BoGridColumnType uiType, BoFieldsType fieldType, int length,
             System.Data.DataColumn dataColumn, BoLinkedObject linkedObject)
         {
-            myDataTable.Columns.Add(uid, fieldType, length);
+            bool held = false;
+            if (ContainerForm.CreatedFromSRFFile)
+                foreach (SAPbouiCOM.DataColumn column in myDataTable.Columns)
+                    held |= column.Name == uid;
+            if (!held)
+                myDataTable.Columns.Add(uid, fieldType, length);
             BxGridColumn c = new BxGridColumn(this, uid, dataColumn, linkedObject);
             myColumns.Add(c);
             c.Caption = caption;

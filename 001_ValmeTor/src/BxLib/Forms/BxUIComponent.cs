@@ -206,13 +206,13 @@ namespace BxLib
             }
         }
 
-        /// <summary>Adds an item of the given type to the host form, on this component's pane.</summary>
+        /// <summary>Adds an item of the given type to the host form, on this component's pane; a form created from its SRF file has it already.</summary>
         protected SAPbouiCOM.Item AddSBOItem(string uid, SAPbouiCOM.BoFormItemTypes type)
         {
             BxFormUI form = ContainerForm;
             if (form == null || form.SBOForm == null)
                 throw new InvalidOperationException("The component " + GetType().Name + " is not on a form.");
-            SAPbouiCOM.Item item = form.SBOForm.Items.Add(uid, type);
+            SAPbouiCOM.Item item = form.CreatedFromSRFFile ? form.SBOForm.Items.Item(uid) : form.SBOForm.Items.Add(uid, type);
             int pane = PaneLevel;
             if (pane != 0)
             {
