@@ -1,8 +1,9 @@
 // Stand-in for the SAP Business One UI API (SAPbouiCOM): a form's definition as XML, as
 // Form.GetAsXML gives it and FormCreationParams.XmlData takes it to create a form: the form's
 // settings, its data sources (DB, user, data tables with their columns) and its items with their
-// places, settings, data bindings, valid values and grid columns. Values shown, the focus and the
-// objects an add-on makes (choose-from-lists, ActiveX objects) are no part of it.
+// places, settings, data bindings, valid values and grid columns. Values shown, whether an item is
+// enabled, the focus and the objects an add-on makes (choose-from-lists, ActiveX objects) are no
+// part of it: the add-on sets them for what the form shows.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -13,7 +14,7 @@ namespace SAPbouiCOM.Host
 {
     internal static class FormXml
     {
-        private static readonly string[] NotSaved = { "Value", "String", "RawValue", "Checked", "Picture", "Active", "ActiveItem", "ClassID" };
+        private static readonly string[] NotSaved = { "Value", "String", "RawValue", "Checked", "Picture", "Enabled", "Active", "ActiveItem", "ClassID" };
 
         public static string Write(FormHost f)
         {

@@ -142,9 +142,9 @@ namespace BxLib
                 InitializeComponent();
                 if (!LoadedFromSRF)
                     Layout(0, 0, mySBOForm.ClientWidth);
-                if (!LoadedFromSRF)
+                if (!LoadedFromSRF || CreatedFromSRFFile)
                     FormMode = myInitialMode;
-                if (!LoadedFromSRF)
+                if (!LoadedFromSRF || CreatedFromSRFFile)
                     RestoreFormPreferences();
                 NotifyLoadCompleted(this);
                 OnLoadCompleted();
