@@ -235,7 +235,7 @@ namespace BxPPSBLLModules
                 int count = row.IsBxIDNull() ? 0 : Convert.ToInt32(Scalar(tx, "SELECT COUNT(*) FROM " + Q(lines) + " WHERE " + Q(lines.BxIDColumn) + " = @0", row.BxID));
                 if (row.IsBxIDNull() || row.BxID <= 0 || count > 1 || !seen.Add(row.BxID))
                 {
-                    int next = Convert.ToInt32(Scalar(tx, "SELECT COALESCE(MAX(" + Q(lines.BxIDColumn) + "), 0) + 1 FROM " + Q(lines)));
+                    int next = Convert.ToInt32(Manager.GetSequenceService().GetNextNumber()); // from the add-on's sequence, as the forms number lines and operations
                     changes += Execute(tx, "UPDATE " + Q(lines) + " SET " + Q(lines.BxIDColumn) + " = @2 WHERE " + line, productCode, row.LineNumberSBO, next);
                     seen.Add(next);
                 }
