@@ -75,6 +75,31 @@ namespace AddOnServices.Tests
                     "@p", myKey, "@o", operation).Rows.Count);
         }
 
+        /// <summary>Opening a BoM whose line has no BxID repairs it: the line's BxID is a number of the add-on's sequence, which
+        /// later lines and operations do not get again (the largest BxID + 1 was handed out by the sequence once more).</summary>
+        [Fact]
+        public void RepairedLineTakesItsIDFromTheSequence()
+        {
+            Func<long> next = () =>
+            {
+                using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                    return Convert.ToInt64(tx.Query("SELECT U_NextNumber FROM [@BXPSEQUENCE]").Rows[0][0]);
+            };
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, PrcrmntMtd, DfltWH, InvntryUom, TreeType) VALUES (@i, @i, 'M', '01', 'pcs', 'P')", "@i", myKey);
+                tx.ExecuteSQL("INSERT INTO OITT (Code, TreeType, Qauntity, ToWH) VALUES (@i, 'P', 1, '01')", "@i", myKey);
+                tx.ExecuteSQL("INSERT INTO ITT1 (Father, ChildNum, VisOrder, Code, Quantity, Warehouse, Type) VALUES (@i, 0, 0, 'SCREW', 4, '01', 4)", "@i", myKey);
+                tx.Commit();
+            }
+            long before = next();
+            myClient.Send("record 672 " + myKey); // the add-on repairs the BoM and reloads the form
+            foreach (Match form in Regex.Matches(myClient.Send("forms"), @"(F_\d+)  type 672"))
+                myClient.Send("close " + form.Groups[1].Value);
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                Assert.InRange(Convert.ToInt64(tx.Query("SELECT U_BXPBxID FROM ITT1 WHERE Father = @p", "@p", myKey).Rows[0][0]), before, next() - 1);
+        }
+
         /// <summary>A BoM with a resource line (type 290) is updated from its form: the DI API stores it with the resource.</summary>
         [Fact]
         public void BoMWithAResourceLineIsUpdatedOnTheForm()

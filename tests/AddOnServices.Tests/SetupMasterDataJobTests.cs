@@ -316,8 +316,11 @@ namespace AddOnServices.Tests
             myClient.Send("click " + form + " 1");
             BxPPSDataSet.ManufacturingOperationRow operation = myModule.ManufacturingOperationGetByItemCode(myParams, code);
             Assert.Equal(BxPPSDataSet.VVOperationBreakTypeEnum.NoBreak, operation.OperationBreak);
-            Assert.Equal(feature, operation.ResourceRequirements.Cast<BxPPSDataSet.OperationResourceRequirementsRow>().Single().Feature);
+            BxPPSDataSet.OperationResourceRequirementsRow requirement = operation.ResourceRequirements.Cast<BxPPSDataSet.OperationResourceRequirementsRow>().Single();
+            Assert.Equal(feature, requirement.Feature);
+            Assert.True(requirement.IsNeededForSetup && requirement.IsNeededForJob && requirement.IsNeededForTeardown);
             Assert.Equal(BxPPSDataSet.VVItemRoleEnum.Operation, myModule.ItemsGetByItemCode(myParams, code).ItemRole);
+            Assert.Equal(operation.OperationTimeUoM, myModule.ItemsGetByItemCode(myParams, code).InventoryUOMSBO); // a BoM line's quantity is time in it
 
             myClient.Send("menu 1281");
             myClient.Send("set " + form + " Name " + code);
