@@ -72,7 +72,7 @@ namespace AddOnServices.Tests
 
         /// <summary>
         /// The purchase quotation (540000988, menu 39698) opens on the number left in the post office (SBOFrm_PurchaseQuotation);
-        /// what its go-to BXMTOSRF calls after its licence check opens the references on the selected row's line.
+        /// what its go-to BXMTOSRF calls after its licence check opens the references on the selected row's line and shows the line's reference.
         /// </summary>
         [Fact]
         public void PurchaseQuotationOpensOnItsNumberAndItsRowLeadsToItsReferences()
@@ -83,6 +83,17 @@ namespace AddOnServices.Tests
             quotation.Lines.Quantity = 2;
             Assert.Equal(0, quotation.Add());
             quotation.GetByKey(int.Parse(myApp.DICompany._DICompany.GetNewObjectKey()));
+            BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable made = new BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable();
+            BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow reference = made.NewOrderRecomTopOrderLinesReferenceRow();
+            reference.Code = reference.Name = reference.MTOScenario = myKey;
+            reference.TopOrderType = BxPPSDataSet.VVOrderTypeEnum.SO_SalesOrder;
+            reference.TopSalesOrderDocEntry = 1500000000 + new Random().Next(100000000);
+            reference.TopOrderDocLine = 0;
+            reference.OrderType = BxPPSDataSet.VVOrderTypeEnum.PurchaseQuotation;
+            reference.PurchaseQuotationDocEntry = quotation.DocEntry;
+            reference.PurchaseQuotationDocLine = 0;
+            made.AddOrderRecomTopOrderLinesReferenceRow(reference);
+            myApp.BusinessTransactions.SOLReferences_Create(myApp.DBConnectionParams, made);
 
             myClient.Run(() => myClient.AddOn.ServiceManager.PostOffice.PuQ_PurchaseQuotationDocNumToDisplayWhenPuQFormOpened = quotation.DocNum);
             string form = Regex.Match(myClient.Send("menu 39698"), @"form opened: (F_\d+)").Groups[1].Value;
@@ -97,10 +108,12 @@ namespace AddOnServices.Tests
                 return myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLReferences(BxPPSDataSet.VVOrderTypeEnum.SB_PurchaseQuotation, quotation.DocEntry, quotation.DocNum, line, row, "FRAME", "", 2m, "", DateTime.Today);
             });
             string items = myClient.Send("items " + references);
+            string rows = myClient.Send("rows " + references + " SORefGrid");
             myClient.Send("close " + references);
             myClient.Send("close " + form);
             Assert.Contains("ProcOrdNo  it_EDIT = '" + quotation.DocNum + "'", items);
             Assert.Contains("ProcOrdLn  it_EDIT = '1'", items);
+            Assert.Contains(myKey, rows); // the reference made for the quotation's line
         }
 
         [Fact]

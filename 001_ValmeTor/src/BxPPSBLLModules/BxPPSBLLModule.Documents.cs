@@ -97,7 +97,8 @@ namespace ValmeTor.BusinessServiceFramework
         /// <summary>
         /// The top order line references of an order: as the top order (<paramref name="asTopOrder"/>),
         /// as the parent production order of the orders made for it (<paramref name="asParent"/>), or
-        /// as an order made for a top order; of one line unless <paramref name="lineNumber"/> is negative.
+        /// as an order made for a top order (a purchase order, quotation or request by its own columns);
+        /// of one line unless <paramref name="lineNumber"/> is negative.
         /// </summary>
         public BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable SOLReferences_QueryForSalesOrProdOrPurchOrder(BxDBConnectionParams dbParams, BxPPSDataSet.VVOrderTypeEnum orderType, bool asTopOrder, bool asParent, int docEntry, int lineNumber)
         {
@@ -114,8 +115,10 @@ namespace ValmeTor.BusinessServiceFramework
                 entry = asParent ? table.ParentProdOrderDocEntryColumn : table.ProductionOrderDocEntryColumn;
             else
             {
-                entry = table.PurchaseOrderDocEntryColumn;
-                line = table.PurchaseOrderDocLineColumn;
+                entry = orderType == BxPPSDataSet.VVOrderTypeEnum.PurchaseQuotation ? table.PurchaseQuotationDocEntryColumn
+                    : orderType == BxPPSDataSet.VVOrderTypeEnum.PurchaseRequest ? table.PurchaseRequestDocEntryColumn : table.PurchaseOrderDocEntryColumn;
+                line = orderType == BxPPSDataSet.VVOrderTypeEnum.PurchaseQuotation ? table.PurchaseQuotationDocLineColumn
+                    : orderType == BxPPSDataSet.VVOrderTypeEnum.PurchaseRequest ? table.PurchaseRequestDocLineColumn : table.PurchaseOrderDocLineColumn;
             }
             string where = And(Q(entry) + " = @0", line != null && lineNumber >= 0 ? Q(line) + " = @1" : null);
             return WithMTOOrderTypes(Module(dbParams).FillWhere(dbParams, table, where, Q(table.CodeColumn), docEntry, lineNumber));
