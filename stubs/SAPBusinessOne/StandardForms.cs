@@ -132,6 +132,7 @@ namespace SAPBusinessOne
             if (theDocuments.ContainsKey(f.TypeEx)) return WriteDocument(f, false);
             if (f.TypeEx == "672") return WriteProductTree(f, false);
             if (f.TypeEx == "60100") return WriteEmployee(f, false);
+            if (f.TypeEx == "150") return WriteItem(f, false);
             if (f.TypeEx != "65211") return "";
             return WriteProductionOrder(f, false);
         }
@@ -142,6 +143,7 @@ namespace SAPBusinessOne
             if (theDocuments.ContainsKey(f.TypeEx)) return WriteDocument(f, true);
             if (f.TypeEx == "672") return WriteProductTree(f, true);
             if (f.TypeEx == "60100") return WriteEmployee(f, true);
+            if (f.TypeEx == "150") return WriteItem(f, true);
             if (f.TypeEx != "65211") return "";
             return WriteProductionOrder(f, true);
         }
@@ -277,13 +279,36 @@ namespace SAPBusinessOne
             finally { company.Disconnect(); }
         }
 
+        /// <summary>An item (150: code, name, group, lead time, inventory unit, make or buy, user fields) added or updated through the DI API.</summary>
+        private string WriteItem(FormHost f, bool update)
+        {
+            var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item("OITM");
+            var company = (SAPbobsCOM.Company)myApp.DICompanyFactory();
+            try
+            {
+                var item = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+                if (update && !item.GetByKey(head.GetValue("ItemCode", 0))) throw new Exception(company.GetLastErrorDescription());
+                item.ItemCode = head.GetValue("ItemCode", 0);
+                item.ItemName = head.GetValue("ItemName", 0);
+                if (head.GetValue("ItmsGrpCod", 0) != "") item.ItemsGroupCode = int.Parse(head.GetValue("ItmsGrpCod", 0));
+                if (head.GetValue("LeadTime", 0) != "") item.LeadTime = int.Parse(head.GetValue("LeadTime", 0));
+                if (head.GetValue("InvntryUom", 0) != "") item.InventoryUOM = head.GetValue("InvntryUom", 0);
+                if (head.GetValue("PrcrmntMtd", 0) != "") item.ProcurementMethod = head.GetValue("PrcrmntMtd", 0) == "M" ? SAPbobsCOM.BoProcurementMethod.bom_Make : SAPbobsCOM.BoProcurementMethod.bom_Buy;
+                CopyUserFields(head, 0, item.UserFields);
+                if ((update ? item.Update() : item.Add()) != 0) throw new Exception(company.GetLastErrorDescription());
+                return ObjectKeyXml("150", item.ItemCode);
+            }
+            finally { company.Disconnect(); }
+        }
+
         /// <summary>After a record is added (and the add-ons heard of it): the form is empty for the next one, as the client leaves it.</summary>
         public void NewRecord(FormHost f)
         {
             string[] r;
-            if (!theRecords.TryGetValue(f.TypeEx, out r) || r[2] == null) return;
+            if (!theRecords.TryGetValue(f.TypeEx, out r)) return;
             var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item(r[0]);
             head.Clear(); head.InsertRecord(0);
+            if (r[2] == null) return;
             if (f.TypeEx == "65211") { head.SetValue("Status", 0, "P"); head.SetValue("Type", 0, "S"); }
             if (f.TypeEx == "672") head.SetValue("TreeType", 0, "P");
             if (f.ObjectType != "") head.SetValue("Series", 0, DefaultSeries(f.ObjectType));
@@ -460,6 +485,9 @@ namespace SAPBusinessOne
                     Edit(f, "5", "OITM", "ItemCode"); Edit(f, "7", "OITM", "ItemName"); Edit(f, "39", "OITM", "ItmsGrpCod");
                     Edit(f, "123", "OITM", "LeadTime"); Edit(f, "251", "OITM", "InvntryUom");
                     Combo(f, "49", "OITM", "PrcrmntMtd", ("B", "Buy"), ("M", "Make"));
+                    // the user fields (the client's side form of them) are typed here: an item U_<field> each
+                    foreach (System.Data.DataRow u in myApp.QueryRunner("SELECT AliasID FROM CUFD WHERE TableID = 'OITM' ORDER BY FieldID", null).Rows)
+                        Edit(f, "U_" + u[0], "OITM", "U_" + u[0]);
                     foreach (string s in new[] { "93", "124", "174", "100", "102", "103", "163", "303" }) Static(f, s, "");
                     Folder(f, "BPFDR0", "General");
                     break;

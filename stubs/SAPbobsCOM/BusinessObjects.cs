@@ -474,6 +474,8 @@ namespace SAPbobsCOM
         public string ItemName { get { return Head.Str("ItemName"); } set { Head.Set("ItemName", value); } }
         public int ItemsGroupCode { get { return (int)Head.Num("ItmsGrpCod"); } set { Head.Set("ItmsGrpCod", value); } }
         public BoProcurementMethod ProcurementMethod { get { return Head.Str("PrcrmntMtd") == "M" ? BoProcurementMethod.bom_Make : BoProcurementMethod.bom_Buy; } set { Head.Set("PrcrmntMtd", value == BoProcurementMethod.bom_Make ? "M" : "B"); } }
+        public int LeadTime { get { return (int)Head.Num("LeadTime"); } set { Head.Set("LeadTime", value); } }
+        public string InventoryUOM { get { return Head.Str("InvntryUom"); } set { Head.Set("InvntryUom", value); } }
         /// <summary>Item properties 1..64 (QryGroupN, Y/N), as Properties[n].</summary>
         public ItemProperties Properties { get { return new ItemProperties(this); } }
         /// <summary>The item's price in each price list of the company (ITM1), as PriceList.SetCurrentLine(n).</summary>
@@ -496,6 +498,7 @@ namespace SAPbobsCOM
             {
                 if (ItemCode == "") return Co.Fail(-10, "Item code missing [OITM.ItemCode]");
                 if (ItemExists(ItemCode)) return Co.Fail(-2035, "This entry already exists in the following tables [OITM]");
+                ApplyDefaults("4");
                 Insert("OITM", Head);
                 Co.SetNewObject(ItemCode, "4");
                 return 0;

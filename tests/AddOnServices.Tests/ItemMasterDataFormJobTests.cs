@@ -1,0 +1,49 @@
+using System;
+using System.Text.RegularExpressions;
+using BxDALInterfaces;
+using BxPPS_BLL;
+using BxPPSLocalization;
+using Xunit;
+
+namespace AddOnServices.Tests
+{
+    /// <summary>Job "item master data extension" (form 150): an item added and changed on the client's form as the client sends it.</summary>
+    [Collection(ClientConsole.Collection)]
+    public class ItemMasterDataFormJobTests : IClassFixture<CompanyDatabase>
+    {
+        private readonly BxDBConnectionParams myParams;
+        private readonly ClientConsole myClient;
+        private readonly string myKey = "I" + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+        public ItemMasterDataFormJobTests(CompanyDatabase db, ClientConsole client)
+        {
+            myParams = db.Params;
+            myClient = client;
+        }
+
+        /// <summary>Button 1 adds the item through the client; on update the add-on refuses an unknown cost schema, then the change from make to buy is stored.</summary>
+        [Fact]
+        public void ItemAddedOnTheFormIsChangedFromMakeToBuy()
+        {
+            myClient.Send("menu 3073");
+            string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 150").Groups[1].Value;
+            foreach (string value in new[] { "5 " + myKey, "7 " + myKey, "49 M", "123 5", "251 pcs" })
+                myClient.Send("set " + form + " " + value);
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
+
+            form = Regex.Match(myClient.Send("record 150 " + myKey), @"opened (F_\d+)").Groups[1].Value;
+            myClient.Send("set " + form + " 49 B");
+            myClient.Send("set " + form + " U_BXPCostSchema X" + myKey);
+            Assert.Contains("[smt_Error]: " + L.PleaseEnterAValidCostSchema, myClient.Send("click " + form + " 1"));
+            myClient.Send("set " + form + " U_BXPCostSchema \"\"");
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                System.Data.DataRow item = tx.Query("SELECT PrcrmntMtd, LeadTime, InvntryUom, U_BXPItemRole FROM OITM WHERE ItemCode = @i", "@i", myKey).Rows[0];
+                Assert.Equal("B 5 pcs 2", item[0] + " " + item[1] + " " + item[2] + " " + item[3]);
+            }
+        }
+    }
+}
