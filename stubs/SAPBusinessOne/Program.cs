@@ -238,7 +238,8 @@ namespace SAPBusinessOne
                         "cfl <form> <item> [key...]         choose objects from the item's choose-from-list (no key: cancel)",
                         "cfl <form> <matrix> <col> <row> [key...]   the same for a matrix cell (the first key goes into the cell)",
                         "record <formType> <key>            open a system form showing a record (e.g. record 65211 1)",
-                        "close <form>                       close a form",
+                        "close <form>                       close a form (the form below becomes active: et_FORM_ACTIVATE)",
+                        "activate <form>                    make a form the active one (et_FORM_DEACTIVATE, et_FORM_ACTIVATE)",
                         "status                             show the status bar",
                         "quit                               end the client"
                     }));
@@ -297,6 +298,7 @@ namespace SAPBusinessOne
                     mx.Columns.Item(col).Cells.Item(int.Parse(a[3])).Click();
                     break;
                 case "close": Form(a[1]).Close(); break;
+                case "activate": Form(a[1]).Select(); break;
                 case "cfl":
                     bool listed = Item(a[1], a[2]).Specific is MatrixHost lm
                         ? ((CellHost)lm.Columns.Item(a[3]).Cells.Item(int.Parse(a[4]))).ChooseFromList(a.Skip(5).ToArray())

@@ -165,6 +165,7 @@ namespace SAPBusinessOne
                 string due = head.GetValue("DueDate", 0);
                 if (due != "") order.DueDate = DateTime.ParseExact(due, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
                 if (head.GetValue("Warehouse", 0) != "") order.Warehouse = head.GetValue("Warehouse", 0);
+                if (head.GetValue("Comments", 0) != "") order.Remarks = head.GetValue("Comments", 0);
                 string status = head.GetValue("Status", 0);
                 if (status != "") order.ProductionOrderStatus = (SAPbobsCOM.BoProductionOrderStatusEnum)"PRLC".IndexOf(status);
                 int n = 0;
@@ -456,7 +457,7 @@ namespace SAPBusinessOne
                         ("U_BXPBxID", "U_BXPBxID"), ("U_BXPProfitCenter", "U_BXPProfitCenter"), ("U_BXPRejectedWarehouse", "U_BXPRejectedWarehouse"),
                         ("U_BXPComment", "U_BXPComment"), ("U_BXPDrawingPosNumber", "U_BXPDrawingPosNumber"), ("U_BXPDueDate", "U_BXPDueDate"),
                         ("U_BXPDueTime", "U_BXPDueTime"), ("U_BXPMRPResult", "U_BXPMRPResult"));
-                    Static(f, "3", "Product No.");
+                    Edit(f, "3", "OWOR", "Comments");
                     Combo(f, "20", "OWOR", "Type", ("S", "Standard"), ("P", "Special"), ("D", "Disassembly"));
                     Combo(f, "22", "OWOR", "Series", Series("202"));
                     Folder(f, "35", "Components"); Folder(f, "36", "Summary");

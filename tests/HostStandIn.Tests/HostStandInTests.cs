@@ -241,5 +241,40 @@ namespace HostStandIn.Tests
                 company.Disconnect();
             }
         }
+
+        /// <summary>
+        /// As the order form takes operation details back: closing the form above it activates the loaded order
+        /// (et_FORM_ACTIVATE), and the add-on's write into a bound cell of its components puts it into update mode.
+        /// </summary>
+        [Fact]
+        public void ClosingTheFormAboveActivatesTheOrderWhoseCellWriteIsAChange()
+        {
+            SAPbouiCOM.Application app = Connect();
+            var company = (SAPbobsCOM.Company)app.Company.GetDICompany();
+            var added = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            added.ItemNo = "BIKE";
+            added.PlannedQuantity = 1;
+            Assert.Equal(0, added.Add());
+            string key = company.GetNewObjectKey();
+            var activated = new List<string>();
+            app.ItemEvent += (string formUID, ref SAPbouiCOM.ItemEvent e, out bool bubble) =>
+            {
+                bubble = true;
+                if (e.EventType == SAPbouiCOM.BoEventTypes.et_FORM_ACTIVATE) lock (activated) activated.Add(formUID);
+            };
+
+            SAPbouiCOM.Form order = app.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_ProductionOrder, "", key);
+            app.Forms.Add("TST5", "TST", 0).Close();
+            WaitFor(() => { lock (activated) return activated.Count == 2; });
+            lock (activated) Assert.Equal(new[] { order.UniqueID, order.UniqueID }, activated);
+            Assert.Equal(SAPbouiCOM.BoFormMode.fm_OK_MODE, order.Mode);
+            ((SAPbouiCOM.EditText)((SAPbouiCOM.Matrix)order.Items.Item("37").Specific).GetCellSpecific("2", 1)).Value = "7";
+            Assert.Equal(SAPbouiCOM.BoFormMode.fm_UPDATE_MODE, order.Mode);
+            order.Close();
+            var rs = (SAPbobsCOM.Recordset)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            rs.DoQuery("DELETE FROM [WOR1] WHERE [DocEntry] = " + int.Parse(key));
+            rs.DoQuery("DELETE FROM [OWOR] WHERE [DocEntry] = " + int.Parse(key));
+            company.Disconnect();
+        }
     }
 }

@@ -263,11 +263,14 @@ namespace SAPbouiCOM.Host
             if (!IsOpen) throw Err.Make("Form - Invalid Form [" + UniqueID + "]");
             if (!Raise(BoEventTypes.et_FORM_CLOSE, true)) return;
             Raise(BoEventTypes.et_FORM_UNLOAD, true);
+            bool wasActive = Selected;
             App.Forms.Remove(this);
             IsOpen = false;
             App.Log("form closed: " + UniqueID);
             Raise(BoEventTypes.et_FORM_UNLOAD, false);
             Raise(BoEventTypes.et_FORM_CLOSE, false);
+            // the form below becomes the active one, with its activation event
+            if (wasActive) App.Forms.ActiveFormHost?.Raise(BoEventTypes.et_FORM_ACTIVATE, false);
         }
 
         public void Select()

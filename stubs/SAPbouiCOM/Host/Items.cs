@@ -205,6 +205,15 @@ namespace SAPbouiCOM.Host
         }
 
         public virtual bool AcceptsText { get { return false; } }
+        /// <summary>A matrix cell of a column bound to a DB data source: a write by code (an add-on's) puts a form in OK mode into update mode.</summary>
+        internal bool CodeWriteUpdates;
+
+        /// <summary>A value written by code (Value, Select, Checked...), as the client takes it.</summary>
+        protected void SetByCode(string value)
+        {
+            if (CodeWriteUpdates && RawValue != (value ?? "") && myForm.Mode == BoFormMode.fm_OK_MODE) myForm.Mode = BoFormMode.fm_UPDATE_MODE;
+            RawValue = value;
+        }
         /// <summary>A matrix cell's specific object is made per call.</summary>
         protected override bool Transient { get { return myGet != null; } }
 
@@ -289,8 +298,8 @@ namespace SAPbouiCOM.Host
         public EditTextHost(FormHost form, ItemHost item, Func<string> get, Action<string> set = null) : base(form, get, set) { myItem = item; }
         private readonly ItemHost myItem;
         public override bool AcceptsText { get { return true; } }
-        public string Value { get { return RawValue; } set { RawValue = value; } }
-        public string String { get { return RawValue; } set { RawValue = value; } }
+        public string Value { get { return RawValue; } set { SetByCode(value); } }
+        public string String { get { return RawValue; } set { SetByCode(value); } }
         public DataBind DataBind { get { return Bind; } }
         public bool Active
         {
@@ -320,7 +329,7 @@ namespace SAPbouiCOM.Host
     public class CheckBoxHost : SpecificBase, CheckBox
     {
         public CheckBoxHost(FormHost form, ItemHost item, Func<string> get, Action<string> set = null) : base(form, get, set) { }
-        public bool Checked { get { return RawValue == ValOn; } set { RawValue = value ? ValOn : ValOff; } }
+        public bool Checked { get { return RawValue == ValOn; } set { SetByCode(value ? ValOn : ValOff); } }
         public string Caption { get; set; } = "";
         public string ValOn { get; set; } = "Y";
         public string ValOff { get; set; } = "N";
@@ -389,7 +398,7 @@ namespace SAPbouiCOM.Host
         {
             ValidValueData v = myValues.Find(Index, SearchKey);
             if (v == null) throw Err.Make("ComboBox - Value not found [" + Index + "]");
-            RawValue = v.Value;
+            SetByCode(v.Value);
         }
         internal override bool UserSet(string value, string itemUID, string colUID, int row)
         {

@@ -264,13 +264,16 @@ namespace SAPbouiCOM.Host
         {
             Func<string> get = () => Values[row - 1];
             Action<string> set = v => Values[row - 1] = v;
+            SpecificBase cell;
             switch (Type)
             {
-                case BoFormItemTypes.it_COMBO_BOX: return new ComboBoxHost(Matrix.Form, null, get, myValidValues, set);
-                case BoFormItemTypes.it_CHECK_BOX: return new CheckBoxHost(Matrix.Form, null, get, set);
-                case BoFormItemTypes.it_PICTURE: return new PictureBoxHost(Matrix.Form, null, get, set);
-                default: return new EditTextHost(Matrix.Form, null, get, set);
+                case BoFormItemTypes.it_COMBO_BOX: cell = new ComboBoxHost(Matrix.Form, null, get, myValidValues, set); break;
+                case BoFormItemTypes.it_CHECK_BOX: cell = new CheckBoxHost(Matrix.Form, null, get, set); break;
+                case BoFormItemTypes.it_PICTURE: cell = new PictureBoxHost(Matrix.Form, null, get, set); break;
+                default: cell = new EditTextHost(Matrix.Form, null, get, set); break;
             }
+            cell.CodeWriteUpdates = Bind.DataBound && Bind.TableName != "" && AffectsFormMode;
+            return cell;
         }
     }
 
