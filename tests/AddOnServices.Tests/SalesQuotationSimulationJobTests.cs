@@ -9,7 +9,7 @@ using Xunit;
 
 namespace AddOnServices.Tests
 {
-    /// <summary>Job "sales quotation simulation" (MRP check of the quotation, 149, with MTOAdvRecommendation): what OnMRPCalculateButtonPressed runs and stores.</summary>
+    /// <summary>Job "sales quotation simulation" (MRP check of the quotation, 149, with MTOAdvRecommendation): the quotation's MRP check and the simulation parameters' Calculate as the client sends them.</summary>
     [Collection(ClientConsole.Collection)]
     public class SalesQuotationSimulationJobTests : IClassFixture<CompanyDatabase>
     {
@@ -37,21 +37,25 @@ namespace AddOnServices.Tests
             quotation.Lines.ShipDate = DateTime.Today.AddDays(30);
             Assert.Equal(0, quotation.Add());
             int docEntry = int.Parse(company.GetNewObjectKey());
-            // the quotation loads into its extended form with the extension's line fields; its MRP calculation
-            // (what the simulation parameters form calls) takes the lines by their number (column 110)
-            string loaded = myClient.Send("record 149 " + docEntry);
-            Assert.DoesNotContain("error", loaded);
-            string form = Regex.Match(loaded, @"opened (F_\d+)").Groups[1].Value;
-            myClient.Run(() =>
+            // the MRP check button (BXPPS101) of the quotation in OK mode opens the simulation parameters; Calculate simulates the lines into the quotation's scenario
+            bool advanced = myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation);
+            myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation = true);
+            string answer;
+            try
             {
-                ((ValmeTor.BxPPSForms.SBOFrm_SalesQuotation)myClient.AddOn.GetBxFormByID(form)).OnMRPCalculateButtonPressed(false, myKey, new List<KeyValuePair<BxPPSDataSet.MRPScenarioRow, bool>>(), false);
-                return 0;
-            });
-            foreach (Match open in Regex.Matches(myClient.Send("forms"), @"(F_\d+)  type (149|65215|65217) "))
-                myClient.Send("close " + open.Groups[1].Value);
+                string form = Regex.Match(myClient.Send("record 149 " + docEntry), @"opened (F_\d+)").Groups[1].Value;
+                string parameters = Regex.Match(myClient.Send("click " + form + " BXPPS101"), @"form opened: (\S+) \(type BXPPSSQSP\)").Groups[1].Value;
+                myClient.Send("set " + parameters + " MyScen " + myKey);
+                answer = myClient.Send("click " + parameters + " BtnSQC");
+                myClient.Send("close " + Regex.Match(answer, @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value);
+                string due = DateTime.Today.AddDays(30).ToString("yyyyMMdd"); // the line's MTO begin and end (U_BXPMRPBDt, U_BXPMRPEDt) and scenario
+                Assert.Matches(@"\| 0 \| N \| " + due + @" \| 0000 \| " + due + @" \| 0000 \|  \| " + myKey + " ", myClient.Send("rows " + form + " 38"));
+                myClient.Send("close " + form);
+            }
+            finally { myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation = advanced); }
+            Assert.DoesNotContain("[smt_Error]", answer);
             int scenario = myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).AbsoluteEntrySBO;
             BxPPSDataSet.OrderRecommendationDataTable created = myApp.BusinessTransactions.OrderRecommendations_QueryByScenario(myApp.DBConnectionParams, scenario, true);
-
             Assert.True(scenario > 0);
             Assert.True(myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).IsQuotation);
             Assert.Contains(created, r => r.ItemCodeSBO == myKey && r.QuantitySBO == 5m);

@@ -84,12 +84,14 @@ namespace BxPPSBLLModules
                     int entry;
                     if (!source.IsNull("RecommendationDocEntry") && entries.TryGetValue(source.RecommendationDocEntry, out entry))
                         row.RecommendationDocEntry = entry;
-                    // the reference is planned for its recommendation's due date; the top order line's due date is its delivery date
+                    // the reference is planned for its recommendation's due date; the top order line's due date is its delivery date;
+                    // the recommendation names the top order line it is made for (the quotation writes its MTO dates to that line)
                     BxPPSDataSet.OrderRecommendationRow recommendation = row.IsNull("RecommendationDocEntry") ? null : recommendations.FindByDocEntrySBO(row.RecommendationDocEntry);
                     if (recommendation != null)
                     {
                         row["ItemCode"] = recommendation["ItemCodeSBO"];
                         row["ScheduledDate"] = recommendation["DueDateSBO"];
+                        recommendation["TopOrderDocLine"] = row["TopOrderDocLine"];
                     }
                     if (!row.IsNull("TopSalesOrderDocEntry") || !row.IsNull("TopSalesQuotationDocEntry"))
                         row["TopOrderLineDueDate"] = Scalar(tx, "SELECT [ShipDate] FROM " + (row.IsNull("TopSalesOrderDocEntry") ? "[QUT1]" : "[RDR1]") + " WHERE [DocEntry] = @0 AND [LineNum] = @1",
