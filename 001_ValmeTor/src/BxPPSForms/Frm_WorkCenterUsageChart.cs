@@ -73,15 +73,18 @@ namespace ValmeTor.BxPPSForms
         protected SortedDictionary<DateTime, decimal[]> CalculateUsage()
         {
             DateTime from = myParameters.FromDate.Date, to = myParameters.ToDate.Date;
-            // a simulation that changed no capacity segment leaves the database's
-            BxPPSDataSet.ResourceCapacitySegmentDataTable segments = myParameters.SimulationDataSet != null && myParameters.SimulationDataSet.ResourceCapacitySegment.Count > 0
-                ? myParameters.SimulationDataSet.ResourceCapacitySegment
-                : App.BLLModulesManager.GetBLLModule().ResourceCapacitySegmentQueryByDate(App.DBConnectionParams, from, to.AddDays(1));
             List<string> resources = null;
             if (!BxCoreUtility.IsEmpty(myParameters.DefaultResource))
                 resources = new List<string> { myParameters.DefaultResource };
             else if (!BxCoreUtility.IsEmpty(myParameters.DefaultFeature))
                 resources = App.BLLModulesManager.GetManufacturingResourceManagementBLLModule().ResourceCodesQueryForResourceFeatures(App.DBConnectionParams, myParameters.ResourceType, myParameters.DefaultFeature, false);
+            Func<BxPPSDataSet.ResourceCapacitySegmentRow, string> resourceOf = segment => Convert.ToString(segment[segment.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Employee ? "EmployeeResCode"
+                : segment.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter ? "WorkCenterCode" : "ToolCode"]);
+            // a simulation that changed none of the shown resources' capacity segments leaves the database's (as the time diagram reads them)
+            BxPPSDataSet.ResourceCapacitySegmentDataTable segments = myParameters.SimulationDataSet != null
+                && myParameters.SimulationDataSet.ResourceCapacitySegment.Any(s => s.ResourceType == myParameters.ResourceType && (resources == null || resources.Contains(resourceOf(s))))
+                ? myParameters.SimulationDataSet.ResourceCapacitySegment
+                : App.BLLModulesManager.GetBLLModule().ResourceCapacitySegmentQueryByDate(App.DBConnectionParams, from, to.AddDays(1));
 
             SortedDictionary<DateTime, decimal[]> usage = new SortedDictionary<DateTime, decimal[]>();
             for (DateTime day = from; day <= to; day = day.AddDays(1))
@@ -90,8 +93,7 @@ namespace ValmeTor.BxPPSForms
             {
                 if (segment.ResourceType != myParameters.ResourceType || (!segment.IsNull("IsClosed") && segment.IsClosed) || !usage.ContainsKey(segment.DateFrom.Date))
                     continue;
-                string resource = Convert.ToString(segment[segment.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Employee ? "EmployeeResCode"
-                    : segment.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter ? "WorkCenterCode" : "ToolCode"]);
+                string resource = resourceOf(segment);
                 if (resources != null && !resources.Contains(resource))
                     continue;
                 DateTime begin = BxCoreUtility.JoinDateTimeComposite(segment.DateFrom, segment.IsNull("TimeFrom") ? null : segment.TimeFrom);

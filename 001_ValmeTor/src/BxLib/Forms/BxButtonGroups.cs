@@ -108,7 +108,7 @@ namespace BxLib
             option.DataBind.SetBound(true, "", myDataSourceUID);
             option.Caption = caption;
             option.ValOn = value;
-            option.ValOff = "";
+            option.ValOff = value; // pressing the selected option keeps it selected
             myValues.Add(value);
             myItems.Add(item);
             if (myItems.Count == 1)
