@@ -104,6 +104,26 @@ namespace AddOnServices.Tests
         }
 
         [Fact]
+        public void UsageChartOfReleasedAndPlannedOrdersCountsTheAllocatedHour()
+        {
+            int docEntry;
+            BxPPSMRPStatistics statistics;
+            string workCenter = AllocatedWorkCenter(out docEntry, out statistics);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WorkCenterUsageChartParameters());
+            myClient.Send("click " + form + " BXPPSOP");
+            myClient.Send("set " + form + " BxWCFK " + workCenter);
+            string chart = Regex.Match(myClient.Send("click " + form + " 1"), @"form opened: (\S+)").Groups[1].Value;
+            string page = myClient.Run(() => ((SHDocVw.WebBrowser)((SAPbouiCOM.ActiveX)myClient.AddOn.SBOApplication.Forms.Item(chart).Items.Item("BxCHWCU").Specific).Object).Document.body);
+            myClient.Send("close " + chart);
+            myClient.Send("close " + form);
+            // each day's tip: allocated / capacity hours; the simulation of the planned orders leaves the work center's segments
+            decimal[][] days = Regex.Matches(page, @"<title>\d+: ([\d.]+) / ([\d.]+) ").Cast<Match>().Where((m, i) => i % 2 == 0)
+                .Select(m => new[] { decimal.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), decimal.Parse(m.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture) }).ToArray();
+            Assert.Equal(1m, days.Sum(d => d[0]));
+            Assert.Equal(16m, days[0][1]);
+        }
+
+        [Fact]
         public void UsageChartTakesTheChosenDataSource()
         {
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WorkCenterUsageChartParameters());
