@@ -45,6 +45,7 @@ namespace SAPBusinessOne
             theApp.FormOpener = (formType, objectType, key) => theForms.OpenRecord(formType, key);
             theApp.DataAdder = theForms.AddData;
             theApp.NewRecord = theForms.NewRecord;
+            theApp.FindModeEntered = StandardForms.EmptyRecord;
             theApp.DataUpdater = theForms.UpdateData;
             theApp.DataFinder = theForms.FindRecord;
             theApp.OkButtonAction = theForms.OkButtonAction;

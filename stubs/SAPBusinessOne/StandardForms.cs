@@ -322,7 +322,7 @@ namespace SAPBusinessOne
         }
 
         /// <summary>Find mode: a system form's fields are empty (no add mode defaults), so that only what is typed is searched for.</summary>
-        private static void EmptyRecord(FormHost f)
+        public static void EmptyRecord(FormHost f)
         {
             string[] r;
             if (!theRecords.TryGetValue(f.TypeEx, out r)) return;
@@ -426,7 +426,7 @@ namespace SAPBusinessOne
             FormHost active = myApp.Forms.ActiveFormHost;
             if (active == null) return;
             if (uid == "1292" && Types.Contains(active.TypeEx) && active.ItemsHost.Get(active.ActiveItem)?.Specific is MatrixHost rows) rows.AddRow(1);
-            if (uid == "1281") { EmptyRecord(active); active.Mode = BoFormMode.fm_FIND_MODE; }
+            if (uid == "1281") active.Mode = BoFormMode.fm_FIND_MODE;
             else if (uid == "1282") active.Mode = BoFormMode.fm_ADD_MODE;
         }
 

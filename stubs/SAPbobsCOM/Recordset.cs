@@ -65,7 +65,7 @@ namespace SAPbobsCOM
         public void Set(string n, object v)
         {
             if (!Has(n)) throw new COMException("Invalid field name [" + n + "]", -1);
-            Values[n] = v;
+            Values[n] = v is DateTime d ? d.Date : v;   // a date field holds no time of day
         }
     }
 

@@ -62,11 +62,16 @@ namespace AddOnServices.Tests
                 wrapper.GetType().GetMethod("CreateReworkOrder", flags).Invoke(wrapper, new object[] { "BIKE", 3m, baseOrder, baseOrder, "" }); // the order's product, made by its BoM
                 return myClient.AddOn.DICompany._DICompany.GetNewObjectKey();
             });
-            foreach (Match orderForm in Regex.Matches(myClient.Send("forms"), @"(F_\d+)  type 65211"))
-                myClient.Send("close " + orderForm.Groups[1].Value);
-
             int rework = int.Parse(answer);
             Assert.True(order.GetByKey(rework));
+            string forms;
+            try { forms = myClient.Send("forms", 20); }
+            catch (TimeoutException e) { forms = e.Message; } // the new order's form reports its load after the prompt
+            MatchCollection orderForms = Regex.Matches(forms, @"(F_\d+)  type 65211");
+            Assert.Contains("18  it_EDIT = '" + order.DocumentNumber + "'", myClient.Send("items " + orderForms[orderForms.Count - 1].Groups[1].Value)); // the new order is shown
+            foreach (Match orderForm in orderForms)
+                myClient.Send("close " + orderForm.Groups[1].Value);
+
             Assert.Equal(SAPbobsCOM.BoProductionOrderTypeEnum.bopotSpecial, order.ProductionOrderType);
             Assert.Equal(myKey, order.UserFields.Fields.Item("U_BXPMTOScenario").Value);
             Assert.Equal("SCREW", order.Lines.ItemNo);

@@ -33,6 +33,8 @@ namespace SAPbouiCOM.Host
         public Func<FormHost, string> DataAdder;
         /// <summary>Empties a system form for the next record once an added one is stored and the add-ons heard of it.</summary>
         public Action<FormHost> NewRecord;
+        /// <summary>Empties a system form (no add mode defaults) as it switches to find mode, by menu or by its Mode property.</summary>
+        public Action<FormHost> FindModeEntered;
         /// <summary>Stores the changes of the record a system form shows (update mode, button "1"); returns its key, throws when refused.</summary>
         public Func<FormHost, string> DataUpdater;
         /// <summary>Loads the record matching the values typed into a system form in find mode (button "1").</summary>

@@ -152,7 +152,7 @@ namespace SAPbouiCOM.Host
         public int Type { get { int t; return int.TryParse(TypeEx, out t) ? t : 0; } }
         public int TypeCount { get; private set; }
         public string Title { get; set; }
-        public BoFormMode Mode { get { return myMode; } set { myMode = value; } }
+        public BoFormMode Mode { get { return myMode; } set { if (value == BoFormMode.fm_FIND_MODE && myMode != value) App.FindModeEntered?.Invoke(this); myMode = value; } }
         public Items Items { get { return ItemsHost; } }
         public DataSources DataSources { get { return DataSourcesHost; } }
         public ChooseFromListCollection ChooseFromLists { get { return myCfls; } }
