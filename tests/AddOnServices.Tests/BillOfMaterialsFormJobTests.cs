@@ -21,7 +21,7 @@ namespace AddOnServices.Tests
             myClient = client;
         }
 
-        /// <summary>Button 1 adds the BoM through the client; the add-on's handlers give its line a BxID and raise no error.</summary>
+        /// <summary>Button 1 adds the BoM through the client; the add-on's handlers give its line a BxID and its row type (Material) and raise no error.</summary>
         [Fact]
         public void BoMAddedOnTheFormIsStoredWithItsLineIDs()
         {
@@ -39,9 +39,10 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
             {
-                System.Data.DataTable lines = tx.Query("SELECT Code, Quantity, U_BXPBxID FROM ITT1 WHERE Father = @p", "@p", myKey);
+                System.Data.DataTable lines = tx.Query("SELECT Code, Quantity, U_BXPBxID, U_BXPRowType FROM ITT1 WHERE Father = @p", "@p", myKey);
                 Assert.Equal("SCREW 4", lines.Rows[0][0] + " " + Convert.ToDecimal(lines.Rows[0][1]).ToString("0"));
                 Assert.True(Convert.ToInt32(lines.Rows[0][2]) > 0);
+                Assert.Equal(BxPPSDataSet.VVBOMRowType.ToInt(BxPPSDataSet.VVBOMRowTypeEnum.Material), Convert.ToInt32(lines.Rows[0][3]));
             }
         }
 

@@ -68,8 +68,8 @@ namespace BxPPSDataSets
 
         public enum VVBOMRowTypeEnum
         {
-            // a material row is stored as 1 (the production order's transaction notification reads U_BXPRowTy = 1 so)
-            BxExtLogicComponent = 0,
+            // a material row is stored as 1 (the production order's transaction notification reads U_BXPRowTy = 1 so); a row without a type is Empty, the default (0)
+            BxExtLogicComponent = 4,
             ByProduct = 11,
             VVbref_ByProduct = ByProduct,
             mtByProduct = ByProduct,
@@ -77,7 +77,7 @@ namespace BxPPSDataSets
             Cost = mtCost,
             VVbref_Cost = mtCost,
             CostItemSBO = 3,
-            Empty = 4,
+            Empty = 0,
             EmptyPhantom = 5,
             Item = 6,
             ItemOutputByProductSBO = 7,
