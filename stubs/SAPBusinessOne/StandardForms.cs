@@ -110,10 +110,17 @@ namespace SAPBusinessOne
             {
                 Query(f, r[2], r[3], key);
                 foreach (ItemHost it in f.ItemsHost.List.ToArray())
-                    if (it.Specific is MatrixHost m) { m.LoadFromDataSource(); if (formType == "672") m.AddRow(1); }
+                    if (it.Specific is MatrixHost m) { m.LoadFromDataSource(); if (formType == "672") { for (int row = 1; row <= m.RowCount; row++) ShowUnit(m, row); m.AddRow(1); } }
             }
             f.Mode = BoFormMode.fm_OK_MODE;
             f.RaiseData(BoEventTypes.et_FORM_DATA_LOAD, false, xml);
+        }
+
+        /// <summary>A BoM row's unit column (45) shows its item's inventory unit.</summary>
+        private void ShowUnit(MatrixHost m, int row)
+        {
+            System.Data.DataTable t = myApp.QueryRunner("SELECT InvntryUom FROM OITM WHERE ItemCode = @c", new Dictionary<string, object> { { "@c", ((EditText)m.GetCellSpecific("1", row)).Value } });
+            m.SetCellWithoutValidation(row, "45", t.Rows.Count > 0 ? Convert.ToString(t.Rows[0][0]) : "");
         }
 
         private static void Query(FormHost f, string table, string keyColumn, string key)
@@ -799,7 +806,7 @@ namespace SAPBusinessOne
             }
             if (form.TypeEx == "672" && e.EventType == BoEventTypes.et_VALIDATE && e.ItemChanged && e.ItemUID == "3" && e.ColUID == "1")
             {
-                // An item typed into a BoM row: quantity 1, the item's default warehouse, manual issue, item type;
+                // An item typed into a BoM row: quantity 1, the item's default warehouse, manual issue, item type, its inventory unit;
                 // an item in the last row opens a new empty row.
                 var m = (MatrixHost)form.ItemsHost.Get("3").Specific;
                 string item = ((EditText)m.GetCellSpecific("1", e.Row)).Value;
@@ -807,6 +814,7 @@ namespace SAPBusinessOne
                 System.Data.DataTable t = myApp.QueryRunner("SELECT DfltWH FROM OITM WHERE ItemCode = @c", new Dictionary<string, object> { { "@c", item } });
                 foreach (var d in new[] { ("2", "1"), ("3", t.Rows.Count > 0 ? Convert.ToString(t.Rows[0][0]) : ""), ("46", "M"), ("1880000002", "4") })
                     if (((SpecificBase)m.GetCellSpecific(d.Item1, e.Row)).RawValue == "") m.SetCellWithoutValidation(e.Row, d.Item1, d.Item2);
+                ShowUnit(m, e.Row);
                 if (e.Row == m.RowCount) m.AddRow(1);
                 return;
             }

@@ -62,7 +62,8 @@ namespace AddOnServices.Tests
             myClient.Send("close " + order);
         }
 
-        /// <summary>An operation item typed into a row raises the item list's choose-from-list: the add-on makes the row a BoM operation, stored with the BoM.</summary>
+        /// <summary>An operation item typed into a row raises the item list's choose-from-list: the add-on makes the row a BoM operation, stored with the BoM;
+        /// its quantity changed on the stored BoM is updated.</summary>
         [Fact]
         public void OperationItemTypedIntoARowBecomesABoMOperation()
         {
@@ -87,9 +88,13 @@ namespace AddOnServices.Tests
             HostWithAddOn.Wait(() => myClient.Send("rows " + form + " 3").Contains("OperationIcon"), 30, "the operation row was not made");
             Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
             myClient.Send("close " + form);
+            form = Regex.Match(myClient.Send("record 672 " + myKey), @"opened (F_\d+)").Groups[1].Value;
+            myClient.Send("setcell " + form + " 3 2 1 3");   // the operation's quantity (in its item's unit, column 45) changed on the stored BoM
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
-                Assert.Equal(1, tx.Query("SELECT o.Code FROM [@BXPPRODTREEOPER] o JOIN ITT1 l ON l.U_BXPBxID = o.Code WHERE l.Father = @p AND o.U_BXPOperationCode = @o",
-                    "@p", myKey, "@o", operation).Rows.Count);
+                Assert.Equal(3m, Convert.ToDecimal(tx.Query("SELECT l.Quantity FROM [@BXPPRODTREEOPER] o JOIN ITT1 l ON l.U_BXPBxID = o.Code WHERE l.Father = @p AND o.U_BXPOperationCode = @o",
+                    "@p", myKey, "@o", operation).Rows[0][0]));
         }
 
         /// <summary>Opening a BoM whose line has no BxID repairs it: the line's BxID is a number of the add-on's sequence, which
