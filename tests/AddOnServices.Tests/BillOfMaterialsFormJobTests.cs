@@ -89,7 +89,7 @@ namespace AddOnServices.Tests
             Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
             myClient.Send("close " + form);
             form = Regex.Match(myClient.Send("record 672 " + myKey), @"opened (F_\d+)").Groups[1].Value;
-            myClient.Send("setcell " + form + " 3 2 1 3");   // the operation's quantity (in its item's unit, column 45) changed on the stored BoM
+            Assert.DoesNotContain("smt_Error", myClient.Send("setcell " + form + " 3 2 1 3"));   // the operation's quantity, in its item's unit (column 45)
             Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
             myClient.Send("close " + form);
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
