@@ -21,7 +21,7 @@ namespace AddOnServices.Tests
             myClient = client;
         }
 
-        /// <summary>Button 1 adds the BoM through the client; the add-on's handlers give its line a BxID and raise no error.</summary>
+        /// <summary>Button 1 adds the BoM through the client; the add-on's handlers give its line a BxID and its row type (Material) and raise no error.</summary>
         [Fact]
         public void BoMAddedOnTheFormIsStoredWithItsLineIDs()
         {
@@ -39,9 +39,10 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
             {
-                System.Data.DataTable lines = tx.Query("SELECT Code, Quantity, U_BXPBxID FROM ITT1 WHERE Father = @p", "@p", myKey);
+                System.Data.DataTable lines = tx.Query("SELECT Code, Quantity, U_BXPBxID, U_BXPRowType FROM ITT1 WHERE Father = @p", "@p", myKey);
                 Assert.Equal("SCREW 4", lines.Rows[0][0] + " " + Convert.ToDecimal(lines.Rows[0][1]).ToString("0"));
                 Assert.True(Convert.ToInt32(lines.Rows[0][2]) > 0);
+                Assert.Equal(BxPPSDataSet.VVBOMRowType.ToInt(BxPPSDataSet.VVBOMRowTypeEnum.Material), Convert.ToInt32(lines.Rows[0][3]));
             }
         }
 
@@ -61,7 +62,8 @@ namespace AddOnServices.Tests
             myClient.Send("close " + order);
         }
 
-        /// <summary>An operation item typed into a row raises the item list's choose-from-list: the add-on makes the row a BoM operation, stored with the BoM.</summary>
+        /// <summary>An operation item typed into a row raises the item list's choose-from-list: the add-on makes the row a BoM operation, stored with the BoM;
+        /// its quantity changed on the stored BoM is updated.</summary>
         [Fact]
         public void OperationItemTypedIntoARowBecomesABoMOperation()
         {
@@ -86,9 +88,13 @@ namespace AddOnServices.Tests
             HostWithAddOn.Wait(() => myClient.Send("rows " + form + " 3").Contains("OperationIcon"), 30, "the operation row was not made");
             Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
             myClient.Send("close " + form);
+            form = Regex.Match(myClient.Send("record 672 " + myKey), @"opened (F_\d+)").Groups[1].Value;
+            Assert.DoesNotContain("smt_Error", myClient.Send("setcell " + form + " 3 2 1 3"));   // the operation's quantity, in its item's unit (column 45)
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
-                Assert.Equal(1, tx.Query("SELECT o.Code FROM [@BXPPRODTREEOPER] o JOIN ITT1 l ON l.U_BXPBxID = o.Code WHERE l.Father = @p AND o.U_BXPOperationCode = @o",
-                    "@p", myKey, "@o", operation).Rows.Count);
+                Assert.Equal(3m, Convert.ToDecimal(tx.Query("SELECT l.Quantity FROM [@BXPPRODTREEOPER] o JOIN ITT1 l ON l.U_BXPBxID = o.Code WHERE l.Father = @p AND o.U_BXPOperationCode = @o",
+                    "@p", myKey, "@o", operation).Rows[0][0]));
         }
 
         /// <summary>Opening a BoM whose line has no BxID repairs it: the line's BxID is a number of the add-on's sequence, which
