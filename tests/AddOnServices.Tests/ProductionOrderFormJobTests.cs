@@ -22,11 +22,12 @@ namespace AddOnServices.Tests
             myProducts = new ProductionOrderFixupJobTests(db);
         }
 
-        /// <summary>Enters an order of 3 of the product on form 65211 (menu 4369), due in 20 days, and adds it by button 1 without error; the form's UID.</summary>
-        private string AddOnTheForm(string product)
+        /// <summary>Enters an order (status P or R) of 3 of the product on form 65211 (menu 4369), due in 20 days, and adds it by button 1 without error; the form's UID.</summary>
+        private string AddOnTheForm(string product, string status = "P")
         {
             myClient.Send("menu 4369");
             string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 65211").Groups[1].Value;
+            myClient.Send("set " + form + " 10 " + status);
             myClient.Send("set " + form + " 12 3");
             Assert.DoesNotContain("smt_Error", myClient.Send("set " + form + " 6 " + product));
             myClient.Send("set " + form + " 26 " + DateTime.Today.AddDays(20).ToString("yyyyMMdd"));
@@ -69,6 +70,23 @@ namespace AddOnServices.Tests
             Assert.Contains(L.NoObjEntryDefinedForRowFormat(1), myClient.Send("click " + form + " 1", 30));
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
                 Assert.Equal(0, tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product).Rows.Count);
+            myClient.Send("close " + form);
+        }
+
+        /// <summary>A released order added on the form is shown afterwards: the add-on reloads it in find mode (set by the form's Mode), which starts from an empty form.</summary>
+        [Fact]
+        public void ReleasedOrderAddedOnTheFormIsShown()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            string form = AddOnTheForm(product, "R");
+            string number;
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                number = Convert.ToString(tx.Query("SELECT DocNum FROM OWOR WHERE ItemCode = @p", "@p", product).Rows[0][0]);
+            HostWithAddOn.Wait(() =>
+            {
+                try { return myClient.Send("items " + form, 10).Contains("18  it_EDIT = '" + number + "'"); }
+                catch (TimeoutException e) { return e.Message.Contains("18  it_EDIT = '" + number + "'"); }
+            }, 60, "the added order is not shown");
             myClient.Send("close " + form);
         }
 
