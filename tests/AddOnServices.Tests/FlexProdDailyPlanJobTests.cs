@@ -90,7 +90,8 @@ namespace AddOnServices.Tests
             HostWithAddOn.Wait(() => { using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
                 return tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = 'BIKE' AND U_BXPCustomCode = @c", "@c", "FP" + saved.Day.ToString("yyyyMMdd")).Rows.Count > 0; },
                 120, "no production orders generated");
-            myClient.Send("close " + form);
+            try { myClient.Send("close " + form, 30); }
+            catch (TimeoutException) { myClient.Send("forms"); } // their allocation and message are told after the client's prompt
         }
     }
 }

@@ -148,8 +148,8 @@ namespace BxLib
                     RestoreFormPreferences();
                 NotifyLoadCompleted(this);
                 OnLoadCompleted();
+                SaveToSRFFile();   // the layout with what OnLoadCompleted fills unless LoadedFromSRF; AfterLoadCompleted fills the data's values every time
                 AfterLoadCompleted();
-                SaveToSRFFile();
             }
             finally
             {
