@@ -97,6 +97,7 @@ namespace AddOnServices.Tests
             var item = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
             item.ItemCode = "M" + myKey + suffix;
             item.ItemName = "Assembly " + myKey;
+            item.InventoryUOM = "h";
             item.UserFields.Fields.Item("U_BXPItemRole").Value = (int)BxPPSDataSet.VVItemRoleEnum.ManufacturingOperation;
             Assert.Equal(0, item.Add());
             var operations = new BxPPSDataSet.ManufacturingOperationDataTable();

@@ -56,6 +56,7 @@ namespace AddOnServices.Tests
             operation.MainProductCode = "P" + key;
             operation.OperationCode = operationItem;
             operation.JobTimeInSeconds = 1800m;
+            operation.OperationTimeUoM = operation.AllocationWindowUoM = "h";
             operation.TimeBase = 1m;
             operation.OperationBreak = BxPPSDataSet.VVOperationBreakTypeEnum.NoSplit;
             var requirement = new BxPPSDataObjectSet.ProductTreeOperationResourceRequirementsObjectRow();

@@ -284,6 +284,10 @@ namespace BxPPSBLLModules
         private static void SaveOperations(BxIADONETTransaction tx, BxPPSDataObjectSet.ProductionOrderOperationObjectList operations, bool withRequirements, bool withSuppliers, bool withParameters)
         {
             BxPPSDataSet.ProductionOrderOperationDataTable table = new BxPPSDataSet.ProductionOrderOperationDataTable();
+            // create or update: an operation with its code is written as changed (the forms change the loaded objects without
+            // marking them), and Save adds it where it is not stored yet
+            foreach (BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation in operations.Where(o => o.RowState != DataRowState.Deleted && !string.IsNullOrEmpty(o.Code) && o.Code != TEMP_CODE))
+                operation.RowState = DataRowState.Modified;
             operations.SaveToDataTableWithAllProperties(table);
             Save(tx, table);
             foreach (BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation in operations)
@@ -291,11 +295,19 @@ namespace BxPPSBLLModules
                 if (withRequirements && operation.ResourceRequirements != null)
                 {
                     BxPPSDataSet.ProductionOrderOperationResourceRequirementsDataTable requirements = new BxPPSDataSet.ProductionOrderOperationResourceRequirementsDataTable();
+                    // the list replaces the stored requirements (the details form rebuilds the work center's with the code "1")
+                    Execute(tx, "DELETE FROM " + Q(requirements) + " WHERE " + Q(requirements.ProductionOrderOperationIDColumn) + " = @0", operation.Code);
                     foreach (BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectRow requirement in operation.ResourceRequirements)
                     {
                         requirement.ProductionOrderOperationID = operation.Code;
                         if (requirement.HasBeenDeleted)
                             requirement.RowState = DataRowState.Deleted;
+                        else
+                        {
+                            requirement.RowState = DataRowState.Added;
+                            if (requirement.Code == "1")
+                                requirement.Code = TEMP_CODE;
+                        }
                     }
                     operation.ResourceRequirements.SaveToDataTableWithAllProperties(requirements);
                     Save(tx, requirements);
