@@ -57,7 +57,8 @@ namespace AddOnServices.Tests
             int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
             string original = string.IsNullOrEmpty(myPreviousSettings) ? Path.Combine(dir, "SAPBusinessOne.settings.xml") : myPreviousSettings;
-            mySettings = Path.Combine(Path.GetTempPath(), "sbo-console-" + Guid.NewGuid().ToString("N") + ".xml");
+            // beside the original: the add-on's path in it (whose folder holds the ActiveX controls' assemblies) is relative to it
+            mySettings = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(original)), "sbo-console-" + Guid.NewGuid().ToString("N") + ".xml");
             File.WriteAllText(mySettings, Regex.Replace(File.ReadAllText(original), "(<uiApi [^>]*port=\")\\d+", "${1}" + port));
             // the add-on reads the client's port from the settings; the company database stays the same
             Environment.SetEnvironmentVariable("SBO_SETTINGS", mySettings);

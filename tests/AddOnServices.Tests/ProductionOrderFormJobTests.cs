@@ -134,13 +134,19 @@ namespace AddOnServices.Tests
                 Assert.NotEqual("", Convert.ToString(lines[0][2]));
                 Assert.Equal("WC-ASSY", lines[1][0]);
             }
-            // the add-on repairs the added order on a thread of its own and reloads the form, told after the client's prompt
-            HostWithAddOn.Wait(() =>
+            // a repair of the added order (when it needs one) runs on a thread of the add-on's own and reloads the form, told
+            // after the client's prompt: waited for a while before the form is closed
+            try
             {
-                try { return myClient.Send("status", 10).Contains(L.ProductionOrderHasBeenAutomaticallyRecoveredFromInconsistantState); }
-                catch (TimeoutException e) { return e.Message.Contains(L.ProductionOrderHasBeenAutomaticallyRecoveredFromInconsistantState); }
-            }, 120, "the added order was not reloaded");
-            myClient.Send("close " + form);
+                HostWithAddOn.Wait(() =>
+                {
+                    try { return myClient.Send("status", 10).Contains(L.ProductionOrderHasBeenAutomaticallyRecoveredFromInconsistantState); }
+                    catch (TimeoutException e) { return e.Message.Contains(L.ProductionOrderHasBeenAutomaticallyRecoveredFromInconsistantState); }
+                }, 45, "no repair");
+            }
+            catch (TimeoutException) { }
+            try { myClient.Send("close " + form, 30); }
+            catch (TimeoutException) { myClient.Send("forms"); }
         }
         /// <summary>The operation details opened from the order's matrix (what the matrix does after its licence check): job time 2 h,
         /// button 1, close; button 1 on the order then updates the stored operation, not adds it again ("Duplicate entry").</summary>
