@@ -73,12 +73,16 @@ namespace AddOnServices.Tests
                 tx.Commit();
             }
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_FPDailyProductionPlan());
-            DateTime week = myWeek.AddDays(7 * new Random().Next(5, 500));   // a week no earlier run has orders in
+            var random = new Random();
+            DateTime week;
+            do week = myWeek.AddDays(7 * random.Next(5, 500));   // a week no earlier run has plans in
+            while (myModule.FPDailyPlans_QueryByDateInterval(myParams, week, week.AddDays(7), false).Count > 0);
             myClient.Send("set " + form + " DPPDtFr " + week.ToString("yyyyMMdd"));
             myClient.Send("click " + form + " DPPLoad");
             foreach (string cell in new[] { "AssemblyWorkCenter " + workCenter, "ItemCode BIKE", "NewQuantityProdUoMTrans 4", "TeamIdentifier " + team, "OrderingSequence 1" })
                 myClient.Send("setcell " + form + " DPPGrid " + cell.Replace(" ", " 0 "));
-            Assert.Contains("[smt_Success]", myClient.Send("click " + form + " 1"));
+            string answer = myClient.Send("click " + form + " 1");
+            Assert.True(answer.Contains("[smt_Success]"), answer);
             BxPPSDataSet.FPDailyPlansRow saved = myModule.FPDailyPlans_QueryByDateInterval(myParams, week.AddDays(-7), week.AddDays(14), false)
                 .Cast<BxPPSDataSet.FPDailyPlansRow>().Single(r => r.AssemblyWorkCenter == workCenter);
 

@@ -59,6 +59,9 @@ namespace AddOnServices.Tests
             finally { Environment.SetEnvironmentVariable("SBO_SETTINGS", before); }
             App = api.GetApplication(-1);
             Wait(() => App.Menus.Exists("BXPPSShtD"), 300, "the add-on built no menus");
+            // the add-on's start-up boxes (answered above) come one after another: until none came for a while
+            DateTime quiet = DateTime.Now;
+            Wait(() => { if (App.Forms.Count > 1) quiet = DateTime.Now; return DateTime.Now - quiet > TimeSpan.FromSeconds(5); }, 120, "start-up boxes not answered");
         }
 
         public static void Wait(Func<bool> done, int seconds, string failure)
