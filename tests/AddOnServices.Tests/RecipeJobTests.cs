@@ -107,7 +107,7 @@ namespace AddOnServices.Tests
 
         /// <summary>
         /// J23: Frm_RecipeMassRelease loads the recipes of the product range and releases the selected
-        /// ones to BoMs: the item's tree gets the recipe's lines and version, and the recipe becomes its
+        /// ones to BoMs (its form as the client sends it): the item's tree gets the recipe's lines and version, and the recipe becomes its
         /// item's released one.
         /// </summary>
         [Fact]
@@ -116,14 +116,40 @@ namespace AddOnServices.Tests
             string item = "RM" + myKey;
             AddRecipe(item);
 
-            BxPPSDataSet.RecipeDataTable recipes = myModule.Recipes_QueryByItemCodeInterval(item, item, true, false);
-            Assert.Single(recipes);
-            myModule.Recipe_ReleaseToBoM(recipes[0], true);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_RecipeMassRelease());
+            myClient.Send("set " + form + " BXPRFR " + item);
+            myClient.Send("set " + form + " BXPRTO " + item);
+            myClient.Send("click " + form + " BXLOAD");
+            Assert.Contains("(1 rows)", myClient.Send("items " + form));
+            myClient.Send("select " + form + " BXGREMRE 0");
+            try { myClient.Send("click " + form + " BXRELBOM", 15); }
+            catch (TimeoutException) { } // released on a thread of the form, told after the client's prompt
+            HostWithAddOn.Wait(() => myModule.Recipe_QueryByItemCode(item).Released, 60, "recipe not released");
+            myClient.Send("close " + form);
 
-            Assert.True(myModule.Recipe_QueryByItemCode(item).Released);
             Assert.Equal(1, myModule.ProductTreeGetByProductCode(myParams, item).RecipeVersion);
             Assert.Equal(10m, Convert.ToDecimal(Scalar("SELECT [Qauntity] FROM [OITT] WHERE [Code] = @p", "@p", item)));
             Assert.Equal("FRAME,WHEEL", Scalar("SELECT GROUP_CONCAT([Code] ORDER BY [VisOrder]) FROM [ITT1] WHERE [Father] = @p", "@p", item));
+        }
+        /// <summary>J22: a recipe typed into the editor in add mode, its second line after Add Row (1292) on the grid, is stored with its lines.</summary>
+        [Fact]
+        public void RecipeEnteredInTheEditorIsStoredWithItsLines()
+        {
+            string item = "RT" + myKey;
+            using (BxADONETTransaction tx = new BxADONETTransaction(myParams, false))
+            {
+                tx.ExecuteSQL("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p)", "@p", item);
+                tx.Commit();
+            }
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_RecipeEditor());
+            myClient.Send("menu 1282");
+            foreach (string command in new[] { "set F BXPROD " + item, "set F Quantity 10", "setcell F BXGREEDT ItemCode 0 FRAME", "setcell F BXGREEDT Percent 0 40",
+                "menu 1292", "setcell F BXGREEDT ItemCode 1 WHEEL", "setcell F BXGREEDT Percent 1 60" })
+                myClient.Send(command.Replace(" F ", " " + form + " "));
+            Assert.Contains("[smt_Success]: " + BxPPSLocalization.L.RecipeHasBeenAdded, myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
+            BxPPSDataSet.RecipeRow stored = myModule.Recipe_QueryByItemCodeAndVersion(item, 1, true);
+            Assert.Equal(new[] { 4m, 6m }, stored.RecipeLines.Select(l => l.Quantity).ToArray());
         }
         /// <summary>J22: the recipe editor opened on a stored recipe (as from the item master) shows it, its order multiple included.</summary>
         [Fact]

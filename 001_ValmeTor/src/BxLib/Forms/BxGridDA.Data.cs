@@ -270,6 +270,8 @@ namespace BxLib
                     continue;
                 if (value is DBNull && !setDBNullIfEmpty && dc.DataType == typeof(string))
                     value = "";
+                else if (value is DBNull && !setDBNullIfEmpty && dc.DataType == typeof(bool))
+                    value = false;   // an unchecked check box cell of a new row is empty
                 row[dc] = value;
             }
             if (CanSaveFilledRowToDataTable(row, i))
