@@ -90,6 +90,9 @@ namespace AddOnServices.Tests
             HostWithAddOn.Wait(() => { using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
                 return tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = 'BIKE' AND U_BXPCustomCode = @c", "@c", "FP" + saved.Day.ToString("yyyyMMdd")).Rows.Count > 0; },
                 120, "no production orders generated");
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())   // the day's 4 in one order (BIKE has no production multiple)
+                Assert.Equal("4", string.Join(",", tx.Query("SELECT PlannedQty FROM OWOR WHERE ItemCode = 'BIKE' AND U_BXPCustomCode = @c", "@c", "FP" + saved.Day.ToString("yyyyMMdd"))
+                    .Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToDecimal(r[0]).ToString("0.##"))));
             try { myClient.Send("close " + form, 30); }
             catch (TimeoutException) { myClient.Send("forms"); } // their allocation and message are told after the client's prompt
         }

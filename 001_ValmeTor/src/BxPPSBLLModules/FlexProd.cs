@@ -381,8 +381,8 @@ namespace BxPPSBLLModules
         #region production orders
 
         /// <summary>
-        /// Makes the production orders of the plan day: for each main product an order due on the day,
-        /// and under it ("chain") an order for each of its components, due on the day it is cooked;
+        /// Makes the production orders of the plan day: for each main product one order of its day's parts
+        /// (all shifts), due on the day, and under it ("chain") an order for each of its components, due on the day it is cooked;
         /// for cooking-only results the component orders alone. Orders made for the day before are
         /// kept where item, due day and quantity still match the plan, else closed or cancelled and
         /// made again. Each new order is allocated. Errors go to <paramref name="errorsList"/>.
@@ -413,28 +413,29 @@ namespace BxPPSBLLModules
             HashSet<FPProducedPart> done = new HashSet<FPProducedPart>();
             foreach (FPProducedPart main in parts.Where(p => p.MainProduct == null))
             {
-                int parent = Make(main, 0, customCode, kept, containerForDelegates, errorsList, ref made);
+                int parent = Make(main, parts, 0, customCode, kept, containerForDelegates, errorsList, ref made);
                 foreach (FPProducedPart component in parts.Where(p => p.MainProduct == main))
                 {
-                    Make(component, parent, customCode, kept, containerForDelegates, errorsList, ref made);
+                    Make(component, parts, parent, customCode, kept, containerForDelegates, errorsList, ref made);
                     done.Add(component);
                 }
             }
             foreach (FPProducedPart component in parts.Where(p => p.MainProduct != null && !done.Contains(p)))
-                Make(component, 0, customCode, kept, containerForDelegates, errorsList, ref made);
+                Make(component, parts, 0, customCode, kept, containerForDelegates, errorsList, ref made);
 
             count += made;
             containerForDelegates.IncrementProgressBar();
         }
 
-        private int Make(FPProducedPart part, int parentDocEntry, string customCode, HashSet<Tuple<string, DateTime>> kept, FPDailyPlanContainerForDelegates delegates, List<Exception> errorsList, ref int made)
+        private int Make(FPProducedPart part, List<FPProducedPart> parts, int parentDocEntry, string customCode, HashSet<Tuple<string, DateTime>> kept, FPDailyPlanContainerForDelegates delegates, List<Exception> errorsList, ref int made)
         {
-            if (kept.Contains(Tuple.Create(part.ItemCode, part.AllocatedDay)) || part.Quantity <= 0)
+            decimal quantity = parts.Where(p => p.ItemCode == part.ItemCode && p.AllocatedDay == part.AllocatedDay).Sum(p => p.Quantity);   // its shifts' parts together
+            if (!kept.Add(Tuple.Create(part.ItemCode, part.AllocatedDay)) || quantity <= 0)
                 return 0;
             int docEntry = 0;
             Try(errorsList, () =>
             {
-                docEntry = myModule.FlexProdProductionOrderAdd(part.ItemCode, part.Quantity, part.AllocatedDay, customCode, parentDocEntry);
+                docEntry = myModule.FlexProdProductionOrderAdd(part.ItemCode, quantity, part.AllocatedDay, customCode, parentDocEntry);
                 delegates.DoAllocationForDocEntry(docEntry);
             });
             if (docEntry > 0)
