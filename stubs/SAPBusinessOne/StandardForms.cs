@@ -551,6 +551,7 @@ namespace SAPBusinessOne
                     f.Title = "MRP Wizard";
                     f.PaneLevel = 1;
                     Db(f, "OMRP");
+                    foreach (var o in theScenarioOptions) f.DataSources.DBDataSources.Item("OMRP").SetValue(o.Item1, 0, o.Item2);
                     foreach (string s in new[] { "54", "56", "1250000166", "1250000167" }) Static(f, s, "");
                     Edit(f, "6", "OMRP", "MRPScenarioCode"); Edit(f, "8", "OMRP", "Description");
                     Edit(f, "10", "OMRP", "StartDate"); Edit(f, "11", "OMRP", "EndDate");
@@ -632,8 +633,21 @@ namespace SAPBusinessOne
         }
 
         /// <summary>
-        /// The MRP wizard's scenario saved (button 77): a new OMRP row from the form's data source,
-        /// which then holds the stored scenario; the button is disabled (the scenario is saved).
+        /// A new MRP scenario's options as the client sets them: no forecast, existing stock, purchase, sales and production
+        /// orders considered, no holidays, all items (no range, group or properties), no minimum stock level, purchase
+        /// orders recommended, no simulation, sorted by the total stock deficit.
+        /// </summary>
+        private static readonly (string, string)[] theScenarioOptions =
+        {
+            ("ForecastAbsoluteEntry", "0"), ("ConsiderPurchaseOrders", "Y"), ("ConsiderSalesOrders", "Y"), ("ConsiderWorkOrders", "Y"), ("ExistStock", "Y"),
+            ("HolidaysForProduction", "N"), ("ItemsCodesFrom", ""), ("ItemsCodesTo", ""), ("ItemsGroups", "0"), ("ItemsWithoutRequirement", "N"), ("ItmQryGrp", ""),
+            ("MinimumStockLevel", "N"), ("RecommendPurchaseOrders", "Y"), ("Simulation", "N"), ("SortBy", "0")
+        };
+
+        /// <summary>
+        /// The MRP wizard's scenario saved (button 77): a new OMRP row from the form's data source (its options and the
+        /// user fields of OMRP, an empty one with the field's default), which then holds the stored scenario; the button
+        /// is disabled (the scenario is saved).
         /// </summary>
         private void SaveScenario(FormHost f)
         {
@@ -645,10 +659,19 @@ namespace SAPBusinessOne
             }
             int entry = Convert.ToInt32(myApp.QueryRunner("SELECT COALESCE(MAX(AbsEntry), 0) + 1 FROM OMRP", null).Rows[0][0]);
             Func<string, object> date = v => v == "" ? (object)null : Date(v);
-            myApp.QueryRunner("INSERT INTO OMRP (AbsEntry, Code, AbsoluteEntry, MRPScenarioCode, Description, StartDate, EndDate, GroupDataIntoPeriodsOf) VALUES (@e, @c, @e, @c, @d, @s, @t, @p)",
-                new Dictionary<string, object> { { "@e", entry }, { "@c", ds.GetValue("MRPScenarioCode", 0).Trim() }, { "@d", ds.GetValue("Description", 0) },
+            var values = new Dictionary<string, object> { { "@e", entry }, { "@c", ds.GetValue("MRPScenarioCode", 0).Trim() }, { "@d", ds.GetValue("Description", 0) },
                     { "@s", date(ds.GetValue("StartDate", 0)) }, { "@t", date(ds.GetValue("EndDate", 0)) },
-                    { "@p", "DWM".IndexOf(((UserDataSourceHost)f.DataSources.UserDataSources.Item("Period")).ValueEx) } });
+                    { "@p", "DWM".IndexOf(((UserDataSourceHost)f.DataSources.UserDataSources.Item("Period")).ValueEx) } };
+            var fields = theScenarioOptions.Select(o => o.Item1).ToList();
+            foreach (var o in fields) values["@" + o] = ds.GetValue(o, 0);
+            foreach (System.Data.DataRow u in myApp.QueryRunner("SELECT AliasID, Dflt FROM CUFD WHERE TableID = 'OMRP' ORDER BY FieldID", null).Rows)
+            {
+                string field = "U_" + u[0], v = ds.GetValue(field, 0);
+                fields.Add(field);
+                values["@" + field] = v != "" ? v : u[1] == DBNull.Value ? null : u[1];
+            }
+            myApp.QueryRunner("INSERT INTO OMRP (AbsEntry, Code, AbsoluteEntry, MRPScenarioCode, Description, StartDate, EndDate, GroupDataIntoPeriodsOf, " + string.Join(", ", fields.Select(x => "[" + x + "]")) +
+                ") VALUES (@e, @c, @e, @c, @d, @s, @t, @p, " + string.Join(", ", fields.Select(x => "@" + x)) + ")", values);
             Query(f, "OMRP", "AbsEntry", entry.ToString());
             f.ItemsHost.Get("77").Enabled = false;
             FillScenarios(f);
