@@ -26,7 +26,7 @@ namespace AddOnServices.Tests
             myProducts = new ProductionOrderFixupJobTests(db);
         }
 
-        /// <summary>A sales order of C1000 for the product, due in 20 days, and a scenario of it with the BX MRP option.</summary>
+        /// <summary>A sales order of C1000 for the product, due in 20 days, and a scenario of it with the BX MRP option (none without a name).</summary>
         internal static void AddSalesOrderAndScenario(BxPPSBLLModule module, string product, int quantity, string scenario)
         {
             SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(module.DBConnectionParams);
@@ -42,6 +42,7 @@ namespace AddOnServices.Tests
             {
                 // a product made in house and planned by MRP (item master)
                 tx.ExecuteSQL("UPDATE OITM SET PrcrmntMtd = 'M', U_BXPPlaningSys = 'M' WHERE ItemCode = @p", "@p", product);
+                if (scenario == null) { tx.Commit(); return; }
                 // a scenario as the client's MRP wizard stores it, with the BX MRP option
                 tx.ExecuteSQL("INSERT INTO OMRP (AbsEntry, AbsoluteEntry, Code, MRPScenarioCode, Description, StartDate, EndDate, ForecastAbsoluteEntry, GroupDataIntoPeriodsOf, " +
                     "ConsiderPurchaseOrders, ConsiderSalesOrders, ConsiderWorkOrders, ExistStock, HolidaysForProduction, ItemsCodesFrom, ItemsCodesTo, ItemsGroups, " +
