@@ -236,6 +236,7 @@ namespace SAPBusinessOne
                         "rows <form> <matrix|grid>          list a matrix's rows (from 1) or a grid's rows (from 0)",
                         "setcell <form> <matrix|grid> <col> <row> <value>   type a value into a cell (check box: Y/N; grid: value{TAB} leaves it by Tab)",
                         "select <form> <matrix|grid> <row> [col]   click a row (grid: the row header, or the cell)",
+                        "link <form> <matrix|grid> <col> <row>   press the link arrow of a cell (et_MATRIX_LINK_PRESSED)",
                         "rclick <form> <item> [row] [col]   right-click an item",
                         "cfl <form> <item> [key...]         choose objects from the item's choose-from-list (no key: cancel)",
                         "cfl <form> <matrix> <col> <row> [key...]   the same for a matrix cell (the first key goes into the cell)",
@@ -306,6 +307,10 @@ namespace SAPBusinessOne
                         ? ((CellHost)lm.Columns.Item(a[3]).Cells.Item(int.Parse(a[4]))).ChooseFromList(a.Skip(5).ToArray())
                         : Item(a[1], a[2]).ChooseFromList(a.Skip(3).ToArray());
                     Console.WriteLine(listed ? "ok" : "list stopped by an add-on");
+                    break;
+                case "link":
+                    if (Item(a[1], a[2]).Specific is GridHost lg) ((GridColumnHost)lg.Columns.Item(a[3])).PressLink(int.Parse(a[4]));
+                    else ((MatrixHost)Item(a[1], a[2]).Specific).Columns.Item(a[3]).Cells.Item(int.Parse(a[4])).Click(BoCellClickType.ct_Linked);
                     break;
                 case "rclick": Form(a[1]).RightClick(a[2], a.Length > 4 ? a[4] : "", a.Length > 3 ? int.Parse(a[3]) : -1); break;
                 case "record":

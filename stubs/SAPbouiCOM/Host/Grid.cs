@@ -153,6 +153,15 @@ namespace SAPbouiCOM.Host
             else form.Act(BoEventTypes.et_ITEM_PRESSED, myGrid.Item.UniqueID, UniqueID, RowIndex, null);
         }
 
+        /// <summary>The link arrow of a cell pressed by the person (grid rows from 0): et_CLICK, then et_MATRIX_LINK_PRESSED, as on a matrix cell.</summary>
+        public void PressLink(int row)
+        {
+            if (myGrid.Table == null || row < 0 || row >= myGrid.Table.RowCount) throw Err.Make("Grid - Row out of range [" + row + "]");
+            FormHost form = myGrid.Form;
+            if (form.Act(BoEventTypes.et_CLICK, myGrid.Item.UniqueID, UniqueID, row, () => form.ActiveItemHost = myGrid.Item))
+                form.Act(BoEventTypes.et_MATRIX_LINK_PRESSED, myGrid.Item.UniqueID, UniqueID, row, null);
+        }
+
         /// <summary>
         /// A value typed or chosen by the person into a cell (grid rows from 0): et_VALIDATE, or
         /// et_COMBO_SELECT in a combo box column, before and after; BubbleEvent=false puts the old
