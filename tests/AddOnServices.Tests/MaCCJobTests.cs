@@ -202,7 +202,7 @@ namespace AddOnServices.Tests
         /// <summary>
         /// J68 (menu BXPPMCCCPT, Frm_MaCCProductTreeCalculationParameters.Calculate) with the cost
         /// amounts of J72 (profit center) and J63-J65's master data; the result form stores the
-        /// calculation, and the list of calculated bills of materials (J70) shows it.
+        /// calculation, and the list of calculated bills of materials (J70) shows it; its links open the result and the cost schema.
         /// </summary>
         [Fact]
         public void BillOfMaterialsIsCalculatedThroughItsCostSchemaAndListedWhenStored()
@@ -236,6 +236,19 @@ namespace AddOnServices.Tests
             BxPPSDataSet.CalcResStructureRow storedHeader = stored.CalculationResultStructures.Cast<BxPPSDataSet.CalcResStructureRow>().Single(r => r.IsHeader);
             Assert.Equal(144m, storedHeader.TotalCost);
             Assert.Equal(150m, stored.GetCostSchemaFor(storedHeader.Code).Cast<BxPPSDataSet.CalcResStructCostSchemaRow>().Single(l => l.LineID == 3).Result);
+
+            string list = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_BoMCalculationList());
+            myClient.Send("set " + list + " BXPBOM " + Product);
+            myClient.Send("click " + list + " BXPRFRSH");
+            string resultForm = Regex.Match(myClient.Send("link " + list + " BXBPCLGD Code 0"), @"form opened: (\S+) \(type BXPMCCC2\)").Groups[1].Value;
+            string resultRows = myClient.Send("rows " + resultForm + " BXPMainGrd");
+            myClient.Send("close " + resultForm);
+            string schema = Regex.Match(myClient.Send("link " + list + " BXBPCLGD CostSchema 0"), @"form opened: (\S+) \(type BXPMCCCSF\)").Groups[1].Value;
+            string schemaItems = myClient.Send("items " + schema);
+            myClient.Send("close " + schema);
+            myClient.Send("close " + list);
+            Assert.Contains("| " + Product + " |", resultRows);
+            Assert.Contains("Code  it_EDIT = 'CS" + myKey + "'", schemaItems);
         }
 
         /// <summary>

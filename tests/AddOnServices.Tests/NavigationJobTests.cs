@@ -50,5 +50,25 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
             Assert.Contains("1470000018  it_EDIT = '" + myKey + "'", items);
         }
+
+        /// <summary>The link arrow of an order's number in a report (open production orders, J51) opens the production order (65211) on it.</summary>
+        [Fact]
+        public void ReportsOrderNumberLinkOpensTheProductionOrder()
+        {
+            var order = (SAPbobsCOM.ProductionOrders)myApp.DICompany._DICompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            order.ItemNo = "FRAME";
+            order.PlannedQuantity = 4;
+            order.DueDate = DateTime.Today.AddDays(5);
+            Assert.Equal(0, order.Add());
+            order.GetByKey(int.Parse(myApp.DICompany._DICompany.GetNewObjectKey()));
+
+            string report = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_OpenProductionOrders());
+            string row = Regex.Match(myClient.Send("rows " + report + " GRDPRO"), @"\n(\d+) \| N \| " + order.DocumentNumber + " \\|").Groups[1].Value;
+            string form = Regex.Match(myClient.Send("link " + report + " GRDPRO DocumentNumberSBO " + row), @"form opened: (F_\d+) \(type 65211\)").Groups[1].Value;
+            string items = myClient.Send("items " + form);
+            myClient.Send("close " + form);
+            myClient.Send("close " + report);
+            Assert.Contains("18  it_EDIT = '" + order.DocumentNumber + "'", items);
+        }
     }
 }
