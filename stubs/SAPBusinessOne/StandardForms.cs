@@ -546,8 +546,9 @@ namespace SAPBusinessOne
                     ((MatrixHost)f.ItemsHost.Get("13").Specific).AddRow(1);
                     break;
                 case "65200":
-                    // Pane 1: the scenario (OMRP: code 6, description 8, dates 10/11, period 13),
-                    // saved by button 77; pane 3: the saved scenarios (matrix 69, code in column 2).
+                    // Pane 1: the scenario (OMRP: code 6, description 8, dates 10/11, period 13, the items' codes
+                    // from/to ItmFrom/ItmTo: the stand-in's UIDs), saved by button 77; pane 3: the saved scenarios
+                    // (matrix 69, code in column 2).
                     f.Title = "MRP Wizard";
                     f.PaneLevel = 1;
                     Db(f, "OMRP");
@@ -555,6 +556,7 @@ namespace SAPBusinessOne
                     foreach (string s in new[] { "54", "56", "1250000166", "1250000167" }) Static(f, s, "");
                     Edit(f, "6", "OMRP", "MRPScenarioCode"); Edit(f, "8", "OMRP", "Description");
                     Edit(f, "10", "OMRP", "StartDate"); Edit(f, "11", "OMRP", "EndDate");
+                    Edit(f, "ItmFrom", "OMRP", "ItemsCodesFrom"); Edit(f, "ItmTo", "OMRP", "ItemsCodesTo");
                     f.DataSources.UserDataSources.Add("Period", BoDataType.dt_SHORT_TEXT, 1).ValueEx = "D";
                     Combo(f, "13", null, "Period", ("D", "Days"), ("W", "Weeks"), ("M", "Months"));
                     Button(f, "77", "Save Scenario");

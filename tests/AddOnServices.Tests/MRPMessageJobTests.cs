@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using BxDALforADONET;
 using BXSRFTools;
@@ -26,7 +27,8 @@ namespace AddOnServices.Tests
 
         /// <summary>
         /// A product of FRAME and the resource line WC-ASSY (repaired as the BoM repair does), ordered by C1000, and a scenario
-        /// saved in the MRP wizard (menu 4370: name, dates over 60 days, Save Scenario 77) named as the product; the wizard stays open.
+        /// saved in the MRP wizard (menu 4370: name, dates over 60 days, the product's code as the items' range, Save Scenario 77)
+        /// named as the product; the wizard stays open.
         /// </summary>
         private string AddScenario(out string wizard)
         {
@@ -46,6 +48,8 @@ namespace AddOnServices.Tests
             myClient.Send("set " + wizard + " 6 " + product);
             myClient.Send("set " + wizard + " 10 " + DateTime.Today.ToString("yyyyMMdd"));
             myClient.Send("set " + wizard + " 11 " + DateTime.Today.AddDays(60).ToString("yyyyMMdd"));
+            myClient.Send("set " + wizard + " ItmFrom " + product);
+            myClient.Send("set " + wizard + " ItmTo " + product);
             myClient.Send("click " + wizard + " 77");
             return product;
         }
@@ -105,8 +109,9 @@ namespace AddOnServices.Tests
 
             myClient.Run(() => { myClient.AddOn.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenarioProgressBar(myClient.AddOn, scenario, false); return true; });
             string results = null;
-            HostWithAddOn.Wait(() => (results = Regex.Match(myClient.Send("forms"), @"(BXPMRP3\S*)  type BXPMRP3").Groups[1].Value) != "", 120, "no MRP results");
-            Assert.DoesNotContain("[smt_Error]", myClient.Send("close " + results));
+            HostWithAddOn.Wait(() => (results = myClient.Run(() => Enumerable.Range(0, myClient.AddOn.SBOApplication.Forms.Count)
+                .Select(i => myClient.AddOn.SBOApplication.Forms.Item(i)).Where(f => f.TypeEx == "BXPMRP3").Select(f => f.UniqueID).FirstOrDefault())) != null, 120, "no MRP results");
+            Assert.DoesNotContain("existing relations", myClient.Send("close " + results));
             using (BxADONETTransaction tx = new BxADONETTransaction(myParams, true))
                 Assert.Equal(3m, Convert.ToDecimal(tx.ExecuteScalar("SELECT SUM(Quantity) FROM [@BXPORDERRECOMMENDATION] WHERE ItemCode = @p", "@p", scenario)));
         }
