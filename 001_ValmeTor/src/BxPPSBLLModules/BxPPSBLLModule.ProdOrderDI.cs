@@ -1,5 +1,5 @@
 // Writing a production order back to the client's document through the DI API: its dates,
-// quantity and warehouse, the add-on's fields of the order and of its lines.
+// quantity, warehouse and release, the add-on's fields of the order and of its lines.
 using System;
 using System.Data;
 using System.Linq;
@@ -31,7 +31,7 @@ namespace BxPPSBLLModules
         }
 
         /// <summary>
-        /// Writes the order (due and start date, planned quantity, warehouse, the add-on's fields)
+        /// Writes the order (due and start date, planned quantity, warehouse, a release, the add-on's fields)
         /// and the add-on's fields of its lines through the DI API, then calls <paramref name="onUpdate"/>.
         /// An error of the DI API is thrown with its code and text.
         /// </summary>
@@ -54,6 +54,8 @@ namespace BxPPSBLLModules
                     document.PlannedQuantity = (double)prodOrder.PlannedQuantitySBO;
                 if (!string.IsNullOrEmpty(prodOrder.WarehouseSBO))
                     document.Warehouse = prodOrder.WarehouseSBO;
+                if (prodOrder.ProductionOrderStatusSBO == BxPPSDataSet.VVProductionOrderStatusEnum.Released)
+                    document.ProductionOrderStatus = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased;
                 SetUserFields(document.UserFields, orderRow);
                 if (prodOrder.ProductionOrders_Lines != null)
                 {
