@@ -113,6 +113,8 @@ namespace BxPPSBLLModules
             row.ConflictingTimeFromTrans = unavailability.TimeFrom;
             row.ConflictingDateToTrans = unavailability.DateTo;
             row.ConflictingTimeToTrans = unavailability.TimeTo;
+            row.ConflictingIsManualTrans = unavailability.IsManual;
+            row.ConflictingReasonNameTrans = unavailability.ReasonNameTrans;
             if (!unavailability.IsReasonCodeNull())
                 row.ConflictingReasonCodeTrans = unavailability.ReasonCode;
         }
