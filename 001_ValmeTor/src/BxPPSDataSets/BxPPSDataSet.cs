@@ -43,6 +43,16 @@ namespace BxPPSDataSets
             }
         }
 
+        /// <summary>
+        /// A table leaves the data set with its relations (the schema's relations serve the foreign-key jobs), so
+        /// Tables.Clear() and Remove work on it as on a data set without relations (closing the MRP results).
+        /// </summary>
+        protected override void OnRemoveTable(DataTable table)
+        {
+            foreach (DataRelation relation in table.ChildRelations.Cast<DataRelation>().Concat(table.ParentRelations.Cast<DataRelation>()).ToList())
+                Relations.Remove(relation);
+        }
+
         /// <summary>Empties and disposes a scratch table; a null table is left alone.</summary>
         public static void ClearDisposeNullDataTable(DataTable table)
         {
