@@ -114,15 +114,16 @@ namespace AddOnServices.Tests
             return "M" + myKey + suffix;
         }
 
-        /// <summary>A released order of BIKE through the DI API whose operation line points at the stored operation "O"+key (by default 2 half-hour pieces, one hour on the work center).</summary>
-        internal int AddReleasedOrderWithOperation(string workCenter, string suffix = "", BxPPSDataSet.VVOperationBreakTypeEnum breakType = BxPPSDataSet.VVOperationBreakTypeEnum.NoSplit, decimal quantity = 2m)
+        /// <summary>A released (or planned) order of BIKE through the DI API whose operation line points at the stored operation "O"+key (by default 2 half-hour pieces, one hour on the work center).</summary>
+        internal int AddReleasedOrderWithOperation(string workCenter, string suffix = "", BxPPSDataSet.VVOperationBreakTypeEnum breakType = BxPPSDataSet.VVOperationBreakTypeEnum.NoSplit, decimal quantity = 2m,
+            SAPbobsCOM.BoProductionOrderStatusEnum status = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased)
         {
             SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
             var document = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
             document.ItemNo = "BIKE";
             document.PlannedQuantity = (double)quantity;
             document.DueDate = DateTime.Today.AddDays(30);
-            document.ProductionOrderStatus = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased;
+            document.ProductionOrderStatus = status;
             document.Lines.ItemNo = AddOperationItem(suffix);
             document.Lines.BaseQuantity = 1;
             document.Lines.PlannedQuantity = (double)quantity;

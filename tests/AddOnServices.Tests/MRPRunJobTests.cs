@@ -11,16 +11,19 @@ namespace AddOnServices.Tests
 {
     /// <summary>
     /// Job "BX capacity-based MRP run" (MRP wizard with the BX MRP option, message RunMRP): what the run does for a
-    /// scenario in the caller's thread.
+    /// scenario in the caller's thread, and its results form.
     /// </summary>
+    [Collection(ClientConsole.Collection)]
     public class MRPRunJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly BxDBConnectionParams myParams;
         private readonly BxPPSBLLModule myModule;
         private readonly ProductionOrderFixupJobTests myProducts;
+        private readonly ClientConsole myClient;
 
-        public MRPRunJobTests(CompanyDatabase db)
+        public MRPRunJobTests(CompanyDatabase db, ClientConsole client)
         {
+            myClient = client;
             myParams = db.Params;
             myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
             myProducts = new ProductionOrderFixupJobTests(db);
@@ -77,6 +80,24 @@ namespace AddOnServices.Tests
                 Assert.Equal(2100, Convert.ToInt32(recommendation.Rows[0][2]));
             }
         }
+        /// <summary>The results the wizard's BX run opens (RunMRPForScenarioProgressBar) close without a box.</summary>
+        [Fact]
+        public void ResultsOfTheRunCloseWithoutABox()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            string scenario = "R" + myProducts.Planning.Key;
+            AddSalesOrderAndScenario(myModule, product, 2, scenario);
+            myClient.Run(() => { myClient.AddOn.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenarioProgressBar(myClient.AddOn, scenario, false); return 0; });
+            string results = null;
+            HostWithAddOn.Wait(() =>
+            {
+                try { results = System.Text.RegularExpressions.Regex.Match(myClient.Send("forms", 10), @"BXPMRP3_\d+").Value; }
+                catch (TimeoutException) { } // the results form opens on the add-on's thread, after the client's prompt
+                return !string.IsNullOrEmpty(results);
+            }, 90, "no results form");
+            Assert.DoesNotContain("message box", myClient.Send("close " + results));
+        }
+
         /// <summary>The MRP wizard's BX run first offers to repair the open orders not made by the add-on: the released
         /// and planned ones it keeps from ProdOrdersNonBX (SBOFrm_MRPWizard.StartAdvancedMRP).</summary>
         [Fact]

@@ -43,5 +43,27 @@ namespace AddOnServices.Tests
                 .Cast<BxPPSDataSet.ResourceAllocationRow>().Any(a => a.WorkCenterCode == workCenter), 60, "the recalculation allocated nothing");
             myClient.Send("close " + form);
         }
+
+        /// <summary>A planned order changed to Released in the cockpit's grid is stored released by the recalculation.</summary>
+        [Fact]
+        public void StatusChangedToReleasedInTheGridIsStored()
+        {
+            string workCenter = myPlanning.AddWorkCenterWithShifts();
+            int docEntry = myPlanning.AddReleasedOrderWithOperation(workCenter, status: SAPbobsCOM.BoProductionOrderStatusEnum.boposPlanned);
+            BxPPSBLLModule module = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ProductionOrderAllocationManagement());
+            myClient.Send("click " + form + " BXPLND");
+            int docNum = module.ProdOrderGetByDocEntry(myParams, docEntry).DocumentNumberSBO;
+            myClient.Send("set " + form + " BXPOF " + docNum);
+            myClient.Send("set " + form + " BXPOT " + docNum);
+            myClient.Send("click " + form + " BTLOAD");
+            myClient.Send("setcell " + form + " GRDPLAPRO ProductionOrderStatusSBO 0 R");
+            myClient.Send("setcell " + form + " GRDPLAPRO COLSEL 0 Y");
+            try { myClient.Send("click " + form + " BTRECALC", 15); }
+            catch (TimeoutException) { } // the recalculation's thread reports after the client's prompt
+            HostWithAddOn.Wait(() => module.ProdOrderGetByDocEntry(myParams, docEntry).ProductionOrderStatusSBO == BxPPSDataSet.VVProductionOrderStatusEnum.Released,
+                60, "the order stayed planned");
+            myClient.Send("close " + form);
+        }
     }
 }

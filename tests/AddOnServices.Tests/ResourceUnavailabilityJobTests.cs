@@ -86,5 +86,41 @@ namespace AddOnServices.Tests
 
             Assert.DoesNotContain(Segments(workCenter, day), s => !s.IsFree);
         }
+
+        /// <summary>Report conflicts lists the released order's allocation under a new unavailability; Reallocate moves it out.</summary>
+        [Fact]
+        public void ReportedConflictIsReallocated()
+        {
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            string workCenter = myPlanning.AddWorkCenterWithShifts();
+            int docEntry = myPlanning.AddReleasedOrderWithOperation(workCenter);
+            var statistics = new BxPPSMRPStatistics(app.DIApplication, false);
+            app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, app, false, ref statistics);
+            BxPPSDataSet.ResourceAllocationRow allocation = myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry })
+                .Cast<BxPPSDataSet.ResourceAllocationRow>().First(a => a.WorkCenterCode == workCenter);
+            BxPPSDataSet.ResourceAllocationRow row = BxPPSDataSet.Me.NewResourceAllocationDataTable().NewResourceAllocationRow();
+            row.Amount = 0m;
+            row.DateFrom = allocation.DateFrom;
+            row.DateTo = allocation.DateTo;
+            row.TimeFrom = allocation.TimeFrom;
+            row.TimeTo = allocation.TimeTo;
+            row.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
+            row.ResourceCodeTrans = workCenter;
+            BxCoreUtility.SetCodeAndName(row, 1, true);
+            row.IsHeader = false;
+            row.IsManual = true;
+            row.OperationState = BxPPSDataSet.VVOperationResourceStateEnum.Occupied;
+            row.AllocationType = BxPPSDataSet.VVAllocationTypeEnum.IsUnavailability;
+            ResourceCapacitySegmentManagerBase.DoAddUnavailability(app, row);
+
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WCUnavailabilityManagement());
+            string conflicts = System.Text.RegularExpressions.Regex.Match(myClient.Send("click " + form + " UnavReCo"), @"form opened: (BXPPSRAC_\d+)").Groups[1].Value;
+            Assert.Contains(" | " + workCenter + " | ", myClient.Send("rows " + conflicts + " RACgrid"));
+            myClient.Send("click " + conflicts + " RACReall"); // its question is answered Yes
+            Assert.DoesNotContain(" | " + workCenter + " | ", myClient.Send("rows " + conflicts + " RACgrid"));
+            myClient.Send("close " + conflicts);
+            myClient.Send("close " + form);
+        }
     }
 }
