@@ -112,6 +112,8 @@ namespace AddOnServices.Tests
             row.IsManual = true;
             row.OperationState = BxPPSDataSet.VVOperationResourceStateEnum.Occupied;
             row.AllocationType = BxPPSDataSet.VVAllocationTypeEnum.IsUnavailability;
+            // the unavailability form's OK asks for confirmation of the conflicts its row (naming the resource in ResourceCodeTrans only) has
+            Assert.Contains(myModule.ResourceAllocationQueryAllocationConflictForProposedAllocation(myParams, row, false).Cast<BxPPSDataSet.ResourceAllocationRow>(), a => a.Code == allocation.Code);
             ResourceCapacitySegmentManagerBase.DoAddUnavailability(app, row);
 
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WCUnavailabilityManagement());

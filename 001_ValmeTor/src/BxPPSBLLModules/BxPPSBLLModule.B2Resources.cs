@@ -95,9 +95,8 @@ namespace BxPPSBLLModules
         public BxPPSDataSet.ResourceAllocationDataTable ResourceAllocationQueryAllocationConflictForProposedAllocation(BxDBConnectionParams dbParams, BxPPSDataSet.ResourceAllocationRow proposed, bool isUpdate)
         {
             BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
-            DataColumn resourceColumn = ResourceCodeColumn(table, proposed.ResourceType);
             Fill(dbParams, table, And(Overlapping(table), OfResource(table, proposed.ResourceType), Q(table.AllocationTypeColumn) + " <> @6", isUpdate ? Q(table.CodeColumn) + " <> @7" : null),
-                AllocationOrder(table), proposed.DateFrom.Date, TimeValue(proposed.TimeFrom), proposed.DateTo.Date, TimeValue(proposed.TimeTo), proposed[resourceColumn.ColumnName],
+                AllocationOrder(table), proposed.DateFrom.Date, TimeValue(proposed.TimeFrom), proposed.DateTo.Date, TimeValue(proposed.TimeTo), proposed.ResourceCodeTrans,
                 proposed.ResourceType, BxPPSDataSet.VVAllocationTypeEnum.IsUnavailability, isUpdate ? proposed.Code : null);
             foreach (BxPPSDataSet.ResourceAllocationRow row in table)
                 SetConflict(row, proposed);
