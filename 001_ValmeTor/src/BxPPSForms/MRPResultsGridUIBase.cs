@@ -60,7 +60,6 @@ namespace ValmeTor.BxPPSForms {
 
             if (myMRPStatistics.SimulationResultsDataSet != null) {
                 myMRPStatistics.SimulationResultsDataSet.Clear();
-                myMRPStatistics.SimulationResultsDataSet.Relations.Clear();
                 myMRPStatistics.SimulationResultsDataSet.Tables.Clear();
                 myMRPStatistics.NullifySimulationDataSet();
             }
