@@ -180,7 +180,7 @@ namespace SAPBusinessOne
                 {
                     if (parameters != null) foreach (var p in parameters) cmd.Parameters.AddWithValue(p.Key, p.Value ?? DBNull.Value);
                     var t = new System.Data.DataTable();
-                    using (MySqlDataReader r = cmd.ExecuteReader()) t.Load(r);
+                    using (var adapter = new MySqlDataAdapter(cmd)) adapter.Fill(t);   // every row (Load merges rows of a partial key column)
                     return t;
                 }
             }

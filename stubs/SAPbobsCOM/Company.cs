@@ -223,10 +223,10 @@ namespace SAPbobsCOM
         internal DataTable Query(string sql, params object[] args)
         {
             using (MySqlCommand cmd = Command(sql, args))
-            using (MySqlDataReader r = cmd.ExecuteReader())
+            using (var adapter = new MySqlDataAdapter(cmd))
             {
                 var t = new DataTable();
-                if (r.FieldCount > 0) t.Load(r);
+                adapter.Fill(t);   // every row: no key taken from a column that is only part of a key (DataTable.Load merges rows so)
                 return t;
             }
         }
