@@ -14,7 +14,7 @@ namespace AddOnServices.Tests
     /// <summary>
     /// Allocation and report forms driven through the client stand-in: work center allocations (BXPPSREAL), job
     /// requirements (BXPPSJBRQ), capacity usage (BXPPSRECW), delay prognosis (BXPPSOPDPR), missing parts (BXPPSOPRO), unavailability (BXPPSWCUA),
-    /// operation details (BXPPSPO2) and the missing capacity of an order that cannot be allocated (BXPPSMCP).
+    /// operation details (BXPPSPO2), the missing capacity of an order that cannot be allocated (BXPPSMCP) and the job scheduling control panel (BXPRESREP).
     /// </summary>
     [Collection(ClientConsole.Collection)]
     public class AllocationReportsJobTests : IClassFixture<ReportAddOn>
@@ -101,6 +101,21 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
             Assert.DoesNotContain("smt_Error", answer);
             Assert.Contains(tips, t => t.Contains(": " + docNum + ", BIKE, "));
+        }
+
+        /// <summary>Job scheduling control panel (BXPRESREP): it shows the allocated work center and closes without error (it answered "Index was out of range").</summary>
+        [Fact]
+        public void JobSchedulingControlPanelShowsTheWorkCenterAndCloses()
+        {
+            int docEntry;
+            BxPPSMRPStatistics statistics;
+            string workCenter = AllocatedWorkCenter(out docEntry, out statistics);
+            BxLib.TxUserControlForm<GalnoVik.GalnoVikContainer> panel = null;
+            string form = myClient.Open(() => panel = new BxLib.TxUserControlForm<GalnoVik.GalnoVikContainer>(myClient.AddOn, BxLib.BxFormBorderStyle.None, "BXPJSCP", L.JobSchedulingControlPanel, 640, 500, null));
+            Assert.True(myClient.Run(() => panel.Control.Data.WorkCenterRecords.ContainsKey(workCenter)));
+            string answer = myClient.Send("close " + form);
+            Assert.DoesNotContain("smt_Error", answer);
+            Assert.True(myClient.Run(() => panel.Control.IsDisposed));
         }
 
         [Fact]

@@ -133,7 +133,6 @@ namespace BxLib
             if (!eventData.BeforeAction && myWindow != null)
             {
                 myWindow.Close();
-                myWindow.Dispose();
                 myWindow = null;
             }
         }
