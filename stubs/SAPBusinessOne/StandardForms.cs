@@ -579,6 +579,8 @@ namespace SAPBusinessOne
                 case "540010007":
                     f.Title = "Procurement Confirmation Wizard";
                     f.PaneLevel = 1;
+                    Combo(f, "44", null, null, myApp.QueryRunner("SELECT AbsEntry, MRPScenarioCode FROM OMRP ORDER BY AbsEntry", null).Rows.Cast<System.Data.DataRow>()
+                        .Select(r => (Convert.ToString(r[0]), Convert.ToString(r[1]))).ToArray());
                     Button(f, "_wiz_back_", "Back"); Button(f, "_wiz_next_", "Next");
                     break;
                 default:
@@ -652,6 +654,52 @@ namespace SAPBusinessOne
             Query(f, "OMRP", "AbsEntry", entry.ToString());
             f.ItemsHost.Get("77").Enabled = false;
             FillScenarios(f);
+        }
+
+        /// <summary>
+        /// The procurement confirmation wizard's step to its last page (8): the open order recommendations of the
+        /// scenario chosen in combo 44 become documents through the DI API, a production recommendation (order type 0)
+        /// a planned standard production order, a purchase one (1) a purchase order of its vendor; a confirmed
+        /// recommendation leaves the list (status D).
+        /// </summary>
+        private void ConfirmRecommendations(FormHost f)
+        {
+            System.Data.DataTable t = myApp.QueryRunner("SELECT DocEntry, OrderType, ItemCode, Quantity, DueDate, Warehouse, CardCode FROM [@BXPORDERRECOMMENDATION] " +
+                "WHERE ObjAbs = @s AND Status = 'O' ORDER BY DocEntry", new Dictionary<string, object> { { "@s", ((ComboBox)f.Items.Item("44").Specific).Value } });
+            var company = (SAPbobsCOM.Company)myApp.DICompanyFactory();
+            try
+            {
+                foreach (System.Data.DataRow r in t.Rows)
+                {
+                    string warehouse = Convert.ToString(r["Warehouse"]);
+                    int rc;
+                    if (Convert.ToInt32(r["OrderType"]) == 0)
+                    {
+                        var order = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+                        order.ItemNo = Convert.ToString(r["ItemCode"]);
+                        order.PlannedQuantity = Convert.ToDouble(r["Quantity"]);
+                        order.DueDate = Convert.ToDateTime(r["DueDate"]);
+                        if (warehouse != "") order.Warehouse = warehouse;
+                        rc = order.Add();
+                    }
+                    else if (Convert.ToInt32(r["OrderType"]) == 1)
+                    {
+                        var doc = (SAPbobsCOM.Documents)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oPurchaseOrders);
+                        doc.CardCode = Convert.ToString(r["CardCode"]);
+                        doc.DocDueDate = Convert.ToDateTime(r["DueDate"]);
+                        doc.Lines.ItemCode = Convert.ToString(r["ItemCode"]);
+                        doc.Lines.Quantity = Convert.ToDouble(r["Quantity"]);
+                        if (warehouse != "") doc.Lines.WarehouseCode = warehouse;
+                        rc = doc.Add();
+                    }
+                    else continue;
+                    if (rc != 0)
+                        myApp.StatusBar.SetText(company.GetLastErrorDescription(), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    else
+                        myApp.QueryRunner("UPDATE [@BXPORDERRECOMMENDATION] SET Status = 'D' WHERE DocEntry = @d", new Dictionary<string, object> { { "@d", r["DocEntry"] } });
+                }
+            }
+            finally { company.Disconnect(); }
         }
 
         /// <summary>Button "1" in OK mode: the order recommendation criteria (65215) open the report (65217); other forms close (null).</summary>
@@ -768,7 +816,11 @@ namespace SAPBusinessOne
             {
                 // The wizards' pages: Back and Next move between the panes; the MRP wizard's 77 saves the scenario.
                 if (e.ItemUID == "74" || e.ItemUID == "_wiz_back_") form.PaneLevel = Math.Max(1, form.PaneLevel - 1);
-                else if (e.ItemUID == "75" || e.ItemUID == "_wiz_next_") form.PaneLevel = Math.Min(8, form.PaneLevel + 1);
+                else if (e.ItemUID == "75" || e.ItemUID == "_wiz_next_")
+                {
+                    if (form.TypeEx == "540010007" && form.PaneLevel == 7) ConfirmRecommendations(form);
+                    form.PaneLevel = Math.Min(8, form.PaneLevel + 1);
+                }
                 else if (e.ItemUID == "77" && form.TypeEx == "65200") SaveScenario(form);
                 return;
             }

@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using BxDALforADONET;
 using BxDALInterfaces;
 using BxPPS_BLL;
 using BxPPSBLLModules;
 using BxPPSDataSets;
 using BxPPSDataSets.DataObjects;
+using ValmeTor.BusinessServiceFramework.MRP;
 using Xunit;
 
 namespace AddOnServices.Tests
@@ -15,14 +17,21 @@ namespace AddOnServices.Tests
     /// Job "post-processing of production orders created by the client" (message InitPrO, also the procurement
     /// confirmation wizard): an order the client made from a bill of materials gets the BoM's routing.
     /// </summary>
+    [Collection(ClientConsole.Collection)]
     public class ProductionOrderFixupJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly BxDBConnectionParams myParams;
         private readonly BxPPSBLLModule myModule;
         private readonly AllocationJobTests myPlanning;
+        private readonly ClientConsole myClient;
         internal AllocationJobTests Planning { get { return myPlanning; } }
 
-        public ProductionOrderFixupJobTests(CompanyDatabase db)
+        public ProductionOrderFixupJobTests(CompanyDatabase db, ClientConsole client) : this(db)
+        {
+            myClient = client;
+        }
+
+        internal ProductionOrderFixupJobTests(CompanyDatabase db)
         {
             myParams = db.Params;
             myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
@@ -106,6 +115,40 @@ namespace AddOnServices.Tests
             Assert.False(di.ExecuteDBValidatorSQLFile("check_PrO_justForExactDocEntryPart.sql", false, out errors,
                 "%SQLWOR1WhereClauseForTreeCode", "[DocEntry] = " + docEntry, "%SQLOPERWhereClauseForTreeCode", "[U_DocEntry] = " + docEntry), errors);
         }
+        /// <summary>The client's procurement confirmation wizard (540010007) makes the production order the BX MRP
+        /// recommended; on its last page (8) the add-on's fix-up gives that order the BoM's routing (state Complete).</summary>
+        [Fact]
+        public void ProcurementConfirmationWizardOrderGetsTheRoutingOperation()
+        {
+            string product = AddProductWithRouting(myPlanning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            string scenario = "W" + myPlanning.Key;
+            MRPRunJobTests.AddSalesOrderAndScenario(myModule, product, 2, scenario);
+            Assert.True(myClient.Run(() => myClient.AddOn.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(scenario, null, new BxPPSMRPStatistics(myClient.AddOn.DIApplication, false), null)));
+
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                // the fix-up takes every order waiting for it: those other tests made are taken as made by the order form
+                tx.ExecuteSQL("UPDATE OWOR SET U_BXPState = @c WHERE U_BXPState = @i", "@c", (int)BxPPSDataSet.VVProductionOrderCreateStateEnum.Created,
+                    "@i", (int)BxPPSDataSet.VVProductionOrderCreateStateEnum.Initial);
+                tx.Commit();
+            }
+            string form = Regex.Match(myClient.Send("menu 4371"), @"form opened: (\S+)").Groups[1].Value;
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+                myClient.Send("set " + form + " 44 " + tx.ExecuteScalar("SELECT AbsEntry FROM OMRP WHERE MRPScenarioCode = @s", "@s", scenario));
+            for (int page = 1; page < 8; page++)
+                Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " _wiz_next_"));
+            int docEntry;
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+                docEntry = Convert.ToInt32(tx.ExecuteScalar("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product));
+            HostWithAddOn.Wait(() => myModule.ProdOrdersQueryByDocEntries(myParams, new List<int> { docEntry }, true).Single().State
+                == BxPPSDataSet.VVProductionOrderCreateStateEnum.Complete, 120, "the wizard's order was not fixed up");
+            myClient.Send("close " + form);
+
+            BxPPSDataObjectSet.ProductionOrders_LinesObjectRow line = myModule.ProdOrderLinesQueryByDocEntry(myParams, docEntry)
+                .Single(l => l.RowType == BxPPSDataSet.VVBOMRowTypeEnum.Operation);
+            Assert.Equal("M" + myPlanning.Key, myModule.ProdOrderOperationGetByCode(myParams, line.BxID, true).OperationCode);
+        }
+
         [Fact]
         public void MessageCreateAndFixProdOrdersMakesTheRecommendedOrder()
         {
