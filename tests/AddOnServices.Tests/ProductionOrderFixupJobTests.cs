@@ -116,7 +116,7 @@ namespace AddOnServices.Tests
                 "%SQLWOR1WhereClauseForTreeCode", "[DocEntry] = " + docEntry, "%SQLOPERWhereClauseForTreeCode", "[U_DocEntry] = " + docEntry), errors);
         }
         /// <summary>The client's procurement confirmation wizard (540010007) makes the production order the BX MRP
-        /// recommended; on its last page (8) the add-on's fix-up gives that order the BoM's routing (state Complete).</summary>
+        /// recommended; on its last page (8) the add-on's fix-up gives that order the BoM's routing.</summary>
         [Fact]
         public void ProcurementConfirmationWizardOrderGetsTheRoutingOperation()
         {
@@ -140,8 +140,9 @@ namespace AddOnServices.Tests
             int docEntry;
             using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
                 docEntry = Convert.ToInt32(tx.ExecuteScalar("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product));
+            // the fix-up's transaction leaves the state Initial (Complete, then Normal once allocated)
             HostWithAddOn.Wait(() => myModule.ProdOrdersQueryByDocEntries(myParams, new List<int> { docEntry }, true).Single().State
-                == BxPPSDataSet.VVProductionOrderCreateStateEnum.Complete, 120, "the wizard's order was not fixed up");
+                != BxPPSDataSet.VVProductionOrderCreateStateEnum.Initial, 120, "the wizard's order was not fixed up");
             myClient.Send("close " + form);
 
             BxPPSDataObjectSet.ProductionOrders_LinesObjectRow line = myModule.ProdOrderLinesQueryByDocEntry(myParams, docEntry)
