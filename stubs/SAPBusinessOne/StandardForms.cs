@@ -743,7 +743,7 @@ namespace SAPBusinessOne
         };
 
         /// <summary>
-        /// A matrix (added, or the existing one extended) whose columns are bound to the table, then
+        /// A matrix (added, or the existing one extended) whose columns are bound to the table (a user field only once it is defined), then
         /// one column per user field of the table (UID U_...), as the client shows them: a column is
         /// a combo box when its field is one of the client's combo fields or a user field with valid
         /// values (UFD1), a picture for the row image (U_BXPRowImage, an image field), else an edit text.
@@ -765,6 +765,7 @@ namespace SAPBusinessOne
             foreach (var c in all)
             {
                 if (((MatrixHost)m).ColumnList.Any(x => x.UniqueID == c.Item1)) continue;
+                if (c.Item2 != null && c.Item2.StartsWith("U_") && !userValues.ContainsKey(c.Item2)) continue;   // a user field not (yet) defined
                 (string, string)[] values = c.Item2 == null ? null : theComboFields.TryGetValue(c.Item2, out var v) ? v : userValues.TryGetValue(c.Item2, out var u) && u.Count > 0 ? u.ToArray() : null;
                 Column col = m.Columns.Add(c.Item1, values != null ? BoFormItemTypes.it_COMBO_BOX : c.Item2 == "U_BXPRowImage" ? BoFormItemTypes.it_PICTURE : BoFormItemTypes.it_EDIT);
                 if (values != null) foreach (var x in values) col.ValidValues.Add(x.Item1, x.Item2);
