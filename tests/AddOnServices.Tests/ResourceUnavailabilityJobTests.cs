@@ -87,7 +87,7 @@ namespace AddOnServices.Tests
             Assert.DoesNotContain(Segments(workCenter, day), s => !s.IsFree);
         }
 
-        /// <summary>Report conflicts lists the released order's allocation under a new unavailability; Reallocate moves it out.</summary>
+        /// <summary>Report conflicts lists the released order's allocation under a new unavailability; Reallocate moves it out and frees its old segments.</summary>
         [Fact]
         public void ReportedConflictIsReallocated()
         {
@@ -102,9 +102,10 @@ namespace AddOnServices.Tests
             BxPPSDataSet.ResourceAllocationRow row = BxPPSDataSet.Me.NewResourceAllocationDataTable().NewResourceAllocationRow();
             row.Amount = 0m;
             row.DateFrom = allocation.DateFrom;
-            row.DateTo = allocation.DateTo;
+            DateTime half = BxCoreUtility.JoinDateTimeComposite(allocation.DateFrom, allocation.TimeFrom).AddMinutes(30); // the first half of the allocation
+            row.DateTo = half.Date;
             row.TimeFrom = allocation.TimeFrom;
-            row.TimeTo = allocation.TimeTo;
+            row.TimeTo = new BxTime(half.Hour, half.Minute);
             row.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
             row.ResourceCodeTrans = workCenter;
             BxCoreUtility.SetCodeAndName(row, 1, true);
@@ -123,6 +124,14 @@ namespace AddOnServices.Tests
             Assert.DoesNotContain(" | " + workCenter + " | ", myClient.Send("rows " + conflicts + " RACgrid"));
             myClient.Send("close " + conflicts);
             myClient.Send("close " + form);
+
+            // the new allocation starts after the unavailability, whose segment keeps its code; the old slot's rest is free again, no segment is taken by no one
+            BxPPSDataSet.ResourceAllocationRow moved = myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry })
+                .Cast<BxPPSDataSet.ResourceAllocationRow>().First(a => a.WorkCenterCode == workCenter);
+            Assert.True(BxCoreUtility.JoinDateTimeComposite(moved.DateFrom, moved.TimeFrom) >= half);
+            List<BxPPSDataSet.ResourceCapacitySegmentRow> segments = Segments(workCenter, allocation.DateFrom);
+            Assert.Contains(segments, s => !s.IsFree && !s.IsResourceAllocationCodeNull() && s.ResourceAllocationCode == row.Code);
+            Assert.DoesNotContain(segments, s => !s.IsFree && (s.IsResourceAllocationCodeNull() || (s.ResourceAllocationCode != row.Code && s.ResourceAllocationCode != moved.Code)));
         }
     }
 }

@@ -245,6 +245,8 @@ namespace BxPPSDataSets
         public partial class ResourceCapacitySegmentRow
         {
             public bool IsAllocationTypeTransEmpty() { return IsEmptyField(this, tableResourceCapacitySegment.AllocationTypeTransColumn); }
+            // the allocation code's field (U_BXPResAC of the first commit) is ResourceAllocationCode, as a segment is read
+            public bool IsU_BXPResACNull() { return IsResourceAllocationCodeNull(); }
         }
 
         public partial class MRPScenarioRow
