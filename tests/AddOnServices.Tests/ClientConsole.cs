@@ -128,7 +128,8 @@ namespace AddOnServices.Tests
                 string now;
                 bool answered;
                 lock (myOut) { now = myOut.ToString(mark, myOut.Length - mark); answered = BoxAnswer == 0 || myAnswered >= myBoxes; }
-                if (now == last && answered && now.EndsWith("sbo> "))
+                // the prompt ends the output; a box's answer may be told after it
+                if (now == last && answered && Regex.IsMatch(now, @"sbo> (\s*\[client\] message box F_\d+ answered: \d+\s*)*$"))
                     return now;
                 if (DateTime.Now > end) throw new TimeoutException("client did not finish '" + command + "': " + now);
                 last = now;
