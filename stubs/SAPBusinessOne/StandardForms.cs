@@ -762,10 +762,11 @@ namespace SAPBusinessOne
                 if (r[1] != DBNull.Value) userValues[alias].Add((Convert.ToString(r[1]), Convert.ToString(r[2])));
             }
             var all = columns.Concat(userValues.Keys.Select(a => (a, a))).ToList();
+            var fields = new HashSet<string>(myApp.QueryRunner("SELECT * FROM [" + table + "] WHERE 1 = 0", null).Columns.Cast<System.Data.DataColumn>().Select(x => x.ColumnName), StringComparer.OrdinalIgnoreCase);
             foreach (var c in all)
             {
                 if (((MatrixHost)m).ColumnList.Any(x => x.UniqueID == c.Item1)) continue;
-                if (c.Item2 != null && c.Item2.StartsWith("U_") && !userValues.ContainsKey(c.Item2)) continue;   // a user field not (yet) defined
+                if (c.Item2 != null && c.Item2.StartsWith("U_") && !fields.Contains(c.Item2)) continue;   // a user field not (yet) defined
                 (string, string)[] values = c.Item2 == null ? null : theComboFields.TryGetValue(c.Item2, out var v) ? v : userValues.TryGetValue(c.Item2, out var u) && u.Count > 0 ? u.ToArray() : null;
                 Column col = m.Columns.Add(c.Item1, values != null ? BoFormItemTypes.it_COMBO_BOX : c.Item2 == "U_BXPRowImage" ? BoFormItemTypes.it_PICTURE : BoFormItemTypes.it_EDIT);
                 if (values != null) foreach (var x in values) col.ValidValues.Add(x.Item1, x.Item2);

@@ -49,7 +49,8 @@ namespace AddOnServices.Tests
                 answer = myClient.Send("click " + parameters + " BtnSQC");
                 myClient.Send("close " + Regex.Match(answer, @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value);
                 string due = DateTime.Today.AddDays(30).ToString("yyyyMMdd"); // the line's MTO begin and end (U_BXPMRPBDt, U_BXPMRPEDt) and scenario
-                Assert.Matches(@"\| 0 \| N \| " + due + @" \| 0000 \| " + due + @" \| 0000 \|  \| " + myKey + " ", myClient.Send("rows " + form + " 38"));
+                string rows = myClient.Send("rows " + form + " 38");
+                Assert.True(Regex.IsMatch(rows, @"\| 0 \| N \| " + due + @" \| 0000 \| " + due + @" \| 0000 \|  \| " + myKey + " "), rows);
                 myClient.Send("close " + form);
             }
             finally { myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation = advanced); }
