@@ -39,6 +39,25 @@ namespace AddOnServices.Tests
             return myModule.ResourceCapacitySegmentQueryByDateAndResourceTypeAndIdentifiers(myParams, byType, day, day, false).Cast<BxPPSDataSet.ResourceCapacitySegmentRow>().ToList();
         }
 
+        /// <summary>An unavailability of the work center as the form fills the row on OK in add mode.</summary>
+        private static BxPPSDataSet.ResourceAllocationRow Unavailability(string workCenter, DateTime dateFrom, BxTime timeFrom, DateTime dateTo, BxTime timeTo)
+        {
+            BxPPSDataSet.ResourceAllocationRow row = BxPPSDataSet.Me.NewResourceAllocationDataTable().NewResourceAllocationRow();
+            row.Amount = 0m;
+            row.DateFrom = dateFrom;
+            row.DateTo = dateTo;
+            row.TimeFrom = timeFrom;
+            row.TimeTo = timeTo;
+            row.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
+            row.ResourceCodeTrans = workCenter;
+            BxCoreUtility.SetCodeAndName(row, 1, true);
+            row.IsHeader = false;
+            row.IsManual = true;
+            row.OperationState = BxPPSDataSet.VVOperationResourceStateEnum.Occupied;
+            row.AllocationType = BxPPSDataSet.VVAllocationTypeEnum.IsUnavailability;
+            return row;
+        }
+
         [Fact]
         public void UnavailabilityTakesTheWorkCentersCapacityUntilDeleted()
         {
@@ -53,19 +72,8 @@ namespace AddOnServices.Tests
             Assert.Contains(Segments(workCenter, day), s => s.IsFree);
 
             // as the form fills the row on OK in add mode
-            BxPPSDataSet.ResourceAllocationRow row = BxPPSDataSet.Me.NewResourceAllocationDataTable().NewResourceAllocationRow();
-            row.Amount = 0m;
-            row.DateFrom = row.DateTo = day;
-            row.TimeFrom = new BxTime(8, 0);
-            row.TimeTo = new BxTime(10, 0);
+            BxPPSDataSet.ResourceAllocationRow row = Unavailability(workCenter, day, new BxTime(8, 0), day, new BxTime(10, 0));
             row.Duration = 7200m;
-            row.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
-            row.ResourceCodeTrans = workCenter;
-            BxCoreUtility.SetCodeAndName(row, 1, true);
-            row.IsHeader = false;
-            row.IsManual = true;
-            row.OperationState = BxPPSDataSet.VVOperationResourceStateEnum.Occupied;
-            row.AllocationType = BxPPSDataSet.VVAllocationTypeEnum.IsUnavailability;
             Assert.Empty(app.BLLModulesManager.GetMasterDataBLLModule().ResourceAllocationQueryExistingUnavabilityInTimeRangeandResource(myParams,
                 workCenter, row.ResourceType, day, row.TimeFrom, day, row.TimeTo, null));
             ResourceCapacitySegmentManagerBase.DoAddUnavailability(app, row);
@@ -99,20 +107,8 @@ namespace AddOnServices.Tests
             app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, app, false, ref statistics);
             BxPPSDataSet.ResourceAllocationRow allocation = myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry })
                 .Cast<BxPPSDataSet.ResourceAllocationRow>().First(a => a.WorkCenterCode == workCenter);
-            BxPPSDataSet.ResourceAllocationRow row = BxPPSDataSet.Me.NewResourceAllocationDataTable().NewResourceAllocationRow();
-            row.Amount = 0m;
-            row.DateFrom = allocation.DateFrom;
             DateTime half = BxCoreUtility.JoinDateTimeComposite(allocation.DateFrom, allocation.TimeFrom).AddMinutes(30); // the first half of the allocation
-            row.DateTo = half.Date;
-            row.TimeFrom = allocation.TimeFrom;
-            row.TimeTo = new BxTime(half.Hour, half.Minute);
-            row.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
-            row.ResourceCodeTrans = workCenter;
-            BxCoreUtility.SetCodeAndName(row, 1, true);
-            row.IsHeader = false;
-            row.IsManual = true;
-            row.OperationState = BxPPSDataSet.VVOperationResourceStateEnum.Occupied;
-            row.AllocationType = BxPPSDataSet.VVAllocationTypeEnum.IsUnavailability;
+            BxPPSDataSet.ResourceAllocationRow row = Unavailability(workCenter, allocation.DateFrom, allocation.TimeFrom, half.Date, new BxTime(half.Hour, half.Minute));
             // the unavailability form's OK asks for confirmation of the conflicts its row (naming the resource in ResourceCodeTrans only) has
             Assert.Contains(myModule.ResourceAllocationQueryAllocationConflictForProposedAllocation(myParams, row, false).Cast<BxPPSDataSet.ResourceAllocationRow>(), a => a.Code == allocation.Code);
             ResourceCapacitySegmentManagerBase.DoAddUnavailability(app, row);
