@@ -175,6 +175,7 @@ namespace SAPBusinessOne
                 if (head.GetValue("Comments", 0) != "") order.Remarks = head.GetValue("Comments", 0);
                 string status = head.GetValue("Status", 0);
                 if (status != "") order.ProductionOrderStatus = (SAPbobsCOM.BoProductionOrderStatusEnum)"PRLC".IndexOf(status);
+                if (head.GetValue("Type", 0) != "") order.ProductionOrderType = (SAPbobsCOM.BoProductionOrderTypeEnum)"SPD".IndexOf(head.GetValue("Type", 0));
                 int n = 0;
                 for (int i = 0; i < lines.Size; i++)
                 {
@@ -434,7 +435,8 @@ namespace SAPBusinessOne
             if (active == null) return;
             if (uid == "1292" && Types.Contains(active.TypeEx) && active.ItemsHost.Get(active.ActiveItem)?.Specific is MatrixHost rows) rows.AddRow(1);
             if (uid == "1281") active.Mode = BoFormMode.fm_FIND_MODE;
-            else if (uid == "1282") active.Mode = BoFormMode.fm_ADD_MODE;
+            else if (uid == "1282") { active.Mode = BoFormMode.fm_ADD_MODE; NewRecord(active); }
+            else if (uid == "1304" && myReports.ContainsKey(active.UniqueID)) ListRecommendations(active, myReports[active.UniqueID]);
         }
 
         public static readonly string[] Types = { "169", "65211", "672", "150", "139", "149", "142", "143", "182", "65214", "65200", "65217", "65215", "540010007", "60100",
@@ -577,7 +579,10 @@ namespace SAPBusinessOne
                     foreach (ItemHost it in f.ItemsHost.List) it.AffectsFormMode = false;   // selection criteria: the form stays in OK mode
                     break;
                 case "65217":
+                    // the recommendations of the scenario chosen in the criteria (matrix 3, the stand-in's UID; a column per field)
                     f.Title = "Order Recommendation";
+                    var recommendations = (SAPbouiCOM.Matrix)Add(f, "3", BoFormItemTypes.it_MATRIX).Specific;
+                    foreach (string c in new[] { "DocEntry", "OrderType", "ItemCode", "Quantity", "DueDate", "Warehouse", "CardCode" }) recommendations.Columns.Add(c, BoFormItemTypes.it_EDIT);
                     break;
                 case "540010007":
                     f.Title = "Procurement Confirmation Wizard";
@@ -727,10 +732,27 @@ namespace SAPBusinessOne
             finally { company.Disconnect(); }
         }
 
-        /// <summary>Button "1" in OK mode: the order recommendation criteria (65215) open the report (65217); other forms close (null).</summary>
+        /// <summary>The order recommendation report (65217, also on Refresh 1304): the open recommendations of the scenario, one row each.</summary>
+        private void ListRecommendations(FormHost report, string scenario)
+        {
+            if (report == null) return;
+            myReports[report.UniqueID] = scenario;
+            System.Data.DataTable t = myApp.QueryRunner("SELECT DocEntry, OrderType, ItemCode, Quantity, DueDate, Warehouse, CardCode FROM [@BXPORDERRECOMMENDATION] " +
+                "WHERE ObjAbs = @s AND Status = 'O' ORDER BY DocEntry", new Dictionary<string, object> { { "@s", scenario } });
+            var m = (MatrixHost)report.ItemsHost.Get("3").Specific;
+            m.Clear();
+            m.AddRow(t.Rows.Count);
+            for (int r = 0; r < t.Rows.Count; r++)
+                foreach (System.Data.DataColumn c in t.Columns) m.SetCellWithoutValidation(r + 1, c.ColumnName, Text(t.Rows[r][c]));
+        }
+
+        /// <summary>The open order recommendation reports and their scenarios.</summary>
+        private readonly Dictionary<string, string> myReports = new Dictionary<string, string>();
+
+        /// <summary>Button "1" in OK mode: the order recommendation criteria (65215) open the report (65217) of the scenario chosen (combo 44); other forms close (null).</summary>
         public Action OkButtonAction(FormHost f)
         {
-            if (f.TypeEx == "65215") return () => Open("65217");
+            if (f.TypeEx == "65215") return () => ListRecommendations(Open("65217"), ((ComboBox)f.Items.Item("44").Specific).Value);
             if (f.TypeEx == "10022") return () => ChooseDocument(f);
             return null;
         }

@@ -505,6 +505,7 @@ namespace SAPbobsCOM
                 if (ItemExists(ItemCode)) return Co.Fail(-2035, "This entry already exists in the following tables [OITM]");
                 ApplyDefaults("4");
                 Insert("OITM", Head);
+                Co.Execute("UPDATE OITM SET DfltWH = (SELECT MAX(DfltWhs) FROM OADM) WHERE ItemCode = @c AND DfltWH IS NULL", "@c", ItemCode);   // the company's default warehouse
                 Co.SetNewObject(ItemCode, "4");
                 return 0;
             });

@@ -239,7 +239,7 @@ namespace SAPbouiCOM.Host
             }
             RaiseData(BoEventTypes.et_FORM_DATA_ADD, false, key, ok);
             if (ok) App.NewRecord?.Invoke(this);
-            if (ok && App.DataAdder != null) App.StatusBar.SetText("Operation completed successfully", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Success);
+            if (ok && key != "") App.StatusBar.SetText("Operation completed successfully", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Success);
         }
 
         /// <summary>Update mode, button "1": FORM_DATA_UPDATE before, the host stores the changes, FORM_DATA_UPDATE after; OK mode when stored.</summary>
