@@ -28,7 +28,7 @@ namespace AddOnServices.Tests
         {
             using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
             {
-                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, TreeType, DfltWH, InvntryUom) VALUES (@i, @i, 'P', '01', 'pcs')", "@i", myKey);
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, TreeType, InvntryUom) VALUES (@i, @i, 'P', 'pcs')", "@i", myKey);
                 tx.ExecuteSQL("INSERT INTO OITT (Code, TreeType, Qauntity, ToWH) VALUES (@i, 'P', 1, '01')", "@i", myKey);
                 tx.ExecuteSQL("INSERT INTO ITT1 (Father, ChildNum, VisOrder, Code, Quantity, Warehouse, Type, U_BXPRowType) VALUES (@i, 0, 0, 'SCREW', 2, '01', 4, 11)", "@i", myKey);
                 tx.Commit();
@@ -59,7 +59,7 @@ namespace AddOnServices.Tests
                 BxLib.BxFormUI wrapper = myClient.AddOn.GetBxFormByID(form);
                 const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
                 wrapper.GetType().GetMethod("EnableMTOMenu", flags).Invoke(wrapper, null);   // the right-click that shows the go-to
-                wrapper.GetType().GetMethod("CreateReworkOrder", flags).Invoke(wrapper, new object[] { "BIKE", 3m, baseOrder, baseOrder, "" }); // the order's product, made by its BoM
+                wrapper.GetType().GetMethod("CreateReworkOrder", flags).Invoke(wrapper, new object[] { myKey, 3m, baseOrder, baseOrder, "" }); // a line's item made by its BoM, with no default warehouse
                 return myClient.AddOn.DICompany._DICompany.GetNewObjectKey();
             });
             int rework = int.Parse(answer);
@@ -76,6 +76,7 @@ namespace AddOnServices.Tests
             Assert.Equal(myKey, order.UserFields.Fields.Item("U_BXPMTOScenario").Value);
             Assert.Equal("SCREW", order.Lines.ItemNo);
             Assert.Equal(SAPbobsCOM.ProductionItemType.pit_Item, order.Lines.ItemType); // a type the add-on's readers know
+            Assert.Equal("01", order.Lines.Warehouse); // the rework BoM line's warehouse
             BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow[] scenario = myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, myKey).Cast<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow>().ToArray();
             Assert.Contains(scenario, r => r.ProductionOrderDocEntry == baseOrder && r.IsNull("ParentProdOrderDocEntry"));
             Assert.Contains(scenario, r => r.ProductionOrderDocEntry == rework && r.ParentProdOrderDocEntry == baseOrder && r.ItemCode == myKey);
