@@ -88,6 +88,8 @@ namespace AddOnServices.Tests
 
             string preview = System.Text.RegularExpressions.Regex.Match(myClient.Send("click " + form + " DPPCalc"), @"form opened: (BXFPDPPW_\d+)").Groups[1].Value;
             Assert.Contains("[smt_Error]: " + BxPPSLocalization.L.ChangeReasonMustNotBeEmpty, myClient.Send("click " + preview + " DPPWApp"));
+            myClient.Send("close " + preview); // the plan answers again: a second calculation opens its preview
+            preview = System.Text.RegularExpressions.Regex.Match(myClient.Send("click " + form + " DPPCalc"), @"form opened: (BXFPDPPW_\d+)").Groups[1].Value;
             myClient.Send("set " + preview + " CHGRES " + reason);
             try { myClient.Send("click " + preview + " DPPWApp", 15); }
             catch (TimeoutException) { } // the orders are made on a thread of the preview, told after the client's prompt

@@ -687,7 +687,7 @@ namespace BxLib
                 case BoEventTypes.et_MATRIX_COLLAPSE_PRESSED: ItemEvent_MatrixCollapsePressed(eventData, bubbleEvent); break;
                 case BoEventTypes.et_CHOOSE_FROM_LIST: ItemEvent_ChooseFromList(eventData, bubbleEvent); break;
                 case BoEventTypes.et_FORM_LOAD: FormEvent_FormLoad(eventData, bubbleEvent); break;
-                case BoEventTypes.et_FORM_CLOSE: FormEvent_FormClose(eventData, bubbleEvent); break;
+                case BoEventTypes.et_FORM_CLOSE: FormEvent_FormClose(eventData, bubbleEvent); if (!eventData.BeforeAction) App.UnregisterForm(this); break;
                 case BoEventTypes.et_FORM_UNLOAD: FormEvent_FormUnload(eventData, bubbleEvent); break;
                 case BoEventTypes.et_FORM_ACTIVATE: FormEvent_FormActivate(eventData, bubbleEvent); break;
                 case BoEventTypes.et_FORM_DEACTIVATE: FormEvent_FormDeactivate(eventData, bubbleEvent); break;
@@ -825,16 +825,12 @@ namespace BxLib
 
         public virtual void FormEvent_FormLoad(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
 
-        /// <summary>After the form is closed the application forgets it.</summary>
         public virtual void FormEvent_FormClose(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
         {
             if (eventData.BeforeAction)
                 StoreFormPreferences();
             if (!eventData.BeforeAction)
-            {
                 myIsEscKeyPressed = false;
-                App.UnregisterForm(this);
-            }
         }
 
         public virtual void FormEvent_FormUnload(BxItemEvent eventData, BxBubbleEvent bubbleEvent) { }
