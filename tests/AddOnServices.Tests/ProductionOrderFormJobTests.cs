@@ -23,12 +23,13 @@ namespace AddOnServices.Tests
             myProducts = new ProductionOrderFixupJobTests(db);
         }
 
-        /// <summary>Enters an order (status P or R) of 3 of the product on form 65211 (menu 4369), due in 20 days, and adds it by button 1 without error; the form's UID.</summary>
-        private string AddOnTheForm(string product, string status = "P")
+        /// <summary>Enters an order (status P or R, type if given) of 3 of the product on form 65211 (menu 4369), due in 20 days, and adds it by button 1 without error; the form's UID.</summary>
+        private string AddOnTheForm(string product, string status = "P", string type = null)
         {
             myClient.Send("menu 4369");
             string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 65211").Groups[1].Value;
             myClient.Send("set " + form + " 10 " + status);
+            if (type != null) myClient.Send("set " + form + " 20 " + type);
             myClient.Send("set " + form + " 12 3");
             Assert.DoesNotContain("smt_Error", myClient.Send("set " + form + " 6 " + product));
             myClient.Send("set " + form + " 26 " + DateTime.Today.AddDays(20).ToString("yyyyMMdd"));
@@ -47,6 +48,22 @@ namespace AddOnServices.Tests
             string form = AddOnTheForm(product);
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
                 Assert.Equal(1, tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product).Rows.Count);
+            myClient.Send("close " + form);
+        }
+
+        /// <summary>A special order (type P) of an item without a bill has no lines: button 1 stores it and allocates it without error (nothing to allocate).</summary>
+        [Fact]
+        public void SpecialOrderWithoutLinesIsStoredAndAllocated()
+        {
+            string product = "L" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p)", "@p", product);
+                tx.Commit();
+            }
+            string form = AddOnTheForm(product, "P", "P");
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                Assert.Equal("1", Convert.ToString(tx.Query("SELECT U_BXPAllocationState FROM OWOR WHERE ItemCode = @p", "@p", product).Rows[0][0]));
             myClient.Send("close " + form);
         }
 

@@ -388,7 +388,7 @@ namespace ValmeTor.BusinessServiceFramework
                 // A message longer than the column would not fit when saved, so it is cut before
                 // the save transaction starts. With a maximum length of 100 the result is 96
                 // characters plus "..", which is 98 and leaves two characters to spare.
-                if (node.POPosition.ProductionOrdersOperation != null && 
+                if (!node.IsDummy && node.POPosition.ProductionOrdersOperation != null && 
                         node.POPosition.ProductionOrdersOperation.Message != null &&
                         node.POPosition.ProductionOrdersOperation.Message.Length > 
                             BxPPSDataSet.Me.ProductionOrderOperation.MessageColumn.GetDataColumnMaxLength())
