@@ -947,6 +947,12 @@ namespace SAPBusinessOne
                 }
                 matrix.LoadFromDataSource();
             }
+            else if (e.ItemUID == "37" && e.ColUID == "2")
+            {
+                matrix.FlushToDataSource();
+                lines.SetValue("PlannedQty", e.Row - 1, (Num(lines.GetValue("BaseQty", e.Row - 1)) * qty).ToString(System.Globalization.CultureInfo.InvariantCulture));
+                matrix.LoadFromDataSource();
+            }
             else if (e.ItemUID == "12")
             {
                 matrix.FlushToDataSource();

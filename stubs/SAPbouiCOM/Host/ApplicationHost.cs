@@ -104,6 +104,9 @@ namespace SAPbouiCOM.Host
             return bubble;
         }
 
+        /// <summary>The client's own reaction to a change that raises no event (a value written by code).</summary>
+        internal void ClientReact(FormHost form, ItemEventData e) { ClientItemAction?.Invoke(form, e); }
+
         public bool RaiseItemEvent(FormHost form, ItemEventData e)
         {
             if (!e.BeforeAction) ClientItemAction?.Invoke(form, e);

@@ -207,12 +207,16 @@ namespace SAPbouiCOM.Host
         public virtual bool AcceptsText { get { return false; } }
         /// <summary>A matrix cell of a column bound to a DB data source: a write by code (an add-on's) puts a form in OK mode into update mode.</summary>
         internal bool CodeWriteUpdates;
+        /// <summary>The client's own reaction to a changed matrix cell, also when code wrote it.</summary>
+        internal Action ClientReaction;
 
         /// <summary>A value written by code (Value, Select, Checked...), as the client takes it.</summary>
         protected void SetByCode(string value)
         {
-            if (CodeWriteUpdates && RawValue != (value ?? "") && myForm.Mode == BoFormMode.fm_OK_MODE) myForm.Mode = BoFormMode.fm_UPDATE_MODE;
+            bool changed = RawValue != (value ?? "");
+            if (CodeWriteUpdates && changed && myForm.Mode == BoFormMode.fm_OK_MODE) myForm.Mode = BoFormMode.fm_UPDATE_MODE;
             RawValue = value;
+            if (changed) ClientReaction?.Invoke();
         }
         /// <summary>A matrix cell's specific object is made per call.</summary>
         protected override bool Transient { get { return myGet != null; } }

@@ -273,6 +273,8 @@ namespace SAPbouiCOM.Host
                 default: cell = new EditTextHost(Matrix.Form, null, get, set); break;
             }
             cell.CodeWriteUpdates = Bind.DataBound && Bind.TableName != "" && AffectsFormMode;
+            cell.ClientReaction = () => Matrix.Form.App.ClientReact(Matrix.Form, new ItemEventData { EventType = BoEventTypes.et_VALIDATE, FormUID = Matrix.Form.UniqueID,
+                FormTypeEx = Matrix.Form.TypeEx, ItemUID = Matrix.Item.UniqueID, ColUID = UniqueID, Row = row, ItemChanged = true });
             return cell;
         }
     }
