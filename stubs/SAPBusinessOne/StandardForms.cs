@@ -694,8 +694,7 @@ namespace SAPBusinessOne
         /// </summary>
         private void ConfirmRecommendations(FormHost f)
         {
-            System.Data.DataTable t = myApp.QueryRunner("SELECT DocEntry, OrderType, ItemCode, Quantity, DueDate, Warehouse, CardCode FROM [@BXPORDERRECOMMENDATION] " +
-                "WHERE ObjAbs = @s AND Status = 'O' ORDER BY DocEntry", new Dictionary<string, object> { { "@s", ((ComboBox)f.Items.Item("44").Specific).Value } });
+            System.Data.DataTable t = OpenRecommendations(((ComboBox)f.Items.Item("44").Specific).Value);
             var company = (SAPbobsCOM.Company)myApp.DICompanyFactory();
             try
             {
@@ -737,13 +736,19 @@ namespace SAPBusinessOne
         {
             if (report == null) return;
             myReports[report.UniqueID] = scenario;
-            System.Data.DataTable t = myApp.QueryRunner("SELECT DocEntry, OrderType, ItemCode, Quantity, DueDate, Warehouse, CardCode FROM [@BXPORDERRECOMMENDATION] " +
-                "WHERE ObjAbs = @s AND Status = 'O' ORDER BY DocEntry", new Dictionary<string, object> { { "@s", scenario } });
+            System.Data.DataTable t = OpenRecommendations(scenario);
             var m = (MatrixHost)report.ItemsHost.Get("3").Specific;
             m.Clear();
             m.AddRow(t.Rows.Count);
             for (int r = 0; r < t.Rows.Count; r++)
                 foreach (System.Data.DataColumn c in t.Columns) m.SetCellWithoutValidation(r + 1, c.ColumnName, Text(t.Rows[r][c]));
+        }
+
+        /// <summary>The open order recommendations of a scenario (its AbsEntry), the report's columns.</summary>
+        private System.Data.DataTable OpenRecommendations(string scenario)
+        {
+            return myApp.QueryRunner("SELECT DocEntry, OrderType, ItemCode, Quantity, DueDate, Warehouse, CardCode FROM [@BXPORDERRECOMMENDATION] " +
+                "WHERE ObjAbs = @s AND Status = 'O' ORDER BY DocEntry", new Dictionary<string, object> { { "@s", scenario } });
         }
 
         /// <summary>The open order recommendation reports and their scenarios.</summary>

@@ -126,6 +126,12 @@ namespace SAPbobsCOM.StandIn
             return Co.Query("SELECT ItemCode FROM OITM WHERE ItemCode = @c", "@c", code).Rows.Count > 0;
         }
 
+        /// <summary>An existing item's name.</summary>
+        internal object ItemName(string code)
+        {
+            return Co.Query("SELECT ItemName FROM OITM WHERE ItemCode = @c", "@c", code).Rows[0][0];
+        }
+
         /// <summary>Runs a write; DI methods answer 0 or an error code (GetLastError).</summary>
         internal int Run(Func<int> body)
         {
@@ -222,7 +228,7 @@ namespace SAPbobsCOM
                     return Co.Fail(-5002, "A production order can only be added as planned or released");
                 if (Head.Str("Warehouse") == "" && ItemExists(ItemNo))
                     Head.Values["Warehouse"] = Co.Query("SELECT DfltWH FROM OITM WHERE ItemCode = @c", "@c", ItemNo).Rows[0][0];
-                if (Head.Str("ProdName") == "" && ItemExists(ItemNo)) Head.Values["ProdName"] = Co.Query("SELECT ItemName FROM OITM WHERE ItemCode = @c", "@c", ItemNo).Rows[0][0];
+                if (Head.Str("ProdName") == "" && ItemExists(ItemNo)) Head.Values["ProdName"] = ItemName(ItemNo);
                 if (Head.Str("Type") == "S" && !LineRows.Any(IsLine)) ExplodeBoM();
                 ApplyDefaults("202");
                 int rc = Check();
@@ -436,7 +442,7 @@ namespace SAPbobsCOM
                     if (l.Num("Quantity") <= 0) return Co.Fail(-10, "Quantity must be greater than zero");
                     if (l.Has("OpenQty")) l.Values["OpenQty"] = l.Get("Quantity");
                     if (l.Has("LineStatus")) l.Values["LineStatus"] = "O";
-                    if (l.Has("Dscription") && l.Str("Dscription") == "") l.Values["Dscription"] = Co.Query("SELECT ItemName FROM OITM WHERE ItemCode = @c", "@c", l.Str("ItemCode")).Rows[0][0];
+                    if (l.Has("Dscription") && l.Str("Dscription") == "") l.Values["Dscription"] = ItemName(l.Str("ItemCode"));
                     if (l.Has("BaseRef") && l.Num("BaseType") == 202)
                         l.Values["BaseRef"] = Co.Query("SELECT DocNum FROM OWOR WHERE DocEntry = @e", "@e", l.Get("BaseEntry")).Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])).FirstOrDefault();
                 }
