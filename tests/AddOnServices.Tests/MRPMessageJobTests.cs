@@ -110,7 +110,7 @@ namespace AddOnServices.Tests
             myClient.Run(() => { myClient.AddOn.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenarioProgressBar(myClient.AddOn, scenario, false); return true; });
             string results = null;
             HostWithAddOn.Wait(() => (results = myClient.Run(() => Enumerable.Range(0, myClient.AddOn.SBOApplication.Forms.Count)
-                .Select(i => myClient.AddOn.SBOApplication.Forms.Item(i)).Where(f => f.TypeEx == "BXPMRP3").Select(f => f.UniqueID).FirstOrDefault())) != null, 120, "no MRP results");
+                .Select(i => myClient.AddOn.SBOApplication.Forms.Item(i)).Where(f => f.TypeEx == "BXPMRP3" && f.Visible).Select(f => f.UniqueID).FirstOrDefault())) != null, 120, "no MRP results");
             Assert.DoesNotContain("existing relations", myClient.Send("close " + results));
             using (BxADONETTransaction tx = new BxADONETTransaction(myParams, true))
                 Assert.Equal(3m, Convert.ToDecimal(tx.ExecuteScalar("SELECT SUM(Quantity) FROM [@BXPORDERRECOMMENDATION] WHERE ItemCode = @p", "@p", scenario)));

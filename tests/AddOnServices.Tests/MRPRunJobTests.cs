@@ -94,7 +94,8 @@ namespace AddOnServices.Tests
             {
                 try { results = System.Text.RegularExpressions.Regex.Match(myClient.Send("forms", 10), @"BXPMRP3_\d+").Value; }
                 catch (TimeoutException) { } // the results form opens on the add-on's thread, after the client's prompt
-                return !string.IsNullOrEmpty(results);
+                // closed as a user would: once the run has shown it (the form is listed from its creation on)
+                return !string.IsNullOrEmpty(results) && myClient.AddOn.SBOApplication.Forms.Item(results).Visible;
             }, 90, "no results form");
             Assert.DoesNotContain("message box", myClient.Send("close " + results));
         }
