@@ -443,6 +443,7 @@ namespace SAPbobsCOM
                     if (l.Has("OpenQty")) l.Values["OpenQty"] = l.Get("Quantity");
                     if (l.Has("LineStatus")) l.Values["LineStatus"] = "O";
                     if (l.Has("Dscription") && l.Str("Dscription") == "") l.Values["Dscription"] = ItemName(l.Str("ItemCode"));
+                    if (l.Has("ShipDate") && l.Get("ShipDate") == null) l.Values["ShipDate"] = Head.Get("DocDueDate");   // a line's delivery date defaults to the document's
                     if (l.Has("BaseRef") && l.Num("BaseType") == 202)
                         l.Values["BaseRef"] = Co.Query("SELECT DocNum FROM OWOR WHERE DocEntry = @e", "@e", l.Get("BaseEntry")).Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])).FirstOrDefault();
                 }
