@@ -108,10 +108,10 @@ namespace BxPPSDALModules
             row.IsUnlimited = resRow.Table.Columns.Contains("IsUnlimited") && !resRow.IsNull(resRow.Table.Columns["IsUnlimited"]) && resRow.IsUnlimited;
             row.IsFree = true;
             row.IsClosed = false;
-            // a work center is free or not and has no amount (its free segment's amount is its maximum, 0); the other resources offer their quantity
+            // a work center is free or not: 1 of 1 when free, as the allocator stores it (AmountDB); the other resources offer their quantity
             decimal quantity = !resRow.Table.Columns.Contains("Quantity") || resRow.IsNull(resRow.Table.Columns["Quantity"]) ? 0m : resRow.Quantity;
-            row.Amount = resRow.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter ? 0m : quantity;
-            row.MaxAmount = resRow.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter ? 0m : quantity;
+            row.Amount = resRow.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter ? 1m : quantity;
+            row.MaxAmount = resRow.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter ? 1m : quantity;
             row.ShiftCode = shift.Code;
             row.Shift = shift.IsNull(shift.Table.Columns["Shift"]) ? shift.Code : shift.Shift;
             row.ShiftDay = day.ShiftDayType;
