@@ -428,13 +428,13 @@ namespace BxPPSDataSets
         {
             ProductionForecast = 0,
             ProductionOrder = 1,
-            ProductionOrderHeader = 2,
-            ProductionOrderLine = 3,
+            ProductionOrderHeader = ProductionOrder,   // the report's rows (lines, headers) are the orders its link opens
+            ProductionOrderLine = ProductionOrder,
             PurchaseOrder = 4,
-            PurchaseOrderLine = 5,
+            PurchaseOrderLine = PurchaseOrder,
             ResumeProductionOrder = 6,
             SalesOrder = 7,
-            SalesOrderLine = 8,
+            SalesOrderLine = SalesOrder,
             Service = 9,
         }
 
