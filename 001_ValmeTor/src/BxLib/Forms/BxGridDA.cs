@@ -186,7 +186,7 @@ namespace BxLib
             foreach (BxGridColumn c in myColumns)
                 if (c.UniqueID == uid)
                     return c;
-            return null;
+            return uid == RowsHeaderColumnUID ? new BxGridColumn(this, uid, null, BoLinkedObject.lf_None) : null; // the host grid's row headers
         }
 
         /// <summary>The selected rows (grid rows from 0), in row order.</summary>
