@@ -48,10 +48,9 @@ namespace ValmeTor.BxPPSForms
 
         protected int DateTimeDataLength
         {
-            // Width of one formatted date plus one formatted time in the client's configured
-            // formats. It sizes the combined date/time text columns and has no separator
-            // allowance.
-            get { return App.ServiceManager.OpenBxSBOValueFormater().GetDateFormat().Length + App.ServiceManager.OpenBxSBOValueFormater().GetTimeFormat().Length; }
+            // Width of one formatted date, the space and one formatted time in the client's configured
+            // formats. It sizes the combined date/time text columns.
+            get { return App.ServiceManager.OpenBxSBOValueFormater().GetDateFormat().Length + 1 + App.ServiceManager.OpenBxSBOValueFormater().GetTimeFormat().Length; }
         }
 
 
