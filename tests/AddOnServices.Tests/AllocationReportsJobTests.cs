@@ -64,7 +64,12 @@ namespace AddOnServices.Tests
             myClient.Send("set " + form + " WorkCenterCode " + workCenter);
             Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " BTRfrs"));
             string rows = myClient.Send("rows " + form + " WCAGrd");
+            // the feature's link arrow opens the features form (it ended in 'Object reference not set': no row header column to select the feature by)
+            string link = myClient.Send("link " + form + " WCAGrd FeatureTrans 0");
+            myClient.Send("close " + Regex.Match(link, @"form opened: (\S+)").Groups[1].Value);
             myClient.Send("close " + form);
+            Assert.DoesNotContain("smt_Error", link);
+            Assert.Contains("form opened: BXPPSResFT", link);
             Assert.NotEmpty(Column(rows, "AlTyp"));
             Assert.All(Column(rows, "AlTyp"), t => Assert.Equal("Resource requirements", t));
             Assert.All(Column(rows, "Code"), c => Assert.NotEqual("", c));
@@ -95,12 +100,15 @@ namespace AddOnServices.Tests
                 var found = new List<string>();
                 try { for (int key = 1; ; key++) found.Add(Convert.ToString(gantt.Items.get_ItemBar(item, key, EXGANTTLib.ItemBarPropertyEnum.exBarToolTip))); }
                 catch (Exception) { }
+                found.Add(Convert.ToString(gantt.Items.get_CellCaption(item, 1))); // the work center's usage
                 return found;
             });
             myClient.Send("close " + chart);
             myClient.Send("close " + form);
             Assert.DoesNotContain("smt_Error", answer);
             Assert.Contains(tips, t => t.Contains(": " + docNum + ", BIKE, "));
+            // one hour of some 90 days of 16 hours: the free pieces the allocator split off are not counted as taken
+            Assert.Equal("0%", tips.Last());
         }
 
         /// <summary>Job scheduling control panel (BXPRESREP): it shows the allocated work center and closes without error (it answered "Index was out of range").</summary>
@@ -231,14 +239,26 @@ namespace AddOnServices.Tests
             ((SAPbobsCOM.Recordset)my.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset)).DoQuery("UPDATE WOR1 SET U_BXPDueDate = '1899-12-30' WHERE DocEntry = " + docEntry);
             int docNum = my.App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(my.Params, docEntry).DocumentNumberSBO;
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_OpenProductionOrders());
-            int row = Column(myClient.Send("rows " + form + " GRDPRO"), "DocumentNumberSBO").IndexOf(docNum.ToString());
+            string orders = myClient.Send("rows " + form + " GRDPRO");
+            int row = Column(orders, "DocumentNumberSBO").IndexOf(docNum.ToString());
+            Assert.EndsWith(" 00:00", Column(orders, "COLDUE")[row]); // the due time whole (its column was one character short)
             myClient.Send("setcell " + form + " GRDPRO COLSEL " + row + " Y");
             string report = Regex.Match(myClient.Send("click " + form + " BTREPORT"), @"form opened: (\S+)").Groups[1].Value;
             string rows = myClient.Send("rows " + report + " GRDMISPAR");
+            // the order number's link arrow opens the order (the line's type was one the link did not know)
+            string linked;
+            try { linked = myClient.Send("link " + report + " GRDMISPAR OrderNumberTrans 0", 30); }
+            catch (TimeoutException e) { linked = e.Message; } // the add-on's set-up of the order made without the form is told after the client's prompt
+            string order = Regex.Match(linked, @"form opened: (F_\d+) \(type 65211\)").Groups[1].Value;
+            string shown;
+            try { shown = myClient.Send("items " + order, 30); }
+            catch (TimeoutException e) { shown = e.Message; }
+            myClient.Send("close " + order);
             myClient.Send("close " + report);
             myClient.Send("close " + form);
             // 6 needed, 1 on stock: the order's line, then the summary
-            Assert.Contains("X" + Key + " |  | Item X" + Key + " | 3 | " + docNum + " | 1 | " + due.ToString("yyyyMMdd") + " | 6 ", rows);
+            Assert.Contains("X" + Key + " |  | Item X" + Key + " | 1 | " + docNum + " | 1 | " + due.ToString("yyyyMMdd") + " | 6 ", rows);
+            Assert.Contains("18  it_EDIT = '" + docNum + "'", shown);
         }
 
         [Fact]
