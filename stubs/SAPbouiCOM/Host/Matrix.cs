@@ -243,7 +243,9 @@ namespace SAPbouiCOM.Host
         }
         public string UniqueID { get; private set; }
         public BoFormItemTypes Type { get; private set; }
-        public Cells Cells { get { return new CellsHost(this); } }
+        private CellsHost myCells;
+        /// <summary>One per column, living with it: an add-on may keep a column's cells for the form's life.</summary>
+        public Cells Cells { get { return myCells ?? (myCells = new CellsHost(this)); } }
         public DataBind DataBind { get { return Bind; } }
         public ValidValues ValidValues { get { return myValidValues; } }
         public ColumnTitle TitleObject { get { return myTitle; } }
@@ -283,7 +285,6 @@ namespace SAPbouiCOM.Host
     {
         private readonly ColumnHost myColumn;
         public CellsHost(ColumnHost column) { myColumn = column; }
-        protected override bool Transient { get { return true; } }
         public int Count { get { return myColumn.Matrix.RowCount; } }
         /// <summary>Cells are numbered by row, from 1.</summary>
         public Cell Item(object Index)
