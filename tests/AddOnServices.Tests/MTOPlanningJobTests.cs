@@ -73,6 +73,7 @@ namespace AddOnServices.Tests
             BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow reference = myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, myKey).Cast<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow>().Single();
             Assert.Equal(docEntry, reference.TopSalesOrderDocEntry);
             Assert.Equal(myKey, reference.ItemCode);
+            Assert.Equal(myKey, reference.ItemName); // the item's name, as the problem report and the procurement orders show it
             Assert.Equal(7m, reference.Quantity);
             Assert.Equal(new DateTime(2031, 3, 1), reference.TopOrderLineDueDate);
             Assert.False(reference.IsNull("ScheduledDate"));

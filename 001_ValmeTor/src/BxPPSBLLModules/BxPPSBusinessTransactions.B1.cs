@@ -90,6 +90,9 @@ namespace BxPPSBLLModules
                     if (recommendation != null)
                     {
                         row["ItemCode"] = recommendation["ItemCodeSBO"];
+                        row["ItemName"] = Scalar(tx, "SELECT [ItemName] FROM [OITM] WHERE [ItemCode] = @0", recommendation["ItemCodeSBO"]) ?? DBNull.Value;
+                        row["UoM"] = recommendation["UOMSBO"];
+                        row["Warehouse"] = recommendation["WarehouseSBO"];
                         row["ScheduledDate"] = recommendation["DueDateSBO"];
                         recommendation["TopOrderDocLine"] = row["TopOrderDocLine"];
                     }
