@@ -938,6 +938,7 @@ namespace SAPBusinessOne
                 {
                     head.SetValue("ProdName", 0, Convert.ToString(r[0]));
                     if (r[1] != DBNull.Value && head.GetValue("Warehouse", 0) == "") head.SetValue("Warehouse", 0, Convert.ToString(r[1]));
+                    if (r[2] != DBNull.Value && qty <= 0) head.SetValue("PlannedQty", 0, Convert.ToString(qty = Convert.ToDouble(r[2]), System.Globalization.CultureInfo.InvariantCulture));   // the bill's quantity
                     if (r[3] == DBNull.Value) continue;
                     int n = lines.Size;
                     lines.InsertRecord(n);
