@@ -51,6 +51,23 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
         }
 
+        /// <summary>The product typed before the quantity, as a user does: the order's operation line is made (no box) and stored with the quantity typed after it.</summary>
+        [Fact]
+        public void OrderWhoseProductIsTypedFirstGetsItsOperation()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            myClient.Send("menu 4369");
+            string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 65211").Groups[1].Value;
+            Assert.DoesNotContain("smt_Error", myClient.Send("set " + form + " 6 " + product));
+            myClient.Send("set " + form + " 12 3");
+            myClient.Send("set " + form + " 26 " + DateTime.Today.AddDays(20).ToString("yyyyMMdd"));
+            try { Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1", 30)); }
+            catch (TimeoutException) { } // the allocation's reload of the order is told after the client's prompt
+            myClient.Send("close " + form);
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                Assert.Equal(3m, Convert.ToDecimal(tx.Query("SELECT p.U_BXPPlannedQuantity FROM [@BXPPSPRODORDEROPER] p JOIN OWOR o ON o.DocEntry = p.U_DocEntry WHERE o.ItemCode = @p", "@p", product).Rows[0][0]));
+        }
+
         /// <summary>A special order (type P) of an item without a bill has no lines: button 1 stores it and allocates it without error (nothing to allocate).</summary>
         [Fact]
         public void SpecialOrderWithoutLinesIsStoredAndAllocated()
