@@ -37,7 +37,14 @@ namespace AddOnServices.Tests
 
             DataSet sheet = new DataSet();
             sheet.ReadXml(file);
-            Assert.Equal(new[] { allocation, allocation, allocation }, sheet.Tables["PDCBooking"].Rows.Cast<DataRow>().Select(r => Convert.ToString(r["AllocationCode"])).ToArray());
+            // 3 rows for each allocation of the order (its operation is split at a shift's end when allocated late in the day)
+            string[] codes = sheet.Tables["PDCBooking"].Rows.Cast<DataRow>().Select(r => Convert.ToString(r["AllocationCode"])).ToArray();
+            Assert.Equal(new[] { allocation, allocation, allocation }, codes.Take(3).ToArray());
+            Assert.All(codes.GroupBy(c => c), g =>
+            {
+                Assert.Equal(3, g.Count());
+                Assert.Equal(docNum, BxPPS_BLLModulesManager.Get(dbParams).GetBLLModule().ResourceAllocationGetByCode(dbParams, g.Key).ProductionOrderDocNum);
+            });
             Assert.Equal(docNum, Convert.ToInt32(sheet.Tables["PDCBooking"].Rows[0]["ProductionOrderDocNum"]));
         }
     }
