@@ -258,6 +258,7 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
             // 6 needed, 1 on stock: the order's line, then the summary
             Assert.Contains("X" + Key + " |  | Item X" + Key + " | 1 | " + docNum + " | 1 | " + due.ToString("yyyyMMdd") + " | 6 ", rows);
+            Assert.Contains("X" + Key + " |  | Item X" + Key + " | 6 | 0 | 0 |  | 6 ", rows); // the summary has no due date (it showed 18991230)
             Assert.Contains("18  it_EDIT = '" + docNum + "'", shown);
         }
 

@@ -331,7 +331,7 @@ namespace BxLib
 
         internal static string FromDate(DateTime value)
         {
-            return value == DateTime.MinValue ? "" : value.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
+            return BxCoreUtility.IsNullDate(value) ? "" : value.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
         }
 
         #endregion
