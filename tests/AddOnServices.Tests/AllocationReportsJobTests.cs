@@ -161,6 +161,28 @@ namespace AddOnServices.Tests
             Assert.DoesNotContain("form opened", answer);
         }
 
+        /// <summary>"Run MRP now" of a scenario never run before: the chart waits for the run and loads what it stored (it answered 'Cannot load scenario').</summary>
+        [Fact]
+        public void UsageChartRunsTheScenariosMRPBeforeLoadingIt()
+        {
+            string scenario = "U" + Key;
+            string wizard = Regex.Match(myClient.Send("menu 4370"), @"form opened: (F_\d+)").Groups[1].Value;
+            foreach (string value in new[] { "6 " + scenario, "10 " + DateTime.Today.ToString("yyyyMMdd"), "11 " + DateTime.Today.AddDays(30).ToString("yyyyMMdd"), "ItmFrom BIKE", "ItmTo BIKE" })
+                myClient.Send("set " + wizard + " " + value);
+            myClient.Send("click " + wizard + " 77");
+            myClient.Send("close " + wizard);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WorkCenterUsageChartParameters());
+            myClient.Send("click " + form + " BXPPSOC");
+            myClient.Send("set " + form + " BXPPSMRPS " + scenario);
+            myClient.Send("click " + form + " BXPPSSmPl");
+            string answer = myClient.Send("click " + form + " 1");
+            foreach (Match opened in Regex.Matches(answer, @"form opened: (\S+)"))
+                myClient.Send("close " + opened.Groups[1].Value);
+            myClient.Send("close " + form);
+            Assert.DoesNotContain(L.CannotLoadScenarioFormat(scenario), answer);
+            Assert.Matches(@"form opened: BXPPSWCUC_\d+", answer);
+        }
+
         [Fact]
         public void JobRequirementsReportOfTheWorkCenterPrintsItsAllocations()
         {

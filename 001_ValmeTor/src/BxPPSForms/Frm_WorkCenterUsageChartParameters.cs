@@ -233,7 +233,7 @@ namespace ValmeTor.BxPPSForms
             if (runMRPChecked)
             {
               statistics = new BxPPSMRPStatistics(App.DIApplication, false);
-              App.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenarioProgressBar(App, scenarioToLoad.MRPScenarioCodeSBO, statistics);
+              App.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenarioProgressBar(App, scenarioToLoad.MRPScenarioCodeSBO, statistics, true, true);
             }
             else
               statistics = new BxPPSMRPStatistics(App.DIApplication, false);
