@@ -289,16 +289,18 @@ namespace AddOnServices.Tests
         [Fact]
         public void OperationDetailsOfAnOperationWithoutWorkCenterOpenWithItsState()
         {
-            myPlanning.AddReleasedOrderWithOperation("W" + Key);
+            int docEntry = myPlanning.AddReleasedOrderWithOperation("W" + Key);
             // the operation keeps no work-center requirement, and has a break the form offers and its time unit
             var rs = (SAPbobsCOM.Recordset)my.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
             rs.DoQuery("DELETE FROM [@BXPPRODUCTIONORDEROPERATIONRESOURCEREQUIREMENTS] WHERE U_BXPProductionOrderOperationID = 'O" + Key + "'");
             rs.DoQuery("UPDATE [@BXPPSPRODORDEROPER] SET U_BXPOperationBreak = 0, U_BXPOperationTimeUoM = 'h' WHERE Code = 'O" + Key + "'");
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ProdOrderOperationDetails("O" + Key));
             myClient.Send("click " + form + " BXFDROPPDC");
-            string items = myClient.Send("items " + form);
+            string items = myClient.Send("items " + form), title = myClient.AddOn.SBOApplication.Forms.Item(form).Title;
             myClient.Send("close " + form);
             Assert.Contains("State  it_COMBO_BOX = '0'", items);
+            rs.DoQuery("SELECT DocNum FROM OWOR WHERE DocEntry = " + docEntry);
+            Assert.Contains("[" + L.DocNum + ": " + rs.Fields.Item(0).Value + ",", title);   // opened by its code, the operation names its order
         }
     }
 }

@@ -149,12 +149,16 @@ namespace BxPPSBLLModules
             operations.LoadFromDataTableWithAllProperties(table);
             if (operations.Count == 0)
                 return operations;
-            // the operation's main product is the product of its order
+            // the operation's main product is the product of its order, its order number the order's
             BxPPSDataSet.ProductionOrdersDataTable orders = new BxPPSDataSet.ProductionOrdersDataTable();
             Fill(tx, orders, Q(orders.AbsoluteEntrySBOColumn) + " IN (@0)", null, operations.Select(o => o.ProductionOrderDocEntry).Distinct().ToList());
             foreach (BxPPSDataSet.ProductionOrdersRow order in orders)
-                foreach (BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation in operations.Where(o => o.ProductionOrderDocEntry == order.AbsoluteEntrySBO && string.IsNullOrEmpty(o.MainProductCode)))
-                    operation.MainProductCode = order.ItemNoSBO;
+                foreach (BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation in operations.Where(o => o.ProductionOrderDocEntry == order.AbsoluteEntrySBO))
+                {
+                    operation.ProductionOrderDocNum = order.DocumentNumberSBO;
+                    if (string.IsNullOrEmpty(operation.MainProductCode))
+                        operation.MainProductCode = order.ItemNoSBO;
+                }
             if (!(withRequirements || withSuppliers))
                 return operations;
             List<string> codes = operations.Select(o => o.Code).ToList();
