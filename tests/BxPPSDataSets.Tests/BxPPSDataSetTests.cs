@@ -64,6 +64,14 @@ public class BxPPSDataSetTests
     }
 
     [Fact]
+    public void EmptyIntegerCopiedFromARowStaysEmpty()
+    {
+        var row = new BxPPSDataSet.ResourceFeatureDataTable().NewResourceFeatureRow();
+        row.FeatureLimitExt = row.FeatureLimitExt;   // read as the null integer, as the work center features grid copies it before a save
+        Assert.True(row.IsFeatureLimitExtNull());
+    }
+
+    [Fact]
     public void RequirementsOtherThanWorkCenters()
     {
         var t = new BxPPSDataSet.OperationResourceRequirementsDataTable();
