@@ -170,7 +170,7 @@ namespace AddOnServices.Tests
             Assert.Equal(0, statistics.ErrorLog.Count);
         }
 
-        /// <summary>Job "automatic production order repair" (BXPPSAutRepP): Frm_ProductionOrdersRepairParameters repairs the orders of the number range in its transaction.</summary>
+        /// <summary>Job "automatic production order repair" (BXPPSAutRepP): Frm_ProductionOrdersRepairParameters repairs the orders of the number range in its transaction; a line without BxID gets a number of the add-on's sequence.</summary>
         [Fact]
         public void ProductionOrderRepairGivesLinesBxIDsAndDropsStrayOperations()
         {
@@ -186,6 +186,7 @@ namespace AddOnServices.Tests
             int series = Count("SELECT [Series] FROM [OWOR] WHERE [DocEntry] = @d", "@d", docEntry), docNum = Count("SELECT [DocNum] FROM [OWOR] WHERE [DocEntry] = @d", "@d", docEntry);
 
             var orders = myModule.ProdOrdersGetByDocNumAndSeries(myParams, docNum, series, docNum, series); // as the form passes them: number, series
+            int before = Count("SELECT [U_NextNumber] FROM [@BXPSEQUENCE]");
             bool repaired = false, modifiedItSelf = false;
             using (BxPPSDALModules.BxPPSDALModule dal = BxPPS_DAL.BxPPS_DALModulesManager.Get(myParams).GetDALModule())
             using (BxIADONETTransaction tx = myModule.StartADONETTransaction(dal, myParams))
@@ -196,6 +197,9 @@ namespace AddOnServices.Tests
 
             Assert.True(repaired);
             Assert.Equal(0, Count("SELECT COUNT(*) FROM [WOR1] WHERE [DocEntry] = @d AND COALESCE([U_BXPBxID], '') = ''", "@d", docEntry));
+            // the lines' BxIDs are numbers the add-on's sequence handed out, which later lines and operations do not get again
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM [WOR1] WHERE [DocEntry] = @d AND CAST([U_BXPBxID] AS DECIMAL(20,0)) NOT BETWEEN @b AND @n - 1", "@d", docEntry,
+                "@b", before, "@n", Count("SELECT [U_NextNumber] FROM [@BXPSEQUENCE]")));
             Assert.Equal(0, Count("SELECT COUNT(*) FROM [@BXPPSPRODORDEROPER] WHERE [Code] = @c", "@c", "R" + myKey));
         }
 

@@ -35,8 +35,7 @@ namespace BxPPSBLLModules
                 string bxID = row.IsNull(lines.BxIDColumn) ? "" : row.BxID;
                 if (bxID.Length == 0 || !seen.Add(bxID))
                 {
-                    object max = Scalar(tx, "SELECT MAX(CAST(" + Q(lines.BxIDColumn) + " AS DECIMAL(20,0))) FROM " + Q(lines) + " WHERE " + Q(lines.BxIDColumn) + " REGEXP @0", "^[0-9]+$");
-                    bxID = ((max == null ? 0m : Convert.ToDecimal(max)) + 1).ToString("0");
+                    bxID = Manager.GetSequenceService().GetNextNumber(); // from the add-on's sequence, as the forms and the fix-up number lines and operations
                     Execute(tx, "UPDATE " + Q(lines) + " SET " + Q(lines.BxIDColumn) + " = @2 WHERE " + line, order.AbsoluteEntrySBO, row.LineNumberSBO, bxID);
                     seen.Add(bxID);
                     repaired = true;
