@@ -72,6 +72,16 @@ namespace AddOnServices.Tests
             Assert.Equal(6m, myData.Module.PurchaseOrderLineMaterialsQueryByPurchaseOrderLineExtensionCode(myData.Params, myExtension.Code, false).Cast<BxPPSDataSet.PurchaseOrderLineMaterialsRow>().Single().QuantityDelivered);
         }
 
+        /// <summary>The form opened on the order names its operation and its material (their items' names).</summary>
+        [Fact]
+        public void FormNamesTheOperationAndItsMaterial()
+        {
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_InventoryManagementForOutsourcing(myData.Supplier, myOrder.DocEntrySBO));
+            Assert.Contains("ItemNameTrans  it_EDIT = 'Painting " + myData.Key + "'", myClient.Send("items " + form));
+            Assert.Contains("| FRAME | Bike frame |", myClient.Send("rows " + form + " GRDMATTDEL"));
+            myClient.Send("close " + form);
+        }
+
         [Fact]
         public void MaterialDeliveredToTheSupplierAndOperationReceivedBack()
         {

@@ -247,22 +247,20 @@ namespace BxPPSBLLModules
             PurchaseOrderLineProductsCreate(dbParams, products, supplierCode, operationCode, prodOrder, extensionCode, quantityReceived, quantity);
         }
 
-        /// <summary>The materials of the purchase order's extension; with <paramref name="withNames"/> their item names and warehouses too.</summary>
-        public BxPPSDataSet.PurchaseOrderLineMaterialsDataTable PurchaseOrderLineMaterialsQueryByPurchaseOrderLineExtensionCode(BxDBConnectionParams dbParams, string extensionCode, bool withNames)
+        /// <summary>The materials of the purchase order's extension with their item names; with <paramref name="withWarehouses"/> their items' warehouses too.</summary>
+        public BxPPSDataSet.PurchaseOrderLineMaterialsDataTable PurchaseOrderLineMaterialsQueryByPurchaseOrderLineExtensionCode(BxDBConnectionParams dbParams, string extensionCode, bool withWarehouses)
         {
             BxPPSDataSet.PurchaseOrderLineMaterialsDataTable t = new BxPPSDataSet.PurchaseOrderLineMaterialsDataTable();
             Fill(dbParams, t, Q(t.Columns["PurchaseOrderLineExtensionCode"]) + " = @0", Q(t.CodeColumn), extensionCode);
             foreach (BxPPSDataSet.PurchaseOrderLineMaterialsRow row in t)
             {
                 row["QuantityToTransferTrans"] = Math.Max(0m, Dec(row, "QuantityPlanned") - Dec(row, "QuantityTransfered"));
-                if (withNames)
+                BxPPSDataSet.ItemsRow item = ItemsGetByItemCode(dbParams, row.MaterialCode);
+                if (item != null)
                 {
-                    BxPPSDataSet.ItemsRow item = ItemsGetByItemCode(dbParams, row.MaterialCode);
-                    if (item != null)
-                    {
-                        row.MaterialNameTrans = item.ItemNameSBO;
+                    row.MaterialNameTrans = item.ItemNameSBO;
+                    if (withWarehouses)
                         row.WarehouseTrans = item.IsNull("DefaultWarehouseSBO") ? "" : item.DefaultWarehouseSBO;
-                    }
                 }
             }
             t.AcceptChanges();

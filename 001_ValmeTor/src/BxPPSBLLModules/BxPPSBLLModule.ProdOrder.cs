@@ -131,6 +131,8 @@ namespace BxPPSBLLModules
             if (order != null)
             {
                 line.DocNumberTrans = order.DocumentNumberSBO;
+                BxPPSDataSet.ItemsRow item = ItemsGetByItemCode(dbParams, line.ItemNoSBO);
+                line.ItemNameTrans = item == null ? "" : item.ItemNameSBO;
                 line.AcceptChanges();
             }
             return line;
