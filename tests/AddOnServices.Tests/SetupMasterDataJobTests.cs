@@ -330,6 +330,30 @@ namespace AddOnServices.Tests
             myModule.ManufacturingOperationDeleteByItemCode(myParams, code);
         }
 
+        /// <summary>Job "manufacturing operations" (BXPPSMANOP): an operation saved with "outsourcable" cleared is no purchase item (what the operation details read), and Find shows the box cleared.</summary>
+        [Fact]
+        public void ManufacturingOperationFormStoresOutsourcableOnItsItem()
+        {
+            string code = "OQ" + myKey, feature = "H" + myKey;
+            Run("INSERT INTO [@BXPRESOURCEFEATURE] ([Code], [Name], [U_BXPResourceType]) VALUES (@c, @c, @t)", "@c", feature, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter);
+            Run("INSERT INTO [@BXPWORKCENTER] ([Code], [Name], [U_BXPIsActive]) VALUES (@c, @c, 'Y')", "@c", "X" + myKey);
+            Run("INSERT INTO [@BXPWORKCENTERFEATURES] ([Code], [Name], [U_BXPWorkCenter], [U_BXPFeature], [U_BXPIsActive]) VALUES (@c, @c, @w, @f, 'Y')", "@c", "K" + myKey, "@w", "X" + myKey, "@f", feature);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ManufacturingOperation());
+            myClient.Send("menu 1282");
+            foreach (string value in new[] { "Name " + code, "DescriptionTrans Paint" + myKey, "JobTimeConvertedTrans 60", "WorkCenterFeatureTrans " + feature })
+                myClient.Send("set " + form + " " + value);
+            myClient.Send("click " + form + " IsOutsourcableTrans"); // checked for a new operation
+            myClient.Send("click " + form + " 1");
+            Assert.False(myModule.ItemsGetByItemCode(myParams, code).PurchaseItemSBO);
+
+            myClient.Send("menu 1281");
+            myClient.Send("set " + form + " Name " + code);
+            myClient.Send("click " + form + " 1");
+            Assert.Contains("IsOutsourcableTrans  it_CHECK_BOX = unchecked", myClient.Send("items " + form));
+            myClient.Send("close " + form);
+            myModule.ManufacturingOperationDeleteByItemCode(myParams, code);
+        }
+
         /// <summary>
         /// An operation saved from the manufacturing operations form (BXPPSMANOP) with the break type the form sets for a new one (Break
         /// interval) is allocated: an order of 40 half-hour pieces of it (20 h) runs over the work center's shift end.

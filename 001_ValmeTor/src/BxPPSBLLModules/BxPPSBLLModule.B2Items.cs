@@ -162,6 +162,9 @@ namespace BxPPSBLLModules
                 // the operation item plays the operation's role (the item master and the BoM tell operations by it); its
                 // inventory unit is the operation's time unit (a BoM line's quantity is the job time in it)
                 InTransaction(dbParams, tx => Execute(tx, "UPDATE \"OITM\" SET " + Q(BxPPSDataSet.Me.Items.ItemRoleColumn) + " = @1, " + Q(BxPPSDataSet.Me.Items.InventoryUOMSBOColumn) + " = @2 WHERE \"ItemCode\" = @0", operation.OperationCode, BxPPSDataSet.VVItemRoleEnum.Operation, operation.OperationTimeUoM));
+                // an outsourcable operation is a purchase item (the operation details tell outsourcable operations by it)
+                if (!operation.IsIsOutsourcableTransNull())
+                    InTransaction(dbParams, tx => Execute(tx, "UPDATE \"OITM\" SET \"PrchseItem\" = @1 WHERE \"ItemCode\" = @0", operation.OperationCode, operation.IsOutsourcableTrans ? "Y" : "N"));
             }
             InTransaction(dbParams, tx =>
             {
@@ -221,6 +224,7 @@ namespace BxPPSBLLModules
                 BxPPSDataSet.ManufacturingOperationParametersDataTable parameters = new BxPPSDataSet.ManufacturingOperationParametersDataTable();
                 operation.Parameters = Fill(tx, parameters, Q(parameters.OperationCodeColumn) + " = @0", Q(parameters.NumberColumn), operation.OperationCode);
                 operation.DescriptionTrans = Convert.ToString(Scalar(tx, "SELECT \"ItemName\" FROM \"OITM\" WHERE \"ItemCode\" = @0", operation.OperationCode));
+                operation.IsOutsourcableTrans = Convert.ToString(Scalar(tx, "SELECT \"PrchseItem\" FROM \"OITM\" WHERE \"ItemCode\" = @0", operation.OperationCode)) == "Y";
                 foreach (BxPPSDataSet.OperationResourceRequirementsRow workCenter in requirements.Cast<BxPPSDataSet.OperationResourceRequirementsRow>().Where(r => r.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter).Take(1))
                 {
                     operation.WorkCenterFeatureTrans = workCenter.Feature;
