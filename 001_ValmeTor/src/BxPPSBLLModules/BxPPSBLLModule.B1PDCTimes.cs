@@ -217,8 +217,18 @@ namespace BxPPSBLLModules
             {
                 while (a.Rows.Count > maxRows)
                     a.Rows.RemoveAt(a.Rows.Count - 1);
-                a.AcceptChanges();
             }
+            // what the wizard's allocation list shows beside the allocation: its operation (its item's name) and its work center's name
+            foreach (BxPPSDataSet.ResourceAllocationRow row in a)
+            {
+                var operation = ProdOrderOperationGetByCode(dbParams, row.ProductionOrderOperationID);
+                BxPPSDataSet.ItemsRow item = operation == null ? null : ItemsGetByItemCode(dbParams, operation.OperationCode);
+                BxPPSDataSet.WorkCenterRow center = WorkCenterGetByCode(dbParams, row.WorkCenterCode);
+                row.OperationCodeTrans = operation == null ? "" : operation.OperationCode;
+                row.OperationNameTrans = item == null ? "" : item.ItemNameSBO;
+                row.WorkCenterNameTrans = center == null ? "" : center.Name;
+            }
+            a.AcceptChanges();
             return a;
         }
 
