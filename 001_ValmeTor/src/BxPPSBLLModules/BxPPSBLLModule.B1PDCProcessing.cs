@@ -395,8 +395,14 @@ namespace BxPPSBLLModules
             {
                 while (t.Rows.Count > maxRows)
                     t.Rows.RemoveAt(t.Rows.Count - 1);
-                t.AcceptChanges();
             }
+            // the main product the administration's list shows for a booking: its order's product
+            foreach (BxPPSDataSet.PDCBookingRow booking in t)
+            {
+                var prodOrder = booking.IsNull("ProductionOrderDocEntry") ? null : ProdOrderGetByDocEntry(dbParams, booking.ProductionOrderDocEntry);
+                booking.MainProductCodeTrans = prodOrder == null ? "" : prodOrder.ItemNoSBO;
+            }
+            t.AcceptChanges();
             return t;
         }
 
