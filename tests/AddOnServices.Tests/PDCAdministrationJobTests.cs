@@ -156,6 +156,8 @@ namespace AddOnServices.Tests
             myClient.Send("set " + form + " BXPPSPOF " + order.DocNum);
             myClient.Send("set " + form + " BXPPSPOT " + order.DocNum);
             myClient.Send("click " + form + " BXPPSRELOA");
+            // each booking shows its order's product
+            Assert.Matches("(?m)^\\d+ \\| " + edited + " \\|.*\\| BIKE \\|", myClient.Send("rows " + form + " GRDPDCBOOK"));
             decimal booked = order.Booked();
             Select(form, edited);
             string edit = Regex.Match(myClient.Send("click " + form + " BXPPSMOD"), @"form opened: (\S+)").Groups[1].Value;
