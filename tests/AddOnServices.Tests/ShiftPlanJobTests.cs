@@ -66,6 +66,25 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
         }
 
+        /// <summary>Shift day type form: a shift's productive box unticked by the user is counted in the stored totals (the box has its new value once pressed).</summary>
+        [Fact]
+        public void ShiftDayTypeStoresTheTotalsOfAnUntickedProductiveBox()
+        {
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ShiftDayType());
+            myClient.Send("set " + form + " Code U" + myKey);
+            myClient.Send("set " + form + " Name Day" + myKey);
+            myClient.Send("click " + form + " 9MBShft Shift");
+            myClient.Send("setcell " + form + " 9MBShft Shift 0 E");
+            myClient.Send("setcell " + form + " 9MBShft FromTime 0 06:00");
+            myClient.Send("setcell " + form + " 9MBShft ToTime 0 14:00{TAB}");
+            myClient.Send("setcell " + form + " 9MBShft IsProductive 0 N");
+            myClient.Send("click " + form + " 1");
+            BxPPSDataSet.ShiftDayTypeRow type = myModule.ShiftDayTypeGetByCode(myParams, "U" + myKey);
+            Assert.Equal(0, type.TotalProductiveTime);
+            Assert.Equal(8 * 3600, type.TotalUnproductiveTime);
+            myClient.Send("close " + form);
+        }
+
         private void AddPlan(string code, string copyFrom)
         {
             BxPPSDataSet.ShiftPlanDataTable plans = BxPPSDataSet.Me.NewShiftPlanDataTable();

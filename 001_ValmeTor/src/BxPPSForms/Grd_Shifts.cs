@@ -67,6 +67,11 @@ namespace ValmeTor.BxPPSForms
 			if (!eventData.BeforeAction && eventData.Row == -1)
 				AppendRowIfNeeded();
 
+			// A check box has its new value once pressed (its click comes before the change).
+			if (!eventData.BeforeAction && (eventData.ColUID == BxPPSDataSet.Me.Shift.IsProductiveColumn.ColumnName ||
+			    eventData.ColUID == BxPPSDataSet.Me.Shift.IsOvertimeColumn.ColumnName))
+				CalculateTimeIfPossible(eventData.Row);
+
 			base.ItemEvent_ItemPressed(eventData, bubbleEvent);
 		}
 
@@ -215,18 +220,6 @@ namespace ValmeTor.BxPPSForms
 				AppendRowIfNeeded();
 
 			base.ItemEvent_Validate(eventData, bubbleEvent);
-		}
-
-		public override void ItemEvent_Click(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
-		{
-			if (!eventData.BeforeAction)
-			{
-        if (eventData.ColUID == BxPPSDataSet.Me.Shift.IsProductiveColumn.ColumnName ||
-            eventData.ColUID == BxPPSDataSet.Me.Shift.IsOvertimeColumn.ColumnName)
-          CalculateTimeIfPossible(eventData.Row);
-			}
-
-			base.ItemEvent_Click(eventData, bubbleEvent);
 		}
 
 		/// <summary>
