@@ -1390,7 +1390,7 @@ namespace ValmeTor.BxPPSForms
         {
           // The work center value goes in through ClauseEQ, which builds the comparison used in
           // the subquery.
-          whereClause = whereClause + BxPPSDataSet.Me.ResourceFeature.CodeColumn.ColumnName + " IN ( SELECT " + BxPPSDataSet.Me.WorkCenterFeatures.FeatureColumn.ColumnName + " FROM " + BxLibCore.BxCoreUtility.QDBTableName(BxPPSDataSet.Me.WorkCenterFeatures) + " WHERE " + BxPPSDataSet.Me.WorkCenterFeatures.WorkCenterColumn.ClauseEQ(workCenter) + ")";
+          whereClause = whereClause + BxPPSDataSet.Me.ResourceFeature.CodeColumn.QDBColumnName() + " IN ( SELECT " + BxPPSDataSet.Me.WorkCenterFeatures.FeatureColumn.QDBColumnName() + " FROM " + BxLibCore.BxCoreUtility.QDBTableName(BxPPSDataSet.Me.WorkCenterFeatures) + " WHERE " + BxPPSDataSet.Me.WorkCenterFeatures.WorkCenterColumn.ClauseEQ(workCenter) + ")";
         }
         if (!whereClause.IsEmpty())
           return whereClause;
@@ -1413,7 +1413,7 @@ namespace ValmeTor.BxPPSForms
         string feature = myFeatureFKFieldSet.ValueAsString;
         if (!feature.IsEmpty())
         {
-          whereClause = whereClause + BxPPSDataSet.Me.WorkCenter.CodeColumn.ColumnName + " IN ( SELECT " + BxPPSDataSet.Me.WorkCenterFeatures.WorkCenterColumn.ColumnName + " FROM " + BxLibCore.BxCoreUtility.QDBTableName(BxPPSDataSet.Me.WorkCenterFeatures) + " WHERE " + BxPPSDataSet.Me.WorkCenterFeatures.FeatureColumn.ClauseEQ(feature) + ")";
+          whereClause = whereClause + BxPPSDataSet.Me.WorkCenter.CodeColumn.QDBColumnName() + " IN ( SELECT " + BxPPSDataSet.Me.WorkCenterFeatures.WorkCenterColumn.QDBColumnName() + " FROM " + BxLibCore.BxCoreUtility.QDBTableName(BxPPSDataSet.Me.WorkCenterFeatures) + " WHERE " + BxPPSDataSet.Me.WorkCenterFeatures.FeatureColumn.ClauseEQ(feature) + ")";
         }
         if (!whereClause.IsEmpty())
           return whereClause;
