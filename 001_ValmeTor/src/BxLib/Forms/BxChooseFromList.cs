@@ -166,7 +166,8 @@ namespace BxLib
             myGrid.SelectionMode = myContext != null && myContext.Client != null ? BoMatrixSelect.ms_Single : BoMatrixSelect.ms_None;
             BeforeCreateCFLGridColumns();
             foreach (DataColumn column in myColumns)
-                myGrid.AddColumnForDataColumn(column).Editable = false;
+                if (myGrid.FindColumn(BxGridDA.ColumnUID(column)) == null) // a derived list may have added it already (with its link)
+                    myGrid.AddColumnForDataColumn(column).Editable = false;
             AfterCreateCFLGridColumns();
             if (myContext != null && myContext.Client != null)
                 AddOKButton();
