@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using System;
 using System.Linq;
 using BxDALforADONET;
@@ -328,6 +329,27 @@ namespace AddOnServices.Tests
             Assert.Contains("WorkCenterFeatureTrans  it_EDIT = '" + feature + "'", myClient.Send("items " + form));
             myClient.Send("close " + form);
             myModule.ManufacturingOperationDeleteByItemCode(myParams, code);
+        }
+
+        /// <summary>The manufacturing operation's '...' lists (BXPPSMANOP): the features of the typed work center, and the work centers of the typed feature.</summary>
+        [Fact]
+        public void ManufacturingOperationListsTheFeaturesOfItsWorkCenterAndTheWorkCentersOfItsFeature()
+        {
+            string feature = "H" + myKey, workCenter = "V" + myKey;
+            Run("INSERT INTO [@BXPRESOURCEFEATURE] ([Code], [Name], [U_BXPResourceType]) VALUES (@c, @c, @t)", "@c", feature, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter);
+            Run("INSERT INTO [@BXPWORKCENTER] ([Code], [Name], [U_BXPIsActive]) VALUES (@c, @c, 'Y')", "@c", workCenter);
+            Run("INSERT INTO [@BXPWORKCENTERFEATURES] ([Code], [Name], [U_BXPWorkCenter], [U_BXPFeature], [U_BXPIsActive]) VALUES (@c, @c, @w, @f, 'Y')", "@c", "M" + myKey, "@w", workCenter, "@f", feature);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ManufacturingOperation());
+            myClient.Send("menu 1282");
+            myClient.Send("set " + form + " PreferredWorkCenterTrans " + workCenter);
+            string list = Regex.Match(myClient.Send("click " + form + " CWorkCenterFeatureTrans"), @"form opened: (\S+)").Groups[1].Value;
+            Assert.Contains("| " + feature + " |", myClient.Send("rows " + list + " CFLGRID"));
+            myClient.Send("close " + list);
+            myClient.Send("set " + form + " WorkCenterFeatureTrans " + feature);
+            list = Regex.Match(myClient.Send("click " + form + " CPreferredWorkCenterTrans"), @"form opened: (\S+)").Groups[1].Value;
+            Assert.Contains("| " + workCenter + " |", myClient.Send("rows " + list + " CFLGRID"));
+            myClient.Send("close " + list);
+            myClient.Send("close " + form);
         }
 
         /// <summary>
