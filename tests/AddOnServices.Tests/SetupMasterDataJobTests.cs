@@ -303,10 +303,8 @@ namespace AddOnServices.Tests
         public void ManufacturingOperationFormStoresNoBreakAndTheFeatureAndFindsIt()
         {
             string code = "OP" + myKey, feature = "F" + myKey;
-            foreach (string f in new[] { feature, "G" + myKey })
-                Run("INSERT INTO [@BXPRESOURCEFEATURE] ([Code], [Name], [U_BXPResourceType]) VALUES (@c, @c, @t)", "@c", f, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter);
-            Run("INSERT INTO [@BXPWORKCENTER] ([Code], [Name], [U_BXPIsActive]) VALUES (@c, @c, 'Y')", "@c", "W" + myKey);
-            Run("INSERT INTO [@BXPWORKCENTERFEATURES] ([Code], [Name], [U_BXPWorkCenter], [U_BXPFeature], [U_BXPIsActive]) VALUES (@c, @c, @w, @f, 'Y')", "@c", "L" + myKey, "@w", "W" + myKey, "@f", feature);
+            AddWorkCenterWithFeature("W" + myKey, feature, "L" + myKey);
+            Run("INSERT INTO [@BXPRESOURCEFEATURE] ([Code], [Name], [U_BXPResourceType]) VALUES (@c, @c, @t)", "@c", "G" + myKey, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter);
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ManufacturingOperation());
             myClient.Send("menu 1282");
             foreach (string value in new[] { "Name " + code, "DescriptionTrans Drill" + myKey, "JobTimeConvertedTrans 60", "OperationBreak \"No break\"", "WorkCenterFeatureTrans G" + myKey })
@@ -336,9 +334,7 @@ namespace AddOnServices.Tests
         public void ManufacturingOperationFormStoresOutsourcableOnItsItem()
         {
             string code = "OQ" + myKey, feature = "H" + myKey;
-            Run("INSERT INTO [@BXPRESOURCEFEATURE] ([Code], [Name], [U_BXPResourceType]) VALUES (@c, @c, @t)", "@c", feature, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter);
-            Run("INSERT INTO [@BXPWORKCENTER] ([Code], [Name], [U_BXPIsActive]) VALUES (@c, @c, 'Y')", "@c", "X" + myKey);
-            Run("INSERT INTO [@BXPWORKCENTERFEATURES] ([Code], [Name], [U_BXPWorkCenter], [U_BXPFeature], [U_BXPIsActive]) VALUES (@c, @c, @w, @f, 'Y')", "@c", "K" + myKey, "@w", "X" + myKey, "@f", feature);
+            AddWorkCenterWithFeature("X" + myKey, feature, "K" + myKey);
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ManufacturingOperation());
             myClient.Send("menu 1282");
             foreach (string value in new[] { "Name " + code, "DescriptionTrans Paint" + myKey, "JobTimeConvertedTrans 60", "WorkCenterFeatureTrans " + feature })
@@ -360,9 +356,7 @@ namespace AddOnServices.Tests
         public void ManufacturingOperationListsTheFeaturesOfItsWorkCenterAndTheWorkCentersOfItsFeature()
         {
             string feature = "H" + myKey, workCenter = "V" + myKey;
-            Run("INSERT INTO [@BXPRESOURCEFEATURE] ([Code], [Name], [U_BXPResourceType]) VALUES (@c, @c, @t)", "@c", feature, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter);
-            Run("INSERT INTO [@BXPWORKCENTER] ([Code], [Name], [U_BXPIsActive]) VALUES (@c, @c, 'Y')", "@c", workCenter);
-            Run("INSERT INTO [@BXPWORKCENTERFEATURES] ([Code], [Name], [U_BXPWorkCenter], [U_BXPFeature], [U_BXPIsActive]) VALUES (@c, @c, @w, @f, 'Y')", "@c", "M" + myKey, "@w", workCenter, "@f", feature);
+            AddWorkCenterWithFeature(workCenter, feature, "M" + myKey);
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ManufacturingOperation());
             myClient.Send("menu 1282");
             myClient.Send("set " + form + " PreferredWorkCenterTrans " + workCenter);
@@ -429,6 +423,14 @@ namespace AddOnServices.Tests
         {
             using (BxADONETTransaction tx = new BxADONETTransaction(myParams, true))
                 return Convert.ToInt32(tx.ExecuteScalar(sql, parameters));
+        }
+
+        /// <summary>A work center feature and a work center that has it (link: the code of their link row).</summary>
+        private void AddWorkCenterWithFeature(string workCenter, string feature, string link)
+        {
+            Run("INSERT INTO [@BXPRESOURCEFEATURE] ([Code], [Name], [U_BXPResourceType]) VALUES (@c, @c, @t)", "@c", feature, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter);
+            Run("INSERT INTO [@BXPWORKCENTER] ([Code], [Name], [U_BXPIsActive]) VALUES (@c, @c, 'Y')", "@c", workCenter);
+            Run("INSERT INTO [@BXPWORKCENTERFEATURES] ([Code], [Name], [U_BXPWorkCenter], [U_BXPFeature], [U_BXPIsActive]) VALUES (@c, @c, @w, @f, 'Y')", "@c", link, "@w", workCenter, "@f", feature);
         }
 
         private void Run(string sql, params object[] parameters)

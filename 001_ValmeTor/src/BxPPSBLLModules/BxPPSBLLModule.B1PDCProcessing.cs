@@ -399,7 +399,7 @@ namespace BxPPSBLLModules
             // the main product the administration's list shows for a booking: its order's product
             foreach (BxPPSDataSet.PDCBookingRow booking in t)
             {
-                var prodOrder = booking.IsNull("ProductionOrderDocEntry") ? null : ProdOrderGetByDocEntry(dbParams, booking.ProductionOrderDocEntry);
+                BxPPSDataObjectSet.ProductionOrdersObjectRow prodOrder = booking.IsNull("ProductionOrderDocEntry") ? null : ProdOrderGetByDocEntry(dbParams, booking.ProductionOrderDocEntry);
                 booking.MainProductCodeTrans = prodOrder == null ? "" : prodOrder.ItemNoSBO;
             }
             t.AcceptChanges();

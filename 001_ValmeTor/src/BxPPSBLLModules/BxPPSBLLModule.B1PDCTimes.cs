@@ -221,7 +221,7 @@ namespace BxPPSBLLModules
             // what the wizard's allocation list shows beside the allocation: its operation (its item's name) and its work center's name
             foreach (BxPPSDataSet.ResourceAllocationRow row in a)
             {
-                var operation = ProdOrderOperationGetByCode(dbParams, row.ProductionOrderOperationID);
+                BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation = ProdOrderOperationGetByCode(dbParams, row.ProductionOrderOperationID);
                 BxPPSDataSet.ItemsRow item = operation == null ? null : ItemsGetByItemCode(dbParams, operation.OperationCode);
                 BxPPSDataSet.WorkCenterRow center = WorkCenterGetByCode(dbParams, row.WorkCenterCode);
                 row.OperationCodeTrans = operation == null ? "" : operation.OperationCode;
