@@ -274,14 +274,15 @@ namespace SAPbobsCOM
             Current = 0;
         }
 
-        /// <summary>Writes the changes; closed or cancelled orders stay as they are, a released order does not go back to planned.</summary>
+        /// <summary>Writes the changes; closed or cancelled orders stay as they are, a released order goes back to planned only while nothing was issued to it or received from it.</summary>
         public int Update()
         {
             return Run(() =>
             {
                 if (!Loaded) return Co.Fail(-5002, "No production order read (GetByKey)");
                 if (myStoredStatus == "L" || myStoredStatus == "C") return Co.Fail(-5002, "Closed or canceled production orders cannot be changed");
-                if (myStoredStatus == "R" && Head.Str("Status") == "P") return Co.Fail(-5002, "A released production order cannot be set back to planned");
+                if (myStoredStatus == "R" && Head.Str("Status") == "P" && Co.Query("SELECT 1 FROM IGE1 WHERE BaseType = 202 AND BaseEntry = @e UNION ALL SELECT 1 FROM IGN1 WHERE BaseType = 202 AND BaseEntry = @e", "@e", Head.Get("DocEntry")).Rows.Count > 0)
+                    return Co.Fail(-5002, "A released production order with issues or receipts cannot be set back to planned");
                 if (Head.Str("Status") == "C") return Co.Fail(-5002, "Use Cancel to cancel a production order");
                 int rc = Check();
                 if (rc != 0) return rc;

@@ -182,6 +182,31 @@ namespace AddOnServices.Tests
             try { myClient.Send("close " + form, 30); }
             catch (TimeoutException) { myClient.Send("forms"); }
         }
+        /// <summary>A released order set back to planned on the form (no issue or receipt yet) is stored planned, and the add-on releases its work center allocations.</summary>
+        [Fact]
+        public void ReleasedOrderSetBackToPlannedLosesItsAllocations()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            myClient.Send("close " + AddOnTheForm(product, "R"));
+            string docNum;
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                docNum = Convert.ToString(tx.Query("SELECT DocNum FROM OWOR WHERE ItemCode = @p", "@p", product).Rows[0][0]);
+            myClient.Send("menu 4369");
+            string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 65211").Groups[1].Value;
+            myClient.Send("menu 1281");
+            myClient.Send("set " + form + " 18 " + docNum);
+            myClient.Send("click " + form + " 1");
+            myClient.Send("set " + form + " 10 P");
+            try { myClient.Send("click " + form + " 1", 30); }
+            catch (TimeoutException) { } // the allocation's reload of the order is told after the client's prompt
+            myClient.Send("close " + form);
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                Assert.Equal("P", tx.Query("SELECT Status FROM OWOR WHERE ItemCode = @p", "@p", product).Rows[0][0]);
+                Assert.Equal(0, tx.Query("SELECT a.Code FROM [@BXPRESOURCEALLOCATION] a JOIN OWOR o ON o.DocEntry = a.U_BXPProductionOrderDocEntry WHERE o.ItemCode = @p", "@p", product).Rows.Count);
+            }
+        }
+
         /// <summary>The operation details opened from the order's matrix (what the matrix does after its licence check): job time 2 h,
         /// button 1, close; button 1 on the order then updates the stored operation, not adds it again ("Duplicate entry").</summary>
         [Fact]
