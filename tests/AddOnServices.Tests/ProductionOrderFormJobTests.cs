@@ -207,6 +207,44 @@ namespace AddOnServices.Tests
             }
         }
 
+        /// <summary>The operation details opened from the order's matrix (what the matrix does after its licence check) name the feature and the preferred work center of the operation's requirement.</summary>
+        [Fact]
+        public void OperationDetailsNameTheFeatureAndThePreferredWorkCenter()
+        {
+            string workCenter = myProducts.Planning.AddWorkCenterWithShifts();
+            string product = myProducts.AddProductWithRouting(workCenter, myClient.AddOn.ServiceManager.GetNextSequence());
+            myClient.Send("close " + AddOnTheForm(product));
+            string docNum, bxID;
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                var line = tx.Query("SELECT o.DocNum, l.U_BXPBxID FROM WOR1 l JOIN OWOR o ON o.DocEntry = l.DocEntry WHERE o.ItemCode = @p AND l.LineNum = 1", "@p", product).Rows[0];
+                docNum = Convert.ToString(line[0]);
+                bxID = Convert.ToString(line[1]);
+            }
+            myClient.Send("menu 4369");
+            string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 65211").Groups[1].Value;
+            myClient.Send("menu 1281");
+            myClient.Send("set " + form + " 18 " + docNum);
+            myClient.Send("click " + form + " 1");
+            string details = myClient.Run(() =>
+            {
+                const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+                var order = (ValmeTor.BxPPSForms.SBOFrm_ProductionOrder)myClient.AddOn.GetBxFormByID(form);
+                var matrix = (ValmeTor.BxPPSForms.SBOMtx_ProductionOrder)typeof(ValmeTor.BxPPSForms.SBOFrm_ProductionOrder).GetField("myProductionOrderMtx", flags).GetValue(order);
+                var operations = (BxLibCore.BxDictionary<string, BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductionOrderOperationObjectRow>)typeof(ValmeTor.BxPPSForms.SBOMtx_ProductionOrder).GetProperty("ProdOrderOperations", flags).GetValue(matrix);
+                if (!operations.ContainsKey(bxID))
+                    typeof(ValmeTor.BxPPSForms.SBOMtx_ProductionOrder).GetMethod("LoadProdOrderOperation", flags, null, new[] { typeof(string), typeof(int) }, null).Invoke(matrix, new object[] { bxID, 2 });
+                var opened = new ValmeTor.BxPPSForms.Frm_ProdOrderOperationDetails(myClient.AddOn, matrix, operations[bxID], 2);
+                order.DisableForServerForm(opened);
+                return opened.UniqueID;
+            });
+            string items = myClient.Send("items " + details);
+            myClient.Send("close " + details);
+            myClient.Send("close " + form);
+            Assert.Contains("FeatureNameTrans  it_EDIT = 'F" + myProducts.Planning.Key + "'", items);
+            Assert.Contains("PreferredWorkCenterNameTrans  it_EDIT = '" + workCenter + "'", items);
+        }
+
         /// <summary>The operation details opened from the order's matrix (what the matrix does after its licence check): job time 2 h,
         /// button 1, close; button 1 on the order then updates the stored operation, not adds it again ("Duplicate entry").</summary>
         [Fact]

@@ -213,7 +213,30 @@ namespace BxPPSBLLModules
         public BxPPSDataObjectSet.ProductionOrderOperationObjectRow ProdOrderOperationGetByCodeInner(string code, bool withRequirements, bool withSuppliers, object dal, BxIADONETTransaction tx)
         {
             BxPPSDataSet.ProductionOrderOperationDataTable table = new BxPPSDataSet.ProductionOrderOperationDataTable();
-            return OperationsWhere(tx, withRequirements, withSuppliers, Q(table.CodeColumn) + " = @0", code).FirstOrDefault();
+            BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation = OperationsWhere(tx, withRequirements, withSuppliers, Q(table.CodeColumn) + " = @0", code).FirstOrDefault();
+            // the operation details show the names of its requirements' feature and preferred resource
+            if (operation != null && withRequirements)
+                foreach (BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectRow r in operation.ResourceRequirements)
+                {
+                    r.FeatureNameTrans = FeatureName(tx, r.Feature);
+                    r.PreferredResourceNameTrans = ResourceName(tx, r.PreferredWorkCenter, r.ResourceType);
+                }
+            return operation;
+        }
+
+        /// <summary>The name of the feature (null when there is none).</summary>
+        private static string FeatureName(BxIADONETTransaction tx, string code)
+        {
+            BxPPSDataSet.ResourceFeatureDataTable features = new BxPPSDataSet.ResourceFeatureDataTable();
+            Fill(tx, features, Q(features.CodeColumn) + " = @0", null, code);
+            return features.Rows.Count == 0 ? null : features[0].Name;
+        }
+
+        /// <summary>The name of the resource of the type (null when there is none).</summary>
+        private string ResourceName(BxIADONETTransaction tx, string code, BxPPSDataSet.VVOperationResourceTypeEnum resourceType)
+        {
+            BxPPSDataSet.IResourceRow resource = BxCoreUtility.IsEmpty(code) ? null : ResourceGetByCodeInner(tx, code, resourceType);
+            return resource == null ? null : resource.Name;
         }
 
         public BxPPSDataObjectSet.ProductionOrderOperationObjectList ProdOrderOperationsQueryByCodesInsideTransaction(object dal, BxIADONETTransaction tx, IEnumerable<string> codes, bool withRequirements, bool withSuppliers)
