@@ -14,9 +14,11 @@ namespace AddOnServices.Tests
         private readonly BxDBConnectionParams myParams;
         private readonly ClientConsole myClient;
         private readonly string myKey = "B" + Guid.NewGuid().ToString("N").Substring(0, 10);
+        private readonly CompanyDatabase myDb;
 
         public BillOfMaterialsFormJobTests(CompanyDatabase db, ClientConsole client)
         {
+            myDb = db;
             myParams = db.Params;
             myClient = client;
         }
@@ -120,6 +122,36 @@ namespace AddOnServices.Tests
                 myClient.Send("close " + form.Groups[1].Value);
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
                 Assert.InRange(Convert.ToInt64(tx.Query("SELECT U_BXPBxID FROM ITT1 WHERE Father = @p", "@p", myKey).Rows[0][0]), before, next() - 1);
+        }
+
+        /// <summary>The BoM operation details opened from the matrix (what the matrix does after its licence check) name the feature and the preferred work center of the operation's requirement.</summary>
+        [Fact]
+        public void OperationDetailsNameTheFeatureAndThePreferredWorkCenter()
+        {
+            var products = new ProductionOrderFixupJobTests(myDb);
+            string workCenter = products.Planning.AddWorkCenterWithShifts();
+            string product = products.AddProductWithRouting(workCenter, myClient.AddOn.ServiceManager.GetNextSequence());
+            myClient.Send("record 672 " + product); // the add-on repairs the BoM (its material line has no BxID) and closes the form
+            foreach (Match bomForm in Regex.Matches(myClient.Send("forms"), @"(F_\d+)  type 672"))
+                myClient.Send("close " + bomForm.Groups[1].Value);
+            string form = Regex.Match(myClient.Send("record 672 " + product), @"opened (F_\d+)").Groups[1].Value;
+            string details = myClient.Run(() =>
+            {
+                const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                var bom = (ValmeTor.BxPPSForms.SBOFrm_BillOfMaterials)myClient.AddOn.GetBxFormByID(form);
+                var matrix = (ValmeTor.BxPPSForms.SBOMtx_BillOfMaterials)typeof(ValmeTor.BxPPSForms.SBOFrm_BillOfMaterials).GetField("myBoMmtx", flags).GetValue(bom);
+                var operation = (BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductTreeOperationObjectRow)typeof(ValmeTor.BxPPSForms.SBOMtx_BillOfMaterials)
+                    .GetMethod("LoadBoMOperationFromDB", flags).Invoke(matrix, new object[] { matrix.GetBxID(2) });
+                var opened = new ValmeTor.BxPPSForms.Frm_BoMOperationDetails(myClient.AddOn, matrix, operation, 2, 1m);
+                bom.DisableForServerForm(opened);
+                return opened.UniqueID;
+            });
+            string items = myClient.Send("items " + details);
+            myClient.Send("close " + details);
+            foreach (Match bomForm in Regex.Matches(myClient.Send("forms"), @"(F_\d+)  type 672"))
+                myClient.Send("close " + bomForm.Groups[1].Value);
+            Assert.Contains("FeatureNameTrans  it_EDIT = 'F" + products.Planning.Key + "'", items);
+            Assert.Contains("PreferredWorkCenterNameTrans  it_EDIT = '" + workCenter + "'", items);
         }
 
         /// <summary>A BoM with a resource line (type 290) is updated from its form: the DI API stores it with the resource.</summary>

@@ -111,6 +111,12 @@ namespace BxPPSBLLModules
                 Fill(tx, requirements, Q(requirements.ProductTreeOperationIDColumn) + " = @0", Q(requirements.CodeColumn), key);
                 operation.ResourceRequirements = new BxPPSDataObjectSet.ProductTreeOperationResourceRequirementsObjectList();
                 operation.ResourceRequirements.LoadFromDataTableWithAllProperties(requirements);
+                // the operation details show the names of its requirements' feature and preferred resource
+                foreach (BxPPSDataObjectSet.ProductTreeOperationResourceRequirementsObjectRow r in operation.ResourceRequirements)
+                {
+                    r.FeatureNameTrans = FeatureName(tx, r.Feature);
+                    r.PreferredResourceNameTrans = ResourceName(tx, r.PreferredWorkCenter, r.ResourceType);
+                }
             }
             if (withSuppliers)
             {
