@@ -437,6 +437,27 @@ namespace SAPBusinessOne
             if (uid == "1281") active.Mode = BoFormMode.fm_FIND_MODE;
             else if (uid == "1282") { active.Mode = BoFormMode.fm_ADD_MODE; NewRecord(active); }
             else if (uid == "1304" && myReports.ContainsKey(active.UniqueID)) ListRecommendations(active, myReports[active.UniqueID]);
+            else if (uid == "1284" && active.TypeEx == "65211") CancelProductionOrder(active);
+        }
+
+        /// <summary>Data > Cancel on a production order shown in OK mode: once the user confirms, the DI API cancels it and the form shows it again.</summary>
+        private void CancelProductionOrder(FormHost f)
+        {
+            string key = ((DBDataSourceHost)f.DataSources.DBDataSources.Item("OWOR")).GetValue("DocEntry", 0);
+            if (f.Mode != BoFormMode.fm_OK_MODE || key == "" ||
+                myApp.MessageBox("Canceling a document is irreversible. Document status will be changed to \"Canceled\". Do you want to continue?", 1, "Yes", "No", "") != 1) return;
+            var company = (SAPbobsCOM.Company)myApp.DICompanyFactory();
+            try
+            {
+                var order = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+                if (!order.GetByKey(int.Parse(key)) || order.Cancel() != 0)
+                {
+                    myApp.StatusBar.SetText(company.GetLastErrorDescription(), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    return;
+                }
+            }
+            finally { company.Disconnect(); }
+            LoadRecord(f, key);
         }
 
         public static readonly string[] Types = { "169", "65211", "672", "150", "139", "149", "142", "143", "182", "65214", "65200", "65217", "65215", "540010007", "60100",

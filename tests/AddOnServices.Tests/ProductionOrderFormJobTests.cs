@@ -207,6 +207,25 @@ namespace AddOnServices.Tests
             }
         }
 
+        /// <summary>A released order cancelled on the form (Data > Cancel, confirmed) is stored cancelled, and the add-on releases its work center allocations.</summary>
+        [Fact]
+        public void ReleasedOrderCancelledOnTheFormLosesItsAllocations()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            myClient.Send("close " + AddOnTheForm(product, "R"));
+            string docEntry;
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                docEntry = Convert.ToString(tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product).Rows[0][0]);
+            string form = Regex.Match(myClient.Send("record 65211 " + docEntry), @"opened (F_\d+)").Groups[1].Value;
+            myClient.Send("menu 1284"); // the client's question is answered Yes
+            myClient.Send("close " + form);
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                Assert.Equal("C", tx.Query("SELECT Status FROM OWOR WHERE DocEntry = @d", "@d", docEntry).Rows[0][0]);
+                Assert.Equal(0, tx.Query("SELECT Code FROM [@BXPRESOURCEALLOCATION] WHERE U_BXPProductionOrderDocEntry = @d", "@d", docEntry).Rows.Count);
+            }
+        }
+
         /// <summary>The operation details opened from the order's matrix (what the matrix does after its licence check) name the feature and the preferred work center of the operation's requirement.</summary>
         [Fact]
         public void OperationDetailsNameTheFeatureAndThePreferredWorkCenter()
