@@ -226,6 +226,30 @@ namespace AddOnServices.Tests
             }
         }
 
+        /// <summary>"Load bom UDF" (BXPLBU, what its handler calls after the licence check) on a stored order copies the BoM's header field that changed since, and button 1 stores it.</summary>
+        [Fact]
+        public void BoMHeaderFieldLoadedIntoAStoredOrderIsStored()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            myClient.Send("close " + AddOnTheForm(product));
+            string docEntry;
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                docEntry = Convert.ToString(tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product).Rows[0][0]);
+                tx.ExecuteSQL("UPDATE OWOR SET U_BXPRejectedWarehouse = NULL WHERE DocEntry = @d", "@d", docEntry);
+                tx.ExecuteSQL("UPDATE OITT SET U_BXPRejectedWarehouse = '01' WHERE Code = @p", "@p", product);
+                tx.Commit();
+            }
+            string form = Regex.Match(myClient.Send("record 65211 " + docEntry), @"opened (F_\d+)").Groups[1].Value;
+            myClient.Run(() => typeof(ValmeTor.BxPPSForms.SBOFrm_ProductionOrder).GetMethod("CopyBoMHeadUDFsOverToProdOrderHead", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(myClient.AddOn.GetBxFormByID(form), new object[] { null }));
+            try { myClient.Send("click " + form + " 1", 30); }
+            catch (TimeoutException) { } // the allocation's reload of the order is told after the client's prompt
+            myClient.Send("close " + form);
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                Assert.Equal("01", tx.Query("SELECT U_BXPRejectedWarehouse FROM OWOR WHERE DocEntry = @d", "@d", docEntry).Rows[0][0]);
+        }
+
         /// <summary>The operation details opened from the order's matrix (what the matrix does after its licence check) name the feature and the preferred work center of the operation's requirement.</summary>
         [Fact]
         public void OperationDetailsNameTheFeatureAndThePreferredWorkCenter()

@@ -427,7 +427,11 @@ namespace BxLib
             UpdatingUDFForm = true;
             try
             {
+                string old = SBOFormDBDataSources.Item(tableName).GetValue(fieldName, 0).Trim();
                 SBOFormDBDataSources.Item(tableName).SetValue(fieldName, 0, value ?? "");
+                // a value changed in the user-defined fields of a shown record is to be updated, as one typed there
+                if (old != (value ?? "").Trim() && mySBOForm.Mode == BoFormMode.fm_OK_MODE)
+                    mySBOForm.Mode = BoFormMode.fm_UPDATE_MODE;
             }
             finally
             {
