@@ -202,6 +202,29 @@ namespace AddOnServices.Tests
             Assert.Equal("O" + Key, report.Tables["ProductionOrderOperation"].Rows.Cast<System.Data.DataRow>().Single()["Code"]);
         }
 
+        /// <summary>The job requirements of an operation list the material its order consumes in it (the material lines were left out).</summary>
+        [Fact]
+        public void JobRequirementsReportListsTheOperationsMaterial()
+        {
+            int docEntry;
+            BxPPSMRPStatistics statistics;
+            string workCenter = AllocatedWorkCenter(out docEntry, out statistics);
+            SAPbobsCOM.Recordset rs = (SAPbobsCOM.Recordset)my.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            rs.DoQuery("UPDATE [@BXPPSPRODORDEROPER] SET U_BXPOperationCode = 'M" + Key + "' WHERE Code = 'O" + Key + "'"); // the operation is its item's
+            rs.DoQuery("INSERT INTO WOR1 (DocEntry, LineNum, VisOrder, ItemCode, BaseQty, PlannedQty, IssuedQty, "
+                + "wareHouse, ItemType, U_BXPBxID, U_BXPOperationReference, U_BXPRowTy) VALUES (" + docEntry + ", 1, 1, 'SCREW', 4, 8, 0, '01', 4, 'S" + Key + "', 'O" + Key + "', 1)");
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_JobRequirementReportParameters(true));
+            myClient.Send("set " + form + " BXPPS100 " + workCenter);
+            myClient.Send("set " + form + " BXPPS101 " + workCenter);
+            string file = Regex.Match(myClient.Send("click " + form + " ok"), @"\[smt_Success\]: (\S+\.xml)").Groups[1].Value;
+            myClient.Send("close " + form);
+            var report = new System.Data.DataSet();
+            report.ReadXml(file);
+            System.Data.DataRow line = report.Tables["ProductionOrders_Lines"].Rows.Cast<System.Data.DataRow>().Single(r => (string)r["ItemNoSBO"] == "SCREW");
+            Assert.Equal("Screw M6", line["ItemNameTrans"]);
+            Assert.Equal(8m, Convert.ToDecimal(line["PlannedQuantitySBO"], System.Globalization.CultureInfo.InvariantCulture));
+        }
+
         [Fact]
         public void CapacityUsageCountsTheAllocatedHour()
         {

@@ -581,8 +581,9 @@ namespace BxPPSDataSets.DataObjects
             public string WarehouseSBO { get; set; }
             public string Comment { get; set; }
             public int DrawingPosNumber { get; set; }
-            public bool IsMaterial { get; set; }
-            public bool IsProduct { get; set; }
+            // by the row type: a line the order makes (by- or unfinished product), else one it consumes
+            public bool IsMaterial { get { return RowType != BxPPSDataSet.VVBOMRowTypeEnum.Operation && !IsProduct; } }
+            public bool IsProduct { get { return RowType == BxPPSDataSet.VVBOMRowTypeEnum.ItemOutputByProductSBO || RowType == BxPPSDataSet.VVBOMRowTypeEnum.ItemOutputUnfinishedProductSBO; } }
             public decimal PlannedInhouseQuantityTrans { get; set; }
             public BxPPSDataSet.VVProductTypeEnum ProductTypeTrans { get; set; }
             public BxPPSDataSet.VVIssueMethodEnum ProductionOrderIssueTypeSBO { get; set; }
