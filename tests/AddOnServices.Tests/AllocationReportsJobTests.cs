@@ -225,6 +225,26 @@ namespace AddOnServices.Tests
             Assert.Equal(8m, Convert.ToDecimal(line["PlannedQuantitySBO"], System.Globalization.CultureInfo.InvariantCulture));
         }
 
+        /// <summary>The material requirements report (BXPPSMTRQ) names each material of the order (the name was empty).</summary>
+        [Fact]
+        public void MaterialRequirementsReportNamesTheMaterial()
+        {
+            my.NewItem("X" + Key, 1);
+            my.NewItem("P" + Key, 0);
+            my.NewTree("P" + Key, Tuple.Create("X" + Key, 2.0));
+            int docNum = my.App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(my.Params, my.NewOrder("P" + Key, 3, DateTime.Today.AddDays(9))).DocumentNumberSBO;
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_JobRequirementReportParameters(false));
+            myClient.Send("set " + form + " BXPPS110 " + docNum);
+            myClient.Send("set " + form + " BXPPS111 " + docNum);
+            string file = Regex.Match(myClient.Send("click " + form + " ok"), @"\[smt_Success\]: (\S+\.xml)").Groups[1].Value;
+            myClient.Send("close " + form);
+            var report = new System.Data.DataSet();
+            report.ReadXml(file);
+            System.Data.DataRow line = report.Tables["ProductionOrders_Lines"].Rows.Cast<System.Data.DataRow>().Single();
+            Assert.Equal("X" + Key, line["ItemNoSBO"]);
+            Assert.Equal("Item X" + Key, line["ItemNameTrans"]);
+        }
+
         [Fact]
         public void CapacityUsageCountsTheAllocatedHour()
         {
