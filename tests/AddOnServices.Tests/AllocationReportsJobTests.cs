@@ -327,6 +327,32 @@ namespace AddOnServices.Tests
             Assert.Contains("18  it_EDIT = '" + docNum + "'", shown);
         }
 
+        /// <summary>Missing parts list the open purchase order of the short material and count it on order (open orders were passed over).</summary>
+        [Fact]
+        public void MissingPartsCountTheOpenPurchaseOrder()
+        {
+            my.NewItem("X" + Key, 1);
+            my.NewItem("P" + Key, 0);
+            my.NewTree("P" + Key, Tuple.Create("X" + Key, 2.0));
+            int docNum = my.App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(my.Params, my.NewOrder("P" + Key, 3, DateTime.Today.AddDays(9))).DocumentNumberSBO;
+            SAPbobsCOM.Documents purchase = (SAPbobsCOM.Documents)my.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oPurchaseOrders);
+            purchase.CardCode = "C1000";
+            purchase.DocDueDate = DateTime.Today.AddDays(5);
+            purchase.Lines.ItemCode = "X" + Key;
+            purchase.Lines.Quantity = 4;
+            purchase.Lines.WarehouseCode = "01";
+            Assert.Equal(0, purchase.Add());
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_OpenProductionOrders());
+            myClient.Send("setcell " + form + " GRDPRO COLSEL " + Column(myClient.Send("rows " + form + " GRDPRO"), "DocumentNumberSBO").IndexOf(docNum.ToString()) + " Y");
+            string report = Regex.Match(myClient.Send("click " + form + " BTREPORT"), @"form opened: (\S+)").Groups[1].Value;
+            string rows = myClient.Send("rows " + report + " GRDMISPAR");
+            myClient.Send("close " + report);
+            myClient.Send("close " + form);
+            // the purchase order's line (type 4) with its 4 on order, and the summary: 6 needed, 4 on order, 1 on stock
+            Assert.Contains("X" + Key + " |  | Item X" + Key + " | 4 | ", rows);
+            Assert.Contains("X" + Key + " |  | Item X" + Key + " | 6 | 0 | 0 |  | 6 | 4 | 1 ", rows);
+        }
+
         [Fact]
         public void UnavailabilityIsAddedFromTheListAndListed()
         {

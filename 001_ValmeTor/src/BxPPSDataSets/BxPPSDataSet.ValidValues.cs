@@ -797,7 +797,8 @@ namespace BxPPSDataSets
         public enum VVPurchaseOrderStatusEnum
         {
             [VVCode("O")] Open = 0,
-            BOSIO_O = Open,
+            [VVCode("C")] Closed = 1,
+            BOSIO_O = Closed, // an order no longer open (the missing parts report passes over its lines)
         }
 
         public enum VVRecipeQuantityModeEnum
@@ -825,7 +826,8 @@ namespace BxPPSDataSets
         public enum VVSalesOrderStatusEnum
         {
             [VVCode("O")] Open = 0,
-            BOSIO_O = Open,
+            [VVCode("C")] Closed = 1,
+            BOSIO_O = Closed, // an order no longer open (the missing parts report passes over its lines)
             usp_Released = Open,
         }
 
