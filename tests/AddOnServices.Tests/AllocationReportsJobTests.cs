@@ -245,6 +245,22 @@ namespace AddOnServices.Tests
             Assert.Equal("Item X" + Key, line["ItemNameTrans"]);
         }
 
+        /// <summary>Capacity usage (BXPPSRECW) names the work center of each row (the name was empty).</summary>
+        [Fact]
+        public void CapacityUsageNamesTheWorkCenter()
+        {
+            int docEntry;
+            BxPPSMRPStatistics statistics;
+            string workCenter = AllocatedWorkCenter(out docEntry, out statistics);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ResourceCapacityView());
+            myClient.Send("set " + form + " WorkCenterCode " + workCenter);
+            myClient.Send("set " + form + " DateTo " + DateTime.Today.AddDays(1).ToString("yyyyMMdd"));
+            myClient.Send("click " + form + " BTRfrs");
+            string rows = myClient.Send("rows " + form + " GPYGrd");
+            myClient.Send("close " + form);
+            Assert.Equal(new[] { workCenter, workCenter }, Column(rows, "WorkCenterNameTrans")); // the work center is named as its code
+        }
+
         [Fact]
         public void CapacityUsageCountsTheAllocatedHour()
         {

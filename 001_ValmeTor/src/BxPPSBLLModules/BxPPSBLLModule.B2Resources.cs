@@ -238,7 +238,7 @@ namespace BxPPSBLLModules
         {
             BxPPSDataSet.ResourceCapacitySegmentDataTable t = new BxPPSDataSet.ResourceCapacitySegmentDataTable();
             BxPPSDataSet.WorkCenterFeaturesDataTable features = new BxPPSDataSet.WorkCenterFeaturesDataTable();
-            return Fill(dbParams, t, And(
+            Fill(dbParams, t, And(
                     Q(t.ResourceTypeColumn) + " = @0",
                     BxCoreUtility.IsEmpty(workCenterCode) ? null : Q(t.WorkCenterCodeColumn) + " = @1",
                     Q(t.DateFromColumn) + " >= @2", Q(t.DateFromColumn) + " <= @3",
@@ -246,6 +246,19 @@ namespace BxPPSBLLModules
                     productive == BxPPSDataSet.VVYesNoBoth.VV_BOTH ? null : Q(t.IsProductiveColumn) + (productive == BxPPSDataSet.VVYesNoBoth.VV_YES ? " = 'Y'" : " <> 'Y'"),
                     overtime == BxPPSDataSet.VVYesNoBoth.VV_BOTH ? null : Q(t.IsOvertimeColumn) + (overtime == BxPPSDataSet.VVYesNoBoth.VV_YES ? " = 'Y'" : " <> 'Y'")),
                 Q(t.WorkCenterCodeColumn) + ", " + Q(t.DateFromColumn) + ", " + Q(t.TimeFromColumn), BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, workCenterCode, dateFrom.Date, dateTo.Date, featureCode);
+            // the name of each segment's work center, as the usage grid shows it
+            Dictionary<string, string> names = new Dictionary<string, string>();
+            foreach (BxPPSDataSet.ResourceCapacitySegmentRow row in t)
+            {
+                if (!names.ContainsKey(row.WorkCenterCode))
+                {
+                    BxPPSDataSet.WorkCenterRow center = WorkCenterGetByCode(dbParams, row.WorkCenterCode);
+                    names.Add(row.WorkCenterCode, center == null ? "" : center.Name);
+                }
+                row.WorkCenterNameTrans = names[row.WorkCenterCode];
+            }
+            t.AcceptChanges();
+            return t;
         }
 
         /// <summary>
