@@ -369,6 +369,29 @@ namespace AddOnServices.Tests
             Assert.Contains("X" + Key + " |  | Item X" + Key + " | 6 | 0 | 0 |  | 6 | 4 | 1 ", rows);
         }
 
+        /// <summary>Material shortage detection (BXPPSMASHO): the document number of a production order's short line opens that order (the link opened nothing).</summary>
+        [Fact]
+        public void ShortageOfAnOrderLineLinksToTheOrder()
+        {
+            my.NewItem("X" + Key, 1);
+            my.NewItem("P" + Key, 0);
+            my.NewTree("P" + Key, Tuple.Create("X" + Key, 2.0));
+            int docNum = my.App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(my.Params, my.NewOrder("P" + Key, 3, DateTime.Today.AddDays(9))).DocumentNumberSBO;
+            string report = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_MaterialShortageDetectionReport());
+            HostWithAddOn.Wait(() => myClient.Send("rows " + report + " GRDMATSHO").Contains("X" + Key), 60, "the shortage was not listed"); // its worker fills the grid
+            int row = Column(myClient.Send("rows " + report + " GRDMATSHO"), "ItemCodeTrans").IndexOf("X" + Key);
+            string linked;
+            try { linked = myClient.Send("link " + report + " GRDMATSHO DocumentNumberTrans " + row, 30); }
+            catch (TimeoutException e) { linked = e.Message; } // the add-on's set-up of the order made without the form is told after the client's prompt
+            string form = Regex.Match(linked, @"form opened: (F_\d+) \(type 65211\)").Groups[1].Value;
+            string items;
+            try { items = myClient.Send("items " + form, 30); }
+            catch (TimeoutException e) { items = e.Message; }
+            myClient.Send("close " + form);
+            myClient.Send("close " + report);
+            Assert.Contains("18  it_EDIT = '" + docNum + "'", items);
+        }
+
         [Fact]
         public void UnavailabilityIsAddedFromTheListAndListed()
         {

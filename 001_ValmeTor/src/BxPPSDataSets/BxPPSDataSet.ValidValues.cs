@@ -209,8 +209,8 @@ namespace BxPPSDataSets
         {
             ForcastAndOrderInMRP = 0,
             OtherDocument = 1,
-            Production = 2,
             ProductionOrderLine = 3,
+            Production = ProductionOrderLine, // the shortage report's document link names the production order line's rows so
             SalesOrders = 4,
             SalesReservations = 5,
         }
