@@ -600,7 +600,8 @@ namespace SAPBusinessOne
             {
                 Button(f, "1", "OK");
                 Button(f, "2", "Cancel");
-                f.Mode = f.DataSourcesHost.DBs.Count > 0 ? BoFormMode.fm_ADD_MODE : BoFormMode.fm_OK_MODE;
+                // the item master data opens in find mode, as the client opens it; the other forms with a record in add mode
+                f.Mode = f.DataSourcesHost.DBs.Count == 0 ? BoFormMode.fm_OK_MODE : type == "150" ? BoFormMode.fm_FIND_MODE : BoFormMode.fm_ADD_MODE;
             }
         }
 

@@ -26,6 +26,7 @@ namespace AddOnServices.Tests
         public void ItemAddedOnTheFormIsChangedFromMakeToBuy()
         {
             myClient.Send("menu 3073");
+            myClient.Send("menu 1282"); // the form opens in find mode
             string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 150").Groups[1].Value;
             foreach (string value in new[] { "5 " + myKey, "7 " + myKey, "49 M", "123 5", "251 pcs" })
                 myClient.Send("set " + form + " " + value);

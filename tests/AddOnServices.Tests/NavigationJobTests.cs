@@ -51,6 +51,17 @@ namespace AddOnServices.Tests
             Assert.Contains("1470000018  it_EDIT = '" + myKey + "'", items);
         }
 
+        /// <summary>The item master data (150, menu 3073) opens on the item of a BoM tree's or usage's link (it stayed an empty new item with the code typed).</summary>
+        [Fact]
+        public void ItemMasterDataOpensOnTheLinkedItem()
+        {
+            myClient.Run(() => myClient.AddOn.ServiceManager.PostOffice.IMD_ItemToDisplayWhenIMDFormOpened = "SCREW");
+            string form = Regex.Match(myClient.Send("menu 3073"), @"form opened: (F_\d+)").Groups[1].Value;
+            string items = myClient.Send("items " + form);
+            myClient.Send("close " + form);
+            Assert.Contains("7  it_EDIT = 'Screw M6'", items);
+        }
+
         /// <summary>The link arrow of an order's number in a report (open production orders, J51) opens the production order (65211) on it.</summary>
         [Fact]
         public void ReportsOrderNumberLinkOpensTheProductionOrder()
