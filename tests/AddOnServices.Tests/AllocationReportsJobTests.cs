@@ -202,6 +202,65 @@ namespace AddOnServices.Tests
             Assert.Equal("O" + Key, report.Tables["ProductionOrderOperation"].Rows.Cast<System.Data.DataRow>().Single()["Code"]);
         }
 
+        /// <summary>The job requirements of an operation list the material its order consumes in it (the material lines were left out).</summary>
+        [Fact]
+        public void JobRequirementsReportListsTheOperationsMaterial()
+        {
+            int docEntry;
+            BxPPSMRPStatistics statistics;
+            string workCenter = AllocatedWorkCenter(out docEntry, out statistics);
+            SAPbobsCOM.Recordset rs = (SAPbobsCOM.Recordset)my.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            rs.DoQuery("UPDATE [@BXPPSPRODORDEROPER] SET U_BXPOperationCode = 'M" + Key + "' WHERE Code = 'O" + Key + "'"); // the operation is its item's
+            rs.DoQuery("INSERT INTO WOR1 (DocEntry, LineNum, VisOrder, ItemCode, BaseQty, PlannedQty, IssuedQty, "
+                + "wareHouse, ItemType, U_BXPBxID, U_BXPOperationReference, U_BXPRowTy) VALUES (" + docEntry + ", 1, 1, 'SCREW', 4, 8, 0, '01', 4, 'S" + Key + "', 'O" + Key + "', 1)");
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_JobRequirementReportParameters(true));
+            myClient.Send("set " + form + " BXPPS100 " + workCenter);
+            myClient.Send("set " + form + " BXPPS101 " + workCenter);
+            string file = Regex.Match(myClient.Send("click " + form + " ok"), @"\[smt_Success\]: (\S+\.xml)").Groups[1].Value;
+            myClient.Send("close " + form);
+            var report = new System.Data.DataSet();
+            report.ReadXml(file);
+            System.Data.DataRow line = report.Tables["ProductionOrders_Lines"].Rows.Cast<System.Data.DataRow>().Single(r => (string)r["ItemNoSBO"] == "SCREW");
+            Assert.Equal("Screw M6", line["ItemNameTrans"]);
+            Assert.Equal(8m, Convert.ToDecimal(line["PlannedQuantitySBO"], System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>The material requirements report (BXPPSMTRQ) names each material of the order (the name was empty).</summary>
+        [Fact]
+        public void MaterialRequirementsReportNamesTheMaterial()
+        {
+            my.NewItem("X" + Key, 1);
+            my.NewItem("P" + Key, 0);
+            my.NewTree("P" + Key, Tuple.Create("X" + Key, 2.0));
+            int docNum = my.App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(my.Params, my.NewOrder("P" + Key, 3, DateTime.Today.AddDays(9))).DocumentNumberSBO;
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_JobRequirementReportParameters(false));
+            myClient.Send("set " + form + " BXPPS110 " + docNum);
+            myClient.Send("set " + form + " BXPPS111 " + docNum);
+            string file = Regex.Match(myClient.Send("click " + form + " ok"), @"\[smt_Success\]: (\S+\.xml)").Groups[1].Value;
+            myClient.Send("close " + form);
+            var report = new System.Data.DataSet();
+            report.ReadXml(file);
+            System.Data.DataRow line = report.Tables["ProductionOrders_Lines"].Rows.Cast<System.Data.DataRow>().Single();
+            Assert.Equal("X" + Key, line["ItemNoSBO"]);
+            Assert.Equal("Item X" + Key, line["ItemNameTrans"]);
+        }
+
+        /// <summary>Capacity usage (BXPPSRECW) names the work center of each row (the name was empty).</summary>
+        [Fact]
+        public void CapacityUsageNamesTheWorkCenter()
+        {
+            int docEntry;
+            BxPPSMRPStatistics statistics;
+            string workCenter = AllocatedWorkCenter(out docEntry, out statistics);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ResourceCapacityView());
+            myClient.Send("set " + form + " WorkCenterCode " + workCenter);
+            myClient.Send("set " + form + " DateTo " + DateTime.Today.AddDays(1).ToString("yyyyMMdd"));
+            myClient.Send("click " + form + " BTRfrs");
+            string rows = myClient.Send("rows " + form + " GPYGrd");
+            myClient.Send("close " + form);
+            Assert.Equal(new[] { workCenter, workCenter }, Column(rows, "WorkCenterNameTrans")); // the work center is named as its code
+        }
+
         [Fact]
         public void CapacityUsageCountsTheAllocatedHour()
         {
@@ -282,6 +341,55 @@ namespace AddOnServices.Tests
             Assert.Contains("X" + Key + " |  | Item X" + Key + " | 1 | " + docNum + " | 1 | " + due.ToString("yyyyMMdd") + " | 6 ", rows);
             Assert.Contains("X" + Key + " |  | Item X" + Key + " | 6 | 0 | 0 |  | 6 ", rows); // the summary has no due date (it showed 18991230)
             Assert.Contains("18  it_EDIT = '" + docNum + "'", shown);
+        }
+
+        /// <summary>Missing parts list the open purchase order of the short material and count it on order (open orders were passed over).</summary>
+        [Fact]
+        public void MissingPartsCountTheOpenPurchaseOrder()
+        {
+            my.NewItem("X" + Key, 1);
+            my.NewItem("P" + Key, 0);
+            my.NewTree("P" + Key, Tuple.Create("X" + Key, 2.0));
+            int docNum = my.App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(my.Params, my.NewOrder("P" + Key, 3, DateTime.Today.AddDays(9))).DocumentNumberSBO;
+            SAPbobsCOM.Documents purchase = (SAPbobsCOM.Documents)my.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oPurchaseOrders);
+            purchase.CardCode = "C1000";
+            purchase.DocDueDate = DateTime.Today.AddDays(5);
+            purchase.Lines.ItemCode = "X" + Key;
+            purchase.Lines.Quantity = 4;
+            purchase.Lines.WarehouseCode = "01";
+            Assert.Equal(0, purchase.Add());
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_OpenProductionOrders());
+            myClient.Send("setcell " + form + " GRDPRO COLSEL " + Column(myClient.Send("rows " + form + " GRDPRO"), "DocumentNumberSBO").IndexOf(docNum.ToString()) + " Y");
+            string report = Regex.Match(myClient.Send("click " + form + " BTREPORT"), @"form opened: (\S+)").Groups[1].Value;
+            string rows = myClient.Send("rows " + report + " GRDMISPAR");
+            myClient.Send("close " + report);
+            myClient.Send("close " + form);
+            // the purchase order's line (type 4) with its 4 on order, and the summary: 6 needed, 4 on order, 1 on stock
+            Assert.Contains("X" + Key + " |  | Item X" + Key + " | 4 | ", rows);
+            Assert.Contains("X" + Key + " |  | Item X" + Key + " | 6 | 0 | 0 |  | 6 | 4 | 1 ", rows);
+        }
+
+        /// <summary>Material shortage detection (BXPPSMASHO): the document number of a production order's short line opens that order (the link opened nothing).</summary>
+        [Fact]
+        public void ShortageOfAnOrderLineLinksToTheOrder()
+        {
+            my.NewItem("X" + Key, 1);
+            my.NewItem("P" + Key, 0);
+            my.NewTree("P" + Key, Tuple.Create("X" + Key, 2.0));
+            int docNum = my.App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(my.Params, my.NewOrder("P" + Key, 3, DateTime.Today.AddDays(9))).DocumentNumberSBO;
+            string report = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_MaterialShortageDetectionReport());
+            HostWithAddOn.Wait(() => myClient.Send("rows " + report + " GRDMATSHO").Contains("X" + Key), 60, "the shortage was not listed"); // its worker fills the grid
+            int row = Column(myClient.Send("rows " + report + " GRDMATSHO"), "ItemCodeTrans").IndexOf("X" + Key);
+            string linked;
+            try { linked = myClient.Send("link " + report + " GRDMATSHO DocumentNumberTrans " + row, 30); }
+            catch (TimeoutException e) { linked = e.Message; } // the add-on's set-up of the order made without the form is told after the client's prompt
+            string form = Regex.Match(linked, @"form opened: (F_\d+) \(type 65211\)").Groups[1].Value;
+            string items;
+            try { items = myClient.Send("items " + form, 30); }
+            catch (TimeoutException e) { items = e.Message; }
+            myClient.Send("close " + form);
+            myClient.Send("close " + report);
+            Assert.Contains("18  it_EDIT = '" + docNum + "'", items);
         }
 
         [Fact]
