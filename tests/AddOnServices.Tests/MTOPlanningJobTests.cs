@@ -78,5 +78,50 @@ namespace AddOnServices.Tests
             Assert.Equal(new DateTime(2031, 3, 1), reference.TopOrderLineDueDate);
             Assert.False(reference.IsNull("ScheduledDate"));
         }
+
+        /// <summary>
+        /// A material of the item's tree planned MTO too is bought for the picked line: its reference names the top sales order line and the
+        /// item's recommendation as its parent, and the line's procurement orders (go-to BXMTOPR) list it.
+        /// </summary>
+        [Fact]
+        public void MaterialOfThePickedLineIsBoughtForItsSalesOrderLine()
+        {
+            string material = "L" + myKey;
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
+            {
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, TreeType, PrcrmntMtd, DfltWH, InvntryUom, PlanningSys, U_BXPMTOPlanning) VALUES (@i, @i, 'P', 'M', '01', 'pcs', 'M', 'Y')", "@i", myKey);
+                tx.ExecuteSQL("INSERT INTO OITT (Code, TreeType, Qauntity, ToWH) VALUES (@i, 'P', 1, '01')", "@i", myKey);
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, PrcrmntMtd, DfltWH, InvntryUom, PlanningSys, U_BXPMTOPlanning) VALUES (@m, @m, 'B', '01', 'pcs', 'M', 'Y')", "@m", material);
+                tx.ExecuteSQL("INSERT INTO ITT1 (Father, ChildNum, VisOrder, Code, Quantity, Warehouse, Type, U_BXPRowType) VALUES (@i, 0, 0, @m, 4, '01', 4, @t)", "@i", myKey, "@m", material, "@t", (int)BxPPSDataSet.VVBOMRowTypeEnum.RawMaterial);
+                tx.Commit();
+            }
+            SAPbobsCOM.Company company = myApp.DICompany._DICompany;
+            SAPbobsCOM.Documents order = (SAPbobsCOM.Documents)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
+            order.CardCode = "C1000";
+            order.DocDueDate = new DateTime(2031, 3, 1);
+            order.Lines.ItemCode = myKey;
+            order.Lines.Quantity = 3;
+            order.Lines.WarehouseCode = "01";
+            order.Lines.ShipDate = new DateTime(2031, 3, 1);
+            Assert.Equal(0, order.Add());
+            int docEntry = int.Parse(company.GetNewObjectKey());
+
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLPicker());
+            myClient.Send("set " + form + " MTOScnro " + myKey);
+            myClient.Send("set " + form + " FLTItmCd " + myKey);
+            myClient.Send("click " + form + " BTLoadSOs");
+            myClient.Send("setcell " + form + " SOLGrid SelectedTrans 0 Y");
+            myClient.Send("close " + Regex.Match(myClient.Send("click " + form + " 1"), @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value);
+
+            BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow[] references = myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, myKey).Cast<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow>().ToArray();
+            BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow bought = references.Single(r => r.ItemCode == material);
+            Assert.Equal(12m, bought.Quantity);
+            Assert.Equal(docEntry, bought.TopSalesOrderDocEntry);
+            Assert.Equal(references.Single(r => r.ItemCode == myKey).RecommendationDocEntry, bought.ParentProdOrderRecom);
+            string procurement = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ProcurementOrders(BxPPSDataSet.VVOrderTypeEnum.ot_SalesOrder, docEntry, order.DocNum, 0, 1));
+            string rows = myClient.Send("rows " + procurement + " ORCMGrid");
+            myClient.Send("close " + procurement);
+            Assert.Contains("| " + material + " |", rows);
+        }
     }
 }

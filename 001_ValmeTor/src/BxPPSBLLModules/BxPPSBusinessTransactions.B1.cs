@@ -84,6 +84,16 @@ namespace BxPPSBLLModules
                     int entry;
                     if (!source.IsNull("RecommendationDocEntry") && entries.TryGetValue(source.RecommendationDocEntry, out entry))
                         row.RecommendationDocEntry = entry;
+                    if (!source.IsNull("ParentProdOrderRecom") && entries.TryGetValue(source.ParentProdOrderRecom, out entry))
+                        row.ParentProdOrderRecom = entry;
+                    // a material's reference names the run's virtual production order of its parent: it takes the top order line of that order's reference
+                    BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow top = source;
+                    while (top != null && !top.IsNull("TopProductionOrderDocEntry") && top.TopProductionOrderDocEntry < 0)
+                        top = result.OrderRecomTopOrderLinesReference.Rows.Cast<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow>()
+                            .FirstOrDefault(r => r.RowState != DataRowState.Deleted && !r.IsNull("MRPVirtualDocEntryTrans") && r.MRPVirtualDocEntryTrans == top.TopProductionOrderDocEntry);
+                    if (top != null && top != source)
+                        foreach (string column in new[] { "TopOrderType", "TopSalesOrderDocEntry", "TopSalesQuotationDocEntry", "TopProductionOrderDocEntry", "TopOrderDocNumber", "TopOrderDocLine", "CustomerRefNo" })
+                            row[column] = top[column];
                     // the reference is planned for its recommendation's due date; the top order line's due date is its delivery date;
                     // the recommendation names the top order line it is made for (the quotation writes its MTO dates to that line)
                     BxPPSDataSet.OrderRecommendationRow recommendation = row.IsNull("RecommendationDocEntry") ? null : recommendations.FindByDocEntrySBO(row.RecommendationDocEntry);

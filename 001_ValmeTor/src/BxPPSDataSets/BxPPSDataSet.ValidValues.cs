@@ -353,7 +353,7 @@ namespace BxPPSDataSets
             vmptTransferReservation = 74,
             Plans = SalesOrderProduct,
             ProductionItems = ProdOrder,
-            ProductionOrders = 77,
+            ProductionOrders = Material, // a production order's material line (ProdOrderRPTreeNode), the requirement a material's recommendation covers
             ProductionResources = 78,
             PurchaseItems = PurchaseOrderLine,
             PurchaseItemsNotPlanning = 80,
