@@ -79,6 +79,32 @@ namespace AddOnServices.Tests
             Assert.False(reference.IsNull("ScheduledDate"));
         }
 
+        /// <summary>The picker's line shows its status and its item's unit, procurement method (make), planning system (MRP) and lead time.</summary>
+        [Fact]
+        public void PickerLineShowsItsItemsPlanning()
+        {
+            AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
+            {
+                tx.ExecuteSQL("UPDATE OITM SET LeadTime = 6 WHERE ItemCode = @i", "@i", myKey);
+                tx.Commit();
+            }
+            SAPbobsCOM.Documents order = (SAPbobsCOM.Documents)myApp.DICompany._DICompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
+            order.CardCode = "C1000";
+            order.DocDueDate = new DateTime(2031, 3, 1);
+            order.Lines.ItemCode = myKey;
+            order.Lines.Quantity = 2;
+            Assert.Equal(0, order.Add());
+
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLPicker());
+            myClient.Send("set " + form + " FLTItmCd " + myKey);
+            myClient.Send("click " + form + " BTLoadSOs");
+            string rows = myClient.Send("rows " + form + " SOLGrid");
+            myClient.Send("close " + form);
+            Assert.Contains("| 20310301 | 0 | O | pcs |", rows); // row delivery date, credit memo amount, status, unit
+            Assert.Contains("| 1 | 1 | 6 |", rows); // make, MRP, lead time
+        }
+
         /// <summary>
         /// A material of the item's tree planned MTO too is bought for the picked line: its reference names the top sales order line and the
         /// item's recommendation as its parent, and the line's procurement orders (go-to BXMTOPR) list it.

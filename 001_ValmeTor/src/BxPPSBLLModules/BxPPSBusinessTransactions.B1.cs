@@ -482,7 +482,8 @@ namespace ValmeTor.BusinessServiceFramework
             string customer, string project, DateTime dateFrom, DateTime dateTo)
         {
             return Picker(dbParams, "SELECT h.[DocEntry], l.[LineNum], h.[DocNum], l.[ItemCode], l.[Dscription], l.[OpenQty], COALESCE(l.[ShipDate], h.[DocDueDate]), h.[CardCode], h.[CardName], "
-                + "COALESCE(l.[Project], h.[Project]), l.[WhsCode], l.[Price] FROM [ORDR] h JOIN [RDR1] l ON l.[DocEntry] = h.[DocEntry] WHERE h.[CANCELED] <> 'Y' AND l.[LineStatus] = 'O'",
+                + "COALESCE(l.[Project], h.[Project]), l.[WhsCode], l.[Price], " + PickerItemColumns + ", l.[LineStatus], l.[ShipDate] FROM [ORDR] h JOIN [RDR1] l ON l.[DocEntry] = h.[DocEntry] "
+                + "LEFT JOIN [OITM] i ON i.[ItemCode] = l.[ItemCode] WHERE h.[CANCELED] <> 'Y' AND l.[LineStatus] = 'O'",
                 "l.[ItemCode]", "h.[CardCode]", "COALESCE(l.[Project], h.[Project])", "COALESCE(l.[ShipDate], h.[DocDueDate])", "h.[DocEntry]", "l.[LineNum]",
                 BxPPSDataSet.VVOrderTypeEnum.ot_SalesOrder, docEntry, lineNumber, itemCode, customer, project, dateFrom, dateTo);
         }
@@ -491,11 +492,14 @@ namespace ValmeTor.BusinessServiceFramework
         public BxPPSDataSet.TopOrdersLinesForPickerDataTable ProductionOrders_QueryForPicker(BxDBConnectionParams dbParams, bool isPPSRunning, int docEntry, int lineNumber, string itemCode,
             string customer, string project, DateTime dateFrom, DateTime dateTo)
         {
-            return Picker(dbParams, "SELECT w.[DocEntry], 0, w.[DocNum], w.[ItemCode], w.[ProdName], w.[PlannedQty] - w.[CmpltQty], w.[DueDate], w.[CardCode], c.[CardName], w.[Project], w.[Warehouse], 0 "
-                + "FROM [OWOR] w LEFT JOIN [OCRD] c ON c.[CardCode] = w.[CardCode] WHERE w.[Status] IN ('P', 'R')",
+            return Picker(dbParams, "SELECT w.[DocEntry], 0, w.[DocNum], w.[ItemCode], w.[ProdName], w.[PlannedQty] - w.[CmpltQty], w.[DueDate], w.[CardCode], c.[CardName], w.[Project], w.[Warehouse], 0, "
+                + PickerItemColumns + ", NULL, NULL FROM [OWOR] w LEFT JOIN [OCRD] c ON c.[CardCode] = w.[CardCode] LEFT JOIN [OITM] i ON i.[ItemCode] = w.[ItemCode] WHERE w.[Status] IN ('P', 'R')",
                 "w.[ItemCode]", "w.[CardCode]", "w.[Project]", "w.[DueDate]", "w.[DocEntry]", null,
                 BxPPSDataSet.VVOrderTypeEnum.ProductionOrder, docEntry, lineNumber, itemCode, customer, project, dateFrom, dateTo);
         }
+
+        /// <summary>The ordered item's unit, stock, procurement and planning, which the picker's grid shows for each line.</summary>
+        private const string PickerItemColumns = "i.[InvntryUom], i.[OnHand], i.[IsCommited], i.[OnOrder], i.[PrcrmntMtd], i.[PlanningSys], i.[LeadTime]";
 
         private static BxPPSDataSet.TopOrdersLinesForPickerDataTable Picker(BxDBConnectionParams dbParams, string select, string item, string customer, string project, string date,
             string entry, string line, BxPPSDataSet.VVOrderTypeEnum orderType, int docEntry, int lineNumber, string itemCode, string customerCode, string projectCode, DateTime dateFrom, DateTime dateTo)
@@ -534,6 +538,15 @@ namespace ValmeTor.BusinessServiceFramework
                 row["WarehouseTrans"] = r[10];
                 row["UnitPriceTrans"] = r[11];
                 row["TotalPriceTrans"] = r.IsNull(5) || r.IsNull(11) ? (object)DBNull.Value : Convert.ToDecimal(r[5]) * Convert.ToDecimal(r[11]);
+                row["UoMTrans"] = r[12];
+                row["QuantityOnStockTrans"] = r.IsNull(13) ? (object)DBNull.Value : Convert.ToDecimal(r[13]).ToString("0.######", System.Globalization.CultureInfo.InvariantCulture);
+                row["QuantityOrderedByCustomersTrans"] = r.IsNull(14) ? (object)DBNull.Value : Convert.ToDecimal(r[14]).ToString("0.######", System.Globalization.CultureInfo.InvariantCulture);
+                row["QuantityOrderedFromVendorsTrans"] = r.IsNull(15) ? (object)DBNull.Value : Convert.ToDecimal(r[15]).ToString("0.######", System.Globalization.CultureInfo.InvariantCulture);
+                if (!r.IsNull(16)) row["ProcurementMethodTrans"] = (int)BxPPSDataSet.VVProcurementMethod.ToEnum(Convert.ToString(r[16]));
+                if (!r.IsNull(17)) row["PlanningSystemTrans"] = (int)BxPPSDataSet.VVPlanningSystem.ToEnum(Convert.ToString(r[17]));
+                row["LeadTimeTrans"] = r[18];
+                row["RowStatusTrans"] = r[19];
+                row["RowDeliveryDateTrans"] = r[20];
                 row["OrderTypeTrans"] = (int)orderType;
                 row["SelectedTrans"] = "N";
                 table.AddTopOrdersLinesForPickerRow(row);
