@@ -236,6 +236,24 @@ namespace SAPBusinessOne
             finally { company.Disconnect(); }
         }
 
+        /// <summary>Data menu Close (or Cancel) of a shown document: the document is closed (canceled) through the DI API and shown again.</summary>
+        private void CloseDocument(FormHost f, bool cancel)
+        {
+            string key = ((DBDataSourceHost)f.DataSources.DBDataSources.Item(theRecords[f.TypeEx][0])).GetValue("DocEntry", 0);
+            var company = (SAPbobsCOM.Company)myApp.DICompanyFactory();
+            try
+            {
+                var doc = (SAPbobsCOM.Documents)company.GetBusinessObject(theDocuments[f.TypeEx]);
+                if (!doc.GetByKey(int.Parse(key)) || (cancel ? doc.Cancel() : doc.Close()) != 0)
+                {
+                    myApp.StatusBar.SetText(company.GetLastErrorDescription(), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    return;
+                }
+            }
+            finally { company.Disconnect(); }
+            LoadRecord(f, key);
+        }
+
         /// <summary>A BoM (header and matrix 3 lines) added or updated through the DI API.</summary>
         private string WriteProductTree(FormHost f, bool update)
         {
@@ -437,6 +455,7 @@ namespace SAPBusinessOne
             if (uid == "1281") active.Mode = BoFormMode.fm_FIND_MODE;
             else if (uid == "1282") { active.Mode = BoFormMode.fm_ADD_MODE; NewRecord(active); }
             else if (uid == "1304" && myReports.ContainsKey(active.UniqueID)) ListRecommendations(active, myReports[active.UniqueID]);
+            else if ((uid == "1284" || uid == "1286") && theDocuments.ContainsKey(active.TypeEx) && theRecords.ContainsKey(active.TypeEx) && active.Mode == BoFormMode.fm_OK_MODE) CloseDocument(active, uid == "1284");
         }
 
         public static readonly string[] Types = { "169", "65211", "672", "150", "139", "149", "142", "143", "182", "65214", "65200", "65217", "65215", "540010007", "60100",

@@ -432,6 +432,26 @@ namespace SAPbobsCOM
             });
         }
 
+        /// <summary>Closes (or, canceled, cancels) an open document read with GetByKey: its header and lines are closed.</summary>
+        public int Close() { return CloseAs("N"); }
+        public int Cancel() { return CloseAs("Y"); }
+        private int CloseAs(string canceled)
+        {
+            return Run(() =>
+            {
+                if (!Loaded) return Co.Fail(-5002, "No document read (GetByKey)");
+                if (Head.Str("DocStatus") == "C") return Co.Fail(-5002, "Document is already closed");
+                Co.Atomic(() =>
+                {
+                    Co.Execute("UPDATE [" + theTables[myType][0] + "] SET [DocStatus] = 'C', [CANCELED] = @c WHERE [DocEntry] = @k", "@c", canceled, "@k", Head.Get("DocEntry"));
+                    Co.Execute("UPDATE [" + theTables[myType][1] + "] SET [LineStatus] = 'C' WHERE [DocEntry] = @k", "@k", Head.Get("DocEntry"));
+                });
+                Head.Values["DocStatus"] = "C";
+                Head.Values["CANCELED"] = canceled;
+                return 0;
+            });
+        }
+
         public int Add()
         {
             return Run(() =>
