@@ -62,5 +62,39 @@ namespace AddOnServices.Tests
             Assert.Contains(created, r => r.ItemCodeSBO == myKey && r.QuantitySBO == 5m);
             Assert.Contains(myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, myKey), r => !r.IsNull("TopSalesQuotationDocEntry") && r.TopSalesQuotationDocEntry == docEntry);
         }
+
+        /// <summary>The Data menu's Close (1286) of the simulated quotation closes it, keeps its form showing it and deletes the quotation's scenario.</summary>
+        [Fact]
+        public void ClosingTheSimulatedQuotationDeletesItsScenario()
+        {
+            MTOPlanningJobTests.AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
+            SAPbobsCOM.Documents quotation = (SAPbobsCOM.Documents)myApp.DICompany._DICompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oQuotations);
+            quotation.CardCode = "C1000";
+            quotation.DocDueDate = DateTime.Today.AddDays(30);
+            quotation.Lines.ItemCode = myKey;
+            quotation.Lines.Quantity = 2;
+            Assert.Equal(0, quotation.Add());
+            int docEntry = int.Parse(myApp.DICompany._DICompany.GetNewObjectKey());
+            bool advanced = myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation);
+            myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation = true);
+            string forms;
+            try
+            {
+                string form = Regex.Match(myClient.Send("record 149 " + docEntry), @"opened (F_\d+)").Groups[1].Value;
+                string parameters = Regex.Match(myClient.Send("click " + form + " BXPPS101"), @"form opened: (\S+) \(type BXPPSSQSP\)").Groups[1].Value;
+                myClient.Send("set " + parameters + " MyScen " + myKey);
+                myClient.Send("close " + Regex.Match(myClient.Send("click " + parameters + " BtnSQC"), @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value);
+                Assert.NotNull(myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey));
+                myClient.Send("activate " + form);
+                Assert.DoesNotContain("[smt_Error]", myClient.Send("menu 1286"));
+                forms = myClient.Send("forms");
+                myClient.Send("close " + form);
+                Assert.Contains(form + "  type 149", forms);
+            }
+            finally { myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation = advanced); }
+            Assert.True(quotation.GetByKey(docEntry));
+            Assert.Equal(SAPbobsCOM.BoStatus.bost_Close, quotation.DocumentStatus);
+            Assert.Null(myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey));
+        }
     }
 }

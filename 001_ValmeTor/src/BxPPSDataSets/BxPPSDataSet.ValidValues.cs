@@ -827,6 +827,7 @@ namespace BxPPSDataSets
             [VVCode("O")] Open = 0,
             BOSIO_O = Open,
             usp_Released = Open,
+            [VVCode("C")] Closed = 1,
         }
 
         public enum VVSerialBatchEnum

@@ -883,11 +883,8 @@ namespace BxLib
         public virtual void MenuEvent_Remove(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
         public virtual void MenuEvent_Cancel(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
 
-        public virtual void MenuEvent_Close(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)
-        {
-            if (!eventData.BeforeAction)
-                Close();
-        }
+        /// <summary>The Data menu's Close closes the shown document (the client's action), not the form: the document forms' extensions read the form after it.</summary>
+        public virtual void MenuEvent_Close(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
 
         public virtual void MenuEvent_Duplicate(BxMenuEvent eventData, BxBubbleEvent bubbleEvent) { }
         /// <summary>The row menus go to the grid that is the form's active item.</summary>
