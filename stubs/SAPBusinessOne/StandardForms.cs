@@ -254,6 +254,20 @@ namespace SAPBusinessOne
             LoadRecord(f, key);
         }
 
+        /// <summary>Data menu Duplicate of a shown document: add mode showing a copy of its header and lines (user fields too), with no number and today's date.</summary>
+        private void DuplicateDocument(FormHost f)
+        {
+            var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item(theRecords[f.TypeEx][0]);
+            var matrix = (MatrixHost)f.ItemsHost.Get(LinesMatrix(f.TypeEx)).Specific;
+            matrix.FlushToDataSource();
+            f.Mode = BoFormMode.fm_ADD_MODE;
+            head.SetValue("DocEntry", 0, "");
+            head.SetValue("DocNum", 0, "");
+            head.SetValue("DocDate", 0, DateTime.Today.ToString("yyyyMMdd"));
+            matrix.LoadFromDataSource();
+            matrix.AddRow(1);
+        }
+
         /// <summary>A BoM (header and matrix 3 lines) added or updated through the DI API.</summary>
         private string WriteProductTree(FormHost f, bool update)
         {
@@ -456,6 +470,7 @@ namespace SAPBusinessOne
             else if (uid == "1282") { active.Mode = BoFormMode.fm_ADD_MODE; NewRecord(active); }
             else if (uid == "1304" && myReports.ContainsKey(active.UniqueID)) ListRecommendations(active, myReports[active.UniqueID]);
             else if ((uid == "1284" || uid == "1286") && theDocuments.ContainsKey(active.TypeEx) && theRecords.ContainsKey(active.TypeEx) && active.Mode == BoFormMode.fm_OK_MODE) CloseDocument(active, uid == "1284");
+            else if (uid == "1287" && theDocuments.ContainsKey(active.TypeEx) && theRecords.ContainsKey(active.TypeEx) && active.Mode == BoFormMode.fm_OK_MODE) DuplicateDocument(active);
         }
 
         public static readonly string[] Types = { "169", "65211", "672", "150", "139", "149", "142", "143", "182", "65214", "65200", "65217", "65215", "540010007", "60100",
