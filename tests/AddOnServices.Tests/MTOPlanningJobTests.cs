@@ -106,6 +106,56 @@ namespace AddOnServices.Tests
         }
 
         /// <summary>
+        /// With MTO from production the picker lists a production order's component lines; the picked component line is bought for that
+        /// line: its reference names the production order and line as its top order, and the order's procurement orders (BXMTOPR) list it.
+        /// </summary>
+        [Fact]
+        public void PickedProductionOrderLineIsBoughtForIt()
+        {
+            string material = "L" + myKey;
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
+            {
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, TreeType, PrcrmntMtd, DfltWH, InvntryUom) VALUES (@i, @i, 'P', 'M', '01', 'pcs')", "@i", myKey);
+                tx.ExecuteSQL("INSERT INTO OITT (Code, TreeType, Qauntity, ToWH) VALUES (@i, 'P', 1, '01')", "@i", myKey);
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, PrcrmntMtd, DfltWH, InvntryUom, PlanningSys, U_BXPMTOPlanning) VALUES (@m, @m, 'B', '01', 'pcs', 'M', 'Y')", "@m", material);
+                tx.ExecuteSQL("INSERT INTO ITT1 (Father, ChildNum, VisOrder, Code, Quantity, Warehouse, Type, U_BXPRowType) VALUES (@i, 0, 0, @m, 4, '01', 4, @t)", "@i", myKey, "@m", material, "@t", (int)BxPPSDataSet.VVBOMRowTypeEnum.RawMaterial);
+                tx.Commit();
+            }
+            SAPbobsCOM.ProductionOrders order = (SAPbobsCOM.ProductionOrders)myApp.DICompany._DICompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            order.ItemNo = myKey;
+            order.PlannedQuantity = 3;
+            order.DueDate = new DateTime(2031, 3, 1);
+            Assert.Equal(0, order.Add());
+            int docEntry = int.Parse(myApp.DICompany._DICompany.GetNewObjectKey());
+
+            bool fromProduction = myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOFromProduction);
+            myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOFromProduction = true);
+            string rows, procurement;
+            try
+            {
+                string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLPicker());
+                myClient.Send("set " + form + " MTOScnro " + myKey);
+                myClient.Send("set " + form + " FLTItmCd " + material);
+                myClient.Send("click " + form + " BTLoadSOs");
+                rows = myClient.Send("rows " + form + " SOLGrid");
+                myClient.Send("setcell " + form + " SOLGrid SelectedTrans 0 Y");
+                myClient.Send("close " + Regex.Match(myClient.Send("click " + form + " 1"), @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value);
+                string orders = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ProcurementOrders(BxPPSDataSet.VVOrderTypeEnum.ProductionOrder, docEntry, order.DocumentNumber, 0, 1));
+                procurement = myClient.Send("rows " + orders + " ORCMGrid");
+                myClient.Send("close " + orders);
+            }
+            finally { myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOFromProduction = fromProduction); }
+
+            Assert.Contains("| " + material + " | " + material + " | 12 |", rows); // the component line: 4 per product, 3 products
+            BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow bought = myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, myKey).Cast<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow>().Single();
+            Assert.Equal(material, bought.ItemCode);
+            Assert.Equal(12m, bought.Quantity);
+            Assert.Equal(docEntry, bought.TopProductionOrderDocEntry);
+            Assert.Equal(0, bought.TopOrderDocLine);
+            Assert.Contains("| " + material + " |", procurement);
+        }
+
+        /// <summary>
         /// A material of the item's tree planned MTO too is bought for the picked line: its reference names the top sales order line and the
         /// item's recommendation as its parent, and the line's procurement orders (go-to BXMTOPR) list it.
         /// </summary>

@@ -488,13 +488,18 @@ namespace ValmeTor.BusinessServiceFramework
                 BxPPSDataSet.VVOrderTypeEnum.ot_SalesOrder, docEntry, lineNumber, itemCode, customer, project, dateFrom, dateTo);
         }
 
-        /// <summary>The planned and released production orders for the MTO picker (see the sales order lines).</summary>
+        /// <summary>
+        /// The item lines of the planned and released production orders for the MTO picker (see the sales order lines): a production order's
+        /// top order line is its component line, which the MTO run plans (ProdOrderLineGetByDocEntryAndDocLine).
+        /// </summary>
         public BxPPSDataSet.TopOrdersLinesForPickerDataTable ProductionOrders_QueryForPicker(BxDBConnectionParams dbParams, bool isPPSRunning, int docEntry, int lineNumber, string itemCode,
             string customer, string project, DateTime dateFrom, DateTime dateTo)
         {
-            return Picker(dbParams, "SELECT w.[DocEntry], 0, w.[DocNum], w.[ItemCode], w.[ProdName], w.[PlannedQty] - w.[CmpltQty], w.[DueDate], w.[CardCode], c.[CardName], w.[Project], w.[Warehouse], 0, "
-                + PickerItemColumns + ", NULL, NULL FROM [OWOR] w LEFT JOIN [OCRD] c ON c.[CardCode] = w.[CardCode] LEFT JOIN [OITM] i ON i.[ItemCode] = w.[ItemCode] WHERE w.[Status] IN ('P', 'R')",
-                "w.[ItemCode]", "w.[CardCode]", "w.[Project]", "w.[DueDate]", "w.[DocEntry]", null,
+            return Picker(dbParams, "SELECT w.[DocEntry], l.[LineNum], w.[DocNum], l.[ItemCode], i.[ItemName], l.[PlannedQty] - l.[IssuedQty], w.[DueDate], w.[CardCode], c.[CardName], w.[Project], l.[wareHouse], 0, "
+                + PickerItemColumns + ", NULL, NULL FROM [OWOR] w JOIN [WOR1] l ON l.[DocEntry] = w.[DocEntry] LEFT JOIN [OCRD] c ON c.[CardCode] = w.[CardCode] "
+                + "LEFT JOIN [OITM] i ON i.[ItemCode] = l.[ItemCode] WHERE w.[Status] IN ('P', 'R') AND l.[ItemType] = 4 "
+                + "AND COALESCE(l.[U_BXPRowTy], 0) <> " + (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation,
+                "l.[ItemCode]", "w.[CardCode]", "w.[Project]", "w.[DueDate]", "w.[DocEntry]", "l.[LineNum]",
                 BxPPSDataSet.VVOrderTypeEnum.ProductionOrder, docEntry, lineNumber, itemCode, customer, project, dateFrom, dateTo);
         }
 

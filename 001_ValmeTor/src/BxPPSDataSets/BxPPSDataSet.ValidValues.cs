@@ -283,7 +283,7 @@ namespace BxPPSDataSets
             GeneratesBaseRequirement = 9,
             Material = 10,
             MaterialCreateChild = 11,
-            MaterialSelfIssue = 12,
+            MaterialSelfIssue = Material, // an existing production order's material line (DataCollector), as a planned one's (ProdOrderRPTreeNode)
             MinimalStockLevel = 13,
             Operation = 14,
             PO = 15,
@@ -353,7 +353,7 @@ namespace BxPPSDataSets
             vmptTransferReservation = 74,
             Plans = SalesOrderProduct,
             ProductionItems = ProdOrder,
-            ProductionOrders = Material, // a production order's material line (ProdOrderRPTreeNode), the requirement a material's recommendation covers
+            ProductionOrders = Material, // a production order's material line, the requirement a material's recommendation covers
             ProductionResources = 78,
             PurchaseItems = PurchaseOrderLine,
             PurchaseItemsNotPlanning = 80,
