@@ -236,6 +236,38 @@ namespace SAPBusinessOne
             finally { company.Disconnect(); }
         }
 
+        /// <summary>Data menu Close (or Cancel) of a shown document: the document is closed (canceled) through the DI API and shown again.</summary>
+        private void CloseDocument(FormHost f, bool cancel)
+        {
+            string key = ((DBDataSourceHost)f.DataSources.DBDataSources.Item(theRecords[f.TypeEx][0])).GetValue("DocEntry", 0);
+            var company = (SAPbobsCOM.Company)myApp.DICompanyFactory();
+            try
+            {
+                var doc = (SAPbobsCOM.Documents)company.GetBusinessObject(theDocuments[f.TypeEx]);
+                if (!doc.GetByKey(int.Parse(key)) || (cancel ? doc.Cancel() : doc.Close()) != 0)
+                {
+                    myApp.StatusBar.SetText(company.GetLastErrorDescription(), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    return;
+                }
+            }
+            finally { company.Disconnect(); }
+            LoadRecord(f, key);
+        }
+
+        /// <summary>Data menu Duplicate of a shown document: add mode showing a copy of its header and lines (user fields too), with no number and today's date.</summary>
+        private void DuplicateDocument(FormHost f)
+        {
+            var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item(theRecords[f.TypeEx][0]);
+            var matrix = (MatrixHost)f.ItemsHost.Get(LinesMatrix(f.TypeEx)).Specific;
+            matrix.FlushToDataSource();
+            f.Mode = BoFormMode.fm_ADD_MODE;
+            head.SetValue("DocEntry", 0, "");
+            head.SetValue("DocNum", 0, "");
+            head.SetValue("DocDate", 0, DateTime.Today.ToString("yyyyMMdd"));
+            matrix.LoadFromDataSource();
+            matrix.AddRow(1);
+        }
+
         /// <summary>A BoM (header and matrix 3 lines) added or updated through the DI API.</summary>
         private string WriteProductTree(FormHost f, bool update)
         {
@@ -438,6 +470,8 @@ namespace SAPBusinessOne
             else if (uid == "1282") { active.Mode = BoFormMode.fm_ADD_MODE; NewRecord(active); }
             else if (uid == "1304" && myReports.ContainsKey(active.UniqueID)) ListRecommendations(active, myReports[active.UniqueID]);
             else if (uid == "1284" && active.TypeEx == "65211") CancelProductionOrder(active);
+            else if ((uid == "1284" || uid == "1286") && theDocuments.ContainsKey(active.TypeEx) && theRecords.ContainsKey(active.TypeEx) && active.Mode == BoFormMode.fm_OK_MODE) CloseDocument(active, uid == "1284");
+            else if (uid == "1287" && theDocuments.ContainsKey(active.TypeEx) && theRecords.ContainsKey(active.TypeEx) && active.Mode == BoFormMode.fm_OK_MODE) DuplicateDocument(active);
         }
 
         /// <summary>Data > Cancel on a production order shown in OK mode: once the user confirms, the DI API cancels it and the form shows it again.</summary>

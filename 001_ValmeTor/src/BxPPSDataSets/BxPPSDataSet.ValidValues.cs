@@ -283,7 +283,7 @@ namespace BxPPSDataSets
             GeneratesBaseRequirement = 9,
             Material = 10,
             MaterialCreateChild = 11,
-            MaterialSelfIssue = 12,
+            MaterialSelfIssue = Material, // an existing production order's material line (DataCollector), as a planned one's (ProdOrderRPTreeNode)
             MinimalStockLevel = 13,
             Operation = 14,
             PO = 15,
@@ -353,7 +353,7 @@ namespace BxPPSDataSets
             vmptTransferReservation = 74,
             Plans = SalesOrderProduct,
             ProductionItems = ProdOrder,
-            ProductionOrders = 77,
+            ProductionOrders = Material, // a production order's material line, the requirement a material's recommendation covers
             ProductionResources = 78,
             PurchaseItems = PurchaseOrderLine,
             PurchaseItemsNotPlanning = 80,
@@ -829,6 +829,7 @@ namespace BxPPSDataSets
             [VVCode("C")] Closed = 1,
             BOSIO_O = Closed, // an order no longer open (the missing parts report passes over its lines)
             usp_Released = Open,
+            [VVCode("C")] Closed = 1,
         }
 
         public enum VVSerialBatchEnum
