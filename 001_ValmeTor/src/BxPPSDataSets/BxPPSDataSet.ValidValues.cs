@@ -829,7 +829,6 @@ namespace BxPPSDataSets
             [VVCode("C")] Closed = 1,
             BOSIO_O = Closed, // an order no longer open (the missing parts report passes over its lines)
             usp_Released = Open,
-            [VVCode("C")] Closed = 1,
         }
 
         public enum VVSerialBatchEnum
