@@ -274,8 +274,8 @@ namespace ValmeTor.BusinessServiceFramework.MRP
         public void FreeUnavailability(BxPPSDataSet.ResourceAllocationRow row, BxIADONETTransaction tx)
         {
             // The unavailability interval runs from start date plus start time to end date plus
-            // end time; a segment counts as overlapping when it touches this interval, endpoints
-            // included.
+            // end time; a segment counts as overlapping when it shares time with this interval (a
+            // segment that only touches it, such as an order's allocation ending at its start, stays).
             DateTime unavailabilityStart = BxCoreUtility.JoinDateTimeComposite(row.DateFrom, row.TimeFrom);
             DateTime unavailabilityEnd = BxCoreUtility.JoinDateTimeComposite(row.DateTo, row.TimeTo);
 
@@ -286,7 +286,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
 
             foreach (ResourceCapacitySegmentManagerBase.CapacitySegment capSeg in capSegsList)
             {
-                if (capSeg.FromDateTime <= unavailabilityEnd && unavailabilityStart <= capSeg.ToDateTime && !capSeg.IsFree) 
+                if (capSeg.FromDateTime < unavailabilityEnd && unavailabilityStart < capSeg.ToDateTime && !capSeg.IsFree) 
                 {
                     // Uses the row amount, unlike the other free paths, which always use 1.
                     AddToFreeCapacitySegment(capSeg, row.Amount);
