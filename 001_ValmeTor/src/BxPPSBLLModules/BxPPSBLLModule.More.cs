@@ -109,10 +109,16 @@ namespace BxPPSBLLModules
         public BxPPSDataSet.ResourceAllocationDataTable ResourceAllocationQueryForUnavability(BxDBConnectionParams dbParams, string resourceCode, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, DateTime dateFrom, DateTime dateTo)
         {
             BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
-            return Fill(dbParams, table, And(Q(table.AllocationTypeColumn) + " = @0", Q(table.ResourceTypeColumn) + " = @1",
+            Fill(dbParams, table, And(Q(table.AllocationTypeColumn) + " = @0", Q(table.ResourceTypeColumn) + " = @1",
                     string.IsNullOrEmpty(resourceCode) ? null : Q(ResourceCodeColumn(table, resourceType)) + " = @2",
                     BxCoreUtility.IsEmpty(dateFrom) ? null : Q(table.DateToColumn) + " >= @3", BxCoreUtility.IsEmpty(dateTo) ? null : Q(table.DateFromColumn) + " <= @4"),
                 AllocationOrder(table), BxPPSDataSet.VVAllocationTypeEnum.IsUnavailability, resourceType, resourceCode, dateFrom.Date, dateTo.Date);
+            foreach (BxPPSDataSet.ResourceAllocationRow row in table) // the list shows each reason's name
+            {
+                BxPPSDataSet.ReasonCodesRow reason = row.IsReasonCodeNull() ? null : ReasonCodeGetByCode(dbParams, row.ReasonCode);
+                row.ReasonNameTrans = reason == null ? "" : reason.Name;
+            }
+            return table;
         }
 
         public BxPPSDataSet.ProductTreeOperationResourceRequirementsDataTable ProductTreeOperationRequirementsQuery(BxDBConnectionParams dbParams, string where)
