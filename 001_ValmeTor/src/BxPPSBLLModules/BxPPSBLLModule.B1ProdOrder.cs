@@ -60,6 +60,11 @@ namespace BxPPSBLLModules
                 Fill(tx, t, where, orderBy, p.DateFrom, p.DateTo, p.ProductCodeFrom, p.ProductCodeTo, p.ProductionOrderFrom, p.ProductionOrderTo, p.SeriesFrom, p.SeriesTo,
                     p.SalesOrderFrom, p.SalesOrderTo, p.ProjectCodeFrom, p.ProjectCodeTo, statuses, BxPPSDataSet.VVProductionOrderAllocationStateEnum.Error, p.ItemGroup,
                     p.DocEntriesFilter, p.DocNumbersFilter, p.MTOScenario, p.CustomCode);
+                foreach (BxPPSDataSet.ProductionOrdersRow row in t) // the cockpit's grid shows the product's name
+                {
+                    BxPPSDataSet.ItemsRow item = ItemsGetByItemCode(dbParams, row.ItemNoSBO);
+                    row.ItemNameTrans = item == null ? "" : item.ItemNameSBO;
+                }
                 BxPPSDataObjectSet.ProductionOrdersObjectList orders = ToObjects(t);
                 if (p.WithLines && orders.Count > 0)
                 {
