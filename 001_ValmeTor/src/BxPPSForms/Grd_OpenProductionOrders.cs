@@ -119,10 +119,10 @@ namespace ValmeTor.BxPPSForms
 		#region Calculated properties for DateTimeDataLength
 		private const string CDF_MONTHNAMES = "MMMM";
 	    /// <summary>
-	    /// Width for combined date and time text. With month names in the format, the "MMMM" token
-	    /// is swapped for the length of the longest month name in the current culture. For example,
-	    /// "dd MMMM yyyy" (12 characters) with a 9-letter longest name and an "HH:mm" time format
-	    /// gives 12 - 4 + 9 + 5 = 22.
+	    /// Width for combined date and time text (the date, a space and the time). With month names in
+	    /// the format, the "MMMM" token is swapped for the length of the longest month name in the
+	    /// current culture. For example, "dd MMMM yyyy" (12 characters) with a 9-letter longest name
+	    /// and an "HH:mm" time format gives 12 - 4 + 9 + 1 + 5 = 23.
 	    /// </summary>
 	    protected int DateTimeDataLength
 		{
@@ -131,10 +131,10 @@ namespace ValmeTor.BxPPSForms
                 if (App.ServiceManager.OpenBxSBOValueFormater().GetDateFormat().Contains(CDF_MONTHNAMES))
 	            {
                     int monthNameLength = System.Globalization.DateTimeFormatInfo.CurrentInfo.MonthNames.OrderByDescending(s => s.Length).First().Length;
-                    return App.ServiceManager.OpenBxSBOValueFormater().GetDateFormat().Length - CDF_MONTHNAMES.Length + monthNameLength + App.ServiceManager.OpenBxSBOValueFormater().GetTimeFormat().Length;
+                    return App.ServiceManager.OpenBxSBOValueFormater().GetDateFormat().Length - CDF_MONTHNAMES.Length + monthNameLength + 1 + App.ServiceManager.OpenBxSBOValueFormater().GetTimeFormat().Length;
 	            }
                 else
-                    return App.ServiceManager.OpenBxSBOValueFormater().GetDateFormat().Length + App.ServiceManager.OpenBxSBOValueFormater().GetTimeFormat().Length;
+                    return App.ServiceManager.OpenBxSBOValueFormater().GetDateFormat().Length + 1 + App.ServiceManager.OpenBxSBOValueFormater().GetTimeFormat().Length;
 			}
 		}
 		#endregion
