@@ -4,6 +4,7 @@ using BxDALInterfaces;
 using BxPPS_BLL;
 using BxPPSBLLModules;
 using BxPPSDataSets;
+using BxPPSDataSets.DataObjects;
 using Xunit;
 
 namespace AddOnServices.Tests
@@ -64,6 +65,40 @@ namespace AddOnServices.Tests
             HostWithAddOn.Wait(() => module.ProdOrderGetByDocEntry(myParams, docEntry).ProductionOrderStatusSBO == BxPPSDataSet.VVProductionOrderStatusEnum.Released,
                 60, "the order stayed planned");
             myClient.Send("close " + form);
+        }
+
+        /// <summary>The cockpit's grid rows of a released order of BIKE allocated on a new work center, loaded by its number; the order.</summary>
+        private string LoadAllocatedOrder(out BxPPSDataObjectSet.ProductionOrdersObjectRow order)
+        {
+            int docEntry = myPlanning.AddReleasedOrderWithOperation(myPlanning.AddWorkCenterWithShifts());
+            var statistics = new ValmeTor.BusinessServiceFramework.MRP.BxPPSMRPStatistics(myClient.AddOn.DIApplication, false);
+            myClient.AddOn.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, myClient.AddOn, false, ref statistics);
+            order = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().ProdOrderGetByDocEntry(myParams, docEntry);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ProductionOrderAllocationManagement());
+            myClient.Send("click " + form + " BXRLSD");
+            myClient.Send("set " + form + " BXPOF " + order.DocumentNumberSBO);
+            myClient.Send("set " + form + " BXPOT " + order.DocumentNumberSBO);
+            myClient.Send("click " + form + " BTLOAD");
+            string rows = myClient.Send("rows " + form + " GRDPLAPRO");
+            myClient.Send("close " + form);
+            return rows;
+        }
+
+        /// <summary>The cockpit's grid names each order's product.</summary>
+        [Fact]
+        public void GridNamesTheOrdersProduct()
+        {
+            BxPPSDataObjectSet.ProductionOrdersObjectRow order;
+            Assert.Contains("| BIKE | City bike |", LoadAllocatedOrder(out order));
+        }
+
+        /// <summary>The cockpit's grid shows the order's begin date and time whole (the time was cut to one digit of its minutes, so a recalculation that changed nothing ticked Changed).</summary>
+        [Fact]
+        public void GridShowsTheWholeBeginTime()
+        {
+            BxPPSDataObjectSet.ProductionOrdersObjectRow order;
+            string rows = LoadAllocatedOrder(out order);
+            Assert.Contains("| " + myClient.AddOn.ServiceManager.OpenBxSBOValueFormater().DateTimeToString(order.BeginDate, order.BeginTime) + " |", rows);
         }
     }
 }

@@ -129,5 +129,55 @@ namespace AddOnServices.Tests
             Assert.Contains(segments, s => !s.IsFree && !s.IsResourceAllocationCodeNull() && s.ResourceAllocationCode == row.Code);
             Assert.DoesNotContain(segments, s => !s.IsFree && (s.IsResourceAllocationCodeNull() || (s.ResourceAllocationCode != row.Code && s.ResourceAllocationCode != moved.Code)));
         }
+
+        /// <summary>The management form (BXPPSWUM) lists an unavailability with its reason's name.</summary>
+        [Fact]
+        public void ListNamesTheUnavailabilitysReason()
+        {
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            string workCenter = myPlanning.AddWorkCenterWithShifts(), reason = "R" + myPlanning.Key;
+            using (BxDALforADONET.BxADONETTransaction tx = new BxDALforADONET.BxADONETTransaction(myParams, false))
+            {
+                tx.ExecuteSQL("INSERT INTO [@BXPREASONCODES] (Code, Name) VALUES (@c, 'Maintenance')", "@c", reason);
+                tx.Commit();
+            }
+            DateTime day = DateTime.Today.AddDays(2);
+            BxPPSDataSet.ResourceAllocationRow row = Unavailability(workCenter, day, new BxTime(8, 0), day, new BxTime(10, 0));
+            row.ReasonCode = reason;
+            ResourceCapacitySegmentManagerBase.DoAddUnavailability(app, row);
+
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WCUnavailabilityManagement());
+            myClient.Send("set " + form + " UnavWCCd " + workCenter);
+            myClient.Send("click " + form + " UnavRfrs");
+            Assert.Contains("| " + reason + " | Maintenance |", myClient.Send("rows " + form + " UnavGrd"));
+            myClient.Send("close " + form);
+        }
+
+        /// <summary>Deleting an unavailability through the management form gives back only its own time: the allocation of an order that ends where it begins (or begins where it ends) keeps its segment.</summary>
+        [Fact]
+        public void DeletedUnavailabilityLeavesTheAdjacentOrdersSegmentTaken()
+        {
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            string workCenter = myPlanning.AddWorkCenterWithShifts();
+            int docEntry = myPlanning.AddReleasedOrderWithOperation(workCenter);
+            var statistics = new BxPPSMRPStatistics(app.DIApplication, false);
+            app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, app, false, ref statistics);
+            BxPPSDataSet.ResourceAllocationRow allocation = myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry })
+                .Cast<BxPPSDataSet.ResourceAllocationRow>().First(a => a.WorkCenterCode == workCenter);
+            DateTime end = BxCoreUtility.JoinDateTimeComposite(allocation.DateTo, allocation.TimeTo), start = BxCoreUtility.JoinDateTimeComposite(allocation.DateFrom, allocation.TimeFrom);
+            DateTime from = end.Hour < 21 ? end : start.AddMinutes(-30), to = from.AddMinutes(30); // half an hour right after the allocation, or before it at the shift's end
+            ResourceCapacitySegmentManagerBase.DoAddUnavailability(app, Unavailability(workCenter, from.Date, new BxTime(from.Hour, from.Minute), to.Date, new BxTime(to.Hour, to.Minute)));
+
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WCUnavailabilityManagement());
+            myClient.Send("set " + form + " UnavWCCd " + workCenter);
+            myClient.Send("click " + form + " UnavRfrs");
+            myClient.Send("select " + form + " UnavGrd 0");
+            myClient.Send("click " + form + " UnavDele");
+            Assert.DoesNotContain(" | " + workCenter + " | ", myClient.Send("rows " + form + " UnavGrd"));
+            myClient.Send("close " + form);
+            Assert.Contains(Segments(workCenter, allocation.DateFrom), s => !s.IsFree && !s.IsResourceAllocationCodeNull() && s.ResourceAllocationCode == allocation.Code);
+        }
     }
 }
