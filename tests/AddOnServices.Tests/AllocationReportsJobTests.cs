@@ -126,6 +126,20 @@ namespace AddOnServices.Tests
             Assert.True(myClient.Run(() => panel.Control.IsDisposed));
         }
 
+        /// <summary>Job scheduling control panel (BXPRESREP): the allocated order's operation bar names its product (the bar's text, colour, tool tip and item link read it).</summary>
+        [Fact]
+        public void JobSchedulingControlPanelNamesTheOperationsProduct()
+        {
+            int docEntry;
+            BxPPSMRPStatistics statistics;
+            AllocatedWorkCenter(out docEntry, out statistics);
+            BxLib.TxUserControlForm<GalnoVik.GalnoVikContainer> panel = null;
+            string form = myClient.Open(() => panel = new BxLib.TxUserControlForm<GalnoVik.GalnoVikContainer>(myClient.AddOn, BxLib.BxFormBorderStyle.None, "BXPJSCP", L.JobSchedulingControlPanel, 640, 500, null));
+            string product = myClient.Run(() => panel.Control.Data.Operations.Values.Where(o => o.ProductionOrderDocEntry == docEntry).Select(o => o.ProductCode + " (" + o.ProductName + ")").FirstOrDefault());
+            myClient.Send("close " + form);
+            Assert.Equal("BIKE (City bike)", product);
+        }
+
         [Fact]
         public void UsageChartOfReleasedAndPlannedOrdersCountsTheAllocatedHour()
         {

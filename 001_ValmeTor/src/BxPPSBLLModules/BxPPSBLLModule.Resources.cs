@@ -276,7 +276,19 @@ namespace BxPPSBLLModules
         public BxPPSDataSet.ResourceAllocationRow ResourceAllocationGetByCode(BxDBConnectionParams dbParams, string code)
         {
             BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
-            return First<BxPPSDataSet.ResourceAllocationRow>(Fill(dbParams, table, Q(table.CodeColumn) + " = @0", null, code));
+            BxPPSDataSet.ResourceAllocationRow row = First<BxPPSDataSet.ResourceAllocationRow>(Fill(dbParams, table, Q(table.CodeColumn) + " = @0", null, code));
+            // the operation (its item's name) and its order's product, which the job scheduling control panel shows on the allocation's bar
+            BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation = row == null || row.IsProductionOrderOperationIDNull() ? null : ProdOrderOperationGetByCode(dbParams, row.ProductionOrderOperationID);
+            if (operation != null)
+            {
+                BxPPSDataSet.ItemsRow item = ItemsGetByItemCode(dbParams, operation.OperationCode), product = ItemsGetByItemCode(dbParams, operation.MainProductCode);
+                row.OperationCodeTrans = operation.OperationCode;
+                row.OperationNameTrans = item == null ? "" : item.ItemNameSBO;
+                row.MainProductCodeTrans = operation.MainProductCode;
+                row.MainProductNameTrans = product == null ? "" : product.ItemNameSBO;
+                row.AcceptChanges();
+            }
+            return row;
         }
 
         public BxPPSDataSet.ResourceAllocationRow ResourceAllocationGetByCodeInner(BxIADONETTransaction tx, string code)
