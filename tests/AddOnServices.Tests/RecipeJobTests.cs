@@ -164,5 +164,33 @@ namespace AddOnServices.Tests
             Assert.Contains("BXGREEDT  it_GRID (2 rows)", items);
             myClient.Send("close " + form);
         }
+
+        /// <summary>J23: a recipe released onto a bill whose second line was an operation makes that line its material, no longer the operation (row type and BxID).</summary>
+        [Fact]
+        public void ReleaseOverAnOperationLineMakesItAMaterialLine()
+        {
+            string item = "RO" + myKey;
+            AddRecipe(item);
+            using (BxADONETTransaction tx = new BxADONETTransaction(myParams, false))
+            {
+                tx.ExecuteSQL("INSERT INTO [OITT] ([Code], [Qauntity]) VALUES (@p, 1)", "@p", item);
+                tx.ExecuteSQL("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity], [U_BXPRowType], [U_BXPBxID]) VALUES (@p, 0, 0, 'FRAME', 1, @m, @a), (@p, 1, 1, 'SCREW', 1, @o, @b)",
+                    "@p", item, "@m", (int)BxPPSDataSet.VVBOMRowTypeEnum.Material, "@a", "A" + myKey, "@o", (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation, "@b", "B" + myKey);
+                tx.Commit();
+            }
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_RecipeMassRelease());
+            myClient.Send("set " + form + " BXPRFR " + item);
+            myClient.Send("set " + form + " BXPRTO " + item);
+            myClient.Send("click " + form + " BXLOAD");
+            myClient.Send("select " + form + " BXGREMRE 0");
+            try { myClient.Send("click " + form + " BXRELBOM", 15); }
+            catch (TimeoutException) { } // released on a thread of the form, told after the client's prompt
+            HostWithAddOn.Wait(() => myModule.Recipe_QueryByItemCode(item).Released, 60, "recipe not released");
+            myClient.Send("close " + form);
+
+            Assert.Equal("WHEEL", Scalar("SELECT [Code] FROM [ITT1] WHERE [Father] = @p AND [ChildNum] = 1", "@p", item));
+            Assert.Equal((int)BxPPSDataSet.VVBOMRowTypeEnum.Material, Convert.ToInt32(Scalar("SELECT [U_BXPRowType] FROM [ITT1] WHERE [Father] = @p AND [ChildNum] = 1", "@p", item)));
+            Assert.NotEqual("B" + myKey, Convert.ToString(Scalar("SELECT [U_BXPBxID] FROM [ITT1] WHERE [Father] = @p AND [ChildNum] = 1", "@p", item)));
+        }
     }
 }

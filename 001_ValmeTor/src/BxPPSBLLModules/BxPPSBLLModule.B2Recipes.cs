@@ -155,7 +155,10 @@ namespace BxPPSBLLModules
                         continue;
                     }
                     BxPPSDataSet.RecipeLinesRow line = items[i];
+                    if (i < tree.Items.Count && tree.Items.ItemCode != line.ItemCode) // a kept line given another item is no longer the object (an operation) its BxID names
+                        tree.Items.UserFields.Fields.Item("U_BXPBxID").Value = "";
                     tree.Items.ItemCode = line.ItemCode;
+                    tree.Items.UserFields.Fields.Item("U_BXPRowType").Value = (int)(line.IsRowTypeNull() ? BxPPSDataSet.VVBOMRowTypeEnum.Material : line.RowType);
                     tree.Items.Quantity = (double)(line.IsQuantityNull() ? 0m : line.Quantity);
                 }
                 if ((exists ? tree.Update() : tree.Add()) != 0)
