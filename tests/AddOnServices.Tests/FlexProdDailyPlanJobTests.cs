@@ -102,5 +102,57 @@ namespace AddOnServices.Tests
             try { myClient.Send("close " + form, 30); }
             catch (TimeoutException) { myClient.Send("forms"); } // their allocation and message are told after the client's prompt
         }
+
+        /// <summary>Calculates the daily plan form's week and approves its first day with the reason; waits for the day's orders of BIKE to hold the quantity.</summary>
+        private void ApproveFirstDay(string form, string reason, string customCode, decimal quantity)
+        {
+            string preview = System.Text.RegularExpressions.Regex.Match(myClient.Send("click " + form + " DPPCalc"), @"form opened: (BXFPDPPW_\d+)").Groups[1].Value;
+            myClient.Send("set " + preview + " CHGRES " + reason);
+            try { myClient.Send("click " + preview + " DPPWApp", 15); }
+            catch (TimeoutException) { } // the orders are made on a thread of the preview, told after the client's prompt
+            HostWithAddOn.Wait(() => { using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+                return Convert.ToDecimal(tx.ExecuteScalar("SELECT COALESCE(SUM(PlannedQty), 0) FROM OWOR WHERE ItemCode = 'BIKE' AND U_BXPCustomCode = @c AND Status = 'P'", "@c", customCode)) == quantity; },
+                120, "the day's orders do not hold " + quantity);
+            foreach (System.Text.RegularExpressions.Match box in System.Text.RegularExpressions.Regex.Matches(myClient.Send("forms"), @"(BXERRDET_\d+)"))
+                myClient.Send("close " + box.Groups[1].Value);
+        }
+
+        /// <summary>A day approved again after its quantity changed cancels the day's planned order of the old quantity and makes one of the new (the old one stayed planned beside the new).</summary>
+        [Fact]
+        public void DayApprovedAgainAfterAChangeCancelsTheOldOrder()
+        {
+            string workCenter = myPlanning.AddWorkCenterWithShifts(), team = "T" + myPlanning.Key, reason = "R" + myPlanning.Key;
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO [@BXPEMPRESOURCE] (Code, Name, U_BXPIsActive) VALUES (@c, @c, 'Y')", "@c", team);
+                tx.ExecuteSQL("INSERT INTO [@BXPFPDAILYPLANCHANGEREASONS] (Code, Name) VALUES (@c, 'More orders')", "@c", reason);
+                tx.Commit();
+            }
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_FPDailyProductionPlan());
+            var random = new Random();
+            DateTime week;
+            do week = myWeek.AddDays(7 * random.Next(5, 500));   // a week no earlier run has plans in
+            while (myModule.FPDailyPlans_QueryByDateInterval(myParams, week, week.AddDays(7), false).Count > 0);
+            myClient.Send("set " + form + " DPPDtFr " + week.ToString("yyyyMMdd"));
+            myClient.Send("click " + form + " DPPLoad");
+            foreach (string cell in new[] { "AssemblyWorkCenter " + workCenter, "ItemCode BIKE", "NewQuantityProdUoMTrans 3", "TeamIdentifier " + team, "OrderingSequence 1" })
+                myClient.Send("setcell " + form + " DPPGrid " + cell.Replace(" ", " 0 "));
+            myClient.Send("click " + form + " 1");
+            string customCode = "FP" + myModule.FPDailyPlans_QueryByDateInterval(myParams, week.AddDays(-7), week.AddDays(14), false)
+                .Cast<BxPPSDataSet.FPDailyPlansRow>().Single(r => r.AssemblyWorkCenter == workCenter).Day.ToString("yyyyMMdd");
+            ApproveFirstDay(form, reason, customCode, 3m);
+
+            myClient.Send("click " + form + " DPPLoad");
+            myClient.Send("setcell " + form + " DPPGrid NewQuantityProdUoMTrans 0 5");
+            string save = System.Text.RegularExpressions.Regex.Match(myClient.Send("click " + form + " 1"), @"form opened: (BXFPDPPS_\d+)").Groups[1].Value;
+            myClient.Send("set " + save + " CHGRES " + reason);
+            myClient.Send("click " + save + " 1");
+            ApproveFirstDay(form, reason, customCode, 5m);
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+                Assert.Equal("3:C,5:P", string.Join(",", tx.Query("SELECT PlannedQty, Status FROM OWOR WHERE ItemCode = 'BIKE' AND U_BXPCustomCode = @c ORDER BY DocEntry", "@c", customCode)
+                    .Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToDecimal(r[0]).ToString("0.##") + ":" + r[1])));
+            try { myClient.Send("close " + form, 30); }
+            catch (TimeoutException) { myClient.Send("forms"); }
+        }
     }
 }

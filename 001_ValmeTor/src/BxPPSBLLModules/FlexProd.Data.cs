@@ -160,6 +160,36 @@ namespace BxPPSBLLModules
             return result;
         }
 
+        /// <summary>Cancels the planned production order, closes the released one (as the cockpit does through the DI API).</summary>
+        internal void FlexProdProductionOrderCloseOrCancel(int docEntry)
+        {
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(DBConnectionParams);
+            SAPbobsCOM.ProductionOrders document = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            try
+            {
+                int result = !document.GetByKey(docEntry) ? -1 : document.ProductionOrderStatus == SAPbobsCOM.BoProductionOrderStatusEnum.boposPlanned ? document.Cancel()
+                    : UpdateStatus(document, SAPbobsCOM.BoProductionOrderStatusEnum.boposClosed);
+                if (result != 0)
+                {
+                    int code;
+                    string text;
+                    company.GetLastError(out code, out text);
+                    throw new Exception(docEntry + ": " + code + " - " + text);
+                }
+            }
+            finally
+            {
+                if (System.Runtime.InteropServices.Marshal.IsComObject(document))
+                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(document);
+            }
+        }
+
+        private static int UpdateStatus(SAPbobsCOM.ProductionOrders document, SAPbobsCOM.BoProductionOrderStatusEnum status)
+        {
+            document.ProductionOrderStatus = status;
+            return document.Update();
+        }
+
         /// <summary>
         /// Adds a planned standard production order through the DI API (its lines from the item's bill
         /// of materials) with the custom code and parent order; returns its doc entry.

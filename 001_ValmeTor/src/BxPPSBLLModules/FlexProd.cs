@@ -405,7 +405,11 @@ namespace BxPPSBLLModules
                     kept.Add(key.Key);
                 else
                     foreach (var order in orders)
-                        Try(errorsList, () => containerForDelegates.CloseOrCancelProductionOrderByDocEntry(order.Item1));
+                        Try(errorsList, () =>
+                        {
+                            myModule.FlexProdProductionOrderCloseOrCancel(order.Item1); // the delegate only releases the allocations of a closed or cancelled order
+                            containerForDelegates.CloseOrCancelProductionOrderByDocEntry(order.Item1);
+                        });
             }
             containerForDelegates.IncrementProgressBar();
 
