@@ -67,6 +67,26 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
         }
 
+        /// <summary>The cockpit's grid row of a recalculated order keeps its product's name.</summary>
+        [Fact]
+        public void RecalculatedRowKeepsTheProductsName()
+        {
+            int docEntry = myPlanning.AddReleasedOrderWithOperation(myPlanning.AddWorkCenterWithShifts(), status: SAPbobsCOM.BoProductionOrderStatusEnum.boposPlanned);
+            int docNum = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().ProdOrderGetByDocEntry(myParams, docEntry).DocumentNumberSBO;
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ProductionOrderAllocationManagement());
+            myClient.Send("click " + form + " BXPLND");
+            myClient.Send("set " + form + " BXPOF " + docNum);
+            myClient.Send("set " + form + " BXPOT " + docNum);
+            myClient.Send("click " + form + " BTLOAD");
+            myClient.Send("setcell " + form + " GRDPLAPRO COLSEL 0 Y");
+            try { myClient.Send("click " + form + " BTRECALC", 15); }
+            catch (TimeoutException) { } // the recalculation's thread reports after the client's prompt
+            string rows = null;
+            HostWithAddOn.Wait(() => (rows = myClient.Send("rows " + form + " GRDPLAPRO")).Contains("0 | N | "), 60, "the row was not recalculated"); // a recalculated row is unticked
+            myClient.Send("close " + form);
+            Assert.Contains("| BIKE | City bike |", rows);
+        }
+
         /// <summary>The cockpit's grid rows of a released order of BIKE allocated on a new work center, loaded by its number; the order.</summary>
         private string LoadAllocatedOrder(out BxPPSDataObjectSet.ProductionOrdersObjectRow order)
         {

@@ -81,7 +81,10 @@ namespace BxPPSBLLModules
         /// <paramref name="forUpdate"/> is not needed here.</summary>
         public BxPPSDataObjectSet.ProductionOrdersObjectRow ProdOrderGetByDocEntryWithProdOrderLineInner(object dal, BxIADONETTransaction tx, int docEntry, bool forUpdate)
         {
-            return OrdersByDocEntries(tx, new[] { docEntry }, true).FirstOrDefault();
+            BxPPSDataObjectSet.ProductionOrdersObjectRow order = OrdersByDocEntries(tx, new[] { docEntry }, true).FirstOrDefault();
+            if (order != null) // the cockpit's grid shows the recalculated order's product name from it
+                order.ItemNameTrans = Convert.ToString(Scalar(tx, "SELECT [ItemName] FROM [OITM] WHERE [ItemCode] = @0", order.ItemNoSBO));
+            return order;
         }
 
         public BxPPSDataObjectSet.ProductionOrders_LinesObjectRow ProdOrderLinesQueryByDocEntryAndLine(BxDBConnectionParams dbParams, int docEntry, int lineNumber)
