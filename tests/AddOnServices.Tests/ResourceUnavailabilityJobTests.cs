@@ -179,5 +179,35 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
             Assert.Contains(Segments(workCenter, allocation.DateFrom), s => !s.IsFree && !s.IsResourceAllocationCodeNull() && s.ResourceAllocationCode == allocation.Code);
         }
+
+        /// <summary>Report conflicts (BXPPSWUM) names the reason of the unavailability an order's allocation conflicts with.</summary>
+        [Fact]
+        public void ReportedConflictNamesTheUnavailabilitysReason()
+        {
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            string workCenter = myPlanning.AddWorkCenterWithShifts(), reason = "Q" + myPlanning.Key;
+            int docEntry = myPlanning.AddReleasedOrderWithOperation(workCenter);
+            var statistics = new BxPPSMRPStatistics(app.DIApplication, false);
+            app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, app, false, ref statistics);
+            using (BxDALforADONET.BxADONETTransaction tx = new BxDALforADONET.BxADONETTransaction(myParams, false))
+            {
+                tx.ExecuteSQL("INSERT INTO [@BXPREASONCODES] (Code, Name) VALUES (@c, 'Repair')", "@c", reason);
+                tx.Commit();
+            }
+            BxPPSDataSet.ResourceAllocationRow allocation = myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry })
+                .Cast<BxPPSDataSet.ResourceAllocationRow>().First(a => a.WorkCenterCode == workCenter);
+            DateTime half = BxCoreUtility.JoinDateTimeComposite(allocation.DateFrom, allocation.TimeFrom).AddMinutes(30);
+            BxPPSDataSet.ResourceAllocationRow row = Unavailability(workCenter, allocation.DateFrom, allocation.TimeFrom, half.Date, new BxTime(half.Hour, half.Minute));
+            row.ReasonCode = reason;
+            ResourceCapacitySegmentManagerBase.DoAddUnavailability(app, row);
+
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WCUnavailabilityManagement());
+            string conflicts = System.Text.RegularExpressions.Regex.Match(myClient.Send("click " + form + " UnavReCo"), @"form opened: (BXPPSRAC_\d+)").Groups[1].Value;
+            string rows = myClient.Send("rows " + conflicts + " RACgrid");
+            myClient.Send("close " + conflicts);
+            myClient.Send("close " + form);
+            Assert.Contains("| " + reason + " | Repair", rows);
+        }
     }
 }

@@ -391,9 +391,13 @@ namespace ValmeTor.BusinessServiceFramework
                 + (int)BxPPSDataSet.VVAllocationTypeEnum.IsUnavailability, null);
             BxPPSDataSet.ResourceAllocationDataTable conflicts = new BxPPSDataSet.ResourceAllocationDataTable();
             foreach (BxPPSDataSet.ResourceAllocationRow unavailability in unavailabilities)
+            {
+                BxPPSDataSet.ReasonCodesRow reason = unavailability.IsReasonCodeNull() ? null : ReasonCodeGetByCode(dbParams, unavailability.ReasonCode);
+                unavailability.ReasonNameTrans = reason == null ? "" : reason.Name; // the conflicts form shows it beside the reason code
                 foreach (BxPPSDataSet.ResourceAllocationRow row in ResourceAllocationQueryAllocationConflictForProposedAllocation(dbParams, unavailability, true))
                     if (conflicts.FindByCode(row.Code) == null)
                         conflicts.ImportRow(row);
+            }
             return conflicts;
         }
     }
