@@ -81,7 +81,10 @@ namespace BxPPSBLLModules
         /// <paramref name="forUpdate"/> is not needed here.</summary>
         public BxPPSDataObjectSet.ProductionOrdersObjectRow ProdOrderGetByDocEntryWithProdOrderLineInner(object dal, BxIADONETTransaction tx, int docEntry, bool forUpdate)
         {
-            return OrdersByDocEntries(tx, new[] { docEntry }, true).FirstOrDefault();
+            BxPPSDataObjectSet.ProductionOrdersObjectRow order = OrdersByDocEntries(tx, new[] { docEntry }, true).FirstOrDefault();
+            if (order != null) // the cockpit's grid shows the recalculated order's product name from it
+                order.ItemNameTrans = Convert.ToString(Scalar(tx, "SELECT [ItemName] FROM [OITM] WHERE [ItemCode] = @0", order.ItemNoSBO));
+            return order;
         }
 
         public BxPPSDataObjectSet.ProductionOrders_LinesObjectRow ProdOrderLinesQueryByDocEntryAndLine(BxDBConnectionParams dbParams, int docEntry, int lineNumber)
@@ -109,10 +112,16 @@ namespace BxPPSBLLModules
         public BxPPSDataSet.ResourceAllocationDataTable ResourceAllocationQueryForUnavability(BxDBConnectionParams dbParams, string resourceCode, BxPPSDataSet.VVOperationResourceTypeEnum resourceType, DateTime dateFrom, DateTime dateTo)
         {
             BxPPSDataSet.ResourceAllocationDataTable table = new BxPPSDataSet.ResourceAllocationDataTable();
-            return Fill(dbParams, table, And(Q(table.AllocationTypeColumn) + " = @0", Q(table.ResourceTypeColumn) + " = @1",
+            Fill(dbParams, table, And(Q(table.AllocationTypeColumn) + " = @0", Q(table.ResourceTypeColumn) + " = @1",
                     string.IsNullOrEmpty(resourceCode) ? null : Q(ResourceCodeColumn(table, resourceType)) + " = @2",
                     BxCoreUtility.IsEmpty(dateFrom) ? null : Q(table.DateToColumn) + " >= @3", BxCoreUtility.IsEmpty(dateTo) ? null : Q(table.DateFromColumn) + " <= @4"),
                 AllocationOrder(table), BxPPSDataSet.VVAllocationTypeEnum.IsUnavailability, resourceType, resourceCode, dateFrom.Date, dateTo.Date);
+            foreach (BxPPSDataSet.ResourceAllocationRow row in table) // the list shows each reason's name
+            {
+                BxPPSDataSet.ReasonCodesRow reason = row.IsReasonCodeNull() ? null : ReasonCodeGetByCode(dbParams, row.ReasonCode);
+                row.ReasonNameTrans = reason == null ? "" : reason.Name;
+            }
+            return table;
         }
 
         public BxPPSDataSet.ProductTreeOperationResourceRequirementsDataTable ProductTreeOperationRequirementsQuery(BxDBConnectionParams dbParams, string where)
