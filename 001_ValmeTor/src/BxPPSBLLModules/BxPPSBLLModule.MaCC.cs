@@ -228,6 +228,11 @@ namespace BxPPSBLLModules
         /// </summary>
         public void MaCCCostAmountUpdate(BxDBConnectionParams dbParams, BxPPSDataSet.MaCCCostAmountRow.ParentEnum parent, string parentKey, BxPPSDataObjectSet.MaCCCostAmountObjectList costAmounts)
         {
+            InTransaction(dbParams, tx => MaCCCostAmountUpdate(tx, parent, parentKey, costAmounts));
+        }
+
+        private static void MaCCCostAmountUpdate(BxIADONETTransaction tx, BxPPSDataSet.MaCCCostAmountRow.ParentEnum parent, string parentKey, BxPPSDataObjectSet.MaCCCostAmountObjectList costAmounts)
+        {
             BxPPSDataSet.MaCCCostAmountDataTable table = new BxPPSDataSet.MaCCCostAmountDataTable();
             DataColumn parentColumn = CostAmountParentColumn(table, parent);
             if (costAmounts != null)
@@ -239,11 +244,8 @@ namespace BxPPSBLLModules
                 if (!row.IsNull(table.CodeColumn) && row.Code != TEMP_CODE)
                     kept.Add(row.Code);
             }
-            InTransaction(dbParams, tx =>
-            {
-                Execute(tx, "DELETE FROM " + Q(table) + " WHERE " + Q(parentColumn) + " = @0" + (kept.Count > 0 ? " AND " + Q(table.CodeColumn) + " NOT IN (@1)" : ""), parentKey, kept);
-                Save(tx, table);
-            });
+            Execute(tx, "DELETE FROM " + Q(table) + " WHERE " + Q(parentColumn) + " = @0" + (kept.Count > 0 ? " AND " + Q(table.CodeColumn) + " NOT IN (@1)" : ""), parentKey, kept);
+            Save(tx, table);
         }
 
         #endregion

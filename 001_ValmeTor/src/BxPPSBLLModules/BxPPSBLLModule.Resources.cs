@@ -130,13 +130,14 @@ namespace BxPPSBLLModules
                 CopyRows((DataTable)featuresToAddOrUpdate, links, false, "Resource", resourceColumn);
             if (featuresToDelete != null)
                 CopyRows((DataTable)featuresToDelete, unlinks, true, "Resource", resourceColumn);
-            BxPPSDataSet.MaCCCostAmountDataTable costs = null;
-            if (costAmounts != null)
+            // the cost amounts (a work center's) belong to the resource
+            string costOwner = costAmounts == null ? null : table.Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted).Select(r => Convert.ToString(r["Code"])).FirstOrDefault();
+            InTransaction(dbParams, tx =>
             {
-                costs = new BxPPSDataSet.MaCCCostAmountDataTable();
-                costAmounts.SaveToDataTableWithAllProperties(costs);
-            }
-            InTransaction(dbParams, tx => Save(tx, table, links, unlinks, costs));
+                Save(tx, table, links, unlinks);
+                if (costOwner != null)
+                    MaCCCostAmountUpdate(tx, BxPPSDataSet.MaCCCostAmountRow.ParentEnum.WorkCenter, costOwner, costAmounts);
+            });
             if (resources != null)
                 resources.AcceptChanges();
         }
