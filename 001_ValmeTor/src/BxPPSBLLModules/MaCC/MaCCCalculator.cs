@@ -208,7 +208,8 @@ namespace BxPPSBLLModules.MaCC
                                 line.ProductionOrdersOperation.SetupTimeInSeconds, line.ProductionOrdersOperation.JobTimeInSeconds * quantity / Math.Max(1, line.ProductionOrdersOperation.TimeBase),
                                 line.ProductionOrdersOperation.TeardownTimeInSeconds, Cycles(quantity, line.ProductionOrdersOperation.OperationQuantity), quantity,
                                 line.ProductionOrdersOperation.ResourceRequirements.FindRowByResourceTypeWorkCenter()?.PreferredWorkCenter,
-                                null, line.ProductionOrdersOperation.CostAmounts, BxPPSDataSet.MaCCCostAmountRow.ParentEnum.ProdOrder, line.ProductionOrdersOperation.IsOutsourced);
+                                line.ProfitCenter, line.ProductionOrdersOperation.CostAmounts, BxPPSDataSet.MaCCCostAmountRow.ParentEnum.ProdOrder, line.ProductionOrdersOperation.IsOutsourced,
+                                line.ProductionOrdersOperation.ResourceRequirements.Select(r => r.Feature).Where(f => !string.IsNullOrEmpty(f)));
                         else if (line.RowType != BxPPSDataSet.VVBOMRowTypeEnum.Operation)
                             AddMaterialLine(result, hierarchy, line.ItemNoSBO, line.PlannedQuantitySBO, line.RowType, job);
                     }

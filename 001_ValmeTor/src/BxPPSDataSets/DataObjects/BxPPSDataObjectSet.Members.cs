@@ -576,6 +576,7 @@ namespace BxPPSDataSets.DataObjects
             public string OperationReference { get; set; }
             public decimal PlannedQuantitySBO { get; set; }
             public ProductionOrderOperationObjectRow ProductionOrdersOperation { get; set; }
+            public string ProfitCenter { get; set; }
             public BxPPSDataSet.VVBOMRowTypeEnum RowType { get; set; }
             public int VisualOrderSBO { get; set; }
             public string WarehouseSBO { get; set; }
