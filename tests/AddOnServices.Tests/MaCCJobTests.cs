@@ -496,5 +496,79 @@ namespace AddOnServices.Tests
             item.PriceList.SetCurrentLine(0);
             Assert.Equal(90.0, item.PriceList.Price);
         }
+    
+        /// <summary>
+        /// J69 (production order GoTo BXPCPRO, as the client sends it): pulled from the routing, the cost amounts of the
+        /// operation's resource feature (CTM 1 per job hour) and of its line's profit center (PC: CTO 1 per piece, 5 fix)
+        /// count, as in the bill's calculation: machine 10 + 60 + 60, manufacturing cost 80 x 1.1 + 130 + 6 + 10.
+        /// </summary>
+        [Fact]
+        public void ProductionOrderFromTheRoutingCountsItsOperationsFeatureAndProfitCenter()
+        {
+            MakeProduct(null);
+            SetCostAmount(BxPPSDataSet.MaCCCostAmountRow.ParentEnum.ResourceFeature, "F" + myKey, "CTM" + myKey, 0m, 1m, 0m, 0m);
+            int operationID = Math.Abs(("X" + myKey).GetHashCode() % 1000000000) + 1;
+            SAPbobsCOM.ProductionOrders document = (SAPbobsCOM.ProductionOrders)myCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            document.ItemNo = Product;
+            document.PlannedQuantity = 3;
+            document.Lines.ItemNo = "M1" + myKey;
+            document.Lines.PlannedQuantity = 5;
+            document.Lines.Add();
+            document.Lines.ItemNo = "M2" + myKey;
+            document.Lines.PlannedQuantity = 12;
+            document.Lines.Add();
+            document.Lines.ItemNo = "OP" + myKey;
+            document.Lines.PlannedQuantity = 3;
+            document.Lines.UserFields.Fields.Item("U_BXPRowTy").Value = (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation;
+            document.Lines.UserFields.Fields.Item("U_BXPBxID").Value = operationID;
+            document.Lines.UserFields.Fields.Item("U_BXPProfitCenter").Value = "PC" + myKey;
+            Assert.Equal(0, document.Add());
+            int docEntry = int.Parse(myCompany.GetNewObjectKey());
+            BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation = new BxPPSDataObjectSet.ProductionOrderOperationObjectRow
+            {
+                Code = operationID.ToString(), Name = operationID.ToString(), ProductionOrderDocEntry = docEntry, OperationCode = "OP" + myKey,
+                PlannedQuantity = 3m, SetupTimeInSeconds = 600m, JobTimeInSeconds = 1200m, TimeBase = 1m
+            };
+            operation.ResourceRequirements.Add(new BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectRow
+            {
+                Code = myModule.TempCode, Name = myModule.TempCode, Feature = "F" + myKey, OperationCode = "OP" + myKey,
+                ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, ProductionOrderDocEntry = docEntry
+            });
+            myModule.ProductionOrderOperationCreateOrUpdate(myParams, new BxPPSDataObjectSet.ProductionOrderOperationObjectList { operation }, true, true, false);
+
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_MaCCProductionOrderCalculationParameters(docEntry));
+            string opened;
+            try { opened = myClient.Send("click " + form + " BXPMCalc", 10); }
+            catch (TimeoutException e) { opened = e.Message; } // the result form is told after the client's prompt
+            string result = Regex.Match(opened, @"form opened: (\S+) \(type BXPMCCRP\)").Groups[1].Value;
+            string lines = myClient.Send("rows " + result + " BXPLnScGrd");
+            myClient.Send("close " + result);
+            myClient.Send("close " + form);
+            Assert.Contains("| Machine | 130 |", lines);
+            Assert.Contains("| Manufacturing cost | 234 | IC" + myKey + " |", lines);
+        }
+
+        /// <summary>J72 on the work center (BXPPSWoCe, as the client sends it): the cost amounts typed on its MaCC folder are stored as the work center's.</summary>
+        [Fact]
+        public void WorkCenterFormStoresItsCostAmountsAsItsOwn()
+        {
+            AddCostType("CTW" + myKey, 30m);
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO [@BXPSHIFTPLAN] ([Code], [Name]) VALUES (@k, @k)", "@k", "S" + myKey);
+                tx.Commit();
+            }
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WorkCenter());
+            myClient.Send("set " + form + " Code W" + myKey);
+            myClient.Send("set " + form + " Name W" + myKey);
+            myClient.Send("set " + form + " ShiftModel S" + myKey);
+            myClient.Send("click " + form + " BXPPSWCCAP");
+            myClient.Send("click " + form + " BxPMCCCA"); // the press on the grid adds its empty entry row
+            myClient.Send("setcell " + form + " BxPMCCCA CostType 0 CTW" + myKey);
+            myClient.Send("setcell " + form + " BxPMCCCA JobAmount 0 1");
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
+            Assert.Equal(1, Stored("SELECT COUNT(*) FROM [@BXPMACCCOSTAMOUNT] WHERE [U_BXPWorkCenter] = @k", "W" + myKey));
+        }
     }
 }
