@@ -105,6 +105,8 @@ namespace BxPPSBLLModules
                 return null;
             BxPPSDataObjectSet.ProductTreeOperationObjectRow operation = new BxPPSDataObjectSet.ProductTreeOperationObjectRow();
             operation.LoadFromDataRowWithAllProperties((BxPPSDataSet.ProductTreeOperationRow)table.Rows[0]);
+            BxPPSDataSet.MaCCCostAmountDataTable amounts = new BxPPSDataSet.MaCCCostAmountDataTable();
+            operation.CostAmounts.LoadFromDataTableWithAllProperties(Fill(tx, amounts, Q(amounts.ProductTreeOperationColumn) + " = @0", Q(amounts.CostTypeColumn), key));
             if (withRequirements)
             {
                 BxPPSDataSet.ProductTreeOperationResourceRequirementsDataTable requirements = new BxPPSDataSet.ProductTreeOperationResourceRequirementsDataTable();
