@@ -153,6 +153,8 @@ namespace BxPPSBLLModules
                     BxPPSDataSet.ProductTreeOperationResourceRequirementsRow r = requirements.NewProductTreeOperationResourceRequirementsRow();
                     requirement.SaveToDataRowWithAllProperties(r);
                     r.ProductTreeOperationID = operation.Code;
+                    if (r.Code == "1") // the details form rebuilds the work center's requirement with the code "1", as the order's
+                        r.Code = r.Name = TEMP_CODE;
                     requirements.AddProductTreeOperationResourceRequirementsRow(r);
                 }
                 Save(tx, requirements);
