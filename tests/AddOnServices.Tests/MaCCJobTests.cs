@@ -570,5 +570,60 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
             Assert.Equal(1, Stored("SELECT COUNT(*) FROM [@BXPMACCCOSTAMOUNT] WHERE [U_BXPWorkCenter] = @k", "W" + myKey));
         }
+    
+        /// <summary>
+        /// J72 in the bill of materials (its operation's details, MaCC folder, as the client sends it): the cost amount
+        /// typed there is stored under the operation once the bill is saved.
+        /// </summary>
+        [Fact]
+        public void BillOfMaterialsOperationDetailsStoreTheOperationsCostAmounts()
+        {
+            MakeProduct(null);
+            string operationID = (Math.Abs(myKey.GetHashCode() % 1000000000) + 1).ToString();
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO [@BXPMANUFACTURINGOPERATION] (Code, Name, U_BXPOperationCode, U_BXPOperationTimeUoM, U_BXPTimeBase, U_BXPJobTimeInSeconds, U_BXPSetupTimeInSeconds) " +
+                    "VALUES (@o, @o, @o, 's', 1, 1800, 600)", "@o", "OP" + myKey); // OP is a manufacturing operation
+                tx.ExecuteSQL("UPDATE [OITM] SET [U_BXPItemRole] = @r, [InvntryUom] = 's' WHERE [ItemCode] = @o", "@r", (int)BxPPSDataSet.VVItemRoleEnum.Operation, "@o", "OP" + myKey);
+                tx.ExecuteSQL("INSERT INTO [@BXPRESOURCEFEATURE] (Code, Name, U_BXPResourceType) VALUES (@f, @f, @t)", "@f", "F" + myKey, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter);
+                tx.ExecuteSQL("INSERT INTO [@BXPWORKCENTER] ([Code], [Name], [U_BXPIsActive]) VALUES (@w, @w, 'Y')", "@w", "W" + myKey);
+                // a requirement stored before under the code "1" (what the details form gives the work center's requirement)
+                tx.ExecuteSQL("INSERT INTO [@BXPPRODUCTTREEOPERATIONRESOURCEREQUIREMENTS] ([Code], [Name], [U_BXPFeature], [U_BXPProductTreeOperationID]) " +
+                    "SELECT '1', '1', @f, '0' FROM [OADM] WHERE NOT EXISTS (SELECT 1 FROM [@BXPPRODUCTTREEOPERATIONRESOURCEREQUIREMENTS] WHERE [Code] = '1')", "@f", "F" + myKey);
+                tx.ExecuteSQL("INSERT INTO [@BXPWORKCENTERFEATURES] ([Code], [Name], [U_BXPWorkCenter], [U_BXPFeature], [U_BXPIsActive]) VALUES (@w, @w, @w, @f, 'Y')", "@w", "W" + myKey, "@f", "F" + myKey);
+                tx.Commit();
+            }
+            myClient.Send("record 672 " + Product); // the add-on repairs the bill made here (its materials get BxIDs) and reloads it
+            foreach (Match repaired in Regex.Matches(myClient.Send("forms"), @"(F_\d+)  type 672"))
+                myClient.Send("close " + repaired.Groups[1].Value);
+            string bom = Regex.Match(myClient.Send("record 672 " + Product), @"opened (F_\d+)").Groups[1].Value;
+            string details = myClient.Run(() =>
+            {
+                const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+                var form = (ValmeTor.BxPPSForms.SBOFrm_BillOfMaterials)myClient.AddOn.GetBxFormByID(bom);
+                var matrix = (ValmeTor.BxPPSForms.SBOMtx_BillOfMaterials)typeof(ValmeTor.BxPPSForms.SBOFrm_BillOfMaterials).GetField("myBoMmtx", flags).GetValue(form);
+                var operations = (System.Collections.IDictionary)typeof(ValmeTor.BxPPSForms.SBOMtx_BillOfMaterials).GetProperty("BoMOperations", flags).GetValue(matrix);
+                var operation = (BxPPSDataObjectSet.ProductTreeOperationObjectRow)(operations.Contains(operationID) ? operations[operationID]
+                    : typeof(ValmeTor.BxPPSForms.SBOMtx_BillOfMaterials).GetMethod("LoadBoMOperationFromDB", flags).Invoke(matrix, new object[] { operationID }));
+                operation.OperationTimeUoM = "s"; // the operation made here has neither time unit nor break type of its own
+                operation.OperationBreak = BxPPSDataSet.VVOperationBreakTypeEnum.NoSplit;
+                var opened = new ValmeTor.BxPPSForms.Frm_BoMOperationDetails(myClient.AddOn, matrix, operation, 3, 2m);
+                form.DisableForServerForm(opened);
+                return opened.UniqueID;
+            });
+            myClient.Send("set " + details + " FeatureTrans F" + myKey); // the operation needs a feature
+            myClient.Send("click " + details + " BXPPTOCAP");
+            myClient.Send("click " + details + " BxPMCCCA"); // the press on the grid adds its empty entry row
+            myClient.Send("setcell " + details + " BxPMCCCA CostType 0 CTO" + myKey);
+            myClient.Send("setcell " + details + " BxPMCCCA SetupAmount 0 2");
+            myClient.Send("click " + details + " 1");
+            myClient.Send("close " + details); // the bill goes to update mode
+            string saved;
+            try { saved = myClient.Send("click " + bom + " 1", 30); }
+            catch (TimeoutException e) { saved = e.Message; }
+            myClient.Send("close " + bom);
+            Assert.DoesNotContain("smt_Error", saved);
+            Assert.Equal(1, Stored("SELECT COUNT(*) FROM [@BXPMACCCOSTAMOUNT] WHERE [U_BXPProductTreeOperation] = @k", operationID));
+        }
     }
 }
