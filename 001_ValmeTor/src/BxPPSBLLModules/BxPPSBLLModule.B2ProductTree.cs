@@ -153,9 +153,23 @@ namespace BxPPSBLLModules
                     BxPPSDataSet.ProductTreeOperationResourceRequirementsRow r = requirements.NewProductTreeOperationResourceRequirementsRow();
                     requirement.SaveToDataRowWithAllProperties(r);
                     r.ProductTreeOperationID = operation.Code;
+                    if (r.Code == "1") // the details form rebuilds the work center's requirement with the code "1", as the order's
+                        r.Code = r.Name = TEMP_CODE;
                     requirements.AddProductTreeOperationResourceRequirementsRow(r);
                 }
                 Save(tx, requirements);
+            }
+            if (operation.CostAmounts != null) // the MaCC cost amounts of the operation (its details' grid) replace the stored ones
+            {
+                BxPPSDataSet.MaCCCostAmountDataTable amounts = new BxPPSDataSet.MaCCCostAmountDataTable();
+                Execute(tx, "DELETE FROM " + Q(amounts) + " WHERE " + Q(amounts.ProductTreeOperationColumn) + " = @0", operation.Code);
+                foreach (BxPPSDataObjectSet.MaCCCostAmountObjectRow amount in operation.CostAmounts.Where(a => a.RowState != DataRowState.Deleted))
+                {
+                    amount.ProductTreeOperation = operation.Code;
+                    amount.RowState = DataRowState.Added;
+                }
+                operation.CostAmounts.SaveToDataTableWithAllProperties(amounts);
+                Save(tx, amounts);
             }
             if (withSuppliers && operation.Suppliers != null)
             {
