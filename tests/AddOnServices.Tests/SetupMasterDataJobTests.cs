@@ -351,6 +351,16 @@ namespace AddOnServices.Tests
             myModule.ManufacturingOperationDeleteByItemCode(myParams, code);
         }
 
+        /// <summary>The manufacturing operations form (BXPPSMANOP) opens in find mode with no unit beside its times: a time unit chosen there is shown, nothing converted.</summary>
+        [Fact]
+        public void ManufacturingOperationFormTakesATimeUnitInFindMode()
+        {
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ManufacturingOperation());
+            Assert.DoesNotContain("[smt_Error]", myClient.Send("set " + form + " OperationTimeUoM min"));
+            Assert.Contains("LSafetyTimeConvertedTrans  it_STATIC 'min'", myClient.Send("items " + form));
+            myClient.Send("close " + form);
+        }
+
         /// <summary>The manufacturing operation's '...' lists (BXPPSMANOP): the features of the typed work center, and the work centers of the typed feature.</summary>
         [Fact]
         public void ManufacturingOperationListsTheFeaturesOfItsWorkCenterAndTheWorkCentersOfItsFeature()

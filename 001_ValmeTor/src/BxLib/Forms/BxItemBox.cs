@@ -198,7 +198,7 @@ namespace BxLib
         {
             BxDataType dataType = DataTypeOf(column.DataType);
             BoFormItemTypes type = dataType == BxDataType.Boolean ? BoFormItemTypes.it_CHECK_BOX : BoFormItemTypes.it_EDIT;
-            string text = caption ?? label ?? (IsEmpty(column.Caption) ? column.ColumnName : column.Caption);
+            string text = caption ?? label ?? ((flags & BxLabeledItem.FLAG_UNITLABEL) != 0 ? "" : IsEmpty(column.Caption) ? column.ColumnName : column.Caption);
             string uid = UIDFor(column);
             BxValidValues vv = ValidValuesOf(column);
             if (vv != null)

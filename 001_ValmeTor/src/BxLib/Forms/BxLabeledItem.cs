@@ -21,6 +21,8 @@ namespace BxLib
         public const uint FLAG_NOCHOOSEFROMLIST = 1024u;
         /// <summary>A button next to the field picks a number (NumberChooserButton), as on the touch terminals.</summary>
         public const uint FLAG_NUMBERCHOOSER = 256u;
+        /// <summary>Flag (in the forms' 140): the label shows the field's unit, which the form sets; empty until then.</summary>
+        public const uint FLAG_UNITLABEL = 128u;
 
         private const int ButtonWidth = 15;
 
