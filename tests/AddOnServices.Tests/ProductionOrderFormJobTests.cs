@@ -108,6 +108,25 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
         }
 
+        /// <summary>An order whose quantity is set to 0 after its product is refused by the client alone: the add-on's checks (its operation's
+        /// in-house quantity follows the order's) and its work after an add raise no error of their own, and nothing is stored.</summary>
+        [Fact]
+        public void OrderOfQuantityZeroIsRefusedByTheClientAlone()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            myClient.Send("menu 4369");
+            string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 65211").Groups[1].Value;
+            myClient.Send("set " + form + " 6 " + product);
+            myClient.Send("set " + form + " 12 0");
+            myClient.Send("set " + form + " 26 " + DateTime.Today.AddDays(20).ToString("yyyyMMdd"));
+            string answer = myClient.Send("click " + form + " 1", 30);
+            Assert.Single(Regex.Matches(answer, @"\[smt_Error\]: [^\n]*"));
+            Assert.Contains("[smt_Error]: Planned quantity must be greater than zero", answer);
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                Assert.Equal(0, tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product).Rows.Count);
+            myClient.Send("close " + form);
+        }
+
         /// <summary>A released order added on the form is shown afterwards: the add-on reloads it in find mode (set by the form's Mode), which starts from an empty form.</summary>
         [Fact]
         public void ReleasedOrderAddedOnTheFormIsShown()

@@ -363,7 +363,8 @@ namespace BxPPSBLLModules
 
         /// <summary>
         /// The operation's supplier quantities for a new main quantity of the order: each supplier
-        /// gets its share (supplier ratio) of the outsourced part, rounded up to the production multiple.
+        /// gets its share (supplier ratio) of the outsourced part, rounded up to the production multiple;
+        /// the rest is done in house (the operation details form shows the row's in-house quantity after it).
         /// </summary>
         public void ProdOrderOperation_ReCalculateOperationSupplierQuantities(BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation, decimal newMainQuantity, decimal productionMultiple)
         {
@@ -378,6 +379,7 @@ namespace BxPPSBLLModules
                     quantity = Math.Ceiling(quantity / productionMultiple) * productionMultiple;
                 supplier.PlannedQuantity = quantity;
             }
+            operation.InHouseQuantity = newMainQuantity - outsourced;
         }
 
         #endregion

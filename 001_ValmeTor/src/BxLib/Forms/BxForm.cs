@@ -26,7 +26,7 @@ namespace BxLib
             base.FormDataEvent_Add(eventData, bubbleEvent);
             if (eventData.BeforeAction)
                 StoreRecord(eventData, bubbleEvent, false);
-            else
+            else if (eventData.ActionSuccess)
                 myStoredRecord = eventData;
         }
 
@@ -37,7 +37,7 @@ namespace BxLib
             base.FormDataEvent_Update(eventData, bubbleEvent);
             if (eventData.BeforeAction)
                 StoreRecord(eventData, bubbleEvent, true);
-            else
+            else if (eventData.ActionSuccess)
                 myStoredRecord = eventData;
         }
 
