@@ -137,6 +137,52 @@ namespace AddOnServices.Tests
                 Assert.Equal(before + 1, Convert.ToInt32(tx.ExecuteScalar(orders)));
         }
 
+        /// <summary>Job "MRP debug trace visualizer" (BXPPSMDTRV): a scenario run with the visual debug option on is replayed from its saved data,
+        /// the first step showing the plan the run collected (the sales order of the product).</summary>
+        [Fact]
+        public void DebugVisualizerShowsThePlanTheRunCollected()
+        {
+            var config = myClient.AddOn.ServiceManager.ConfigService;
+            bool saved = config.MRP_ShowVisualDebugDialog;
+            string product = "V" + myKey;
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
+            {
+                tx.ExecuteSQL("INSERT INTO [OITM] ([ItemCode], [ItemName], [DfltWH], [InvntryUom]) VALUES (@p, @p, '01', 'pcs')", "@p", product);
+                tx.Commit();
+            }
+            MRPRunJobTests.AddSalesOrderAndScenario(BxPPS_BLL.BxPPS_BLLModulesManager.Get(myApp.DBConnectionParams).GetBLLModule(), product, 2, product);
+            int collected = -1;
+            try
+            {
+                config.MRP_ShowVisualDebugDialog = true;
+                Assert.True(myClient.Run(() => myClient.AddOn.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(product, null,
+                    new ValmeTor.BusinessServiceFramework.MRP.BxPPSMRPStatistics(myClient.AddOn.DIApplication, false), null)));
+                string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_MRPDebugVisualizerParameters());
+                myClient.Send("set " + form + " BXPPSMRPS " + product);
+                // the dialog waits for its close: read its first step and close it as a user would
+                var reader = new Thread(() =>
+                {
+                    HostWithAddOn.Wait(() => System.Windows.Forms.Application.OpenForms.Count > 0, 60, "no debug dialog");
+                    System.Windows.Forms.Form dialog = System.Windows.Forms.Application.OpenForms[0];
+                    dialog.Invoke((Action)(() =>
+                    {
+                        var steps = (System.Collections.IDictionary)dialog.GetType().GetField("myLogCache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog);
+                        collected = ((System.Collections.ICollection)steps[0]).Count;
+                        dialog.Close();
+                    }));
+                });
+                reader.Start();
+                myClient.Send("click " + form + " 1");
+                reader.Join();
+                myClient.Send("close " + form);
+            }
+            finally
+            {
+                config.MRP_ShowVisualDebugDialog = saved;
+            }
+            Assert.Equal(1, collected);
+        }
+
         /// <summary>
         /// Jobs "SRF file management" (BXPPSLDSRF switches, BXPPSRMSRFs removes the files): while on, the reasons form writes its
         /// SRF file, opens again from it and still saves its rows; removing the files removes it; while off no file is written.

@@ -232,13 +232,14 @@ namespace BxPPSDataSets
 
         public enum VVMRPDebugTraceTypeEnum
         {
+            // the MRP writes a trace row by the MRP_ name, the debug form reads it by the other
             ActItem = 0,
             MRP_Add = 1,
             MRP_RowSeparator = 2,
             MRP_Update = 3,
-            Separator = 4,
-            TableItem = 5,
-            TableUpdate = 6,
+            Separator = MRP_RowSeparator,
+            TableItem = MRP_Add,
+            TableUpdate = MRP_Update,
         }
 
         public enum VVMRPErrorEntryTypeEnum
@@ -258,7 +259,7 @@ namespace BxPPSDataSets
         public enum VVMRPLogStateTypeEnum
         {
             Collected = 0,
-            MRP_Collected = 1,
+            MRP_Collected = Collected,
             MRP_Initial = 2,
         }
 
