@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using BxDALforADONET;
@@ -162,8 +163,13 @@ namespace AddOnServices.Tests
                 // the dialog waits for its close: read its first step and close it as a user would
                 var reader = new Thread(() =>
                 {
-                    HostWithAddOn.Wait(() => System.Windows.Forms.Application.OpenForms.Count > 0, 60, "no debug dialog");
-                    System.Windows.Forms.Form dialog = System.Windows.Forms.Application.OpenForms[0];
+                    System.Windows.Forms.Form dialog = null;
+                    HostWithAddOn.Wait(() =>
+                    {
+                        foreach (System.Windows.Forms.Form open in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList())
+                            if (open is ValmeTor.BxPPSForms.WinFrm_MRPDebug) dialog = open;
+                        return dialog != null;
+                    }, 60, "no debug dialog");
                     dialog.Invoke((Action)(() =>
                     {
                         var steps = (System.Collections.IDictionary)dialog.GetType().GetField("myLogCache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog);
