@@ -181,16 +181,10 @@ namespace BxPPSBLLModules
             Fill(dbParams, l, where, Q(l.ItemNoSBOColumn) + ", " + Q(l.DocumentAbsoluteEntrySBOColumn) + ", " + Q(l.VisualOrderSBOColumn), statuses,
                 p.ProductionOrderDocNumFrom, p.ProductionOrderDocNumTo, p.ProductionOrderDocEntryFrom, p.ProductionOrderDocEntryTo, p.ProductFrom, p.ProductTo, p.DateFrom, p.DateTo,
                 BxPPSDataSet.VVBOMRowTypeEnum.Operation, p.MaterialFrom, p.MaterialTo, p.MaterialGroup);
-            // each line with its material's name
-            Dictionary<string, string> names = new Dictionary<string, string>();
-            foreach (BxPPSDataSet.ProductionOrders_LinesRow line in l)
+            foreach (BxPPSDataSet.ProductionOrders_LinesRow line in l) // the report shows each material's name
             {
-                if (!names.ContainsKey(line.ItemNoSBO))
-                {
-                    BxPPSDataSet.ItemsRow item = ItemsGetByItemCode(dbParams, line.ItemNoSBO);
-                    names.Add(line.ItemNoSBO, item == null ? "" : item.ItemNameSBO);
-                }
-                line.ItemNameTrans = names[line.ItemNoSBO];
+                BxPPSDataSet.ItemsRow item = ItemsGetByItemCode(dbParams, line.ItemNoSBO);
+                line.ItemNameTrans = item == null ? "" : item.ItemNameSBO;
             }
             l.AcceptChanges();
             return ToObjects(l);

@@ -246,16 +246,10 @@ namespace BxPPSBLLModules
                     productive == BxPPSDataSet.VVYesNoBoth.VV_BOTH ? null : Q(t.IsProductiveColumn) + (productive == BxPPSDataSet.VVYesNoBoth.VV_YES ? " = 'Y'" : " <> 'Y'"),
                     overtime == BxPPSDataSet.VVYesNoBoth.VV_BOTH ? null : Q(t.IsOvertimeColumn) + (overtime == BxPPSDataSet.VVYesNoBoth.VV_YES ? " = 'Y'" : " <> 'Y'")),
                 Q(t.WorkCenterCodeColumn) + ", " + Q(t.DateFromColumn) + ", " + Q(t.TimeFromColumn), BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, workCenterCode, dateFrom.Date, dateTo.Date, featureCode);
-            // the name of each segment's work center, as the usage grid shows it
-            Dictionary<string, string> names = new Dictionary<string, string>();
-            foreach (BxPPSDataSet.ResourceCapacitySegmentRow row in t)
+            foreach (BxPPSDataSet.ResourceCapacitySegmentRow row in t) // the usage grid shows each segment's work center name
             {
-                if (!names.ContainsKey(row.WorkCenterCode))
-                {
-                    BxPPSDataSet.WorkCenterRow center = WorkCenterGetByCode(dbParams, row.WorkCenterCode);
-                    names.Add(row.WorkCenterCode, center == null ? "" : center.Name);
-                }
-                row.WorkCenterNameTrans = names[row.WorkCenterCode];
+                BxPPSDataSet.WorkCenterRow center = WorkCenterGetByCode(dbParams, row.WorkCenterCode);
+                row.WorkCenterNameTrans = center == null ? "" : center.Name;
             }
             t.AcceptChanges();
             return t;
