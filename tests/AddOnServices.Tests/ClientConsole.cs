@@ -136,6 +136,13 @@ namespace AddOnServices.Tests
             }
         }
 
+        /// <summary>The number of a grid's last row, read from the console's "rows" answer (a client trace may come before it).</summary>
+        public int LastRow(string form, string grid)
+        {
+            MatchCollection rows = Regex.Matches(Send("rows " + form + " " + grid), @"(?m)^(\d+)\*? \|");
+            return int.Parse(rows[rows.Count - 1].Groups[1].Value);
+        }
+
         /// <summary>Runs add-on code on the add-on's UI thread.</summary>
         public T Run<T>(Func<T> code)
         {

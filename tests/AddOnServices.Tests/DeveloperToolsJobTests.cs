@@ -212,7 +212,7 @@ namespace AddOnServices.Tests
 
                 string form = open();
                 Assert.True(opened.LoadedFromSRF);
-                int last = myClient.Send("rows " + form + " 9Reasn").Split('\n').Length - 4;
+                int last = myClient.LastRow(form, "9Reasn");
                 myClient.Send("setcell " + form + " 9Reasn Code " + last + " S" + myKey);
                 myClient.Send("setcell " + form + " 9Reasn Name " + last + " Cached" + myKey);
                 myClient.Send("click " + form + " 1");

@@ -27,7 +27,7 @@ namespace AddOnServices.Tests
         public void ReasonsFormRefusesARowWithoutNameAndSavesTheTypedRows()
         {
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_Reasons());
-            int last = myClient.Send("rows " + form + " 9Reasn").Split('\n').Length - 4;
+            int last = myClient.LastRow(form, "9Reasn");
             myClient.Send("setcell " + form + " 9Reasn Code " + last + " A" + myKey);
             Assert.Contains("[smt_Error]: " + L.NameCannotBeEmptyInRowFormat(last + 1), myClient.Send("click " + form + " 1"));
             Assert.Null(BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().ReasonCodeGetByCode(myParams, "A" + myKey));
@@ -44,7 +44,7 @@ namespace AddOnServices.Tests
         {
             BxPPSBLLModules.BxPPSBLLModule module = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_Reasons());
-            int last = myClient.Send("rows " + form + " 9Reasn").Split('\n').Length - 4;
+            int last = myClient.LastRow(form, "9Reasn");
             myClient.Send("setcell " + form + " 9Reasn Code " + last + " D" + myKey);
             myClient.Send("setcell " + form + " 9Reasn Name " + last + " Gone" + myKey);
             myClient.Send("click " + form + " 1");
