@@ -152,7 +152,9 @@ namespace AddOnServices.Tests
         /// <summary>Opens a form of the add-on (what a menu handler calls after its check); returns its UniqueID.</summary>
         public string Open(Func<BxLib.BxFormUI> open)
         {
-            return Run(() => open().UniqueID);
+            string uid = Run(() => open().UniqueID);
+            Send("status"); // the client's traces of the opening are read here, not taken for the next command's answer
+            return uid;
         }
 
         public void Dispose()

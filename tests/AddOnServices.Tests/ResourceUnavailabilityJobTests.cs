@@ -139,7 +139,7 @@ namespace AddOnServices.Tests
             string workCenter = myPlanning.AddWorkCenterWithShifts(), reason = "R" + myPlanning.Key;
             using (BxDALforADONET.BxADONETTransaction tx = new BxDALforADONET.BxADONETTransaction(myParams, false))
             {
-                tx.ExecuteSQL("INSERT INTO [@BXPREASONCODES] (Code, Name) VALUES (@c, 'Maintenance')", "@c", reason);
+                tx.ExecuteSQL("INSERT INTO [@BXPREASONCODES] (Code, Name) VALUES (@c, @n)", "@c", reason, "@n", "Maintenance " + reason);
                 tx.Commit();
             }
             DateTime day = DateTime.Today.AddDays(2);
@@ -150,7 +150,7 @@ namespace AddOnServices.Tests
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WCUnavailabilityManagement());
             myClient.Send("set " + form + " UnavWCCd " + workCenter);
             myClient.Send("click " + form + " UnavRfrs");
-            Assert.Contains("| " + reason + " | Maintenance |", myClient.Send("rows " + form + " UnavGrd"));
+            Assert.Contains("| " + reason + " | Maintenance " + reason + " |", myClient.Send("rows " + form + " UnavGrd"));
             myClient.Send("close " + form);
         }
 
@@ -192,7 +192,7 @@ namespace AddOnServices.Tests
             app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, app, false, ref statistics);
             using (BxDALforADONET.BxADONETTransaction tx = new BxDALforADONET.BxADONETTransaction(myParams, false))
             {
-                tx.ExecuteSQL("INSERT INTO [@BXPREASONCODES] (Code, Name) VALUES (@c, 'Repair')", "@c", reason);
+                tx.ExecuteSQL("INSERT INTO [@BXPREASONCODES] (Code, Name) VALUES (@c, @n)", "@c", reason, "@n", "Repair " + reason);
                 tx.Commit();
             }
             BxPPSDataSet.ResourceAllocationRow allocation = myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry })
@@ -207,7 +207,7 @@ namespace AddOnServices.Tests
             string rows = myClient.Send("rows " + conflicts + " RACgrid");
             myClient.Send("close " + conflicts);
             myClient.Send("close " + form);
-            Assert.Contains("| " + reason + " | Repair", rows);
+            Assert.Contains("| " + reason + " | Repair " + reason, rows);
         }
     }
 }

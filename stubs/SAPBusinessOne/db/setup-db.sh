@@ -16,6 +16,8 @@ if ! mariadb-admin ping >/dev/null 2>&1; then
   service mariadb start >/dev/null 2>&1 || /etc/init.d/mariadb start >/dev/null
   for i in $(seq 1 30); do mariadb-admin ping >/dev/null 2>&1 && break; sleep 1; done
 fi
+# --new: the company database is made anew (CI: what an earlier run left, such as equal names of other keys, is not the tests')
+if [ "${1:-}" = "--new" ]; then mariadb -e "DROP DATABASE IF EXISTS \`$db\`"; fi
 created=
 if ! mariadb -e "USE \`$db\`" >/dev/null 2>&1; then
   mariadb -e "CREATE DATABASE \`$db\`"
