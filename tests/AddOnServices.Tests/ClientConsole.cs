@@ -136,7 +136,15 @@ namespace AddOnServices.Tests
             }
         }
 
-        /// <summary>The number of a grid's last row, read from the console's "rows" answer (a client trace may come before it).</summary>
+        /// <summary>Closes a form whose add-on work goes on after the client's prompt (told late, on a thread of its own): asks the console again until it answers in time.</summary>
+        public void CloseAfterWork(string form)
+        {
+            for (int i = 0; ; i++)
+                try { Send(i == 0 ? "close " + form : "forms", 30); return; }
+                catch (TimeoutException) when (i < 3) { }
+        }
+
+        /// <summary>The number of a grid's last row in the console's "rows" answer.</summary>
         public int LastRow(string form, string grid)
         {
             MatchCollection rows = Regex.Matches(Send("rows " + form + " " + grid), @"(?m)^(\d+)\*? \|");

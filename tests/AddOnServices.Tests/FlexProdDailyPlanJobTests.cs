@@ -65,22 +65,9 @@ namespace AddOnServices.Tests
         [Fact]
         public void WeekWithBlankRowsIsSavedAndItsApprovedDayBecomesProductionOrders()
         {
-            string workCenter = myPlanning.AddWorkCenterWithShifts(), team = "T" + myPlanning.Key, reason = "R" + myPlanning.Key;
-            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
-            {
-                tx.ExecuteSQL("INSERT INTO [@BXPEMPRESOURCE] (Code, Name, U_BXPIsActive) VALUES (@c, @c, 'Y')", "@c", team);
-                tx.ExecuteSQL("INSERT INTO [@BXPFPDAILYPLANCHANGEREASONS] (Code, Name) VALUES (@c, 'More orders')", "@c", reason);
-                tx.Commit();
-            }
-            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_FPDailyProductionPlan());
-            var random = new Random();
+            string workCenter = myPlanning.AddWorkCenterWithShifts(), reason = "R" + myPlanning.Key;
             DateTime week;
-            do week = myWeek.AddDays(7 * random.Next(5, 500));   // a week no earlier run has plans in
-            while (myModule.FPDailyPlans_QueryByDateInterval(myParams, week, week.AddDays(7), false).Count > 0);
-            myClient.Send("set " + form + " DPPDtFr " + week.ToString("yyyyMMdd"));
-            myClient.Send("click " + form + " DPPLoad");
-            foreach (string cell in new[] { "AssemblyWorkCenter " + workCenter, "ItemCode BIKE", "NewQuantityProdUoMTrans 4", "TeamIdentifier " + team, "OrderingSequence 1" })
-                myClient.Send("setcell " + form + " DPPGrid " + cell.Replace(" ", " 0 "));
+            string form = OpenWeekWithBikes(workCenter, reason, "4", out week);
             string answer = myClient.Send("click " + form + " 1");
             Assert.True(answer.Contains("[smt_Success]"), answer);
             BxPPSDataSet.FPDailyPlansRow saved = myModule.FPDailyPlans_QueryByDateInterval(myParams, week.AddDays(-7), week.AddDays(14), false)
@@ -99,8 +86,31 @@ namespace AddOnServices.Tests
             using (BxIADONETTransaction tx = myModule.StartADONETTransaction())   // the day's 4 in one order (BIKE has no production multiple)
                 Assert.Equal("4", string.Join(",", tx.Query("SELECT PlannedQty FROM OWOR WHERE ItemCode = 'BIKE' AND U_BXPCustomCode = @c", "@c", "FP" + saved.Day.ToString("yyyyMMdd"))
                     .Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToDecimal(r[0]).ToString("0.##"))));
-            try { myClient.Send("close " + form, 30); }
-            catch (TimeoutException) { myClient.Send("forms"); } // their allocation and message are told after the client's prompt
+            myClient.CloseAfterWork(form);
+        }
+
+        /// <summary>
+        /// Adds a team and the change reason, opens the daily plan form on a week no earlier run has plans in and types
+        /// the quantity of BIKE on the work center into its first row; returns the form.
+        /// </summary>
+        private string OpenWeekWithBikes(string workCenter, string reason, string quantity, out DateTime week)
+        {
+            string team = "T" + myPlanning.Key;
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO [@BXPEMPRESOURCE] (Code, Name, U_BXPIsActive) VALUES (@c, @c, 'Y')", "@c", team);
+                tx.ExecuteSQL("INSERT INTO [@BXPFPDAILYPLANCHANGEREASONS] (Code, Name) VALUES (@c, 'More orders')", "@c", reason);
+                tx.Commit();
+            }
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_FPDailyProductionPlan());
+            var random = new Random();
+            do week = myWeek.AddDays(7 * random.Next(5, 500));
+            while (myModule.FPDailyPlans_QueryByDateInterval(myParams, week, week.AddDays(7), false).Count > 0);
+            myClient.Send("set " + form + " DPPDtFr " + week.ToString("yyyyMMdd"));
+            myClient.Send("click " + form + " DPPLoad");
+            foreach (string cell in new[] { "AssemblyWorkCenter " + workCenter, "ItemCode BIKE", "NewQuantityProdUoMTrans " + quantity, "TeamIdentifier " + team, "OrderingSequence 1" })
+                myClient.Send("setcell " + form + " DPPGrid " + cell.Replace(" ", " 0 "));
+            return form;
         }
 
         /// <summary>Calculates the daily plan form's week and approves its first day with the reason; waits for the day's orders of BIKE to hold the quantity.</summary>
@@ -121,22 +131,9 @@ namespace AddOnServices.Tests
         [Fact]
         public void DayApprovedAgainAfterAChangeCancelsTheOldOrder()
         {
-            string workCenter = myPlanning.AddWorkCenterWithShifts(), team = "T" + myPlanning.Key, reason = "R" + myPlanning.Key;
-            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
-            {
-                tx.ExecuteSQL("INSERT INTO [@BXPEMPRESOURCE] (Code, Name, U_BXPIsActive) VALUES (@c, @c, 'Y')", "@c", team);
-                tx.ExecuteSQL("INSERT INTO [@BXPFPDAILYPLANCHANGEREASONS] (Code, Name) VALUES (@c, 'More orders')", "@c", reason);
-                tx.Commit();
-            }
-            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_FPDailyProductionPlan());
-            var random = new Random();
+            string workCenter = myPlanning.AddWorkCenterWithShifts(), reason = "R" + myPlanning.Key;
             DateTime week;
-            do week = myWeek.AddDays(7 * random.Next(5, 500));   // a week no earlier run has plans in
-            while (myModule.FPDailyPlans_QueryByDateInterval(myParams, week, week.AddDays(7), false).Count > 0);
-            myClient.Send("set " + form + " DPPDtFr " + week.ToString("yyyyMMdd"));
-            myClient.Send("click " + form + " DPPLoad");
-            foreach (string cell in new[] { "AssemblyWorkCenter " + workCenter, "ItemCode BIKE", "NewQuantityProdUoMTrans 3", "TeamIdentifier " + team, "OrderingSequence 1" })
-                myClient.Send("setcell " + form + " DPPGrid " + cell.Replace(" ", " 0 "));
+            string form = OpenWeekWithBikes(workCenter, reason, "3", out week);
             myClient.Send("click " + form + " 1");
             string customCode = "FP" + myModule.FPDailyPlans_QueryByDateInterval(myParams, week.AddDays(-7), week.AddDays(14), false)
                 .Cast<BxPPSDataSet.FPDailyPlansRow>().Single(r => r.AssemblyWorkCenter == workCenter).Day.ToString("yyyyMMdd");
@@ -151,8 +148,7 @@ namespace AddOnServices.Tests
             using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
                 Assert.Equal("3:C,5:P", string.Join(",", tx.Query("SELECT PlannedQty, Status FROM OWOR WHERE ItemCode = 'BIKE' AND U_BXPCustomCode = @c ORDER BY DocEntry", "@c", customCode)
                     .Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToDecimal(r[0]).ToString("0.##") + ":" + r[1])));
-            try { myClient.Send("close " + form, 30); }
-            catch (TimeoutException) { myClient.Send("forms"); }
+            myClient.CloseAfterWork(form);
         }
     }
 }

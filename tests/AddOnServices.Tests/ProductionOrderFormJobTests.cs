@@ -198,8 +198,7 @@ namespace AddOnServices.Tests
                 }, 45, "no repair");
             }
             catch (TimeoutException) { }
-            try { myClient.Send("close " + form, 30); }
-            catch (TimeoutException) { myClient.Send("forms"); }
+            myClient.CloseAfterWork(form);
         }
         /// <summary>A released order set back to planned on the form (no issue or receipt yet) is stored planned, and the add-on releases its work center allocations.</summary>
         [Fact]

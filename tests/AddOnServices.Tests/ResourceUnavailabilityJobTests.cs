@@ -32,6 +32,29 @@ namespace AddOnServices.Tests
             myPlanning = new AllocationJobTests(db);
         }
 
+        /// <summary>A work center with shifts and the allocation on it of a released order with an operation.</summary>
+        private BxPPSDataSet.ResourceAllocationRow AllocatedOrder(global::ValmeTor.ValmeTor app, out string workCenter, out int docEntry)
+        {
+            string center = workCenter = myPlanning.AddWorkCenterWithShifts();
+            docEntry = myPlanning.AddReleasedOrderWithOperation(workCenter);
+            var statistics = new BxPPSMRPStatistics(app.DIApplication, false);
+            app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, app, false, ref statistics);
+            return myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry })
+                .Cast<BxPPSDataSet.ResourceAllocationRow>().First(a => a.WorkCenterCode == center);
+        }
+
+        /// <summary>Adds the reason prefix + key, named by the word and its code; returns its code.</summary>
+        private string AddReason(string prefix, string word)
+        {
+            string reason = prefix + myPlanning.Key;
+            using (BxDALforADONET.BxADONETTransaction tx = new BxDALforADONET.BxADONETTransaction(myParams, false))
+            {
+                tx.ExecuteSQL("INSERT INTO [@BXPREASONCODES] (Code, Name) VALUES (@c, @n)", "@c", reason, "@n", word + " " + reason);
+                tx.Commit();
+            }
+            return reason;
+        }
+
         private List<BxPPSDataSet.ResourceCapacitySegmentRow> Segments(string workCenter, DateTime day)
         {
             var byType = new BxDictionary<BxPPSDataSet.VVOperationResourceTypeEnum, List<string>>();
@@ -101,12 +124,9 @@ namespace AddOnServices.Tests
         {
             var app = new global::ValmeTor.ValmeTor(true);
             app.BrokerConnect(myParams);
-            string workCenter = myPlanning.AddWorkCenterWithShifts();
-            int docEntry = myPlanning.AddReleasedOrderWithOperation(workCenter);
-            var statistics = new BxPPSMRPStatistics(app.DIApplication, false);
-            app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, app, false, ref statistics);
-            BxPPSDataSet.ResourceAllocationRow allocation = myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry })
-                .Cast<BxPPSDataSet.ResourceAllocationRow>().First(a => a.WorkCenterCode == workCenter);
+            string workCenter;
+            int docEntry;
+            BxPPSDataSet.ResourceAllocationRow allocation = AllocatedOrder(app, out workCenter, out docEntry);
             DateTime half = BxCoreUtility.JoinDateTimeComposite(allocation.DateFrom, allocation.TimeFrom).AddMinutes(30); // the first half of the allocation
             BxPPSDataSet.ResourceAllocationRow row = Unavailability(workCenter, allocation.DateFrom, allocation.TimeFrom, half.Date, new BxTime(half.Hour, half.Minute));
             // the unavailability form's OK asks for confirmation of the conflicts its row (naming the resource in ResourceCodeTrans only) has
@@ -136,12 +156,7 @@ namespace AddOnServices.Tests
         {
             var app = new global::ValmeTor.ValmeTor(true);
             app.BrokerConnect(myParams);
-            string workCenter = myPlanning.AddWorkCenterWithShifts(), reason = "R" + myPlanning.Key;
-            using (BxDALforADONET.BxADONETTransaction tx = new BxDALforADONET.BxADONETTransaction(myParams, false))
-            {
-                tx.ExecuteSQL("INSERT INTO [@BXPREASONCODES] (Code, Name) VALUES (@c, @n)", "@c", reason, "@n", "Maintenance " + reason);
-                tx.Commit();
-            }
+            string workCenter = myPlanning.AddWorkCenterWithShifts(), reason = AddReason("R", "Maintenance");
             DateTime day = DateTime.Today.AddDays(2);
             BxPPSDataSet.ResourceAllocationRow row = Unavailability(workCenter, day, new BxTime(8, 0), day, new BxTime(10, 0));
             row.ReasonCode = reason;
@@ -160,12 +175,8 @@ namespace AddOnServices.Tests
         {
             var app = new global::ValmeTor.ValmeTor(true);
             app.BrokerConnect(myParams);
-            string workCenter = myPlanning.AddWorkCenterWithShifts();
-            int docEntry = myPlanning.AddReleasedOrderWithOperation(workCenter);
-            var statistics = new BxPPSMRPStatistics(app.DIApplication, false);
-            app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, app, false, ref statistics);
-            BxPPSDataSet.ResourceAllocationRow allocation = myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry })
-                .Cast<BxPPSDataSet.ResourceAllocationRow>().First(a => a.WorkCenterCode == workCenter);
+            string workCenter;
+            BxPPSDataSet.ResourceAllocationRow allocation = AllocatedOrder(app, out workCenter, out _);
             DateTime end = BxCoreUtility.JoinDateTimeComposite(allocation.DateTo, allocation.TimeTo), start = BxCoreUtility.JoinDateTimeComposite(allocation.DateFrom, allocation.TimeFrom);
             DateTime from = end.Hour < 21 ? end : start.AddMinutes(-30), to = from.AddMinutes(30); // half an hour right after the allocation, or before it at the shift's end
             ResourceCapacitySegmentManagerBase.DoAddUnavailability(app, Unavailability(workCenter, from.Date, new BxTime(from.Hour, from.Minute), to.Date, new BxTime(to.Hour, to.Minute)));
@@ -186,17 +197,8 @@ namespace AddOnServices.Tests
         {
             var app = new global::ValmeTor.ValmeTor(true);
             app.BrokerConnect(myParams);
-            string workCenter = myPlanning.AddWorkCenterWithShifts(), reason = "Q" + myPlanning.Key;
-            int docEntry = myPlanning.AddReleasedOrderWithOperation(workCenter);
-            var statistics = new BxPPSMRPStatistics(app.DIApplication, false);
-            app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, app, false, ref statistics);
-            using (BxDALforADONET.BxADONETTransaction tx = new BxDALforADONET.BxADONETTransaction(myParams, false))
-            {
-                tx.ExecuteSQL("INSERT INTO [@BXPREASONCODES] (Code, Name) VALUES (@c, @n)", "@c", reason, "@n", "Repair " + reason);
-                tx.Commit();
-            }
-            BxPPSDataSet.ResourceAllocationRow allocation = myModule.ResourceAllocationsGetByProdOrderDocEntries(myParams, new[] { docEntry })
-                .Cast<BxPPSDataSet.ResourceAllocationRow>().First(a => a.WorkCenterCode == workCenter);
+            string workCenter, reason = AddReason("Q", "Repair");
+            BxPPSDataSet.ResourceAllocationRow allocation = AllocatedOrder(app, out workCenter, out _);
             DateTime half = BxCoreUtility.JoinDateTimeComposite(allocation.DateFrom, allocation.TimeFrom).AddMinutes(30);
             BxPPSDataSet.ResourceAllocationRow row = Unavailability(workCenter, allocation.DateFrom, allocation.TimeFrom, half.Date, new BxTime(half.Hour, half.Minute));
             row.ReasonCode = reason;
