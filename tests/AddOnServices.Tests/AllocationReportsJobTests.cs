@@ -259,24 +259,9 @@ namespace AddOnServices.Tests
             Assert.Equal("Item X" + Key, line["ItemNameTrans"]);
         }
 
-        /// <summary>Capacity usage (BXPPSRECW) names the work center of each row (the name was empty).</summary>
+        /// <summary>Capacity usage (BXPPSRECW) names the work center of each row (the name was empty) and counts the allocated hour.</summary>
         [Fact]
-        public void CapacityUsageNamesTheWorkCenter()
-        {
-            int docEntry;
-            BxPPSMRPStatistics statistics;
-            string workCenter = AllocatedWorkCenter(out docEntry, out statistics);
-            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ResourceCapacityView());
-            myClient.Send("set " + form + " WorkCenterCode " + workCenter);
-            myClient.Send("set " + form + " DateTo " + DateTime.Today.AddDays(1).ToString("yyyyMMdd"));
-            myClient.Send("click " + form + " BTRfrs");
-            string rows = myClient.Send("rows " + form + " GPYGrd");
-            myClient.Send("close " + form);
-            Assert.Equal(new[] { workCenter, workCenter }, Column(rows, "WorkCenterNameTrans")); // the work center is named as its code
-        }
-
-        [Fact]
-        public void CapacityUsageCountsTheAllocatedHour()
+        public void CapacityUsageNamesTheWorkCenterAndCountsTheAllocatedHour()
         {
             int docEntry;
             BxPPSMRPStatistics statistics;
@@ -287,6 +272,7 @@ namespace AddOnServices.Tests
             Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " BTRfrs"));
             string rows = myClient.Send("rows " + form + " GPYGrd");
             myClient.Send("close " + form);
+            Assert.Equal(Enumerable.Repeat(workCenter, 4), Column(rows, "WorkCenterNameTrans")); // the work center is named as its code, a row a day
             // two pieces of 1800 s, on one day or over two (capacity unit: seconds)
             Assert.Equal(3600m, Column(rows, "AllocatedCapacityTrans").Sum(v => decimal.Parse(v, System.Globalization.CultureInfo.InvariantCulture)));
         }
