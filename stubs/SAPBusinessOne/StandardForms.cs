@@ -106,6 +106,7 @@ namespace SAPBusinessOne
             Query(f, r[0], r[1], key);
             if (((DBDataSourceHost)f.DataSources.DBDataSources.Item(r[0])).Size == 0)
                 throw new System.Runtime.InteropServices.COMException("No matching records found [" + r[0] + " " + key + "]", -2028);
+            if (formType == "150") Query(f, "OITW", "ItemCode", key);
             if (r[2] != null)
             {
                 Query(f, r[2], r[3], key);
@@ -336,6 +337,7 @@ namespace SAPBusinessOne
                 if (head.GetValue("ItmsGrpCod", 0) != "") item.ItemsGroupCode = int.Parse(head.GetValue("ItmsGrpCod", 0));
                 if (head.GetValue("LeadTime", 0) != "") item.LeadTime = int.Parse(head.GetValue("LeadTime", 0));
                 if (head.GetValue("InvntryUom", 0) != "") item.InventoryUOM = head.GetValue("InvntryUom", 0);
+                if (head.GetValue("PlanningSys", 0) != "") item.PlanningSystem = head.GetValue("PlanningSys", 0) == "M" ? SAPbobsCOM.BoPlanningSystem.bop_MRP : SAPbobsCOM.BoPlanningSystem.bop_None;
                 if (head.GetValue("PrcrmntMtd", 0) != "") item.ProcurementMethod = head.GetValue("PrcrmntMtd", 0) == "M" ? SAPbobsCOM.BoProcurementMethod.bom_Make : SAPbobsCOM.BoProcurementMethod.bom_Buy;
                 CopyUserFields(head, 0, item.UserFields);
                 if ((update ? item.Update() : item.Add()) != 0) throw new Exception(company.GetLastErrorDescription());
@@ -554,6 +556,8 @@ namespace SAPBusinessOne
                     Edit(f, "5", "OITM", "ItemCode"); Edit(f, "7", "OITM", "ItemName"); Edit(f, "39", "OITM", "ItmsGrpCod");
                     Edit(f, "123", "OITM", "LeadTime"); Edit(f, "251", "OITM", "InvntryUom");
                     Combo(f, "49", "OITM", "PrcrmntMtd", ("B", "Buy"), ("M", "Make"));
+                    Combo(f, "PlanSys", "OITM", "PlanningSys", ("M", "MRP"), ("N", "None"));
+                    Db(f, "OITW");   // the item's warehouses, read with the item
                     // the user fields (the client's side form of them) are typed here: an item U_<field> each
                     foreach (System.Data.DataRow u in myApp.QueryRunner("SELECT AliasID FROM CUFD WHERE TableID = 'OITM' ORDER BY FieldID", null).Rows)
                         Edit(f, "U_" + u[0], "OITM", "U_" + u[0]);

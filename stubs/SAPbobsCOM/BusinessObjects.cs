@@ -510,6 +510,7 @@ namespace SAPbobsCOM
         public int ItemsGroupCode { get { return (int)Head.Num("ItmsGrpCod"); } set { Head.Set("ItmsGrpCod", value); } }
         public BoProcurementMethod ProcurementMethod { get { return Head.Str("PrcrmntMtd") == "M" ? BoProcurementMethod.bom_Make : BoProcurementMethod.bom_Buy; } set { Head.Set("PrcrmntMtd", value == BoProcurementMethod.bom_Make ? "M" : "B"); } }
         public int LeadTime { get { return (int)Head.Num("LeadTime"); } set { Head.Set("LeadTime", value); } }
+        public BoPlanningSystem PlanningSystem { get { return Head.Str("PlanningSys") == "M" ? BoPlanningSystem.bop_MRP : BoPlanningSystem.bop_None; } set { Head.Set("PlanningSys", value == BoPlanningSystem.bop_MRP ? "M" : "N"); } }
         public string InventoryUOM { get { return Head.Str("InvntryUom"); } set { Head.Set("InvntryUom", value); } }
         /// <summary>Item properties 1..64 (QryGroupN, Y/N), as Properties[n].</summary>
         public ItemProperties Properties { get { return new ItemProperties(this); } }
@@ -536,6 +537,8 @@ namespace SAPbobsCOM
                 ApplyDefaults("4");
                 Insert("OITM", Head);
                 Co.Execute("UPDATE OITM SET DfltWH = (SELECT MAX(DfltWhs) FROM OADM) WHERE ItemCode = @c AND DfltWH IS NULL", "@c", ItemCode);   // the company's default warehouse
+                Co.Execute("INSERT INTO OITW (ItemCode, WhsCode) SELECT @c, WhsCode FROM OWHS", "@c", ItemCode);   // the item in every warehouse, as the client adds them
+                Co.Execute("UPDATE OITM SET EvalSystem = COALESCE((SELECT InvntSys FROM OITB WHERE OITB.ItmsGrpCod = OITM.ItmsGrpCod), EvalSystem) WHERE ItemCode = @c", "@c", ItemCode);   // the group's valuation method
                 Co.SetNewObject(ItemCode, "4");
                 return 0;
             });

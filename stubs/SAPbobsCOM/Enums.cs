@@ -19,6 +19,7 @@ namespace SAPbobsCOM
     public enum BoProductionOrderTypeEnum { bopotStandard = 0, bopotSpecial = 1, bopotDisassembly = 2 }
     public enum ProductionItemType { pit_Item = 4, pit_Resource = 290, pit_Text = -18 }
     public enum BoProcurementMethod { bom_Buy = 66, bom_Make = 77 }
+    public enum BoPlanningSystem { bop_MRP = 77, bop_None = 78 }
     public enum BoInventorySystem { bis_Standard = 0, bis_MovingAverage = 1, bis_FIFO = 2 }
     public enum BoFieldTypes { db_Alpha = 0, db_Memo = 1, db_Numeric = 2, db_Date = 3, db_Float = 4 }
     public enum BoFldSubTypes { st_None = 0, st_Address = 63, st_Phone = 35, st_Time = 84, st_Rate = 82, st_Sum = 83, st_Price = 80, st_Quantity = 81, st_Percentage = 37, st_Measurement = 77, st_Link = 66, st_Image = 73 }

@@ -28,7 +28,7 @@ namespace AddOnServices.Tests
             myClient.Send("menu 3073");
             myClient.Send("menu 1282"); // the form opens in find mode
             string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 150").Groups[1].Value;
-            foreach (string value in new[] { "5 " + myKey, "7 " + myKey, "49 M", "123 5", "251 pcs" })
+            foreach (string value in new[] { "5 " + myKey, "7 " + myKey, "49 M", "123 5", "251 pcs", "PlanSys M" })
                 myClient.Send("set " + form + " " + value);
             Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
             myClient.Send("close " + form);
@@ -42,8 +42,8 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
             {
-                System.Data.DataRow item = tx.Query("SELECT PrcrmntMtd, LeadTime, InvntryUom, U_BXPItemRole FROM OITM WHERE ItemCode = @i", "@i", myKey).Rows[0];
-                Assert.Equal("B 5 pcs 2", item[0] + " " + item[1] + " " + item[2] + " " + item[3]);
+                System.Data.DataRow item = tx.Query("SELECT PrcrmntMtd, LeadTime, InvntryUom, U_BXPItemRole, PlanningSys FROM OITM WHERE ItemCode = @i", "@i", myKey).Rows[0];
+                Assert.Equal("B 5 pcs 2 M", item[0] + " " + item[1] + " " + item[2] + " " + item[3] + " " + item[4]);
             }
         }
     }

@@ -320,6 +320,11 @@ namespace AddOnServices.Tests
             Assert.True(requirement.IsNeededForSetup && requirement.IsNeededForJob && requirement.IsNeededForTeardown);
             Assert.Equal(BxPPSDataSet.VVItemRoleEnum.Operation, myModule.ItemsGetByItemCode(myParams, code).ItemRole);
             Assert.Equal(operation.OperationTimeUoM, myModule.ItemsGetByItemCode(myParams, code).InventoryUOMSBO); // a BoM line's quantity is time in it
+            string item = Regex.Match(myClient.Send("record 150 " + code), @"opened (F_\d+)").Groups[1].Value;
+            myClient.Send("set " + item + " 123 2");
+            Assert.DoesNotContain("message box", myClient.Send("click " + item + " 1")); // the item has its warehouse and its group's valuation method
+            myClient.Send("close " + item);
+            Assert.Equal(2, myModule.ItemsGetByItemCode(myParams, code).LeadTimeSBO);
 
             myClient.Send("menu 1281");
             myClient.Send("set " + form + " Name " + code);
