@@ -35,7 +35,7 @@ namespace AddOnServices.Tests
             Assert.Equal(0, item.Add());
             SAPbobsCOM.Recordset rs = (SAPbobsCOM.Recordset)Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
             rs.DoQuery("UPDATE OITM SET OnHand = " + onHand + ", DfltWH = '01', InvntryUom = 'pcs' WHERE ItemCode = '" + code + "'");
-            rs.DoQuery("INSERT INTO OITW (ItemCode, WhsCode, OnHand) VALUES ('" + code + "', '01', " + onHand + ")");
+            rs.DoQuery("UPDATE OITW SET OnHand = " + onHand + " WHERE ItemCode = '" + code + "' AND WhsCode = '01'");
             return code;
         }
 
