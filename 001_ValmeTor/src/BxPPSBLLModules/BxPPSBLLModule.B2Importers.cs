@@ -222,8 +222,14 @@ namespace BxPPSBLLModules
                     if (existing != null)
                         row.ItemArray = existing.ItemArray;
                     else
-                        row.Code = row.Name = TEMP_CODE;
-                    row.OperationCode = f[0];
+                    {
+                        // a new operation is named by its code and gets the defaults the operations form gives one (SetDefaultValues, ClearValues)
+                        row.Code = TEMP_CODE;
+                        row.OperationBreak = BxPPSDataSet.VVOperationBreakTypeEnum.BreakInterval;
+                        row.TimeBase = 1;
+                        row.IsParallelOperation = false;
+                    }
+                    row.OperationCode = row.Name = f[0];
                     row.DescriptionTrans = f[1].Length > 0 ? f[1] : f[0];
                     row.OperationTimeUoM = f[2];
                     row.SetupTimeInSeconds = units.ConvertToBaseTime(setup, f[2]);
