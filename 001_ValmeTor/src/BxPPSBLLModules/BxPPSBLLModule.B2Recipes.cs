@@ -84,6 +84,12 @@ namespace BxPPSBLLModules
                         table.RemoveRecipeRow(row);
                 table.AcceptChanges();
             }
+            foreach (BxPPSDataSet.RecipeRow row in table) // the mass release lists the item's name and inventory unit
+            {
+                BxPPSDataSet.ItemsRow item = ItemsGetByItemCode(DBConnectionParams, row.ItemCode);
+                row.ItemNameTrans = item == null ? "" : item.ItemNameSBO;
+                row.InventoryUoMTrans = item == null ? "" : item.InventoryUOMSBO;
+            }
             return table;
         }
 
