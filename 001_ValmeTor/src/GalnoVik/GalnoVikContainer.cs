@@ -390,15 +390,18 @@ namespace GalnoVik
                 mto = Text(order, ot.MTOScenarioColumn);
                 customCode = Text(order, ot.CustomCodeColumn);
             }
-            decimal planned = allocation.IsNull(t.PlannedQuantityColumn) ? 0m : allocation.PlannedQuantity;
+            // an operation split over several allocations (of its resource type) is one record: their quantities, from the first one's begin to the last one's end
+            List<ResourceAllocationRow> parts = ds.ResourceAllocation.Cast<ResourceAllocationRow>().Where(a => Text(a, t.ProductionOrderOperationIDColumn) == id && a.ResourceType == allocation.ResourceType).ToList();
+            decimal planned = parts.Sum(a => a.IsNull(t.PlannedQuantityColumn) ? 0m : a.PlannedQuantity);
             decimal completed = allocation.IsNull(t.BookedCompletedQuantityColumn) ? 0m : allocation.BookedCompletedQuantity;
+            DateTime from = parts.Min(a => AllocationBegin(a)), to = parts.Max(a => AllocationEnd(a));
             GalnoVikOperationRecord operation;
             if (!Data.Operations.TryGetValue(id, out operation))
                 operation = new GalnoVikOperationRecord(id, Text(allocation, t.OperationCodeTransColumn), Text(allocation, t.OperationNameTransColumn, t.NameColumn),
                     Text(allocation, t.MainProductNameTransColumn), Text(allocation, t.MainProductCodeTransColumn),
                     allocation.IsNull(t.ProductionOrderDocNumColumn) ? 0 : allocation.ProductionOrderDocNum, docEntry,
                     !allocation.IsNull(t.IsManualColumn) && allocation.IsManual, false, planned, completed, planned,
-                    null, mto, customCode, dueDate, AllocationBegin(allocation), AllocationEnd(allocation), AllocationBegin(allocation), AllocationEnd(allocation));
+                    null, mto, customCode, dueDate, from, to, from, to);
             Data.AddOperationRecord(resource, type, operation);
             if (!BxCoreUtility.IsEmpty(operation.MTOScenarioCode))
                 Data.MTOScenarios[operation.MTOScenarioCode].CheckOperation(resource, operation, operation.AllocationFrom, operation.AllocationTo);
