@@ -151,13 +151,14 @@ namespace BxPPSBLLModules
             operations.LoadFromDataTableWithAllProperties(table);
             if (operations.Count == 0)
                 return operations;
-            // the operation's main product is the product of its order, its order number the order's
+            // the operation's main product is the product of its order, its order number and quantity the order's
             BxPPSDataSet.ProductionOrdersDataTable orders = new BxPPSDataSet.ProductionOrdersDataTable();
             Fill(tx, orders, Q(orders.AbsoluteEntrySBOColumn) + " IN (@0)", null, operations.Select(o => o.ProductionOrderDocEntry).Distinct().ToList());
             foreach (BxPPSDataSet.ProductionOrdersRow order in orders)
                 foreach (BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation in operations.Where(o => o.ProductionOrderDocEntry == order.AbsoluteEntrySBO))
                 {
                     operation.ProductionOrderDocNum = order.DocumentNumberSBO;
+                    operation.OperationQuantity = order.PlannedQuantitySBO;
                     if (string.IsNullOrEmpty(operation.MainProductCode))
                         operation.MainProductCode = order.ItemNoSBO;
                 }

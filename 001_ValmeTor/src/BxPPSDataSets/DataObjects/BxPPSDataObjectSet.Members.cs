@@ -355,7 +355,7 @@ namespace BxPPSDataSets.DataObjects
             public string OperationCode { get; set; }
             public string OperationDescription { get; set; }
             public string OperationName { get; set; }
-            public int OperationQuantity { get; set; }
+            public decimal OperationQuantity { get; set; }
             public string OperationTimeUoM { get; set; }
             public int OutsourcingLeadTime { get; set; }
             public string OutsourcingUoM { get; set; }
