@@ -32,11 +32,11 @@ namespace AddOnServices.Tests
 
         private string Key { get { return myPlanning.Key; } }
 
-        /// <summary>A released order of BIKE with one hour on a new work center, allocated as the order form has it allocated.</summary>
-        private string AllocatedWorkCenter(out int docEntry, out BxPPSMRPStatistics statistics)
+        /// <summary>A released order of BIKE with one hour (by default) on a new work center, allocated as the order form has it allocated.</summary>
+        private string AllocatedWorkCenter(out int docEntry, out BxPPSMRPStatistics statistics, decimal quantity = 2m)
         {
             string workCenter = myPlanning.AddWorkCenterWithShifts();
-            int order = docEntry = myPlanning.AddReleasedOrderWithOperation(workCenter);
+            int order = docEntry = myPlanning.AddReleasedOrderWithOperation(workCenter, quantity: quantity);
             statistics = myClient.Run(() =>
             {
                 var stats = new BxPPSMRPStatistics(myClient.AddOn.DIApplication, false);
@@ -138,6 +138,25 @@ namespace AddOnServices.Tests
             string product = myClient.Run(() => panel.Control.Data.Operations.Values.Where(o => o.ProductionOrderDocEntry == docEntry).Select(o => o.ProductCode + " (" + o.ProductName + ")").FirstOrDefault());
             myClient.Send("close " + form);
             Assert.Equal("BIKE (City bike)", product);
+        }
+
+        /// <summary>Job scheduling control panel (BXPRESREP): an operation split over several allocations is one operation of all their pieces, from the first one's begin to the last one's end (it showed the first allocation's pieces and times).</summary>
+        [Fact]
+        public void JobSchedulingControlPanelShowsTheWholeOfASplitOperation()
+        {
+            int docEntry;
+            BxPPSMRPStatistics statistics;
+            string workCenter = AllocatedWorkCenter(out docEntry, out statistics, 40m); // 20 hours on shifts of 16
+            List<BxPPSDataSet.ResourceAllocationRow> parts = my.App.BLLModulesManager.GetBLLModule().ResourceAllocationsGetByProdOrderDocEntries(my.Params, new[] { docEntry })
+                .Cast<BxPPSDataSet.ResourceAllocationRow>().Where(a => a.WorkCenterCode == workCenter).ToList();
+            BxLib.TxUserControlForm<GalnoVik.GalnoVikContainer> panel = null;
+            string form = myClient.Open(() => panel = new BxLib.TxUserControlForm<GalnoVik.GalnoVikContainer>(myClient.AddOn, BxLib.BxFormBorderStyle.None, "BXPJSCP", L.JobSchedulingControlPanel, 640, 500, null));
+            GalnoVik.GalnoVikOperationRecord operation = myClient.Run(() => panel.Control.Data.Operations["O" + Key]);
+            myClient.Send("close " + form);
+            Assert.True(parts.Count > 1);
+            Assert.Equal(40m, operation.PlannedQty);
+            Assert.Equal(parts.Min(a => BxCoreUtility.JoinDateTimeComposite(a.DateFrom, a.TimeFrom)), operation.AllocationFrom);
+            Assert.Equal(parts.Max(a => BxCoreUtility.JoinDateTimeComposite(a.DateTo, a.TimeTo)), operation.AllocationTo);
         }
 
         [Fact]

@@ -1,20 +1,25 @@
 using System;
 using System.Text.RegularExpressions;
 using BxDALforADONET;
+using BxDALInterfaces;
+using BxLibCore;
+using BxPPSDataSets;
 using BxPPSLocalization;
 using Xunit;
 
 namespace AddOnServices.Tests
 {
-    /// <summary>Jobs "attendance journal reports" (menus BXPATAR, BXPATL, BXPAJER): the reports of a day of the journal, as the client sends them.</summary>
+    /// <summary>Jobs "attendance journal reports" (menus BXPATAR, BXPATL, BXPAWL, BXPAJER): the reports of a day of the journal, as the client sends them.</summary>
     [Collection(ClientConsole.Collection)]
     public class AttendanceReportsJobTests : IClassFixture<CompanyDatabase>
     {
         private readonly ClientConsole myClient;
+        private readonly AllocationJobTests myPlanning;
 
         public AttendanceReportsJobTests(CompanyDatabase db, ClientConsole client)
         {
             myClient = client;
+            myPlanning = new AllocationJobTests(db);
         }
 
         private void SetTimeStamp(int employeeID, string from, string to)
@@ -64,6 +69,43 @@ namespace AddOnServices.Tests
             Assert.Contains(" | " + employee.EmployeeID + " | Ann Clock | Y | 20250304 | 0715 |", myClient.Send("rows " + errors + " BXPGrid"));
             myClient.Send("close " + errors);
             myClient.Send("close " + report);
+        }
+
+        /// <summary>The work log (BXPAWL) shows a booking's completed quantity as a percentage of its operation's, the order's quantity (it showed 0).</summary>
+        [Fact]
+        public void WorkLogShowsTheCompletedPercentOfTheOperation()
+        {
+            int docEntry = myPlanning.AddReleasedOrderWithOperation(myPlanning.AddWorkCenterWithShifts()); // 2 pieces
+            int employee = 1000000 + new Random().Next(900000000);
+            var bookings = new BxPPSDataSet.PDCBookingDataTable();
+            BxPPSDataSet.PDCBookingRow booking = bookings.NewPDCBookingRow();
+            booking.Code = booking.Name = "B" + myPlanning.Key;
+            booking.EmployeeID = employee;
+            booking.ProductionOrderDocEntry = docEntry;
+            booking.ProductionOrderOperationID = "O" + myPlanning.Key;
+            booking.OperationCode = "OP-" + myPlanning.Key;
+            booking.PostingCode = BxPPSDataSet.VVPDCPostingCodeEnum.Job_Complete;
+            booking.PostingDate = AttendanceEmployee.Day;
+            booking.PostingTime = new BxTime(10, 0);
+            booking.CompletedQuantity = 1m;
+            booking.PersonDuration = 1800m;
+            bookings.AddPDCBookingRow(booking);
+            using (BxIADONETTransaction tx = myClient.AddOn.BLLModulesManager.GetBLLModule().StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO [OHEM] ([empID], [firstName], [lastName]) VALUES (@id, 'Walt', 'Log')", "@id", employee);
+                tx.SaveDataTable(bookings);
+                tx.Commit();
+            }
+
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_AttendanceWorkLog());
+            myClient.Send("cfl " + form + " BXPEmp " + employee);
+            myClient.Send("set " + form + " BXPDt 20250304");
+            myClient.Send("set " + form + " BXPTm 1200");
+            myClient.Send("click " + form + " BXPRfrsh");
+            string rows = myClient.Send("rows " + form + " BXPGrid");
+            myClient.Send("close " + form);
+            // operation, order, posting code, completed percent, start, finish, duration
+            Assert.Matches(@"\| OP-" + myPlanning.Key + @" \| \d+ \| " + (int)BxPPSDataSet.VVPDCPostingCodeEnum.Job_Complete + @" \| 50 \| 0930 \| 1000 \|", rows);
         }
     }
 }

@@ -324,7 +324,8 @@ namespace AddOnServices.Tests
             Assert.Equal(new[] { "FRAME", "WHEEL" }, myModule.ProductTreeQueryByProductCodeFromTo(myParams, product, product).Single().ProductTrees_Lines.Select(l => l.ItemCodeSBO).ToArray());
         }
 
-        /// <summary>Job "data import" of manufacturing operations (BXPPSIMANO): times are read in the file's unit and stored in seconds; validation only writes nothing.</summary>
+        /// <summary>Job "data import" of manufacturing operations (BXPPSIMANO): times are read in the file's unit and stored in seconds; validation only writes nothing;
+        /// the new operation is named by its code and has the operations form's defaults (it was named by its number, with break, time base and parallel flag NULL).</summary>
         [Fact]
         public void ManOpImporterStoresTimesInSeconds()
         {
@@ -342,6 +343,10 @@ namespace AddOnServices.Tests
             BxPPSDataSet.ManufacturingOperationRow operation = myModule.ManufacturingOperationGetByItemCode(myParams, code);
             Assert.Equal(120m, operation.SetupTimeInSeconds);
             Assert.Equal(90m, operation.JobTimeInSeconds);
+            Assert.Equal(code, operation.Name);
+            Assert.Equal(BxPPSDataSet.VVOperationBreakTypeEnum.BreakInterval, operation.OperationBreak);
+            Assert.Equal(1, operation.TimeBase);
+            Assert.False(operation.IsParallelOperation);
         }
 
         /// <summary>Job "data import" of production orders (BXPPSIPROR): the order is created and its document given in the result.</summary>

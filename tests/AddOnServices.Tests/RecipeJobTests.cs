@@ -38,7 +38,7 @@ namespace AddOnServices.Tests
         {
             using (BxADONETTransaction tx = new BxADONETTransaction(myParams, false))
             {
-                tx.ExecuteSQL("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p)", "@p", item);
+                tx.ExecuteSQL("INSERT INTO [OITM] ([ItemCode], [ItemName], [InvntryUom]) VALUES (@p, @p, 'kg')", "@p", item);
                 tx.Commit();
             }
             BxPPSDataSet.RecipeDataTable recipes = BxPPSDataSet.Me.NewRecipeDataTable();
@@ -106,7 +106,7 @@ namespace AddOnServices.Tests
         }
 
         /// <summary>
-        /// J23: Frm_RecipeMassRelease loads the recipes of the product range and releases the selected
+        /// J23: Frm_RecipeMassRelease loads the recipes of the product range, with their item's name and unit (both were empty), and releases the selected
         /// ones to BoMs (its form as the client sends it): the item's tree gets the recipe's lines and version, and the recipe becomes its
         /// item's released one.
         /// </summary>
@@ -121,6 +121,7 @@ namespace AddOnServices.Tests
             myClient.Send("set " + form + " BXPRTO " + item);
             myClient.Send("click " + form + " BXLOAD");
             Assert.Contains("(1 rows)", myClient.Send("items " + form));
+            Assert.Contains("| kg | " + item + " | " + item + " |", myClient.Send("rows " + form + " BXGREMRE")); // unit, item, item name
             myClient.Send("select " + form + " BXGREMRE 0");
             try { myClient.Send("click " + form + " BXRELBOM", 15); }
             catch (TimeoutException) { } // released on a thread of the form, told after the client's prompt
