@@ -31,17 +31,40 @@ namespace AddOnServices.Tests
                 tx.Commit();
             }
             order.Post(2m, 16m, "L" + myKey);
+            Assert.Equal(8m, ReceiveOneBike(order));
+        }
 
-            // one bike received backflushes 8 screws, which the booking already issued
+        /// <summary>The order's SCREW line set to backflush on the order form (65211, column 9) and stored: the receipt gives back what a booking already issued of it.</summary>
+        [Fact]
+        public void ReceiptGivesBackABookedBackflushLineSetOnTheOrderForm()
+        {
+            PDCOrder order = new PDCOrder(myParams, myKey);
+            string opened;
+            try { opened = myClient.Send("record 65211 " + order.DocEntry, 30); }
+            catch (TimeoutException e) { opened = e.Message; } // the add-on's repair of the order is told after the client's prompt
+            string form = Regex.Match(opened, @"opened (F_\d+)").Groups[1].Value;
+            myClient.Send("setcell " + form + " 37 9 3 B");
+            try { myClient.Send("click " + form + " 1", 30); }
+            catch (TimeoutException) { } // the allocation's reload of the order is told after the client's prompt
+            myClient.CloseAfterWork(form);
+            string screwLine;
+            using (BxADONETTransaction tx = new BxADONETTransaction(myParams, true))
+                screwLine = Convert.ToString(tx.ExecuteScalar("SELECT [U_BXPBxID] FROM [WOR1] WHERE [DocEntry] = @entry AND [ItemCode] = 'SCREW' AND [IssueType] = 'B'", "@entry", order.DocEntry));
+            order.Post(2m, 16m, screwLine);
+            Assert.Equal(8m, ReceiveOneBike(order));
+        }
+
+        /// <summary>One bike received on 65214 (it backflushes 8 screws); the screws of the add-on's compensation receipt.</summary>
+        private decimal ReceiveOneBike(PDCOrder order)
+        {
             string form = Regex.Match(myClient.Send("open 65214"), @"opened (F_\d+)").Groups[1].Value;
             myClient.Send("setcell " + form + " 13 61 1 " + order.DocNum);
             myClient.Send("setcell " + form + " 13 9 1 1");
             Assert.Contains("[smt_Success]", myClient.Send("click " + form + " 1"));
             myClient.Send("close " + form);
-
             using (BxADONETTransaction tx = new BxADONETTransaction(myParams, true))
-                Assert.Equal(8m, Convert.ToDecimal(tx.ExecuteScalar("SELECT SUM(l.[Quantity]) FROM [OIGN] d JOIN [IGN1] l ON l.[DocEntry] = d.[DocEntry]"
-                    + " WHERE d.[Comments] = @comment AND l.[ItemCode] = 'SCREW'", "@comment", "BX compensation " + order.DocEntry)));
+                return Convert.ToDecimal(tx.ExecuteScalar("SELECT SUM(l.[Quantity]) FROM [OIGN] d JOIN [IGN1] l ON l.[DocEntry] = d.[DocEntry]"
+                    + " WHERE d.[Comments] = @comment AND l.[ItemCode] = 'SCREW'", "@comment", "BX compensation " + order.DocEntry));
         }
 
         /// <summary>The issue for production (65213, menu 4373) opens extended by SBOFrm_IssueForProduction; an issue typed on an order's component line is stored on that line.</summary>
