@@ -270,6 +270,16 @@ namespace SAPBusinessOne
             matrix.AddRow(1);
         }
 
+        /// <summary>
+        /// Data menu Duplicate of a shown item: add mode showing a copy of it. The code stays, as with manual numbering,
+        /// for the user to type the new one: its field is editable again as in every add mode (an add-on may have disabled it for the record shown).
+        /// </summary>
+        private static void DuplicateItem(FormHost f)
+        {
+            f.Mode = BoFormMode.fm_ADD_MODE;
+            f.ItemsHost.Get("5").Enabled = true;
+        }
+
         /// <summary>A BoM (header and matrix 3 lines) added or updated through the DI API.</summary>
         private string WriteProductTree(FormHost f, bool update)
         {
@@ -475,6 +485,7 @@ namespace SAPBusinessOne
             else if (uid == "1284" && active.TypeEx == "65211") CancelProductionOrder(active);
             else if ((uid == "1284" || uid == "1286") && theDocuments.ContainsKey(active.TypeEx) && theRecords.ContainsKey(active.TypeEx) && active.Mode == BoFormMode.fm_OK_MODE) CloseDocument(active, uid == "1284");
             else if (uid == "1287" && theDocuments.ContainsKey(active.TypeEx) && theRecords.ContainsKey(active.TypeEx) && active.Mode == BoFormMode.fm_OK_MODE) DuplicateDocument(active);
+            else if (uid == "1287" && active.TypeEx == "150" && active.Mode == BoFormMode.fm_OK_MODE) DuplicateItem(active);
         }
 
         /// <summary>Data > Cancel on a production order shown in OK mode: once the user confirms, the DI API cancels it and the form shows it again.</summary>

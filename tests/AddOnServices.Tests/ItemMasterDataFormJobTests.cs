@@ -2,6 +2,8 @@ using System;
 using System.Text.RegularExpressions;
 using BxDALInterfaces;
 using BxPPS_BLL;
+using BxPPSBLLModules;
+using BxPPSDataSets;
 using BxPPSLocalization;
 using Xunit;
 
@@ -13,12 +15,14 @@ namespace AddOnServices.Tests
     {
         private readonly BxDBConnectionParams myParams;
         private readonly ClientConsole myClient;
+        private readonly AllocationJobTests myPlanning;
         private readonly string myKey = "I" + Guid.NewGuid().ToString("N").Substring(0, 10);
 
         public ItemMasterDataFormJobTests(CompanyDatabase db, ClientConsole client)
         {
             myParams = db.Params;
             myClient = client;
+            myPlanning = new AllocationJobTests(db);
         }
 
         /// <summary>Button 1 adds the item through the client; on update the add-on refuses an unknown cost schema, then the change from make to buy is stored.</summary>
@@ -45,6 +49,22 @@ namespace AddOnServices.Tests
                 System.Data.DataRow item = tx.Query("SELECT PrcrmntMtd, LeadTime, InvntryUom, U_BXPItemRole, PlanningSys FROM OITM WHERE ItemCode = @i", "@i", myKey).Rows[0];
                 Assert.Equal("B 5 pcs 2 M", item[0] + " " + item[1] + " " + item[2] + " " + item[3] + " " + item[4]);
             }
+        }
+
+        /// <summary>Data > Duplicate (1287) of an operation item, a new code and button 1: the add-on gives the new operation item its copy of the operation; the source keeps its own.</summary>
+        [Fact]
+        public void DuplicatedOperationItemGetsItsOwnOperation()
+        {
+            string source = myPlanning.AddOperationItem();
+            string form = Regex.Match(myClient.Send("record 150 " + source), @"opened (F_\d+)").Groups[1].Value;
+            myClient.Send("menu 1287");
+            myClient.Send("set " + form + " 5 " + myKey);
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
+            BxPPSBLLModule module = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
+            Assert.Equal(BxPPSDataSet.VVItemRoleEnum.Operation, module.ItemsGetByItemCode(myParams, myKey).ItemRole);
+            Assert.Equal("h", module.ManufacturingOperationGetByItemCode(myParams, myKey).OperationTimeUoM);
+            Assert.Equal(source, module.ManufacturingOperationGetByItemCode(myParams, source).OperationCode);
         }
     }
 }

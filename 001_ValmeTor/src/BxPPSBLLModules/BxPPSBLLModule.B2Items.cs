@@ -168,13 +168,19 @@ namespace BxPPSBLLModules
             }
             InTransaction(dbParams, tx =>
             {
-                // a new row with a stored operation's code (the form updates a copy of the operation it shows) updates it
+                // a new row with a stored operation's code (the form updates a copy of the operation it shows) updates it; a copy
+                // of another operation under a new operation code (the item form's duplicate) is a new operation
                 foreach (BxPPSDataSet.ManufacturingOperationRow operation in operations.Cast<BxPPSDataSet.ManufacturingOperationRow>().Where(o => o.RowState == DataRowState.Added && !o.IsCodeNull() && o.Code.Length > 0).ToList())
-                    if (Convert.ToInt32(Scalar(tx, "SELECT COUNT(*) FROM " + Q(operations) + " WHERE " + Q(operations.CodeColumn) + " = @0", operation.Code)) > 0)
+                {
+                    object stored = Scalar(tx, "SELECT " + Q(operations.OperationCodeColumn) + " FROM " + Q(operations) + " WHERE " + Q(operations.CodeColumn) + " = @0", operation.Code);
+                    if (stored != null && Convert.ToString(stored) != operation.OperationCode)
+                        operation.Code = TEMP_CODE;
+                    else if (stored != null)
                     {
                         operation.AcceptChanges();
                         operation.SetModified();
                     }
+                }
                 Save(tx, operations);
                 foreach (BxPPSDataSet.ManufacturingOperationRow operation in operations)
                     ManufacturingOperationRequirementsSave(tx, operation);
