@@ -620,8 +620,8 @@ namespace SAPBusinessOne
                     break;
                 case "65200":
                     // Pane 1: the scenario (OMRP: code 6, description 8, dates 10/11, period 13, the items' codes
-                    // from/to ItmFrom/ItmTo: the stand-in's UIDs), saved by button 77; pane 3: the saved scenarios
-                    // (matrix 69, code in column 2).
+                    // from/to ItmFrom/ItmTo, its warehouses in matrix WhsMtx: the stand-in's UIDs), saved by button 77;
+                    // pane 3: the saved scenarios (matrix 69, code in column 2).
                     f.Title = "MRP Wizard";
                     f.PaneLevel = 1;
                     Db(f, "OMRP");
@@ -630,6 +630,14 @@ namespace SAPBusinessOne
                     Edit(f, "6", "OMRP", "MRPScenarioCode"); Edit(f, "8", "OMRP", "Description");
                     Edit(f, "10", "OMRP", "StartDate"); Edit(f, "11", "OMRP", "EndDate");
                     Edit(f, "ItmFrom", "OMRP", "ItemsCodesFrom"); Edit(f, "ItmTo", "OMRP", "ItemsCodesTo");
+                    // the company's warehouses (OWHS), each taken into the scenario when its Include box is checked
+                    var warehouses = (SAPbouiCOM.Matrix)Add(f, "WhsMtx", BoFormItemTypes.it_MATRIX).Specific;
+                    warehouses.Columns.Add("Include", BoFormItemTypes.it_CHECK_BOX); warehouses.Columns.Add("WhsCode", BoFormItemTypes.it_EDIT); warehouses.Columns.Add("WhsName", BoFormItemTypes.it_EDIT);
+                    System.Data.DataTable owhs = myApp.QueryRunner("SELECT WhsCode, WhsName FROM OWHS ORDER BY WhsCode", null);
+                    ((MatrixHost)warehouses).AddRow(owhs.Rows.Count);
+                    for (int r = 0; r < owhs.Rows.Count; r++)
+                        foreach (var c in new[] { ("Include", "N"), ("WhsCode", Convert.ToString(owhs.Rows[r][0])), ("WhsName", Convert.ToString(owhs.Rows[r][1])) })
+                            ((MatrixHost)warehouses).SetCellWithoutValidation(r + 1, c.Item1, c.Item2);
                     f.DataSources.UserDataSources.Add("Period", BoDataType.dt_SHORT_TEXT, 1).ValueEx = "D";
                     Combo(f, "13", null, "Period", ("D", "Days"), ("W", "Weeks"), ("M", "Months"));
                     Button(f, "77", "Save Scenario");
@@ -727,8 +735,8 @@ namespace SAPBusinessOne
 
         /// <summary>
         /// The MRP wizard's scenario saved (button 77): a new OMRP row from the form's data source (its options and the
-        /// user fields of OMRP, an empty one with the field's default), which then holds the stored scenario; the button
-        /// is disabled (the scenario is saved).
+        /// user fields of OMRP, an empty one with the field's default), which then holds the stored scenario, and its
+        /// warehouses (MRP1), those whose Include box is checked in matrix WhsMtx; the button is disabled (the scenario is saved).
         /// </summary>
         private void SaveScenario(FormHost f)
         {
@@ -753,6 +761,10 @@ namespace SAPBusinessOne
             }
             myApp.QueryRunner("INSERT INTO OMRP (AbsEntry, Code, AbsoluteEntry, MRPScenarioCode, Description, StartDate, EndDate, GroupDataIntoPeriodsOf, " + string.Join(", ", fields.Select(x => "[" + x + "]")) +
                 ") VALUES (@e, @c, @e, @c, @d, @s, @t, @p, " + string.Join(", ", fields.Select(x => "@" + x)) + ")", values);
+            var warehouses = (MatrixHost)f.ItemsHost.Get("WhsMtx").Specific;
+            for (int r = 1; r <= warehouses.RowCount; r++)
+                if (((CheckBox)warehouses.GetCellSpecific("Include", r)).Checked)
+                    myApp.QueryRunner("INSERT INTO MRP1 (AbsEntry, WhsCode) VALUES (@e, @w)", new Dictionary<string, object> { { "@e", entry }, { "@w", ((EditText)warehouses.GetCellSpecific("WhsCode", r)).Value } });
             Query(f, "OMRP", "AbsEntry", entry.ToString());
             f.ItemsHost.Get("77").Enabled = false;
             FillScenarios(f);

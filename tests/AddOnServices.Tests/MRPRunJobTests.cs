@@ -81,6 +81,35 @@ namespace AddOnServices.Tests
                 Assert.Equal(2100, Convert.ToInt32(recommendation.Rows[0][2]));
             }
         }
+        /// <summary>A scenario saved in the MRP wizard (65200, menu 4370) with warehouse 01 chosen: the BX run plans the sales order of its
+        /// product in 01, which the stock of another warehouse (taken when a scenario has no warehouses) does not cover.</summary>
+        [Fact]
+        public void ScenarioSavedInTheWizardWithItsWarehouseIsPlanned()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            string scenario = "W" + myProducts.Planning.Key, other = "X" + myProducts.Planning.Key.Substring(0, 7);
+            AddSalesOrderAndScenario(myModule, product, 2, null);
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO OWHS (WhsCode, WhsName) VALUES (@w, @w)", "@w", other);
+                tx.ExecuteSQL("INSERT INTO OITW (ItemCode, WhsCode, OnHand) VALUES (@p, @w, 2)", "@p", product, "@w", other);
+                tx.Commit();
+            }
+            string form = System.Text.RegularExpressions.Regex.Match(myClient.Send("menu 4370"), @"form opened: (F_\d+)").Groups[1].Value;
+            foreach (string value in new[] { "6 " + scenario, "10 " + DateTime.Today.ToString("yyyyMMdd"), "11 " + DateTime.Today.AddDays(60).ToString("yyyyMMdd"), "ItmFrom " + product, "ItmTo " + product })
+                myClient.Send("set " + form + " " + value);
+            string row = System.Text.RegularExpressions.Regex.Match(myClient.Send("rows " + form + " WhsMtx"), @"^(\d+) \| \w+ \| 01 \|", System.Text.RegularExpressions.RegexOptions.Multiline).Groups[1].Value;
+            myClient.Send("setcell " + form + " WhsMtx Include " + row + " Y");
+            myClient.Send("click " + form + " 77");
+            myClient.Send("close " + form);
+
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            Assert.True(app.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(scenario, null, new BxPPSMRPStatistics(app.DIApplication, false), null));
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+                Assert.Equal(2m, Convert.ToDecimal(tx.ExecuteScalar("SELECT SUM(Quantity) FROM [@BXPORDERRECOMMENDATION] WHERE ItemCode = @i", "@i", product)));
+        }
+
         /// <summary>The results the wizard's BX run opens (RunMRPForScenarioProgressBar) close without a box.</summary>
         [Fact]
         public void ResultsOfTheRunCloseWithoutABox()
