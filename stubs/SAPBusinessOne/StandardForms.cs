@@ -187,6 +187,7 @@ namespace SAPBusinessOne
                     order.Lines.PlannedQuantity = Num(lines.GetValue("PlannedQty", i));
                     if (lines.GetValue("BaseQty", i) != "") order.Lines.BaseQuantity = Num(lines.GetValue("BaseQty", i));
                     if (lines.GetValue("wareHouse", i) != "") order.Lines.Warehouse = lines.GetValue("wareHouse", i);
+                    if (lines.GetValue("IssueType", i) != "") order.Lines.ProductionOrderIssueType = lines.GetValue("IssueType", i) == "B" ? SAPbobsCOM.BoIssueMethod.im_Backflush : SAPbobsCOM.BoIssueMethod.im_Manual;
                     CopyUserFields(lines, i, order.Lines.UserFields);
                 }
                 for (; n < order.Lines.Count; n++) { order.Lines.SetCurrentLine(n); order.Lines.ItemNo = ""; }
@@ -267,6 +268,16 @@ namespace SAPBusinessOne
             head.SetValue("DocDate", 0, DateTime.Today.ToString("yyyyMMdd"));
             matrix.LoadFromDataSource();
             matrix.AddRow(1);
+        }
+
+        /// <summary>
+        /// Data menu Duplicate of a shown item: add mode showing a copy of it. The code stays, as with manual numbering,
+        /// for the user to type the new one: its field is editable again as in every add mode (an add-on may have disabled it for the record shown).
+        /// </summary>
+        private static void DuplicateItem(FormHost f)
+        {
+            f.Mode = BoFormMode.fm_ADD_MODE;
+            f.ItemsHost.Get("5").Enabled = true;
         }
 
         /// <summary>A BoM (header and matrix 3 lines) added or updated through the DI API.</summary>
@@ -474,6 +485,7 @@ namespace SAPBusinessOne
             else if (uid == "1284" && active.TypeEx == "65211") CancelProductionOrder(active);
             else if ((uid == "1284" || uid == "1286") && theDocuments.ContainsKey(active.TypeEx) && theRecords.ContainsKey(active.TypeEx) && active.Mode == BoFormMode.fm_OK_MODE) CloseDocument(active, uid == "1284");
             else if (uid == "1287" && theDocuments.ContainsKey(active.TypeEx) && theRecords.ContainsKey(active.TypeEx) && active.Mode == BoFormMode.fm_OK_MODE) DuplicateDocument(active);
+            else if (uid == "1287" && active.TypeEx == "150" && active.Mode == BoFormMode.fm_OK_MODE) DuplicateItem(active);
         }
 
         /// <summary>Data > Cancel on a production order shown in OK mode: once the user confirms, the DI API cancels it and the form shows it again.</summary>
@@ -608,8 +620,8 @@ namespace SAPBusinessOne
                     break;
                 case "65200":
                     // Pane 1: the scenario (OMRP: code 6, description 8, dates 10/11, period 13, the items' codes
-                    // from/to ItmFrom/ItmTo: the stand-in's UIDs), saved by button 77; pane 3: the saved scenarios
-                    // (matrix 69, code in column 2).
+                    // from/to ItmFrom/ItmTo, its warehouses in matrix WhsMtx: the stand-in's UIDs), saved by button 77;
+                    // pane 3: the saved scenarios (matrix 69, code in column 2).
                     f.Title = "MRP Wizard";
                     f.PaneLevel = 1;
                     Db(f, "OMRP");
@@ -618,6 +630,14 @@ namespace SAPBusinessOne
                     Edit(f, "6", "OMRP", "MRPScenarioCode"); Edit(f, "8", "OMRP", "Description");
                     Edit(f, "10", "OMRP", "StartDate"); Edit(f, "11", "OMRP", "EndDate");
                     Edit(f, "ItmFrom", "OMRP", "ItemsCodesFrom"); Edit(f, "ItmTo", "OMRP", "ItemsCodesTo");
+                    // the company's warehouses (OWHS), each taken into the scenario when its Include box is checked
+                    var warehouses = (SAPbouiCOM.Matrix)Add(f, "WhsMtx", BoFormItemTypes.it_MATRIX).Specific;
+                    warehouses.Columns.Add("Include", BoFormItemTypes.it_CHECK_BOX); warehouses.Columns.Add("WhsCode", BoFormItemTypes.it_EDIT); warehouses.Columns.Add("WhsName", BoFormItemTypes.it_EDIT);
+                    System.Data.DataTable owhs = myApp.QueryRunner("SELECT WhsCode, WhsName FROM OWHS ORDER BY WhsCode", null);
+                    ((MatrixHost)warehouses).AddRow(owhs.Rows.Count);
+                    for (int r = 0; r < owhs.Rows.Count; r++)
+                        foreach (var c in new[] { ("Include", "N"), ("WhsCode", Convert.ToString(owhs.Rows[r][0])), ("WhsName", Convert.ToString(owhs.Rows[r][1])) })
+                            ((MatrixHost)warehouses).SetCellWithoutValidation(r + 1, c.Item1, c.Item2);
                     f.DataSources.UserDataSources.Add("Period", BoDataType.dt_SHORT_TEXT, 1).ValueEx = "D";
                     Combo(f, "13", null, "Period", ("D", "Days"), ("W", "Weeks"), ("M", "Months"));
                     Button(f, "77", "Save Scenario");
@@ -715,8 +735,8 @@ namespace SAPBusinessOne
 
         /// <summary>
         /// The MRP wizard's scenario saved (button 77): a new OMRP row from the form's data source (its options and the
-        /// user fields of OMRP, an empty one with the field's default), which then holds the stored scenario; the button
-        /// is disabled (the scenario is saved).
+        /// user fields of OMRP, an empty one with the field's default), which then holds the stored scenario, and its
+        /// warehouses (MRP1), those whose Include box is checked in matrix WhsMtx; the button is disabled (the scenario is saved).
         /// </summary>
         private void SaveScenario(FormHost f)
         {
@@ -741,6 +761,10 @@ namespace SAPBusinessOne
             }
             myApp.QueryRunner("INSERT INTO OMRP (AbsEntry, Code, AbsoluteEntry, MRPScenarioCode, Description, StartDate, EndDate, GroupDataIntoPeriodsOf, " + string.Join(", ", fields.Select(x => "[" + x + "]")) +
                 ") VALUES (@e, @c, @e, @c, @d, @s, @t, @p, " + string.Join(", ", fields.Select(x => "@" + x)) + ")", values);
+            var warehouses = (MatrixHost)f.ItemsHost.Get("WhsMtx").Specific;
+            for (int r = 1; r <= warehouses.RowCount; r++)
+                if (((CheckBox)warehouses.GetCellSpecific("Include", r)).Checked)
+                    myApp.QueryRunner("INSERT INTO MRP1 (AbsEntry, WhsCode) VALUES (@e, @w)", new Dictionary<string, object> { { "@e", entry }, { "@w", ((EditText)warehouses.GetCellSpecific("WhsCode", r)).Value } });
             Query(f, "OMRP", "AbsEntry", entry.ToString());
             f.ItemsHost.Get("77").Enabled = false;
             FillScenarios(f);
