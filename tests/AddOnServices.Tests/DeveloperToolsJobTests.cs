@@ -139,7 +139,7 @@ namespace AddOnServices.Tests
         }
 
         /// <summary>Job "MRP debug trace visualizer" (BXPPSMDTRV): a scenario run with the visual debug option on is replayed from its saved data,
-        /// the first step showing the plan the run collected (the sales order of the product).</summary>
+        /// the first step showing the plan the run collected (the sales order of the product), ">>" the next step (its recommendation added).</summary>
         [Fact]
         public void DebugVisualizerShowsThePlanTheRunCollected()
         {
@@ -153,6 +153,7 @@ namespace AddOnServices.Tests
             }
             MRPRunJobTests.AddSalesOrderAndScenario(BxPPS_BLL.BxPPS_BLLModulesManager.Get(myApp.DBConnectionParams).GetBLLModule(), product, 2, product);
             int collected = -1;
+            object stepped = null;
             try
             {
                 config.MRP_ShowVisualDebugDialog = true;
@@ -174,6 +175,12 @@ namespace AddOnServices.Tests
                     {
                         var steps = (System.Collections.IDictionary)dialog.GetType().GetField("myLogCache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog);
                         collected = ((System.Collections.ICollection)steps[0]).Count;
+                        try
+                        {
+                            ((System.Windows.Forms.Button)dialog.GetType().GetField("myStepForwardButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog)).PerformClick();
+                            stepped = ((System.Collections.ICollection)steps[1]).Count;
+                        }
+                        catch (Exception e) { stepped = e.Message; }
                         dialog.Close();
                     }));
                 });
@@ -187,6 +194,7 @@ namespace AddOnServices.Tests
                 config.MRP_ShowVisualDebugDialog = saved;
             }
             Assert.Equal(1, collected);
+            Assert.Equal<object>(2, stepped);
         }
 
         /// <summary>

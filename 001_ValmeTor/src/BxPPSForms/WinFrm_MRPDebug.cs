@@ -76,6 +76,10 @@ namespace ValmeTor.BxPPSForms
             InitializeComponent();
             myStep = 0;
             myProcessedItems = 0;
+            // The Resize handler may have built and cached step 0 in InitializeComponent already (under Mono the
+            // form is resized there); that step goes with the reset, so step 0 is built once more below.
+            myLogCache.Clear();
+            myLogMessageCache.Clear();
             // -1 means the last step is not yet known, so the forward button stays enabled until
             // the trace runs out.
             myMaxStep = -1;
