@@ -297,7 +297,7 @@ namespace AddOnServices.Tests
         /// <summary>
         /// Job "manufacturing operations" (BXPPSMANOP) through its form: Add with "No break" and a work-center feature
         /// without work center is refused with the form's message; with a linked feature it stores the operation, its
-        /// feature requirement and its item as an operation; Find shows the feature again.
+        /// feature requirement and its item as an operation; Find shows the feature again, with the names of the feature and the preferred work center.
         /// </summary>
         [Fact]
         public void ManufacturingOperationFormStoresNoBreakAndTheFeatureAndFindsIt()
@@ -312,6 +312,7 @@ namespace AddOnServices.Tests
             Assert.Contains("[smt_Error]: " + L.ResourceFeatureDoesntHaveLinkedWorkCenterFormat("G" + myKey), myClient.Send("click " + form + " 1"));
             Assert.Null(myModule.ManufacturingOperationGetByItemCode(myParams, code));
             myClient.Send("set " + form + " WorkCenterFeatureTrans " + feature);
+            myClient.Send("set " + form + " PreferredWorkCenterTrans W" + myKey);
             myClient.Send("click " + form + " 1");
             BxPPSDataSet.ManufacturingOperationRow operation = myModule.ManufacturingOperationGetByItemCode(myParams, code);
             Assert.Equal(BxPPSDataSet.VVOperationBreakTypeEnum.NoBreak, operation.OperationBreak);
@@ -329,7 +330,10 @@ namespace AddOnServices.Tests
             myClient.Send("menu 1281");
             myClient.Send("set " + form + " Name " + code);
             myClient.Send("click " + form + " 1");
-            Assert.Contains("WorkCenterFeatureTrans  it_EDIT = '" + feature + "'", myClient.Send("items " + form));
+            string found = myClient.Send("items " + form);
+            Assert.Contains("WorkCenterFeatureTrans  it_EDIT = '" + feature + "'", found);
+            Assert.Contains("WorkCenterFeatureNameTrans  it_EDIT = '" + feature + "'", found);
+            Assert.Contains("PreferredWorkCenterNameTrans  it_EDIT = 'W" + myKey + "'", found);
             myClient.Send("close " + form);
             myModule.ManufacturingOperationDeleteByItemCode(myParams, code);
         }

@@ -214,8 +214,8 @@ namespace BxPPSBLLModules
             Save(tx, workCenter, operation.ResourceRequirements, operation.Parameters);
         }
 
-        /// <summary>The operations with their requirements (not removed) and parameters; the operation item's name and the work-center requirement fill the form's name, feature, preferred work center and mandatory flag.</summary>
-        private static BxPPSDataSet.ManufacturingOperationDataTable ManufacturingOperationRequirementsRead(BxIADONETTransaction tx, BxPPSDataSet.ManufacturingOperationDataTable operations)
+        /// <summary>The operations with their requirements (not removed) and parameters; the operation item's name and the work-center requirement fill the form's name, feature, preferred work center (with their names) and mandatory flag.</summary>
+        private BxPPSDataSet.ManufacturingOperationDataTable ManufacturingOperationRequirementsRead(BxIADONETTransaction tx, BxPPSDataSet.ManufacturingOperationDataTable operations)
         {
             foreach (BxPPSDataSet.ManufacturingOperationRow operation in operations)
             {
@@ -230,6 +230,8 @@ namespace BxPPSBLLModules
                     operation.WorkCenterFeatureTrans = workCenter.Feature;
                     operation.PreferredWorkCenterTrans = workCenter.PreferredWorkCenter;
                     operation.IsMandatoryWorkCenterTrans = workCenter.IsMandatoryResource;
+                    operation.WorkCenterFeatureNameTrans = FeatureName(tx, workCenter.Feature);
+                    operation.PreferredWorkCenterNameTrans = ResourceName(tx, workCenter.PreferredWorkCenter, workCenter.ResourceType);
                 }
                 operation.AcceptChanges();
             }

@@ -348,6 +348,11 @@ namespace BxLib
                 else if (value is Enum) item.ValueAsInt = Convert.ToInt32(value, CultureInfo.InvariantCulture);
                 else item.ValueAsString = Convert.ToString(value, CultureInfo.InvariantCulture);
             }
+            // a field set's name (its right field, made for a column of the row as well) shows the row's name
+            foreach (System.Data.DataColumn c in row.Table.Columns)
+                foreach (BxLabeledItem item in myLabeledItems.Values)
+                    if (item is BxFKFieldSet && ((BxFKFieldSet)item).RightDataEntryItemUniqueID == BxItemBox.UIDFor(c))
+                        ((BxFKFieldSet)item).RightValueAsString = Convert.ToString(row[c], CultureInfo.InvariantCulture);
         }
 
         /// <summary>Writes the values of the fields made for the row's columns into the row (an empty field: DBNull where allowed).</summary>
