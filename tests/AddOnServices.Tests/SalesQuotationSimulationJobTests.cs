@@ -63,7 +63,8 @@ namespace AddOnServices.Tests
             Assert.Contains(myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, myKey), r => !r.IsNull("TopSalesQuotationDocEntry") && r.TopSalesQuotationDocEntry == docEntry);
         }
 
-        /// <summary>The Data menu's Close (1286) of the simulated quotation closes it, keeps its form showing it and deletes the quotation's scenario.</summary>
+        /// <summary>The Data menu's Close (1286) of the simulated quotation closes it, keeps its form showing it and deletes the quotation's scenario
+        /// (with MTO on, as a licensed start has it: the add-on's menu handler returns early for the client's menus).</summary>
         [Fact]
         public void ClosingTheSimulatedQuotationDeletesItsScenario()
         {
@@ -77,6 +78,8 @@ namespace AddOnServices.Tests
             int docEntry = int.Parse(myApp.DICompany._DICompany.GetNewObjectKey());
             bool advanced = myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation);
             myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation = true);
+            bool mto = ValmeTor.ValmeTor.ModuleSettings.MTOEnabled;
+            ValmeTor.ValmeTor.ModuleSettings.MTOEnabled = true;
             string forms;
             try
             {
@@ -91,7 +94,11 @@ namespace AddOnServices.Tests
                 myClient.Send("close " + form);
                 Assert.Contains(form + "  type 149", forms);
             }
-            finally { myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation = advanced); }
+            finally
+            {
+                ValmeTor.ValmeTor.ModuleSettings.MTOEnabled = mto;
+                myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation = advanced);
+            }
             Assert.True(quotation.GetByKey(docEntry));
             Assert.Equal(SAPbobsCOM.BoStatus.bost_Close, quotation.DocumentStatus);
             Assert.Null(myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey));

@@ -412,7 +412,12 @@ namespace BxLib
             BxBubbleEvent bubbleEvent = new BxBubbleEvent();
             try
             {
-                MenuEventHandler(new BxMenuEvent(pVal), bubbleEvent);
+                BxMenuEvent menuEvent = new BxMenuEvent(pVal);
+                MenuEventHandler(menuEvent, bubbleEvent);
+                // the form menus (find, add, navigation, rows...) go to the active framework form, whatever the add-on's handler returned on
+                BxFormUI form = IsThisApplicationsMenu(pVal.MenuUID) ? null : GetActiveForm();
+                if (form != null)
+                    form.MenuEventHandler(menuEvent, bubbleEvent);
             }
             catch (Exception ex)
             {
@@ -497,20 +502,12 @@ namespace BxLib
 
         /// <summary>
         /// The add-on's menu handler (overridden by the add-on; it calls this base last).
-        /// The base opens the message board for its menu and hands form menus (find, add, navigation, rows...) to the active framework form.
+        /// The base opens the message board for its menu; the form menus go to the active form after this handler.
         /// </summary>
         protected virtual void MenuEventHandler(BxMenuEvent pVal, BxBubbleEvent bubbleEvent)
         {
             if (!pVal.BeforeAction && pVal.MenuUID == MENU_MESSAGEBOARD)
-            {
                 MessageBoard.Form.Select();
-                return;
-            }
-            if (IsThisApplicationsMenu(pVal.MenuUID))
-                return;
-            BxFormUI form = GetActiveForm();
-            if (form != null)
-                form.MenuEventHandler(pVal, bubbleEvent);
         }
 
         /// <summary>A host form that is not the framework's has been loaded: the add-on may wrap it (system forms it extends).</summary>
