@@ -75,7 +75,7 @@ namespace AddOnServices.Tests
 
         /// <summary>
         /// Job "work centers" (BXPPSWoCe) through its form: button 1 refuses a work center without shift plan, adds it with
-        /// one; an update of the work center without capacity yet gives it the capacity of its plan's days, and a change
+        /// one, and one more after Data > Add, active; an update of the work center without capacity yet gives it the capacity of its plan's days, and a change
         /// of its shift plan keeps the capacity of the days the new plan has (after the shift change report is confirmed).
         /// </summary>
         [Fact]
@@ -92,6 +92,11 @@ namespace AddOnServices.Tests
             myClient.Send("set " + form + " ShiftModel P" + myKey);
             myClient.Send("click " + form + " 1");
             Assert.Equal("P" + myKey, myModule.WorkCenterGetByCode(myParams, code).ShiftModel);
+            myClient.Send("menu 1282"); // the next work center, after Data > Add, is stored active as well
+            foreach (string value in new[] { " Code V" + myKey, " Name Drill" + myKey, " ShiftModel P" + myKey })
+                myClient.Send("set " + form + value);
+            myClient.Send("click " + form + " 1");
+            Assert.True(myModule.WorkCenterGetByCode(myParams, "V" + myKey).IsActive);
             myClient.Send("close " + form);
 
             form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WorkCenter(code));

@@ -507,6 +507,9 @@ namespace ValmeTor.BxPPSForms
                 //set new resources active
                 myIsActiveCheckBox.ValueAsBool = true;
             }
+            // the base's after phase empties the fields (EmptyAllBxPPSUserDataSources): a new resource is active again
+            else if (!eventData.BeforeAction && bubbleEvent.Value)
+                myIsActiveCheckBox.ValueAsBool = true;
         }
 
         public override void MenuEvent_FindMode(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)
