@@ -75,7 +75,7 @@ namespace AddOnServices.Tests
 
         /// <summary>
         /// Job "work centers" (BXPPSWoCe) through its form: button 1 refuses a work center without shift plan, adds it with
-        /// one; an update of the work center without capacity yet gives it the capacity of its plan's days, and a change
+        /// one, and one more after Data > Add, active; an update of the work center without capacity yet gives it the capacity of its plan's days, and a change
         /// of its shift plan keeps the capacity of the days the new plan has (after the shift change report is confirmed).
         /// </summary>
         [Fact]
@@ -92,6 +92,11 @@ namespace AddOnServices.Tests
             myClient.Send("set " + form + " ShiftModel P" + myKey);
             myClient.Send("click " + form + " 1");
             Assert.Equal("P" + myKey, myModule.WorkCenterGetByCode(myParams, code).ShiftModel);
+            myClient.Send("menu 1282"); // the next work center, after Data > Add, is stored active as well
+            foreach (string value in new[] { " Code V" + myKey, " Name Drill" + myKey, " ShiftModel P" + myKey })
+                myClient.Send("set " + form + value);
+            myClient.Send("click " + form + " 1");
+            Assert.True(myModule.WorkCenterGetByCode(myParams, "V" + myKey).IsActive);
             myClient.Send("close " + form);
 
             form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WorkCenter(code));
@@ -297,7 +302,7 @@ namespace AddOnServices.Tests
         /// <summary>
         /// Job "manufacturing operations" (BXPPSMANOP) through its form: Add with "No break" and a work-center feature
         /// without work center is refused with the form's message; with a linked feature it stores the operation, its
-        /// feature requirement and its item as an operation; Find shows the feature again.
+        /// feature requirement and its item as an operation; Find shows the feature again, with the names of the feature and the preferred work center.
         /// </summary>
         [Fact]
         public void ManufacturingOperationFormStoresNoBreakAndTheFeatureAndFindsIt()
@@ -312,6 +317,7 @@ namespace AddOnServices.Tests
             Assert.Contains("[smt_Error]: " + L.ResourceFeatureDoesntHaveLinkedWorkCenterFormat("G" + myKey), myClient.Send("click " + form + " 1"));
             Assert.Null(myModule.ManufacturingOperationGetByItemCode(myParams, code));
             myClient.Send("set " + form + " WorkCenterFeatureTrans " + feature);
+            myClient.Send("set " + form + " PreferredWorkCenterTrans W" + myKey);
             myClient.Send("click " + form + " 1");
             BxPPSDataSet.ManufacturingOperationRow operation = myModule.ManufacturingOperationGetByItemCode(myParams, code);
             Assert.Equal(BxPPSDataSet.VVOperationBreakTypeEnum.NoBreak, operation.OperationBreak);
@@ -329,7 +335,10 @@ namespace AddOnServices.Tests
             myClient.Send("menu 1281");
             myClient.Send("set " + form + " Name " + code);
             myClient.Send("click " + form + " 1");
-            Assert.Contains("WorkCenterFeatureTrans  it_EDIT = '" + feature + "'", myClient.Send("items " + form));
+            string found = myClient.Send("items " + form);
+            Assert.Contains("WorkCenterFeatureTrans  it_EDIT = '" + feature + "'", found);
+            Assert.Contains("WorkCenterFeatureNameTrans  it_EDIT = '" + feature + "'", found);
+            Assert.Contains("PreferredWorkCenterNameTrans  it_EDIT = 'W" + myKey + "'", found);
             myClient.Send("close " + form);
             myModule.ManufacturingOperationDeleteByItemCode(myParams, code);
         }
