@@ -65,7 +65,8 @@ namespace SAPbobsCOM
         public void Set(string n, object v)
         {
             if (!Has(n)) throw new COMException("Invalid field name [" + n + "]", -1);
-            Values[n] = v is DateTime d ? d.Date : v;   // a date field holds no time of day
+            // a date field holds no time of day; a time field (an integer column) holds only the time of day, HHMM
+            Values[n] = v is DateTime d ? (Types[n] == typeof(int) ? (object)(d.Hour * 100 + d.Minute) : d.Date) : v;
         }
     }
 
