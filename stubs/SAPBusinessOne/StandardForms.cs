@@ -187,6 +187,7 @@ namespace SAPBusinessOne
                     order.Lines.PlannedQuantity = Num(lines.GetValue("PlannedQty", i));
                     if (lines.GetValue("BaseQty", i) != "") order.Lines.BaseQuantity = Num(lines.GetValue("BaseQty", i));
                     if (lines.GetValue("wareHouse", i) != "") order.Lines.Warehouse = lines.GetValue("wareHouse", i);
+                    if (lines.GetValue("IssueType", i) != "") order.Lines.ProductionOrderIssueType = lines.GetValue("IssueType", i) == "B" ? SAPbobsCOM.BoIssueMethod.im_Backflush : SAPbobsCOM.BoIssueMethod.im_Manual;
                     CopyUserFields(lines, i, order.Lines.UserFields);
                 }
                 for (; n < order.Lines.Count; n++) { order.Lines.SetCurrentLine(n); order.Lines.ItemNo = ""; }

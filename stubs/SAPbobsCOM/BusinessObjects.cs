@@ -320,6 +320,7 @@ namespace SAPbobsCOM
         public double PlannedQuantity { get { return L.Num("PlannedQty"); } set { L.Set("PlannedQty", value); } }
         public double IssuedQuantity { get { return L.Num("IssuedQty"); } }
         public string Warehouse { get { return L.Str("wareHouse"); } set { L.Set("wareHouse", value); } }
+        public BoIssueMethod ProductionOrderIssueType { get { return L.Str("IssueType") == "B" ? BoIssueMethod.im_Backflush : BoIssueMethod.im_Manual; } set { L.Set("IssueType", value == BoIssueMethod.im_Backflush ? "B" : "M"); } }
     }
 
     public class ProductTrees : BusinessObject
