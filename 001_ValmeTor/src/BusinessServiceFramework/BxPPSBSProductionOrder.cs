@@ -1060,6 +1060,18 @@ namespace ValmeTor.BusinessServiceFramework
 		}
 		
 
+		/// <summary>
+		/// The milestone groups of an order added on the form, set up as for an order the add-on
+		/// makes (the form's validation leaves a material of no milestone type out of every group).
+		/// </summary>
+		public void SetupMilestonesForProdOrderNew(int prodOrderDocEntry)
+		{
+			var prodOrder = new ProductionOrdersObjectRow();
+			prodOrder.LoadFromDataRowWithAllProperties(App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntryWithProdOrderLines(App.DBConnectionParams, prodOrderDocEntry));
+			SetupMilestonesForProdOrderNew(prodOrder);
+			App.BLLModulesManager.GetBLLModule().ProdOrderUpdateWithProdOrderLines(App.DBConnectionParams, prodOrder, false, null, null);
+		}
+
 		public void ProdOrderOperation_ReCalculateOperationSupplierQuantitiesNew(ProductionOrderOperationObjectRow bo, decimal newPrOMainQuantity, decimal mainProductProductionMultiple)
 		{
 			App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderOperation_ReCalculateOperationSupplierQuantities(bo, newPrOMainQuantity, mainProductProductionMultiple);

@@ -406,7 +406,9 @@ namespace BxPPSBLLModules
         /// <summary>
         /// Completes the milestone groups of the lines, given from the last line to the first: a
         /// material joins the group of the nearest milestone operation after it, a by- or unfinished
-        /// product the group of the nearest milestone operation before it; other lines keep none.
+        /// product the group of the nearest milestone operation before it; other lines keep none. A
+        /// group is numbered by its operation's line counted from 1 (Row counts from 0), as the form
+        /// and the main product's group number it.
         /// </summary>
         public void CompleteMilestoneGroupsNew(List<BxPPSDataSet.BoMOrProdOrderMatrixLineCache> linesLastFirst)
         {
@@ -416,7 +418,7 @@ namespace BxPPSBLLModules
                 if (line.RowType == BxPPSDataSet.VVBOMRowTypeEnum.Operation)
                 {
                     if (line.MilestoneType == BxPPSDataSet.VVMilestoneTypeEnum.Milestone)
-                        current = line.MilestoneGroup = GenerateMilestoneGroupForOperation(line.ItemCode, line.Row);
+                        current = line.MilestoneGroup = GenerateMilestoneGroupForOperation(line.ItemCode, line.Row + 1);
                     else
                         line.MilestoneGroup = "";
                 }

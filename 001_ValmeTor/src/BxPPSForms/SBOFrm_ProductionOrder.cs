@@ -3232,6 +3232,7 @@ public class SBOFrm_ProductionOrder : SBOFrm_BoMOrProdOrder
 				// it, which the check further down turns into an exception.
 				myDocEntryBeingAddedOrUpdated = myLastAddEventObjectKey;
 				App.BLLModulesManager.GetBLLModule().UDFCopyFromBoMToProdOrder(App.DBConnectionParams,  myDocEntryBeingAddedOrUpdated);
+				ServiceManager.OpenBxPPSBSProductionOrder().SetupMilestonesForProdOrderNew(myDocEntryBeingAddedOrUpdated);
 				if (this.App.ServiceManager.ConfigService.ImmediateReleaseAfterAdd)
 				{
 					using (COMObjRef<SAPbobsCOM.ProductionOrders> prodOrder = 
