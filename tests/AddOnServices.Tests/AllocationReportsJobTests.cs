@@ -140,24 +140,46 @@ namespace AddOnServices.Tests
             Assert.Equal("BIKE (City bike)", product);
         }
 
+        /// <summary>Each day's allocated and capacity hours (the tips) on the usage chart of the work center from the data source option (BXPPSOR released, BXPPSOP released and planned).</summary>
+        private decimal[][] UsageChartDays(string workCenter, string option)
+        {
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WorkCenterUsageChartParameters());
+            myClient.Send("click " + form + " " + option);
+            myClient.Send("set " + form + " BxWCFK " + workCenter);
+            string chart = Regex.Match(myClient.Send("click " + form + " 1"), @"form opened: (\S+)").Groups[1].Value;
+            string page = myClient.Run(() => ((SHDocVw.WebBrowser)((SAPbouiCOM.ActiveX)myClient.AddOn.SBOApplication.Forms.Item(chart).Items.Item("BxCHWCU").Specific).Object).Document.body);
+            myClient.Send("close " + chart);
+            myClient.Send("close " + form);
+            return Regex.Matches(page, @"<title>\d+: ([\d.]+) / ([\d.]+) ").Cast<Match>().Where((m, i) => i % 2 == 0)
+                .Select(m => new[] { decimal.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), decimal.Parse(m.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture) }).ToArray();
+        }
+
         [Fact]
         public void UsageChartOfReleasedAndPlannedOrdersCountsTheAllocatedHour()
         {
             int docEntry;
             BxPPSMRPStatistics statistics;
             string workCenter = AllocatedWorkCenter(out docEntry, out statistics);
-            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WorkCenterUsageChartParameters());
-            myClient.Send("click " + form + " BXPPSOP");
-            myClient.Send("set " + form + " BxWCFK " + workCenter);
-            string chart = Regex.Match(myClient.Send("click " + form + " 1"), @"form opened: (\S+)").Groups[1].Value;
-            string page = myClient.Run(() => ((SHDocVw.WebBrowser)((SAPbouiCOM.ActiveX)myClient.AddOn.SBOApplication.Forms.Item(chart).Items.Item("BxCHWCU").Specific).Object).Document.body);
-            myClient.Send("close " + chart);
-            myClient.Send("close " + form);
-            // each day's tip: allocated / capacity hours; the simulation of the planned orders leaves the work center's segments
-            decimal[][] days = Regex.Matches(page, @"<title>\d+: ([\d.]+) / ([\d.]+) ").Cast<Match>().Where((m, i) => i % 2 == 0)
-                .Select(m => new[] { decimal.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), decimal.Parse(m.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture) }).ToArray();
+            // the simulation of the planned orders leaves the work center's segments
+            decimal[][] days = UsageChartDays(workCenter, "BXPPSOP");
             Assert.Equal(1m, days.Sum(d => d[0]));
             Assert.Equal(16m, days[0][1]);
+        }
+
+        /// <summary>A planned order the add-on allocated (its state Normal): "Released and planned" counts its hour by the simulation, "Released" does not.</summary>
+        [Fact]
+        public void UsageChartOfReleasedAndPlannedOrdersCountsThePlannedOrder()
+        {
+            string workCenter = myPlanning.AddWorkCenterWithShifts();
+            int order = myPlanning.AddReleasedOrderWithOperation(workCenter, status: SAPbobsCOM.BoProductionOrderStatusEnum.boposPlanned);
+            myClient.Run(() =>
+            {
+                var stats = new BxPPSMRPStatistics(myClient.AddOn.DIApplication, false);
+                myClient.AddOn.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(order, myClient.AddOn, false, ref stats);
+                return stats;
+            });
+            Assert.Equal(0m, UsageChartDays(workCenter, "BXPPSOR").Sum(d => d[0]));
+            Assert.Equal(1m, UsageChartDays(workCenter, "BXPPSOP").Sum(d => d[0]));
         }
 
         [Fact]

@@ -172,10 +172,11 @@ namespace AddOnServices.Tests
 
             using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
             {
-                System.Data.DataRow order = tx.Query("SELECT PlannedQty, Status, U_BXPBXProductionComments FROM OWOR WHERE ItemCode = @i", "@i", product).Rows.Cast<System.Data.DataRow>().Single();
+                System.Data.DataRow order = tx.Query("SELECT PlannedQty, Status, U_BXPBXProductionComments, U_BXPDueTime FROM OWOR WHERE ItemCode = @i", "@i", product).Rows.Cast<System.Data.DataRow>().Single();
                 Assert.Equal(4m, Convert.ToDecimal(order[0]));
                 Assert.Equal("R", order[1]);
                 Assert.Equal("from the test", order[2]);
+                Assert.Equal(1200, Convert.ToInt32(order[3])); // the recommendation's due time, given to the DI API as a DateTime
                 Assert.Equal("D", tx.Query("SELECT Status FROM [@BXPORDERRECOMMENDATION] WHERE DocEntry = @d", "@d", recommendation).Rows[0][0]);
             }
         }

@@ -68,6 +68,27 @@ namespace AddOnServices.Tests
                 Assert.Equal(3m, Convert.ToDecimal(tx.Query("SELECT p.U_BXPPlannedQuantity FROM [@BXPPSPRODORDEROPER] p JOIN OWOR o ON o.DocEntry = p.U_DocEntry WHERE o.ItemCode = @p", "@p", product).Rows[0][0]));
         }
 
+        /// <summary>An order added on the form whose operation is a milestone: its material line joins the operation's milestone group,
+        /// as in an order the add-on makes (a PDC booking on the operation issues the group's materials).</summary>
+        [Fact]
+        public void OrderAddedOnTheFormGivesItsMaterialTheOperationsMilestoneGroup()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                tx.ExecuteSQL("UPDATE ITT1 SET U_BXPMilestoneType = @m WHERE Father = @p AND Code <> 'FRAME'", "@m", (int)BxPPSDataSets.BxPPSDataSet.VVMilestoneTypeEnum.Milestone, "@p", product);
+                tx.Commit();
+            }
+            myClient.Send("close " + AddOnTheForm(product));
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                var lines = tx.Query("SELECT l.ItemCode, l.U_BXPMilestoneGroup FROM WOR1 l JOIN OWOR o ON o.DocEntry = l.DocEntry WHERE o.ItemCode = @p ORDER BY l.LineNum", "@p", product).Rows;
+                Assert.Equal("M" + myProducts.Planning.Key + "#2", lines[1][1]);
+                Assert.Equal("FRAME", lines[0][0]);
+                Assert.Equal(lines[1][1], lines[0][1]);
+            }
+        }
+
         /// <summary>A special order (type P) of an item without a bill has no lines: button 1 stores it and allocates it without error (nothing to allocate).</summary>
         [Fact]
         public void SpecialOrderWithoutLinesIsStoredAndAllocated()
