@@ -81,18 +81,15 @@ namespace AddOnServices.Tests
             Assert.All(Column(rows, "MainProductCodeTrans"), p => Assert.Equal("BIKE", p));
         }
 
-        [Fact]
-        public void WorkCenterTimeDiagramShowsTheAllocatedOrder()
+        /// <summary>The time diagram of the work center from the data source option (BXPPSOR released, BXPPSOP released and planned): the tips of the bars of its row
+        /// as the chart shows them (bar keys count from 1) and, last, the work center's usage; the OK's answer.</summary>
+        private List<string> TimeDiagramTips(string workCenter, string option, out string answer)
         {
-            int docEntry;
-            BxPPSMRPStatistics statistics;
-            string workCenter = AllocatedWorkCenter(out docEntry, out statistics);
-            int docNum = my.App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(my.Params, docEntry).DocumentNumberSBO;
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_WorkCenterTimeDiagramParameters());
+            myClient.Send("click " + form + " " + option);
             myClient.Send("set " + form + " BxWCFK " + workCenter);
-            string answer = myClient.Send("click " + form + " 1");
+            answer = myClient.Send("click " + form + " 1");
             string chart = Regex.Match(answer, @"form opened: (\S+)").Groups[1].Value;
-            // the tips of the bars of the work center's row as the chart shows them (bar keys count from 1)
             List<string> tips = myClient.Run(() =>
             {
                 var gantt = (EXGANTTLib.Gantt)((SAPbouiCOM.ActiveX)myClient.AddOn.SBOApplication.Forms.Item(chart).Items.Item("WCCV1").Specific).Object;
@@ -104,11 +101,35 @@ namespace AddOnServices.Tests
                 return found;
             });
             myClient.Send("close " + chart);
-            myClient.Send("close " + form);
+            if (myClient.Send("forms").Contains(form + " "))
+                myClient.Send("close " + form);
+            return tips;
+        }
+
+        [Fact]
+        public void WorkCenterTimeDiagramShowsTheAllocatedOrder()
+        {
+            int docEntry;
+            BxPPSMRPStatistics statistics;
+            string workCenter = AllocatedWorkCenter(out docEntry, out statistics);
+            int docNum = my.App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(my.Params, docEntry).DocumentNumberSBO;
+            string answer;
+            List<string> tips = TimeDiagramTips(workCenter, "BXPPSOR", out answer);
             Assert.DoesNotContain("smt_Error", answer);
             Assert.Contains(tips, t => t.Contains(": " + docNum + ", BIKE, "));
             // one hour of some 90 days of 16 hours: the free pieces the allocator split off are not counted as taken
             Assert.Equal("0%", tips.Last());
+        }
+
+        /// <summary>"Released and planned" on the time diagram shows the bar of a planned order the add-on allocated.</summary>
+        [Fact]
+        public void WorkCenterTimeDiagramOfReleasedAndPlannedOrdersShowsThePlannedOrder()
+        {
+            int docEntry;
+            string workCenter = PlannedOrderWorkCenter(out docEntry);
+            int docNum = my.App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(my.Params, docEntry).DocumentNumberSBO;
+            string answer;
+            Assert.Contains(TimeDiagramTips(workCenter, "BXPPSOP", out answer), t => t.Contains(": " + docNum + ", BIKE, "));
         }
 
         /// <summary>Job scheduling control panel (BXPRESREP): it shows the allocated work center and closes without error (it answered "Index was out of range").</summary>
@@ -166,18 +187,26 @@ namespace AddOnServices.Tests
             Assert.Equal(16m, days[0][1]);
         }
 
-        /// <summary>A planned order the add-on allocated (its state Normal): "Released and planned" counts its hour by the simulation, "Released" does not.</summary>
-        [Fact]
-        public void UsageChartOfReleasedAndPlannedOrdersCountsThePlannedOrder()
+        /// <summary>A planned order of BIKE with one hour on a new work center, allocated as the order form has it allocated (its state Normal).</summary>
+        private string PlannedOrderWorkCenter(out int docEntry)
         {
             string workCenter = myPlanning.AddWorkCenterWithShifts();
-            int order = myPlanning.AddReleasedOrderWithOperation(workCenter, status: SAPbobsCOM.BoProductionOrderStatusEnum.boposPlanned);
+            int order = docEntry = myPlanning.AddReleasedOrderWithOperation(workCenter, status: SAPbobsCOM.BoProductionOrderStatusEnum.boposPlanned);
             myClient.Run(() =>
             {
                 var stats = new BxPPSMRPStatistics(myClient.AddOn.DIApplication, false);
                 myClient.AddOn.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(order, myClient.AddOn, false, ref stats);
                 return stats;
             });
+            return workCenter;
+        }
+
+        /// <summary>A planned order the add-on allocated: "Released and planned" counts its hour by the simulation, "Released" does not.</summary>
+        [Fact]
+        public void UsageChartOfReleasedAndPlannedOrdersCountsThePlannedOrder()
+        {
+            int docEntry;
+            string workCenter = PlannedOrderWorkCenter(out docEntry);
             Assert.Equal(0m, UsageChartDays(workCenter, "BXPPSOR").Sum(d => d[0]));
             Assert.Equal(1m, UsageChartDays(workCenter, "BXPPSOP").Sum(d => d[0]));
         }
