@@ -121,6 +121,17 @@ namespace AddOnServices.Tests
             Assert.Equal("0%", tips.Last());
         }
 
+        /// <summary>"Released and planned" on the time diagram shows the bar of a planned order the add-on allocated.</summary>
+        [Fact]
+        public void WorkCenterTimeDiagramOfReleasedAndPlannedOrdersShowsThePlannedOrder()
+        {
+            int docEntry;
+            string workCenter = PlannedOrderWorkCenter(out docEntry);
+            int docNum = my.App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderGetByDocEntry(my.Params, docEntry).DocumentNumberSBO;
+            string answer;
+            Assert.Contains(TimeDiagramTips(workCenter, "BXPPSOP", out answer), t => t.Contains(": " + docNum + ", BIKE, "));
+        }
+
         /// <summary>Job scheduling control panel (BXPRESREP): it shows the allocated work center and closes without error (it answered "Index was out of range").</summary>
         [Fact]
         public void JobSchedulingControlPanelShowsTheWorkCenterAndCloses()
@@ -193,6 +204,30 @@ namespace AddOnServices.Tests
             decimal[][] days = UsageChartDays(workCenter, "BXPPSOP");
             Assert.Equal(1m, days.Sum(d => d[0]));
             Assert.Equal(16m, days[0][1]);
+        }
+
+        /// <summary>A planned order of BIKE with one hour on a new work center, allocated as the order form has it allocated (its state Normal).</summary>
+        private string PlannedOrderWorkCenter(out int docEntry)
+        {
+            string workCenter = myPlanning.AddWorkCenterWithShifts();
+            int order = docEntry = myPlanning.AddReleasedOrderWithOperation(workCenter, status: SAPbobsCOM.BoProductionOrderStatusEnum.boposPlanned);
+            myClient.Run(() =>
+            {
+                var stats = new BxPPSMRPStatistics(myClient.AddOn.DIApplication, false);
+                myClient.AddOn.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(order, myClient.AddOn, false, ref stats);
+                return stats;
+            });
+            return workCenter;
+        }
+
+        /// <summary>A planned order the add-on allocated: "Released and planned" counts its hour by the simulation, "Released" does not.</summary>
+        [Fact]
+        public void UsageChartOfReleasedAndPlannedOrdersCountsThePlannedOrder()
+        {
+            int docEntry;
+            string workCenter = PlannedOrderWorkCenter(out docEntry);
+            Assert.Equal(0m, UsageChartDays(workCenter, "BXPPSOR").Sum(d => d[0]));
+            Assert.Equal(1m, UsageChartDays(workCenter, "BXPPSOP").Sum(d => d[0]));
         }
 
         [Fact]

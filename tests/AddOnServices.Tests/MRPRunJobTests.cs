@@ -110,6 +110,60 @@ namespace AddOnServices.Tests
                 Assert.Equal(2m, Convert.ToDecimal(tx.ExecuteScalar("SELECT SUM(Quantity) FROM [@BXPORDERRECOMMENDATION] WHERE ItemCode = @i", "@i", product)));
         }
 
+        /// <summary>A planned order of the product that the add-on allocated (state Normal) is taken into the next BX run and covers the sales order: no recommendation to make it.</summary>
+        [Fact]
+        public void PlannedOrderOfTheAddOnCoversTheSalesOrderInTheNextRun()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            string scenario = "N" + myProducts.Planning.Key;
+            AddSalesOrderAndScenario(myModule, product, 2, scenario);
+            AddAllocatedPlannedOrder(product, null);
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            Assert.True(app.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(scenario, null, new BxPPSMRPStatistics(app.DIApplication, false), null));
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+                Assert.Equal(0, Convert.ToInt32(tx.ExecuteScalar("SELECT COUNT(*) FROM [@BXPORDERRECOMMENDATION] WHERE ItemCode = @i", "@i", product)));
+        }
+
+        /// <summary>A planned order the add-on allocated whose only line is a by-product (as a rework order's) plans nothing, and the next BX run takes it without error.</summary>
+        [Fact]
+        public void PlannedOrderOfOnlyAByProductDoesNotStopTheRun()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            string scenario = "Y" + myProducts.Planning.Key;
+            AddSalesOrderAndScenario(myModule, product, 2, scenario);
+            AddAllocatedPlannedOrder(product, "SCREW");
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            Assert.True(app.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(scenario, null, new BxPPSMRPStatistics(app.DIApplication, false), null));
+        }
+
+        /// <summary>A planned order of 2 of the product due in 15 days (with its tree's lines, or only the by-product line given), allocated by the add-on as the order form has it allocated.</summary>
+        private void AddAllocatedPlannedOrder(string product, string byProduct)
+        {
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            var document = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            document.ItemNo = product;
+            document.PlannedQuantity = 2;
+            document.DueDate = DateTime.Today.AddDays(15);
+            document.Warehouse = "01";
+            if (byProduct != null)
+            {
+                document.ProductionOrderType = SAPbobsCOM.BoProductionOrderTypeEnum.bopotSpecial;
+                document.Lines.ItemNo = byProduct;
+                document.Lines.BaseQuantity = 0;
+                document.Lines.UserFields.Fields.Item("U_BXPRowTy").Value = (int)BxPPSDataSet.VVBOMRowTypeEnum.ByProduct;
+            }
+            Assert.Equal(0, document.Add());
+            int docEntry = int.Parse(company.GetNewObjectKey());
+            myClient.Run(() =>
+            {
+                var stats = new BxPPSMRPStatistics(myClient.AddOn.DIApplication, false);
+                myClient.AddOn.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, myClient.AddOn, false, ref stats);
+                return stats;
+            });
+        }
+
         /// <summary>The results the wizard's BX run opens (RunMRPForScenarioProgressBar) close without a box.</summary>
         [Fact]
         public void ResultsOfTheRunCloseWithoutABox()

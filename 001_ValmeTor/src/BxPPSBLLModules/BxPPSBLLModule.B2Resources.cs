@@ -293,17 +293,15 @@ namespace BxPPSBLLModules
                         HashSet<DateTime> covered = new HashSet<DateTime>(tx.Query("SELECT DISTINCT " + Q(existing.DateFromColumn) + " FROM " + Q(existing) + " WHERE " + Q(codeColumn) + " = @c AND "
                             + Q(existing.ResourceTypeColumn) + " = @t AND " + Q(existing.DateFromColumn) + " >= @f AND " + Q(existing.DateFromColumn) + " <= @u",
                             "@c", code, "@t", (int)pair.Key, "@f", dateFrom.Date, "@u", dateTo.Date).Rows.Cast<DataRow>().Select(r => Convert.ToDateTime(r[0]).Date));
-                        for (DateTime day = dateFrom.Date; day <= dateTo.Date; day = day.AddDays(1))
-                        {
-                            if (covered.Contains(day))
-                                continue;
-                            DateTime min = day, max = day;
-                            BxPPSDataSet.ResourceCapacitySegmentDataTable segments = null;
-                            BxPPSDataSet.ResourceCapacitySegmentRow last = null;
-                            string lastCode = null;
-                            dal.ResourceCapacitySegmentCreateCoreToDataTable(tx, resource, ref min, ref max, null, sequence, ref segments, ref last, ref lastCode, null);
-                            Save(tx, segments);
-                        }
+                        // one generation over the whole window (the shift plan is read once), less the days that have segments; the chain is made again below
+                        DateTime min = dateFrom.Date, max = dateTo.Date;
+                        BxPPSDataSet.ResourceCapacitySegmentDataTable segments = null;
+                        BxPPSDataSet.ResourceCapacitySegmentRow last = null;
+                        string lastCode = null;
+                        dal.ResourceCapacitySegmentCreateCoreToDataTable(tx, resource, ref min, ref max, null, sequence, ref segments, ref last, ref lastCode, null);
+                        foreach (BxPPSDataSet.ResourceCapacitySegmentRow row in segments.Cast<BxPPSDataSet.ResourceCapacitySegmentRow>().Where(r => covered.Contains(r.DateFrom.Date)).ToList())
+                            segments.RemoveResourceCapacitySegmentRow(row);
+                        Save(tx, segments);
                     }
             });
             foreach (KeyValuePair<BxPPSDataSet.VVOperationResourceTypeEnum, List<string>> pair in resourceCodesByType)

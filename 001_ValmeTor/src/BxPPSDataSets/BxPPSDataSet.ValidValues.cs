@@ -742,9 +742,9 @@ namespace BxPPSDataSets
         {
             Complete = 0,
             Created = 1,
-            D = 2,
             Initial = 3,
             Normal = 4,
+            D = Normal,
             Planned = 5,
             SBOCreated = 6,
         }

@@ -103,7 +103,14 @@ namespace ValmeTor.BusinessServiceFramework.MRP
             {
                 rootNode = ProdOrderRPTreeNode.CreateProdOrderRPTree(app, sm, prodOrder, dcache);
                 if (rootNode == null)
-                    return;
+                {
+                    // no line of the order makes a node (by-products only, or closed operations): it gets the placeholder of an
+                    // order without lines, so the callers that read its tree back (the reallocation of planned orders) find one
+                    List<ProdOrderRPTreeNode> nodes = new List<ProdOrderRPTreeNode>();
+                    rootNode = new ProdOrderRPTreeNode(prodOrder, null, 0, nodes);
+                    nodes.Add(rootNode);
+                    rootNode.AllNodesInPOFwd = nodes;
+                }
                 dholder.AddProductionOrderWithRPTree(prodOrder, rootNode);
             }
             switch (strategy)
