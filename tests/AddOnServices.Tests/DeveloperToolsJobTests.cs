@@ -174,11 +174,11 @@ namespace AddOnServices.Tests
                     dialog.Invoke((Action)(() =>
                     {
                         var steps = (System.Collections.IDictionary)dialog.GetType().GetField("myLogCache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog);
-                        collected = ((System.Collections.ICollection)steps[0]).Count;
+                        collected = ((System.Collections.IDictionary)steps[0]).Values.Cast<ValmeTor.BusinessServiceFramework.MRP.MRPCoreDebug.MRPDebugLogItem>().Count(i => i.ItemCode == product); // the planned orders of the company are in the run too
                         try
                         {
                             ((System.Windows.Forms.Button)dialog.GetType().GetField("myStepForwardButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog)).PerformClick();
-                            stepped = ((System.Collections.ICollection)steps[1]).Count;
+                            stepped = ((System.Collections.IDictionary)steps[1]).Values.Cast<ValmeTor.BusinessServiceFramework.MRP.MRPCoreDebug.MRPDebugLogItem>().Count(i => i.ItemCode == product);
                         }
                         catch (Exception e) { stepped = e.Message; }
                         dialog.Close();

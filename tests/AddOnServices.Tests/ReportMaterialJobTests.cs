@@ -153,7 +153,8 @@ namespace AddOnServices.Tests
         {
             ProductOf("M" + myKey, 20, 3, 4, DateTime.Today.AddDays(10));
 
-            SResPlan[] account = my.App.ServiceManager.OpenBxPPSBSMRP().GetMaterialAccount("M" + myKey, DateTime.Today, DateTime.Today.AddDays(30), true).Values.ToArray();
+            // the stock of a warehouse other tests made (0) is a line of its own
+            SResPlan[] account = my.App.ServiceManager.OpenBxPPSBSMRP().GetMaterialAccount("M" + myKey, DateTime.Today, DateTime.Today.AddDays(30), true).Values.Where(p => p.Quantity != 0).ToArray();
 
             Assert.Equal(new[] { 20m, -12m }, account.Select(p => p.DeltaQuantity));
             Assert.Equal(new[] { 20m, 8m }, account.Select(p => p.TotalQuantity));
