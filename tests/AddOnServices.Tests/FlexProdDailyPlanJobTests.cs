@@ -123,7 +123,7 @@ namespace AddOnServices.Tests
             HostWithAddOn.Wait(() => { using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
                 return Convert.ToDecimal(tx.ExecuteScalar("SELECT COALESCE(SUM(PlannedQty), 0) FROM OWOR WHERE ItemCode = 'BIKE' AND U_BXPCustomCode = @c AND Status = 'P'", "@c", customCode)) == quantity; },
                 120, "the day's orders do not hold " + quantity);
-            foreach (System.Text.RegularExpressions.Match box in System.Text.RegularExpressions.Regex.Matches(myClient.Send("forms"), @"(BXERRDET_\d+)"))
+            foreach (System.Text.RegularExpressions.Match box in System.Text.RegularExpressions.Regex.Matches(myClient.Send("forms", 300), @"(BXERRDET_\d+)")) // the client waits for the add-on to finish the day's orders, longer on a company with many
                 myClient.Send("close " + box.Groups[1].Value);
         }
 
