@@ -710,8 +710,8 @@ namespace ValmeTor.BusinessServiceFramework.MRP {
 
         internal void MRPTrace_AddAddItem(int id, string itemCode, DateTime dateTime, decimal quantity, string comment, MRPDebugLogType ltype) {
             if (!(App.ServiceManager.ConfigService is BxPPSConfigService) || ((BxPPSConfigService)App.ServiceManager.ConfigService).MRP_ShowVisualDebugDialog) {
-                // a plan traced already (the line of a reallocated planned order, traced when it was added, then again with
-                // the collected materials) is traced as changed: the debug dialog takes a second add of one plan for an error
+                // A plan traced already (the line of a reallocated planned order, traced when it was added, then again with
+                // the collected materials) is traced as changed. The debug dialog takes a second add of one plan for an error.
                 if (this.SimulationResultsDataSet.MRPDebugTrace.Cast<BxPPSDataSet.MRPDebugTraceRow>().Any(r => r.TraceTypeTrans == BxPPSDataSet.VVMRPDebugTraceTypeEnum.MRP_Add && r.IDTrans == id)) {
                     MRPTrace_AddUpdateItem(id, dateTime, quantity, comment);
                     return;

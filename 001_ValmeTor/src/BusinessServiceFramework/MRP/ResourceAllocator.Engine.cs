@@ -104,8 +104,8 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                 rootNode = ProdOrderRPTreeNode.CreateProdOrderRPTree(app, sm, prodOrder, dcache);
                 if (rootNode == null)
                 {
-                    // no line of the order makes a node (by-products only, or closed operations): it gets the placeholder of an
-                    // order without lines, so the callers that read its tree back (the reallocation of planned orders) find one
+                    // No line of the order makes a node (by-products only, or closed operations). It gets the placeholder of an
+                    // order without lines, so the callers that read its tree back (the reallocation of planned orders) find one.
                     List<ProdOrderRPTreeNode> nodes = new List<ProdOrderRPTreeNode>();
                     rootNode = new ProdOrderRPTreeNode(prodOrder, null, 0, nodes);
                     nodes.Add(rootNode);
