@@ -81,10 +81,12 @@ namespace SAPBusinessOne
 
         /// <summary>
         /// Runs a command; while it waits for a message box (opened by an add-on's handler or a
-        /// menu), the console goes on reading, so the person can click the box's buttons.
+        /// menu), the console goes on reading, so the person can click the box's buttons. A box open
+        /// before the command (the one it answers) is not waited on again.
         /// </summary>
         private static void RunAnswering(string line)
         {
+            var before = new HashSet<string>(theApp.Forms.List.ToArray().Where(f => f.TypeEx == ApplicationHost.MessageBoxFormType).Select(f => f.UniqueID));
             var done = new System.Threading.ManualResetEvent(false);
             new System.Threading.Thread(() =>
             {
@@ -94,7 +96,7 @@ namespace SAPBusinessOne
             }) { IsBackground = true }.Start();
             while (!done.WaitOne(100))
             {
-                if (!theApp.Forms.List.ToArray().Any(f => f.TypeEx == ApplicationHost.MessageBoxFormType)) continue;
+                if (!theApp.Forms.List.ToArray().Any(f => f.TypeEx == ApplicationHost.MessageBoxFormType && !before.Contains(f.UniqueID))) continue;
                 string next = Prompt();
                 if (next == null) { done.WaitOne(); return; }
                 RunAnswering(next);
