@@ -17,7 +17,7 @@ namespace AddOnServices.Tests
         private readonly BxPPSBLLModule myModule;
         private readonly FlexProd myFlexProd;
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
-        private readonly DateTime myWeek = DateTime.Today.AddDays(21);
+        private readonly DateTime myWeek = DateTime.Today.AddDays(21 - ((int)DateTime.Today.DayOfWeek + 6) % 7); // a Monday: the form loads the week from its Monday
 
         private readonly ClientConsole myClient;
         private readonly AllocationJobTests myPlanning;
