@@ -51,10 +51,10 @@ namespace AddOnServices.Tests
             string results = Regex.Match(answer, @"form opened: (\S+) \(type BXPPSCSR\)").Groups[1].Value;
             Assert.Contains("form closed: " + form, answer);
             Assert.DoesNotContain("[smt_Error]", answer);
-            string lines = "";
-            for (int wait = 0; wait < 60 && !lines.Contains("| " + key + " |"); wait++, System.Threading.Thread.Sleep(500))
-                lines = myClient.Send("rows " + results + " BXPCSGRD"); // the results calculate in a thread of their own
-            Assert.Contains("| " + key + " | " + key + " | 2 |  | 2 | Base Price | 120 | EUR | Y | Calculated |", lines);
+            string lines = "", calculated = "| " + key + " | " + key + " | 2 |  | 2 | Base Price | 120 | EUR | Y | Calculated |";
+            for (int wait = 0; wait < 60 && !lines.Contains(calculated); wait++, System.Threading.Thread.Sleep(500))
+                lines = myClient.Send("rows " + results + " BXPCSGRD"); // the results calculate in a thread of their own, the line shown before its price
+            Assert.True(lines.Contains(calculated), lines);
             Assert.Contains("form closed: " + results, myClient.Send("click " + results + " BXPBTNAP"));
             Assert.True(order.GetByKey(docEntry));
             Assert.Equal(120d, order.Lines.UnitPrice, 4);
