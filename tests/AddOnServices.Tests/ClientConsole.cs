@@ -136,11 +136,17 @@ namespace AddOnServices.Tests
             }
         }
 
-        /// <summary>Closes a form whose add-on work goes on after the client's prompt (told late, on a thread of its own): asks the console again until it answers in time.</summary>
+        /// <summary>Closes a form whose add-on work goes on after the client's prompt (told late, on a thread of its own).</summary>
         public void CloseAfterWork(string form)
         {
+            SendAfterWork("close " + form);
+        }
+
+        /// <summary>Sends a command while add-on work goes on after the client's prompt: asks the console again ("forms") until it answers in time; returns the last answer.</summary>
+        public string SendAfterWork(string command)
+        {
             for (int i = 0; ; i++)
-                try { Send(i == 0 ? "close " + form : "forms", 30); return; }
+                try { return Send(i == 0 ? command : "forms", 30); }
                 catch (TimeoutException) when (i < 3) { }
         }
 

@@ -123,11 +123,8 @@ namespace AddOnServices.Tests
             HostWithAddOn.Wait(() => { using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
                 return Convert.ToDecimal(tx.ExecuteScalar("SELECT COALESCE(SUM(PlannedQty), 0) FROM OWOR WHERE ItemCode = 'BIKE' AND U_BXPCustomCode = @c AND Status = 'P'", "@c", customCode)) == quantity; },
                 120, "the day's orders do not hold " + quantity);
-            string forms = null;
-            for (int i = 0; forms == null; i++)
-                try { forms = myClient.Send("forms", 30); }
-                catch (TimeoutException) when (i < 3) { } // the preview's thread tells its end (status bar, message board) after the prompt: the console is asked again
-            foreach (System.Text.RegularExpressions.Match box in System.Text.RegularExpressions.Regex.Matches(forms, @"(BXERRDET_\d+)"))
+            // the preview's thread tells its end (status bar, message board) after the prompt
+            foreach (System.Text.RegularExpressions.Match box in System.Text.RegularExpressions.Regex.Matches(myClient.SendAfterWork("forms"), @"(BXERRDET_\d+)"))
                 myClient.Send("close " + box.Groups[1].Value);
         }
 
