@@ -321,6 +321,10 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                     begin = isForward ? startPoint : other;
                     end = isForward ? other : startPoint;
                 }
+                // Its materials are demanded when its production begins (those the run already holds keep their place).
+                foreach (ProdOrderRPTreeNode node in nodes)
+                    if (save && node.ResPlan != null && !dholder.ResourcePlanArray.Contains(node.ResPlan))
+                        node.ResPlan.DueDateTime = begin;
             }
             if (save)
             {
