@@ -138,8 +138,42 @@ namespace AddOnServices.Tests
             Assert.True(app.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(scenario, null, new BxPPSMRPStatistics(app.DIApplication, false), null));
         }
 
-        /// <summary>A planned order of 2 of the product due in 15 days (with its tree's lines, or only the by-product line given), allocated by the add-on as the order form has it allocated.</summary>
-        private void AddAllocatedPlannedOrder(string product, string byProduct)
+        /// <summary>A planned order the add-on allocated (preferred start) whose BoM has materials only, 3 of a bought item: the next BX run
+        /// nets its 6 at the order's begin, days before its due date (the material was demanded at 0001-01-01, so bought before today).</summary>
+        [Fact]
+        public void PlannedOrderOfAMaterialsOnlyBoMNetsItsMaterialAtItsBegin()
+        {
+            string key = myProducts.Planning.Key, product = "A" + key, material = "B" + key, scenario = "M" + key;
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            foreach (string code in new[] { product, material })
+            {
+                var item = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+                item.ItemCode = item.ItemName = code;
+                Assert.Equal(0, item.Add());
+            }
+            AddSalesOrderAndScenario(myModule, product, 2, scenario);
+            AddAllocatedPlannedOrder(product, material, BxPPSDataSet.VVBOMRowTypeEnum.Material, 3);
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("UPDATE OMRP SET ItemsCodesTo = @m WHERE MRPScenarioCode = @s", "@m", material, "@s", scenario);
+                tx.ExecuteSQL("UPDATE OITM SET LeadTime = 2 WHERE ItemCode = @p", "@p", product);
+                tx.ExecuteSQL("UPDATE OITM SET PrcrmntMtd = 'B', U_BXPPlaningSys = 'M' WHERE ItemCode = @m", "@m", material);
+                tx.ExecuteSQL("UPDATE OWOR SET U_BXPAllocationStrategy = @s WHERE ItemCode = @p", "@s", (int)BxPPSDataSet.VVAllocationStrategyEnum.Preferred, "@p", product);
+                tx.Commit();
+            }
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            Assert.True(app.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(scenario, null, new BxPPSMRPStatistics(app.DIApplication, false), null));
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                var recommendation = tx.Query("SELECT Quantity, DueDate FROM [@BXPORDERRECOMMENDATION] WHERE ItemCode = @m", "@m", material).Rows[0];
+                Assert.Equal(6m, Convert.ToDecimal(recommendation[0]));
+                Assert.InRange(Convert.ToDateTime(recommendation[1]), DateTime.Today.AddDays(1), DateTime.Today.AddDays(14));
+            }
+        }
+
+        /// <summary>A planned order of 2 of the product due in 15 days (with its tree's lines, or only the line given: by default a by-product), allocated by the add-on as the order form has it allocated.</summary>
+        private void AddAllocatedPlannedOrder(string product, string byProduct, BxPPSDataSet.VVBOMRowTypeEnum rowType = BxPPSDataSet.VVBOMRowTypeEnum.ByProduct, double baseQuantity = 0)
         {
             SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
             var document = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
@@ -151,8 +185,8 @@ namespace AddOnServices.Tests
             {
                 document.ProductionOrderType = SAPbobsCOM.BoProductionOrderTypeEnum.bopotSpecial;
                 document.Lines.ItemNo = byProduct;
-                document.Lines.BaseQuantity = 0;
-                document.Lines.UserFields.Fields.Item("U_BXPRowTy").Value = (int)BxPPSDataSet.VVBOMRowTypeEnum.ByProduct;
+                document.Lines.BaseQuantity = baseQuantity;
+                document.Lines.UserFields.Fields.Item("U_BXPRowTy").Value = (int)rowType;
             }
             Assert.Equal(0, document.Add());
             int docEntry = int.Parse(company.GetNewObjectKey());
