@@ -185,11 +185,7 @@ namespace BxPPSBLLModules
                 foreach (BxPPSDataSet.ManufacturingOperationRow operation in operations)
                     ManufacturingOperationRequirementsSave(tx, operation);
                 if (costAmounts != null)
-                {
-                    BxPPSDataSet.MaCCCostAmountDataTable amounts = new BxPPSDataSet.MaCCCostAmountDataTable();
-                    costAmounts.SaveToDataTableWithAllProperties(amounts);
-                    Save(tx, amounts);
-                }
+                    MaCCCostAmountUpdate(tx, BxPPSDataSet.MaCCCostAmountRow.ParentEnum.ManufacturingOperation, operations[0].OperationCode, costAmounts);
             });
         }
 
