@@ -570,6 +570,35 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
             Assert.Equal(1, Stored("SELECT COUNT(*) FROM [@BXPMACCCOSTAMOUNT] WHERE [U_BXPWorkCenter] = @k", "W" + myKey));
         }
+
+        /// <summary>J72 on the manufacturing operation (BXPPSMANOP, as the client sends it): the cost amounts typed on its MaCC folder are the operation's, and Find shows them again.</summary>
+        [Fact]
+        public void ManufacturingOperationFormStoresItsCostAmountsAsItsOwn()
+        {
+            AddCostType("CTP" + myKey, 40m);
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO [@BXPRESOURCEFEATURE] (Code, Name, U_BXPResourceType) VALUES (@f, @f, @t)", "@f", "G" + myKey, "@t", (int)BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter);
+                tx.ExecuteSQL("INSERT INTO [@BXPWORKCENTER] ([Code], [Name], [U_BXPIsActive]) VALUES (@w, @w, 'Y')", "@w", "V" + myKey);
+                tx.ExecuteSQL("INSERT INTO [@BXPWORKCENTERFEATURES] ([Code], [Name], [U_BXPWorkCenter], [U_BXPFeature], [U_BXPIsActive]) VALUES (@w, @w, @w, @f, 'Y')", "@w", "V" + myKey, "@f", "G" + myKey);
+                tx.Commit();
+            }
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ManufacturingOperation());
+            myClient.Send("menu 1282");
+            foreach (string value in new[] { "Name OC" + myKey, "DescriptionTrans Cut" + myKey, "JobTimeConvertedTrans 60", "WorkCenterFeatureTrans G" + myKey })
+                myClient.Send("set " + form + " " + value);
+            myClient.Send("click " + form + " BXPPSWCCAP");
+            myClient.Send("click " + form + " BxPMCCCA"); // the press on the grid adds its empty entry row
+            myClient.Send("setcell " + form + " BxPMCCCA CostType 0 CTP" + myKey);
+            myClient.Send("setcell " + form + " BxPMCCCA JobAmount 0 3");
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            myClient.Send("menu 1281");
+            myClient.Send("set " + form + " Name OC" + myKey);
+            myClient.Send("click " + form + " 1");
+            string shown = myClient.Send("rows " + form + " BxPMCCCA");
+            myClient.Send("close " + form);
+            Assert.Contains("CTP" + myKey, shown);
+        }
     
         /// <summary>
         /// J72 in the bill of materials (its operation's details, MaCC folder, as the client sends it): the cost amount
