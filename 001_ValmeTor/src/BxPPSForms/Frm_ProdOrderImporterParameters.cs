@@ -20,6 +20,11 @@ namespace ValmeTor.BxPPSForms
 			this.myOverrideExistingBoMCheckbox.Enable = false;
 			this.myOverrideExistingBoMCheckbox.Visible = false;
 		}
-		protected override void doImport(object param) { this.App.BLLModulesManager.GetBLLModule().ProdOrderImporter((ImporterParameters)param); }
+		protected override void doImport(object param)
+		{
+			this.App.BLLModulesManager.GetBLLModule().ProdOrderImporter((ImporterParameters)param);
+			// the orders added get the add-on's data (row types, BxIDs, operations) and are allocated, as those another program adds (FixUpPro)
+			this.App.ServiceManager.OpenBxPPSBSProductionOrder().FixupProductionOrdersIfNeeded(((ImporterParameters)param).successList.FindAll(r => r.DocEntry != null).ConvertAll(r => int.Parse(r.DocEntry)), new BxLibCore.BxDictionary<int, System.Collections.Generic.KeyValuePair<int, string>>(), this.App);
+		}
 	}
 }
