@@ -19,10 +19,12 @@ namespace AddOnServices.Tests
         private readonly BxDBConnectionParams myParams;
         private readonly BxPPSBLLModule myModule;
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 10);
+        private readonly ProductionOrderFixupJobTests myProducts;
 
         public DataManagementJobTests(CompanyDatabase db, ClientConsole client)
         {
             myClient = client;
+            myProducts = new ProductionOrderFixupJobTests(db);
             myApp.BrokerConnect(db.Params);
             myParams = myApp.DBConnectionParams;
             myModule = myApp.BLLModulesManager.GetBLLModule();
@@ -359,6 +361,29 @@ namespace AddOnServices.Tests
             Assert.Equal("Unknown item NO-SUCH-ITEM", p.contentErrorList.Single().ResultMsg);
             int docEntry = int.Parse(p.successList.Single().DocEntry);
             Assert.Equal(4m, Convert.ToDecimal(Scalar("SELECT [PlannedQty] FROM [OWOR] WHERE [DocEntry] = @d", "@d", docEntry)));
+        }
+
+        /// <summary>Job "data import" of production orders through its form (BXPPSIPROR): the order of a product whose BoM has an operation gets that operation and is allocated, as an order another program adds.</summary>
+        [Fact]
+        public void ProdOrderImporterFormFixesUpAndAllocatesTheOrder()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            ValmeTor.ImporterParameters file = Import(product + ";2;" + DateTime.Today.AddDays(20).ToString("yyyy-MM-dd") + "\n", false);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ProdOrderImporterParameters());
+            myClient.Run(() => ((BxLib.BxLabeledItem)typeof(ValmeTor.BxPPSForms.Frm_ImporterParameters).GetField("myFilename", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(myClient.AddOn.GetBxFormByID(form))).ValueAsString = file.fileName); // what the file dialog of '...' gives
+            myClient.Send("set " + form + " BXPPSDELIM ;");
+            myClient.SendAfterWork("click " + form + " BXPIMPORT"); // the import runs on a thread of its own
+            const string allocated = "SELECT COALESCE(MAX([DocEntry]), 0) FROM [OWOR] WHERE [ItemCode] = @p AND [U_BXPState] = @s";
+            HostWithAddOn.Wait(() => Count(allocated, "@p", product, "@s", (int)BxPPSDataSet.VVProductionOrderCreateStateEnum.Normal) > 0, 120, "the imported order was not fixed up and allocated");
+            int docEntry = Count(allocated, "@p", product, "@s", (int)BxPPSDataSet.VVProductionOrderCreateStateEnum.Normal);
+            foreach (System.Text.RegularExpressions.Match opened in System.Text.RegularExpressions.Regex.Matches(myClient.Send("forms"), @"(F_\d+)  type BXPPSBIMPR"))
+                myClient.Send("close " + opened.Groups[1].Value);
+            myClient.Send("close " + form);
+
+            string line = myModule.ProdOrderLinesQueryByDocEntry(myParams, docEntry).Single(l => l.RowType == BxPPSDataSet.VVBOMRowTypeEnum.Operation).BxID;
+            Assert.Equal("M" + myProducts.Planning.Key, myModule.ProdOrderOperationGetByCode(myParams, line, true).OperationCode);
+            Assert.Equal((int)BxPPSDataSet.VVProductionOrderAllocationStateEnum.Normal, Count("SELECT [U_BXPAllocationState] FROM [OWOR] WHERE [DocEntry] = @d", "@d", docEntry));
         }
     }
 }
