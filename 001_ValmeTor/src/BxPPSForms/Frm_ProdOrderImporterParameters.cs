@@ -24,7 +24,9 @@ namespace ValmeTor.BxPPSForms
 		{
 			this.App.BLLModulesManager.GetBLLModule().ProdOrderImporter((ImporterParameters)param);
 			// the orders added get the add-on's data (row types, BxIDs, operations) and are allocated, as those another program adds (FixUpPro)
-			this.App.ServiceManager.OpenBxPPSBSProductionOrder().FixupProductionOrdersIfNeeded(((ImporterParameters)param).successList.FindAll(r => r.DocEntry != null).ConvertAll(r => int.Parse(r.DocEntry)), new BxLibCore.BxDictionary<int, System.Collections.Generic.KeyValuePair<int, string>>(), this.App);
+			// (on the import thread: an order the fix-up refuses, e.g. a line without a row type, is told as the add-on's handlers tell it)
+			try { this.App.ServiceManager.OpenBxPPSBSProductionOrder().FixupProductionOrdersIfNeeded(((ImporterParameters)param).successList.FindAll(r => r.DocEntry != null).ConvertAll(r => int.Parse(r.DocEntry)), new BxLibCore.BxDictionary<int, System.Collections.Generic.KeyValuePair<int, string>>(), this.App); }
+			catch (System.Exception ex) { this.App.HandleException(ex); }
 		}
 	}
 }
