@@ -334,7 +334,7 @@ namespace SAPBusinessOne
             finally { company.Disconnect(); }
         }
 
-        /// <summary>An item (150: code, name, group, lead time, inventory unit, make or buy, user fields) added or updated through the DI API.</summary>
+        /// <summary>An item (150: code, name, group, lead time, inventory unit, make or buy, inventory and phantom item, user fields) added or updated through the DI API.</summary>
         private string WriteItem(FormHost f, bool update)
         {
             var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item("OITM");
@@ -349,6 +349,8 @@ namespace SAPBusinessOne
                 if (head.GetValue("LeadTime", 0) != "") item.LeadTime = int.Parse(head.GetValue("LeadTime", 0));
                 if (head.GetValue("InvntryUom", 0) != "") item.InventoryUOM = head.GetValue("InvntryUom", 0);
                 if (head.GetValue("PlanningSys", 0) != "") item.PlanningSystem = head.GetValue("PlanningSys", 0) == "M" ? SAPbobsCOM.BoPlanningSystem.bop_MRP : SAPbobsCOM.BoPlanningSystem.bop_None;
+                if (head.GetValue("InvntItem", 0) != "") item.InventoryItem = head.GetValue("InvntItem", 0) == "Y" ? SAPbobsCOM.BoYesNoEnum.tYES : SAPbobsCOM.BoYesNoEnum.tNO;
+                if (head.GetValue("Phantom", 0) != "") item.IsPhantom = head.GetValue("Phantom", 0) == "Y" ? SAPbobsCOM.BoYesNoEnum.tYES : SAPbobsCOM.BoYesNoEnum.tNO;
                 if (head.GetValue("PrcrmntMtd", 0) != "") item.ProcurementMethod = head.GetValue("PrcrmntMtd", 0) == "M" ? SAPbobsCOM.BoProcurementMethod.bom_Make : SAPbobsCOM.BoProcurementMethod.bom_Buy;
                 CopyUserFields(head, 0, item.UserFields);
                 if ((update ? item.Update() : item.Add()) != 0) throw new Exception(company.GetLastErrorDescription());
@@ -569,6 +571,7 @@ namespace SAPBusinessOne
                     Edit(f, "123", "OITM", "LeadTime"); Edit(f, "251", "OITM", "InvntryUom");
                     Combo(f, "49", "OITM", "PrcrmntMtd", ("B", "Buy"), ("M", "Make"));
                     Combo(f, "PlanSys", "OITM", "PlanningSys", ("M", "MRP"), ("N", "None"));
+                    foreach (var c in new[] { ("14", "InvntItem"), ("172", "Phantom") }) ((CheckBox)Add(f, c.Item1, BoFormItemTypes.it_CHECK_BOX).Specific).DataBind.SetBound(true, "OITM", c.Item2);
                     Db(f, "OITW");   // the item's warehouses, read with the item
                     // the user fields (the client's side form of them) are typed here: an item U_<field> each
                     foreach (System.Data.DataRow u in myApp.QueryRunner("SELECT AliasID FROM CUFD WHERE TableID = 'OITM' ORDER BY FieldID", null).Rows)

@@ -513,6 +513,8 @@ namespace SAPbobsCOM
         public int LeadTime { get { return (int)Head.Num("LeadTime"); } set { Head.Set("LeadTime", value); } }
         public BoPlanningSystem PlanningSystem { get { return Head.Str("PlanningSys") == "M" ? BoPlanningSystem.bop_MRP : BoPlanningSystem.bop_None; } set { Head.Set("PlanningSys", value == BoPlanningSystem.bop_MRP ? "M" : "N"); } }
         public string InventoryUOM { get { return Head.Str("InvntryUom"); } set { Head.Set("InvntryUom", value); } }
+        public BoYesNoEnum InventoryItem { get { return Head.Str("InvntItem") == "N" ? BoYesNoEnum.tNO : BoYesNoEnum.tYES; } set { Head.Set("InvntItem", value == BoYesNoEnum.tYES ? "Y" : "N"); } }
+        public BoYesNoEnum IsPhantom { get { return Head.Str("Phantom") == "Y" ? BoYesNoEnum.tYES : BoYesNoEnum.tNO; } set { Head.Set("Phantom", value == BoYesNoEnum.tYES ? "Y" : "N"); } }
         /// <summary>Item properties 1..64 (QryGroupN, Y/N), as Properties[n].</summary>
         public ItemProperties Properties { get { return new ItemProperties(this); } }
         /// <summary>The item's price in each price list of the company (ITM1), as PriceList.SetCurrentLine(n).</summary>
