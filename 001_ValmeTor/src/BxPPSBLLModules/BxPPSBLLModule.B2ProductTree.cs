@@ -263,12 +263,19 @@ namespace BxPPSBLLModules
         }
 
         /// <summary>
-        /// After the client duplicated the bill of <paramref name="sourceProductCode"/> as <paramref name="newProductCode"/>
-        /// (its lines keep the source's BxIDs), gives the new lines their own BxIDs and copies the source's
+        /// Makes the bill of <paramref name="newProductCode"/> from the bill of <paramref name="sourceProductCode"/> through
+        /// the DI API (its lines keep the source's BxIDs), then gives the new lines their own BxIDs and copies the source's
         /// operations with their requirements, suppliers and parameters to them.
         /// </summary>
         public void ProductTreesDuplicate(BxDBConnectionParams dbParams, string newProductCode, string sourceProductCode)
         {
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(dbParams);
+            SAPbobsCOM.ProductTrees tree = (SAPbobsCOM.ProductTrees)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductTrees);
+            if (!tree.GetByKey(sourceProductCode))
+                throw new Exception(DIError(company));
+            tree.TreeCode = newProductCode; // the source's header and lines added under the new product
+            if (tree.Add() != 0)
+                throw new Exception(DIError(company));
             BxPPSDataSet.ProductTrees_LinesDataTable lines = new BxPPSDataSet.ProductTrees_LinesDataTable();
             InTransaction(dbParams, tx =>
             {
