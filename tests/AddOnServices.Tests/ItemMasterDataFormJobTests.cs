@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using BxDALInterfaces;
 using BxPPS_BLL;
@@ -16,6 +17,7 @@ namespace AddOnServices.Tests
         private readonly BxDBConnectionParams myParams;
         private readonly ClientConsole myClient;
         private readonly AllocationJobTests myPlanning;
+        private readonly CompanyDatabase myDb;
         private readonly string myKey = "I" + Guid.NewGuid().ToString("N").Substring(0, 10);
 
         public ItemMasterDataFormJobTests(CompanyDatabase db, ClientConsole client)
@@ -23,6 +25,7 @@ namespace AddOnServices.Tests
             myParams = db.Params;
             myClient = client;
             myPlanning = new AllocationJobTests(db);
+            myDb = db;
         }
 
         /// <summary>Button 1 adds the item through the client; on update the add-on refuses an unknown cost schema, then the change from make to buy is stored.</summary>
@@ -65,6 +68,35 @@ namespace AddOnServices.Tests
             Assert.Equal(BxPPSDataSet.VVItemRoleEnum.Operation, module.ItemsGetByItemCode(myParams, myKey).ItemRole);
             Assert.Equal("h", module.ManufacturingOperationGetByItemCode(myParams, myKey).OperationTimeUoM);
             Assert.Equal(source, module.ManufacturingOperationGetByItemCode(myParams, source).OperationCode);
+        }
+
+        /// <summary>Data > Duplicate (1287) of a product with a BoM, a new code, button 1 and Yes to the add-on's question: the new product gets its own BoM
+        /// (the source's lines under their own BxIDs) and its own copy of the operation; the source's BoM is unchanged.</summary>
+        [Fact]
+        public void DuplicatedProductGetsACopyOfItsBoM()
+        {
+            var products = new ProductionOrderFixupJobTests(myDb);
+            string routing = myClient.AddOn.ServiceManager.GetNextSequence();
+            string source = products.AddProductWithRouting(products.Planning.AddWorkCenterWithShifts(), routing);
+            myClient.Send("record 672 " + source); // the add-on repairs the BoM (its material line has no BxID) and closes the form
+            foreach (Match bom in Regex.Matches(myClient.Send("forms"), @"(F_\d+)  type 672"))
+                myClient.Send("close " + bom.Groups[1].Value);
+            string form = Regex.Match(myClient.Send("record 150 " + source), @"opened (F_\d+)").Groups[1].Value;
+            myClient.Send("menu 1287");
+            myClient.Send("set " + form + " 5 " + myKey);
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));   // the add-on's question is answered Yes
+            myClient.Send("close " + form);
+            BxPPSBLLModule module = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
+            using (BxIADONETTransaction tx = module.StartADONETTransaction())
+            {
+                Func<string, string> lines = p => string.Join(" ", tx.Query("SELECT Code, U_BXPBxID FROM ITT1 WHERE Father = @p ORDER BY ChildNum", "@p", p).Rows.Cast<System.Data.DataRow>().Select(r => r[0] + ":" + r[1]));
+                string[] original = lines(source).Split(' '), copy = lines(myKey).Split(' ');
+                Assert.Equal("FRAME M" + products.Planning.Key + ":" + routing, Regex.Replace(original[0], ":.*", "") + " " + original[1]);
+                Assert.Equal(original.Select(l => l.Split(':')[0]), copy.Select(l => l.Split(':')[0]));
+                Assert.Empty(copy.Select(l => l.Split(':')[1]).Intersect(original.Select(l => l.Split(':')[1]).Concat(new[] { "" })));
+                var operation = module.ProductTreeOperationGetByCode(myParams, copy[1].Split(':')[1], true, false);
+                Assert.Equal(myKey + " 1800 F" + products.Planning.Key, operation.MainProductCode + " " + operation.JobTimeInSeconds.ToString("0") + " " + operation.ResourceRequirements[0].Feature);
+            }
         }
     }
 }
