@@ -94,6 +94,8 @@ namespace AddOnServices.Tests
                 Assert.Equal("FRAME M" + products.Planning.Key + ":" + routing, Regex.Replace(original[0], ":.*", "") + " " + original[1]);
                 Assert.Equal(original.Select(l => l.Split(':')[0]), copy.Select(l => l.Split(':')[0]));
                 Assert.Empty(copy.Select(l => l.Split(':')[1]).Intersect(original.Select(l => l.Split(':')[1]).Concat(new[] { "" })));
+                int next = int.Parse(myClient.AddOn.ServiceManager.GetNextSequence()); // taken from the add-on's sequence: it hands them out no more
+                Assert.All(copy, l => Assert.True(int.Parse(l.Split(':')[1]) < next, l + " >= " + next));
                 var operation = module.ProductTreeOperationGetByCode(myParams, copy[1].Split(':')[1], true, false);
                 Assert.Equal(myKey + " 1800 F" + products.Planning.Key, operation.MainProductCode + " " + operation.JobTimeInSeconds.ToString("0") + " " + operation.ResourceRequirements[0].Feature);
             }

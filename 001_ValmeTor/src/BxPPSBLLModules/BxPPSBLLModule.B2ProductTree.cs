@@ -282,7 +282,7 @@ namespace BxPPSBLLModules
                 Fill(tx, lines, Q(lines.ParentItemSBOColumn) + " = @0", Q(lines.LineNumberSBOColumn), newProductCode);
                 foreach (BxPPSDataSet.ProductTrees_LinesRow row in lines)
                 {
-                    int next = Convert.ToInt32(Scalar(tx, "SELECT COALESCE(MAX(" + Q(lines.BxIDColumn) + "), 0) + 1 FROM " + Q(lines)));
+                    int next = Convert.ToInt32(Manager.GetSequenceService().GetNextNumber()); // from the add-on's sequence, as RepairTree numbers lines
                     Execute(tx, "UPDATE " + Q(lines) + " SET " + Q(lines.BxIDColumn) + " = @2 WHERE " + Q(lines.ParentItemSBOColumn) + " = @0 AND " + Q(lines.LineNumberSBOColumn) + " = @1",
                         newProductCode, row.LineNumberSBO, next);
                     if (row.IsBxIDNull())
