@@ -263,19 +263,26 @@ namespace BxPPSBLLModules
         }
 
         /// <summary>
-        /// After the client duplicated the bill of <paramref name="sourceProductCode"/> as <paramref name="newProductCode"/>
-        /// (its lines keep the source's BxIDs), gives the new lines their own BxIDs and copies the source's
+        /// Makes the bill of <paramref name="newProductCode"/> from the bill of <paramref name="sourceProductCode"/> through
+        /// the DI API (its lines keep the source's BxIDs), then gives the new lines their own BxIDs and copies the source's
         /// operations with their requirements, suppliers and parameters to them.
         /// </summary>
         public void ProductTreesDuplicate(BxDBConnectionParams dbParams, string newProductCode, string sourceProductCode)
         {
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(dbParams);
+            SAPbobsCOM.ProductTrees tree = (SAPbobsCOM.ProductTrees)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductTrees);
+            if (!tree.GetByKey(sourceProductCode))
+                throw new Exception(DIError(company));
+            tree.TreeCode = newProductCode; // the source's header and lines added under the new product
+            if (tree.Add() != 0)
+                throw new Exception(DIError(company));
             BxPPSDataSet.ProductTrees_LinesDataTable lines = new BxPPSDataSet.ProductTrees_LinesDataTable();
             InTransaction(dbParams, tx =>
             {
                 Fill(tx, lines, Q(lines.ParentItemSBOColumn) + " = @0", Q(lines.LineNumberSBOColumn), newProductCode);
                 foreach (BxPPSDataSet.ProductTrees_LinesRow row in lines)
                 {
-                    int next = Convert.ToInt32(Scalar(tx, "SELECT COALESCE(MAX(" + Q(lines.BxIDColumn) + "), 0) + 1 FROM " + Q(lines)));
+                    int next = Convert.ToInt32(Manager.GetSequenceService().GetNextNumber()); // from the add-on's sequence, as RepairTree numbers lines
                     Execute(tx, "UPDATE " + Q(lines) + " SET " + Q(lines.BxIDColumn) + " = @2 WHERE " + Q(lines.ParentItemSBOColumn) + " = @0 AND " + Q(lines.LineNumberSBOColumn) + " = @1",
                         newProductCode, row.LineNumberSBO, next);
                     if (row.IsBxIDNull())
