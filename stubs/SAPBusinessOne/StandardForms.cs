@@ -366,6 +366,7 @@ namespace SAPBusinessOne
             if (!theRecords.TryGetValue(f.TypeEx, out r)) return;
             var head = (DBDataSourceHost)f.DataSources.DBDataSources.Item(r[0]);
             head.Clear(); head.InsertRecord(0);
+            if (f.TypeEx == "150") head.SetValue("InvntItem", 0, "Y"); // a new item is an inventory item, as the client checks box 14
             if (r[2] == null) return;
             if (f.TypeEx == "65211") { head.SetValue("Status", 0, "P"); head.SetValue("Type", 0, "S"); }
             if (f.TypeEx == "672") head.SetValue("TreeType", 0, "P");
