@@ -562,13 +562,19 @@ namespace AddOnServices.Tests
             myClient.Send("set " + form + " Code W" + myKey);
             myClient.Send("set " + form + " Name W" + myKey);
             myClient.Send("set " + form + " ShiftModel S" + myKey);
-            myClient.Send("click " + form + " BXPPSWCCAP");
-            myClient.Send("click " + form + " BxPMCCCA"); // the press on the grid adds its empty entry row
-            myClient.Send("setcell " + form + " BxPMCCCA CostType 0 CTW" + myKey);
-            myClient.Send("setcell " + form + " BxPMCCCA JobAmount 0 1");
+            TypeCostAmount(form, "CTW" + myKey, 1);
             Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
             myClient.Send("close " + form);
             Assert.Equal(1, Stored("SELECT COUNT(*) FROM [@BXPMACCCOSTAMOUNT] WHERE [U_BXPWorkCenter] = @k", "W" + myKey));
+        }
+
+        /// <summary>Types a cost amount (cost type, job amount) into the MaCC folder's grid of a work center or operation form.</summary>
+        private void TypeCostAmount(string form, string costType, int jobAmount)
+        {
+            myClient.Send("click " + form + " BXPPSWCCAP");
+            myClient.Send("click " + form + " BxPMCCCA"); // the press on the grid adds its empty entry row
+            myClient.Send("setcell " + form + " BxPMCCCA CostType 0 " + costType);
+            myClient.Send("setcell " + form + " BxPMCCCA JobAmount 0 " + jobAmount);
         }
 
         /// <summary>J72 on the manufacturing operation (BXPPSMANOP, as the client sends it): the cost amounts typed on its MaCC folder are the operation's, and Find shows them again.</summary>
@@ -587,10 +593,7 @@ namespace AddOnServices.Tests
             myClient.Send("menu 1282");
             foreach (string value in new[] { "Name OC" + myKey, "DescriptionTrans Cut" + myKey, "JobTimeConvertedTrans 60", "WorkCenterFeatureTrans G" + myKey })
                 myClient.Send("set " + form + " " + value);
-            myClient.Send("click " + form + " BXPPSWCCAP");
-            myClient.Send("click " + form + " BxPMCCCA"); // the press on the grid adds its empty entry row
-            myClient.Send("setcell " + form + " BxPMCCCA CostType 0 CTP" + myKey);
-            myClient.Send("setcell " + form + " BxPMCCCA JobAmount 0 3");
+            TypeCostAmount(form, "CTP" + myKey, 3);
             Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
             myClient.Send("menu 1281");
             myClient.Send("set " + form + " Name OC" + myKey);

@@ -289,7 +289,7 @@ namespace BxPPSBLLModules
                         order.DueDate = dueDate;
                         if (f.Length > 3 && f[3].Length > 0)
                             order.Warehouse = f[3];
-                        // made through the DI API as by another program: the importer's form fixes it up (FixupProductionOrdersIfNeeded)
+                        // Added as another program adds it; the importer's form then fixes it up (FixupProductionOrdersIfNeeded).
                         order.UserFields.Fields.Item("U_BXPState").Value = (int)BxPPSDataSet.VVProductionOrderCreateStateEnum.SBOCreated;
                         if (order.Add() != 0)
                             error = DIError(company);

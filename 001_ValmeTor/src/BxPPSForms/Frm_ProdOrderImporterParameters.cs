@@ -23,8 +23,8 @@ namespace ValmeTor.BxPPSForms
 		protected override void doImport(object param)
 		{
 			this.App.BLLModulesManager.GetBLLModule().ProdOrderImporter((ImporterParameters)param);
-			// the orders added get the add-on's data (row types, BxIDs, operations) and are allocated, as those another program adds (FixUpPro)
-			// (on the import thread: an order the fix-up refuses, e.g. a line without a row type, is told as the add-on's handlers tell it)
+			// The orders added get the add-on's data (row types, BxIDs, operations) and are allocated, as those another program adds;
+			// on the import thread, an order the fix-up refuses is told as the add-on's handlers tell an error.
 			try { this.App.ServiceManager.OpenBxPPSBSProductionOrder().FixupProductionOrdersIfNeeded(((ImporterParameters)param).successList.FindAll(r => r.DocEntry != null).ConvertAll(r => int.Parse(r.DocEntry)), new BxLibCore.BxDictionary<int, System.Collections.Generic.KeyValuePair<int, string>>(), this.App); }
 			catch (System.Exception ex) { this.App.HandleException(ex); }
 		}
