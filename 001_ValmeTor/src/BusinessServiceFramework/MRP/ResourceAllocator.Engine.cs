@@ -255,6 +255,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
             begin = end = startPoint;
             bool hasError = false, hasOperation = false;
             List<ProdOrderRPTreeNode> nodes = (isForward ? rootNode.AllNodesInPOFwd : rootNode.AllNodesInPOReverse) ?? new List<ProdOrderRPTreeNode>();
+            List<ProdOrderRPTreeNode> consumed = new List<ProdOrderRPTreeNode>();
             foreach (ProdOrderRPTreeNode node in nodes)
             {
                 if (!node.IsOperation || node.POPosition == null || node.POPosition.ProductionOrdersOperation == null)
@@ -298,6 +299,11 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                 }
                 SetOperationDates(node, opBegin, opEnd, save);
                 SetStrategyDates(node, op, opBegin, opEnd, strategy);
+                // The materials it consumes (whose lines name it as their operation) are demanded when it begins.
+                consumed.AddRange(node.DependsOnNodes.FindAll(n => !n.IsOperation && n.ResPlan != null));
+                foreach (ProdOrderRPTreeNode input in node.DependsOnNodes)
+                    if (save && consumed.Contains(input) && !dholder.ResourcePlanArray.Contains(input.ResPlan))
+                        input.ResPlan.DueDateTime = opBegin;
                 if (isForward)
                 {
                     cursor = opEnd.AddSeconds(node.AfterTime);
@@ -321,11 +327,12 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                     begin = isForward ? startPoint : other;
                     end = isForward ? other : startPoint;
                 }
-                // Its materials are demanded when its production begins (those the run already holds keep their place).
-                foreach (ProdOrderRPTreeNode node in nodes)
-                    if (save && node.ResPlan != null && !dholder.ResourcePlanArray.Contains(node.ResPlan))
-                        node.ResPlan.DueDateTime = begin;
             }
+            // The materials no operation consumes (all of an order without operations) are demanded when its production begins
+            // (those the run already holds keep their place).
+            foreach (ProdOrderRPTreeNode node in nodes)
+                if (save && node.ResPlan != null && (!hasOperation || !node.IsOperation) && !consumed.Contains(node) && !dholder.ResourcePlanArray.Contains(node.ResPlan))
+                    node.ResPlan.DueDateTime = begin;
             if (save)
             {
                 prodOrder.AllocateBeginDT = begin;
