@@ -20,6 +20,7 @@ namespace AddOnServices.Tests
         private readonly BxPPSBLLModule myModule;
         private readonly ProductionOrderFixupJobTests myProducts;
         private readonly ClientConsole myClient;
+        private readonly ProductionOrderFormJobTests myOrders;
 
         public MRPRunJobTests(CompanyDatabase db, ClientConsole client)
         {
@@ -27,6 +28,7 @@ namespace AddOnServices.Tests
             myParams = db.Params;
             myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
             myProducts = new ProductionOrderFixupJobTests(db);
+            myOrders = new ProductionOrderFormJobTests(db, client);
         }
 
         /// <summary>A sales order of C1000 for the product, due in 20 days, and a scenario of it with the BX MRP option (none without a name).</summary>
@@ -169,6 +171,42 @@ namespace AddOnServices.Tests
                 var recommendation = tx.Query("SELECT Quantity, DueDate FROM [@BXPORDERRECOMMENDATION] WHERE ItemCode = @m", "@m", material).Rows[0];
                 Assert.Equal(6m, Convert.ToDecimal(recommendation[0]));
                 Assert.InRange(Convert.ToDateTime(recommendation[1]), DateTime.Today.AddDays(1), DateTime.Today.AddDays(14));
+            }
+        }
+
+        /// <summary>A planned order of 3 added on the order form (65211) whose BoM has a material, 1 of a bought item, and an operation, allocated
+        /// (preferred start): the next BX run nets its 3 at the operation's begin, days before the order's due date (the material was demanded
+        /// at 0001-01-01, so bought before today).</summary>
+        [Fact]
+        public void PlannedOrderWithAnOperationNetsItsMaterialAtTheOperationsBegin()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            string material = product + "B", scenario = "O" + myProducts.Planning.Key;
+            var item = (SAPbobsCOM.Items)BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+            item.ItemCode = item.ItemName = material;
+            Assert.Equal(0, item.Add());
+            AddSalesOrderAndScenario(myModule, product, 2, scenario);
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("UPDATE ITT1 SET Code = @m WHERE Father = @p AND Code = 'FRAME'", "@m", material, "@p", product);
+                tx.ExecuteSQL("UPDATE OMRP SET ItemsCodesTo = @m WHERE MRPScenarioCode = @s", "@m", material, "@s", scenario);
+                tx.ExecuteSQL("UPDATE OITM SET PrcrmntMtd = 'B', U_BXPPlaningSys = 'M' WHERE ItemCode = @m", "@m", material);
+                tx.Commit();
+            }
+            myClient.Send("close " + myOrders.AddOnTheForm(product));
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("UPDATE OWOR SET U_BXPAllocationStrategy = @s WHERE ItemCode = @p", "@s", (int)BxPPSDataSet.VVAllocationStrategyEnum.Preferred, "@p", product);
+                tx.Commit();
+            }
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            Assert.True(app.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(scenario, null, new BxPPSMRPStatistics(app.DIApplication, false), null));
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                var recommendation = tx.Query("SELECT Quantity, DueDate FROM [@BXPORDERRECOMMENDATION] WHERE ItemCode = @m", "@m", material).Rows[0];
+                Assert.Equal(3m, Convert.ToDecimal(recommendation[0]));
+                Assert.InRange(Convert.ToDateTime(recommendation[1]), DateTime.Today.AddDays(1), DateTime.Today.AddDays(19));
             }
         }
 

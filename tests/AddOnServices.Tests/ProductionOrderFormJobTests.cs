@@ -24,7 +24,7 @@ namespace AddOnServices.Tests
         }
 
         /// <summary>Enters an order (status P or R, type if given) of 3 of the product on form 65211 (menu 4369), due in 20 days, and adds it by button 1 without error; the form's UID.</summary>
-        private string AddOnTheForm(string product, string status = "P", string type = null)
+        internal string AddOnTheForm(string product, string status = "P", string type = null)
         {
             myClient.Send("menu 4369");
             string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 65211").Groups[1].Value;
