@@ -176,21 +176,16 @@ namespace AddOnServices.Tests
 
         /// <summary>A planned order of 3 added on the order form (65211) whose BoM has a material, 1 of a bought item, and an operation, allocated
         /// (preferred start): the next BX run nets its 3 at the operation's begin, days before the order's due date (the material was demanded
-        /// at 0001-01-01, so bought before today).</summary>
+        /// at 0001-01-01, so on the run's first day, before today).</summary>
         [Fact]
         public void PlannedOrderWithAnOperationNetsItsMaterialAtTheOperationsBegin()
         {
-            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence(), true);
             string material = product + "B", scenario = "O" + myProducts.Planning.Key;
-            var item = (SAPbobsCOM.Items)BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
-            item.ItemCode = item.ItemName = material;
-            Assert.Equal(0, item.Add());
             AddSalesOrderAndScenario(myModule, product, 2, scenario);
             using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
             {
-                tx.ExecuteSQL("UPDATE ITT1 SET Code = @m WHERE Father = @p AND Code = 'FRAME'", "@m", material, "@p", product);
                 tx.ExecuteSQL("UPDATE OMRP SET ItemsCodesTo = @m WHERE MRPScenarioCode = @s", "@m", material, "@s", scenario);
-                tx.ExecuteSQL("UPDATE OITM SET PrcrmntMtd = 'B', U_BXPPlaningSys = 'M' WHERE ItemCode = @m", "@m", material);
                 tx.Commit();
             }
             myClient.Send("close " + myOrders.AddOnTheForm(product));

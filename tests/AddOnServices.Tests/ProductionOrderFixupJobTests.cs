@@ -38,19 +38,30 @@ namespace AddOnServices.Tests
             myPlanning = new AllocationJobTests(db);
         }
 
-        /// <summary>Product "P"+key with a BoM of FRAME and the operation "M"+key, whose routing operation (numbered as BoM lines are) needs the work center's feature.</summary>
-        internal string AddProductWithRouting(string workCenter, string routingID)
+        /// <summary>Product "P"+key with a BoM of FRAME (or of its own material "P"+key+"B", bought by MRP in 2 days) and the operation "M"+key, whose routing
+        /// operation (numbered as BoM lines are) needs the work center's feature.</summary>
+        internal string AddProductWithRouting(string workCenter, string routingID, bool ownMaterial = false)
         {
             string key = myPlanning.Key, operationItem = myPlanning.AddOperationItem();
             SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
             var item = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+            if (ownMaterial)
+            {
+                item.ItemCode = item.ItemName = "P" + key + "B";
+                item.LeadTime = 2;
+                item.ProcurementMethod = SAPbobsCOM.BoProcurementMethod.bom_Buy;
+                item.PlanningSystem = SAPbobsCOM.BoPlanningSystem.bop_MRP;
+                item.UserFields.Fields.Item("U_BXPPlaningSys").Value = "M";
+                Assert.Equal(0, item.Add());
+                item = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+            }
             item.ItemCode = "P" + key;
             item.ItemName = "Product " + key;
             item.UserFields.Fields.Item("U_BXPProductionMultiple").Value = 1;
             Assert.Equal(0, item.Add());
             var tree = (SAPbobsCOM.ProductTrees)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductTrees);
             tree.TreeCode = "P" + key;
-            tree.Items.ItemCode = "FRAME";
+            tree.Items.ItemCode = ownMaterial ? "P" + key + "B" : "FRAME";
             tree.Items.Quantity = 1;
             tree.Items.UserFields.Fields.Item("U_BXPRowType").Value = (int)BxPPSDataSet.VVBOMRowTypeEnum.Material;
             tree.Items.Add();

@@ -16,11 +16,15 @@ namespace AddOnServices.Tests
         private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
         private readonly ClientConsole myClient;
         private readonly string myKey = "S" + Guid.NewGuid().ToString("N").Substring(0, 10);
+        private readonly ProductionOrderFixupJobTests myProducts;
+        private readonly ProductionOrderFormJobTests myOrders;
 
         public SalesQuotationSimulationJobTests(CompanyDatabase db, ClientConsole client)
         {
             myApp.BrokerConnect(db.Params);
             myClient = client;
+            myProducts = new ProductionOrderFixupJobTests(db);
+            myOrders = new ProductionOrderFormJobTests(db, client);
         }
 
         [Fact]
@@ -61,6 +65,35 @@ namespace AddOnServices.Tests
             Assert.True(myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).IsQuotation);
             Assert.Contains(created, r => r.ItemCodeSBO == myKey && r.QuantitySBO == 5m);
             Assert.Contains(myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, myKey), r => !r.IsNull("TopSalesQuotationDocEntry") && r.TopSalesQuotationDocEntry == docEntry);
+        }
+
+        /// <summary>With a planned order of a product whose BoM has a material and an operation (added on the order form 65211), the simulation of a
+        /// quotation of that product completes (the order's material demand was dated 0001-01-01: 'un-representable DateTime').</summary>
+        [Fact]
+        public void QuotationIsSimulatedBesideAPlannedOrderWithAnOperation()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence(), true);
+            myClient.Send("close " + myOrders.AddOnTheForm(product));
+            SAPbobsCOM.Documents quotation = (SAPbobsCOM.Documents)myApp.DICompany._DICompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oQuotations);
+            quotation.CardCode = "C1000";
+            quotation.DocDueDate = DateTime.Today.AddDays(30);
+            quotation.Lines.ItemCode = product;
+            quotation.Lines.Quantity = 2;
+            Assert.Equal(0, quotation.Add());
+            int docEntry = int.Parse(myApp.DICompany._DICompany.GetNewObjectKey());
+            bool advanced = myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation);
+            myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation = true);
+            try
+            {
+                string form = Regex.Match(myClient.Send("record 149 " + docEntry), @"opened (F_\d+)").Groups[1].Value;
+                string parameters = Regex.Match(myClient.Send("click " + form + " BXPPS101"), @"form opened: (\S+) \(type BXPPSSQSP\)").Groups[1].Value;
+                myClient.Send("set " + parameters + " MyScen " + myKey);
+                string answer = myClient.Send("click " + parameters + " BtnSQC");
+                Assert.DoesNotContain("[smt_Error]", answer);
+                myClient.Send("close " + Regex.Match(answer, @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value);
+                myClient.Send("close " + form);
+            }
+            finally { myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation = advanced); }
         }
 
         /// <summary>The Data menu's Close (1286) of the simulated quotation closes it, keeps its form showing it and deletes the quotation's scenario
