@@ -300,10 +300,12 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                 SetOperationDates(node, opBegin, opEnd, save);
                 SetStrategyDates(node, op, opBegin, opEnd, strategy);
                 // The materials it consumes (whose lines name it as their operation) are demanded when it begins.
-                consumed.AddRange(node.DependsOnNodes.FindAll(n => !n.IsOperation && n.ResPlan != null));
-                foreach (ProdOrderRPTreeNode input in node.DependsOnNodes)
-                    if (save && consumed.Contains(input) && !dholder.ResourcePlanArray.Contains(input.ResPlan))
+                foreach (ProdOrderRPTreeNode input in node.DependsOnNodes.FindAll(n => !n.IsOperation && n.ResPlan != null))
+                {
+                    consumed.Add(input);
+                    if (save && !dholder.ResourcePlanArray.Contains(input.ResPlan))
                         input.ResPlan.DueDateTime = opBegin;
+                }
                 if (isForward)
                 {
                     cursor = opEnd.AddSeconds(node.AfterTime);
