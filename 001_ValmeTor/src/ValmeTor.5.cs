@@ -453,7 +453,7 @@ namespace ValmeTor
         /// </summary>
         public static string DATABASEVERSION = "1379";
 
-        public static string DATABASEVERSIONBASEDONHASH = "AD52948C29B764A11EA3699FD372A6AF";
+        public static string DATABASEVERSIONBASEDONHASH = "2B678D70A935F0BAC70A7E847720F5A9";
 
         /// <summary>
         /// Name of a foreign key whose presence signals that FK constraints are installed.

@@ -172,12 +172,18 @@ namespace BxPPSBLLModules
             }
         }
 
+        /// <summary>The cost amounts of the record (@0): a production order's own are not those of its operations, which carry the order too.</summary>
+        private static string CostAmountParentWhere(BxPPSDataSet.MaCCCostAmountDataTable table, BxPPSDataSet.MaCCCostAmountRow.ParentEnum parent)
+        {
+            return Q(CostAmountParentColumn(table, parent)) + " = @0" + (parent == BxPPSDataSet.MaCCCostAmountRow.ParentEnum.ProdOrder ? " AND COALESCE(" + Q(table.ProductionOrderOperationColumn) + ", '') = ''" : "");
+        }
+
         /// <summary>The cost amounts stored for the master data record (profit center, work center, bill of materials...).</summary>
         public BxPPSDataObjectSet.MaCCCostAmountObjectList MaCCCostAmountQuery(BxDBConnectionParams dbParams, BxPPSDataSet.MaCCCostAmountRow.ParentEnum parent, string parentKey)
         {
             BxPPSDataSet.MaCCCostAmountDataTable table = new BxPPSDataSet.MaCCCostAmountDataTable();
             BxPPSDataObjectSet.MaCCCostAmountObjectList list = new BxPPSDataObjectSet.MaCCCostAmountObjectList();
-            list.LoadFromDataTableWithAllProperties(Fill(dbParams, table, Q(CostAmountParentColumn(table, parent)) + " = @0", Q(table.CostTypeColumn), parentKey));
+            list.LoadFromDataTableWithAllProperties(Fill(dbParams, table, CostAmountParentWhere(table, parent), Q(table.CostTypeColumn), parentKey));
             return list;
         }
 
@@ -244,7 +250,7 @@ namespace BxPPSBLLModules
                 if (!row.IsNull(table.CodeColumn) && row.Code != TEMP_CODE)
                     kept.Add(row.Code);
             }
-            Execute(tx, "DELETE FROM " + Q(table) + " WHERE " + Q(parentColumn) + " = @0" + (kept.Count > 0 ? " AND " + Q(table.CodeColumn) + " NOT IN (@1)" : ""), parentKey, kept);
+            Execute(tx, "DELETE FROM " + Q(table) + " WHERE " + CostAmountParentWhere(table, parent) + (kept.Count > 0 ? " AND " + Q(table.CodeColumn) + " NOT IN (@1)" : ""), parentKey, kept);
             Save(tx, table);
         }
 

@@ -142,7 +142,7 @@ namespace BxPPSBLLModules
 
         #region production order operations
 
-        /// <summary>The operations matching the WHERE text, with their resource requirements and suppliers when asked for.</summary>
+        /// <summary>The operations matching the WHERE text, with their resource requirements (and MaCC cost amounts) and suppliers when asked for.</summary>
         private static BxPPSDataObjectSet.ProductionOrderOperationObjectList OperationsWhere(BxIADONETTransaction tx, bool withRequirements, bool withSuppliers, string where, params object[] args)
         {
             BxPPSDataSet.ProductionOrderOperationDataTable table = new BxPPSDataSet.ProductionOrderOperationDataTable();
@@ -168,10 +168,15 @@ namespace BxPPSBLLModules
             if (withRequirements)
             {
                 BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectList requirements = RequirementsWhere(tx, Q(new BxPPSDataSet.ProductionOrderOperationResourceRequirementsDataTable().ProductionOrderOperationIDColumn) + " IN (@0)", codes);
+                BxPPSDataSet.MaCCCostAmountDataTable amountTable = new BxPPSDataSet.MaCCCostAmountDataTable();
+                BxPPSDataObjectSet.MaCCCostAmountObjectList amounts = new BxPPSDataObjectSet.MaCCCostAmountObjectList();
+                amounts.LoadFromDataTableWithAllProperties(Fill(tx, amountTable, Q(amountTable.ProductionOrderOperationColumn) + " IN (@0)", Q(amountTable.CostTypeColumn), codes));
                 foreach (BxPPSDataObjectSet.ProductionOrderOperationObjectRow operation in operations)
                 {
                     operation.ResourceRequirements = new BxPPSDataObjectSet.ProductionOrderOperationResourceRequirementsObjectList();
                     operation.ResourceRequirements.AddRange(requirements.Where(r => r.ProductionOrderOperationID == operation.Code));
+                    operation.CostAmounts = new BxPPSDataObjectSet.MaCCCostAmountObjectList();
+                    operation.CostAmounts.AddRange(amounts.Where(a => a.ProductionOrderOperation == operation.Code));
                 }
             }
             if (withSuppliers)
@@ -294,7 +299,7 @@ namespace BxPPSBLLModules
 
         /// <summary>
         /// Stores the operations (each in the state it is in: added, changed or deleted) and, when
-        /// asked for, their resource requirements, suppliers and parameters, all or nothing.
+        /// asked for, their resource requirements (with their MaCC cost amounts), suppliers and parameters, all or nothing.
         /// </summary>
         public void ProductionOrderOperationCreateOrUpdate(BxDBConnectionParams dbParams, BxPPSDataObjectSet.ProductionOrderOperationObjectList operations, bool withRequirements, bool withSuppliers, bool withParameters)
         {
@@ -341,6 +346,18 @@ namespace BxPPSBLLModules
                     }
                     operation.ResourceRequirements.SaveToDataTableWithAllProperties(requirements);
                     Save(tx, requirements);
+                }
+                if (withRequirements && operation.CostAmounts != null) // the MaCC cost amounts of the operation (its details' grid) replace the stored ones
+                {
+                    BxPPSDataSet.MaCCCostAmountDataTable amounts = new BxPPSDataSet.MaCCCostAmountDataTable();
+                    Execute(tx, "DELETE FROM " + Q(amounts) + " WHERE " + Q(amounts.ProductionOrderOperationColumn) + " = @0", operation.Code);
+                    foreach (BxPPSDataObjectSet.MaCCCostAmountObjectRow amount in operation.CostAmounts.Where(a => a.RowState != DataRowState.Deleted))
+                    {
+                        amount.ProductionOrderOperation = operation.Code;
+                        amount.RowState = DataRowState.Added;
+                    }
+                    operation.CostAmounts.SaveToDataTableWithAllProperties(amounts);
+                    Save(tx, amounts);
                 }
                 if (withSuppliers && operation.Suppliers != null)
                 {

@@ -295,6 +295,7 @@ namespace BxPPSDataSets.DataObjects
             public string ManufacturingOperation { get; set; }
             public string ProductTree { get; set; }
             public string ProductTreeOperation { get; set; }
+            public string ProductionOrderOperation { get; set; }
         }
 
         public partial class MaCCCostTypeObjectList : BxPPSDataObjectList<MaCCCostTypeObjectRow, BxPPSDataSet.MaCCCostTypeRow>
