@@ -24,6 +24,7 @@ namespace AddOnServices.Tests
         private readonly BxDBConnectionParams myParams;
         private readonly BxPPSBLLModule myModule;
         private readonly SAPbobsCOM.Company myCompany;
+        private readonly ProductionOrderFormJobTests myOrders;
         private readonly string myKey = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
         private string Product { get { return "P" + myKey; } }
 
@@ -33,6 +34,7 @@ namespace AddOnServices.Tests
             myParams = db.Params;
             myModule = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
             myCompany = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            myOrders = new ProductionOrderFormJobTests(db, client);
         }
 
         #region Data made by the test
@@ -568,10 +570,10 @@ namespace AddOnServices.Tests
             Assert.Equal(1, Stored("SELECT COUNT(*) FROM [@BXPMACCCOSTAMOUNT] WHERE [U_BXPWorkCenter] = @k", "W" + myKey));
         }
 
-        /// <summary>Types a cost amount (cost type, job amount) into the MaCC folder's grid of a work center or operation form.</summary>
-        private void TypeCostAmount(string form, string costType, int jobAmount)
+        /// <summary>Types a cost amount (cost type, job amount) into the MaCC folder's grid of a work center or operation form (or of the folder given).</summary>
+        private void TypeCostAmount(string form, string costType, int jobAmount, string folder = "BXPPSWCCAP")
         {
-            myClient.Send("click " + form + " BXPPSWCCAP");
+            myClient.Send("click " + form + " " + folder);
             myClient.Send("click " + form + " BxPMCCCA"); // the press on the grid adds its empty entry row
             myClient.Send("setcell " + form + " BxPMCCCA CostType 0 " + costType);
             myClient.Send("setcell " + form + " BxPMCCCA JobAmount 0 " + jobAmount);
@@ -656,6 +658,44 @@ namespace AddOnServices.Tests
             myClient.Send("close " + bom);
             Assert.DoesNotContain("smt_Error", saved);
             Assert.Equal(1, Stored("SELECT COUNT(*) FROM [@BXPMACCCOSTAMOUNT] WHERE [U_BXPProductTreeOperation] = @k", operationID));
+        }
+
+        /// <summary>
+        /// J72 in the production order (its operation's details from the order's matrix, MaCC folder, as the client sends it): the cost
+        /// amount typed there is stored under the operation when the order is updated, shown in the details of the order found again, and
+        /// charged once by the order's calculation (J69): on the operation's line, not a second time among the order's own amounts.
+        /// </summary>
+        [Fact]
+        public void ProductionOrderOperationDetailsStoreTheOperationsCostAmounts()
+        {
+            AddCostType("CTR" + myKey, 10m);
+            AddCostSchema("CR" + myKey, l => { l.LineNo = 10; l.LineID = 1; l.Description = "Machine"; l.SourceField0 = "JobCost"; l.CostType0 = "CTR" + myKey; });
+            string product = myOrders.Products.AddProductWithRouting(myOrders.Products.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            myClient.Send("close " + myOrders.AddOnTheForm(product));
+            string[] opened = myOrders.OpenOperationDetails(product);
+            TypeCostAmount(opened[1], "CTR" + myKey, 1, ValmeTor.BxPPSForms.Frm_ProdOrderOperationDetails.UID_COSTAMOUNTPANE);
+            myClient.Send("click " + opened[1] + " 1");
+            myClient.Send("close " + opened[1]); // the order goes to update mode
+            string updated;
+            try { updated = myClient.Send("click " + opened[0] + " 1", 30); }
+            catch (TimeoutException e) { updated = e.Message; }
+            myClient.Send("close " + opened[0]);
+            Assert.DoesNotContain("smt_Error", updated);
+            opened = myOrders.OpenOperationDetails(product);
+            myClient.Send("click " + opened[1] + " " + ValmeTor.BxPPSForms.Frm_ProdOrderOperationDetails.UID_COSTAMOUNTPANE);
+            string shown = myClient.Send("rows " + opened[1] + " BxPMCCCA");
+            myClient.Send("close " + opened[1]);
+            myClient.Send("close " + opened[0]);
+            Assert.Contains("CTR" + myKey, shown);
+
+            MaCCCalculator calculator = NewCalculator();
+            string error = null;
+            Assert.True(calculator.AddProductionOrder(myModule.ProdOrderGetByDocEntry(myParams, Stored("SELECT DocEntry FROM OWOR WHERE ItemCode = @k", product)), "", "CR" + myKey,
+                BxPPSDataSet.VVProductionOrderCalculationTypeEnum.PullFromRouting, true, ref error), error);
+            while (calculator.CalculateOne())
+            {
+            }
+            Assert.Single(calculator.CalculatedObjects.Single().Lines.Single(l => l.IsHeaderTrans).CostTypes, c => c.CostType == "CTR" + myKey);
         }
     }
 }

@@ -15,6 +15,7 @@ namespace AddOnServices.Tests
         private readonly BxDBConnectionParams myParams;
         private readonly ClientConsole myClient;
         private readonly ProductionOrderFixupJobTests myProducts;
+        internal ProductionOrderFixupJobTests Products { get { return myProducts; } }
 
         public ProductionOrderFormJobTests(CompanyDatabase db, ClientConsole client)
         {
@@ -24,7 +25,7 @@ namespace AddOnServices.Tests
         }
 
         /// <summary>Enters an order (status P or R, type if given) of 3 of the product on form 65211 (menu 4369), due in 20 days, and adds it by button 1 without error; the form's UID.</summary>
-        private string AddOnTheForm(string product, string status = "P", string type = null)
+        internal string AddOnTheForm(string product, string status = "P", string type = null)
         {
             myClient.Send("menu 4369");
             string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 65211").Groups[1].Value;
@@ -327,13 +328,12 @@ namespace AddOnServices.Tests
             Assert.Contains("PreferredWorkCenterNameTrans  it_EDIT = '" + workCenter + "'", items);
         }
 
-        /// <summary>The operation details opened from the order's matrix (what the matrix does after its licence check): job time 2 h,
-        /// button 1, close; button 1 on the order then updates the stored operation, not adds it again ("Duplicate entry").</summary>
-        [Fact]
-        public void OperationDetailsChangedOnTheOrderAreStoredOnUpdate()
+        /// <summary>
+        /// Finds the order of the product on form 65211 (menu 4369, Find by its number) and opens the details of its operation (line 1) from
+        /// the order's matrix, editable (what the matrix does after its licence check); the order form's and the details' UIDs and the operation's code.
+        /// </summary>
+        internal string[] OpenOperationDetails(string product)
         {
-            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
-            myClient.Send("close " + AddOnTheForm(product));
             string docNum, bxID;
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
             {
@@ -359,6 +359,18 @@ namespace AddOnServices.Tests
                 order.DisableForServerForm(opened);
                 return opened.UniqueID;
             });
+            return new[] { form, details, bxID };
+        }
+
+        /// <summary>The operation details opened from the order's matrix (what the matrix does after its licence check): job time 2 h,
+        /// button 1, close; button 1 on the order then updates the stored operation, not adds it again ("Duplicate entry").</summary>
+        [Fact]
+        public void OperationDetailsChangedOnTheOrderAreStoredOnUpdate()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            myClient.Send("close " + AddOnTheForm(product));
+            string[] opened = OpenOperationDetails(product);
+            string form = opened[0], details = opened[1], bxID = opened[2];
             myClient.Send("set " + details + " JobTimeConvertedTrans 2");
             myClient.Send("click " + details + " 1");
             myClient.Send("close " + details); // the order form is activated: it writes the row and goes to update mode
