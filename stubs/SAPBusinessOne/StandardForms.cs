@@ -280,6 +280,20 @@ namespace SAPBusinessOne
             f.ItemsHost.Get("5").Enabled = true;
         }
 
+        /// <summary>
+        /// Data menu Duplicate of a shown BoM: add mode showing a copy of its header and lines. The product code stays, as on the
+        /// item form, for the user to type the new one; the empty last row stays the new row.
+        /// </summary>
+        private void DuplicateProductTree(FormHost f)
+        {
+            var matrix = (MatrixHost)f.ItemsHost.Get("3").Specific;
+            matrix.FlushToDataSource();
+            f.Mode = BoFormMode.fm_ADD_MODE;
+            f.ItemsHost.Get("4").Enabled = true;
+            matrix.LoadFromDataSource();
+            for (int row = 1; row <= matrix.RowCount; row++) ShowUnit(matrix, row);
+        }
+
         /// <summary>A BoM (header and matrix 3 lines) added or updated through the DI API.</summary>
         private string WriteProductTree(FormHost f, bool update)
         {
@@ -294,6 +308,7 @@ namespace SAPBusinessOne
                 tree.TreeCode = head.GetValue("Code", 0);
                 if (head.GetValue("Qauntity", 0) != "") tree.Quantity = Num(head.GetValue("Qauntity", 0));
                 if (head.GetValue("ToWH", 0) != "") tree.Warehouse = head.GetValue("ToWH", 0);
+                if (head.GetValue("TreeType", 0) != "") tree.TreeType = (SAPbobsCOM.BoItemTreeTypes)"NASPTI".IndexOf(head.GetValue("TreeType", 0));
                 CopyUserFields(head, 0, tree.UserFields);
                 int n = 0;
                 for (int i = 0; i < lines.Size; i++)
@@ -489,6 +504,7 @@ namespace SAPBusinessOne
             else if ((uid == "1284" || uid == "1286") && theDocuments.ContainsKey(active.TypeEx) && theRecords.ContainsKey(active.TypeEx) && active.Mode == BoFormMode.fm_OK_MODE) CloseDocument(active, uid == "1284");
             else if (uid == "1287" && theDocuments.ContainsKey(active.TypeEx) && theRecords.ContainsKey(active.TypeEx) && active.Mode == BoFormMode.fm_OK_MODE) DuplicateDocument(active);
             else if (uid == "1287" && active.TypeEx == "150" && active.Mode == BoFormMode.fm_OK_MODE) DuplicateItem(active);
+            else if (uid == "1287" && active.TypeEx == "672" && active.Mode == BoFormMode.fm_OK_MODE) DuplicateProductTree(active);
         }
 
         /// <summary>Data > Cancel on a production order shown in OK mode: once the user confirms, the DI API cancels it and the form shows it again.</summary>

@@ -329,6 +329,8 @@ namespace SAPbobsCOM
         public string TreeCode { get { return Head.Str("Code"); } set { Head.Set("Code", value); } }
         public double Quantity { get { return Head.Num("Qauntity"); } set { Head.Set("Qauntity", value); } }
         public string Warehouse { get { return Head.Str("ToWH"); } set { Head.Set("ToWH", value); } }
+        /// <summary>OITT.TreeType, one letter a type: N, A, S, P, T, I in the order of BoItemTreeTypes.</summary>
+        public BoItemTreeTypes TreeType { get { return (BoItemTreeTypes)Math.Max(0, "NASPTI".IndexOf(Head.Str("TreeType"))); } set { Head.Set("TreeType", "NASPTI"[(int)value].ToString()); } }
         public ProductTrees_Lines Items { get { return new ProductTrees_Lines(this); } }
         public bool GetByKey(string TreeCode) { return Load(TreeCode, "ChildNum"); }
 

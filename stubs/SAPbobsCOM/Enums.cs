@@ -18,6 +18,7 @@ namespace SAPbobsCOM
     public enum BoProductionOrderStatusEnum { boposPlanned = 0, boposReleased = 1, boposClosed = 2, boposCancelled = 3 }
     public enum BoProductionOrderTypeEnum { bopotStandard = 0, bopotSpecial = 1, bopotDisassembly = 2 }
     public enum ProductionItemType { pit_Item = 4, pit_Resource = 290, pit_Text = -18 }
+    public enum BoItemTreeTypes { iNotATree = 0, iAssemblyTree = 1, iSalesTree = 2, iProductionTree = 3, iTemplateTree = 4, iIngredient = 5 }
     public enum BoIssueMethod { im_Backflush = 0, im_Manual = 1 }
     public enum BoProcurementMethod { bom_Buy = 66, bom_Make = 77 }
     public enum BoPlanningSystem { bop_MRP = 77, bop_None = 78 }
