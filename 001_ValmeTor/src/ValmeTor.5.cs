@@ -453,7 +453,7 @@ namespace ValmeTor
         /// </summary>
         public static string DATABASEVERSION = "1379";
 
-        public static string DATABASEVERSIONBASEDONHASH = "2B678D70A935F0BAC70A7E847720F5A9";
+        public static string DATABASEVERSIONBASEDONHASH = "046A3A86FFD4C922BD97C00575D3BB63";
 
         /// <summary>
         /// Name of a foreign key whose presence signals that FK constraints are installed.
