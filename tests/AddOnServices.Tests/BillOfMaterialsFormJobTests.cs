@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using BxDALInterfaces;
 using BxPPS_BLL;
@@ -174,6 +175,43 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
                 Assert.Equal(3m, Convert.ToDecimal(tx.Query("SELECT Quantity FROM ITT1 WHERE Father = @p AND Code = 'WC-ASSY'", "@p", myKey).Rows[0][0]));
+        }
+
+        /// <summary>
+        /// Data > Duplicate (1287) of a stored BoM on the form (no error: the add-on shows the source's type), the new product typed and added: the copy has the
+        /// source's type and lines under BxIDs of its own and its own copy of the operation; the source keeps its lines.
+        /// </summary>
+        [Fact]
+        public void DuplicatedBoMGetsItsOwnLinesAndOperation()
+        {
+            var products = new ProductionOrderFixupJobTests(myDb);
+            string routing = myClient.AddOn.ServiceManager.GetNextSequence();
+            string source = products.AddProductWithRouting(products.Planning.AddWorkCenterWithShifts(), routing);
+            BxPPSBLLModules.BxPPSBLLModule module = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
+            using (BxIADONETTransaction tx = module.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, PrcrmntMtd, DfltWH, InvntryUom) VALUES (@i, @i, 'M', '01', 'pcs')", "@i", myKey);
+                tx.Commit();
+            }
+            myClient.Send("record 672 " + source); // the add-on repairs the BoM (its material line has no BxID) and closes the form
+            foreach (Match repaired in Regex.Matches(myClient.Send("forms"), @"(F_\d+)  type 672"))
+                myClient.Send("close " + repaired.Groups[1].Value);
+            string form = Regex.Match(myClient.Send("record 672 " + source), @"opened (F_\d+)").Groups[1].Value;
+            Assert.DoesNotContain("smt_Error", myClient.Send("menu 1287"));
+            myClient.Send("set " + form + " 4 " + myKey);
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
+            using (BxIADONETTransaction tx = module.StartADONETTransaction())
+            {
+                Func<string, string[]> lines = p => tx.Query("SELECT Code, U_BXPBxID FROM ITT1 WHERE Father = @p ORDER BY ChildNum", "@p", p).Rows.Cast<System.Data.DataRow>().Select(r => r[0] + ":" + r[1]).ToArray();
+                string[] original = lines(source), copy = lines(myKey);
+                Assert.Equal("FRAME M" + products.Planning.Key + ":" + routing, Regex.Replace(original[0], ":.*", "") + " " + original[1]);
+                Assert.Equal(original.Select(l => l.Split(':')[0]), copy.Select(l => l.Split(':')[0]));
+                Assert.Empty(copy.Select(l => l.Split(':')[1]).Intersect(original.Select(l => l.Split(':')[1]).Concat(new[] { "" })));
+                Assert.Equal("P", tx.ExecuteScalar("SELECT TreeType FROM OITT WHERE Code = @p", "@p", myKey));
+                BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductTreeOperationObjectRow operation = module.ProductTreeOperationGetByCode(myParams, copy[1].Split(':')[1], true, false);
+                Assert.Equal(myKey + " 1800", operation.MainProductCode + " " + operation.JobTimeInSeconds.ToString("0"));
+            }
         }
     }
 }
