@@ -453,7 +453,7 @@ namespace ValmeTor
         /// </summary>
         public static string DATABASEVERSION = "1379";
 
-        public static string DATABASEVERSIONBASEDONHASH = "AD52948C29B764A11EA3699FD372A6AF";
+        public static string DATABASEVERSIONBASEDONHASH = "046A3A86FFD4C922BD97C00575D3BB63";
 
         /// <summary>
         /// Name of a foreign key whose presence signals that FK constraints are installed.
