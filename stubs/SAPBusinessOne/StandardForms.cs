@@ -308,6 +308,7 @@ namespace SAPBusinessOne
                 tree.TreeCode = head.GetValue("Code", 0);
                 if (head.GetValue("Qauntity", 0) != "") tree.Quantity = Num(head.GetValue("Qauntity", 0));
                 if (head.GetValue("ToWH", 0) != "") tree.Warehouse = head.GetValue("ToWH", 0);
+                if (head.GetValue("PriceList", 0) != "") tree.PriceList = (int)Num(head.GetValue("PriceList", 0));
                 if (head.GetValue("TreeType", 0) != "") tree.TreeType = (SAPbobsCOM.BoItemTreeTypes)"NASPTI".IndexOf(head.GetValue("TreeType", 0));
                 CopyUserFields(head, 0, tree.UserFields);
                 int n = 0;
@@ -570,7 +571,7 @@ namespace SAPBusinessOne
                     Db(f, "OITT"); Db(f, "ITT1");
                     f.DataSources.DBDataSources.Item("OITT").SetValue("TreeType", 0, "P");   // a new BoM is a production BoM
                     Edit(f, "4", "OITT", "Code"); Combo(f, "6", "OITT", "TreeType", ("P", "Production"), ("S", "Sales"), ("A", "Assembly"), ("T", "Template"));
-                    Edit(f, "16", "OITT", "ToWH"); Edit(f, "17", "OITT", "Qauntity"); Edit(f, "7", null, null);
+                    Edit(f, "16", "OITT", "ToWH"); Edit(f, "17", "OITT", "Qauntity"); Edit(f, "7", "OITT", "PriceList");
                     Matrix(f, "3", "ITT1", ("0", "VisOrder"), ("1", "Code"), ("2", "Quantity"), ("3", "Warehouse"),
                         ("46", "IssueMthd"), ("45", null), ("48", null), ("1880000002", "Type"), ("U_BXPRowImage", "U_BXPRowImage"),
                         ("U_BXPMilestoneType", "U_BXPMilestoneType"), ("U_BXPRowType", "U_BXPRowType"), ("U_BXPBxID", "U_BXPBxID"),

@@ -329,6 +329,7 @@ namespace SAPbobsCOM
         public string TreeCode { get { return Head.Str("Code"); } set { Head.Set("Code", value); } }
         public double Quantity { get { return Head.Num("Qauntity"); } set { Head.Set("Qauntity", value); } }
         public string Warehouse { get { return Head.Str("ToWH"); } set { Head.Set("ToWH", value); } }
+        public int PriceList { get { return (int)Head.Num("PriceList"); } set { Head.Set("PriceList", value); } }
         /// <summary>OITT.TreeType, one letter a type: N, A, S, P, T, I in the order of BoItemTreeTypes.</summary>
         public BoItemTreeTypes TreeType { get { return (BoItemTreeTypes)Math.Max(0, "NASPTI".IndexOf(Head.Str("TreeType"))); } set { Head.Set("TreeType", "NASPTI"[(int)value].ToString()); } }
         public ProductTrees_Lines Items { get { return new ProductTrees_Lines(this); } }

@@ -191,6 +191,7 @@ namespace AddOnServices.Tests
             using (BxIADONETTransaction tx = module.StartADONETTransaction())
             {
                 tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, PrcrmntMtd, DfltWH, InvntryUom) VALUES (@i, @i, 'M', '01', 'pcs')", "@i", myKey);
+                tx.ExecuteSQL("UPDATE OITT SET PriceList = 2 WHERE Code = @p", "@p", source);
                 tx.Commit();
             }
             myClient.Send("record 672 " + source); // the add-on repairs the BoM (its material line has no BxID) and closes the form
@@ -208,7 +209,7 @@ namespace AddOnServices.Tests
                 Assert.Equal("FRAME M" + products.Planning.Key + ":" + routing, Regex.Replace(original[0], ":.*", "") + " " + original[1]);
                 Assert.Equal(original.Select(l => l.Split(':')[0]), copy.Select(l => l.Split(':')[0]));
                 Assert.Empty(copy.Select(l => l.Split(':')[1]).Intersect(original.Select(l => l.Split(':')[1]).Concat(new[] { "" })));
-                Assert.Equal("P", tx.ExecuteScalar("SELECT TreeType FROM OITT WHERE Code = @p", "@p", myKey));
+                Assert.Equal("P 2", tx.ExecuteScalar("SELECT CONCAT(TreeType, ' ', PriceList) FROM OITT WHERE Code = @p", "@p", myKey));
                 BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductTreeOperationObjectRow operation = module.ProductTreeOperationGetByCode(myParams, copy[1].Split(':')[1], true, false);
                 Assert.Equal(myKey + " 1800", operation.MainProductCode + " " + operation.JobTimeInSeconds.ToString("0"));
             }
