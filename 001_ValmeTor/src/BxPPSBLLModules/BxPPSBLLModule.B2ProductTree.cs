@@ -228,8 +228,8 @@ namespace BxPPSBLLModules
 
         /// <summary>
         /// Repairs the bill of materials inside the caller's transactions: lines without a BxID (or sharing one)
-        /// get a new one, lines without a row type become materials with the material icon, and lines
-        /// without a rejected warehouse get the given one.
+        /// get a new one, lines without a row type become operation lines with their operation when their item is
+        /// an operation item, else materials with the material icon, and lines without a rejected warehouse get the given one.
         /// </summary>
         public void ProductTreeRepairIfBrokenInTransaction(string productCode, string imageFolder, ref bool modified, BxPPSDALModules.BxPPSDALModule dal, BxIADONETTransaction tx,
             BxISBODITransaction diTx, BxDBConnectionParams dbParams, string rejectedWarehouse)
@@ -247,19 +247,62 @@ namespace BxPPSBLLModules
             foreach (BxPPSDataSet.ProductTrees_LinesRow row in lines)
             {
                 int count = row.IsBxIDNull() ? 0 : Convert.ToInt32(Scalar(tx, "SELECT COUNT(*) FROM " + Q(lines) + " WHERE " + Q(lines.BxIDColumn) + " = @0", row.BxID));
+                int bxID = row.IsBxIDNull() ? 0 : row.BxID;
                 if (row.IsBxIDNull() || row.BxID <= 0 || count > 1 || !seen.Add(row.BxID))
                 {
-                    int next = Convert.ToInt32(Manager.GetSequenceService().GetNextNumber()); // from the add-on's sequence, as the forms number lines and operations
+                    int next = bxID = Convert.ToInt32(Manager.GetSequenceService().GetNextNumber()); // from the add-on's sequence, as the forms number lines and operations
                     changes += Execute(tx, "UPDATE " + Q(lines) + " SET " + Q(lines.BxIDColumn) + " = @2 WHERE " + line, productCode, row.LineNumberSBO, next);
                     seen.Add(next);
                 }
-                if (row.IsNull(lines.RowTypeColumn))
+                BxPPSDataSet.ItemsRow item = row.IsNull(lines.RowTypeColumn) ? ItemsGetByItemCodeInner(row.ItemCodeSBO, null, tx) : null;
+                BxPPSDataSet.ManufacturingOperationDataTable source = new BxPPSDataSet.ManufacturingOperationDataTable();
+                if (item != null && item.ItemRole == BxPPSDataSet.VVItemRoleEnum.Operation && Fill(tx, source, Q(source.OperationCodeColumn) + " = @0", null, item.ItemCodeSBO).Rows.Count > 0)
+                {
+                    // an operation item's line becomes an operation line whose operation is made from the manufacturing operation, as the BoM form makes it when the code is typed
+                    SaveTreeOperationFromManufacturingOperation(tx, (BxPPSDataSet.ManufacturingOperationRow)source.Rows[0], item, productCode, Convert.ToString(bxID));
+                    changes += Execute(tx, "UPDATE " + Q(lines) + " SET " + Q(lines.RowTypeColumn) + " = @2, " + Q(lines.RowImageColumn) + " = @3 WHERE " + line,
+                        productCode, row.LineNumberSBO, BxPPSDataSet.VVBOMRowTypeEnum.Operation, OperationIconPath);
+                }
+                else if (row.IsNull(lines.RowTypeColumn))
                     changes += Execute(tx, "UPDATE " + Q(lines) + " SET " + Q(lines.RowTypeColumn) + " = @2, " + Q(lines.RowImageColumn) + " = @3 WHERE " + line,
                         productCode, row.LineNumberSBO, BxPPSDataSet.VVBOMRowTypeEnum.Material, MaterialIconPath);
                 if (!BxCoreUtility.IsEmpty(rejectedWarehouse) && (row.IsRejectedWarehouseNull() || row.RejectedWarehouse.Length == 0))
                     changes += Execute(tx, "UPDATE " + Q(lines) + " SET " + Q(lines.RejectedWarehouseColumn) + " = @2 WHERE " + line, productCode, row.LineNumberSBO, rejectedWarehouse);
             }
             return changes > 0;
+        }
+
+        /// <summary>
+        /// Saves the bill's operation <paramref name="code"/> of the operation item as InitializeBOMLineFromOperationItem makes it:
+        /// the manufacturing operation's times and settings (time base 0 as 1, no overlapping) and its resource requirements.
+        /// </summary>
+        private static void SaveTreeOperationFromManufacturingOperation(BxIADONETTransaction tx, BxPPSDataSet.ManufacturingOperationRow source, BxPPSDataSet.ItemsRow item, string productCode, string code)
+        {
+            BxPPSDataSet.ProductTreeOperationDataTable operations = new BxPPSDataSet.ProductTreeOperationDataTable();
+            BxPPSDataSet.ProductTreeOperationRow operation = operations.NewProductTreeOperationRow();
+            foreach (DataColumn column in source.Table.Columns.Cast<DataColumn>().Where(c => operations.Columns.Contains(c.ColumnName)))
+                operation[column.ColumnName] = source[column];
+            operation.Code = code;
+            operation.MainProductCode = productCode;
+            operation.OperationName = item.ItemNameSBO;
+            if (operation.IsNull(operations.TimeBaseColumn) || operation.TimeBase == 0m)
+                operation.TimeBase = 1m;
+            operation.IsOverlappingOperation = false;
+            operation["OverlappingQuantity"] = source["MinJobQuantity"];
+            operations.AddProductTreeOperationRow(operation);
+            BxPPSDataSet.OperationResourceRequirementsDataTable master = new BxPPSDataSet.OperationResourceRequirementsDataTable();
+            BxPPSDataSet.ProductTreeOperationResourceRequirementsDataTable requirements = new BxPPSDataSet.ProductTreeOperationResourceRequirementsDataTable();
+            foreach (BxPPSDataSet.OperationResourceRequirementsRow from in Fill(tx, master, Q(master.OperationCodeColumn) + " = @0", null, item.ItemCodeSBO))
+            {
+                BxPPSDataSet.ProductTreeOperationResourceRequirementsRow requirement = requirements.NewProductTreeOperationResourceRequirementsRow();
+                foreach (DataColumn column in master.Columns.Cast<DataColumn>().Where(c => requirements.Columns.Contains(c.ColumnName)))
+                    requirement[column.ColumnName] = from[column];
+                requirement.Code = requirement.Name = TEMP_CODE; // a number of the add-on's sequence
+                requirement.ProductTreeOperationID = code;
+                requirements.AddProductTreeOperationResourceRequirementsRow(requirement);
+            }
+            Execute(tx, "DELETE FROM " + Q(operations) + " WHERE " + Q(operations.CodeColumn) + " = @0", code);
+            Save(tx, operations, requirements);
         }
 
         /// <summary>
