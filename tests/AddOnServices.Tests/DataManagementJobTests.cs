@@ -6,6 +6,7 @@ using BxDALforADONET;
 using BxDALInterfaces;
 using BxPPSBLLModules;
 using BxPPSDataSets;
+using BxPPSDataSets.DataObjects;
 using Xunit;
 
 namespace AddOnServices.Tests
@@ -170,6 +171,26 @@ namespace AddOnServices.Tests
             var statistics = new ValmeTor.BusinessServiceFramework.MRP.BxPPSMRPStatistics(myApp.DIApplication, false);
             Assert.True(myApp.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(product, null, statistics, null));
             Assert.Equal(0, statistics.ErrorLog.Count);
+        }
+
+        /// <summary>Job "automatic BoM repair" (BXPPSAutRepB, message RepairBoMsX): an untyped line of an operation item becomes an operation line whose operation is made from the manufacturing operation, with its requirement (it became a material).</summary>
+        [Fact]
+        public void BoMLineOfAnOperationItemBecomesAnOperationLine()
+        {
+            string product = "B" + myKey, operationItem = myProducts.Planning.AddOperationItem();
+            Run("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p)", "@p", product);
+            Run("INSERT INTO [OITT] ([Code], [TreeType], [Qauntity]) VALUES (@p, 'P', 1)", "@p", product);
+            Run("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity]) VALUES (@p, 0, 0, @o, 0.5)", "@p", product, "@o", operationItem);
+            Run("INSERT INTO [@BXPOPERATIONRESOURCEREQUIREMENTS] ([Code], [Name], [U_BXPOperationCode], [U_BXPResourceType], [U_BXPFeature], [U_BXPIsNeededForJob]) VALUES (@c, @c, @o, 11, @f, 'Y')",
+                "@c", "R" + myKey, "@o", operationItem, "@f", "F" + myKey);
+            bool modified = false;
+            myModule.ProductTreeRepairIfBroken(myParams, product, "treeviewimg", ref modified);
+
+            BxPPSDataObjectSet.ProductTrees_LinesObjectRow line = myModule.ProductTreesLineQueryByProductCode(myParams, product).Single();
+            Assert.Equal(BxPPSDataSet.VVBOMRowTypeEnum.Operation, line.RowType);
+            BxPPSDataObjectSet.ProductTreeOperationObjectRow operation = myModule.ProductTreeOperationGetByCode(myParams, line.BxID.ToString(), true, false);
+            Assert.Equal(operationItem, operation.OperationCode);
+            Assert.Equal("F" + myKey, operation.ResourceRequirements.Single().Feature);
         }
 
         /// <summary>Job "automatic production order repair" (BXPPSAutRepP): Frm_ProductionOrdersRepairParameters repairs the orders of the number range in its transaction; a line without BxID gets a number of the add-on's sequence.</summary>
