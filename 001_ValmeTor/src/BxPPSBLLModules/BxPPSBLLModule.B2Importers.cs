@@ -3,7 +3,7 @@
 // token and empty lines skipped):
 //   bills of materials:       ProductCode, ProductQuantity, ComponentCode, ComponentQuantity[, Warehouse]
 //                             (the lines of one product form its bill; an existing bill is only replaced
-//                             when overriding is asked for)
+//                             when overriding is asked for; the bill then gets the add-on's data as the BoM repair gives it)
 //   manufacturing operations: OperationCode, Description, TimeUnit, SetupTime, JobTime, TeardownTime
 //   production orders:        ItemCode, PlannedQuantity, DueDate (yyyy-MM-dd)[, Warehouse]
 // Each line ends in one of three lists: successes, format errors (the line cannot be read) and
@@ -170,7 +170,13 @@ namespace BxPPSBLLModules
                         for (int i = 0; i < Math.Max(lines.Count, tree.Items.Count); i++)
                         {
                             if (i < tree.Items.Count)
+                            {
                                 tree.Items.SetCurrentLine(i);
+                                // The line is written anew: the replaced line's add-on data (row type, BxID, row image...) goes, the repair below gives it its own.
+                                for (int u = 0; u < tree.Items.UserFields.Fields.Count; u++)
+                                    if (tree.Items.UserFields.Fields.Item(u).Name.StartsWith("U_BXP", StringComparison.Ordinal))
+                                        tree.Items.UserFields.Fields.Item(u).Value = null;
+                            }
                             else
                                 tree.Items.Add();
                             string[] f = i < lines.Count ? lines[i].Value : null;
@@ -183,6 +189,12 @@ namespace BxPPSBLLModules
                         }
                         if ((exists ? tree.Update() : tree.Add()) != 0)
                             error = DIError(company);
+                        else
+                        {
+                            // The imported bill gets the add-on's data as the BoM repair (J79) gives it: BxIDs, row types, the operations of operation lines.
+                            bool repaired = false;
+                            ProductTreeRepairIfBroken(p.dbConnectionParams, product, null, ref repaired);
+                        }
                     }
                     finally
                     {
