@@ -347,6 +347,25 @@ namespace AddOnServices.Tests
             Assert.Equal(new[] { "FRAME", "WHEEL" }, myModule.ProductTreeQueryByProductCodeFromTo(myParams, product, product).Single().ProductTrees_Lines.Select(l => l.ItemCodeSBO).ToArray());
         }
 
+        /// <summary>Job "data import" of BoMs (BXPPSIBOM): an imported bill gets the add-on's data as the BoM repair gives it (it had none), and one imported again with
+        /// "override existing" gives its lines their own (they kept the replaced lines' row types and BxIDs).</summary>
+        [Fact]
+        public void ImportedBoMLinesGetTheirOwnRowTypesAndOperations()
+        {
+            string product = "K" + myKey, operationItem = myProducts.Planning.AddOperationItem();
+            Run("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p)", "@p", product);
+            Func<BxPPSDataSet.VVBOMRowTypeEnum[]> rowTypes = () => myModule.ProductTreesLineQueryByProductCode(myParams, product).Select(l => l.RowType).ToArray();
+            myModule.BoMImporter(Import(product + ";1;FRAME;1\n" + product + ";1;" + operationItem + ";0.5\n", false));
+            Assert.Equal(new[] { BxPPSDataSet.VVBOMRowTypeEnum.Material, BxPPSDataSet.VVBOMRowTypeEnum.Operation }, rowTypes());
+
+            ValmeTor.ImporterParameters again = Import(product + ";1;" + operationItem + ";0.5\n" + product + ";1;FRAME;1\n", false);
+            again.isOverrideExisting = true;
+            myModule.BoMImporter(again);
+            Assert.Equal(new[] { BxPPSDataSet.VVBOMRowTypeEnum.Operation, BxPPSDataSet.VVBOMRowTypeEnum.Material }, rowTypes());
+            string line = myModule.ProductTreesLineQueryByProductCode(myParams, product).First().BxID.ToString();
+            Assert.Equal(operationItem, myModule.ProductTreeOperationGetByCode(myParams, line, false, false).OperationCode);
+        }
+
         /// <summary>Job "data import" of manufacturing operations (BXPPSIMANO): times are read in the file's unit and stored in seconds; validation only writes nothing;
         /// the new operation is named by its code and has the operations form's defaults (it was named by its number, with break, time base and parallel flag NULL).</summary>
         [Fact]
