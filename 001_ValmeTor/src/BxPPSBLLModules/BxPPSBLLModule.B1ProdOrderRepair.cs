@@ -18,8 +18,9 @@ namespace BxPPSBLLModules
         #region repairs
 
         /// <summary>
-        /// Repairs the order inside the caller's transaction: lines without a BxID get one, each
-        /// operation line without its operation gets one made from the line (quantity, item),
+        /// Repairs the order inside the caller's transaction: lines without a BxID get one (an operation
+        /// line the order's operation of its code that no line refers to), each operation line without its
+        /// operation gets one made from its BoM operation as the fix-up makes it (else from the line: quantity, item),
         /// operations no line refers to are removed, and an order without an allocation strategy
         /// gets <paramref name="strategy"/>. <paramref name="repaired"/> tells that the operation
         /// tree changed, <paramref name="modifiedItSelf"/> that the order itself did.
@@ -30,12 +31,19 @@ namespace BxPPSBLLModules
             BxPPSDataSet.ProductionOrders_LinesDataTable lines = FillLines(tx, new[] { order.AbsoluteEntrySBO });
             string line = Q(lines.DocumentAbsoluteEntrySBOColumn) + " = @0 AND " + Q(lines.LineNumberSBOColumn) + " = @1";
             HashSet<string> seen = new HashSet<string>();
+            BxPPSDataSet.ProductionOrderOperationDataTable operations = new BxPPSDataSet.ProductionOrderOperationDataTable();
+            Fill(tx, operations, Q(operations.ProductionOrderDocEntryColumn) + " = @0", null, order.AbsoluteEntrySBO);
+            List<BxPPSDataSet.ProductionOrderOperationRow> unreferenced = operations.Where(o => !lines.Any(l => !l.IsNull(lines.BxIDColumn) && l.BxID == o.Code)).ToList();
             foreach (BxPPSDataSet.ProductionOrders_LinesRow row in lines)
             {
                 string bxID = row.IsNull(lines.BxIDColumn) ? "" : row.BxID;
                 if (bxID.Length == 0 || !seen.Add(bxID))
                 {
-                    bxID = Manager.GetSequenceService().GetNextNumber(); // from the add-on's sequence, as the forms and the fix-up number lines and operations
+                    // An operation line takes back the order's operation of its operation code that no line refers to.
+                    BxPPSDataSet.ProductionOrderOperationRow own = row.IsNull(lines.RowTypeColumn) || row.RowType != BxPPSDataSet.VVBOMRowTypeEnum.Operation ? null
+                        : unreferenced.FirstOrDefault(o => !o.IsNull(operations.OperationCodeColumn) && o.OperationCode == row.ItemNoSBO);
+                    unreferenced.Remove(own);
+                    bxID = own != null ? own.Code : Manager.GetSequenceService().GetNextNumber(); // from the add-on's sequence, as the forms and the fix-up number lines and operations
                     Execute(tx, "UPDATE " + Q(lines) + " SET " + Q(lines.BxIDColumn) + " = @2 WHERE " + line, order.AbsoluteEntrySBO, row.LineNumberSBO, bxID);
                     seen.Add(bxID);
                     repaired = true;
@@ -43,7 +51,19 @@ namespace BxPPSBLLModules
                 if (!row.IsNull(lines.RowTypeColumn) && row.RowType == BxPPSDataSet.VVBOMRowTypeEnum.Operation)
                 {
                     BxPPSDataSet.ProductionOrderOperationDataTable ops = new BxPPSDataSet.ProductionOrderOperationDataTable();
-                    if (Fill(tx, ops, Q(ops.CodeColumn) + " = @0", null, bxID).Rows.Count == 0)
+                    BxPPSDataObjectSet.ProductTrees_LinesObjectRow bomLine = Fill(tx, ops, Q(ops.CodeColumn) + " = @0", null, bxID).Rows.Count > 0 ? null
+                        : ProductTreesLineQueryByProductCodeInTransaction(null, tx, order.ItemNoSBO).FirstOrDefault(l => l.RowType == BxPPSDataSet.VVBOMRowTypeEnum.Operation && l.ItemCodeSBO == row.ItemNoSBO);
+                    if (bomLine != null && (bomLine.Operation = ProductTreeOperationGetByCodeInner(bomLine.BxID, true, true, null, tx)) != null)
+                    {
+                        // Made as the fix-up makes it: from the line's BoM operation, for the order's quantity.
+                        BxPPSDataObjectSet.ProductionOrders_LinesObjectRow made = new BxPPSDataObjectSet.ProductionOrders_LinesObjectRow { BxID = bxID };
+                        string first = null;
+                        InitializeProdOrderLineFromBoMLineNew(tx.DBConnectionParams, bomLine, ref made, order, order.ItemNoSBO, bxID, ref first, null, true, false);
+                        made.ProductionOrdersOperation.InHouseQuantity = order.PlannedQuantitySBO;
+                        SaveOperations(tx, new BxPPSDataObjectSet.ProductionOrderOperationObjectList { made.ProductionOrdersOperation }, true, true, true);
+                        repaired = true;
+                    }
+                    else if (ops.Rows.Count == 0)
                     {
                         BxPPSDataSet.ProductionOrderOperationRow op = ops.NewProductionOrderOperationRow();
                         op.Code = op.Name = bxID;
@@ -57,8 +77,6 @@ namespace BxPPSBLLModules
                     }
                 }
             }
-            BxPPSDataSet.ProductionOrderOperationDataTable operations = new BxPPSDataSet.ProductionOrderOperationDataTable();
-            Fill(tx, operations, Q(operations.ProductionOrderDocEntryColumn) + " = @0", null, order.AbsoluteEntrySBO);
             foreach (BxPPSDataSet.ProductionOrderOperationRow op in operations.Cast<BxPPSDataSet.ProductionOrderOperationRow>().Where(o => !seen.Contains(o.Code)).ToList())
             {
                 foreach (DataTable related in new DataTable[] { new BxPPSDataSet.ProductionOrderOperationResourceRequirementsDataTable(), new BxPPSDataSet.ProductionOrderOperationSuppliersDataTable(),
