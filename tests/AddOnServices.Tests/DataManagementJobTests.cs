@@ -226,6 +226,41 @@ namespace AddOnServices.Tests
             Assert.Equal(0, Count("SELECT COUNT(*) FROM [@BXPPSPRODORDEROPER] WHERE [Code] = @c", "@c", "R" + myKey));
         }
 
+        /// <summary>Job "automatic production order repair" (message RepairProdOrdersX): an operation line that lost its BxID gets the order's operation back and the order is
+        /// allocated; once that operation is gone too, the line gets one made from its BoM operation (it got a bare operation and the order's own was deleted).</summary>
+        [Fact]
+        public void OperationLineWithoutBxIDKeepsItsOperation()
+        {
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), app.ServiceManager.GetNextSequence());
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            SAPbobsCOM.ProductionOrders document = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            document.ItemNo = product;
+            document.PlannedQuantity = 2;
+            document.DueDate = DateTime.Today.AddDays(20);
+            Assert.Equal(0, document.Add());
+            int docEntry = int.Parse(company.GetNewObjectKey());
+            app.ServiceManager.OpenBxPPSBSMRP().UpdateSBOCreatedProdOrder(myModule.ProdOrdersQueryByDocEntries(myParams, new List<int> { docEntry }, true).Single(), myModule.ItemsGetByItemCode(myParams, product),
+                myModule.ProductTreesGetByProductCodes(myParams, new[] { product }).Single(), myModule.ProductTreesLineQueryByProductCode(myParams, product), null); // the order's fix-up
+
+            Func<string> operationLine = () => myModule.ProdOrderLinesQueryByDocEntry(myParams, docEntry).Single(l => l.RowType == BxPPSDataSet.VVBOMRowTypeEnum.Operation).BxID;
+            string operation = operationLine();
+            bool repaired = false, modified = false;
+            foreach (string damage in new[] { "UPDATE [WOR1] SET [U_BXPBxID] = NULL WHERE [U_BXPBxID] = @o", "DELETE FROM [@BXPPSPRODORDEROPER] WHERE [Code] = @o" })
+            {
+                Run(damage, "@o", operation);
+                myModule.ProdOrderRepairIfBrokenByDocEntry(myParams, docEntry, "treeviewimg", ref repaired, ref modified, app.ServiceManager.ConfigService.DefaultProdOrderAllocationStrategy);
+                Assert.Equal(operation, operationLine());
+                BxPPSDataObjectSet.ProductionOrderOperationObjectRow kept = myModule.ProdOrderOperationGetByCode(myParams, operation, true);
+                Assert.Equal(1800m, kept.JobTimeInSeconds);
+                Assert.Equal("F" + myProducts.Planning.Key, kept.ResourceRequirements.Single().Feature);
+            }
+            var statistics = new ValmeTor.BusinessServiceFramework.MRP.BxPPSMRPStatistics(app.DIApplication, false);
+            app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, app, false, ref statistics);
+            Assert.Equal((int)BxPPSDataSet.VVProductionOrderAllocationStateEnum.Normal, Count("SELECT [U_BXPAllocationState] FROM [OWOR] WHERE [DocEntry] = @d", "@d", docEntry));
+        }
+
         /// <summary>
         /// Job "resource capacity inconsistencies" (BXPPSCapIn, Frm_ResourceCapacityInconsistency): the chain fix (its
         /// button, for every resource type) links the work center's segments, refresh lists the one with a negative amount (with its resource and fixed amount),
