@@ -39,7 +39,7 @@ namespace BxPPSBLLModules
                 string bxID = row.IsNull(lines.BxIDColumn) ? "" : row.BxID;
                 if (bxID.Length == 0 || !seen.Add(bxID))
                 {
-                    // An operation line takes back the order's operation of its operation code that no line refers to.
+                    // an operation line takes back the order's operation of its operation code that no line refers to
                     BxPPSDataSet.ProductionOrderOperationRow own = row.IsNull(lines.RowTypeColumn) || row.RowType != BxPPSDataSet.VVBOMRowTypeEnum.Operation ? null
                         : unreferenced.FirstOrDefault(o => !o.IsNull(operations.OperationCodeColumn) && o.OperationCode == row.ItemNoSBO);
                     unreferenced.Remove(own);
@@ -55,7 +55,7 @@ namespace BxPPSBLLModules
                         : ProductTreesLineQueryByProductCodeInTransaction(null, tx, order.ItemNoSBO).FirstOrDefault(l => l.RowType == BxPPSDataSet.VVBOMRowTypeEnum.Operation && l.ItemCodeSBO == row.ItemNoSBO);
                     if (bomLine != null && (bomLine.Operation = ProductTreeOperationGetByCodeInner(bomLine.BxID, true, true, null, tx)) != null)
                     {
-                        // Made as the fix-up makes it: from the line's BoM operation, for the order's quantity.
+                        // made as the fix-up makes it: from the line's BoM operation, for the order's quantity
                         BxPPSDataObjectSet.ProductionOrders_LinesObjectRow made = new BxPPSDataObjectSet.ProductionOrders_LinesObjectRow { BxID = bxID };
                         string first = null;
                         InitializeProdOrderLineFromBoMLineNew(tx.DBConnectionParams, bomLine, ref made, order, order.ItemNoSBO, bxID, ref first, null, true, false);
