@@ -6,6 +6,7 @@ using BxDALforADONET;
 using BxDALInterfaces;
 using BxPPSBLLModules;
 using BxPPSDataSets;
+using BxPPSDataSets.DataObjects;
 using Xunit;
 
 namespace AddOnServices.Tests
@@ -172,6 +173,26 @@ namespace AddOnServices.Tests
             Assert.Equal(0, statistics.ErrorLog.Count);
         }
 
+        /// <summary>Job "automatic BoM repair" (BXPPSAutRepB, message RepairBoMsX): an untyped line of an operation item becomes an operation line whose operation is made from the manufacturing operation, with its requirement (it became a material).</summary>
+        [Fact]
+        public void BoMLineOfAnOperationItemBecomesAnOperationLine()
+        {
+            string product = "B" + myKey, operationItem = myProducts.Planning.AddOperationItem();
+            Run("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p)", "@p", product);
+            Run("INSERT INTO [OITT] ([Code], [TreeType], [Qauntity]) VALUES (@p, 'P', 1)", "@p", product);
+            Run("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity]) VALUES (@p, 0, 0, @o, 0.5)", "@p", product, "@o", operationItem);
+            Run("INSERT INTO [@BXPOPERATIONRESOURCEREQUIREMENTS] ([Code], [Name], [U_BXPOperationCode], [U_BXPResourceType], [U_BXPFeature], [U_BXPIsNeededForJob]) VALUES (@c, @c, @o, 11, @f, 'Y')",
+                "@c", "R" + myKey, "@o", operationItem, "@f", "F" + myKey);
+            bool modified = false;
+            myModule.ProductTreeRepairIfBroken(myParams, product, "treeviewimg", ref modified);
+
+            BxPPSDataObjectSet.ProductTrees_LinesObjectRow line = myModule.ProductTreesLineQueryByProductCode(myParams, product).Single();
+            Assert.Equal(BxPPSDataSet.VVBOMRowTypeEnum.Operation, line.RowType);
+            BxPPSDataObjectSet.ProductTreeOperationObjectRow operation = myModule.ProductTreeOperationGetByCode(myParams, line.BxID.ToString(), true, false);
+            Assert.Equal(operationItem, operation.OperationCode);
+            Assert.Equal("F" + myKey, operation.ResourceRequirements.Single().Feature);
+        }
+
         /// <summary>Job "automatic production order repair" (BXPPSAutRepP): Frm_ProductionOrdersRepairParameters repairs the orders of the number range in its transaction; a line without BxID gets a number of the add-on's sequence.</summary>
         [Fact]
         public void ProductionOrderRepairGivesLinesBxIDsAndDropsStrayOperations()
@@ -203,6 +224,41 @@ namespace AddOnServices.Tests
             Assert.Equal(0, Count("SELECT COUNT(*) FROM [WOR1] WHERE [DocEntry] = @d AND CAST([U_BXPBxID] AS DECIMAL(20,0)) NOT BETWEEN @b AND @n - 1", "@d", docEntry,
                 "@b", before, "@n", Count("SELECT [U_NextNumber] FROM [@BXPSEQUENCE]")));
             Assert.Equal(0, Count("SELECT COUNT(*) FROM [@BXPPSPRODORDEROPER] WHERE [Code] = @c", "@c", "R" + myKey));
+        }
+
+        /// <summary>Job "automatic production order repair" (message RepairProdOrdersX): an operation line that lost its BxID gets the order's operation back and the order is
+        /// allocated; once that operation is gone too, the line gets one made from its BoM operation (it got a bare operation and the order's own was deleted).</summary>
+        [Fact]
+        public void OperationLineWithoutBxIDKeepsItsOperation()
+        {
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), app.ServiceManager.GetNextSequence());
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            SAPbobsCOM.ProductionOrders document = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            document.ItemNo = product;
+            document.PlannedQuantity = 2;
+            document.DueDate = DateTime.Today.AddDays(20);
+            Assert.Equal(0, document.Add());
+            int docEntry = int.Parse(company.GetNewObjectKey());
+            app.ServiceManager.OpenBxPPSBSMRP().UpdateSBOCreatedProdOrder(myModule.ProdOrdersQueryByDocEntries(myParams, new List<int> { docEntry }, true).Single(), myModule.ItemsGetByItemCode(myParams, product),
+                myModule.ProductTreesGetByProductCodes(myParams, new[] { product }).Single(), myModule.ProductTreesLineQueryByProductCode(myParams, product), null); // the order's fix-up
+
+            Func<string> operationLine = () => myModule.ProdOrderLinesQueryByDocEntry(myParams, docEntry).Single(l => l.RowType == BxPPSDataSet.VVBOMRowTypeEnum.Operation).BxID;
+            string operation = operationLine();
+            bool repaired = false, modified = false;
+            foreach (string damage in new[] { "UPDATE [WOR1] SET [U_BXPBxID] = NULL WHERE [U_BXPBxID] = @o", "DELETE FROM [@BXPPSPRODORDEROPER] WHERE [Code] = @o" })
+            {
+                Run(damage, "@o", operation);
+                myModule.ProdOrderRepairIfBrokenByDocEntry(myParams, docEntry, "treeviewimg", ref repaired, ref modified, app.ServiceManager.ConfigService.DefaultProdOrderAllocationStrategy);
+                Assert.Equal(operation, operationLine());
+                BxPPSDataObjectSet.ProductionOrderOperationObjectRow kept = myModule.ProdOrderOperationGetByCode(myParams, operation, true);
+                Assert.Equal(1800m, kept.JobTimeInSeconds);
+                Assert.Equal("F" + myProducts.Planning.Key, kept.ResourceRequirements.Single().Feature);
+            }
+            var statistics = new ValmeTor.BusinessServiceFramework.MRP.BxPPSMRPStatistics(app.DIApplication, false);
+            app.ServiceManager.OpenBxPPSBSProductionOrder().DoAllocationForDocEntry(docEntry, app, false, ref statistics);
+            Assert.Equal((int)BxPPSDataSet.VVProductionOrderAllocationStateEnum.Normal, Count("SELECT [U_BXPAllocationState] FROM [OWOR] WHERE [DocEntry] = @d", "@d", docEntry));
         }
 
         /// <summary>
@@ -324,6 +380,25 @@ namespace AddOnServices.Tests
             Assert.Equal(other, p.contentErrorList.Single().ItemId);
             Assert.Equal(new object[] { product, other }, shown.ToArray()); // the form's progress display shows each bill
             Assert.Equal(new[] { "FRAME", "WHEEL" }, myModule.ProductTreeQueryByProductCodeFromTo(myParams, product, product).Single().ProductTrees_Lines.Select(l => l.ItemCodeSBO).ToArray());
+        }
+
+        /// <summary>Job "data import" of BoMs (BXPPSIBOM): an imported bill gets the add-on's data as the BoM repair gives it (it had none), and one imported again with
+        /// "override existing" gives its lines their own (they kept the replaced lines' row types and BxIDs).</summary>
+        [Fact]
+        public void ImportedBoMLinesGetTheirOwnRowTypesAndOperations()
+        {
+            string product = "K" + myKey, operationItem = myProducts.Planning.AddOperationItem();
+            Run("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p)", "@p", product);
+            Func<BxPPSDataSet.VVBOMRowTypeEnum[]> rowTypes = () => myModule.ProductTreesLineQueryByProductCode(myParams, product).Select(l => l.RowType).ToArray();
+            myModule.BoMImporter(Import(product + ";1;FRAME;1\n" + product + ";1;" + operationItem + ";0.5\n", false));
+            Assert.Equal(new[] { BxPPSDataSet.VVBOMRowTypeEnum.Material, BxPPSDataSet.VVBOMRowTypeEnum.Operation }, rowTypes());
+
+            ValmeTor.ImporterParameters again = Import(product + ";1;" + operationItem + ";0.5\n" + product + ";1;FRAME;1\n", false);
+            again.isOverrideExisting = true;
+            myModule.BoMImporter(again);
+            Assert.Equal(new[] { BxPPSDataSet.VVBOMRowTypeEnum.Operation, BxPPSDataSet.VVBOMRowTypeEnum.Material }, rowTypes());
+            string line = myModule.ProductTreesLineQueryByProductCode(myParams, product).First().BxID.ToString();
+            Assert.Equal(operationItem, myModule.ProductTreeOperationGetByCode(myParams, line, false, false).OperationCode);
         }
 
         /// <summary>Job "data import" of manufacturing operations (BXPPSIMANO): times are read in the file's unit and stored in seconds; validation only writes nothing;
