@@ -163,15 +163,9 @@ namespace AddOnServices.Tests
                 tx.ExecuteSQL("UPDATE OWOR SET U_BXPAllocationStrategy = @s WHERE ItemCode = @p", "@s", (int)BxPPSDataSet.VVAllocationStrategyEnum.Preferred, "@p", product);
                 tx.Commit();
             }
-            var app = new global::ValmeTor.ValmeTor(true);
-            app.BrokerConnect(myParams);
-            Assert.True(app.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(scenario, null, new BxPPSMRPStatistics(app.DIApplication, false), null));
-            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
-            {
-                var recommendation = tx.Query("SELECT Quantity, DueDate FROM [@BXPORDERRECOMMENDATION] WHERE ItemCode = @m", "@m", material).Rows[0];
-                Assert.Equal(6m, Convert.ToDecimal(recommendation[0]));
-                Assert.InRange(Convert.ToDateTime(recommendation[1]), DateTime.Today.AddDays(1), DateTime.Today.AddDays(14));
-            }
+            object[] recommendation = RunAndGetRecommendation(scenario, material);
+            Assert.Equal(6m, Convert.ToDecimal(recommendation[0]));
+            Assert.InRange(Convert.ToDateTime(recommendation[1]), DateTime.Today.AddDays(1), DateTime.Today.AddDays(14));
         }
 
         /// <summary>A planned order of 3 added on the order form (65211) whose BoM has a material, 1 of a bought item, and an operation, allocated
@@ -194,15 +188,19 @@ namespace AddOnServices.Tests
                 tx.ExecuteSQL("UPDATE OWOR SET U_BXPAllocationStrategy = @s WHERE ItemCode = @p", "@s", (int)BxPPSDataSet.VVAllocationStrategyEnum.Preferred, "@p", product);
                 tx.Commit();
             }
+            object[] recommendation = RunAndGetRecommendation(scenario, material);
+            Assert.Equal(3m, Convert.ToDecimal(recommendation[0]));
+            Assert.InRange(Convert.ToDateTime(recommendation[1]), DateTime.Today.AddDays(1), DateTime.Today.AddDays(19));
+        }
+
+        /// <summary>The material's recommendation (quantity, due date) of a BX run of the scenario.</summary>
+        private object[] RunAndGetRecommendation(string scenario, string material)
+        {
             var app = new global::ValmeTor.ValmeTor(true);
             app.BrokerConnect(myParams);
             Assert.True(app.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(scenario, null, new BxPPSMRPStatistics(app.DIApplication, false), null));
             using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
-            {
-                var recommendation = tx.Query("SELECT Quantity, DueDate FROM [@BXPORDERRECOMMENDATION] WHERE ItemCode = @m", "@m", material).Rows[0];
-                Assert.Equal(3m, Convert.ToDecimal(recommendation[0]));
-                Assert.InRange(Convert.ToDateTime(recommendation[1]), DateTime.Today.AddDays(1), DateTime.Today.AddDays(19));
-            }
+                return tx.Query("SELECT Quantity, DueDate FROM [@BXPORDERRECOMMENDATION] WHERE ItemCode = @m", "@m", material).Rows[0].ItemArray;
         }
 
         /// <summary>A planned order of 2 of the product due in 15 days (with its tree's lines, or only the line given: by default a by-product), allocated by the add-on as the order form has it allocated.</summary>

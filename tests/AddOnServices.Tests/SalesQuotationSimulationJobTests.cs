@@ -74,13 +74,7 @@ namespace AddOnServices.Tests
         {
             string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence(), true);
             myClient.Send("close " + myOrders.AddOnTheForm(product));
-            SAPbobsCOM.Documents quotation = (SAPbobsCOM.Documents)myApp.DICompany._DICompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oQuotations);
-            quotation.CardCode = "C1000";
-            quotation.DocDueDate = DateTime.Today.AddDays(30);
-            quotation.Lines.ItemCode = product;
-            quotation.Lines.Quantity = 2;
-            Assert.Equal(0, quotation.Add());
-            int docEntry = int.Parse(myApp.DICompany._DICompany.GetNewObjectKey());
+            int docEntry = AddQuotation(product);
             bool advanced = myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation);
             myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation = true);
             try
@@ -102,13 +96,7 @@ namespace AddOnServices.Tests
         public void ClosingTheSimulatedQuotationDeletesItsScenario()
         {
             MTOPlanningJobTests.AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
-            SAPbobsCOM.Documents quotation = (SAPbobsCOM.Documents)myApp.DICompany._DICompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oQuotations);
-            quotation.CardCode = "C1000";
-            quotation.DocDueDate = DateTime.Today.AddDays(30);
-            quotation.Lines.ItemCode = myKey;
-            quotation.Lines.Quantity = 2;
-            Assert.Equal(0, quotation.Add());
-            int docEntry = int.Parse(myApp.DICompany._DICompany.GetNewObjectKey());
+            int docEntry = AddQuotation(myKey);
             bool advanced = myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation);
             myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation = true);
             bool mto = ValmeTor.ValmeTor.ModuleSettings.MTOEnabled;
@@ -132,9 +120,22 @@ namespace AddOnServices.Tests
                 ValmeTor.ValmeTor.ModuleSettings.MTOEnabled = mto;
                 myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation = advanced);
             }
+            SAPbobsCOM.Documents quotation = (SAPbobsCOM.Documents)myApp.DICompany._DICompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oQuotations);
             Assert.True(quotation.GetByKey(docEntry));
             Assert.Equal(SAPbobsCOM.BoStatus.bost_Close, quotation.DocumentStatus);
             Assert.Null(myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey));
+        }
+
+        /// <summary>A quotation of C1000 for 2 of the item, due in 30 days; its DocEntry.</summary>
+        private int AddQuotation(string item)
+        {
+            SAPbobsCOM.Documents quotation = (SAPbobsCOM.Documents)myApp.DICompany._DICompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oQuotations);
+            quotation.CardCode = "C1000";
+            quotation.DocDueDate = DateTime.Today.AddDays(30);
+            quotation.Lines.ItemCode = item;
+            quotation.Lines.Quantity = 2;
+            Assert.Equal(0, quotation.Add());
+            return int.Parse(myApp.DICompany._DICompany.GetNewObjectKey());
         }
     }
 }
