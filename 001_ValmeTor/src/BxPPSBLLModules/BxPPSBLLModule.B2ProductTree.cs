@@ -160,17 +160,7 @@ namespace BxPPSBLLModules
                 Save(tx, requirements);
             }
             if (operation.CostAmounts != null) // the MaCC cost amounts of the operation (its details' grid) replace the stored ones
-            {
-                BxPPSDataSet.MaCCCostAmountDataTable amounts = new BxPPSDataSet.MaCCCostAmountDataTable();
-                Execute(tx, "DELETE FROM " + Q(amounts) + " WHERE " + Q(amounts.ProductTreeOperationColumn) + " = @0", operation.Code);
-                foreach (BxPPSDataObjectSet.MaCCCostAmountObjectRow amount in operation.CostAmounts.Where(a => a.RowState != DataRowState.Deleted))
-                {
-                    amount.ProductTreeOperation = operation.Code;
-                    amount.RowState = DataRowState.Added;
-                }
-                operation.CostAmounts.SaveToDataTableWithAllProperties(amounts);
-                Save(tx, amounts);
-            }
+                OperationCostAmountsReplace(tx, operation.CostAmounts, t => t.ProductTreeOperationColumn, operation.Code, a => a.ProductTreeOperation = operation.Code);
             if (withSuppliers && operation.Suppliers != null)
             {
                 BxPPSDataSet.ProductTreeOperationSuppliersDataTable suppliers = new BxPPSDataSet.ProductTreeOperationSuppliersDataTable();

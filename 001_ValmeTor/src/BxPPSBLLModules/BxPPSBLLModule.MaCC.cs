@@ -178,6 +178,21 @@ namespace BxPPSBLLModules
             return Q(CostAmountParentColumn(table, parent)) + " = @0" + (parent == BxPPSDataSet.MaCCCostAmountRow.ParentEnum.ProdOrder ? " AND COALESCE(" + Q(table.ProductionOrderOperationColumn) + ", '') = ''" : "");
         }
 
+        /// <summary>Replaces the stored cost amounts of the operation <paramref name="code"/> (its details' grid) by <paramref name="costAmounts"/>, each given the operation.</summary>
+        private static void OperationCostAmountsReplace(BxIADONETTransaction tx, BxPPSDataObjectSet.MaCCCostAmountObjectList costAmounts, Func<BxPPSDataSet.MaCCCostAmountDataTable, DataColumn> operationColumn,
+            string code, Action<BxPPSDataObjectSet.MaCCCostAmountObjectRow> setOperation)
+        {
+            BxPPSDataSet.MaCCCostAmountDataTable amounts = new BxPPSDataSet.MaCCCostAmountDataTable();
+            Execute(tx, "DELETE FROM " + Q(amounts) + " WHERE " + Q(operationColumn(amounts)) + " = @0", code);
+            foreach (BxPPSDataObjectSet.MaCCCostAmountObjectRow amount in costAmounts.Where(a => a.RowState != DataRowState.Deleted))
+            {
+                setOperation(amount);
+                amount.RowState = DataRowState.Added;
+            }
+            costAmounts.SaveToDataTableWithAllProperties(amounts);
+            Save(tx, amounts);
+        }
+
         /// <summary>The cost amounts stored for the master data record (profit center, work center, bill of materials...).</summary>
         public BxPPSDataObjectSet.MaCCCostAmountObjectList MaCCCostAmountQuery(BxDBConnectionParams dbParams, BxPPSDataSet.MaCCCostAmountRow.ParentEnum parent, string parentKey)
         {

@@ -348,17 +348,7 @@ namespace BxPPSBLLModules
                     Save(tx, requirements);
                 }
                 if (withRequirements && operation.CostAmounts != null) // the MaCC cost amounts of the operation (its details' grid) replace the stored ones
-                {
-                    BxPPSDataSet.MaCCCostAmountDataTable amounts = new BxPPSDataSet.MaCCCostAmountDataTable();
-                    Execute(tx, "DELETE FROM " + Q(amounts) + " WHERE " + Q(amounts.ProductionOrderOperationColumn) + " = @0", operation.Code);
-                    foreach (BxPPSDataObjectSet.MaCCCostAmountObjectRow amount in operation.CostAmounts.Where(a => a.RowState != DataRowState.Deleted))
-                    {
-                        amount.ProductionOrderOperation = operation.Code;
-                        amount.RowState = DataRowState.Added;
-                    }
-                    operation.CostAmounts.SaveToDataTableWithAllProperties(amounts);
-                    Save(tx, amounts);
-                }
+                    OperationCostAmountsReplace(tx, operation.CostAmounts, t => t.ProductionOrderOperationColumn, operation.Code, a => a.ProductionOrderOperation = operation.Code);
                 if (withSuppliers && operation.Suppliers != null)
                 {
                     BxPPSDataSet.ProductionOrderOperationSuppliersDataTable suppliers = new BxPPSDataSet.ProductionOrderOperationSuppliersDataTable();
