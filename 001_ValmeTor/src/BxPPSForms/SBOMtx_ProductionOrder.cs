@@ -483,7 +483,7 @@ namespace ValmeTor.BxPPSForms
         {
             App.DebugWriteLine(BxPPSLocalization.L.DataRowUpdatedForFormat(bo.OperationCode));
 
-            if (ParentForm.FormMode == BxFormMode.MODE_ADD)
+            if (ParentForm.FormMode == BxFormMode.Ok)
                 ParentForm.FormMode = BxFormMode.MODE_UPDATE;
         }
 
