@@ -662,7 +662,7 @@ namespace AddOnServices.Tests
 
         /// <summary>
         /// J72 in the production order (its operation's details from the order's matrix, MaCC folder, as the client sends it): the cost
-        /// amount typed there is stored under the operation when the order is updated, shown in the details of the order found again, and
+        /// amount typed there alone is stored under the operation when the order is updated, shown in the details of the order found again, and
         /// charged once by the order's calculation (J69): on the operation's line, not a second time among the order's own amounts.
         /// </summary>
         [Fact]
@@ -671,6 +671,12 @@ namespace AddOnServices.Tests
             AddCostType("CTR" + myKey, 10m);
             AddCostSchema("CR" + myKey, l => { l.LineNo = 10; l.LineID = 1; l.Description = "Machine"; l.SourceField0 = "JobCost"; l.CostType0 = "CTR" + myKey; });
             string product = myOrders.Products.AddProductWithRouting(myOrders.Products.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                // the BoM's operation line carries the operation's job time (half an hour), so closing the details writes no other value into the order
+                tx.ExecuteSQL("UPDATE ITT1 SET Quantity = 0.5 WHERE Father = @p AND U_BXPRowType = @t", "@p", product, "@t", (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation);
+                tx.Commit();
+            }
             myClient.Send("close " + myOrders.AddOnTheForm(product));
             string[] opened = myOrders.OpenOperationDetails(product);
             TypeCostAmount(opened[1], "CTR" + myKey, 1, ValmeTor.BxPPSForms.Frm_ProdOrderOperationDetails.UID_COSTAMOUNTPANE);
