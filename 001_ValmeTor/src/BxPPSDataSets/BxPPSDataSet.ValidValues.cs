@@ -869,6 +869,7 @@ namespace BxPPSDataSets
             [VVCode("S")] SalesTree = 3,
             [VVCode("T")] Template = 4,
             [VVCode("N")] NotATree = 5,
+            [VVCode("A")] AssemblyTree = 6,
         }
 
         public enum VVUnitConversionTypeEnum
