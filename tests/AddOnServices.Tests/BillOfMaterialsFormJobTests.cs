@@ -197,11 +197,7 @@ namespace AddOnServices.Tests
             myClient.Send("record 672 " + source); // the add-on repairs the BoM (its material line has no BxID) and closes the form
             foreach (Match repaired in Regex.Matches(myClient.Send("forms"), @"(F_\d+)  type 672"))
                 myClient.Send("close " + repaired.Groups[1].Value);
-            string form = Regex.Match(myClient.Send("record 672 " + source), @"opened (F_\d+)").Groups[1].Value;
-            Assert.DoesNotContain("smt_Error", myClient.Send("menu 1287"));
-            myClient.Send("set " + form + " 4 " + myKey);
-            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
-            myClient.Send("close " + form);
+            DuplicateOnForm(source);
             using (BxIADONETTransaction tx = module.StartADONETTransaction())
             {
                 Func<string, string[]> lines = p => tx.Query("SELECT Code, U_BXPBxID FROM ITT1 WHERE Father = @p ORDER BY ChildNum", "@p", p).Rows.Cast<System.Data.DataRow>().Select(r => r[0] + ":" + r[1]).ToArray();
@@ -213,6 +209,41 @@ namespace AddOnServices.Tests
                 BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductTreeOperationObjectRow operation = module.ProductTreeOperationGetByCode(myParams, copy[1].Split(':')[1], true, false);
                 Assert.Equal(myKey + " 1800", operation.MainProductCode + " " + operation.JobTimeInSeconds.ToString("0"));
             }
+        }
+
+        /// <summary>
+        /// An assembly BoM (type A on combo 6) added on the form and duplicated: the copy is stored as an assembly BoM (the add-on's tree types had no A,
+        /// so Duplicate showed 'ComboBox - Value not found [I]').
+        /// </summary>
+        [Fact]
+        public void DuplicatedAssemblyBoMKeepsItsType()
+        {
+            string source = myKey + "A";
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, PrcrmntMtd, DfltWH, InvntryUom) VALUES (@i, @i, 'M', '01', 'pcs'), (@s, @s, 'M', '01', 'pcs')", "@i", myKey, "@s", source);
+                tx.Commit();
+            }
+            myClient.Send("menu 4353");
+            string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 672").Groups[1].Value;
+            myClient.Send("set " + form + " 4 " + source);
+            myClient.Send("set " + form + " 6 A");
+            myClient.Send("setcell " + form + " 3 1 1 SCREW");
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
+            DuplicateOnForm(source);
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                Assert.Equal("A", tx.ExecuteScalar("SELECT TreeType FROM OITT WHERE Code = @p", "@p", myKey));
+        }
+
+        /// <summary>Data > Duplicate (1287) of <paramref name="source"/>'s BoM on the form (no error), the new product typed and added (no error).</summary>
+        private void DuplicateOnForm(string source)
+        {
+            string form = Regex.Match(myClient.Send("record 672 " + source), @"opened (F_\d+)").Groups[1].Value;
+            Assert.DoesNotContain("smt_Error", myClient.Send("menu 1287"));
+            myClient.Send("set " + form + " 4 " + myKey);
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
         }
     }
 }
