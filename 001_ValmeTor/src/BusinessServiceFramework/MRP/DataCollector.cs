@@ -983,7 +983,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                 " docrow.UseBaseUn, " +
                 " docrow." + BxCoreUtility.DBColumnName(soMetaLinesTable.ItemCodeSBOColumn) +
                 ", " +
-                " docrow." + BxCoreUtility.DBColumnName(soMetaLinesTable.ShipDateColumn) +
+                " docrow." + BxCoreUtility.DBColumnName(soMetaLinesTable.RowDeliveryDateSBOColumn) +
                 ", " +
                 " docrow." + BxCoreUtility.DBColumnName(soMetaLinesTable.ManualPlanningColumn) +
                 ", " +
@@ -1104,7 +1104,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                         }
 
                         bool useedbaseunit = recordset.GetFieldBool("UseBaseUn");
-                        DateTime rowdeliverydate = recordset.GetFieldDate(BxCoreUtility.DBColumnName(soMetaLinesTable.ShipDateColumn));
+                        DateTime rowdeliverydate = recordset.GetFieldDate(BxCoreUtility.DBColumnName(soMetaLinesTable.RowDeliveryDateSBOColumn));
                         BxTime rowdeliverytime = recordset.GetFieldTime(BxCoreUtility.DBColumnName(soMetaLinesTable.DeliveryTimeColumn));
                         DateTime docduedate = recordset.GetFieldDate(BxCoreUtility.DBColumnName(BxPPSDataSet.Me.SalesOrders.DocDueDateSBOColumn));
                         bool consumeSalesForecast = recordset.GetFieldBool(BxCoreUtility.DBColumnName(soMetaLinesTable.ConsumeSalesForecastSBOColumn));
