@@ -193,6 +193,31 @@ namespace AddOnServices.Tests
             Assert.InRange(Convert.ToDateTime(recommendation[1]), DateTime.Today.AddDays(1), DateTime.Today.AddDays(19));
         }
 
+        /// <summary>The sales order due in 10 days whose line is due in 20 (its own delivery date) and a purchase order due in 5 days whose line of 1
+        /// comes in 30: the BX run recommends making both pieces for the sales order line's date, the purchase line coming after it.</summary>
+        [Fact]
+        public void LinesOwnDeliveryDatesDateTheDemandAndTheSupply()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            string scenario = "L" + myProducts.Planning.Key;
+            AddSalesOrderAndScenario(myModule, product, 2, scenario);
+            var purchase = (SAPbobsCOM.Documents)BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oPurchaseOrders);
+            purchase.CardCode = "C1000";
+            purchase.DocDueDate = DateTime.Today.AddDays(5);
+            purchase.Lines.ItemCode = product;
+            purchase.Lines.Quantity = 1;
+            purchase.Lines.WarehouseCode = "01";
+            purchase.Lines.ShipDate = DateTime.Today.AddDays(30);
+            Assert.Equal(0, purchase.Add());
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("UPDATE ORDR SET DocDueDate = @d WHERE DocEntry IN (SELECT DocEntry FROM RDR1 WHERE ItemCode = @p)", "@d", DateTime.Today.AddDays(10), "@p", product);
+                tx.Commit();
+            }
+            object[] recommendation = RunAndGetRecommendation(scenario, product);
+            Assert.Equal(new object[] { 2m, DateTime.Today.AddDays(20) }, new object[] { Convert.ToDecimal(recommendation[0]), Convert.ToDateTime(recommendation[1]) });
+        }
+
         /// <summary>The material's recommendation (quantity, due date) of a BX run of the scenario.</summary>
         private object[] RunAndGetRecommendation(string scenario, string material)
         {

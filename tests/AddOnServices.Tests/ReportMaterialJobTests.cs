@@ -120,13 +120,11 @@ namespace AddOnServices.Tests
             order.Lines.Quantity = 7;
             order.Lines.WarehouseCode = "01";
             order.Lines.ShipDate = DateTime.Today.AddDays(10);
-            order.Lines.UserFields.Fields.Item("U_BXPShipDate").Value = DateTime.Today.AddDays(10); // the line's date the MRP reads
             order.Lines.Add();
             order.Lines.ItemCode = "S" + myKey;
             order.Lines.Quantity = 3;
             order.Lines.WarehouseCode = "01";
             order.Lines.ShipDate = DateTime.Today.AddDays(12);
-            order.Lines.UserFields.Fields.Item("U_BXPShipDate").Value = DateTime.Today.AddDays(12); // the line's date the MRP reads
             Assert.Equal(0, order.Add());
 
             int salesOrder = int.Parse(my.Company.GetNewObjectKey());
