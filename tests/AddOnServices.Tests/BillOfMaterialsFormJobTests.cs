@@ -33,13 +33,7 @@ namespace AddOnServices.Tests
                 tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, PrcrmntMtd, DfltWH, InvntryUom) VALUES (@i, @i, 'M', '01', 'pcs')", "@i", myKey);
                 tx.Commit();
             }
-            myClient.Send("menu 4353");
-            string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 672").Groups[1].Value;
-            myClient.Send("set " + form + " 4 " + myKey);
-            myClient.Send("setcell " + form + " 3 1 1 SCREW");
-            myClient.Send("setcell " + form + " 3 2 1 4");
-            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
-            myClient.Send("close " + form);
+            AddOnTheForm(myKey, null);
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
             {
                 System.Data.DataTable lines = tx.Query("SELECT Code, Quantity, U_BXPBxID, U_BXPRowType FROM ITT1 WHERE Father = @p", "@p", myKey);
@@ -224,16 +218,23 @@ namespace AddOnServices.Tests
                 tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, PrcrmntMtd, DfltWH, InvntryUom) VALUES (@i, @i, 'M', '01', 'pcs'), (@s, @s, 'M', '01', 'pcs')", "@i", myKey, "@s", source);
                 tx.Commit();
             }
-            myClient.Send("menu 4353");
-            string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 672").Groups[1].Value;
-            myClient.Send("set " + form + " 4 " + source);
-            myClient.Send("set " + form + " 6 A");
-            myClient.Send("setcell " + form + " 3 1 1 SCREW");
-            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
-            myClient.Send("close " + form);
+            AddOnTheForm(source, "A");
             DuplicateOnForm(source);
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
                 Assert.Equal("A", tx.ExecuteScalar("SELECT TreeType FROM OITT WHERE Code = @p", "@p", myKey));
+        }
+
+        /// <summary>A new BoM (menu 4353) of the product, of the type on combo 6 (the form's own without one), with 4 SCREW, added by button 1 (no error).</summary>
+        private void AddOnTheForm(string product, string type)
+        {
+            myClient.Send("menu 4353");
+            string form = Regex.Match(myClient.Send("forms"), @"(F_\d+)  type 672").Groups[1].Value;
+            myClient.Send("set " + form + " 4 " + product);
+            if (type != null) myClient.Send("set " + form + " 6 " + type);
+            myClient.Send("setcell " + form + " 3 1 1 SCREW");
+            myClient.Send("setcell " + form + " 3 2 1 4");
+            Assert.DoesNotContain("smt_Error", myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
         }
 
         /// <summary>Data > Duplicate (1287) of <paramref name="source"/>'s BoM on the form (no error), the new product typed and added (no error).</summary>

@@ -31,18 +31,10 @@ namespace AddOnServices.Tests
             myOrders = new ProductionOrderFormJobTests(db, client);
         }
 
-        /// <summary>A sales order of C1000 for the product, due in 20 days, and a scenario of it with the BX MRP option (none without a name).</summary>
-        internal static void AddSalesOrderAndScenario(BxPPSBLLModule module, string product, int quantity, string scenario)
+        /// <summary>A sales order of C1000 for the product, due in <paramref name="dueDays"/> days (its line in 20), and a scenario of it with the BX MRP option (none without a name).</summary>
+        internal static void AddSalesOrderAndScenario(BxPPSBLLModule module, string product, int quantity, string scenario, int dueDays = 20)
         {
-            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(module.DBConnectionParams);
-            var order = (SAPbobsCOM.Documents)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
-            order.CardCode = "C1000";
-            order.DocDueDate = DateTime.Today.AddDays(20);
-            order.Lines.ItemCode = product;
-            order.Lines.Quantity = quantity;
-            order.Lines.WarehouseCode = "01";
-            order.Lines.ShipDate = DateTime.Today.AddDays(20);
-            Assert.Equal(0, order.Add());
+            AddDocument(BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(module.DBConnectionParams), SAPbobsCOM.BoObjectTypes.oOrders, product, quantity, dueDays, 20);
             using (BxIADONETTransaction tx = module.StartADONETTransaction())
             {
                 // a product made in house and planned by MRP (item master)
@@ -57,6 +49,19 @@ namespace AddOnServices.Tests
                 tx.ExecuteSQL("INSERT INTO MRP1 (AbsEntry, WhsCode) SELECT AbsEntry, '01' FROM OMRP WHERE MRPScenarioCode = @s", "@s", scenario);
                 tx.Commit();
             }
+        }
+
+        /// <summary>A document of C1000 due in <paramref name="dueDays"/> days with one line of the item in warehouse 01, due in <paramref name="lineDays"/>.</summary>
+        internal static void AddDocument(SAPbobsCOM.Company company, SAPbobsCOM.BoObjectTypes type, string item, double quantity, int dueDays, int lineDays)
+        {
+            var document = (SAPbobsCOM.Documents)company.GetBusinessObject(type);
+            document.CardCode = "C1000";
+            document.DocDueDate = DateTime.Today.AddDays(dueDays);
+            document.Lines.ItemCode = item;
+            document.Lines.Quantity = quantity;
+            document.Lines.WarehouseCode = "01";
+            document.Lines.ShipDate = DateTime.Today.AddDays(lineDays);
+            Assert.Equal(0, document.Add());
         }
 
         [Fact]
@@ -200,20 +205,8 @@ namespace AddOnServices.Tests
         {
             string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
             string scenario = "L" + myProducts.Planning.Key;
-            AddSalesOrderAndScenario(myModule, product, 2, scenario);
-            var purchase = (SAPbobsCOM.Documents)BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oPurchaseOrders);
-            purchase.CardCode = "C1000";
-            purchase.DocDueDate = DateTime.Today.AddDays(5);
-            purchase.Lines.ItemCode = product;
-            purchase.Lines.Quantity = 1;
-            purchase.Lines.WarehouseCode = "01";
-            purchase.Lines.ShipDate = DateTime.Today.AddDays(30);
-            Assert.Equal(0, purchase.Add());
-            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
-            {
-                tx.ExecuteSQL("UPDATE ORDR SET DocDueDate = @d WHERE DocEntry IN (SELECT DocEntry FROM RDR1 WHERE ItemCode = @p)", "@d", DateTime.Today.AddDays(10), "@p", product);
-                tx.Commit();
-            }
+            AddSalesOrderAndScenario(myModule, product, 2, scenario, 10);
+            AddDocument(BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams), SAPbobsCOM.BoObjectTypes.oPurchaseOrders, product, 1, 5, 30);
             object[] recommendation = RunAndGetRecommendation(scenario, product);
             Assert.Equal(new object[] { 2m, DateTime.Today.AddDays(20) }, new object[] { Convert.ToDecimal(recommendation[0]), Convert.ToDateTime(recommendation[1]) });
         }
@@ -323,14 +316,7 @@ namespace AddOnServices.Tests
             released.Warehouse = "01";
             released.ProductionOrderStatus = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased;
             Assert.Equal(0, released.Add());
-            var order = (SAPbobsCOM.Documents)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
-            order.CardCode = "C1000";
-            order.DocDueDate = DateTime.Today.AddDays(20);
-            order.Lines.ItemCode = product;
-            order.Lines.Quantity = 5;
-            order.Lines.WarehouseCode = "01";
-            order.Lines.ShipDate = DateTime.Today.AddDays(20);
-            Assert.Equal(0, order.Add());
+            AddDocument(company, SAPbobsCOM.BoObjectTypes.oOrders, product, 5, 20, 20);
             string scenario = "S" + key;
             using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
             {
