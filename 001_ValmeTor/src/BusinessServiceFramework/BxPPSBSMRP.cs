@@ -132,7 +132,8 @@ namespace ValmeTor.BusinessServiceFramework
         /// per warehouse or in total depending on managedByWarehouse. A null toDateTime means no
         /// upper bound and a null fromDateTime means the whole plan is valid from the start. With
         /// findLastZeroCrossForTime the last negative entry sharing the first crossing's due time
-        /// is returned instead, and zeroCrosses collects the crossings found.
+        /// is returned instead, and zeroCrosses collects the crossings found. Either way a receipt of
+        /// the crossing's due time that brings the balance back to zero or above covers it.
         /// </summary>
         protected SResPlan FindZeroCrossUpToDate(MRPResourcePlanSortedDict marr, bool managedByWarehouse, DateTime toDateTime, DateTime fromDateTime, bool findLastZeroCrossForTime, List<SResPlan> zeroCrosses = null, int toleranceTimeSeconds = 0, BxPPSMRPStatistics mrpStatistics = null)
         {
@@ -185,11 +186,13 @@ namespace ValmeTor.BusinessServiceFramework
                         return ret;
                     }
                     // Within the same due time, an entry with a delta below 0.000001 becomes the
-                    // result, so the last such entry wins; a receipt that brings the balance back
-                    // to zero or above at that time covers the cross.
+                    // result when grouping, so the last such entry wins (ungrouped, the first
+                    // stays); a receipt that brings the balance back to zero or above at that time
+                    // covers the cross.
                     if (curr.DeltaQuantity < 0.000001m)
                     {
-                        ret = curr;
+                        if (findLastZeroCrossForTime)
+                            ret = curr;
                     }
                     else if (!FindZero_IsNegativeAndMoreThanMin(curr, managedByWarehouse))
                     {
@@ -210,10 +213,8 @@ namespace ValmeTor.BusinessServiceFramework
                             {
                                 if (zeroCrosses != null)
                                     zeroCrosses.Add(curr);
-                                ret = curr;
                             }
-                            else
-                                return curr;
+                            ret = curr;
                         }
                     }
                 }
