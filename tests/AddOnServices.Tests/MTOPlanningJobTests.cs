@@ -79,6 +79,35 @@ namespace AddOnServices.Tests
             Assert.False(reference.IsNull("ScheduledDate"));
         }
 
+        /// <summary>Two picked sales order lines of one item (2 due 1 March, 3 due 10 March) each get a recommendation due on the line's date.</summary>
+        [Fact]
+        public void PickedLinesOfOneItemAreEachRecommended()
+        {
+            AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
+            foreach (int day in new[] { 1, 10 })
+            {
+                SAPbobsCOM.Documents order = (SAPbobsCOM.Documents)myApp.DICompany._DICompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
+                order.CardCode = "C1000";
+                order.DocDueDate = new DateTime(2031, 3, day);
+                order.Lines.ItemCode = myKey;
+                order.Lines.Quantity = day == 1 ? 2 : 3;
+                order.Lines.WarehouseCode = "01";
+                Assert.Equal(0, order.Add());
+            }
+
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLPicker());
+            myClient.Send("set " + form + " MTOScnro " + myKey);
+            myClient.Send("set " + form + " FLTItmCd " + myKey);
+            myClient.Send("click " + form + " BTLoadSOs");
+            myClient.Send("setcell " + form + " SOLGrid SelectedTrans 0 Y");
+            myClient.Send("setcell " + form + " SOLGrid SelectedTrans 1 Y");
+            myClient.Send("close " + Regex.Match(myClient.Send("click " + form + " 1"), @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value);
+
+            int scenario = myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).AbsoluteEntrySBO;
+            Assert.Equal(new[] { "2 20310301", "3 20310310" }, myApp.BusinessTransactions.OrderRecommendations_QueryByScenario(myApp.DBConnectionParams, scenario, true)
+                .Cast<BxPPSDataSet.OrderRecommendationRow>().Select(r => r.QuantitySBO.ToString("0") + " " + r.DueDateSBO.ToString("yyyyMMdd")).OrderBy(r => r));
+        }
+
         /// <summary>The picker's line shows its status and its item's unit, procurement method (make), planning system (MRP) and lead time.</summary>
         [Fact]
         public void PickerLineShowsItsItemsPlanning()
