@@ -50,11 +50,14 @@ namespace ValmeTor.ObneTecForms
                     lines.Add(line.ParentItemSBO, parentLines = new List<ProductTrees_LinesObjectRow>());
                 parentLines.Add(line);
             }
+            Dictionary<string, decimal> treeQuantities = new Dictionary<string, decimal>(BxCoreUtility.DictionaryEqualityComparer);
+            foreach (ProductTreesObjectRow tree in app.BLLModulesManager.GetBLLModule().ProductTreesGetByProductCodes(app.DBConnectionParams, lines.Keys))
+                treeQuantities[tree.TreeCodeSBO] = tree.QuantitySBO;
 
             ItemCode = itemCode;
             SetItem(items, itemCode);
             BaseQuantity = Quantity = Decimal.One;
-            BuildTree(this, items, lines, new List<string> { itemCode });
+            BuildTree(this, items, lines, treeQuantities, new List<string> { itemCode });
         }
 
         private void SetItem(Dictionary<string, ItemsObjectRow> items, string itemCode)
@@ -72,7 +75,7 @@ namespace ValmeTor.ObneTecForms
         }
 
         /// <summary>Depth first; a component that is its own ancestor stops the build with the path.</summary>
-        private static void BuildTree(ObneTecBoMTreeViewNode node, Dictionary<string, ItemsObjectRow> items, Dictionary<string, List<ProductTrees_LinesObjectRow>> lines, List<string> path)
+        private static void BuildTree(ObneTecBoMTreeViewNode node, Dictionary<string, ItemsObjectRow> items, Dictionary<string, List<ProductTrees_LinesObjectRow>> lines, Dictionary<string, decimal> treeQuantities, List<string> path)
         {
             List<ProductTrees_LinesObjectRow> children;
             if (node.Type == BxPPSDataSet.VVBOMRowTypeEnum.Operation || !lines.TryGetValue(node.ItemCode, out children))
@@ -83,12 +86,12 @@ namespace ValmeTor.ObneTecForms
                 child.ItemCode = line.ItemCodeSBO;
                 child.SetItem(items, line.ItemCodeSBO);
                 child.Type = line.RowType;
-                child.BaseQuantity = line.QuantitySBO;
-                child.Quantity = node.Quantity * line.QuantitySBO;
+                child.BaseQuantity = line.QuantitySBO / treeQuantities[node.ItemCode];
+                child.Quantity = node.Quantity * child.BaseQuantity;
                 if (child.Type != BxPPSDataSet.VVBOMRowTypeEnum.Operation && path.Contains(child.ItemCode))
                     throw new BxUserException(L.CircularDependencyFoundFormat(Environment.NewLine + string.Join(Environment.NewLine, path) + Environment.NewLine + child.ItemCode));
                 path.Add(child.ItemCode);
-                BuildTree(child, items, lines, path);
+                BuildTree(child, items, lines, treeQuantities, path);
                 path.RemoveAt(path.Count - 1);
                 node.Nodes.Add(child);
             }
