@@ -3151,6 +3151,7 @@ public class SBOFrm_ProductionOrder : SBOFrm_BoMOrProdOrder
 			{
 				if (GetProductionOrderStatus() == "L")
 				{
+					myDocEntryBeingAddedOrUpdated = docEntry;
 					if (
 						CanCloseOrCancel(false))
 					{
