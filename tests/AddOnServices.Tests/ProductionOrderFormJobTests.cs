@@ -266,6 +266,32 @@ namespace AddOnServices.Tests
             }
         }
 
+        /// <summary>An order closed by its status (L, button 1) on a freshly opened form while its milestone operation has 0 of 3 done: the add-on
+        /// asks whether to close it; answered No, the order stays open.</summary>
+        [Fact]
+        public void OrderClosedByItsStatusWithAnOpenOperationIsAskedAbout()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                tx.ExecuteSQL("UPDATE ITT1 SET U_BXPMilestoneType = @m WHERE Father = @p AND Code <> 'FRAME'", "@m", (int)BxPPSDataSets.BxPPSDataSet.VVMilestoneTypeEnum.Milestone, "@p", product);
+                tx.Commit();
+            }
+            myClient.Send("close " + AddOnTheForm(product));
+            string docEntry, answer;
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                docEntry = Convert.ToString(tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product).Rows[0][0]);
+            string form = Regex.Match(myClient.Send("record 65211 " + docEntry), @"opened (F_\d+)").Groups[1].Value;
+            myClient.Send("set " + form + " 10 L");
+            myClient.BoxAnswer = 2;
+            try { answer = myClient.Send("click " + form + " 1", 30); }
+            finally { myClient.BoxAnswer = 1; }
+            myClient.Send("close " + form);
+            Assert.Contains(L.SomeOperationsAreNotCompletedAreYouSureYouWantToCloseThisProductionOrder, answer);
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                Assert.Equal("P", tx.Query("SELECT Status FROM OWOR WHERE DocEntry = @d", "@d", docEntry).Rows[0][0]);
+        }
+
         /// <summary>"Load bom UDF" (BXPLBU, what its handler calls after the licence check) on a stored order copies the BoM's header field that changed since, and button 1 stores it.</summary>
         [Fact]
         public void BoMHeaderFieldLoadedIntoAStoredOrderIsStored()
