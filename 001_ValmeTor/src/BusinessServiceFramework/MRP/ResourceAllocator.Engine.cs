@@ -269,7 +269,6 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                 bool pinned = op.IsPinned && !BxCoreUtility.IsNullDate(op.PinnedStartDate);
                 bool opForward = pinned || isForward;
                 DateTime opStart = pinned ? BxCoreUtility.JoinDateTimeComposite(op.PinnedStartDate, op.PinnedStartTime) : cursor;
-                hasOperation = true;
                 if (op.IsOutsourced && op.InHouseQuantity <= 0)
                 {
                     // Fully outsourced: the supplier's working time instead of own capacity.
@@ -309,15 +308,16 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                 if (isForward)
                 {
                     cursor = opEnd.AddSeconds(node.AfterTime);
-                    if (begin == startPoint || opBegin < begin) begin = opBegin;
+                    if (!hasOperation || opBegin < begin) begin = opBegin;
                     end = opEnd;
                 }
                 else
                 {
                     cursor = opBegin.AddSeconds(-node.BeforeTime);
-                    if (end == startPoint || opEnd > end) end = opEnd;
+                    if (!hasOperation || opEnd > end) end = opEnd;
                     begin = opBegin;
                 }
+                hasOperation = true;
             }
             if (!hasOperation)
             {
