@@ -90,6 +90,36 @@ namespace AddOnServices.Tests
             }
         }
 
+        /// <summary>An order of two operations added on the form, the first starting at the allocation's start (now + 1 h, in the work center's
+        /// shift): the order begins when its first operation begins, not its second.</summary>
+        [Fact]
+        public void OrderAddedOnTheFormBeginsWithItsFirstOperation()
+        {
+            string workCenter = myProducts.Planning.AddWorkCenterWithShifts(), key = myProducts.Planning.Key;
+            string product = myProducts.AddProductWithRouting(workCenter, myClient.AddOn.ServiceManager.GetNextSequence());
+            string second = myClient.AddOn.ServiceManager.GetNextSequence(), operationItem = myProducts.Planning.AddOperationItem("b");
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity], [Type], [U_BXPRowType], [U_BXPBxID]) VALUES (@p, 2, 2, @o, 1, 4, 18, @b)",
+                    "@p", product, "@o", operationItem, "@b", second);
+                tx.Commit();
+            }
+            var operation = new BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductTreeOperationObjectRow { Code = second, Name = second, MainProductCode = product,
+                OperationCode = operationItem, JobTimeInSeconds = 1800m, OperationTimeUoM = "h", AllocationWindowUoM = "h", TimeBase = 1m,
+                OperationBreak = BxPPSDataSets.BxPPSDataSet.VVOperationBreakTypeEnum.NoSplit };
+            operation.ResourceRequirements.Add(new BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductTreeOperationResourceRequirementsObjectRow { Code = "Qb" + key, Name = "Qb" + key,
+                OperationCode = operationItem, ResourceType = BxPPSDataSets.BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, Feature = "F" + key, PreferredWorkCenter = workCenter, IsNeededForJob = true });
+            BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().ProductTreeOperationCreateOrUpdate(myParams, operation, true, false, false);
+            myClient.Send("close " + AddOnTheForm(product));
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                var times = tx.Query("SELECT o.U_BXPBeginDate, o.U_BXPBeginTime, p.U_BXPBeginDate, p.U_BXPBeginTime FROM OWOR o JOIN [@BXPPSPRODORDEROPER] p ON p.U_DocEntry = o.DocEntry " +
+                    "WHERE o.ItemCode = @p ORDER BY p.U_BXPBeginDate, p.U_BXPBeginTime", "@p", product).Rows;
+                Assert.Equal(2, times.Count);
+                Assert.Equal(times[0][2] + " " + times[0][3], times[0][0] + " " + times[0][1]);
+            }
+        }
+
         /// <summary>A special order (type P) of an item without a bill has no lines: button 1 stores it and allocates it without error (nothing to allocate).</summary>
         [Fact]
         public void SpecialOrderWithoutLinesIsStoredAndAllocated()
