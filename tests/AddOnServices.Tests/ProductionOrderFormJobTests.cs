@@ -91,7 +91,7 @@ namespace AddOnServices.Tests
         }
 
         /// <summary>An order of two operations added on the form, the first starting at the allocation's start (now + 1 h, in the work center's
-        /// shift): the order begins when its first operation begins, not its second.</summary>
+        /// shift, widened to the whole day): the order begins when its first operation begins, not its second.</summary>
         [Fact]
         public void OrderAddedOnTheFormBeginsWithItsFirstOperation()
         {
@@ -102,6 +102,7 @@ namespace AddOnServices.Tests
             {
                 tx.ExecuteSQL("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity], [Type], [U_BXPRowType], [U_BXPBxID]) VALUES (@p, 2, 2, @o, 1, 4, 18, @b)",
                     "@p", product, "@o", operationItem, "@b", second);
+                tx.ExecuteSQL("UPDATE [@BXPSHIFT] SET [U_BXPFromTime] = 0, [U_BXPToTime] = 2359 WHERE [Code] = @s", "@s", "S" + key); // now + 1 h in the shift at any hour
                 tx.Commit();
             }
             var operation = new BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductTreeOperationObjectRow { Code = second, Name = second, MainProductCode = product,
