@@ -219,7 +219,8 @@ namespace BxPPSBLLModules
         /// <summary>
         /// Repairs the bill of materials inside the caller's transactions: lines without a BxID (or sharing one)
         /// get a new one, lines without a row type become operation lines with their operation when their item is
-        /// an operation item, else materials with the material icon, and lines without a rejected warehouse get the given one.
+        /// an operation item, else materials with the material icon, operation lines without their operation get it made from
+        /// the manufacturing operation, and lines without a rejected warehouse get the given one.
         /// </summary>
         public void ProductTreeRepairIfBrokenInTransaction(string productCode, string imageFolder, ref bool modified, BxPPSDALModules.BxPPSDALModule dal, BxIADONETTransaction tx,
             BxISBODITransaction diTx, BxDBConnectionParams dbParams, string rejectedWarehouse)
@@ -244,11 +245,13 @@ namespace BxPPSBLLModules
                     changes += Execute(tx, "UPDATE " + Q(lines) + " SET " + Q(lines.BxIDColumn) + " = @2 WHERE " + line, productCode, row.LineNumberSBO, next);
                     seen.Add(next);
                 }
-                BxPPSDataSet.ItemsRow item = row.IsNull(lines.RowTypeColumn) ? ItemsGetByItemCodeInner(row.ItemCodeSBO, null, tx) : null;
+                BxPPSDataSet.ProductTreeOperationDataTable own = new BxPPSDataSet.ProductTreeOperationDataTable();
+                BxPPSDataSet.ItemsRow item = row.IsNull(lines.RowTypeColumn) || row.RowType == BxPPSDataSet.VVBOMRowTypeEnum.Operation
+                    && Fill(tx, own, Q(own.CodeColumn) + " = @0", null, Convert.ToString(bxID)).Rows.Count == 0 ? ItemsGetByItemCodeInner(row.ItemCodeSBO, null, tx) : null;
                 BxPPSDataSet.ManufacturingOperationDataTable source = new BxPPSDataSet.ManufacturingOperationDataTable();
                 if (item != null && item.ItemRole == BxPPSDataSet.VVItemRoleEnum.Operation && Fill(tx, source, Q(source.OperationCodeColumn) + " = @0", null, item.ItemCodeSBO).Rows.Count > 0)
                 {
-                    // an operation item's line becomes an operation line whose operation is made from the manufacturing operation, as the BoM form makes it when the code is typed
+                    // an operation item's line without a row type or without its operation becomes an operation line whose operation is made from the manufacturing operation, as the BoM form makes it when the code is typed
                     SaveTreeOperationFromManufacturingOperation(tx, (BxPPSDataSet.ManufacturingOperationRow)source.Rows[0], item, productCode, Convert.ToString(bxID));
                     changes += Execute(tx, "UPDATE " + Q(lines) + " SET " + Q(lines.RowTypeColumn) + " = @2, " + Q(lines.RowImageColumn) + " = @3 WHERE " + line,
                         productCode, row.LineNumberSBO, BxPPSDataSet.VVBOMRowTypeEnum.Operation, OperationIconPath);
