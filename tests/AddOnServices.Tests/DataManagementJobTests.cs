@@ -193,6 +193,28 @@ namespace AddOnServices.Tests
             Assert.Equal("F" + myKey, operation.ResourceRequirements.Single().Feature);
         }
 
+        /// <summary>Job "automatic BoM repair" through its form: an operation line whose BxID was blanked, or names no BoM operation, gets its operation made from the
+        /// manufacturing operation, and its quantity changes on the BoM form 672 without error (it was left without one: "No BoM operation found for code").</summary>
+        [Fact]
+        public void OperationLineWithoutItsBoMOperationGetsOne()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            const string withOperation = "SELECT COUNT(*) FROM [ITT1] l JOIN [@BXPPRODTREEOPER] o ON o.[Code] = l.[U_BXPBxID] AND o.[U_BXPOperationCode] = l.[Code] WHERE l.[Father] = @p AND l.[U_BXPRowType] = @o";
+            foreach (string damage in new[] { null, myClient.AddOn.ServiceManager.GetNextSequence() })
+            {
+                Run("UPDATE [ITT1] SET [U_BXPBxID] = @b WHERE [Father] = @p AND [U_BXPRowType] = @o", "@b", damage, "@p", product, "@o", (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation);
+                string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_BillOfMaterialsRepairParameters());
+                myClient.Send("set " + form + " BXPPrdFr " + product);
+                myClient.Send("set " + form + " BXPPrdTo " + product);
+                myClient.SendAfterWork("click " + form + " BXPButRp"); // the repair runs on a thread of its own
+                HostWithAddOn.Wait(() => Count(withOperation, "@p", product, "@o", (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation) == 1, 30, "the operation line was left without its BoM operation");
+                myClient.CloseAfterWork(form);
+            }
+            string bom = System.Text.RegularExpressions.Regex.Match(myClient.Send("record 672 " + product), @"opened (F_\d+)").Groups[1].Value;
+            Assert.DoesNotContain("smt_Error", myClient.Send("setcell " + bom + " 3 2 2 3")); // the operation's quantity
+            myClient.Send("close " + bom);
+        }
+
         /// <summary>Job "automatic production order repair" (BXPPSAutRepP): Frm_ProductionOrdersRepairParameters repairs the orders of the number range in its transaction; a line without BxID gets a number of the add-on's sequence.</summary>
         [Fact]
         public void ProductionOrderRepairGivesLinesBxIDsAndDropsStrayOperations()
