@@ -137,7 +137,7 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
         }
 
-        /// <summary>A bill whose operation line has no BoM operation (no BxID): the add-on refuses the order on button 1 with its
+        /// <summary>A bill whose operation line has no BoM operation (no BxID) and whose operation item has no manufacturing operation: the add-on refuses the order on button 1 with its
         /// message ("No obj entry defined for row"), and the client does not store it.</summary>
         [Fact]
         public void OrderRefusedByTheAddOnIsNotStored()
@@ -148,6 +148,7 @@ namespace AddOnServices.Tests
                 tx.ExecuteSQL("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p)", "@p", product);
                 tx.ExecuteSQL("INSERT INTO [OITT] ([Code], [TreeType], [Qauntity]) VALUES (@p, 'P', 1)", "@p", product);
                 tx.ExecuteSQL("INSERT INTO [ITT1] ([Father], [ChildNum], [VisOrder], [Code], [Quantity], [Warehouse], [Type], [U_BXPRowType]) VALUES (@p, 0, 0, @o, 0.5, '01', 4, 18)", "@p", product, "@o", operation);
+                tx.ExecuteSQL("DELETE FROM [@BXPMANUFACTURINGOPERATION] WHERE [U_BXPOperationCode] = @o", "@o", operation); // nothing the BoM repair could make it from
                 tx.Commit();
             }
             myClient.Send("menu 4369");
