@@ -44,7 +44,11 @@ namespace AddOnServices.Tests
         {
             my.NewItem("P" + myKey, 0);
             my.NewTree("P" + myKey, Tuple.Create("A" + myKey, 3.0), Tuple.Create("B" + myKey, 5.0));
-            ((SAPbobsCOM.Recordset)my.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset)).DoQuery("UPDATE OITT SET Qauntity = 2 WHERE Code IN ('P" + myKey + "', 'B" + myKey + "')");
+            using (BxDALforADONET.BxADONETTransaction tx = new BxDALforADONET.BxADONETTransaction(my.Params, false))
+            {
+                tx.ExecuteSQL("UPDATE OITT SET Qauntity = 2 WHERE Code IN (@p, @b)", "@p", "P" + myKey, "@b", "B" + myKey);
+                tx.Commit();
+            }
             BxLib.TxUserControlForm<UC_BoMTreeView> view = null;
             string form = myClient.Open(() => view = new BxLib.TxUserControlForm<UC_BoMTreeView>(myClient.AddOn, BxLib.BxFormBorderStyle.None, "BXPBOMTVEx", BxPPSLocalization.L.BOMTreeView, 500, 750, new object[] { "P" + myKey, false }));
             string[] quantities = myClient.Run(() => view.Control.Tree.Nodes[0].Nodes.SelectMany(n => new[] { n }.Concat(n.Nodes)).Select(n => n.GetText(UC_BoMTreeView.COLID_Quantity)).ToArray());

@@ -245,9 +245,8 @@ namespace BxPPSBLLModules
                     changes += Execute(tx, "UPDATE " + Q(lines) + " SET " + Q(lines.BxIDColumn) + " = @2 WHERE " + line, productCode, row.LineNumberSBO, next);
                     seen.Add(next);
                 }
-                BxPPSDataSet.ProductTreeOperationDataTable own = new BxPPSDataSet.ProductTreeOperationDataTable();
-                BxPPSDataSet.ItemsRow item = row.IsNull(lines.RowTypeColumn) || row.RowType == BxPPSDataSet.VVBOMRowTypeEnum.Operation
-                    && Fill(tx, own, Q(own.CodeColumn) + " = @0", null, Convert.ToString(bxID)).Rows.Count == 0 ? ItemsGetByItemCodeInner(row.ItemCodeSBO, null, tx) : null;
+                BxPPSDataSet.ItemsRow item = row.IsNull(lines.RowTypeColumn) || (row.RowType == BxPPSDataSet.VVBOMRowTypeEnum.Operation
+                    && ProductTreeOperationGetByCodeInner(bxID, false, false, null, tx) == null) ? ItemsGetByItemCodeInner(row.ItemCodeSBO, null, tx) : null;
                 BxPPSDataSet.ManufacturingOperationDataTable source = new BxPPSDataSet.ManufacturingOperationDataTable();
                 if (item != null && item.ItemRole == BxPPSDataSet.VVItemRoleEnum.Operation && Fill(tx, source, Q(source.OperationCodeColumn) + " = @0", null, item.ItemCodeSBO).Rows.Count > 0)
                 {
