@@ -41,21 +41,27 @@ namespace AddOnServices.Tests
             }
         }
 
+        /// <summary>A sales order of C1000 with one line of the item in warehouse 01, due (header and line) on the date; its DocEntry.</summary>
+        private int AddSalesOrder(DateTime due, double quantity)
+        {
+            SAPbobsCOM.Company company = myApp.DICompany._DICompany;
+            SAPbobsCOM.Documents order = (SAPbobsCOM.Documents)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
+            order.CardCode = "C1000";
+            order.DocDueDate = due;
+            order.Lines.ItemCode = myKey;
+            order.Lines.Quantity = quantity;
+            order.Lines.WarehouseCode = "01";
+            order.Lines.ShipDate = due;
+            Assert.Equal(0, order.Add());
+            return int.Parse(company.GetNewObjectKey());
+        }
+
         /// <summary>The picker (BxMTOScn) refuses OK without a picked line; OK on the loaded line of the item plans it into recommendations and references of the new scenario and opens their report.</summary>
         [Fact]
         public void PickedSalesOrderLineIsPlannedIntoRecommendationsOfTheScenario()
         {
             AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
-            SAPbobsCOM.Company company = myApp.DICompany._DICompany;
-            SAPbobsCOM.Documents order = (SAPbobsCOM.Documents)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
-            order.CardCode = "C1000";
-            order.DocDueDate = new DateTime(2031, 3, 1);
-            order.Lines.ItemCode = myKey;
-            order.Lines.Quantity = 7;
-            order.Lines.WarehouseCode = "01";
-            order.Lines.ShipDate = new DateTime(2031, 3, 1);
-            Assert.Equal(0, order.Add());
-            int docEntry = int.Parse(company.GetNewObjectKey());
+            int docEntry = AddSalesOrder(new DateTime(2031, 3, 1), 7);
 
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLPicker());
             myClient.Send("set " + form + " MTOScnro " + myKey);
@@ -84,16 +90,8 @@ namespace AddOnServices.Tests
         public void PickedLinesOfOneItemAreEachRecommended()
         {
             AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
-            foreach (int day in new[] { 1, 10 })
-            {
-                SAPbobsCOM.Documents order = (SAPbobsCOM.Documents)myApp.DICompany._DICompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
-                order.CardCode = "C1000";
-                order.DocDueDate = new DateTime(2031, 3, day);
-                order.Lines.ItemCode = myKey;
-                order.Lines.Quantity = day == 1 ? 2 : 3;
-                order.Lines.WarehouseCode = "01";
-                Assert.Equal(0, order.Add());
-            }
+            AddSalesOrder(new DateTime(2031, 3, 1), 2);
+            AddSalesOrder(new DateTime(2031, 3, 10), 3);
 
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLPicker());
             myClient.Send("set " + form + " MTOScnro " + myKey);

@@ -70,7 +70,14 @@ namespace AddOnServices.Tests
             tree.Items.UserFields.Fields.Item("U_BXPRowType").Value = (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation;
             tree.Items.UserFields.Fields.Item("U_BXPBxID").Value = int.Parse(routingID);
             Assert.Equal(0, tree.Add());
+            AddRoutingOperation(workCenter, routingID, operationItem);
+            return "P" + key;
+        }
 
+        /// <summary>The routing operation routingID of product "P"+key for its operation item, of half an hour, needing the work center's feature (requirement "Q"+key+suffix).</summary>
+        internal void AddRoutingOperation(string workCenter, string routingID, string operationItem, string suffix = "")
+        {
+            string key = myPlanning.Key;
             var operation = new BxPPSDataObjectSet.ProductTreeOperationObjectRow();
             operation.Code = operation.Name = routingID;
             operation.MainProductCode = "P" + key;
@@ -80,7 +87,7 @@ namespace AddOnServices.Tests
             operation.TimeBase = 1m;
             operation.OperationBreak = BxPPSDataSet.VVOperationBreakTypeEnum.NoSplit;
             var requirement = new BxPPSDataObjectSet.ProductTreeOperationResourceRequirementsObjectRow();
-            requirement.Code = requirement.Name = "Q" + key;
+            requirement.Code = requirement.Name = "Q" + key + suffix;
             requirement.OperationCode = operationItem;
             requirement.ResourceType = BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter;
             requirement.Feature = "F" + key;
@@ -88,7 +95,6 @@ namespace AddOnServices.Tests
             requirement.IsNeededForJob = true;
             operation.ResourceRequirements.Add(requirement);
             myModule.ProductTreeOperationCreateOrUpdate(myParams, operation, true, false, false);
-            return "P" + key;
         }
 
         [Fact]

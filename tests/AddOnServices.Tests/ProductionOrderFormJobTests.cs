@@ -41,6 +41,19 @@ namespace AddOnServices.Tests
             return form;
         }
 
+        /// <summary>A product with routing whose operation is a milestone, and its order added on the form (closed); the product.</summary>
+        private string AddMilestoneOrderOnTheForm()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                tx.ExecuteSQL("UPDATE ITT1 SET U_BXPMilestoneType = @m WHERE Father = @p AND Code <> 'FRAME'", "@m", (int)BxPPSDataSets.BxPPSDataSet.VVMilestoneTypeEnum.Milestone, "@p", product);
+                tx.Commit();
+            }
+            myClient.Send("close " + AddOnTheForm(product));
+            return product;
+        }
+
         /// <summary>Button 1 adds the order of a product with routing; the add-on's part (item types of the lines, the added order's key) raises no error.</summary>
         [Fact]
         public void OrderAddedOnTheFormIsStoredWithoutError()
@@ -74,13 +87,7 @@ namespace AddOnServices.Tests
         [Fact]
         public void OrderAddedOnTheFormGivesItsMaterialTheOperationsMilestoneGroup()
         {
-            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
-            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
-            {
-                tx.ExecuteSQL("UPDATE ITT1 SET U_BXPMilestoneType = @m WHERE Father = @p AND Code <> 'FRAME'", "@m", (int)BxPPSDataSets.BxPPSDataSet.VVMilestoneTypeEnum.Milestone, "@p", product);
-                tx.Commit();
-            }
-            myClient.Send("close " + AddOnTheForm(product));
+            string product = AddMilestoneOrderOnTheForm();
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
             {
                 var lines = tx.Query("SELECT l.ItemCode, l.U_BXPMilestoneGroup FROM WOR1 l JOIN OWOR o ON o.DocEntry = l.DocEntry WHERE o.ItemCode = @p ORDER BY l.LineNum", "@p", product).Rows;
@@ -105,12 +112,7 @@ namespace AddOnServices.Tests
                 tx.ExecuteSQL("UPDATE [@BXPSHIFT] SET [U_BXPFromTime] = 0, [U_BXPToTime] = 2359 WHERE [Code] = @s", "@s", "S" + key); // now + 1 h in the shift at any hour
                 tx.Commit();
             }
-            var operation = new BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductTreeOperationObjectRow { Code = second, Name = second, MainProductCode = product,
-                OperationCode = operationItem, JobTimeInSeconds = 1800m, OperationTimeUoM = "h", AllocationWindowUoM = "h", TimeBase = 1m,
-                OperationBreak = BxPPSDataSets.BxPPSDataSet.VVOperationBreakTypeEnum.NoSplit };
-            operation.ResourceRequirements.Add(new BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductTreeOperationResourceRequirementsObjectRow { Code = "Qb" + key, Name = "Qb" + key,
-                OperationCode = operationItem, ResourceType = BxPPSDataSets.BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, Feature = "F" + key, PreferredWorkCenter = workCenter, IsNeededForJob = true });
-            BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().ProductTreeOperationCreateOrUpdate(myParams, operation, true, false, false);
+            myProducts.AddRoutingOperation(workCenter, second, operationItem, "b");
             myClient.Send("close " + AddOnTheForm(product));
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
             {
@@ -303,13 +305,7 @@ namespace AddOnServices.Tests
         [Fact]
         public void OrderClosedByItsStatusWithAnOpenOperationIsAskedAbout()
         {
-            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
-            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
-            {
-                tx.ExecuteSQL("UPDATE ITT1 SET U_BXPMilestoneType = @m WHERE Father = @p AND Code <> 'FRAME'", "@m", (int)BxPPSDataSets.BxPPSDataSet.VVMilestoneTypeEnum.Milestone, "@p", product);
-                tx.Commit();
-            }
-            myClient.Send("close " + AddOnTheForm(product));
+            string product = AddMilestoneOrderOnTheForm();
             string docEntry, answer;
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
                 docEntry = Convert.ToString(tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product).Rows[0][0]);
