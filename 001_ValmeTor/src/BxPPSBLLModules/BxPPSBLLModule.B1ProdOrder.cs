@@ -336,8 +336,9 @@ namespace BxPPSBLLModules
 
         /// <summary>
         /// Recomputes what the bookings of the operation add up to: the good and (or) rejected
-        /// quantity of the operation, when asked for, and the times and quantities booked on each
-        /// of its work center allocations.
+        /// quantity of the operation, when asked for (its change is counted into the operation's
+        /// completed and rejected quantity, as an outsourcing receipt adds to them), and the times
+        /// and quantities booked on each of its work center allocations.
         /// </summary>
         public void ProdOrderOperationRecalculateStatistics(BxDBConnectionParams dbParams, string operationID, bool completedQuantity, bool rejectedQuantity)
         {
@@ -350,10 +351,13 @@ namespace BxPPSBLLModules
                 BxPPSDataSet.ProductionOrderOperationRow op = First<BxPPSDataSet.ProductionOrderOperationRow>(Fill(tx, ops, Q(ops.CodeColumn) + " = @0", null, operationID));
                 if (op != null)
                 {
+                    decimal bookedCompleted = Dec(op, "BookedCompletedQuantity"), bookedRejected = Dec(op, "BookedRejectedQuantity");
                     if (completedQuantity)
                         op.BookedCompletedQuantity = sum(bookings.Cast<BxPPSDataSet.PDCBookingRow>(), "CompletedQuantity");
                     if (rejectedQuantity)
                         op.BookedRejectedQuantity = sum(bookings.Cast<BxPPSDataSet.PDCBookingRow>(), "RejectedQuantity");
+                    op.CompletedQuantity = Dec(op, "CompletedQuantity") + Dec(op, "BookedCompletedQuantity") - bookedCompleted;
+                    op.RejectedQuantity = Dec(op, "RejectedQuantity") + Dec(op, "BookedRejectedQuantity") - bookedRejected;
                 }
                 Fill(tx, allocations, And(Q(allocations.ProductionOrderOperationIDColumn) + " = @0", Q(allocations.ResourceTypeColumn) + " = @1"), null,
                     operationID, BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter);
