@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using BxDALforADONET;
 using BxDALInterfaces;
 using BxPPS_BLL;
@@ -35,6 +36,18 @@ namespace AddOnServices.Tests
                 .Cast<BxPPSDataSet.ResourceAllocationRow>().First().Code;
         }
 
+        /// <summary>An employee (OHEM) of a random ID; the ID.</summary>
+        private string AddEmployee()
+        {
+            string employee = (1000000 + new Random().Next(900000000)).ToString();
+            using (var tx = new BxADONETTransaction(myParams, false))
+            {
+                tx.ExecuteSQL("INSERT INTO [OHEM] ([empID], [firstName], [lastName]) VALUES (@id, 'Otto', 'Terminal')", "@id", employee);
+                tx.Commit();
+            }
+            return employee;
+        }
+
         private void Row(string form, int row, string employee, string allocation, string time, BxPPSDataSet.VVPDCPostingCodeEnum code, decimal completed)
         {
             string grid = " GRDPDCMDC ";
@@ -58,9 +71,7 @@ namespace AddOnServices.Tests
         {
             string workCenter = myPlanning.AddWorkCenterWithShifts();
             string first = AllocatedOperation(myClient, myPlanning, workCenter, "a"), second = AllocatedOperation(myClient, myPlanning, workCenter, "b");
-            string employee = (1000000 + new Random().Next(900000000)).ToString();
-            using (var tx = new BxADONETTransaction(myParams, true))
-                tx.ExecuteSQL("INSERT INTO [OHEM] ([empID], [firstName], [lastName]) VALUES (@id, 'Otto', 'Terminal')", "@id", employee);
+            string employee = AddEmployee();
 
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_PDCBookingsOfficeTerminal());
             myClient.Send("menu 1282");
@@ -84,6 +95,45 @@ namespace AddOnServices.Tests
                 Assert.Equal(2m, module.ProdOrderOperationGetByCode(myParams, "O" + myPlanning.Key + suffix).BookedCompletedQuantity);
             using (var tx = new BxADONETTransaction(myParams, true))
                 Assert.Equal(6, Convert.ToInt32(tx.ExecuteScalar("SELECT COUNT(*) FROM [@BXPPDCBOOKING] WHERE [U_BXPEmployeeID] = @id", "@id", employee)));
+        }
+
+        /// <summary>
+        /// Two released orders whose operation of 2 pieces is a milestone, one booked complete on the office terminal (job start, job complete 2),
+        /// the other short (job complete 1): closed by their status on the order form (65211, its boxes answered Yes), the complete one is not
+        /// asked about incomplete operations, the short one is.
+        /// </summary>
+        [Fact]
+        public void OrderWhoseOperationIsBookedCompleteClosesWithoutTheOperationsQuestion()
+        {
+            string workCenter = myPlanning.AddWorkCenterWithShifts(), employee = AddEmployee();
+            string complete = AllocatedOperation(myClient, myPlanning, workCenter, "c"), incomplete = AllocatedOperation(myClient, myPlanning, workCenter, "s");
+            using (var tx = new BxADONETTransaction(myParams, false))
+            {
+                tx.ExecuteSQL("UPDATE [WOR1] SET [U_BXPMSTyp] = @m WHERE [U_BXPBxID] LIKE @o", "@m", (int)BxPPSDataSet.VVMilestoneTypeEnum.Milestone, "@o", "O" + myPlanning.Key + "%");
+                tx.Commit();
+            }
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_PDCBookingsOfficeTerminal());
+            myClient.Send("menu 1282");
+            Row(form, 0, employee, complete, "08:00", BxPPSDataSet.VVPDCPostingCodeEnum.Job_Start, 0m);
+            Row(form, 1, employee, complete, "09:00", BxPPSDataSet.VVPDCPostingCodeEnum.Job_Complete, 2m);
+            Row(form, 2, employee, incomplete, "10:00", BxPPSDataSet.VVPDCPostingCodeEnum.Job_Start, 0m);
+            Row(form, 3, employee, incomplete, "11:00", BxPPSDataSet.VVPDCPostingCodeEnum.Job_Complete, 1m);
+            Assert.Contains(L.PDCBookingsSuccessfullyCreated, myClient.Send("click " + form + " 1"));
+            myClient.Send("close " + form);
+
+            Func<string, string> close = suffix =>
+            {
+                string docEntry;
+                using (var tx = new BxADONETTransaction(myParams, true))
+                    docEntry = Convert.ToString(tx.ExecuteScalar("SELECT [DocEntry] FROM [WOR1] WHERE [U_BXPBxID] = @o", "@o", "O" + myPlanning.Key + suffix));
+                string order = Regex.Match(myClient.Send("record 65211 " + docEntry), @"opened (F_\d+)").Groups[1].Value;
+                myClient.Send("set " + order + " 10 L");
+                string answer = myClient.Send("click " + order + " 1", 30);
+                myClient.Send("close " + order);
+                return answer;
+            };
+            Assert.DoesNotContain(L.SomeOperationsAreNotCompletedAreYouSureYouWantToCloseThisProductionOrder, close("c"));
+            Assert.Contains(L.SomeOperationsAreNotCompletedAreYouSureYouWantToCloseThisProductionOrder, close("s"));
         }
     }
 }
