@@ -410,13 +410,16 @@ namespace ValmeTor.BusinessServiceFramework
                 }
 
                 // The plan quantity is temporarily set to the negated warehouse or total balance
-                // so the resolvers see the shortfall as a positive amount; it is restored right
-                // after.
+                // (ungrouped, the balance it leaves at its due time, as the receipts of that time
+                // sorted after it cover it) so the resolvers see the shortfall as a positive amount;
+                // it is restored right after.
                 decimal originalQuantity = referenceSResPlan.Quantity;
                 decimal newQuantity;
                 // Example: a total balance of -25 makes the plan quantity 25 while it is being
                 // resolved.
-                if (managedByWarehouse)
+                if (!mrpParam.GroupRequirementIfOnSameDateTimeMinute)
+                    newQuantity = -FindZero_BalanceLeftAtDueTime(sortedPlanDict, referenceSResPlan, managedByWarehouse);
+                else if (managedByWarehouse)
                     newQuantity = -referenceSResPlan.WarehouseQuantity;
                 else
                     newQuantity = -referenceSResPlan.TotalQuantity;

@@ -133,7 +133,9 @@ namespace ValmeTor.BusinessServiceFramework
         /// upper bound and a null fromDateTime means the whole plan is valid from the start. With
         /// findLastZeroCrossForTime the last negative entry sharing the first crossing's due time
         /// is returned instead, and zeroCrosses collects the crossings found. Either way a receipt of
-        /// the crossing's due time that brings the balance back to zero or above covers it.
+        /// the crossing's due time that brings the balance back to zero or above covers it; without
+        /// findLastZeroCrossForTime a negative entry crosses only if the receipts of its due time
+        /// sorted after it leave it below zero, so the requirements of one minute are found in turn.
         /// </summary>
         protected SResPlan FindZeroCrossUpToDate(MRPResourcePlanSortedDict marr, bool managedByWarehouse, DateTime toDateTime, DateTime fromDateTime, bool findLastZeroCrossForTime, List<SResPlan> zeroCrosses = null, int toleranceTimeSeconds = 0, BxPPSMRPStatistics mrpStatistics = null)
         {
@@ -207,7 +209,8 @@ namespace ValmeTor.BusinessServiceFramework
                     if (fromDateValid)
                     {
                         // is negative now or at time tolerance interval?
-                        if (FindZero_IsNegativeWithToleranceTime(ref i, rpArr, curr, managedByWarehouse, toleranceTimeSeconds, mrpStatistics))
+                        if (FindZero_IsNegativeWithToleranceTime(ref i, rpArr, curr, managedByWarehouse, toleranceTimeSeconds, mrpStatistics)
+                            && (findLastZeroCrossForTime || FindZero_BalanceLeftAtDueTime(marr, curr, managedByWarehouse) < -0.000001m))
                         {
                             if (findLastZeroCrossForTime)
                             {
@@ -330,6 +333,24 @@ namespace ValmeTor.BusinessServiceFramework
             return ((managedByWarehouse && (curr.WarehouseQuantity < -0.000001m))
                 || ((!managedByWarehouse) && curr.TotalQuantity < -0.000001m))
                 ;
+        }
+
+        /// <summary>
+        /// The balance (per warehouse or in total) the plan leaves at its due time: its own plus the
+        /// receipts of that due time sorted after it. For example -5 (balance -5), -2 (-7) and a
+        /// receipt of 5 (-2) in one minute leave the first entry at 0 and the second at -2.
+        /// </summary>
+        private decimal FindZero_BalanceLeftAtDueTime(MRPResourcePlanSortedDict marr, SResPlan plan, bool managedByWarehouse)
+        {
+            decimal balance = managedByWarehouse ? plan.WarehouseQuantity : plan.TotalQuantity;
+            bool after = false;
+            foreach (SResPlan next in marr.Values)
+            {
+                if (after && next.DueDateTime == plan.DueDateTime && next.DeltaQuantity > 0 && (!managedByWarehouse || next.Warehouse == plan.Warehouse))
+                    balance += next.DeltaQuantity;
+                after = after || next == plan;
+            }
+            return balance;
         }
 
         /// <summary>
