@@ -92,18 +92,42 @@ namespace AddOnServices.Tests
             AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
             AddSalesOrder(new DateTime(2031, 3, 1), 2);
             AddSalesOrder(new DateTime(2031, 3, 10), 3);
-
-            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLPicker());
-            myClient.Send("set " + form + " MTOScnro " + myKey);
-            myClient.Send("set " + form + " FLTItmCd " + myKey);
-            myClient.Send("click " + form + " BTLoadSOs");
-            myClient.Send("setcell " + form + " SOLGrid SelectedTrans 0 Y");
-            myClient.Send("setcell " + form + " SOLGrid SelectedTrans 1 Y");
-            myClient.Send("close " + Regex.Match(myClient.Send("click " + form + " 1"), @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value);
+            PlanPickedLines(2);
 
             int scenario = myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).AbsoluteEntrySBO;
             Assert.Equal(new[] { "2 20310301", "3 20310310" }, myApp.BusinessTransactions.OrderRecommendations_QueryByScenario(myApp.DBConnectionParams, scenario, true)
                 .Cast<BxPPSDataSet.OrderRecommendationRow>().Select(r => r.QuantitySBO.ToString("0") + " " + r.DueDateSBO.ToString("yyyyMMdd")).OrderBy(r => r));
+        }
+
+        /// <summary>
+        /// Ten picked sales orders of one item (1 to 10 pieces) due the same minute each get a recommendation of their own quantity, referenced to
+        /// their own order (ten, as the plan orders the entries of one minute by their numbers as text: the first recommendation, whatever its
+        /// number, then sorts after two of the orders).
+        /// </summary>
+        [Fact]
+        public void PickedLinesOfOneItemDueTheSameMinuteAreEachRecommended()
+        {
+            AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
+            List<string> expected = Enumerable.Range(1, 10).Select(q => q + " " + AddSalesOrder(new DateTime(2031, 3, 1), q)).ToList();
+            PlanPickedLines(10);
+
+            int scenario = myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).AbsoluteEntrySBO;
+            Dictionary<int, decimal> quantities = myApp.BusinessTransactions.OrderRecommendations_QueryByScenario(myApp.DBConnectionParams, scenario, true)
+                .Cast<BxPPSDataSet.OrderRecommendationRow>().ToDictionary(r => r.DocEntrySBO, r => r.QuantitySBO);
+            Assert.Equal(expected.OrderBy(r => r), myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, myKey)
+                .Cast<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow>().Select(r => quantities[r.RecommendationDocEntry].ToString("0") + " " + r.TopSalesOrderDocEntry).OrderBy(r => r));
+        }
+
+        /// <summary>Picks the first lines loaded for the item on the picker (BxMTOScn) and plans them (OK) into the scenario named as the item; closes the report it opens.</summary>
+        private void PlanPickedLines(int lines)
+        {
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLPicker());
+            myClient.Send("set " + form + " MTOScnro " + myKey);
+            myClient.Send("set " + form + " FLTItmCd " + myKey);
+            myClient.Send("click " + form + " BTLoadSOs");
+            for (int row = 0; row < lines; row++)
+                myClient.Send("setcell " + form + " SOLGrid SelectedTrans " + row + " Y");
+            myClient.Send("close " + Regex.Match(myClient.Send("click " + form + " 1"), @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value);
         }
 
         /// <summary>The picker's line shows its status and its item's unit, procurement method (make), planning system (MRP) and lead time.</summary>
