@@ -144,7 +144,7 @@ namespace BxPPSBLLModules
         private static readonly BxPPSDataSet.VVPDCProcessStateEnum[] ProcessedStates =
         {
             BxPPSDataSet.VVPDCProcessStateEnum.InventoryTransactionCreatedInSAP, BxPPSDataSet.VVPDCProcessStateEnum.NoInventoryTransacted,
-            BxPPSDataSet.VVPDCProcessStateEnum.P01Processed, BxPPSDataSet.VVPDCProcessStateEnum.P03OK
+            BxPPSDataSet.VVPDCProcessStateEnum.P03OK
         };
 
         private bool Process(BxDBConnectionParams dbParams, BxPPSDataSet.PDCBookingRow booking, ref string message, int tries, int waitMilliseconds, out string receiptNumber, out string goodsIssueNumber)
@@ -198,7 +198,7 @@ namespace BxPPSBLLModules
                 }
             }
             DateTime now = DateTime.Now;
-            booking.InventoryProcessState = error != null ? BxPPSDataSet.VVPDCProcessStateEnum.Unprocessed
+            booking.InventoryProcessState = error != null ? BxPPSDataSet.VVPDCProcessStateEnum.P01Processed
                 : issued.Count + received.Count == 0 ? BxPPSDataSet.VVPDCProcessStateEnum.NoInventoryTransacted : BxPPSDataSet.VVPDCProcessStateEnum.InventoryTransactionCreatedInSAP;
             booking.InventoryProcessDate = now.Date;
             booking.InventoryProcessTime = new BxTime(now.Hour, now.Minute);

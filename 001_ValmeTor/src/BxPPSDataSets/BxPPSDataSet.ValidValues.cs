@@ -679,13 +679,14 @@ namespace BxPPSDataSets
 
         public enum VVPDCProcessStateEnum
         {
+            // numbered as the P names say: 0 unprocessed, 1 processed with an error (the order's close asks about it), 3 OK
             DeclarationInWork = 0,
-            InventoryTransactionCreatedInSAP = 1,
+            InventoryTransactionCreatedInSAP = 3,
             IPDone = InventoryTransactionCreatedInSAP,
             NoInventoryTransacted = 2,
-            P00Unprocessed = 3,
-            P01Processed = 4,
-            P03OK = 5,
+            P00Unprocessed = DeclarationInWork,
+            P01Processed = 1,
+            P03OK = InventoryTransactionCreatedInSAP,
             PendingDeclaration = 6,
             Processing = 7,
             Unprocessed = 8,
