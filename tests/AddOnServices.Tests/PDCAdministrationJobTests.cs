@@ -43,6 +43,16 @@ namespace AddOnServices.Tests
             Module.ProductionOrderOperationCreateOrUpdate(dbParams, operations, true, true, false);
         }
 
+        /// <summary>The stored order and its one operation, to book on.</summary>
+        public PDCOrder(BxDBConnectionParams dbParams, int docEntry)
+        {
+            Params = dbParams;
+            Module = BxPPS_BLLModulesManager.Get(dbParams).GetPDCBLLModule();
+            DocEntry = docEntry;
+            DocNum = Module.ProdOrderGetByDocEntry(dbParams, docEntry).DocumentNumberSBO;
+            Operation = Module.ProdOrderOperationsQueryForDocEntry(dbParams, docEntry).Single();
+        }
+
         /// <summary>Allocates the operation on the work center for two hours a week ahead; the allocation's code.</summary>
         public string Allocate()
         {

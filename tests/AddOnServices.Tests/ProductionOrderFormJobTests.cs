@@ -435,5 +435,33 @@ namespace AddOnServices.Tests
             Assert.Equal(7200m, BxPPS_BLLModulesManager.Get(myParams).GetProdOrderBLLModule().ProdOrderOperationGetByCode(myParams, bxID).JobTimeInSeconds);
             myClient.Send("close " + form);
         }
+
+        /// <summary>An order closed by its status (L, button 1) whose PDC booking was processed without error (its goods issue made) is not asked about
+        /// PDC errors (only about its open milestone operation, answered No); once a booking's processing failed (its material unknown), it is.</summary>
+        [Fact]
+        public void OrderClosedByItsStatusIsAskedAboutItsFailedPDCBookingsOnly()
+        {
+            string product = AddMilestoneOrderOnTheForm();
+            string docEntry;
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                docEntry = Convert.ToString(tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product).Rows[0][0]);
+            PDCOrder order = new PDCOrder(myParams, int.Parse(docEntry));
+            string[] answers = new string[2];
+            myClient.BoxAnswer = 2;
+            try
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    order.Post(1m, 1m, null, i == 0 ? "FRAME" : "X" + product, i == 0);
+                    string form = Regex.Match(myClient.Send("record 65211 " + docEntry), @"opened (F_\d+)").Groups[1].Value;
+                    myClient.Send("set " + form + " 10 L");
+                    answers[i] = myClient.Send("click " + form + " 1", 30);
+                    myClient.Send("close " + form);
+                }
+            }
+            finally { myClient.BoxAnswer = 1; }
+            Assert.DoesNotContain(L.PDCErrorProdOrder, answers[0]);
+            Assert.Contains(L.PDCErrorProdOrder, answers[1]);
+        }
     }
 }
