@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using BxDALforADONET;
 using BxDALInterfaces;
 using BxPPS_BLL;
@@ -126,11 +125,7 @@ namespace AddOnServices.Tests
                 string docEntry;
                 using (var tx = new BxADONETTransaction(myParams, true))
                     docEntry = Convert.ToString(tx.ExecuteScalar("SELECT [DocEntry] FROM [WOR1] WHERE [U_BXPBxID] = @o", "@o", "O" + myPlanning.Key + suffix));
-                string order = Regex.Match(myClient.Send("record 65211 " + docEntry), @"opened (F_\d+)").Groups[1].Value;
-                myClient.Send("set " + order + " 10 L");
-                string answer = myClient.Send("click " + order + " 1", 30);
-                myClient.Send("close " + order);
-                return answer;
+                return ProductionOrderFormJobTests.CloseByItsStatus(myClient, docEntry);
             };
             Assert.DoesNotContain(L.SomeOperationsAreNotCompletedAreYouSureYouWantToCloseThisProductionOrder, close("c"));
             Assert.Contains(L.SomeOperationsAreNotCompletedAreYouSureYouWantToCloseThisProductionOrder, close("s"));

@@ -54,6 +54,16 @@ namespace AddOnServices.Tests
             return product;
         }
 
+        /// <summary>Opens the stored order on 65211, sets its status to closed (L) and presses button 1; the client's answer (its boxes with it). Closes the form.</summary>
+        internal static string CloseByItsStatus(ClientConsole client, string docEntry)
+        {
+            string form = Regex.Match(client.Send("record 65211 " + docEntry), @"opened (F_\d+)").Groups[1].Value;
+            client.Send("set " + form + " 10 L");
+            string answer = client.Send("click " + form + " 1", 30);
+            client.Send("close " + form);
+            return answer;
+        }
+
         /// <summary>Button 1 adds the order of a product with routing; the add-on's part (item types of the lines, the added order's key) raises no error.</summary>
         [Fact]
         public void OrderAddedOnTheFormIsStoredWithoutError()
@@ -309,12 +319,9 @@ namespace AddOnServices.Tests
             string docEntry, answer;
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
                 docEntry = Convert.ToString(tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product).Rows[0][0]);
-            string form = Regex.Match(myClient.Send("record 65211 " + docEntry), @"opened (F_\d+)").Groups[1].Value;
-            myClient.Send("set " + form + " 10 L");
             myClient.BoxAnswer = 2;
-            try { answer = myClient.Send("click " + form + " 1", 30); }
+            try { answer = CloseByItsStatus(myClient, docEntry); }
             finally { myClient.BoxAnswer = 1; }
-            myClient.Send("close " + form);
             Assert.Contains(L.SomeOperationsAreNotCompletedAreYouSureYouWantToCloseThisProductionOrder, answer);
             using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
                 Assert.Equal("P", tx.Query("SELECT Status FROM OWOR WHERE DocEntry = @d", "@d", docEntry).Rows[0][0]);
@@ -453,10 +460,7 @@ namespace AddOnServices.Tests
                 for (int i = 0; i < 2; i++)
                 {
                     order.Post(1m, 1m, null, i == 0 ? "FRAME" : "X" + product, i == 0);
-                    string form = Regex.Match(myClient.Send("record 65211 " + docEntry), @"opened (F_\d+)").Groups[1].Value;
-                    myClient.Send("set " + form + " 10 L");
-                    answers[i] = myClient.Send("click " + form + " 1", 30);
-                    myClient.Send("close " + form);
+                    answers[i] = CloseByItsStatus(myClient, docEntry);
                 }
             }
             finally { myClient.BoxAnswer = 1; }

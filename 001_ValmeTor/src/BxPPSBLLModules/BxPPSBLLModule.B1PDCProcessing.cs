@@ -143,8 +143,7 @@ namespace BxPPSBLLModules
 
         private static readonly BxPPSDataSet.VVPDCProcessStateEnum[] ProcessedStates =
         {
-            BxPPSDataSet.VVPDCProcessStateEnum.InventoryTransactionCreatedInSAP, BxPPSDataSet.VVPDCProcessStateEnum.NoInventoryTransacted,
-            BxPPSDataSet.VVPDCProcessStateEnum.P03OK
+            BxPPSDataSet.VVPDCProcessStateEnum.InventoryTransactionCreatedInSAP, BxPPSDataSet.VVPDCProcessStateEnum.NoInventoryTransacted
         };
 
         private bool Process(BxDBConnectionParams dbParams, BxPPSDataSet.PDCBookingRow booking, ref string message, int tries, int waitMilliseconds, out string receiptNumber, out string goodsIssueNumber)
