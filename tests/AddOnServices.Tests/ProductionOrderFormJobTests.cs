@@ -54,6 +54,13 @@ namespace AddOnServices.Tests
             return product;
         }
 
+        /// <summary>The DocEntry of the stored order of the product.</summary>
+        private string StoredOrderOf(string product)
+        {
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                return Convert.ToString(tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product).Rows[0][0]);
+        }
+
         /// <summary>Opens the stored order on 65211, sets its status to closed (L) and presses button 1; the client's answer (its boxes with it). Closes the form.</summary>
         internal static string CloseByItsStatus(ClientConsole client, string docEntry)
         {
@@ -297,9 +304,7 @@ namespace AddOnServices.Tests
         {
             string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
             myClient.Send("close " + AddOnTheForm(product, "R"));
-            string docEntry;
-            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
-                docEntry = Convert.ToString(tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product).Rows[0][0]);
+            string docEntry = StoredOrderOf(product);
             string form = Regex.Match(myClient.Send("record 65211 " + docEntry), @"opened (F_\d+)").Groups[1].Value;
             myClient.Send("menu 1284"); // the client's question is answered Yes
             myClient.Send("close " + form);
@@ -316,9 +321,7 @@ namespace AddOnServices.Tests
         public void OrderClosedByItsStatusWithAnOpenOperationIsAskedAbout()
         {
             string product = AddMilestoneOrderOnTheForm();
-            string docEntry, answer;
-            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
-                docEntry = Convert.ToString(tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product).Rows[0][0]);
+            string docEntry = StoredOrderOf(product), answer;
             myClient.BoxAnswer = 2;
             try { answer = CloseByItsStatus(myClient, docEntry); }
             finally { myClient.BoxAnswer = 1; }
@@ -449,9 +452,7 @@ namespace AddOnServices.Tests
         public void OrderClosedByItsStatusIsAskedAboutItsFailedPDCBookingsOnly()
         {
             string product = AddMilestoneOrderOnTheForm();
-            string docEntry;
-            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
-                docEntry = Convert.ToString(tx.Query("SELECT DocEntry FROM OWOR WHERE ItemCode = @p", "@p", product).Rows[0][0]);
+            string docEntry = StoredOrderOf(product);
             PDCOrder order = new PDCOrder(myParams, int.Parse(docEntry));
             string[] answers = new string[2];
             myClient.BoxAnswer = 2;
