@@ -50,14 +50,19 @@ namespace BxPPSBLLModules
 
         /// <summary>
         /// Stores the recommendations and top order line references of an MTO result under the
-        /// scenario (its open recommendations are replaced); the scenario's absolute entry, or 0
-        /// when there is no such scenario.
+        /// scenario (its open recommendations are replaced, with the scenario's references to them);
+        /// the scenario's absolute entry, or 0 when there is no such scenario.
         /// </summary>
         internal int OrderRecommendationsCreateFromResult(BxDBConnectionParams dbParams, BxPPSDataSet.MRPScenarioRow scenario, BxPPSDataSet result, out BxPPSDataSet.OrderRecommendationDataTable created)
         {
             created = new BxPPSDataSet.OrderRecommendationDataTable();
             if (scenario == null)
                 return 0;
+            BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable referenceTable = BxPPSDataSet.Me.OrderRecomTopOrderLinesReference;
+            BxPPSDataSet.OrderRecommendationDataTable recommendationTable = BxPPSDataSet.Me.OrderRecommendation;
+            ExecuteStatement(dbParams, "DELETE FROM " + Q(referenceTable) + " WHERE " + Q(referenceTable.MTOScenarioColumn) + " = @0 AND " + Q(referenceTable.RecommendationDocEntryColumn)
+                + " IN (SELECT " + Q(recommendationTable.DocEntrySBOColumn) + " FROM " + Q(recommendationTable) + " WHERE " + Q(recommendationTable.ObjAbsSBOColumn) + " = @1 AND "
+                + Q(recommendationTable.StatusSBOColumn) + " = @2)", scenario.MRPScenarioCodeSBO, scenario.AbsoluteEntrySBO, "O");
             DeleteOpenRecommendations(dbParams, scenario.AbsoluteEntrySBO);
             BxPPSDataSet.OrderRecommendationDataTable recommendations = created;
             BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable references = new BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable();
