@@ -118,6 +118,23 @@ namespace AddOnServices.Tests
                 .Cast<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow>().Select(r => quantities[r.RecommendationDocEntry].ToString("0") + " " + r.TopSalesOrderDocEntry).OrderBy(r => r));
         }
 
+        /// <summary>Planned again under its used name with another order, the scenario's references name only that run's recommendation and order.</summary>
+        [Fact]
+        public void ScenarioPlannedAgainUnderItsNameReferencesOnlyTheNewRun()
+        {
+            AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
+            AddSalesOrder(new DateTime(2031, 3, 10), 2);
+            AddSalesOrder(new DateTime(2031, 3, 11), 3);
+            PlanPickedLines(2);
+            int third = AddSalesOrder(new DateTime(2031, 3, 1), 8); // due first, so the first line loaded
+            PlanPickedLines(1);
+
+            int scenario = myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).AbsoluteEntrySBO;
+            int recommendation = myApp.BusinessTransactions.OrderRecommendations_QueryByScenario(myApp.DBConnectionParams, scenario, true).Cast<BxPPSDataSet.OrderRecommendationRow>().Single().DocEntrySBO;
+            Assert.Equal(new[] { recommendation + " " + third }, myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, myKey)
+                .Cast<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow>().Select(r => r.RecommendationDocEntry + " " + r.TopSalesOrderDocEntry));
+        }
+
         /// <summary>Picks the first lines loaded for the item on the picker (BxMTOScn) and plans them (OK) into the scenario named as the item; closes the report it opens.</summary>
         private void PlanPickedLines(int lines)
         {
