@@ -213,8 +213,9 @@ namespace BxPPSBLLModules
         /// <summary>
         /// Undoes the booking: it is marked undone (by the user, now, with the comment) and an
         /// adjusting booking with the negated quantities and durations is stored and posted, which
-        /// takes its inventory transactions back. False when the booking is not found, already
-        /// undone, or the adjusting posting fails.
+        /// takes its inventory transactions back; a booking never posted (its posting failed or not
+        /// made yet) is done with, as its adjusting booking: neither is posted. False when the
+        /// booking is not found, already undone, or the adjusting posting fails.
         /// </summary>
         public bool PDCBookingUndo(BxDBConnectionParams dbParams, string bookingCode, int userKey, string comment, out string adjustingBookingCode)
         {
@@ -276,7 +277,7 @@ namespace BxPPSBLLModules
             bool done = !wasPosted || PDCBookingProcess(dbParams, adjusting, ref message, null, 1, 0);
             if (!wasPosted)
             {
-                adjusting.InventoryProcessState = BxPPSDataSet.VVPDCProcessStateEnum.NoInventoryTransacted;
+                booking.InventoryProcessState = adjusting.InventoryProcessState = BxPPSDataSet.VVPDCProcessStateEnum.NoInventoryTransacted;
                 InTransaction(dbParams, tx => Save(tx, table));
             }
             ProdOrderOperationRecalculateStatistics(dbParams, booking.ProductionOrderOperationID, true, true);
