@@ -143,11 +143,11 @@ namespace AddOnServices.Tests
         }
 
         /// <summary>Selects the booking's row in the listed bookings (grid rows from 0).</summary>
-        private void Select(string form, string code)
+        internal static void Select(ClientConsole client, string form, string code)
         {
-            string row = Regex.Match(myClient.Send("rows " + form + " GRDPDCBOOK"), "^(\\d+) \\| " + Regex.Escape(code) + " \\|", RegexOptions.Multiline).Groups[1].Value;
+            string row = Regex.Match(client.Send("rows " + form + " GRDPDCBOOK"), "^(\\d+) \\| " + Regex.Escape(code) + " \\|", RegexOptions.Multiline).Groups[1].Value;
             Assert.NotEqual("", row);
-            myClient.Send("select " + form + " GRDPDCBOOK " + row);
+            client.Send("select " + form + " GRDPDCBOOK " + row);
         }
 
         /// <summary>
@@ -169,14 +169,14 @@ namespace AddOnServices.Tests
             // each booking shows its order's product
             Assert.Matches("(?m)^\\d+ \\| " + edited + " \\|.*\\| BIKE \\|", myClient.Send("rows " + form + " GRDPDCBOOK"));
             decimal booked = order.Booked();
-            Select(form, edited);
+            Select(myClient, form, edited);
             string edit = Regex.Match(myClient.Send("click " + form + " BXPPSMOD"), @"form opened: (\S+)").Groups[1].Value;
             myClient.Send("set " + edit + " CompletedQuantity 3");
             Assert.Contains(L.PDCBookingHasBeenChangedSuccessfully, myClient.Send("click " + edit + " 1"));
             Assert.Equal(3m, order.Module.PDCBookingGetByCode(myParams, edited).CompletedQuantity);
             Assert.Equal(booked += 1m, order.Booked());
 
-            Select(form, undone);
+            Select(myClient, form, undone);
             myClient.Send("click " + form + " BXPPSUNDO");
             Assert.True(order.Module.PDCBookingGetByCode(myParams, undone).IsUndone);
             Assert.Equal(booked - 1m, order.Booked());
@@ -185,7 +185,7 @@ namespace AddOnServices.Tests
             SAPbobsCOM.Items newItem = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
             newItem.ItemCode = item;
             Assert.Equal(0, newItem.Add());
-            Select(form, failed);
+            Select(myClient, form, failed);
             myClient.Send("click " + form + " BXPPSREDO");
             Assert.Equal(BxPPSDataSet.VVPDCProcessStateEnum.InventoryTransactionCreatedInSAP, order.Module.PDCBookingGetByCode(myParams, failed).InventoryProcessState);
             Assert.Equal(4m, PDCOrder.Posted(myParams, "OIGE", failed, item));

@@ -468,5 +468,36 @@ namespace AddOnServices.Tests
             Assert.DoesNotContain(L.PDCErrorProdOrder, answers[0]);
             Assert.Contains(L.PDCErrorProdOrder, answers[1]);
         }
+
+        /// <summary>A PDC booking whose posting failed (its material unknown) and that was undone on the PDC administration is done with: closing the order
+        /// by its status (answered No) is not asked about PDC errors, and Redo, the undone bookings listed and its material known by then, posts no goods issue for it.</summary>
+        [Fact]
+        public void FailedPDCBookingUndoneIsNotAskedAboutOnCloseNorRedone()
+        {
+            string product = AddMilestoneOrderOnTheForm();
+            string docEntry = StoredOrderOf(product), material = "X" + product, closing;
+            PDCOrder order = new PDCOrder(myParams, int.Parse(docEntry));
+            string failed = order.Post(1m, 1m, null, material, false);
+            myClient.AddOn.ServiceManager.ConfigService.PDCAllowUndo = true;
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_PDCAdministration());
+            myClient.Send("set " + form + " BXPPSPOF " + order.DocNum);
+            myClient.Send("set " + form + " BXPPSPOT " + order.DocNum);
+            myClient.Send("click " + form + " BXPPSRELOA");
+            PDCAdministrationJobTests.Select(myClient, form, failed);
+            myClient.Send("click " + form + " BXPPSUNDO");
+            myClient.BoxAnswer = 2;
+            try { closing = CloseByItsStatus(myClient, docEntry); }
+            finally { myClient.BoxAnswer = 1; }
+            SAPbobsCOM.Items item = (SAPbobsCOM.Items)BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+            item.ItemCode = material;
+            Assert.Equal(0, item.Add());
+            myClient.Send("click " + form + " BXPPSUNDON"); // Hide undone unticked
+            myClient.Send("click " + form + " BXPPSRELOA");
+            PDCAdministrationJobTests.Select(myClient, form, failed);
+            myClient.Send("click " + form + " BXPPSREDO");
+            myClient.Send("click " + form + " BXPPSCLOSE");
+            Assert.DoesNotContain(L.PDCErrorProdOrder, closing);
+            Assert.Equal(0m, PDCOrder.Posted(myParams, "OIGE", failed, material));
+        }
     }
 }
