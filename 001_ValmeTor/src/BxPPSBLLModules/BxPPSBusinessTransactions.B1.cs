@@ -346,6 +346,7 @@ namespace ValmeTor.BusinessServiceFramework
                 grouped.QuantitySBO = Math.Max(0m, grouped.QuantitySBO - reference.Quantity);
                 recommendations.AddOrderRecommendationRow(own);
                 reference.RecommendationDocEntry = own.DocEntrySBO;
+                reference.SetBackupRecommendationDocEntryNull();
                 reference.IsGrouped = false;
                 made++;
             }

@@ -148,7 +148,7 @@ namespace ValmeTor.BxPPSForms
 
             myPrimaryOrderRecommendationItem = item.AddLabeledEditText(BxPPSLocalization.L.PrimaryOrderRecommendation, UID_PrimaryOrderRecommendation, 0u, BxLinkedObject.Undefined, UID_PrimaryOrderRecommendation, null, BxDataType.NUMERIC, 11);
 
-            myPrimaryOrderTypeItem = item.AddLabeledComboBox(BxPPSLocalization.L.PrimaryOrderType, UID_PrimaryOrderType, 0u, BxLinkedObject.Undefined, UID_PrimaryOrderType, null, BxDataType.ALPHANUMERIC, 1);
+            myPrimaryOrderTypeItem = item.AddLabeledComboBox(BxPPSLocalization.L.PrimaryOrderType, UID_PrimaryOrderType, 0u, BxLinkedObject.Undefined, UID_PrimaryOrderType, null, BxDataType.ALPHANUMERIC, 10);
             myPrimaryOrderTypeItem.SetValidValues(VVMRPOrderType.Me, false);
 
             item = new BxItemBox(App, this, new BxLayoutConditions(2, false, 5, true)); // Right
