@@ -41,14 +41,14 @@ namespace AddOnServices.Tests
             }
         }
 
-        /// <summary>A sales order of C1000 with one line of the item in warehouse 01, due (header and line) on the date; its DocEntry.</summary>
-        private int AddSalesOrder(DateTime due, double quantity)
+        /// <summary>A sales order of C1000 (or the customer) with one line of the item (or the given one) in warehouse 01, due (header and line) on the date; its DocEntry.</summary>
+        private int AddSalesOrder(DateTime due, double quantity, string itemCode = null, string customer = "C1000")
         {
             SAPbobsCOM.Company company = myApp.DICompany._DICompany;
             SAPbobsCOM.Documents order = (SAPbobsCOM.Documents)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
-            order.CardCode = "C1000";
+            order.CardCode = customer;
             order.DocDueDate = due;
-            order.Lines.ItemCode = myKey;
+            order.Lines.ItemCode = itemCode ?? myKey;
             order.Lines.Quantity = quantity;
             order.Lines.WarehouseCode = "01";
             order.Lines.ShipDate = due;
@@ -133,6 +133,56 @@ namespace AddOnServices.Tests
             int recommendation = myApp.BusinessTransactions.OrderRecommendations_QueryByScenario(myApp.DBConnectionParams, scenario, true).Cast<BxPPSDataSet.OrderRecommendationRow>().Single().DocEntrySBO;
             Assert.Equal(new[] { recommendation + " " + third }, myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, myKey)
                 .Cast<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow>().Select(r => r.RecommendationDocEntry + " " + r.TopSalesOrderDocEntry));
+        }
+
+        /// <summary>
+        /// On the group form of the scenario's report (65217, "Group recommendations"), a ticked line of the primary's item joins it and one of
+        /// another item is refused; Group groups the item's two recommendations (4 and 2) into the primary, Ungroup gives them back their own.
+        /// </summary>
+        [Fact]
+        public void RecommendationsOfOneItemTickedOnTheGroupFormAreGroupedAndUngrouped()
+        {
+            string other = myKey + "B";
+            AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
+            AddMTOItem(myApp, other, 1000000 + new Random().Next(100000000));
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
+            {
+                tx.ExecuteSQL("INSERT INTO OCRD (CardCode, CardName) VALUES (@c, @c)", "@c", myKey);
+                tx.Commit();
+            }
+            AddSalesOrder(new DateTime(2031, 3, 1), 4, null, myKey);
+            AddSalesOrder(new DateTime(2031, 3, 10), 2, null, myKey);
+            AddSalesOrder(new DateTime(2031, 3, 5), 3, other, myKey);
+            string picker = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLPicker());
+            myClient.Send("set " + picker + " MTOScnro " + myKey);
+            myClient.Send("set " + picker + " FLTCustCod " + myKey);
+            myClient.Send("click " + picker + " BTLoadSOs");
+            for (int row = 0; row < 3; row++)
+                myClient.Send("setcell " + picker + " SOLGrid SelectedTrans " + row + " Y");
+            string report = Regex.Match(myClient.Send("click " + picker + " 1"), @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value;
+            string form = Regex.Match(myClient.Send("click " + report + " BXMTOGRPB"), @"form opened: (\S+) \(type BXMTOGRP\)").Groups[1].Value;
+            int scenario = myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).AbsoluteEntrySBO;
+            Func<string> state = () => // each line's quantity and its recommendation's
+            {
+                Dictionary<int, decimal> quantities = myApp.BusinessTransactions.OrderRecommendations_QueryByScenario(myApp.DBConnectionParams, scenario, false)
+                    .Cast<BxPPSDataSet.OrderRecommendationRow>().ToDictionary(r => r.DocEntrySBO, r => r.QuantitySBO);
+                List<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow> references = myApp.BusinessTransactions.SOLReferences_QueryByMRPScenario(myApp.DBConnectionParams, myKey).Cast<BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow>().ToList();
+                return string.Join(", ", references.Select(r => (r.ItemCode == other ? "other " : "") + r.Quantity.ToString("0") + "/" + quantities[r.RecommendationDocEntry].ToString("0")).OrderBy(r => r))
+                    + ", grouped " + references.Count(r => r.IsGrouped);
+            };
+
+            myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 0 Y"); // the primary: the item's first line
+            Assert.Contains("[smt_Error]: " + L.TheItemOfTheSelectedRowIsDifferentFromTheItemOfThePrimaryOrderRecommendationFormat(other, 2, myKey),
+                myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 2 Y"));
+            myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 1 Y");
+            myClient.Send("click " + form + " BtGrp");
+            Assert.Equal("2/6, 4/6, other 3/3, grouped 1", state());
+            myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 0 Y");
+            myClient.Send("click " + form + " BtUnGrp");
+            Assert.Equal("2/2, 4/4, other 3/3, grouped 0", state());
+            Assert.Equal(3, Regex.Matches(myClient.Send("rows " + form + " GrdGroup"), @"^\d+ \|", RegexOptions.Multiline).Count); // the ungrouped line is listed again
+            myClient.Send("close " + form);
+            myClient.Send("close " + report);
         }
 
         /// <summary>Picks the first lines loaded for the item on the picker (BxMTOScn) and plans them (OK) into the scenario named as the item; closes the report it opens.</summary>
