@@ -266,6 +266,40 @@ namespace AddOnServices.Tests
             Assert.DoesNotContain("message box", myClient.Send("close " + results));
         }
 
+        /// <summary>The wizard's BX run with "Show log" (BXPPSShLg) ticked shows after its results the detailed summary report
+        /// (Rpt_MRPSummaryDetailed) with the run's resource plan: the sales order's demand of the product and its recommendation.</summary>
+        [Fact]
+        public void RunWithShowLogShowsTheDetailedSummaryReportWithTheRunsRows()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myClient.AddOn.ServiceManager.GetNextSequence());
+            string scenario = "G" + myProducts.Planning.Key;
+            AddSalesOrderAndScenario(myModule, product, 2, null);
+            string form = System.Text.RegularExpressions.Regex.Match(myClient.Send("menu 4370"), @"form opened: (F_\d+)").Groups[1].Value;
+            foreach (string value in new[] { "6 " + scenario, "10 " + DateTime.Today.ToString("yyyyMMdd"), "11 " + DateTime.Today.AddDays(60).ToString("yyyyMMdd"), "ItmFrom " + product, "ItmTo " + product })
+                myClient.Send("set " + form + " " + value);
+            myClient.Send("click " + form + " BXPPSShLg");
+            myClient.Send("click " + form + " 77");
+            // what the wizard's Run does after its licence check (SBOFrm_MRPWizard.StartAdvancedMRP): reads the box, closes the wizard, runs
+            bool showLog = myClient.Run(() => ((SAPbouiCOM.CheckBox)myClient.AddOn.SBOApplication.Forms.Item(form).Items.Item("BXPPSShLg").Specific).Checked);
+            myClient.Send("close " + form);
+            string before = myClient.Send("status");
+            myClient.Run(() => { myClient.AddOn.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenarioProgressBar(myClient.AddOn, scenario, showLog); return 0; });
+            string results = null, status = null;
+            HostWithAddOn.Wait(() =>
+            {
+                try { results = System.Text.RegularExpressions.Regex.Match(myClient.Send("forms", 10), @"BXPMRP3_\d+").Value; status = myClient.Send("status", 10); }
+                catch (TimeoutException) { } // the run goes on on a thread of its own: its results form, then the report's file in the status bar (or its error)
+                return !string.IsNullOrEmpty(results) && status != null && status != before && System.Text.RegularExpressions.Regex.IsMatch(status, @"MRPSumD_|\[smt_Error\]");
+            }, 90, "no results form and report");
+            myClient.Send("close " + results);
+            Assert.Contains("MRPSumD_", status);
+            var report = new System.Data.DataSet();
+            report.ReadXml(System.Text.RegularExpressions.Regex.Match(status, @"\[smt_Success\]: (\S+\.xml)").Groups[1].Value);
+            var rows = report.Tables["MRPResourcePlan"].Rows.Cast<System.Data.DataRow>();
+            Assert.All(rows, r => Assert.Equal(scenario, r["ScenarioCode"]));
+            Assert.Equal(new[] { -2m, 2m }, rows.Where(r => (string)r["ResourceCode"] == product && Convert.ToDecimal(r["DeltaQuantity"]) != 0).Select(r => Convert.ToDecimal(r["DeltaQuantity"])));
+        }
+
         /// <summary>The MRP wizard's BX run first offers to repair the open orders not made by the add-on: the released
         /// and planned ones it keeps from ProdOrdersNonBX (SBOFrm_MRPWizard.StartAdvancedMRP).</summary>
         [Fact]
