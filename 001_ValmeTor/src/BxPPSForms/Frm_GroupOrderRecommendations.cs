@@ -799,7 +799,7 @@ namespace ValmeTor.BxPPSForms
                             }
                             else
                             {
-                                // After the click the checkbox already holds its new value. With
+                                // The checkbox toggles on the press that follows the click. With
                                 // no primary yet, the clicked row becomes the primary: its values
                                 // fill the header, the count starts at 1 and the total starts at
                                 // its quantity. Primary 0 is the "no primary" marker that
@@ -820,11 +820,11 @@ namespace ValmeTor.BxPPSForms
                                 }
                                 else
                                 {
-                                    // isSelected is the state after the toggle, so true adds the
-                                    // row and false subtracts it. For example, with a total of 10
-                                    // and a row of 4, checking gives 14 and unchecking it again
-                                    // gives 10.
-                                    bool isSelected = GetValueBool(BxPPSDataSet.Me.OrderRecomTopOrderLinesReference.IsSelectedTransColumn, eventData.Row);
+                                    // isSelected is the state after the toggle, the opposite of the
+                                    // cell's value here, so true adds the row and false subtracts it.
+                                    // For example, with a total of 10 and a row of 4, checking gives
+                                    // 14 and unchecking it again gives 10.
+                                    bool isSelected = !GetValueBool(BxPPSDataSet.Me.OrderRecomTopOrderLinesReference.IsSelectedTransColumn, eventData.Row);
                                     decimal quantity = GetValueDecimal(BxPPSDataSet.Me.OrderRecomTopOrderLinesReference.QuantityColumn, eventData.Row);
                                     ContainerForm.AddOrSubstractQuantity(isSelected, quantity);
                                 }
