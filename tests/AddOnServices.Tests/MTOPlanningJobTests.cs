@@ -175,6 +175,7 @@ namespace AddOnServices.Tests
             Assert.Contains("[smt_Error]: " + L.TheItemOfTheSelectedRowIsDifferentFromTheItemOfThePrimaryOrderRecommendationFormat(other, 2, myKey),
                 myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 2 Y"));
             myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 1 Y");
+            Assert.Matches(@"TotSel .* = '2'[\s\S]*TotQty .* = '6'", myClient.Send("items " + form)); // the row joins the primary's count and quantity
             myClient.Send("click " + form + " BtGrp");
             Assert.Equal("2/6, 4/6, other 3/3, grouped 1", state());
             myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 0 Y");
