@@ -186,11 +186,11 @@ namespace ValmeTor.BusinessServiceFramework
             table.AcceptChanges();
             return table;
         }
-        /// <summary>The references of the MTO scenario that can be grouped: those with a recommendation, not grouped yet.</summary>
+        /// <summary>The references of the MTO scenario that have a recommendation, group members too (the group form hides them unless its box shows them).</summary>
         public BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable SOLReferences_QueryForGrouping(BxDBConnectionParams dbParams, string scenarioCode)
         {
             BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable table = new BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable();
-            string where = Q(table.MTOScenarioColumn) + " = @0 AND COALESCE(" + Q(table.RecommendationDocEntryColumn) + ", 0) > 0 AND COALESCE(" + Q(table.IsGroupedColumn) + ", 'N') <> 'Y'";
+            string where = Q(table.MTOScenarioColumn) + " = @0 AND COALESCE(" + Q(table.RecommendationDocEntryColumn) + ", 0) > 0";
             return Module(dbParams).FillWhere(dbParams, table, where, Q(table.ItemCodeColumn) + ", " + Q(table.ReleaseDateColumn), scenarioCode);
         }
 
