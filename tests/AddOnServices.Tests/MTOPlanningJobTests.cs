@@ -178,6 +178,10 @@ namespace AddOnServices.Tests
             Assert.Matches(@"TotSel .* = '2'[\s\S]*TotQty .* = '6'", myClient.Send("items " + form)); // the row joins the primary's count and quantity
             myClient.Send("click " + form + " BtGrp");
             Assert.Equal("2/6, 4/6, other 3/3, grouped 1", state());
+            myClient.Send("click " + form + " ShwGrMem"); // ticked, the grid lists the group's member too; unticked, hides it again
+            Assert.Equal(3, Regex.Matches(myClient.Send("rows " + form + " GrdGroup"), @"^\d+ \|", RegexOptions.Multiline).Count);
+            myClient.Send("click " + form + " ShwGrMem");
+            Assert.Equal(2, Regex.Matches(myClient.Send("rows " + form + " GrdGroup"), @"^\d+ \|", RegexOptions.Multiline).Count);
             myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 0 Y");
             myClient.Send("click " + form + " BtUnGrp");
             Assert.Equal("2/2, 4/4, other 3/3, grouped 0", state());
