@@ -123,8 +123,9 @@ namespace BxPPSBLLModules
 
         /// <summary>
         /// Groups the recommendations of the references under the primary one: its quantity grows
-        /// by theirs, they are removed, and their references point to the primary (keeping their
-        /// own entry as backup); the number of recommendations grouped in.
+        /// by theirs, it takes the due, begin and release dates of the earliest due of them, they are
+        /// removed, and their references point to the primary (keeping their own entry as backup);
+        /// the number of recommendations grouped in.
         /// </summary>
         internal int GroupRecommendations(BxDBConnectionParams dbParams, IEnumerable<int> referenceRecommendationEntries, int primaryDocEntry)
         {
@@ -144,7 +145,8 @@ namespace BxPPSBLLModules
                 {
                     primary.QuantitySBO += other.QuantitySBO;
                     if (!other.IsNull("DueDateSBO") && (primary.IsNull("DueDateSBO") || other.DueDateSBO < primary.DueDateSBO))
-                        primary.DueDateSBO = other.DueDateSBO;
+                        foreach (string column in new[] { "DueDateSBO", "DueTime", "BeginDate", "BeginTime", "ReleasDateSBO" })
+                            primary[column] = other[column];
                     other.Delete();
                 }
                 foreach (BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow reference in references)
@@ -319,7 +321,9 @@ namespace ValmeTor.BusinessServiceFramework
         /// <summary>
         /// Ungroups the recommendations: each reference grouped into one of them gets a
         /// recommendation of its own again (of its quantity, made by the user), the grouped one
-        /// keeps the rest; the number of recommendations made.
+        /// keeps the rest; each, the grouped one included, is due on its own reference's scheduled
+        /// date again, begun and released as long before it as the grouped one was; the number of
+        /// recommendations made.
         /// </summary>
         public int SOLReferences_UngroupRecommendations(BxDBConnectionParams dbParams, List<int> docEntries, int scenarioAbsoluteEntry, int userKey)
         {
@@ -327,7 +331,7 @@ namespace ValmeTor.BusinessServiceFramework
             BxPPSDataSet.OrderRecommendationDataTable recommendations = new BxPPSDataSet.OrderRecommendationDataTable();
             BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable references = new BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable();
             module.FillWhere(dbParams, recommendations, recommendations.DocEntrySBOColumn.QDBColumnName() + " IN (@0)", null, docEntries);
-            module.FillWhere(dbParams, references, references.RecommendationDocEntryColumn.QDBColumnName() + " IN (@0) AND " + references.IsGroupedColumn.QDBColumnName() + " = 'Y'", null, docEntries);
+            module.FillWhere(dbParams, references, references.RecommendationDocEntryColumn.QDBColumnName() + " IN (@0)", null, docEntries);
             int next = Convert.ToInt32(module.ScalarValue(dbParams, "SELECT COALESCE(MAX(" + recommendations.DocEntrySBOColumn.QDBColumnName() + "), 0) + 1 FROM " + recommendations.QDBTableName()));
             int made = 0;
             foreach (BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow reference in references)
@@ -335,14 +339,18 @@ namespace ValmeTor.BusinessServiceFramework
                 BxPPSDataSet.OrderRecommendationRow grouped = recommendations.FindByDocEntrySBO(reference.RecommendationDocEntry);
                 if (grouped == null)
                     continue;
+                if (reference.IsIsGroupedNull() || !reference.IsGrouped) // the grouped one's own line
+                {
+                    DueOnScheduledDate(grouped, reference);
+                    continue;
+                }
                 BxPPSDataSet.OrderRecommendationRow own = recommendations.NewOrderRecommendationRow();
                 own.ItemArray = grouped.ItemArray;
                 own.DocEntrySBO = next++;
                 own.ObjAbsSBO = scenarioAbsoluteEntry;
                 own.QuantitySBO = reference.Quantity;
                 own["UserSignSBO"] = userKey;
-                if (!reference.IsNull("ScheduledDate"))
-                    own.DueDateSBO = reference.ScheduledDate;
+                DueOnScheduledDate(own, reference);
                 grouped.QuantitySBO = Math.Max(0m, grouped.QuantitySBO - reference.Quantity);
                 recommendations.AddOrderRecommendationRow(own);
                 reference.RecommendationDocEntry = own.DocEntrySBO;
@@ -352,6 +360,18 @@ namespace ValmeTor.BusinessServiceFramework
             }
             module.SaveAll(dbParams, recommendations, references);
             return made;
+        }
+
+        /// <summary>The recommendation is due on the reference's scheduled date (when it has one), its begin and release dates moved as far.</summary>
+        private static void DueOnScheduledDate(BxPPSDataSet.OrderRecommendationRow recommendation, BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow reference)
+        {
+            if (reference.IsNull("ScheduledDate"))
+                return;
+            TimeSpan moved = reference.ScheduledDate - (recommendation.IsNull("DueDateSBO") ? reference.ScheduledDate : recommendation.DueDateSBO);
+            foreach (string column in new[] { "BeginDate", "ReleasDateSBO" })
+                if (!recommendation.IsNull(column))
+                    recommendation[column] = ((DateTime)recommendation[column]).Add(moved);
+            recommendation.DueDateSBO = reference.ScheduledDate;
         }
 
         #endregion
