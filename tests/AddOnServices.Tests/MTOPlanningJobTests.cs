@@ -137,7 +137,8 @@ namespace AddOnServices.Tests
 
         /// <summary>
         /// On the group form of the scenario's report (65217, "Group recommendations"), a ticked line of the primary's item joins it and one of
-        /// another item is refused; Group groups the item's two recommendations (4 and 2) into the primary, Ungroup gives them back their own.
+        /// another item is refused; Group groups the item's two recommendations (4 and 2) into the primary (of the later line), due, begun and released
+        /// as the earlier one's, and Ungroup gives them back their own, each due on its own line's date.
         /// </summary>
         [Fact]
         public void RecommendationsOfOneItemTickedOnTheGroupFormAreGroupedAndUngrouped()
@@ -148,6 +149,7 @@ namespace AddOnServices.Tests
             using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
             {
                 tx.ExecuteSQL("INSERT INTO OCRD (CardCode, CardName) VALUES (@c, @c)", "@c", myKey);
+                tx.ExecuteSQL("UPDATE OITM SET LeadTime = 2 WHERE ItemCode = @i", "@i", myKey);
                 tx.Commit();
             }
             AddSalesOrder(new DateTime(2031, 3, 1), 4, null, myKey);
@@ -170,17 +172,22 @@ namespace AddOnServices.Tests
                 return string.Join(", ", references.Select(r => (r.ItemCode == other ? "other " : "") + r.Quantity.ToString("0") + "/" + quantities[r.RecommendationDocEntry].ToString("0")).OrderBy(r => r))
                     + ", grouped " + references.Count(r => r.IsGrouped);
             };
+            Func<string> dates = () => string.Join(", ", myApp.BusinessTransactions.OrderRecommendations_QueryByScenario(myApp.DBConnectionParams, scenario, false).Cast<BxPPSDataSet.OrderRecommendationRow>()
+                .Where(r => r.ItemCodeSBO == myKey).OrderBy(r => r.DueDateSBO).Select(r => r.QuantitySBO.ToString("0") + " due " + r.DueDateSBO.ToString("MMdd") + " begins " + r.BeginDate.ToString("MMdd") + " released " + r.ReleasDateSBO.ToString("MMdd")));
+            Assert.Equal("4 due 0301 begins 0301 released 0227, 2 due 0310 begins 0310 released 0306", dates()); // planned with the item's lead time of two work days
 
-            myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 0 Y"); // the primary: the item's first line
+            myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 1 Y"); // the primary: the item's later line
             Assert.Contains("[smt_Error]: " + L.TheItemOfTheSelectedRowIsDifferentFromTheItemOfThePrimaryOrderRecommendationFormat(other, 2, myKey),
                 myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 2 Y"));
-            myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 1 Y");
+            myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 0 Y");
             Assert.Matches(@"TotSel .* = '2'[\s\S]*TotQty .* = '6'", myClient.Send("items " + form)); // the row joins the primary's count and quantity
             myClient.Send("click " + form + " BtGrp");
             Assert.Equal("2/6, 4/6, other 3/3, grouped 1", state());
+            Assert.Equal("6 due 0301 begins 0301 released 0227", dates()); // the later primary takes the dates of the earliest line's recommendation
             myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 0 Y");
             myClient.Send("click " + form + " BtUnGrp");
             Assert.Equal("2/2, 4/4, other 3/3, grouped 0", state());
+            Assert.Equal("4 due 0301 begins 0301 released 0227, 2 due 0310 begins 0310 released 0308", dates()); // each due on its line's date, begun and released as long before it as the group was
             Assert.Equal(3, Regex.Matches(myClient.Send("rows " + form + " GrdGroup"), @"^\d+ \|", RegexOptions.Multiline).Count); // the ungrouped line is listed again
             myClient.Send("close " + form);
             myClient.Send("close " + report);
