@@ -138,7 +138,7 @@ namespace AddOnServices.Tests
         /// <summary>
         /// On the group form of the scenario's report (65217, "Group recommendations"), a ticked line of the primary's item joins it and one of
         /// another item is refused; Group groups the item's two recommendations (4 and 2) into the primary (of the later line), due, begun and released
-        /// as the earlier one's, and Ungroup gives them back their own, each due on its own line's date.
+        /// as the earlier one's ("Show group members" lists the member), and Ungroup gives them back their own, each due on its own line's date.
         /// </summary>
         [Fact]
         public void RecommendationsOfOneItemTickedOnTheGroupFormAreGroupedAndUngrouped()
@@ -174,6 +174,7 @@ namespace AddOnServices.Tests
             };
             Func<string> dates = () => string.Join(", ", myApp.BusinessTransactions.OrderRecommendations_QueryByScenario(myApp.DBConnectionParams, scenario, false).Cast<BxPPSDataSet.OrderRecommendationRow>()
                 .Where(r => r.ItemCodeSBO == myKey).OrderBy(r => r.DueDateSBO).Select(r => r.QuantitySBO.ToString("0") + " due " + r.DueDateSBO.ToString("MMdd") + " begins " + r.BeginDate.ToString("MMdd") + " released " + r.ReleasDateSBO.ToString("MMdd")));
+            Func<int> listed = () => Regex.Matches(myClient.Send("rows " + form + " GrdGroup"), @"^\d+ \|", RegexOptions.Multiline).Count; // the grid's rows
             Assert.Equal("4 due 0301 begins 0301 released 0227, 2 due 0310 begins 0310 released 0306", dates()); // planned with the item's lead time of two work days
 
             myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 1 Y"); // the primary: the item's later line
@@ -185,14 +186,14 @@ namespace AddOnServices.Tests
             Assert.Equal("2/6, 4/6, other 3/3, grouped 1", state());
             Assert.Equal("6 due 0301 begins 0301 released 0227", dates()); // the later primary takes the dates of the earliest line's recommendation
             myClient.Send("click " + form + " ShwGrMem"); // ticked, the grid lists the group's member too; unticked, hides it again
-            Assert.Equal(3, Regex.Matches(myClient.Send("rows " + form + " GrdGroup"), @"^\d+ \|", RegexOptions.Multiline).Count);
+            Assert.Equal(3, listed());
             myClient.Send("click " + form + " ShwGrMem");
-            Assert.Equal(2, Regex.Matches(myClient.Send("rows " + form + " GrdGroup"), @"^\d+ \|", RegexOptions.Multiline).Count);
+            Assert.Equal(2, listed());
             myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 0 Y");
             myClient.Send("click " + form + " BtUnGrp");
             Assert.Equal("2/2, 4/4, other 3/3, grouped 0", state());
             Assert.Equal("4 due 0301 begins 0301 released 0227, 2 due 0310 begins 0310 released 0308", dates()); // each due on its line's date, begun and released as long before it as the group was
-            Assert.Equal(3, Regex.Matches(myClient.Send("rows " + form + " GrdGroup"), @"^\d+ \|", RegexOptions.Multiline).Count); // the ungrouped line is listed again
+            Assert.Equal(3, listed()); // the ungrouped line is listed again
             myClient.Send("close " + form);
             myClient.Send("close " + report);
         }
