@@ -109,6 +109,8 @@ namespace BxPPSBLLModules
                         row["UoM"] = recommendation["UOMSBO"];
                         row["Warehouse"] = recommendation["WarehouseSBO"];
                         row["ScheduledDate"] = recommendation["DueDateSBO"];
+                        row["BeginDate"] = recommendation["BeginDate"];
+                        row["ReleaseDate"] = recommendation["ReleasDateSBO"];
                         recommendation["TopOrderDocLine"] = row["TopOrderDocLine"];
                     }
                     if (!row.IsNull("TopSalesOrderDocEntry") || !row.IsNull("TopSalesQuotationDocEntry"))
@@ -322,7 +324,7 @@ namespace ValmeTor.BusinessServiceFramework
         /// Ungroups the recommendations: each reference grouped into one of them gets a
         /// recommendation of its own again (of its quantity, made by the user), the grouped one
         /// keeps the rest; each, the grouped one included, is due on its own reference's scheduled
-        /// date again, begun and released as long before it as the grouped one was; the number of
+        /// date again, begun and released on the reference's dates as it was planned; the number of
         /// recommendations made.
         /// </summary>
         public int SOLReferences_UngroupRecommendations(BxDBConnectionParams dbParams, List<int> docEntries, int scenarioAbsoluteEntry, int userKey)
@@ -362,15 +364,20 @@ namespace ValmeTor.BusinessServiceFramework
             return made;
         }
 
-        /// <summary>The recommendation is due on the reference's scheduled date (when it has one), its begin and release dates moved as far.</summary>
+        /// <summary>
+        /// The recommendation is due on the reference's scheduled date (when it has one) and begins and is released on the
+        /// reference's dates as planned; without those, its begin and release dates are moved as far as its due date.
+        /// </summary>
         private static void DueOnScheduledDate(BxPPSDataSet.OrderRecommendationRow recommendation, BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow reference)
         {
             if (reference.IsNull("ScheduledDate"))
                 return;
             TimeSpan moved = reference.ScheduledDate - (recommendation.IsNull("DueDateSBO") ? reference.ScheduledDate : recommendation.DueDateSBO);
-            foreach (string column in new[] { "BeginDate", "ReleasDateSBO" })
-                if (!recommendation.IsNull(column))
-                    recommendation[column] = ((DateTime)recommendation[column]).Add(moved);
+            foreach (string[] column in new[] { new[] { "BeginDate", "BeginDate" }, new[] { "ReleasDateSBO", "ReleaseDate" } })
+                if (!reference.IsNull(column[1]))
+                    recommendation[column[0]] = reference[column[1]];
+                else if (!recommendation.IsNull(column[0]))
+                    recommendation[column[0]] = ((DateTime)recommendation[column[0]]).Add(moved);
             recommendation.DueDateSBO = reference.ScheduledDate;
         }
 
