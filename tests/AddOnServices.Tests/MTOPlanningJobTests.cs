@@ -138,7 +138,7 @@ namespace AddOnServices.Tests
         /// <summary>
         /// On the group form of the scenario's report (65217, "Group recommendations"), a ticked line of the primary's item joins it and one of
         /// another item is refused; Group groups the item's two recommendations (4 and 2) into the primary (of the later line), due, begun and released
-        /// as the earlier one's ("Show group members" lists the member), and Ungroup gives them back their own, each due on its own line's date.
+        /// as the earlier one's ("Show group members" lists the member), and Ungroup gives them back their own, each due, begun and released on its own line's dates as planned.
         /// </summary>
         [Fact]
         public void RecommendationsOfOneItemTickedOnTheGroupFormAreGroupedAndUngrouped()
@@ -192,7 +192,7 @@ namespace AddOnServices.Tests
             myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 0 Y");
             myClient.Send("click " + form + " BtUnGrp");
             Assert.Equal("2/2, 4/4, other 3/3, grouped 0", state());
-            Assert.Equal("4 due 0301 begins 0301 released 0227, 2 due 0310 begins 0310 released 0308", dates()); // each due on its line's date, begun and released as long before it as the group was
+            Assert.Equal("4 due 0301 begins 0301 released 0227, 2 due 0310 begins 0310 released 0306", dates()); // each due, begun and released on its line's dates as planned
             Assert.Equal(3, listed()); // the ungrouped line is listed again
             myClient.Send("close " + form);
             myClient.Send("close " + report);
