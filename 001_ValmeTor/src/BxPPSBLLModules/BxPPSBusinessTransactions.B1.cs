@@ -364,21 +364,14 @@ namespace ValmeTor.BusinessServiceFramework
             return made;
         }
 
-        /// <summary>
-        /// The recommendation is due on the reference's scheduled date (when it has one) and begins and is released on the
-        /// reference's dates as planned; without those, its begin and release dates are moved as far as its due date.
-        /// </summary>
+        /// <summary>The recommendation is due on the reference's scheduled date (when it has one), begun and released on the reference's dates as planned.</summary>
         private static void DueOnScheduledDate(BxPPSDataSet.OrderRecommendationRow recommendation, BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow reference)
         {
             if (reference.IsNull("ScheduledDate"))
                 return;
-            TimeSpan moved = reference.ScheduledDate - (recommendation.IsNull("DueDateSBO") ? reference.ScheduledDate : recommendation.DueDateSBO);
-            foreach (string[] column in new[] { new[] { "BeginDate", "BeginDate" }, new[] { "ReleasDateSBO", "ReleaseDate" } })
-                if (!reference.IsNull(column[1]))
-                    recommendation[column[0]] = reference[column[1]];
-                else if (!recommendation.IsNull(column[0]))
-                    recommendation[column[0]] = ((DateTime)recommendation[column[0]]).Add(moved);
             recommendation.DueDateSBO = reference.ScheduledDate;
+            recommendation["BeginDate"] = reference["BeginDate"];
+            recommendation["ReleasDateSBO"] = reference["ReleaseDate"];
         }
 
         #endregion
