@@ -110,6 +110,7 @@ namespace BxPPSBLLModules
                         row["Warehouse"] = recommendation["WarehouseSBO"];
                         row["ScheduledDate"] = recommendation["DueDateSBO"];
                         row["BeginDate"] = recommendation["BeginDate"];
+                        row["BeginTime"] = recommendation["BeginTime"];
                         row["ReleaseDate"] = recommendation["ReleasDateSBO"];
                         recommendation["TopOrderDocLine"] = row["TopOrderDocLine"];
                     }
@@ -324,7 +325,7 @@ namespace ValmeTor.BusinessServiceFramework
         /// Ungroups the recommendations: each reference grouped into one of them gets a
         /// recommendation of its own again (of its quantity, made by the user), the grouped one
         /// keeps the rest; each, the grouped one included, is due on its own reference's scheduled
-        /// date again, begun and released on the reference's dates as it was planned; the number of
+        /// date again, begun and released on the reference's dates and time as it was planned; the number of
         /// recommendations made.
         /// </summary>
         public int SOLReferences_UngroupRecommendations(BxDBConnectionParams dbParams, List<int> docEntries, int scenarioAbsoluteEntry, int userKey)
@@ -364,13 +365,14 @@ namespace ValmeTor.BusinessServiceFramework
             return made;
         }
 
-        /// <summary>The recommendation is due on the reference's scheduled date (when it has one), begun and released on the reference's dates as planned.</summary>
+        /// <summary>The recommendation is due on the reference's scheduled date (when it has one), begun and released on the reference's dates (and begin time) as planned.</summary>
         private static void DueOnScheduledDate(BxPPSDataSet.OrderRecommendationRow recommendation, BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow reference)
         {
             if (reference.IsNull("ScheduledDate"))
                 return;
             recommendation.DueDateSBO = reference.ScheduledDate;
             recommendation["BeginDate"] = reference["BeginDate"];
+            recommendation["BeginTime"] = reference["BeginTime"];
             recommendation["ReleasDateSBO"] = reference["ReleaseDate"];
         }
 
