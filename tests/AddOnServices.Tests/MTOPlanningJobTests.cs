@@ -17,12 +17,14 @@ namespace AddOnServices.Tests
     {
         private readonly ValmeTor.ValmeTor myApp = new ValmeTor.ValmeTor();
         private readonly ClientConsole myClient;
+        private readonly ProductionOrderFixupJobTests myProducts;
         private readonly string myKey = "M" + Guid.NewGuid().ToString("N").Substring(0, 10);
 
         public MTOPlanningJobTests(CompanyDatabase db, ClientConsole client)
         {
             myApp.BrokerConnect(db.Params);
             myClient = client;
+            myProducts = new ProductionOrderFixupJobTests(db);
         }
 
         /// <summary>A made-to-order item (planned by MRP, or by its tree with planning "N") whose tree has a material and an assembly operation of one hour.</summary>
@@ -194,6 +196,43 @@ namespace AddOnServices.Tests
             Assert.Equal("2/2, 4/4, other 3/3, grouped 0", state());
             Assert.Equal("4 due 0301 begins 0301 released 0227, 2 due 0310 begins 0310 released 0306", dates()); // each due, begun and released on its line's dates as planned
             Assert.Equal(3, listed()); // the ungrouped line is listed again
+            myClient.Send("close " + form);
+            myClient.Send("close " + report);
+        }
+
+        /// <summary>Recommendations of a product whose operation (30 min a piece) fits a work center's shift begin at different times of the day; grouped on the
+        /// group form and ungrouped again, each begins at its own planned time again.</summary>
+        [Fact]
+        public void RecommendationsUngroupedOnTheGroupFormBeginAtTheirPlannedTimes()
+        {
+            string product = myProducts.AddProductWithRouting(myProducts.Planning.AddWorkCenterWithShifts(), myApp.ServiceManager.GetNextSequence());
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
+            {
+                tx.ExecuteSQL("UPDATE OITM SET PrcrmntMtd = 'M', PlanningSys = 'M', DfltWH = '01', U_BXPMTOPlanning = 'Y' WHERE ItemCode = @p", "@p", product);
+                tx.Commit();
+            }
+            AddSalesOrder(DateTime.Today.AddDays(20), 4, product);
+            AddSalesOrder(DateTime.Today.AddDays(30), 2, product);
+            string picker = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLPicker());
+            myClient.Send("set " + picker + " MTOScnro " + myKey);
+            myClient.Send("set " + picker + " FLTItmCd " + product);
+            myClient.Send("click " + picker + " BTLoadSOs");
+            for (int row = 0; row < 2; row++)
+                myClient.Send("setcell " + picker + " SOLGrid SelectedTrans " + row + " Y");
+            string report = Regex.Match(myClient.Send("click " + picker + " 1"), @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value;
+            string form = Regex.Match(myClient.Send("click " + report + " BXMTOGRPB"), @"form opened: (\S+) \(type BXMTOGRP\)").Groups[1].Value;
+            int scenario = myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).AbsoluteEntrySBO;
+            Func<string> begins = () => string.Join(", ", myApp.BusinessTransactions.OrderRecommendations_QueryByScenario(myApp.DBConnectionParams, scenario, false).Cast<BxPPSDataSet.OrderRecommendationRow>()
+                .OrderBy(r => r.DueDateSBO).Select(r => r.QuantitySBO.ToString("0") + " due " + r.DueDateSBO.ToString("MMdd") + " begins " + r.BeginDate.ToString("MMdd") + " " + r.BeginTime));
+            string planned = begins();
+            Assert.Contains("4 due " + DateTime.Today.AddDays(20).ToString("MMdd") + " begins " + DateTime.Today.AddDays(19).ToString("MMdd") + " 20:00", planned); // 2 hours before the shift's end
+
+            myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 1 Y"); // the later line is the primary
+            myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 0 Y");
+            myClient.Send("click " + form + " BtGrp");
+            myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 0 Y");
+            myClient.Send("click " + form + " BtUnGrp");
+            Assert.Equal(planned, begins());
             myClient.Send("close " + form);
             myClient.Send("close " + report);
         }
