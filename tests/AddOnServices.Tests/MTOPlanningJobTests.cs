@@ -94,7 +94,7 @@ namespace AddOnServices.Tests
             AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
             AddSalesOrder(new DateTime(2031, 3, 1), 2);
             AddSalesOrder(new DateTime(2031, 3, 10), 3);
-            PlanPickedLines(2);
+            myClient.Send("close " + PlanPickedLines(2));
 
             int scenario = myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).AbsoluteEntrySBO;
             Assert.Equal(new[] { "2 20310301", "3 20310310" }, myApp.BusinessTransactions.OrderRecommendations_QueryByScenario(myApp.DBConnectionParams, scenario, true)
@@ -111,7 +111,7 @@ namespace AddOnServices.Tests
         {
             AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
             List<string> expected = Enumerable.Range(1, 10).Select(q => q + " " + AddSalesOrder(new DateTime(2031, 3, 1), q)).ToList();
-            PlanPickedLines(10);
+            myClient.Send("close " + PlanPickedLines(10));
 
             int scenario = myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).AbsoluteEntrySBO;
             Dictionary<int, decimal> quantities = myApp.BusinessTransactions.OrderRecommendations_QueryByScenario(myApp.DBConnectionParams, scenario, true)
@@ -127,9 +127,9 @@ namespace AddOnServices.Tests
             AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
             AddSalesOrder(new DateTime(2031, 3, 10), 2);
             AddSalesOrder(new DateTime(2031, 3, 11), 3);
-            PlanPickedLines(2);
+            myClient.Send("close " + PlanPickedLines(2));
             int third = AddSalesOrder(new DateTime(2031, 3, 1), 8); // due first, so the first line loaded
-            PlanPickedLines(1);
+            myClient.Send("close " + PlanPickedLines(1));
 
             int scenario = myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).AbsoluteEntrySBO;
             int recommendation = myApp.BusinessTransactions.OrderRecommendations_QueryByScenario(myApp.DBConnectionParams, scenario, true).Cast<BxPPSDataSet.OrderRecommendationRow>().Single().DocEntrySBO;
@@ -157,13 +157,7 @@ namespace AddOnServices.Tests
             AddSalesOrder(new DateTime(2031, 3, 1), 4, null, myKey);
             AddSalesOrder(new DateTime(2031, 3, 10), 2, null, myKey);
             AddSalesOrder(new DateTime(2031, 3, 5), 3, other, myKey);
-            string picker = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLPicker());
-            myClient.Send("set " + picker + " MTOScnro " + myKey);
-            myClient.Send("set " + picker + " FLTCustCod " + myKey);
-            myClient.Send("click " + picker + " BTLoadSOs");
-            for (int row = 0; row < 3; row++)
-                myClient.Send("setcell " + picker + " SOLGrid SelectedTrans " + row + " Y");
-            string report = Regex.Match(myClient.Send("click " + picker + " 1"), @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value;
+            string report = PlanPickedLines(3, "FLTCustCod");
             string form = Regex.Match(myClient.Send("click " + report + " BXMTOGRPB"), @"form opened: (\S+) \(type BXMTOGRP\)").Groups[1].Value;
             int scenario = myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).AbsoluteEntrySBO;
             Func<string> state = () => // each line's quantity and its recommendation's
@@ -213,13 +207,7 @@ namespace AddOnServices.Tests
             }
             AddSalesOrder(DateTime.Today.AddDays(20), 4, product);
             AddSalesOrder(DateTime.Today.AddDays(30), 2, product);
-            string picker = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLPicker());
-            myClient.Send("set " + picker + " MTOScnro " + myKey);
-            myClient.Send("set " + picker + " FLTItmCd " + product);
-            myClient.Send("click " + picker + " BTLoadSOs");
-            for (int row = 0; row < 2; row++)
-                myClient.Send("setcell " + picker + " SOLGrid SelectedTrans " + row + " Y");
-            string report = Regex.Match(myClient.Send("click " + picker + " 1"), @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value;
+            string report = PlanPickedLines(2, "FLTItmCd", product);
             string form = Regex.Match(myClient.Send("click " + report + " BXMTOGRPB"), @"form opened: (\S+) \(type BXMTOGRP\)").Groups[1].Value;
             int scenario = myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).AbsoluteEntrySBO;
             Func<string> begins = () => string.Join(", ", myApp.BusinessTransactions.OrderRecommendations_QueryByScenario(myApp.DBConnectionParams, scenario, false).Cast<BxPPSDataSet.OrderRecommendationRow>()
@@ -237,16 +225,17 @@ namespace AddOnServices.Tests
             myClient.Send("close " + report);
         }
 
-        /// <summary>Picks the first lines loaded for the item on the picker (BxMTOScn) and plans them (OK) into the scenario named as the item; closes the report it opens.</summary>
-        private void PlanPickedLines(int lines)
+        /// <summary>Picks the first lines loaded on the picker (BxMTOScn) by its filter (the item's, unless another is given) for the value (the key, unless given)
+        /// and plans them (OK) into the scenario named as the key; the report it opens.</summary>
+        private string PlanPickedLines(int lines, string filter = "FLTItmCd", string value = null)
         {
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLPicker());
             myClient.Send("set " + form + " MTOScnro " + myKey);
-            myClient.Send("set " + form + " FLTItmCd " + myKey);
+            myClient.Send("set " + form + " " + filter + " " + (value ?? myKey));
             myClient.Send("click " + form + " BTLoadSOs");
             for (int row = 0; row < lines; row++)
                 myClient.Send("setcell " + form + " SOLGrid SelectedTrans " + row + " Y");
-            myClient.Send("close " + Regex.Match(myClient.Send("click " + form + " 1"), @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value);
+            return Regex.Match(myClient.Send("click " + form + " 1"), @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value;
         }
 
         /// <summary>The picker's line shows its status and its item's unit, procurement method (make), planning system (MRP) and lead time.</summary>
