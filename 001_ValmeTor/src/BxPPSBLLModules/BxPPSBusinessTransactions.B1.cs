@@ -99,7 +99,7 @@ namespace BxPPSBLLModules
                     if (top != null && top != source)
                         foreach (string column in new[] { "TopOrderType", "TopSalesOrderDocEntry", "TopSalesQuotationDocEntry", "TopProductionOrderDocEntry", "TopOrderDocNumber", "TopOrderDocLine", "CustomerRefNo" })
                             row[column] = top[column];
-                    // the reference is planned for its recommendation's due date; the top order line's due date is its delivery date;
+                    // the reference is planned for its recommendation's due date and time; the top order line's due date is its delivery date;
                     // the recommendation names the top order line it is made for (the quotation writes its MTO dates to that line)
                     BxPPSDataSet.OrderRecommendationRow recommendation = row.IsNull("RecommendationDocEntry") ? null : recommendations.FindByDocEntrySBO(row.RecommendationDocEntry);
                     if (recommendation != null)
@@ -109,6 +109,7 @@ namespace BxPPSBLLModules
                         row["UoM"] = recommendation["UOMSBO"];
                         row["Warehouse"] = recommendation["WarehouseSBO"];
                         row["ScheduledDate"] = recommendation["DueDateSBO"];
+                        row["ScheduledTime"] = Stored(row.Table.Columns["ScheduledTime"], recommendation["DueTime"]);
                         row["BeginDate"] = recommendation["BeginDate"];
                         row["BeginTime"] = recommendation["BeginTime"];
                         row["ReleaseDate"] = recommendation["ReleasDateSBO"];
@@ -126,7 +127,7 @@ namespace BxPPSBLLModules
 
         /// <summary>
         /// Groups the recommendations of the references under the primary one: its quantity grows
-        /// by theirs, it takes the due, begin and release dates of the earliest due of them, they are
+        /// by theirs, it takes the due, begin and release dates of the earliest due of them (by date and time), they are
         /// removed, and their references point to the primary (keeping their own entry as backup);
         /// the number of recommendations grouped in.
         /// </summary>
@@ -147,7 +148,7 @@ namespace BxPPSBLLModules
                 foreach (BxPPSDataSet.OrderRecommendationRow other in recommendations.Cast<BxPPSDataSet.OrderRecommendationRow>().Where(r => r.DocEntrySBO != primaryDocEntry).ToList())
                 {
                     primary.QuantitySBO += other.QuantitySBO;
-                    if (!other.IsNull("DueDateSBO") && (primary.IsNull("DueDateSBO") || other.DueDateSBO < primary.DueDateSBO))
+                    if (!other.IsNull("DueDateSBO") && (primary.IsNull("DueDateSBO") || BxCoreUtility.JoinDateTimeComposite(other.DueDateSBO, other.DueTime) < BxCoreUtility.JoinDateTimeComposite(primary.DueDateSBO, primary.DueTime)))
                         foreach (string column in new[] { "DueDateSBO", "DueTime", "BeginDate", "BeginTime", "ReleasDateSBO" })
                             primary[column] = other[column];
                     other.Delete();
@@ -325,7 +326,7 @@ namespace ValmeTor.BusinessServiceFramework
         /// Ungroups the recommendations: each reference grouped into one of them gets a
         /// recommendation of its own again (of its quantity, made by the user), the grouped one
         /// keeps the rest; each, the grouped one included, is due on its own reference's scheduled
-        /// date again, begun and released on the reference's dates and time as it was planned; the number of
+        /// date and time again, begun and released on the reference's dates and time as it was planned; the number of
         /// recommendations made.
         /// </summary>
         public int SOLReferences_UngroupRecommendations(BxDBConnectionParams dbParams, List<int> docEntries, int scenarioAbsoluteEntry, int userKey)
@@ -365,12 +366,13 @@ namespace ValmeTor.BusinessServiceFramework
             return made;
         }
 
-        /// <summary>The recommendation is due on the reference's scheduled date (when it has one), begun and released on the reference's dates (and begin time) as planned.</summary>
+        /// <summary>The recommendation is due on the reference's scheduled date and time (when it has a date), begun and released on the reference's dates (and begin time) as planned.</summary>
         private static void DueOnScheduledDate(BxPPSDataSet.OrderRecommendationRow recommendation, BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow reference)
         {
             if (reference.IsNull("ScheduledDate"))
                 return;
             recommendation.DueDateSBO = reference.ScheduledDate;
+            recommendation["DueTime"] = BxADONETTransaction.FromDB(recommendation.Table.Columns["DueTime"], reference["ScheduledTime"]);
             recommendation["BeginDate"] = reference["BeginDate"];
             recommendation["BeginTime"] = reference["BeginTime"];
             recommendation["ReleasDateSBO"] = reference["ReleaseDate"];
