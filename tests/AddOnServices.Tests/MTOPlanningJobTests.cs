@@ -225,6 +225,36 @@ namespace AddOnServices.Tests
             myClient.Send("close " + report);
         }
 
+        /// <summary>Two lines of an item due the same date, at 14:00 (the primary, ticked first) and 08:00 (U_BXPDelTm): the group is
+        /// due and begins at the earlier time; after Ungroup each recommendation is due at its own line's time again.</summary>
+        [Fact]
+        public void RecommendationsGroupedOnTheGroupFormAreDueAtTheirLinesTimes()
+        {
+            AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
+            int late = AddSalesOrder(new DateTime(2031, 5, 18), 4), early = AddSalesOrder(new DateTime(2031, 5, 18), 3);
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
+            {
+                tx.ExecuteSQL("UPDATE RDR1 SET U_BXPDelTm = CASE DocEntry WHEN @l THEN 1400 ELSE 800 END WHERE DocEntry IN (@l, @e)", "@l", late, "@e", early);
+                tx.Commit();
+            }
+            string report = PlanPickedLines(2);
+            string form = Regex.Match(myClient.Send("click " + report + " BXMTOGRPB"), @"form opened: (\S+) \(type BXMTOGRP\)").Groups[1].Value;
+            int scenario = myApp.BusinessTransactions.MRPScenario_GetByScenarioCode(myApp.DBConnectionParams, myKey).AbsoluteEntrySBO;
+            Func<string> due = () => string.Join(", ", myApp.BusinessTransactions.OrderRecommendations_QueryByScenario(myApp.DBConnectionParams, scenario, false).Cast<BxPPSDataSet.OrderRecommendationRow>()
+                .OrderBy(r => r.QuantitySBO).Select(r => r.QuantitySBO.ToString("0") + " due " + r.DueDateSBO.ToString("MMdd") + " " + r.DueTime + " begins " + r.BeginDate.ToString("MMdd") + " " + r.BeginTime));
+            string planned = due();
+            Assert.Equal("3 due 0518 08:00 begins 0518 08:00, 4 due 0518 14:00 begins 0518 14:00", planned);
+            myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 1 Y"); // the primary: the 14:00 line, listed after the 08:00 one
+            myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 0 Y");
+            myClient.Send("click " + form + " BtGrp");
+            Assert.Equal("7 due 0518 08:00 begins 0518 08:00", due()); // as the 08:00 line's recommendation
+            myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 0 Y");
+            myClient.Send("click " + form + " BtUnGrp");
+            Assert.Equal(planned, due());
+            myClient.Send("close " + form);
+            myClient.Send("close " + report);
+        }
+
         /// <summary>Picks the first lines loaded on the picker (BxMTOScn) by its filter (the item's, unless another is given) for the value (the key, unless given)
         /// and plans them (OK) into the scenario named as the key; the report it opens.</summary>
         private string PlanPickedLines(int lines, string filter = "FLTItmCd", string value = null)
