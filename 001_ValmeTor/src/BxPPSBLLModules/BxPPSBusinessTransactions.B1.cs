@@ -15,12 +15,6 @@ namespace BxPPSBLLModules
 {
     public partial class BxPPSBLLModule
     {
-        /// <summary>The text the database stores for an enum value of the column (its valid value code).</summary>
-        private static object Stored(DataColumn column, object value)
-        {
-            return BxADONETTransaction.ToDB(column, value);
-        }
-
         /// <summary>Runs a statement with @0, @1... parameters in a transaction of its own (for the business transactions).</summary>
         internal int ExecuteStatement(BxDBConnectionParams dbParams, string sql, params object[] args)
         {
@@ -109,7 +103,7 @@ namespace BxPPSBLLModules
                         row["UoM"] = recommendation["UOMSBO"];
                         row["Warehouse"] = recommendation["WarehouseSBO"];
                         row["ScheduledDate"] = recommendation["DueDateSBO"];
-                        row["ScheduledTime"] = Stored(row.Table.Columns["ScheduledTime"], recommendation["DueTime"]);
+                        row["ScheduledTime"] = recommendation["DueTime"];
                         row["BeginDate"] = recommendation["BeginDate"];
                         row["BeginTime"] = recommendation["BeginTime"];
                         row["ReleaseDate"] = recommendation["ReleasDateSBO"];
@@ -295,7 +289,7 @@ namespace ValmeTor.BusinessServiceFramework
 
         /// <summary>
         /// Groups the scenario's open recommendations of the same item, warehouse and kind whose due
-        /// dates lie within <paramref name="maxGroupDays"/> of the first one's; the number grouped in.
+        /// dates lie within <paramref name="maxGroupDays"/> of the first one's; the number of groups made.
         /// </summary>
         public int SOLReferences_AutoGroupRecommendations(BxDBConnectionParams dbParams, string scenarioCode, int maxGroupDays)
         {
@@ -315,7 +309,8 @@ namespace ValmeTor.BusinessServiceFramework
                     List<BxPPSDataSet.OrderRecommendationRow> within = rows.Where(r => !r.IsNull("DueDateSBO") && r.DueDateSBO <= limit).ToList();
                     if (!within.Contains(first))
                         within.Insert(0, first);
-                    grouped += Module(dbParams).GroupRecommendations(dbParams, within.Select(r => r.DocEntrySBO), first.DocEntrySBO);
+                    if (Module(dbParams).GroupRecommendations(dbParams, within.Select(r => r.DocEntrySBO), first.DocEntrySBO) > 0)
+                        grouped++;
                     rows = rows.Except(within).ToList();
                 }
             }
@@ -372,7 +367,7 @@ namespace ValmeTor.BusinessServiceFramework
             if (reference.IsNull("ScheduledDate"))
                 return;
             recommendation.DueDateSBO = reference.ScheduledDate;
-            recommendation["DueTime"] = BxADONETTransaction.FromDB(recommendation.Table.Columns["DueTime"], reference["ScheduledTime"]);
+            recommendation["DueTime"] = reference["ScheduledTime"];
             recommendation["BeginDate"] = reference["BeginDate"];
             recommendation["BeginTime"] = reference["BeginTime"];
             recommendation["ReleasDateSBO"] = reference["ReleaseDate"];
@@ -512,7 +507,7 @@ namespace ValmeTor.BusinessServiceFramework
             string customer, string project, DateTime dateFrom, DateTime dateTo)
         {
             return Picker(dbParams, "SELECT h.[DocEntry], l.[LineNum], h.[DocNum], l.[ItemCode], l.[Dscription], l.[OpenQty], COALESCE(l.[ShipDate], h.[DocDueDate]), h.[CardCode], h.[CardName], "
-                + "COALESCE(l.[Project], h.[Project]), l.[WhsCode], l.[Price], " + PickerItemColumns + ", l.[LineStatus], l.[ShipDate] FROM [ORDR] h JOIN [RDR1] l ON l.[DocEntry] = h.[DocEntry] "
+                + "COALESCE(l.[Project], h.[Project]), l.[WhsCode], l.[Price], " + PickerItemColumns + ", l.[LineStatus], l.[ShipDate], l.[U_BXPDelTm] FROM [ORDR] h JOIN [RDR1] l ON l.[DocEntry] = h.[DocEntry] "
                 + "LEFT JOIN [OITM] i ON i.[ItemCode] = l.[ItemCode] WHERE h.[CANCELED] <> 'Y' AND l.[LineStatus] = 'O'",
                 "l.[ItemCode]", "h.[CardCode]", "COALESCE(l.[Project], h.[Project])", "COALESCE(l.[ShipDate], h.[DocDueDate])", "h.[DocEntry]", "l.[LineNum]",
                 BxPPSDataSet.VVOrderTypeEnum.ot_SalesOrder, docEntry, lineNumber, itemCode, customer, project, dateFrom, dateTo);
@@ -526,7 +521,7 @@ namespace ValmeTor.BusinessServiceFramework
             string customer, string project, DateTime dateFrom, DateTime dateTo)
         {
             return Picker(dbParams, "SELECT w.[DocEntry], l.[LineNum], w.[DocNum], l.[ItemCode], i.[ItemName], l.[PlannedQty] - l.[IssuedQty], w.[DueDate], w.[CardCode], c.[CardName], w.[Project], l.[wareHouse], 0, "
-                + PickerItemColumns + ", NULL, NULL FROM [OWOR] w JOIN [WOR1] l ON l.[DocEntry] = w.[DocEntry] LEFT JOIN [OCRD] c ON c.[CardCode] = w.[CardCode] "
+                + PickerItemColumns + ", NULL, NULL, w.[U_BXPDueTime] FROM [OWOR] w JOIN [WOR1] l ON l.[DocEntry] = w.[DocEntry] LEFT JOIN [OCRD] c ON c.[CardCode] = w.[CardCode] "
                 + "LEFT JOIN [OITM] i ON i.[ItemCode] = l.[ItemCode] WHERE w.[Status] IN ('P', 'R') AND l.[ItemType] = 4 "
                 + "AND COALESCE(l.[U_BXPRowTy], 0) <> " + (int)BxPPSDataSet.VVBOMRowTypeEnum.Operation,
                 "l.[ItemCode]", "w.[CardCode]", "w.[Project]", "w.[DueDate]", "w.[DocEntry]", "l.[LineNum]",
@@ -582,6 +577,7 @@ namespace ValmeTor.BusinessServiceFramework
                 row["LeadTimeTrans"] = r[18];
                 row["RowStatusTrans"] = r[19];
                 row["RowDeliveryDateTrans"] = r[20];
+                row["DueTimeTrans"] = BxADONETTransaction.FromDB(table.DueTimeTransColumn, r[21]); // the line's delivery time, the production order's due time
                 row["OrderTypeTrans"] = (int)orderType;
                 row["SelectedTrans"] = "N";
                 table.AddTopOrdersLinesForPickerRow(row);
