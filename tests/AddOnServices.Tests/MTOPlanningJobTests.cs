@@ -244,6 +244,7 @@ namespace AddOnServices.Tests
                 .OrderBy(r => r.QuantitySBO).Select(r => r.QuantitySBO.ToString("0") + " due " + r.DueDateSBO.ToString("MMdd") + " " + r.DueTime + " begins " + r.BeginDate.ToString("MMdd") + " " + r.BeginTime));
             string planned = due();
             Assert.Equal("3 due 0518 08:00 begins 0518 08:00, 4 due 0518 14:00 begins 0518 14:00", planned);
+            Assert.Contains("| 20310518 | 0800 | 20310518 |", myClient.Send("rows " + form + " GrdGroup")); // the scheduled time reads as a time, as the begin time
             myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 1 Y"); // the primary: the 14:00 line, listed after the 08:00 one
             myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 0 Y");
             myClient.Send("click " + form + " BtGrp");
@@ -251,6 +252,31 @@ namespace AddOnServices.Tests
             myClient.Send("setcell " + form + " GrdGroup IsSelectedTrans 0 Y");
             myClient.Send("click " + form + " BtUnGrp");
             Assert.Equal(planned, due());
+            myClient.Send("close " + form);
+            myClient.Send("close " + report);
+        }
+
+        /// <summary>Auto group (Group days 7) over three recommendations of one item and two of another groups each item's into one and says it made two groups.</summary>
+        [Fact]
+        public void AutoGroupOnTheGroupFormCountsTheGroupsItMade()
+        {
+            string other = myKey + "B";
+            AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
+            AddMTOItem(myApp, other, 1000000 + new Random().Next(100000000));
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
+            {
+                tx.ExecuteSQL("INSERT INTO OCRD (CardCode, CardName) VALUES (@c, @c)", "@c", myKey);
+                tx.Commit();
+            }
+            foreach (int day in new[] { 1, 3, 5 })
+                AddSalesOrder(new DateTime(2031, 3, day), day, null, myKey);
+            foreach (int day in new[] { 2, 4 })
+                AddSalesOrder(new DateTime(2031, 3, day), day, other, myKey);
+            string report = PlanPickedLines(5, "FLTCustCod");
+            string form = Regex.Match(myClient.Send("click " + report + " BXMTOGRPB"), @"form opened: (\S+) \(type BXMTOGRP\)").Groups[1].Value;
+            myClient.Send("set " + form + " GrpDays 7");
+            Assert.Contains(L.GroupsHaveBeenCreatedFormat(2), myClient.Send("click " + form + " BtAutoGr"));
+            Assert.Equal(2, Regex.Matches(myClient.Send("rows " + form + " GrdGroup"), @"^\d+ \|", RegexOptions.Multiline).Count);
             myClient.Send("close " + form);
             myClient.Send("close " + report);
         }
@@ -268,7 +294,7 @@ namespace AddOnServices.Tests
             return Regex.Match(myClient.Send("click " + form + " 1"), @"form opened: (F_\d+) \(type 65217\)").Groups[1].Value;
         }
 
-        /// <summary>The picker's line shows its status and its item's unit, procurement method (make), planning system (MRP) and lead time.</summary>
+        /// <summary>The picker's line shows its due time (its delivery time, none without one), its status and its item's unit, procurement method (make), planning system (MRP) and lead time.</summary>
         [Fact]
         public void PickerLineShowsItsItemsPlanning()
         {
@@ -284,6 +310,12 @@ namespace AddOnServices.Tests
             order.Lines.ItemCode = myKey;
             order.Lines.Quantity = 2;
             Assert.Equal(0, order.Add());
+            int timed = AddSalesOrder(new DateTime(2031, 3, 1), 3);
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
+            {
+                tx.ExecuteSQL("UPDATE RDR1 SET U_BXPDelTm = 1630 WHERE DocEntry = @e", "@e", timed);
+                tx.Commit();
+            }
 
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_SOLPicker());
             myClient.Send("set " + form + " FLTItmCd " + myKey);
@@ -292,6 +324,8 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
             Assert.Contains("| 20310301 | 0 | O | pcs |", rows); // row delivery date, credit memo amount, status, unit
             Assert.Contains("| 1 | 1 | 6 |", rows); // make, MRP, lead time
+            Assert.Contains("| 3 | 20310301 | 1630 | C1000 |", rows); // the line's delivery time as its due time
+            Assert.Contains("| 2 | 20310301 |  | C1000 |", rows); // none for a line without one
         }
 
         /// <summary>
