@@ -58,6 +58,20 @@ namespace AddOnServices.Tests
             return int.Parse(company.GetNewObjectKey());
         }
 
+        /// <summary>The key's MTO item (with the lead time) and another (the key and "B"), and the key as a customer; the other item's code.</summary>
+        private string AddTwoMTOItemsOfCustomer(int leadTime)
+        {
+            AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
+            AddMTOItem(myApp, myKey + "B", 1000000 + new Random().Next(100000000));
+            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
+            {
+                tx.ExecuteSQL("INSERT INTO OCRD (CardCode, CardName) VALUES (@c, @c)", "@c", myKey);
+                tx.ExecuteSQL("UPDATE OITM SET LeadTime = @l WHERE ItemCode = @i", "@i", myKey, "@l", leadTime);
+                tx.Commit();
+            }
+            return myKey + "B";
+        }
+
         /// <summary>The picker (BxMTOScn) refuses OK without a picked line; OK on the loaded line of the item plans it into recommendations and references of the new scenario and opens their report.</summary>
         [Fact]
         public void PickedSalesOrderLineIsPlannedIntoRecommendationsOfTheScenario()
@@ -145,15 +159,7 @@ namespace AddOnServices.Tests
         [Fact]
         public void RecommendationsOfOneItemTickedOnTheGroupFormAreGroupedAndUngrouped()
         {
-            string other = myKey + "B";
-            AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
-            AddMTOItem(myApp, other, 1000000 + new Random().Next(100000000));
-            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
-            {
-                tx.ExecuteSQL("INSERT INTO OCRD (CardCode, CardName) VALUES (@c, @c)", "@c", myKey);
-                tx.ExecuteSQL("UPDATE OITM SET LeadTime = 2 WHERE ItemCode = @i", "@i", myKey);
-                tx.Commit();
-            }
+            string other = AddTwoMTOItemsOfCustomer(2);
             AddSalesOrder(new DateTime(2031, 3, 1), 4, null, myKey);
             AddSalesOrder(new DateTime(2031, 3, 10), 2, null, myKey);
             AddSalesOrder(new DateTime(2031, 3, 5), 3, other, myKey);
@@ -260,14 +266,7 @@ namespace AddOnServices.Tests
         [Fact]
         public void AutoGroupOnTheGroupFormCountsTheGroupsItMade()
         {
-            string other = myKey + "B";
-            AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
-            AddMTOItem(myApp, other, 1000000 + new Random().Next(100000000));
-            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
-            {
-                tx.ExecuteSQL("INSERT INTO OCRD (CardCode, CardName) VALUES (@c, @c)", "@c", myKey);
-                tx.Commit();
-            }
+            string other = AddTwoMTOItemsOfCustomer(0);
             foreach (int day in new[] { 1, 3, 5 })
                 AddSalesOrder(new DateTime(2031, 3, day), day, null, myKey);
             foreach (int day in new[] { 2, 4 })
