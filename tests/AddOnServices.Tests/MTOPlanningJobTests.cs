@@ -298,11 +298,6 @@ namespace AddOnServices.Tests
         public void PickerLineShowsItsItemsPlanning()
         {
             AddMTOItem(myApp, myKey, 1000000 + new Random().Next(100000000));
-            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
-            {
-                tx.ExecuteSQL("UPDATE OITM SET LeadTime = 6 WHERE ItemCode = @i", "@i", myKey);
-                tx.Commit();
-            }
             SAPbobsCOM.Documents order = (SAPbobsCOM.Documents)myApp.DICompany._DICompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
             order.CardCode = "C1000";
             order.DocDueDate = new DateTime(2031, 3, 1);
@@ -313,6 +308,7 @@ namespace AddOnServices.Tests
             using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
             {
                 tx.ExecuteSQL("UPDATE RDR1 SET U_BXPDelTm = 1630 WHERE DocEntry = @e", "@e", timed);
+                tx.ExecuteSQL("UPDATE OITM SET LeadTime = 6 WHERE ItemCode = @i", "@i", myKey);
                 tx.Commit();
             }
 
