@@ -124,9 +124,9 @@ namespace ValmeTor.BusinessServiceFramework
                     case BxPPSDataSets.BxPPSDataSet.VVBOMRowTypeEnum.NonFinishedMaterial:
                     case BxPPSDataSets.BxPPSDataSet.VVBOMRowTypeEnum.SupplierNonFinishedMaterial:
                     case BxPPSDataSets.BxPPSDataSet.VVBOMRowTypeEnum.UnknownMaterial:
-                        // cr_OR joins this condition with the next one. The filter then reads:
-                        // IsUnfinishedProduct = 'N' OR ItemRole <> Operation.
-                        c.Alias = BxLibCore.BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.Items.IsUnfinishedProductColumn); c.Operation = BoConditionOperation.co_EQUAL; c.CondVal = "N"; c.Relationship = BoConditionRelationship.cr_OR;
+                        // cr_AND joins this condition with the next one. The filter then reads:
+                        // IsUnfinishedProduct = 'N' AND ItemRole <> Operation.
+                        c.Alias = BxLibCore.BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.Items.IsUnfinishedProductColumn); c.Operation = BoConditionOperation.co_EQUAL; c.CondVal = "N"; c.Relationship = BoConditionRelationship.cr_AND;
                         c = result.Add();
                         c.Alias = BxLibCore.BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.Items.ItemRoleColumn); c.Operation = BoConditionOperation.co_NOT_EQUAL; c.CondVal = BxPPSDataSets.BxPPSDataSet.VVItemRole.ToInt(BxPPSDataSets.BxPPSDataSet.VVItemRoleEnum.Operation).ToString();
                         break;
@@ -137,9 +137,9 @@ namespace ValmeTor.BusinessServiceFramework
                         c.Alias = BxLibCore.BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.Items.IsUnfinishedProductColumn); c.Operation = BoConditionOperation.co_EQUAL; c.CondVal = "Y";
                         break;
                     case BxPPSDataSets.BxPPSDataSet.VVBOMRowTypeEnum.VolatileMaterial:
-                        // Volatile material reads: not an inventory item OR not an operation item.
-                        // The two conditions are joined by cr_OR.
-                        c.Alias = BxLibCore.BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.Items.InventoryItemSBOColumn); c.Operation = BoConditionOperation.co_EQUAL; c.CondVal = "N"; c.Relationship = BoConditionRelationship.cr_OR;
+                        // Volatile material reads: not an inventory item AND not an operation item.
+                        // The two conditions are joined by cr_AND.
+                        c.Alias = BxLibCore.BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.Items.InventoryItemSBOColumn); c.Operation = BoConditionOperation.co_EQUAL; c.CondVal = "N"; c.Relationship = BoConditionRelationship.cr_AND;
                         c = result.Add();
                         c.Alias = BxLibCore.BxCoreUtility.DBColumnName(BxPPSDataSets.BxPPSDataSet.Me.Items.ItemRoleColumn); c.Operation = BoConditionOperation.co_NOT_EQUAL; c.CondVal = ((int)BxPPSDataSets.BxPPSDataSet.VVItemRoleEnum.Operation).ToString();
                         break;
