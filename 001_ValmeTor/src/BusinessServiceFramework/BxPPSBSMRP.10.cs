@@ -55,7 +55,7 @@ namespace ValmeTor.BusinessServiceFramework
                     // AllNodesInPOReverse is walked from its front, and the first output node
                     // found supplies the date that all parent inputs are moved to.
                     foreach (ProdOrderRPTreeNode resOutput in rootNode.AllNodesInPOReverse) 
-                        if (resOutput.ResPlan.MRPResourceType == VVMRPResourceTypeEnum.ProductionOrderOutput)
+                        if ((resOutput.ResPlan != null) && (resOutput.ResPlan.MRPResourceType == VVMRPResourceTypeEnum.ProductionOrderOutput))
                         {
                             newDueDate = resOutput.ResPlan.DueDateTime;
                             break;
@@ -203,7 +203,7 @@ namespace ValmeTor.BusinessServiceFramework
             for (int s = rootNode.AllNodesInPOReverse.Count - 1; s >= 0; s--)
             {
                 ProdOrderRPTreeNode node = rootNode.AllNodesInPOReverse[s];
-                if ((node.IsOperation) && (node.ResPlan.MRPResult == 1))
+                if ((node.ResPlan != null) && (node.IsOperation) && (node.ResPlan.MRPResult == 1))
                     result += @"Line " + (node.ResPlan.DocLine + 1) + @":" + node.POPosition.ProductionOrdersOperation.Message + Environment.NewLine;
             }
             return result;
