@@ -633,6 +633,7 @@ namespace ValmeTor.BusinessServiceFramework
                   {
                     newRelation = null;
                     recommendationTable.Rows.Remove(orderRec);
+                    break;
                   }
                   else
                   {
