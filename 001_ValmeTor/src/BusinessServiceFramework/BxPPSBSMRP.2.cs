@@ -132,6 +132,8 @@ namespace ValmeTor.BusinessServiceFramework
                             {
 
                                 BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ProductTreeOperationObjectRow prodTreeOper = myMRPDataSet.GetProductTreeOperationRowByProductTreesLine(childLineClone);
+                                if (prodTreeOper == null)
+                                    throw new Exception(L.OperationObjectIsNotInitializedForBoMLineFormat(treeRoot.TreeCodeSBO, childLineClone.BxID));
                                 var prodTreeOper_clone = BxPPSDataSet.Me.ProductTreeOperation.NewProductTreeOperationRow();
                                 // The operation is copied through a new dataset row before it is
                                 // attached, so the clone never shares the operation object held by
