@@ -266,19 +266,26 @@ namespace ValmeTor.BusinessServiceFramework
                     // aborts and rolls back the whole transaction.
                     foreach (VVOperationResourceTypeEnum resType in allocResourceTypes)
                     {
+                        ResourceAllocationDataTable typeAllocTable = BxPPSDataSet.Me.NewResourceAllocationDataTable();
+                        foreach (ResourceAllocationRow typeAlloc in allocTable)
+                        {
+                            if (typeAlloc.ResourceType == resType)
+                                typeAllocTable.ImportRow(typeAlloc);
+                        }
+
                         switch (resType)
                         {
                             case VVOperationResourceTypeEnum.rMachine:
-                                FreeAllocationsForAllocationsInTX(allocTable, dholder.CapSegManager, tx);
+                                FreeAllocationsForAllocationsInTX(typeAllocTable, dholder.CapSegManager, tx);
                                 break;
                             case VVOperationResourceTypeEnum.rEmployee:
-                                FreeAllocationsForAllocationsInTX(allocTable, dholder.CapSegManagerEmployee, tx);
+                                FreeAllocationsForAllocationsInTX(typeAllocTable, dholder.CapSegManagerEmployee, tx);
                                 break;
                             case VVOperationResourceTypeEnum.rTool:
-                                FreeAllocationsForAllocationsInTX(allocTable, dholder.CapSegManagerTool, tx);
+                                FreeAllocationsForAllocationsInTX(typeAllocTable, dholder.CapSegManagerTool, tx);
                                 break;
                             case VVOperationResourceTypeEnum.rConstraint:
-                                FreeAllocationsForAllocationsInTX(allocTable, dholder.CapSegManagerConstraint, tx);
+                                FreeAllocationsForAllocationsInTX(typeAllocTable, dholder.CapSegManagerConstraint, tx);
                                 break;
                             default:
                                 throw new Exception(BxPPSLocalization.C.
