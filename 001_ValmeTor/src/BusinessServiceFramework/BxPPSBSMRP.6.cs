@@ -355,6 +355,8 @@ namespace ValmeTor.BusinessServiceFramework
                     po.Delete();
                     po = null;
                 }
+                if (myPO == null)
+                    continue;
                 // A doc entry with no order leaves myPO null, and this call needs a loaded order.
                 LoadOperationData(myPO.ProductionOrders_Lines, App.DBConnectionParams); 
                 prodOrderList.Add(myPO);
