@@ -126,8 +126,11 @@ namespace ValmeTor.BusinessServiceFramework
                     {
                         sal.HasBOM = true;
                         sal.ProdOrder = CreateProdOrderForMPRCheck(sal);
-                        quickCheckPRList.Add(sal.ProdOrder);
-                        quickCheckPRListCount++;
+                        if (sal.ProdOrder != null)
+                        {
+                            quickCheckPRList.Add(sal.ProdOrder);
+                            quickCheckPRListCount++;
+                        }
                     }
                 }
 
@@ -137,7 +140,7 @@ namespace ValmeTor.BusinessServiceFramework
                     RunMRPForProductionOrderList(quickCheckPRList, true, mrpStatistic);
                 foreach (MRPCheckItemEntry se in salesList)
                 {
-                    if (se.HasBOM)
+                    if (se.HasBOM && se.ProdOrder != null)
                     {
                         // An order with no earliest end date adds nothing to the result. If every
                         // entry is like this, the output stays the null date.
