@@ -641,11 +641,11 @@ namespace ValmeTor.BusinessServiceFramework
                         // ref Jan 1, length 7, date Jan 17 gives span 16, snapped to 14, so Jan
                         // 15.
                         int span = (int)((date - myRefDate).TotalDays);
-                        // A date before the reference is folded to its absolute distance, so the
-                        // result is still reference plus a non-negative multiple and lands after
-                        // the reference, not before it.
+                        // A date before the reference is shifted down by one cycle less a day, so
+                        // the truncating division below still rounds down and the result lands on
+                        // or before the date.
                         if (span < 0)
-                            span = -span;
+                            span -= freq - 1;
                         // span / freq is already integer division, so the Floor has no further
                         // effect; the result is span rounded down to a multiple of freq. freq is
                         // at least 1 from the constructor check.
