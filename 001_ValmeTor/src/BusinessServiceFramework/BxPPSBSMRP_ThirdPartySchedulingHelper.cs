@@ -126,7 +126,7 @@ namespace ValmeTor.BusinessServiceFramework
 
 		/// <summary>
 		/// Adds to conflictDocEntries each production order that has a booking on a changed shift
-		/// plan day lying outside one of that day's shifts.
+		/// plan day not lying fully inside any of that day's shifts.
 		/// </summary>
 		private void ThirdPartySchedulingCollectShiftPlanConflicts(ValmeTor appCore, String transactionID, DateTime? requestDate,
 			List<BxPPSDataSet.ShiftPlanDayRow> extShiftPlanDays, List<int> conflictDocEntries, List<TxDataSet.LogRow> results)
@@ -157,22 +157,28 @@ namespace ValmeTor.BusinessServiceFramework
 							// otherwise a booking ending at midnight would compare as ending
 							// before it starts.
 							if (allocTimeTo.TotalMinutes == 0) allocTimeTo = new BxTime(24, 0);
+							bool coveredByShift = false;
 							foreach (var shift in shifts)
 							{
 								BxTime shiftTimeFrom = shift.FromTime;
 								BxTime shiftTimeTo = shift.ToTime;
 								if (shiftTimeTo.TotalMinutes == 0) shiftTimeTo = new BxTime(24, 0);
-								// A booking conflicts if any shift starts after it begins or ends
-								// before it ends; for example, a booking from 06:00 to 14:00
-								// conflicts with a 07:00–15:00 shift.
-								if ((shiftTimeFrom > allocTimeFrom)
+								// A booking conflicts if no shift contains it; a shift does not
+								// contain it if it starts after it begins or ends before it ends;
+								// for example, a booking from 06:00 to 14:00 is not contained in
+								// a 07:00–15:00 shift.
+								if (!((shiftTimeFrom > allocTimeFrom)
 								|| (shiftTimeTo < allocTimeTo)
-								)
+								))
 								{
-									conflictDocEntries.Add(alloc.ProductionOrderDocEntry);
-									collectedDocEntries.Add(alloc.ProductionOrderDocEntry, alloc.ProductionOrderDocEntry);
+									coveredByShift = true;
 									break;
 								}
+							}
+							if (!coveredByShift)
+							{
+								conflictDocEntries.Add(alloc.ProductionOrderDocEntry);
+								collectedDocEntries.Add(alloc.ProductionOrderDocEntry, alloc.ProductionOrderDocEntry);
 							}
 						}
 					}
