@@ -184,6 +184,7 @@ namespace ValmeTor.BusinessServiceFramework
             // If none do, the method does nothing and returns true.
             string strQuery = "select 1 from WOR1 where " + BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ProductionOrders_Lines.OperationReferenceColumn) + " is null";
 			BxSQLRecordset rs = new BxSQLRecordset(App, strQuery);
+            try {
             if (!rs.EoF) {
                 try {
                     App.StartProgressBar(BxPPSLocalization.L.LinkingProductionOrderMaterialsToOperations, 100);
@@ -235,7 +236,9 @@ namespace ValmeTor.BusinessServiceFramework
                                 }
 
                                 string ItemCode = rs.GetFieldString("ItemCode");        // from SQL query
-                                ItemsRow itemdata = BxPPS_DALModulesManager.Get(App.DBConnectionParams).GetMasterDataDALModule().ItemsGetByKey(new BxADONETTransaction(App.DBConnectionParams, true), ItemCode, false);
+                                ItemsRow itemdata;
+                                using (var lookupTx = new BxADONETTransaction(App.DBConnectionParams, true))
+                                    itemdata = BxPPS_DALModulesManager.Get(App.DBConnectionParams).GetMasterDataDALModule().ItemsGetByKey(lookupTx, ItemCode, false);
 
                                 if(itemdata == null)
                                     throw new Exception(BxPPSLocalization.L.CannotFindItemForItemCodeFormat(ItemCode));
@@ -243,10 +246,6 @@ namespace ValmeTor.BusinessServiceFramework
                                 if (itemdata.ItemRole != VVItemRoleEnum.ManufacturingOperation)
                                     throw new Exception(BxPPSLocalization.L.ItemIsNotOperationForLineOfProdOrderFormat(ItemCode, VisOrder, DocEntry));
                             }
-                            // Each line compares its reference with this value; the Operation row
-                            // itself was compared with the previous operation before the update
-                            // here.
-                            LastOperObjEntry = BxPPS_ObjEntry;
                         }
 
                         // A mismatch is written to WOR1 only when performCorrections is true.
@@ -264,13 +263,21 @@ namespace ValmeTor.BusinessServiceFramework
                             }
                         }
 
+                        // Each line compares its reference with this value; the Operation row
+                        // itself was compared with the previous operation before this update.
+                        if (RowType == (int) BxPPSDataSets.BxPPSDataSet.VVBOMRowTypeEnum.Operation) {
+                            LastOperObjEntry = BxPPS_ObjEntry;
+                        }
+
                         rs.MoveNext();
                     }
                 } finally {
                     App.StopProgressBar();
                 }
             }
+            } finally {
             rs.Close();
+            }
             
             return true;
            
@@ -1498,7 +1505,7 @@ namespace ValmeTor.BusinessServiceFramework
                 // The reference is compared before LastOperObjEntry is updated, so an Operation
                 // row has to point to the operation below it, not to itself.
                 if (BxPPS_OperRef != LastOperObjEntry) {
-                    
+                    rs.Close();
                 	throw new BxValidationException(App, null, null, BxPPSLocalization.L.OpRefIsDifferentCurrentOpRefIsNewOpRefIsForLineOfProdOrderFormat(BxPPS_OperRef, LastOperObjEntry, VisOrder, DocEntry));
                 }
 
