@@ -12,6 +12,7 @@ using BxPPSDALModules;
 using BxPPSBLLModules;
 using BxPPS_DAL;
 using System.Threading;
+using System.Globalization;
 using TxDataSets;
 
 namespace ValmeTor.BusinessServiceFramework
@@ -279,7 +280,7 @@ namespace ValmeTor.BusinessServiceFramework
                 // The time is stored even when the run failed, so a failing run is not retried
                 // until the next scheduled time. The format must stay parsable by
                 // ParseLastExecution.
-                App.ServiceManager.ConfigService.ScheduledReallocatorLastExecution = DateTime.Now.ToString("yyyy-MM-dd HH:mm");
+                App.ServiceManager.ConfigService.ScheduledReallocatorLastExecution = DateTime.Now.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
                 SendMessage(log);
 
                 // Cleared last, so CheckExecution can start a new run only after the report has
