@@ -385,8 +385,8 @@ namespace ValmeTor.BusinessServiceFramework
             ReplaceShiftForDailyInDataSet(shiftDayTypeCode, shiftsTable, shiftDataSet);
 
             bool wasUpdated = false;
-            // Only work centers are recalculated here; the employee, tool and constraint codes are
-            // used only to load the data set.
+            // Every resource type is recalculated here; wasUpdated collects the result across all
+            // four.
             UpdateResources(resCodes, 
                             parentForm,
                             isTest, 
@@ -394,6 +394,9 @@ namespace ValmeTor.BusinessServiceFramework
                             BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter, 
                             year: BxCoreUtility.NULL_Int, 
                             wasSignificantChange: ref wasUpdated);
+            UpdateResources(constraintResCodes, parentForm, isTest, shiftDataSet, BxPPSDataSet.VVOperationResourceTypeEnum.Constraint, year: BxCoreUtility.NULL_Int, wasSignificantChange: ref wasUpdated);
+            UpdateResources(empResCodes, parentForm, isTest, shiftDataSet, BxPPSDataSet.VVOperationResourceTypeEnum.Employee, year: BxCoreUtility.NULL_Int, wasSignificantChange: ref wasUpdated);
+            UpdateResources(toolResCodes, parentForm, isTest, shiftDataSet, BxPPSDataSet.VVOperationResourceTypeEnum.Tool, year: BxCoreUtility.NULL_Int, wasSignificantChange: ref wasUpdated);
 
             if (isTest)
             {
