@@ -165,7 +165,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
 				if(!toList.TryGetValue(objProductTreesLines.ParentItemSBO, out tl)) {
 					// Throws KeyNotFoundException if a BoM line names an item that is missing from
 					// the item query.
-					ItemsObjectRow itemLine = itemLinesByItemCode[objProductTreesLines.ItemCodeSBO];
+					ItemsObjectRow itemLine = itemLinesByItemCode[objProductTreesLines.ParentItemSBO];
 					tl = new ItemProperties(itemLine.ItemNameSBO, itemLine.InventoryUOMSBO, (int) objProductTreesLines.RowType, objProductTreesLines.QuantitySBO, BxPPSDataSet.VVProcurementMethod.ToString(itemLine.ProcurementMethodSBO), itemLine.MTOPlanning);
 					toList.Add(objProductTreesLines.ParentItemSBO, tl);
 				}
@@ -280,7 +280,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
 					if(path.Contains("^^^" + child.ItemCode + "%%%")) {
 						// Turns the markers into readable text: " - " before each code and a line
 						// break after it, ending with the repeated code.
-						string pathCSL = (Environment.NewLine + path + " - " + child.ItemCode).Replace("^^^", " - ").Replace("%%%", Environment.NewLine);
+						string pathCSL = (Environment.NewLine + path + "^^^" + node.ItemCode + "%%%" + " - " + child.ItemCode).Replace("^^^", " - ").Replace("%%%", Environment.NewLine);
 						throw new BxLib.BxUserException(L.CircularDependencyFoundFormat(pathCSL));
 					}
 
