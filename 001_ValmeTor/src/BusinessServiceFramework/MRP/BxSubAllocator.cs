@@ -223,7 +223,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
 
 					//Kick out the timeframe after that scanning process to be sure that there is no freeTime between a setup and job time frame, just because of the scanning process
 					if (BxCoreUtility.IsEmpty(freePeriodFromTime)) freePeriodFromTime = scanner.SegmentFirstDate;
-					else if (freePeriodFromTime > scanner.SegmentFirstDate) freePeriodFromTime = scanner.SegmentFirstDate; //ToDateTimes are not continuous! (Ressource free of capacity between two segments)
+					else if (freePeriodFromTime < scanner.SegmentFirstDate) freePeriodFromTime = scanner.SegmentFirstDate; //ToDateTimes are not continuous! (Ressource free of capacity between two segments)
 					if (BxCoreUtility.IsEmpty(freePeriodToTime)) freePeriodToTime = scanner.SegmentLastDate;
 					else if (freePeriodToTime > scanner.SegmentLastDate) freePeriodToTime = scanner.SegmentLastDate;
 				}
