@@ -864,10 +864,11 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                                 if (!itemlist.ContainsKey(childrow.ItemNoSBO))
                                     itemlist.Add(childrow.ItemNoSBO, true);
 
-                                // Open line demand is planned minus issued, not below zero.
+                                // Open line quantity is planned minus issued and does not pass zero:
+                                // a demand line stays at or above it, a negative line at or below it.
                                 decimal itemquantity = childrow.PlannedQuantitySBO - childrow.IssuedQuantitySBO;
 
-                                if (itemquantity < 0)
+                                if (childrow.PlannedQuantitySBO >= 0 ? itemquantity < 0 : itemquantity > 0)
                                     itemquantity = 0;
 
                                 if (mrpParameter.RunningForScenario && !mrpParameter.WarehousesDemand.ContainsKey(childrow.WarehouseSBO))
