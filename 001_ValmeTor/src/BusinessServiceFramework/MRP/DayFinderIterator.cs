@@ -27,9 +27,9 @@ namespace ValmeTor.BusinessServiceFramework.MRP
 
         public int GetNextTestDay()
         {
-            // The search ends once the failing and passing bounds are adjacent; -1 signals no
+            // The search ends once the failing and a confirmed passing bound are adjacent; -1 signals no
             // further day to test.
-            if (myPossibleDay - myImpossibleDay <= 1)
+            if (myPossibleDay - myImpossibleDay <= 1 && (myPossibleDayConfirmed || myPossibleDay <= myImpossibleDay))
                 return -1;
             else
             {
@@ -65,9 +65,9 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                     myImpossibleDay = myProbeDay;
                 else
                 {
-                    // Doubling the failed probe as the next candidate, e.g. a failing day 5 makes
+                    // Doubling the failed probe as the next candidate, capped at the limit, e.g. a failing day 5 makes
                     // 10 the next probe and 5 the failing bound.
-                    myPossibleDay = myProbeDay * 2;
+                    myPossibleDay = (myProbeDay < myMaxLimitDays && myProbeDay * 2 > myMaxLimitDays) ? myMaxLimitDays : myProbeDay * 2;
                     myImpossibleDay = myProbeDay;
                 }
             }
