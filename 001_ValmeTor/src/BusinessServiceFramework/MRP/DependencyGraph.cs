@@ -103,9 +103,9 @@ namespace ValmeTor.BusinessServiceFramework.MRP
             Node par = GetNode(parentID);
             Node dep = GetNode(dependsOnID);
 
-            // A missing dependency node is created whatever createChildIfNeeded says, while a
-            // missing parent makes the call do nothing.
-            if (dep == null)
+            // A missing dependency node is created only when createChildIfNeeded is set and the
+            // parent exists; a missing parent makes the call do nothing.
+            if (dep == null && createChildIfNeeded && par != null)
                 dep = AddNode(dependsOnID);
 
             if (par != null && dep != null)
