@@ -483,6 +483,9 @@ namespace ValmeTor.BusinessServiceFramework.MRP
 
             if (!foundVOO || foundVOOByOperationID)
             {
+                VirtualProductionOrderOperation oldVoo;
+                if (voo.OperationID != null && myProductionOrderOperations.TryGetValue(voo.OperationID, out oldVoo) && oldVoo == voo)
+                    myProductionOrderOperations.Remove(voo.OperationID);
                 voo.OperationID = operationID;
                 // Any other operation registered under this ID is replaced in the ID map. It stays
                 // reachable by its own document entry and line.
