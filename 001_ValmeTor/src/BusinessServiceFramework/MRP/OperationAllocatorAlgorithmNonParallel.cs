@@ -26,7 +26,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
             BxPPSDataSet.VVOperationResourceTypeEnum resType = resourceIdentifiers[0].ResourceType;
 
             // Segments are split along the feature limits for the duration of the runs and merged
-            // back only after a proposal was chosen.
+            // back once the proposals were compared.
             if (fgroupTemp != null)
                 resCapSegManager.FeatureLimitSplitSegments(fgroupTemp);
 
@@ -153,7 +153,11 @@ namespace ValmeTor.BusinessServiceFramework.MRP
             ResourceAllocator.DebugProposedAlloc bestAllocProposal = ProposedAllocationEvaluator.PickBestProposedAlloc(configService, runs, isForward ? earliestTimePoint : latestTimePoint, preferredResource, opParams.AllocationWindowInSeconds, isForward, out reasons);
 
             if (bestAllocProposal == null)
+            {
+                if (fgroupTemp != null)
+                    resCapSegManager.FeatureLimitMergeSegments(fgroupTemp);
                 return null;
+            }
             else
             {
                 earliestTimePoint = additionalInfo[bestAllocProposal].Key;
@@ -835,7 +839,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                 {
                     allocFromDateTime = myNowDateTime;
                     plannedDurationTotal = BxCoreUtility.DoubleToDecimal((allocToDateTime - allocFromDateTime).TotalSeconds);
-                    plannedJobTime = plannedDurationTotal - setupDuration - teardownDuration;
+                    plannedJobTime = plannedDurationTotal - setupDuration - safetyDuration - teardownDuration;
 
                     if (plannedJobTime <= 0 || localJobTime <= 0)
                     {
