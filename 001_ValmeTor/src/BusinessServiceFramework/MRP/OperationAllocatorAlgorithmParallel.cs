@@ -397,7 +397,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
             {
                 if (IsAllocatableSegment(currentSegment) && CanAllocateOnSegment(currentSegment, unlocatedQuantity, true, true)
                     && ((myIsForward && currentAvailableDateTime <= prevDateTime.AddSeconds(myMaxDelayForPreferredWC)) || (!myIsForward && currentAvailableDateTime >= prevDateTime.AddSeconds(-myMaxDelayForPreferredWC)))
-                    && IsBetterSegment(candidate, currentSegment, preferredResource) && currentSegment != source && !myAllocatedSegments.Contains(currentSegment) && (!myIsCalculatingVirtually || !myVirtuallyAllocatedSegments.Contains(candidate))
+                    && IsBetterSegment(candidate, currentSegment, preferredResource) && currentSegment != source && !myAllocatedSegments.Contains(currentSegment) && (!myIsCalculatingVirtually || !myVirtuallyAllocatedSegments.Contains(currentSegment))
                     && !mySteppedSegments.Contains(currentSegment))
                     candidate = currentSegment;
                 i++;
