@@ -253,8 +253,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                 String parentItemCode = lineItemParent;
                 String childrenItemCode = lineItemCode;
                 // Keyed by the root itemCode, not the line's item, so only the first row's item
-                // name is stored and it becomes the root's name. With no rows, the lookup of the
-                // root name below throws.
+                // name is stored. The root's name is taken from the item record below.
                 if (!myItemNames.ContainsKey(itemCode))
                     myItemNames.Add(itemCode, lineItemName);
                 if (!myBoMLineDictionary.ContainsKey(parentItemCode))
@@ -280,7 +279,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
             myItemCode = itemCode;
 
             var item = app.BLLModulesManager.GetBLLModule().ItemsGetByItemCode(App.DBConnectionParams, itemCode);
-            myItemName = myItemNames[itemCode];
+            myItemName = item.ItemNameSBO;
             myUoM = "";
             myType = BxPPSDataSet.VVBOMRowTypeEnum.Unknown;
             myProdTreeHeadCache = new BxDictionary<String, Decimal>();
@@ -364,9 +363,9 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                         // quantity over the header quantity. For example, a line of 4 under a
                         // header of 2 with a parent quantity of 10 gives 20.
                         newNode.Quantity = (property.Quantity * node.Quantity / prodTreeHeadQuantity).Round(6);
-                        // With the figures above this gives 10, divided a second time by the
+                        // With the figures above this gives 2, the line quantity per unit of the
                         // parent's header quantity.
-                        newNode.BaseQuantity = (newNode.Quantity / prodTreeHeadQuantity).Round(6);
+                        newNode.BaseQuantity = (property.Quantity / prodTreeHeadQuantity).Round(6);
                         newNode.ProcurementMethod = BxPPSDataSet.VVProcurementMethod.ToEnum(property.ProcurementMethod);
                         newNode.myIsMTOPlanning = property.IsMTOPlanning;
                     }
