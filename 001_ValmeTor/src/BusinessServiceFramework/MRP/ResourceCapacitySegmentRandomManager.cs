@@ -277,9 +277,9 @@ namespace ValmeTor.BusinessServiceFramework.MRP
 
             if (saveToFile)
             {
-                // The file name uses a 12-hour clock with no AM/PM marker, so two runs twelve
-                // hours apart write to the same name.
-                table.WriteXml("ResCapSegRandom_" + this.App.GetDateTimeNow().ToString("yyyyMMdd-hhmmss") + ".xml");
+                // The file name uses a 24-hour clock, so two runs twelve hours apart write to
+                // different names.
+                table.WriteXml("ResCapSegRandom_" + this.App.GetDateTimeNow().ToString("yyyyMMdd-HHmmss") + ".xml");
             }
 
         }
