@@ -494,7 +494,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                         && !segment.IsOverTime
                         && ((myIsForward && (segment.FromDateTime <= currentRegion.ToTime || BxCoreUtility.IsNullDate(currentRegion.ToTime)))
                             || (!myIsForward && (segment.ToDateTime >= currentRegion.FromTime || BxCoreUtility.IsNullDate(currentRegion.FromTime))))  // If currentRegion hasn't been changed, it doesn't matter if the segments are consecutive
-                        && (myAllowResourceChange || string.Compare(segment.ResourceCodeTrans, currentRegion.FirstSegmentResourceCode, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
+                        && (myAllowResourceChange || currentRegion.FirstSegmentResourceCode == null || string.Compare(segment.ResourceCodeTrans, currentRegion.FirstSegmentResourceCode, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
                         && (segment.ToDateTime > fromTime && segment.FromDateTime < toTime && freeAmount >= myAmount)
                         && !myBlackListedSegments.Contains(segment))
                     {
@@ -591,7 +591,7 @@ namespace ValmeTor.BusinessServiceFramework.MRP
             // parentDuration divides the segment durations below. If the parent's from and to
             // times are equal, the division throws.
             if (jobTime > 0.0M)
-                parentDuration -= (myParentSetupTime - myParentTeardownTime);
+                parentDuration -= (myParentSetupTime + myParentTeardownTime);
 
             if (myBestRegion.ToTime < fromDate || myBestRegion.FromTime > toDate)
                 throw new Exception("Cannot query allocation outside the best segment!");
