@@ -176,7 +176,8 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                 // so no quantity difference is lost.
                 if (testSegment.MaxAmount == otherSegment.MaxAmount
                     && testSegment.Amount == otherSegment.Amount
-                    && testSegment.TotalUnavailableAmount == otherSegment.TotalUnavailableAmount)
+                    && testSegment.TotalUnavailableAmount == otherSegment.TotalUnavailableAmount
+                    && testSegment.UnavailableNotTaken == otherSegment.UnavailableNotTaken)
                     return true;
             }
             return false;
