@@ -264,10 +264,10 @@ namespace ValmeTor.BxPPSForms
             // Stays false unless the product-quantity check runs and the user confirms it.
             bool mustDeleteProducts = false;
 
-            // If the last posting date/time are null, there are no warning to do
-            if (BxLibCore.BxCoreUtility.IsNullDate(lastPostingDateTime) ||
-                (CheckTotalQuantitiesWarning() && 
+            // If the last posting date/time are null, there is no performance warning to do
+            if (CheckTotalQuantitiesWarning() && 
                     CheckQuantityChangedForProductsWarning(out mustDeleteProducts) &&
+                    (BxLibCore.BxCoreUtility.IsNullDate(lastPostingDateTime) ||
                     CheckPerformanceWarning()
                 ))
             {
