@@ -42,7 +42,7 @@ namespace ValmeTor.BxPPSForms
         public const string UID_BTCLOSE               = "BXCLOSE";
 
         /// <summary>
-        /// Stays null until a problem reason has been picked.
+        /// Stays null until a problem reason has been picked; reset each time the step is loaded.
         /// </summary>
         protected string myProblemCode;
 
@@ -130,6 +130,7 @@ namespace ValmeTor.BxPPSForms
         /// </summary>
         public void OnLoadCompleted()
         {
+            myProblemCode = null;
             // The allowed codes depend on the operation's setup and teardown times and on the last
             // booking row, so an operation with zero setup or teardown time, or a different last
             // booking, can yield a different set of enabled buttons.
@@ -321,7 +322,7 @@ namespace ValmeTor.BxPPSForms
                 System.Data.DataRow row = result.Rows[0];
                 // Only the first picked row is used; its Code column must exist or the indexer
                 // throws. The code is kept in myProblemCode and is passed along with every later
-                // booking from this step, not only problem bookings.
+                // booking from this step until it is loaded again, not only problem bookings.
                 myProblemCode = row["Code"].ToString();
                 ContainerForm.Wizard.OnPostingCodeSelected(ContainerForm, (int)BxPPSDataSets.BxPPSDataSet.VVPDCPostingCodeEnum.Working_Problems, myProblemCode);
             }
