@@ -275,7 +275,7 @@ namespace ValmeTor.BxPPSForms
                 {
                     // Clicks on a header or a row past the data are ignored after the action.
                     // Before the action, only a negative row index is ignored.
-                    if (eventData.Row < myProductsGrid.RowCount)
+                    if (eventData.Row >= 0 && eventData.Row < myProductsGrid.RowCount)
                         Event_ItemSelectedInProductsGrid(myProductsGrid.GetSelectedObjEntry());
                 }
                 else
@@ -751,11 +751,11 @@ namespace ValmeTor.BxPPSForms
                             // because InsertBatchOrSerialNumberInSBNGrid reads the new row's
                             // quantity from that field.
                             SetValueForBatchQtyFieldAndEnable(quantityPDCInInventoryUoM, true, true);
-                            this.SetAndDisableQtyFieldToTotalBatchSerial(productItemCode);
 
                             // Unlike the serial branch, the products grid quantities are not
                             // recalculated here after the insert.
                             this.InsertBatchNumberInSBNGrid(num, productItemCode, isRejected);
+                            this.SetAndDisableQtyFieldToTotalBatchSerial(productItemCode);
                         }
                         else
                         {
@@ -1544,10 +1544,10 @@ namespace ValmeTor.BxPPSForms
                     Decimal quantityRejected = plannedInInventoryUoM * rejectedQuantityPercent;
                     Decimal rejectedQuantityOtherBookings;
                     Decimal completedQuantityOtherBookings;
-                    // Other bookings are looked up by p.Code, while the dictionaries are keyed by
-                    // p.ProductionOrderProductLineID.
+                    // Other bookings are looked up by p.ProductionOrderProductLineID, the same key
+                    // the dictionaries use.
                     ComputeCompletedAndRejectedQtyOtherBookings(
-                        p.Code, out completedQuantityOtherBookings,
+                        p.ProductionOrderProductLineID, out completedQuantityOtherBookings,
                         out rejectedQuantityOtherBookings);
 
                     myCompletedQuantityOtherBookings[p.ProductionOrderProductLineID] = completedQuantityOtherBookings;
