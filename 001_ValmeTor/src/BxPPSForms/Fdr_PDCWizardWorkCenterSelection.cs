@@ -316,6 +316,7 @@ namespace ValmeTor.BxPPSForms
                                                 }
                                                 else
                                                 {
+                                                    myIsValidWorkCenter = true;
                                                     myGrid.SetSelectedWorkCenter(identifierPassedInBookingCriteria);
                                                     ContainerForm.DisplayInfoByDocEntryLineNumWorkCenter(docEntry, lineNum, identifierPassedInBookingCriteria);
                                                 }
