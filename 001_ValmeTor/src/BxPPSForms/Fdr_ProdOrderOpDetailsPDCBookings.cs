@@ -400,7 +400,7 @@ namespace ValmeTor.BxPPSForms
 
                 SBODataTable table = GetDataTableData();
 
-                int row = 0;
+                int row = RowCount - bookings.Count;
                 foreach (BxPPSDataSet.PDCBookingRow book in bookings)
                 {
                     table.SetValueDate(row, myPostingDateCol.UniqueID, book.PostingDate);
