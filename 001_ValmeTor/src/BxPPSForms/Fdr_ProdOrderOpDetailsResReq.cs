@@ -208,7 +208,7 @@ namespace ValmeTor.BxPPSForms {
                     // it is flagged.
                     if (BxCoreUtility.IsEmpty(resReqRowObj.Feature)) {
                         var dbRow = App.BLLModulesManager.GetProdOrderBLLModule().ProdOrderOperationResourceRequirementsGetByCode(App.DBConnectionParams, resReqRowObj.Code);
-                        if (dbRow != null) resReqRowObj.Feature = dbRow.Feature;
+                        if (dbRow != null) resRequirementRow.Feature = resReqRowObj.Feature = dbRow.Feature;
                         myDeletedRows.Add(resReqRowObj.Code);
                     }
                     // A resource type still at the enum default also marks the row as deleted. A
