@@ -116,6 +116,7 @@ namespace ValmeTor.BxPPSForms.FlexProd {
                 App.StopProgressBar();
             }
 
+            this.AdjustScrollBars();
             this.Invalidate(true);
 
 
@@ -197,7 +198,7 @@ namespace ValmeTor.BxPPSForms.FlexProd {
 
                 // This offset is never positive, so the tooltip is never moved below the cursor.
                 // It only moves up.
-                int toolTipY = Math.Min(0, Height - HScrollBar.Height - (int)stringSize.Height - 8);
+                int toolTipY = Math.Min(0, Height - HScrollBar.Height - (int)stringSize.Height - 8 - myMouseLocation.Y);
 
                 DrawToolTip(e.Graphics, this.ToolTipText, myMouseLocation.X + toolTipX, myMouseLocation.Y + toolTipY, (int)stringSize.Width + 8, (int)stringSize.Height + 8, e.ClipRectangle);
             }
@@ -479,9 +480,16 @@ namespace ValmeTor.BxPPSForms.FlexProd {
                 g.FillPath(brush, path2);
                 g.FillPath(gradient, path);
 
-                g.DrawPath(new Pen(Color.FromArgb(118, 118, 118)), path);
+                using (Pen pen = new Pen(Color.FromArgb(118, 118, 118))) {
+                    g.DrawPath(pen, path);
+                }
 
-                g.DrawString(text, this.Font, new SolidBrush(Color.FromArgb(118, 118, 118)), left + 4, top + 4);
+                using (SolidBrush textBrush = new SolidBrush(Color.FromArgb(118, 118, 118))) {
+                    g.DrawString(text, this.Font, textBrush, left + 4, top + 4);
+                }
+
+                brush.Dispose();
+                gradient.Dispose();
             }
         }
 
