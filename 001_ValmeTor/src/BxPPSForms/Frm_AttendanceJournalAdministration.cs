@@ -118,12 +118,13 @@ namespace ValmeTor.BxPPSForms
                     if (!row.Canceled)
                     {
                         row.Canceled = true;
-                        // Two separate calls to GetDateTimeNow can straddle a minute boundary,
-                        // e.g. 10:59:59.9 then 11:00:00.0 gives hour 10, minute 0.
+                        // Date, hour and minute come from a single GetDateTimeNow read, so they always
+                        // belong to the same moment.
+                        var now = App.GetDateTimeNow();
                         row.AdminTime = new BxTime(
-                                                App.GetDateTimeNow().Hour,
-                                                App.GetDateTimeNow().Minute);
-                        row.AdminDate = System.DateTime.Today;
+                                                now.Hour,
+                                                now.Minute);
+                        row.AdminDate = now.Date;
                         row.AdministratorUser = GetCurrentUserName();
                         // The signature is computed after all admin fields are set, so it covers
                         // the canceled state and who cancelled it; changing any of them afterwards
