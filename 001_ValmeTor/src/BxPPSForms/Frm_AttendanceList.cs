@@ -379,9 +379,10 @@ namespace ValmeTor.BxPPSForms
 
         protected void OnNowButtonPressed()
         {
-            // The date comes from the local clock, while the time comes from App.GetDateTimeNow.
-            myDate.ValueAsDateTime = DateTime.Today;
-            myTime.ValueAsTime = new BxTime(App.GetDateTimeNow().Hour, App.GetDateTimeNow().Minute);
+            // Both the date and the time come from a single reading of App.GetDateTimeNow.
+            DateTime now = App.GetDateTimeNow();
+            myDate.ValueAsDateTime = now.Date;
+            myTime.ValueAsTime = new BxTime(now.Hour, now.Minute);
         }
     }
 }
