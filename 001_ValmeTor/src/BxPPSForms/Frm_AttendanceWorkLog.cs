@@ -166,10 +166,10 @@ namespace ValmeTor.BxPPSForms
         }
         protected void OnNowButtonPressed()
         {
-            // The date comes from the local clock, while the time comes from the application
-            // clock.
-            myDate.ValueAsDateTime = DateTime.Today;
-            myTime.ValueAsTime = new BxTime(App.GetDateTimeNow().Hour, App.GetDateTimeNow().Minute);
+            // The date and the time both come from a single reading of the application clock.
+            DateTime now = App.GetDateTimeNow();
+            myDate.ValueAsDateTime = now.Date;
+            myTime.ValueAsTime = new BxTime(now.Hour, now.Minute);
         }
 
         protected bool OnBeforeRefreshPressed()
