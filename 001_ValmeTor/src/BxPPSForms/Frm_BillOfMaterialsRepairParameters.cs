@@ -218,6 +218,8 @@ namespace ValmeTor.BxPPSForms
 							{
 								if (soditT.InTransaction) soditT.Rollback();
 								adonetT.Rollback();
+								soditT.Dispose(); // to terminate it
+								adonetT.Dispose(); // to terminate it
 								throw new Exception("BoM Repairing", exc);
 							}
 						}
