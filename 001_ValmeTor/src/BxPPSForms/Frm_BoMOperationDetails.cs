@@ -258,8 +258,6 @@ namespace ValmeTor.BxPPSForms
             mySubFolderOutsourcing.FolderItem.Width += widthExtender;
             mySubFolderRemarks.FolderItem.Width += widthExtender;
 
-            mySubFolderResourceRequirements.FolderItem.Width += widthExtender;
-
             if (ModuleSettings.MaCCEnabled)
                myCostAmountPane.FolderItem.Width += widthExtender;
 
@@ -337,9 +335,9 @@ namespace ValmeTor.BxPPSForms
             myMaxParallelOperationsItem.ValueAsInt = myBoMOp.MaxParallelOperations;
 
             myAllocationWindowItem.Item.ValueAsDecimal = myBoMOp.AllocationWindow;
-            // The allocation window unit is selected by index, while SaveFormData reads back the
-            // selected value, so index and value of the combo entries must agree.
-            myAllocationWindowItem.ComboBox.Select(myBoMOp.AllocationWindowUoM, BoSearchKey.psk_Index);
+            // The allocation window unit is selected by value, as SaveFormData reads back the
+            // selected value.
+            myAllocationWindowItem.ComboBox.Select(myBoMOp.AllocationWindowUoM, BoSearchKey.psk_ByValue);
 
             myMinJobQuantityItem.ValueAsDecimal = myBoMOp.MinJobQuantity;
 
@@ -711,7 +709,7 @@ namespace ValmeTor.BxPPSForms
                // base; for example 2 hours as minutes gives 120, and with time base 10 that is 12.
                double jobTimeVal = myJobTimeItem.ValueAsDouble;
                string operationTimeUoMVal = myOperationTimeUoMItem.ValueAsString;
-               myNewJobTimeToWriteToMatrix = App.BLLModulesManager.GetUnitConversionModule().ConvertFromTo(BxCoreUtility.DoubleToDecimal(jobTimeVal), operationTimeUoMVal, myItem.InventoryUOMSBO);
+               myNewJobTimeToWriteToMatrix = App.BLLModulesManager.GetUnitConversionModule().ConvertFromTo(BxCoreUtility.DoubleToDecimal(jobTimeVal), operationTimeUoMVal, (myItem != null) ? myItem.InventoryUOMSBO : operationTimeUoMVal);
                // A time base of 0 is taken as 1 to avoid dividing by zero.
                if (myTimeBaseItem.ValueAsDecimal == 0.0M)
                   myTimeBaseItem.ValueAsDecimal = 1.0M;
