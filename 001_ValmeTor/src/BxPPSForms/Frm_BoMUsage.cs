@@ -46,11 +46,9 @@ namespace ValmeTor.BxPPSForms
     #region Fill Tree
     protected void FillTree(string itemCode)
     {
-      // The tree is filled on a separate thread so the constructor returns at once; that thread
-      // gets the caller's UI culture so localized captions match the form.
-      System.Threading.Thread thread = new System.Threading.Thread(BoMUsageThread);
-      thread.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
-      thread.Start(itemCode);
+      // The tree is filled on the calling UI thread, so localized captions use the form's UI culture
+      // and the tree and event switch are only touched from that thread.
+      BoMUsageThread(itemCode);
     }
 
     private void BoMUsageThread(object itemCodeObj)
