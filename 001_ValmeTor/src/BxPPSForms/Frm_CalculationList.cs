@@ -143,8 +143,10 @@ namespace ValmeTor.BxPPSForms
 
             //Do not add empty option to combobox when opening as a report
             if (!this.LoadedFromSRF)
+            {
                 myProdOrderDocNumItem.SeriesComboBox.ValidValues.Add("", "");
-            myProdOrderDocNumItem.SeriesComboBox.Select("", BoSearchKey.psk_Index);
+                myProdOrderDocNumItem.SeriesComboBox.Select("", BoSearchKey.psk_ByValue);
+            }
             #endregion
 
             //Call Base DI API Initializer
