@@ -166,7 +166,7 @@ namespace ValmeTor.BxPPSForms
 		{
 			// Quantity is checked before code and name, so an empty form reports the quantity
 			// first.
-			if (BxCoreUtility.IsEmpty(myQuantityItem.ValueAsDecimal))
+			if (myQuantityItem.ValueAsDecimal <= 0.0m)
 			{
 				App.ShowErrorText(BxPPSLocalization.L.QuantityMustBeGreaterThanZero);
 				return false;
