@@ -91,8 +91,8 @@ namespace ValmeTor.BxPPSForms
 
             
             /// <summary>
-            /// Creates the combo and selects its default. The default is looked up with psk_Index,
-            /// so it must match how the valid values are keyed.
+            /// Creates the combo and selects its default. The default is looked up with psk_ByValue,
+            /// so it must match one of the valid values.
             /// </summary>
             private void InitializeComboBox(BxItemBox itemBox, ref BxLabeledItem comboBox, string uid, BxValidValues validValues, string defaultValue) {
                 comboBox = itemBox.AddLabeledComboBox(null, uid, 0, BxLinkedObject.None, uid, null, BxDataType.Combo, 50);
@@ -101,7 +101,7 @@ namespace ValmeTor.BxPPSForms
                 // A form loaded from an SRF already carries its valid values, so they are added
                 // only when the form is built in code.
                 if (!this.LoadedFromSRF) comboBox.SetValidValues(validValues, false);
-                comboBox.ComboBox.Select(defaultValue, BoSearchKey.psk_Index);
+                comboBox.ComboBox.Select(defaultValue, BoSearchKey.psk_ByValue);
             }
 
             #region Init manually
