@@ -75,7 +75,7 @@ namespace ValmeTor.BxPPSForms
 
             myReasonCombo.SetValidValues(reasons, false);
             // Selects index 0, the blank entry, not the first reason from the table.
-            myReasonCombo.ComboBox.Select(0, BoSearchKey.psk_ByDescription);
+            myReasonCombo.ComboBox.Select(0, BoSearchKey.psk_Index);
         }
 
         protected string GetChangeReasonCode()
