@@ -177,9 +177,9 @@ namespace ValmeTor.BxPPSForms
         }
 
         /// <summary>
-        /// Returns plan days in the order their groups first appear, with no duplicates. It also
-        /// replaces the display configuration passed in with the one from
-        /// GetDisplayConfigurationTest.
+        /// Returns plan days in the order their groups first appear, with no duplicates. The display
+        /// configuration passed in is used; only when none was handed in is the one from
+        /// GetDisplayConfigurationTest taken.
         /// </summary>
         private List<DateTime> LoadData()
         {
@@ -187,7 +187,8 @@ namespace ValmeTor.BxPPSForms
 
             BxPPSBLLModules.FlexProd flexProd = new BxPPSBLLModules.FlexProd(App.BLLModulesManager.GetBLLModule());
 
-            myConfiguration = flexProd.GetDisplayConfigurationTest();
+            if (myConfiguration == null)
+                myConfiguration = flexProd.GetDisplayConfigurationTest();
             Dictionary<string, FPItem> itemsDictionary = flexProd.GetItemsByItemCode(myConfiguration);
             List<FPProductionOrderGroup> groups = flexProd.GroupDailyProductionOrderPlans(myDayResults, myConfiguration.AfternoonShiftStartTime);
 
@@ -197,6 +198,8 @@ namespace ValmeTor.BxPPSForms
             {
                 if (!planDays.Contains(group.PlanDay)) planDays.Add(group.PlanDay);
             }
+
+            App.StopProgressBar();
 
             return planDays;
         }
@@ -236,7 +239,7 @@ namespace ValmeTor.BxPPSForms
                     planDays.Add(myPlanDay);
                 }
 
-                ProductionMaterialPlanningResults planningResults = justCookings ? myPlanningResultsJustCookings : myPlanningResults;
+                ProductionMaterialPlanningResults planningResults = myPlanningResultToCancelOldProdOrdersIfOrderHasChanged ?? (justCookings ? myPlanningResultsJustCookings : myPlanningResults);
                 BxDictionary<string, BxPPSDataSet.ItemsRow> itemsByItemCode = App.BLLModulesManager.GetBLLModule().GetItemsByItemCodesForPlanningResults(App.DBConnectionParams, planningResults);
 
                 BxPPSBLLModules.FlexProd flexProd = App.BLLModulesManager.GetFlexProdModule();
