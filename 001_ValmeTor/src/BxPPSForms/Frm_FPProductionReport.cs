@@ -118,9 +118,10 @@ namespace ValmeTor.BxPPSForms
         {
             App.StartProgressBar(L.LoadingData, myDayResults.Count);
             BxPPSBLLModules.FlexProd bllFlexProd = new BxPPSBLLModules.FlexProd(App.BLLModulesManager.GetBLLModule());
-            // This replaces the configuration passed to the constructor, so the value handed in by
-            // the caller is not what the grid uses.
-            myConfiguration = bllFlexProd.GetDisplayConfigurationTest();
+            // The configuration passed to the constructor is used; only when none was handed in
+            // does the grid fall back to the module's configuration.
+            if (myConfiguration == null)
+                myConfiguration = bllFlexProd.GetDisplayConfigurationTest();
 
             myItemsByItemCode = bllFlexProd.GetItemsByItemCode(myConfiguration);
 
