@@ -782,7 +782,7 @@ namespace ValmeTor.BxPPSForms
 
                                     bool grouped = GetValueBool(BxPPSDataSet.Me.OrderRecomTopOrderLinesReference.IsGroupedColumn, eventData.Row);
                                     string clickedRowItemCode = GetValueString(BxPPSDataSet.Me.OrderRecomTopOrderLinesReference.ItemCodeColumn, eventData.Row);
-                                    if (grouped && (ContainerForm.ItemCode != clickedRowItemCode))
+                                    if (grouped)
                                     {
                                         App.ShowErrorText(L.CannotAddAnotherGroupedRecommendationToAGroup);
                                         bubbleEvent.Value = false;
