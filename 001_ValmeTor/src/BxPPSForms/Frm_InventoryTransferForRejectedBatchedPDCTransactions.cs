@@ -219,6 +219,11 @@ namespace ValmeTor.BxPPSForms
 				ref errorMessage,
 				(new BxPPSBSMRP(App.DIApplication as BxPPSIDICore)).FreeAllocationsForOperation,
 				1, 1000);
+				if (!string.IsNullOrEmpty(errorMessage))
+				{
+					App.MessageBox(errorMessage);
+					errorMessage = null;
+				}
 			}
 		}
 
