@@ -119,9 +119,9 @@ namespace ValmeTor.BxPPSForms
          }
 
          if(!LoadedFromSRF) myProdOrderFromFKFieldSet.SeriesComboBox.ValidValues.Add("", "");
-         myProdOrderFromFKFieldSet.SeriesComboBox.Select("", SboDis.BoSearchKey.psk_Index);
+         myProdOrderFromFKFieldSet.SeriesComboBox.Select("", SboDis.BoSearchKey.psk_ByValue);
          if (!LoadedFromSRF) myProdOrderToFKFieldSet.SeriesComboBox.ValidValues.Add("", "");
-         myProdOrderToFKFieldSet.SeriesComboBox.Select("", SboDis.BoSearchKey.psk_Index);
+         myProdOrderToFKFieldSet.SeriesComboBox.Select("", SboDis.BoSearchKey.psk_ByValue);
 
          SetUDSValue(UID_MaterialRequirements, "Y");
          AddButton(L.Ok, BUTTON_Ok);
@@ -230,13 +230,15 @@ namespace ValmeTor.BxPPSForms
             {
                bubbleEvent.Value = false;
                BxPPSDataObjectSet.ProductionOrdersObjectRow po = App.BLLModulesManager.GetBLLModule().ProdOrderGetByDocNumAndSeries(App.DBConnectionParams, myProdOrderFromFKFieldSet.ValueAsInt, myProductionOrderFromSeries);
-               App.SBOApplication.OpenForm(SboDis.BoFormObjectEnum.fo_ProductionOrder, null, po.AbsoluteEntrySBO.ToString() );
+               if (po != null)
+                  App.SBOApplication.OpenForm(SboDis.BoFormObjectEnum.fo_ProductionOrder, null, po.AbsoluteEntrySBO.ToString() );
             }else
             if ( eventData.ItemUID == myProdOrderToFKFieldSet.LinkedButtonUniqueID )
             {
                bubbleEvent.Value = false;
                BxPPSDataObjectSet.ProductionOrdersObjectRow po = App.BLLModulesManager.GetBLLModule().ProdOrderGetByDocNumAndSeries(App.DBConnectionParams, myProdOrderToFKFieldSet.ValueAsInt, myProductionOrderToSeries);
-               App.SBOApplication.OpenForm(SboDis.BoFormObjectEnum.fo_ProductionOrder, null, po.AbsoluteEntrySBO.ToString() );
+               if (po != null)
+                  App.SBOApplication.OpenForm(SboDis.BoFormObjectEnum.fo_ProductionOrder, null, po.AbsoluteEntrySBO.ToString() );
             }else
             {
             }
