@@ -164,7 +164,7 @@ namespace ValmeTor.BxPPSForms
 
 			myParentResultsForm.ClearHighlights();
 
-			for (int i = 0; i <= myTree.Items.SelectCount; ++i)
+			for (int i = 0; i < myTree.Items.SelectCount; ++i)
 			{
 				int selectedControlId = myTree.Items.get_SelectedItem(i);
 				// Ids with no entry in the reverse map are skipped instead of throwing.
