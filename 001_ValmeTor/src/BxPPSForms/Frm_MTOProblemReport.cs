@@ -257,9 +257,9 @@ namespace ValmeTor.BxPPSForms
                 }
                 // This also runs when there is a parent production order but the date was within
                 // tolerance, so a parent-level Unknown is replaced by the sales-order-level
-                // result. Here sol is dereferenced without a null check, so the reference row is
-                // expected to carry a top sales order whose line is present in mySalesOrderLines.
-                if (!parentProductionFound)
+                // result. It runs only when the sales order line of the top sales order is present
+                // in mySalesOrderLines.
+                if (!parentProductionFound && sol != null)
                 {
                     expectedDate = sol.RowDeliveryDateSBO;
                     if (ponl != null)// purchase order
@@ -406,7 +406,7 @@ namespace ValmeTor.BxPPSForms
 
                 int prodOrderDocEntry = GetValueInt(BxPPSDataSet.Me.OrderRecomTopOrderLinesReference.TopProductionOrderDocEntryColumn, gridRow);
                 int prodOrderGridRow = GetValueInt(BxPPSDataSet.Me.OrderRecomTopOrderLinesReference.TopOrderDocLineColumn, gridRow);
-                int productionOrderLineNumber = App.BusinessTransactions.SalesOrderLines_GetLineNumberFromGridRowNumber(App.DBConnectionParams, prodOrderDocEntry, prodOrderGridRow);
+                int productionOrderLineNumber = App.BusinessTransactions.ProductionOrderLines_GetLineNumberFromGridRowNumber(App.DBConnectionParams, prodOrderDocEntry, prodOrderGridRow);
 
                 pro = App.BusinessTransactions.ProductionOrder_GetByDocEntry(App.DBConnectionParams, prodOrderDocEntry);
                 prol = App.BusinessTransactions.ProductionOrderLines_GetByDocEntryAndLineNumber(App.DBConnectionParams, prodOrderDocEntry, productionOrderLineNumber);
