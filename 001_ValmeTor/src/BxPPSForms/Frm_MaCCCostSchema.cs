@@ -98,11 +98,12 @@ namespace ValmeTor.BxPPSForms
 			{
 				FormMode = BxLib.BxFormMode.OK;
 
-				MaCCCostSchemaRow newRow = BxPPSDataSet.Me.MaCCCostSchema.NewMaCCCostSchemaRow();
+				MaCCCostSchemaDataTable dt = BxPPSDataSet.Me.NewMaCCCostSchemaDataTable();
+				MaCCCostSchemaRow newRow = dt.NewMaCCCostSchemaRow();
 				costSchemaObject.SaveToDataRowWithAllProperties( newRow );
 				
 				// The row must sit in a table before its state can be set and it can be bound.
-				BxPPSDataSet.Me.MaCCCostSchema.AddMaCCCostSchemaRow( newRow );
+				dt.AddMaCCCostSchemaRow( newRow );
 				
 				// Copies the object's added or modified state onto the row; any other state keeps
 				// the row as added.
@@ -113,9 +114,8 @@ namespace ValmeTor.BxPPSForms
 				
 				LoadDataForDataRow( newRow );
 
-				// The row is needed only to fill the items, so it is deleted from the shared table
-				// right after loading.
-				newRow.Delete ();
+				// The row sits in its own table, so the shared table is left untouched and the
+				// row stays usable as the current row.
 				newRow = null;
 
 				return true;
@@ -185,8 +185,7 @@ namespace ValmeTor.BxPPSForms
 		
 		protected override void LoadDataForDataRow(System.Data.DataRow row )
 		{
-			// The base is given the previous current row, not the new one.
-			base.LoadDataForDataRow (CurrentDataRow);
+			base.LoadDataForDataRow (row);
 			if( !( row is MaCCCostSchemaRow ) )
 				throw new Exception( BxPPSLocalization.L.WrongType );
 
@@ -372,8 +371,7 @@ namespace ValmeTor.BxPPSForms
 
 		public override void MenuEvent_FindMode(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)
 		{
-			// This calls the base Add-mode handler.
-			base.MenuEvent_AddMode (eventData, bubbleEvent);
+			base.MenuEvent_FindMode (eventData, bubbleEvent);
 			if( !eventData.BeforeAction && bubbleEvent.Value )
 				ClearValues ();
 		}
