@@ -75,6 +75,11 @@ namespace BxPPSBLLModules
             InTransaction(dbParams, tx => Save(tx, rowsToAddOrUpdate, DeletedCopy(rowsToDelete)));
         }
 
+        public BxPPSDataSet.MaCCCostTypeRow MaCCCostTypeGetByCode(BxDBConnectionParams dbParams, string code)
+        {
+            return RowWhere<BxPPSDataSet.MaCCCostTypeRow>(dbParams, new BxPPSDataSet.MaCCCostTypeDataTable(), "Code", code);
+        }
+
         public BxPPSDataSet.MaCCIntermediateCostDataTable MaCCIntermediateCostQueryAll(BxDBConnectionParams dbParams)
         {
             return RowsWhere(dbParams, new BxPPSDataSet.MaCCIntermediateCostDataTable(), null, null);

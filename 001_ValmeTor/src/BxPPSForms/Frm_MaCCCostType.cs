@@ -130,8 +130,8 @@ namespace ValmeTor.BxPPSForms
 
     protected override DataRow OnRowGetByCode(string code)
     {
-      // Looks up a row by code with the intermediate cost lookup.
-      return App.BLLModulesManager.GetBLLModule().MaCCIntermediateCostGetByCode( App.DBConnectionParams, code );
+      // Looks up a row by code with the cost type lookup.
+      return App.BLLModulesManager.GetBLLModule().MaCCCostTypeGetByCode( App.DBConnectionParams, code );
     }
   }
 }
