@@ -91,17 +91,17 @@ namespace ValmeTor.BxPPSForms
             if (priceSchema != null)
             {
                 FormMode = BxFormMode.fmOK;
-                MaCCPriceSchemaRow priceSchemaRow = BxPPSDataSet.Me.MaCCPriceSchema.NewMaCCPriceSchemaRow();
+                MaCCPriceSchemaDataTable dataTable = BxPPSDataSet.Me.NewMaCCPriceSchemaDataTable();
+                MaCCPriceSchemaRow priceSchemaRow = dataTable.NewMaCCPriceSchemaRow();
                 // The row-state copy below keeps the object's added or modified state on the data
                 // row.
                 priceSchema.SaveToDataRowWithAllProperties(priceSchemaRow);
-                BxPPSDataSet.Me.MaCCPriceSchema.AddMaCCPriceSchemaRow(priceSchemaRow);
+                dataTable.AddMaCCPriceSchemaRow(priceSchemaRow);
                 if (priceSchema.RowState == DataRowState.Added) BxCoreUtility.SetRowStateAddedOrModified(priceSchemaRow, false);
                 else if (priceSchema.RowState == DataRowState.Modified) BxCoreUtility.SetRowStateAddedOrModified(priceSchemaRow, true);
                 LoadDataForDataRow(priceSchemaRow);
-                // The shared table row is only a carrier for loading the form and is removed
-                // afterwards.
-                priceSchemaRow.Delete();
+                // The row lives in a standalone table, so the shared data set is untouched and the
+                // form keeps it as its current row.
                 priceSchemaRow = null;
                 return true;
             }
@@ -187,8 +187,7 @@ namespace ValmeTor.BxPPSForms
 
         protected override void LoadDataForDataRow(DataRow row)
         {
-            // The base receives the previous row, before the current row is replaced.
-            base.LoadDataForDataRow(CurrentDataRow);
+            base.LoadDataForDataRow(row);
             // Any row that is not a schema row is refused before state changes.
             if (!(row is MaCCPriceSchemaRow)) throw new Exception(L.WrongType);
             CurrentDataRow = row as MaCCPriceSchemaRow;
@@ -317,7 +316,7 @@ namespace ValmeTor.BxPPSForms
 
         public override void MenuEvent_FindMode(BxMenuEvent eventData, BxBubbleEvent bubbleEvent)
         {
-            base.MenuEvent_AddMode(eventData, bubbleEvent);
+            base.MenuEvent_FindMode(eventData, bubbleEvent);
             if (!eventData.BeforeAction && bubbleEvent.Value) ClearValues();
         }
 
