@@ -373,9 +373,11 @@ namespace ValmeTor.BxPPSForms
                 dt.SetValueInt(row, BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.MRPResourcePlan.MRPResourceTypeColumn), (int)resPlan.MRPResourceType);
                 dt.SetValueInt(row, BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.MRPResourcePlan.DocEntryColumn), resPlan.DocEntry);
 
-                // One query per row. Rows that are not production order lines get a null result
-                // and show line 0.
-                BxPPSDataSet.ProductionOrders_LinesRow prodOrderLine = ((ValmeTor)App).BLLModulesManager.GetProdOrderBLLModule()
+                // One query per production order material row (its DocLine is the order's line).
+                // Other rows, such as the order's product or other documents, show line 0.
+                bool isProdOrder = resPlan.MRPResourceType == BxPPSDataSet.VVMRPResourceTypeEnum.Material
+                    || resPlan.MRPResourceType == BxPPSDataSet.VVMRPResourceTypeEnum.MaterialCreateChild;
+                BxPPSDataSet.ProductionOrders_LinesRow prodOrderLine = !isProdOrder ? null : ((ValmeTor)App).BLLModulesManager.GetProdOrderBLLModule()
                     .ProdOrderLineGetByDocEntryAndDocLine(App.DBConnectionParams, resPlan.DocEntry, resPlan.DocLine);
                 // The line column shows the visual order plus one, so the first line shows 1 and 0
                 // means there is no production order line.
