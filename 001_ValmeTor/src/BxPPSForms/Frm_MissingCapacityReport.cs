@@ -259,8 +259,12 @@ namespace ValmeTor.BxPPSForms
                             }
 
                             // vkládání kódu do filtru Job Sch controlu
-                            if(!ganttHeaderItems.Contains(resourceCode) && (!BxCoreUtility.IsEmpty(resourceCode)))
-                                ganttHeaderItems.Add(resourceCode);
+                            foreach(string code in (resourceCode ?? string.Empty).Split(','))
+                            {
+                                string trimmedCode = code.Trim();
+                                if(!ganttHeaderItems.Contains(trimmedCode) && (!BxCoreUtility.IsEmpty(trimmedCode)))
+                                    ganttHeaderItems.Add(trimmedCode);
+                            }
 
                         } // foreach selected row of Report Grid
 
