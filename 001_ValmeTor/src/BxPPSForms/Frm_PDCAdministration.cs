@@ -112,12 +112,12 @@ namespace ValmeTor.BxPPSForms
             if (!LoadedFromSRF)
                 myProdOrderFromFKFieldSet.SeriesComboBox.ValidValues.Add(EMPTY_STRING, EMPTY_STRING);
 
-            myProdOrderFromFKFieldSet.SeriesComboBox.Select(EMPTY_STRING, SAPbouiCOM.BoSearchKey.psk_Index);
+            myProdOrderFromFKFieldSet.SeriesComboBox.Select(EMPTY_STRING, SAPbouiCOM.BoSearchKey.psk_ByValue);
 
             if (!LoadedFromSRF)
                 myProdOrderToFKFieldSet.SeriesComboBox.ValidValues.Add(EMPTY_STRING, EMPTY_STRING);
 
-            myProdOrderToFKFieldSet.SeriesComboBox.Select(EMPTY_STRING, SAPbouiCOM.BoSearchKey.psk_Index);
+            myProdOrderToFKFieldSet.SeriesComboBox.Select(EMPTY_STRING, SAPbouiCOM.BoSearchKey.psk_ByValue);
 
             myPrOOpIDFromItem = boxRight.AddLabeledEditText(BxPPSLocalization.L.PrOrdOpIDFrom, UID_PROOPIDFROM, 2, BxLinkedObject.None, UID_PROOPIDFROM, null, BxDataType.String, BxCoreUtility.GetDataColumnEditSize(BxPPSDataSet.Me.Items.ItemCodeSBOColumn));
             myPrOOpIDToItem = boxRight.AddLabeledEditText(BxPPSLocalization.L.PrOrdOpIDTo, UID_PROOPIDTO, 2, BxLinkedObject.None, UID_PROOPIDTO, null, BxDataType.String, BxCoreUtility.GetDataColumnEditSize(BxPPSDataSet.Me.Items.ItemCodeSBOColumn));
@@ -259,7 +259,8 @@ namespace ValmeTor.BxPPSForms
                     BxPPSDataObjectSet.ProductionOrdersObjectRow prodOrder = App.BLLModulesManager.GetBLLModule().ProdOrderGetByDocNumAndSeries
                         (App.DBConnectionParams, myProdOrderFromFKFieldSet.ValueAsInt, myProductionOrderFromSeries);
 
-                    App.SBOApplication.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_ProductionOrder, null, prodOrder.AbsoluteEntrySBO.ToString());
+                    if (prodOrder != null)
+                        App.SBOApplication.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_ProductionOrder, null, prodOrder.AbsoluteEntrySBO.ToString());
                 }
                 else if (eventData.ItemUID == myProdOrderToFKFieldSet.LinkedButtonUniqueID)
                 {
@@ -268,7 +269,8 @@ namespace ValmeTor.BxPPSForms
                     BxPPSDataObjectSet.ProductionOrdersObjectRow prodOrder = App.BLLModulesManager.GetBLLModule().ProdOrderGetByDocNumAndSeries
                         (App.DBConnectionParams, myProdOrderToFKFieldSet.ValueAsInt, myProductionOrderToSeries);
 
-                    App.SBOApplication.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_ProductionOrder, null, prodOrder.AbsoluteEntrySBO.ToString());
+                    if (prodOrder != null)
+                        App.SBOApplication.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_ProductionOrder, null, prodOrder.AbsoluteEntrySBO.ToString());
                 }
             }
         }
@@ -366,8 +368,7 @@ namespace ValmeTor.BxPPSForms
 
         public virtual void DisableUDFColumns()
         {
-            if (App.ServiceManager.ConfigService.UseOperationParamsForPDC)
-                myGridBookings.DisableUDFColumns();
+            myGridBookings.DisableUDFColumns();
 
             myGridMaterials.DisableUDFColumns();
             myGridProducts.DisableUDFColumns();
