@@ -581,9 +581,10 @@ namespace ValmeTor.BxPPSForms
                                             SetValueString(UID_PRODORDLINENUM, eventData.Row, "");
                                             EmptySomeFields(eventData);
 
-                                            // The accepted DocNum is remembered per row index.
-                                            // DocEntry is not recorded in myCurrentDocEntry here.
+                                            // The accepted DocNum and its DocEntry are remembered
+                                            // per row index.
                                             myCurrentDocNum[eventData.Row] = GetValueInt(BxPPSDataSet.Me.PDCBooking.ProductionOrderDocNumColumn, eventData.Row);
+                                            myCurrentDocEntry[eventData.Row] = pro.AbsoluteEntrySBO;
                                         }
                                     }
                                 }
@@ -627,6 +628,7 @@ namespace ValmeTor.BxPPSForms
                                             EmptySomeFields(eventData);
 
                                             myCurrentDocEntry[eventData.Row] = GetValueInt(BxPPSDataSet.Me.PDCBooking.ProductionOrderDocEntryColumn, eventData.Row);
+                                            myCurrentDocNum[eventData.Row] = pro.DocumentNumberSBO;
                                         }
                                     }
                                 }
@@ -718,6 +720,7 @@ namespace ValmeTor.BxPPSForms
                                                         SetValueString(BxPPSDataSet.Me.PDCBooking.WorkCenterColumn, eventData.Row, "");
                                                         SetValueString(BxPPSDataSet.Me.PDCBooking.WorkCenterNameTransColumn, eventData.Row, "");
                                                         SetValueString(BxPPSDataSet.Me.PDCBooking.TimeUoMTransColumn, eventData.Row, prodOrdOper.OperationTimeUoM);
+                                                        myCurrentWorkCenter[eventData.Row] = "";
                                                     }
                                                     finally 
                                                     {
@@ -973,6 +976,8 @@ namespace ValmeTor.BxPPSForms
                 SetValueString(BxPPSDataSet.Me.PDCBooking.OperationNameTransColumn, eventData.Row, "");
                 SetValueString(BxPPSDataSet.Me.PDCBooking.WorkCenterColumn, eventData.Row, "");
                 SetValueString(BxPPSDataSet.Me.PDCBooking.WorkCenterNameTransColumn, eventData.Row, "");
+                myCurrentDocLineString[eventData.Row] = "";
+                myCurrentWorkCenter[eventData.Row] = "";
             }
 
 
@@ -983,9 +988,11 @@ namespace ValmeTor.BxPPSForms
             /// </summary>
             protected void OnAllocationCodeChanged(BxPPSDataSet.ResourceAllocationRow alloc, int row)
             {
-                // There is no try/finally here, so an exception after Freeze leaves the form
-                // frozen.
+                // Freeze is paired with UnFreeze through finally, so an exception cannot leave
+                // the form frozen.
                 ContainerForm.Freeze();
+                try
+                {
 
                 SetValueString(BxPPSDataSet.Me.PDCBooking.WorkCenterColumn, row, alloc.WorkCenterCode);
                 SetValueString(BxPPSDataSet.Me.PDCBooking.WorkCenterNameTransColumn, row, alloc.WorkCenterNameTrans);
@@ -1014,7 +1021,11 @@ namespace ValmeTor.BxPPSForms
                     SetValueInt(UID_PREVPOSTCODE, row, BxPPSDataSet.VVPDCPostingCode.ToInt(pdcBol.PostingCode));
                 }                
 
-                ContainerForm.UnFreeze();
+                }
+                finally
+                {
+                    ContainerForm.UnFreeze();
+                }
             }
 
             /// <summary>
@@ -1074,7 +1085,7 @@ namespace ValmeTor.BxPPSForms
 
             /// <summary>
             /// A row counts as empty only if it has no employee, no identifying field for the
-            /// current mode, no posting date and no posting code. Quantities, durations and time
+            /// current mode, no posting date and no posting code other than the default. Quantities, durations and time
             /// are ignored, so a row with only a quantity still counts as empty.
             /// </summary>
             protected bool IsLastRowEmpty()
@@ -1109,7 +1120,8 @@ namespace ValmeTor.BxPPSForms
                 if (!BxCoreUtility.IsEmpty(dataTable.GetValueDate(RowCount - 1, BxPPSDataSet.Me.PDCBooking.PostingDateColumn)))
                     return false;
 
-                if (!BxCoreUtility.IsEmpty(dataTable.GetValueInt(RowCount - 1, BxPPSDataSet.Me.PDCBooking.PostingCodeColumn)))
+                int postingCode = dataTable.GetValueInt(RowCount - 1, BxPPSDataSet.Me.PDCBooking.PostingCodeColumn);
+                if (!BxCoreUtility.IsEmpty(postingCode) && postingCode != DefaultPostingCode)
                     return false;
 
                 return true;
@@ -1176,9 +1188,8 @@ namespace ValmeTor.BxPPSForms
                     // if one exists.
                     if (DefaultPostingCode != NO_DEFAULT_POSTING_CODE)
                     {
-                        // IsLastRowEmpty treats a filled posting code as data. Once this default
-                        // is set, the appended row no longer counts as empty, so trailing rows are
-                        // only trimmed when the user clears this code or no default exists.
+                        // IsLastRowEmpty ignores a posting code equal to this default, so the
+                        // appended row still counts as empty and is trimmed before validation.
                         SetValueInt(BxPPSDataSet.Me.PDCBooking.PostingCodeColumn, RowCount - 1, DefaultPostingCode);
                     }
                 }
