@@ -185,7 +185,8 @@ namespace ValmeTor.BxPPSForms
 					// number alone can repeat across series.
 					bubbleEvent.Value = false;
 					BxPPSDataObjectSet.ProductionOrdersObjectRow row = App.BLLModulesManager.GetBLLModule().ProdOrderGetByDocNumAndSeries(App.DBConnectionParams, myProdOrderFKFieldSet.ValueAsInt, myProductionOrderSeries);
-					App.SBOApplication.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_ProductionOrder, null, row.AbsoluteEntrySBO.ToString()); 
+					if (row != null)
+						App.SBOApplication.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_ProductionOrder, null, row.AbsoluteEntrySBO.ToString()); 
 				}
 			}
 		}
