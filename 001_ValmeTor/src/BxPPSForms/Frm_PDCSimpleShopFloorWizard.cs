@@ -459,10 +459,10 @@ namespace ValmeTor.BxPPSForms {
 		/// <param name="series">JA: Serieのスーパーキー</param>
 		public void SetProductionOrderSeries(int series)
 		{
-			// The combo is selected by position (psk_Index), so the series argument is treated as
-			// an index into the combo's valid values, and that same number is stored as the
+			// The combo is selected by value (psk_ByValue), so the series argument is matched
+			// against the combo's valid values, and that same number is stored as the
 			// tracked series.
-			myProdOrderFKFieldSet.SeriesComboBox.Select(series.ToString(), BoSearchKey.psk_Index);
+			myProdOrderFKFieldSet.SeriesComboBox.Select(series.ToString(), BoSearchKey.psk_ByValue);
 			myProductionOrderSeries = series;
 		}
 
@@ -739,7 +739,8 @@ namespace ValmeTor.BxPPSForms {
 					// and opened by its absolute entry.
 					bubbleEvent.Value = false;
 					BxPPSDataObjectSet.ProductionOrdersObjectRow oRow = App.BLLModulesManager.GetBLLModule().ProdOrderGetByDocNumAndSeries(App.DBConnectionParams, myProdOrderFKFieldSet.ValueAsInt, myProductionOrderSeries);
-					App.SBOApplication.OpenForm(BoFormObjectEnum.fo_ProductionOrder, null, oRow.AbsoluteEntrySBO.ToString());
+					if (oRow != null)
+						App.SBOApplication.OpenForm(BoFormObjectEnum.fo_ProductionOrder, null, oRow.AbsoluteEntrySBO.ToString());
 				}
 			}
 		}
