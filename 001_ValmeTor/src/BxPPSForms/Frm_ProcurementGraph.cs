@@ -592,7 +592,8 @@ namespace ValmeTor.BxPPSForms
 				// recommendation whose DocEntry is passed in. Passing 0 selects roots.
 				if ((lineRefDocEntry == 0 && (BxCoreUtility.IsNullInt (nCandRow.ParentProdOrderRecom) || nCandRow.ParentProdOrderRecom == 0) &&
 				     ((nCandRow.TopOrderType == BxPPSDataSet.VVOrderTypeEnum.SalesOrder && nCandRow.TopSalesOrderDocEntry == topOrderDocEntry) ||
-				      (nCandRow.TopOrderType == BxPPSDataSet.VVOrderTypeEnum.Production && nCandRow.TopProductionOrderDocEntry == topOrderDocEntry)))
+				      (nCandRow.TopOrderType == BxPPSDataSet.VVOrderTypeEnum.Production && nCandRow.TopProductionOrderDocEntry == topOrderDocEntry) ||
+				      (nCandRow.TopOrderType == topOrderType && BoSOLReferencesImpl.GetTopOrderDocEntry (nCandRow.TopOrderType, nCandRow.TopSalesOrderDocEntry, nCandRow.TopSalesQuotationDocEntry, nCandRow.TopProductionOrderDocEntry) == topOrderDocEntry)))
 
 					|| (!BxCoreUtility.IsEmpty(lineRefDocEntry) && nCandRow.ParentProdOrderRecom == lineRefDocEntry))
 				{
