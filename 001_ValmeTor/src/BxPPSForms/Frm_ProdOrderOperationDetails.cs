@@ -268,7 +268,7 @@ namespace ValmeTor.BxPPSForms
                 this.SBOFormItems.Item("BXPPSOpRms").SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, -1, BoModeVisualBehavior.mvb_True);
                 this.SBOFormItems.Item("BXFDROPDAT").SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, -1, BoModeVisualBehavior.mvb_True);
                 this.SBOFormItems.Item("BXPPSNPO").SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, -1, BoModeVisualBehavior.mvb_True);
-                this.SBOFormItems.Item("BXPPSNPQ").SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, 2, BoModeVisualBehavior.mvb_True);
+                this.SBOFormItems.Item("BXPPSNPQ").SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, -1, BoModeVisualBehavior.mvb_True);
                 if (App.ServiceManager.ConfigService.UseOperationParamsForPDC)
                     this.SBOFormItems.Item("BXPPSPara").SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, -1, BoModeVisualBehavior.mvb_True);
                 mySubFolderRemarks.SetAllItemsEditable(BoAutoFormMode.afm_All, true);
@@ -1429,7 +1429,7 @@ namespace ValmeTor.BxPPSForms
                         string operationTimeUnit = this.myOperationTimeUoMItem.ValueAsString;
                         this.myNewJobTimeToWriteToMatrix = App.BLLModulesManager.GetUnitConversionModule().ConvertFromTo(
                             BxCoreUtility.DoubleToDecimal(JobTimeInTimeBase),
-                            operationTimeUnit, myItem.InventoryUOMSBO);
+                            operationTimeUnit, myItem != null ? myItem.InventoryUOMSBO : operationTimeUnit);
                         if (myProdOrderOp.IsEditableTrans)
                             myClient.UpdateRowDataFromnBO(ProdOrderOperation, myClientRow);
                     }
