@@ -116,6 +116,9 @@ namespace ValmeTor.BxPPSForms
 
         protected string myCondition;
 
+        private string myProductFromBaseConditions;
+        private string myProductToBaseConditions;
+
         protected new ValmeTor App
         {
             get
@@ -216,7 +219,7 @@ namespace ValmeTor.BxPPSForms
             var vv = myItemGroup.ComboBox.ValidValues;
             while (vv.Count > 0)
             {
-                vv.Remove(0, SAPbouiCOM.BoSearchKey.psk_ByDescription);
+                vv.Remove(0, SAPbouiCOM.BoSearchKey.psk_Index);
             }
             BxValidValues validValues1 =
                 App.BLLModulesManager.GetBLLModule().ItemGroupQueryAsValidValues(App.DBConnectionParams, true);
@@ -235,9 +238,9 @@ namespace ValmeTor.BxPPSForms
             myProductionOrderTo = AddProdOrderFKFieldSet(itemBoxLines3, UID_PRODUCTIONORDERTO,
                                                          L.ProductionOrderTo, true, false, true, false);
             if (!LoadedFromSRF) myProductionOrderFrom.SeriesComboBox.ValidValues.Add("", "");
-            myProductionOrderFrom.SeriesComboBox.Select("");
+            myProductionOrderFrom.SeriesComboBox.Select("", SAPbouiCOM.BoSearchKey.psk_ByValue);
             if (!LoadedFromSRF) myProductionOrderTo.SeriesComboBox.ValidValues.Add("", "");
-            myProductionOrderTo.SeriesComboBox.Select("");
+            myProductionOrderTo.SeriesComboBox.Select("", SAPbouiCOM.BoSearchKey.psk_ByValue);
 
             myMTOScenario = itemBoxLines3.AddLabeledEditText(L.MTOScenario, UID_MTOSCENARIO, 1u);
             myCustomCode = itemBoxLines3.AddLabeledEditText(L.CustomCode, UID_CUSTOMCODE);
@@ -248,9 +251,9 @@ namespace ValmeTor.BxPPSForms
             mySalesOrderFrom = AddSalesOrderFKFieldSet(itemBoxLines4, UID_SALESORDERFROM, L.SalesOrderFrom, true, false, true, false);
             mySalesOrderTo = AddSalesOrderFKFieldSet(itemBoxLines4, UID_SALESORDERTO, L.SalesOrderTo, true, false, true, false);
             if (!LoadedFromSRF) mySalesOrderFrom.SeriesComboBox.ValidValues.Add("", "");
-            mySalesOrderFrom.SeriesComboBox.Select("");
+            mySalesOrderFrom.SeriesComboBox.Select("", SAPbouiCOM.BoSearchKey.psk_ByValue);
             if (!LoadedFromSRF) mySalesOrderTo.SeriesComboBox.ValidValues.Add("", "");
-            mySalesOrderTo.SeriesComboBox.Select("");
+            mySalesOrderTo.SeriesComboBox.Select("", SAPbouiCOM.BoSearchKey.psk_ByValue);
 
             myStartDateItem = itemBoxLines4.AddLabeledEditText(L.StartDate, UID_STARTDATE, 64u, BxLinkedObject.None, UID_STARTDATE, null, BxDataType.Date, 11);
             myOnlyErrorsCheckBox = itemBoxLines4.AddLabeledCheckbox(L.ErrorsOnly, UID_ONLYERRORS, UID_ONLYERRORS);
@@ -531,9 +534,13 @@ namespace ValmeTor.BxPPSForms
                     || eventData.ItemUID ==  myProductFromItem.ChooseFromListButtonUniqueID)
                 { 
                     SAPbouiCOM.ChooseFromList chooseFromList = myProductFromItem.SBOFormChooseFromLists.Item(UID_PRODUCTFROM);
-                    // Here the existing conditions are kept and extended, not reset, so the group
-                    // condition is added to what the list already filters on.
+                    // Here the conditions the list had at its first opening are kept and extended,
+                    // so the group condition is added to what the list already filters on.
                     SAPbouiCOM.Conditions cfl_xml = chooseFromList.GetConditions();
+                    if (myProductFromBaseConditions == null)
+                        myProductFromBaseConditions = cfl_xml.GetAsXML();
+                    else
+                        cfl_xml.LoadFromXML(myProductFromBaseConditions);
 
                     if (myItemGroup.ComboBox.Selected != null
                         && !BxCoreUtility.IsEmpty(myItemGroup.ComboBox.Selected.Description))
@@ -550,17 +557,21 @@ namespace ValmeTor.BxPPSForms
                         con.Alias = BxCoreUtility.DBColumnName(BxPPSDataSet.Me.Items.ItemsGroupCodeSBOColumn);
                         con.Operation = SAPbouiCOM.BoConditionOperation.co_EQUAL;
                         con.CondVal = myItemGroup.ComboBox.Selected.Value;
-                        // Both lookups of the field set get the same conditions, so either way of
-                        // picking respects the item group.
-                        myProductFromItem.SBOFormChooseFromLists.Item(myProductFromItem.CFL.ID).SetConditions(cfl_xml);
-                        myProductFromItem.SBOFormChooseFromLists.Item(myProductFromItem.CFL2.ID).SetConditions(cfl_xml);
                     }
+                    // Both lookups of the field set get the same conditions, so either way of
+                    // picking respects the item group.
+                    myProductFromItem.SBOFormChooseFromLists.Item(myProductFromItem.CFL.ID).SetConditions(cfl_xml);
+                    myProductFromItem.SBOFormChooseFromLists.Item(myProductFromItem.CFL2.ID).SetConditions(cfl_xml);
                 }
                 else if (eventData.ItemUID == myProductToItem.DataEntryItemUniqueID
                     || eventData.ItemUID == myProductToItem.ChooseFromListButtonUniqueID)
                 { 
                     SAPbouiCOM.ChooseFromList chooseFromList = myProductToItem.SBOFormChooseFromLists.Item(UID_PRODUCTTO);
                     SAPbouiCOM.Conditions cfl_xml = chooseFromList.GetConditions();
+                    if (myProductToBaseConditions == null)
+                        myProductToBaseConditions = cfl_xml.GetAsXML();
+                    else
+                        cfl_xml.LoadFromXML(myProductToBaseConditions);
 
                         if (myItemGroup.ComboBox.Selected != null
                             && !BxCoreUtility.IsEmpty(myItemGroup.ComboBox.Selected.Description))
@@ -576,9 +587,9 @@ namespace ValmeTor.BxPPSForms
                             con.Operation = SAPbouiCOM.BoConditionOperation.co_EQUAL;
                             con.CondVal = myItemGroup.ComboBox.Selected.Value;
                             con.Relationship = SAPbouiCOM.BoConditionRelationship.cr_NONE;
-                            myProductToItem.SBOFormChooseFromLists.Item(myProductToItem.CFL.ID).SetConditions(cfl_xml);
-                            myProductToItem.SBOFormChooseFromLists.Item(myProductToItem.CFL2.ID).SetConditions(cfl_xml);
                         }
+                        myProductToItem.SBOFormChooseFromLists.Item(myProductToItem.CFL.ID).SetConditions(cfl_xml);
+                        myProductToItem.SBOFormChooseFromLists.Item(myProductToItem.CFL2.ID).SetConditions(cfl_xml);
                     }
             }
         }
@@ -654,7 +665,8 @@ namespace ValmeTor.BxPPSForms
                     BxPPSDataObjectSet.ProductionOrdersObjectRow po =
                     App.BLLModulesManager.GetBLLModule().ProdOrderGetByDocNumAndSeries(App.DBConnectionParams, myProductionOrderFrom.ValueAsInt, myProductionOrderFromSeries);
 
-                    App.SBOApplication.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_ProductionOrder, null, po.AbsoluteEntrySBO.ToString());
+                    if (po != null)
+                        App.SBOApplication.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_ProductionOrder, null, po.AbsoluteEntrySBO.ToString());
                 }
                 else if (eventData.ItemUID == myProductionOrderTo.LinkedButtonUniqueID)
                 {
@@ -662,7 +674,8 @@ namespace ValmeTor.BxPPSForms
                     BxPPSDataObjectSet.ProductionOrdersObjectRow po =
                     App.BLLModulesManager.GetBLLModule().ProdOrderGetByDocNumAndSeries(App.DBConnectionParams, myProductionOrderTo.ValueAsInt, myProductionOrderToSeries);
 
-                    App.SBOApplication.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_ProductionOrder, null, po.AbsoluteEntrySBO.ToString());
+                    if (po != null)
+                        App.SBOApplication.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_ProductionOrder, null, po.AbsoluteEntrySBO.ToString());
                 }
                 else if (eventData.ItemUID == myMTOScenario.ChooseFromListButtonUniqueID)
                 {
