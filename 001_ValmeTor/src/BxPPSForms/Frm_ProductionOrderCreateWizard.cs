@@ -187,7 +187,7 @@ namespace ValmeTor.BxPPSForms
 
 			SetButtonEnabled( UID_CreateButton, true );
 
-			myProductionOrderForm.Select();
+			Select();
 		}
 	}
 }
