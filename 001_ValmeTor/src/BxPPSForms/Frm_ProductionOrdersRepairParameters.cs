@@ -233,6 +233,7 @@ namespace ValmeTor.BxPPSForms
                     catch (System.Exception ex)
                     {
                         transaction.Rollback();
+                        transaction.Dispose();
                         throw new System.Exception("ProdOrder Repairing", ex);
                     }
                 }
