@@ -301,6 +301,11 @@ namespace ValmeTor.BxPPSForms
         true,
         ref errormessage
         );
+      if (!BxUIComponentBase.IsEmpty(errormessage))
+      {
+        App.ShowErrorText(errormessage);
+        return false;
+      }
       App.BLLModulesManager.GetBLLModule().ReceiptFromProductionByOrUfProductInHouse(
         App.DBConnectionParams,
         ufProductsRequest,
@@ -313,8 +318,12 @@ namespace ValmeTor.BxPPSForms
         true,
         ref ufErrormessage
         );
-      // The result and error messages of both calls are not checked here; reaching this point
-      // always lets the OK press go on.
+      if (!BxUIComponentBase.IsEmpty(ufErrormessage))
+      {
+        App.ShowErrorText(ufErrormessage);
+        return false;
+      }
+      // An error message from either call cancels the OK press; otherwise it goes on.
       return true;
     } // PerformUpdate #
 
