@@ -576,10 +576,10 @@ namespace ValmeTor.BxPPSForms
                             else
                                 myIsUnlimitedCheckBox.ValueAsBool = false;
                         }                    
-                        // The update only runs while the event is still allowed and the grid
-                        // reports no switch to unlimited. When the user confirms that switch, only
-                        // allocations and capacity segments are deleted here.
-                        if(bubbleEvent.Value && !myResourceFeaturesGrid.SwitchedToUnlimited)
+                        // The update only runs while the event is still allowed. When the user
+                        // confirms that switch, allocations and capacity segments are deleted
+                        // before the update.
+                        if(bubbleEvent.Value)
                             UpdateResource(bubbleEvent);                         
                     }
                     else
