@@ -478,12 +478,13 @@ namespace ValmeTor.BxPPSForms
             myResourceCodesByTypes.Clear();
             string code = GetUDSStringValue(UID_Resource);
 
-            // A single resource is shown only when the parameters name a resource type other than
+            // A single resource is shown only when the selected resource type is other than
             // Generic.
-            if (((myParameters.ResourceType) != BxPPSDataSet.VVOperationResourceTypeEnum.Generic))
+            BxPPSDataSet.VVOperationResourceTypeEnum resourceType = BxPPSDataSet.VVOperationResourceType.ToEnum(myResourceType.ValueAsInt);
+            if (((resourceType) != BxPPSDataSet.VVOperationResourceTypeEnum.Generic))
             {
-                myResourceCodesByTypes.Add(myParameters.ResourceType, new List<string>());
-                myResourceCodesByTypes[myParameters.ResourceType].Add(code);
+                myResourceCodesByTypes.Add(resourceType, new List<string>());
+                myResourceCodesByTypes[resourceType].Add(code);
             }
         }
 
@@ -491,9 +492,10 @@ namespace ValmeTor.BxPPSForms
         {
             myResourceCodesByTypes.Clear();
             string featCode = GetUDSStringValue(UID_Feature);
+            BxPPSDataSet.VVOperationResourceTypeEnum resourceType = BxPPSDataSet.VVOperationResourceType.ToEnum(myResourceType.ValueAsInt);
 
-            if (myParameters.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Work_Center
-                || myParameters.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Generic)
+            if (resourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Work_Center
+                || resourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Generic)
             {
                 BxPPSDataSet.WorkCenterDataTable rtable = App.BLLModulesManager.GetMasterDataBLLModule()
                     .WorkCentersQueryForFeature(App.DBConnectionParams, featCode);
@@ -504,8 +506,8 @@ namespace ValmeTor.BxPPSForms
                     myResourceCodesByTypes[BxPPSDataSet.VVOperationResourceTypeEnum.Work_Center].Add(row.Code);
                 }
             }
-            if (myParameters.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Employee
-                || myParameters.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Generic)
+            if (resourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Employee
+                || resourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Generic)
             {
                 BxPPSDataSet.EmpResourceDataTable rtable = App.BLLModulesManager.GetManufacturingResourceManagementBLLModule()
                     .EmployeesQueryForFeature(App.DBConnectionParams, featCode);
@@ -516,8 +518,8 @@ namespace ValmeTor.BxPPSForms
                     myResourceCodesByTypes[BxPPSDataSet.VVOperationResourceTypeEnum.Employee].Add(row.Code);
                 }
             }
-            if (myParameters.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Tool
-                || myParameters.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Generic)
+            if (resourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Tool
+                || resourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Generic)
             {
                 BxPPSDataSet.ToolDataTable rtable = App.BLLModulesManager.GetMasterDataBLLModule()
                     .ToolsQueryForFeature(App.DBConnectionParams, featCode);
@@ -528,8 +530,8 @@ namespace ValmeTor.BxPPSForms
                     myResourceCodesByTypes[BxPPSDataSet.VVOperationResourceTypeEnum.Tool].Add(row.Code);
                 }
             }
-            if (myParameters.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Constraint
-                || myParameters.ResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Generic)
+            if (resourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Constraint
+                || resourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Generic)
             {
                 BxPPSDataSet.ConstraintDataTable rtable = App.BLLModulesManager.GetMasterDataBLLModule()
                     .ConstraintsQueryForFeature(App.DBConnectionParams, featCode);
@@ -612,6 +614,7 @@ namespace ValmeTor.BxPPSForms
                             EmptyResourceAndFeatureFields();
                         SetResourceAndFeatureFieldsEnabled(true);
                     }
+                    myPreviousResourceType = enumResourceType;
                 }
             }
         }
@@ -1165,7 +1168,7 @@ namespace ValmeTor.BxPPSForms
                                 {//Both datetimeFrom and dateTimeTo were found inside already existing ones...
 
                                     //Remove all rows between foundIndexFrom and foundIndexTo
-                                    itemData.FromDateTimeToDateTimeList[foundIndexFrom] = new KeyValuePair<DateTime, DateTime>(dateTimeFrom, itemData.FromDateTimeToDateTimeList[foundIndexFrom].Value);
+                                    itemData.FromDateTimeToDateTimeList[foundIndexFrom] = new KeyValuePair<DateTime, DateTime>(itemData.FromDateTimeToDateTimeList[foundIndexFrom].Key, itemData.FromDateTimeToDateTimeList[foundIndexTo].Value);
                                     itemData.FromDateTimeToDateTimeList.RemoveRange(foundIndexFrom + 1, foundIndexTo - foundIndexFrom);
                                 }
 
@@ -1858,7 +1861,8 @@ namespace ValmeTor.BxPPSForms
                         case BxPPSDataSet.VVOperationResourceTypeEnum.Work_Center:
                             // A work-centre segment linked to an unavailable allocation opens the
                             // unavailability screen.
-                            if (!IsEmpty(seg.ResourceAllocationCode) && myAllocationsOfSegments.FindByCode(seg.ResourceAllocationCode).AllocationType == BxPPSDataSet.VVAllocationTypeEnum.Unavailable)
+                            if (!IsEmpty(seg.ResourceAllocationCode) && myAllocationsOfSegments.FindByCode(seg.ResourceAllocationCode) != null
+                                && myAllocationsOfSegments.FindByCode(seg.ResourceAllocationCode).AllocationType == BxPPSDataSet.VVAllocationTypeEnum.Unavailable)
                             {
                                 jumpToUnavailabilityManagement = true;
                             }
@@ -1902,10 +1906,12 @@ namespace ValmeTor.BxPPSForms
                 {
                     App.ServiceManager.UIFactory.NewFrm_WCUnavailabilityManagement();
                 }
-                if (gotoProdOrder > 0)
+                // The form is opened by the order's absolute entry, not by its document number.
+                BxPPSDataObjectSet.ProductionOrdersObjectRow orderToOpen = gotoProdOrder > 0 ? App.BLLModulesManager.GetBLLModule().ProdOrderGetByDocNum(App.DBConnectionParams, gotoProdOrder) : null;
+                if (orderToOpen != null)
                 {
                     App.SBOApplication.OpenForm(BoFormObjectEnum.fo_ProductionOrder, null,
-                    myProdOrderDocEntryToOpen.ToString());
+                    orderToOpen.AbsoluteEntrySBO.ToString());
                 }
             }
         }
@@ -2033,6 +2039,8 @@ namespace ValmeTor.BxPPSForms
                 // position, so no piece can begin before the segment's own start.
                 if (localFrom < from)
                     localFrom = from;
+                if (localTo < from)
+                    localTo = from;
                 if (from < localFrom)
                 {
                     // NewRow creates a detached row. The piece is returned to the caller and is
