@@ -82,7 +82,7 @@ namespace ValmeTor.BxPPSForms
 			EnableAddModeMenu = false;
 			EnableMatrixAddRowMenu = false;
 			EnableMatrixDeleteRowMenu = false;
-			EnableRemoveMenu = true;
+			EnableRemoveMenu = false;
 		}
 
 		protected override void AfterLoadCompleted()
