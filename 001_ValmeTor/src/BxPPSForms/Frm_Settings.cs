@@ -89,7 +89,8 @@ namespace ValmeTor.BxPPSForms
                     if (!BxCoreUtility.IsEmpty(GetFieldValue("ITMOPWH")) &&
                         !(App as ValmeTor).BLLModulesManager.GetBLLModule().WarehousesExists(App.DBConnectionParams, GetFieldValue("ITMOPWH")))
                     {
-                        bubbleEvent.Value = true;
+                        bubbleEvent.Value = false;
+                        App.ShowErrorText(L.DefaultWarehouseForOperationItem);
                     }
                 }
                 else if (eventData.ItemUID == "DTUOM")
