@@ -434,17 +434,18 @@ namespace ValmeTor.BxPPSForms
             }
             else
             {
-                // Uniqueness of both name and code is checked only when adding. On update the code
-                // field is read-only, so only the name can change, and it is not re-checked.
+                // Uniqueness of the name is checked when adding and updating, where on update the
+                // plan's own name is allowed. Uniqueness of the code is checked only when adding,
+                // because on update the code field is read-only.
+                BxPPSDataSet.ShiftPlanRow spr = App.BLLModulesManager.GetBLLModule().ShiftPlanGetByName(App.DBConnectionParams, myShiftPlanName.ValueAsString);
+                if (spr != null && (!isUpdate || spr.Code != myShiftPlanCode.ValueAsString))
+                {
+                    App.ShowErrorText(L.NameMustBeUnique);
+                    return false;
+                }
+
                 if (!isUpdate)
                 {
-                    BxPPSDataSet.ShiftPlanRow spr = App.BLLModulesManager.GetBLLModule().ShiftPlanGetByName(App.DBConnectionParams, myShiftPlanName.ValueAsString);
-                    if (spr != null)
-                    {
-                        App.ShowErrorText(L.NameMustBeUnique);
-                        return false;
-                    }
-
                     spr = App.BLLModulesManager.GetBLLModule().ShiftPlanGetByCode(App.DBConnectionParams, myShiftPlanCode.ValueAsString);
                     if (spr != null)
                     {
