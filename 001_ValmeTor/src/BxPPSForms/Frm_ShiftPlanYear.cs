@@ -247,6 +247,11 @@ namespace ValmeTor.BxPPSForms
                                          myShiftPlanDayGrid.GetShiftPlanDayCurrentDataFromGrid(),
                                          Convert.ToInt32((myYearsComboBox.DataEntryAsComboBox.Selected as IValidValue).Value), this, false);
       }
+      catch (Exception ex)
+      {
+        App.ShowErrorText(ex.Message);
+        return;
+      }
       finally
       {
         App.StopProgressBar();
