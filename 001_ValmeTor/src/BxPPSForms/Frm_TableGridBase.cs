@@ -366,7 +366,7 @@ namespace ValmeTor.BxPPSForms
         {
             // When focus enters the Code cell of a row whose Code exists in the data, focus is
             // tabbed onward so the key is not edited. It is not tabbed onward when an earlier row,
-            // scanned up to two before this one, has the same Code. Any failure is ignored so the
+            // scanned up to the one just before this one, has the same Code. Any failure is ignored so the
             // focus event always continues.
             if (!eventData.BeforeAction && eventData.ItemUID == GridUID() && eventData.ColUID == "Code" && eventData.Row > -1)
             {
@@ -378,7 +378,7 @@ namespace ValmeTor.BxPPSForms
                     bool ifPass = false;
                     if (row != null)
                     {
-                        for (int i = 0; i < eventData.Row-1; i++)
+                        for (int i = 0; i < eventData.Row; i++)
                         {
                             if (myGrid.GetValueString(myDataTable.Columns["Code"], i) == code)
                             { 
