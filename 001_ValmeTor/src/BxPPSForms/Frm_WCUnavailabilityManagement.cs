@@ -350,7 +350,18 @@ namespace ValmeTor.BxPPSForms
             App.ServiceManager.UIFactory.NewFrm_WorkCenterUnavailable(this, value);
           else
             if (eventData.ColUID == BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.ResourceAllocation.WorkCenterCodeColumn))
-              App.ServiceManager.UIFactory.NewFrm_WorkCenter(value);
+            {
+              // The code opens the form of the row's own resource type.
+              BxPPSDataSet.VVOperationResourceTypeEnum linkResourceType = BxPPSDataSet.VVOperationResourceType.ToEnum(myWCUnavailabilityGrid.GetValueInt(BxPPSDataSet.Me.ResourceAllocation.ResourceTypeColumn, eventData.Row));
+              if (linkResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.WorkCenter)
+                App.ServiceManager.UIFactory.NewFrm_WorkCenter(value);
+              else if (linkResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Employee)
+                App.ServiceManager.UIFactory.NewFrm_EmpResource(value);
+              else if (linkResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Tool)
+                App.ServiceManager.UIFactory.NewFrm_Tool(value);
+              else if (linkResourceType == BxPPSDataSet.VVOperationResourceTypeEnum.Constraint)
+                App.ServiceManager.UIFactory.NewFrm_Constraint(value);
+            }
             else
               if (eventData.ColUID == BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.ResourceAllocation.ReasonCodeColumn))
                 App.ServiceManager.UIFactory.NewFrm_Reasons();
