@@ -174,10 +174,12 @@ namespace ValmeTor.BxPPSForms
                 // myRCCParams and myMrpStats written here.
                 OnOKButtonPressed((BxBubbleEvent)bubbleEvent);
                 // The following will synchronize the UI, so it will start to update; which will query the database's updated contents
-                myRunMRPCheckbox.LabelItem.Click();
+                if (((BxBubbleEvent)bubbleEvent).Value)
+                    myRunMRPCheckbox.LabelItem.Click();
             }
             catch (Exception e)
             {
+                ((BxBubbleEvent)bubbleEvent).Value = false;
                 if (App != null)
                 {
                     try
