@@ -491,6 +491,10 @@ namespace ValmeTor.BxPPSForms
                 // After a confirmed save, the dialog returns to Add mode for the next entry.
                 FormMode = BxFormMode.Add;
             }
+            else if (confirmationStatus.IsForUpdate)
+            {
+                BxCoreUtility.CloneRowTyped(confirmationStatus.OldAllocation, confirmationStatus.ProposedAllocation);
+            }
         }
 
         /// <summary>
@@ -637,6 +641,7 @@ namespace ValmeTor.BxPPSForms
 
                                     if (checkUABResoure.Count > 0)
                                     {
+                                        BxCoreUtility.CloneRowTyped(oldRow, CurrentDataRow);
                                         throw new BxUserException(BxPPSLocalization.L.UnavailabilityExists);
                                     }
 
