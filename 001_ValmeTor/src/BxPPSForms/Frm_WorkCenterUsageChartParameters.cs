@@ -389,12 +389,12 @@ namespace ValmeTor.BxPPSForms
           else
           {
             // Values are kept when the same type is reselected and cleared only when the type
-            // changes. myPreviousResourceType is read here but never updated in this class, so it
-            // keeps its initial value of Any.
+            // changes. myPreviousResourceType holds the type selected before this one.
             if (myPreviousResourceType != newResourceType)
               EmptyResourceAndFeatureFields();
             SetResourceAndFeatureFieldsEnabled(true);
           }
+          myPreviousResourceType = newResourceType;
         }
       }
     }
