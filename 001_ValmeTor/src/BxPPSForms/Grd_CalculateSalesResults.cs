@@ -126,8 +126,8 @@ namespace ValmeTor.BxPPSForms
 
 
 		/// <summary>
-		/// Recalculates every line from scratch: the grid and both dictionaries are replaced, so
-		/// earlier results are dropped without their calculators being disposed.
+		/// Recalculates every line from scratch: the grid and both dictionaries are replaced, and
+		/// the earlier calculators are disposed first.
 		/// </summary>
 		public virtual void Calculate()
 		{
@@ -138,6 +138,7 @@ namespace ValmeTor.BxPPSForms
 				// always unfreezes and stops both progress bars, even after an exception.
 				ContainerForm.Freeze();
 				
+				Dispose();
 				Empty();
 				myCalculators = new BxDictionary<int, MaCCCalculator>();
 				myCalculationSets = new BxDictionary<int, BxPPSCalculationSet>();
@@ -374,8 +375,12 @@ namespace ValmeTor.BxPPSForms
 			BxDALforSBODIAPI.BxSBOCurrencyConverter
 			                sbocc2 = new BxDALforSBODIAPI.BxSBOCurrencyConverter( BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany( App.DBConnectionParams.CompanyDB ) );
 			// Second step: from the customer's currency into the currency the document is shown
-			// in. The result of this call is not checked.
-			sbocc2.ConvertCurrency( newPrice, cust.CurrencySBO, bpCurrency, out newPrice );
+			// in. If it fails, the price stays in the customer's currency.
+			decimal			convertedPrice;
+			if ( sbocc2.ConvertCurrency( newPrice, cust.CurrencySBO, bpCurrency, out convertedPrice ) )
+				newPrice = convertedPrice;
+			else
+				bpCurrency = cust.CurrencySBO;
 			
 			
 			
