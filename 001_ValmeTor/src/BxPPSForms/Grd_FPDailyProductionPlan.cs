@@ -135,7 +135,7 @@ namespace ValmeTor.BxPPSForms {
                 // everything up to the first "(", and group 3 holds the directives. When there is
                 // no dot, the fallback below treats the whole prefix as the field name of the
                 // daily-plans table.
-                Match m = Regex.Match(s, @"(\w*)\.([^(]*)(.*)"); 
+                Match m = Regex.Match(s, @"^(\w*)\.([^(]*)(.*)"); 
                 if (m.Success) {
                     tableName = m.Groups[1].Value;
                     if (tableName.EndsWith(".")) tableName = tableName.Substring(0, tableName.Length - 1); //for some reason, it works for every other table (as well as tableName = "" two lines before), but for empty table name, the "." at the end must be removed or it fails
@@ -274,7 +274,7 @@ namespace ValmeTor.BxPPSForms {
                 if (uc.TableName == BxCoreUtility.DBTableName(BxPPSDataSet.Me.Items)) {
                     // Looked up by item code and field name. Refresh fills this dictionary for
                     // every item code it could resolve.
-                    string strValue = itemCustomFields[row.ItemCode][uc.Field];
+                    string strValue = itemCustomFields.ContainsKey(row.ItemCode) ? itemCustomFields[row.ItemCode][uc.Field] : "";
                     decimal dVal;
                     // Numeric item field values are shown rounded through FlexProd.Round.
                     // Non-numeric text is shown as it is.
@@ -385,25 +385,24 @@ namespace ValmeTor.BxPPSForms {
 
                     if (!row.IsItemCodeNull()) {
                         BxPPSDataSet.ItemsRow itemRow = null;
-                        // itemRow ends up null when the item lookup above found nothing, and the
-                        // lines below then dereference it. Only item codes that resolved during
-                        // the cache-filling pass are covered.
+                        // itemRow ends up null when the item lookup above found nothing; the
+                        // item-derived cells are then left blank and the inventory quantity is 0.
                         itemInfoCache.TryGetValue(row.ItemCode, out itemRow);
                         // Inventory quantity is the production quantity times
                         // ItemsPerProductionUnit. For example, 4 production units of an item with
                         // 12 items per unit gives 48.
-                        row.QuantityInInvUoM = row.QuantityInProdUoM * itemRow.ItemsPerProductionUnit;
+                        row.QuantityInInvUoM = itemRow == null ? 0 : row.QuantityInProdUoM * itemRow.ItemsPerProductionUnit;
                         // The editable "new" quantity starts equal to the stored quantity. On save
                         // it is copied back into QuantityInProdUoM.
                         row.NewQuantityProdUoMTrans = row.QuantityInProdUoM;
                         if (!row.IsAssemblyWorkCenterNull()) SetValueString(i, BxPPSDataSet.Me.FPDailyPlans.AssemblyWorkCenterColumn, row.AssemblyWorkCenter);
                         SetValueString(i, BxPPSDataSet.Me.FPDailyPlans.ItemCodeColumn, row.ItemCode);
-                        SetValueString(i, UID_GRID_COL_ITEMNAME, itemRow.ItemNameSBO);
+                        SetValueString(i, UID_GRID_COL_ITEMNAME, itemRow == null ? "" : itemRow.ItemNameSBO);
                         SetValueInt(i, BxPPSDataSet.Me.FPDailyPlans.OrderingSequenceColumn, row.OrderingSequence);
                         SetValueDecimal(i, BxPPSDataSet.Me.FPDailyPlans.QuantityInProdUoMColumn, row.QuantityInProdUoM);
                         SetValueDecimal(i, BxPPSDataSet.Me.FPDailyPlans.QuantityInInvUoMColumn, row.QuantityInInvUoM);
                         SetValueDecimal(i, BxPPSDataSet.Me.FPDailyPlans.NewQuantityProdUoMTransColumn, row.NewQuantityProdUoMTrans);
-                        SetValueString(i, UID_GRID_COL_UOM, itemRow.InventoryUOMSBO);
+                        SetValueString(i, UID_GRID_COL_UOM, itemRow == null ? "" : itemRow.InventoryUOMSBO);
                         SetValueString(i, BxPPSDataSet.Me.FPDailyPlans.TeamIdentifierColumn, row.TeamIdentifier);
                         SetValueDecimal(i, BxPPSDataSet.Me.FPDailyPlans.SetupTimeColumn, row.SetupTime);
                         if (row.Modified) anyModified = true;
