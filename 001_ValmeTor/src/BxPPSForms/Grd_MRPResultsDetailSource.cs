@@ -225,8 +225,7 @@ namespace ValmeTor.BxPPSForms
       && ((Frm_MPRResultsDetail)ParentForm).ProdOrderErrorDocEntries.Contains( rpRow.DocEntry ))
       {
         dtable.SetValueString(idx, myStatusPictureColumn.UniqueID, ErrorIconPath);
-        // This map is never cleared in Load, so a second Load that marks the same row index again
-        // throws on Add.
+        // Add throws on a duplicate idx; Load recreates this map before every fill.
         myRowHavingProductionOrderDocEntry.Add(idx, rpRow.DocEntry);
       }
     }
@@ -276,6 +275,7 @@ namespace ValmeTor.BxPPSForms
     public void Load(List<BxPPSDataSet.MRPResourcePlanRow> rpRows, bool showRecommendations)
     {
       myRowLinkDocType = new BxDictionary<int,BxPPSFormCommon.OpenDocumentTypes>();
+      myRowHavingProductionOrderDocEntry = new BxDictionary<int, int>();
       int rows = 0;
       // First pass counts the kept rows so InitRows sizes the grid before any values are written.
       foreach (BxPPSDataSet.MRPResourcePlanRow rpRow in rpRows)
