@@ -118,7 +118,7 @@ namespace ValmeTor.BxPPSForms
 			// Every row but the last is always saved; only the trailing entry row is filtered.
 			if (index < this.RowCount - 1) return true;
 			BxPPSDataSet.MaCCCostAmountRow r = (BxPPSDataSet.MaCCCostAmountRow)row;
-			if ((!r.CostType.IsEmpty() || !r.SetupAmount.IsEmpty() || !r.JobAmount.IsEmpty() || !r.TeardownAmount.IsEmpty() || !r.QuantityAmount.IsEmpty()) || (!r.FixAmount.IsEmpty())) return true;
+			if ((!r.CostType.IsEmpty() || !r.SetupAmount.IsEmpty() || !r.JobAmount.IsEmpty() || !r.TeardownAmount.IsEmpty() || !r.CycleAmount.IsEmpty() || !r.QuantityAmount.IsEmpty()) || (!r.FixAmount.IsEmpty())) return true;
 			return false;
 		}
 
