@@ -241,8 +241,7 @@ namespace ValmeTor.BxPPSForms
                     missingCapInfoCodes.Add(infoRow.WorkCenterCode);
                 }
             }
-            // The codes are joined with ", ", so the form's chart filter and the resource link
-            // receive this whole joined text as a single code.
+            // The codes are joined with ", "; the resource link opens the first code.
             SetValueString(rowNumber, myResourceColumn.UniqueID, String.Join(", ", missingCapInfoCodes.ToArray()));
         }
 
@@ -298,7 +297,7 @@ namespace ValmeTor.BxPPSForms
                             // The resource type is read from the parent's table by the grid row
                             // index, which depends on the table and grid keeping the same order.
                             BxPPSDataSet.VVOperationResourceTypeEnum resourceType = myParentForm.MissingCapacities[eventData.Row].ResourceType;
-                            string missingCapacityResCode = GetValueString(eventData.ColUID, eventData.Row);
+                            string missingCapacityResCode = GetValueString(eventData.ColUID, eventData.Row).Split(new string[] { ", " }, StringSplitOptions.None)[0];
 
                             // Types without their own form open nothing, but the standard link is
                             // still cancelled.
