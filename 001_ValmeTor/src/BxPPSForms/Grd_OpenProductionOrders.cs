@@ -247,6 +247,8 @@ namespace ValmeTor.BxPPSForms
             myPlannedIconPath = null;
             myReleasedIconPath = null;
             myReleasedErrorIconPath = null;
+            myReleasedStartedIconPath = null;
+            myReleasedOnHoldIconPath = null;
             myCancelledIconPath = null;
             myClosedIconPath = null;
         }
@@ -1004,7 +1006,7 @@ namespace ValmeTor.BxPPSForms
 									// status has been changed meanwhile, production order cannot be recalculated
 									pastDueProds.Add(prodOrderDocEntry);
 
-									errorLogOrders.Add(prodOrderDocEntry, new KeyValuePair<int, string>(prodOrderDocEntry, BxPPSLocalization.L.ProductionOrderStatusHasBeenChangedForDocNuFormat(prodOrderDocEntry)));
+									errorLogOrders.Add(prodOrderDocEntry, new KeyValuePair<int, string>(prodOrderDocEntry, BxPPSLocalization.L.ProductionOrderStatusHasBeenChangedForDocNuFormat(prodOrderRow.DocumentNumberSBO)));
 								}
 								else
 								{
@@ -1244,7 +1246,7 @@ namespace ValmeTor.BxPPSForms
 										foreach (ProductionOrderOperationObjectRow prodOrderOperation in prodOrderOperations)
 										{
 											if (!BxCoreUtility.IsEmpty(prodOrderOperation.Message))
-												logItems += "Line " + prodOrderLines.FindRowByBxID(prodOrderOperation.Code).VisualOrderSBO + ": " + prodOrderOperation.Message + System.Environment.NewLine;
+												logItems += "Line " + (prodOrderLines.FindRowByBxID(prodOrderOperation.Code).VisualOrderSBO + 1) + ": " + prodOrderOperation.Message + System.Environment.NewLine;
 										}
 
 										if (!BxCoreUtility.IsEmpty(logItems))
@@ -1410,15 +1412,15 @@ namespace ValmeTor.BxPPSForms
                     operationResult = false; 
                 }
 
-                // Allocation release and, for closing, the journal entry correction run even when
-                // the DI call above failed.
-                if (App.ServiceManager.OpenBxPPSBSMRP().CloseOrCancelProductionOrderByDocEntry(row.AbsoluteEntrySBO))
+                // Allocation release and, for closing, the journal entry correction run only when
+                // the DI call above succeeded.
+                if (res == 0 && App.ServiceManager.OpenBxPPSBSMRP().CloseOrCancelProductionOrderByDocEntry(row.AbsoluteEntrySBO))
                 {
                     App.ShowBlueText(BxPPSLocalization.L.AllocationsForThisProductionOrderHasBeenReleased);
                 }
                
                 // journal entry correction after closing
-                if (!cancel)
+                if (!cancel && res == 0)
                     App.BLLModulesManager.GetProdOrderBLLModule().ProductionOrderDoJournalEntryCorrectionForClose(App.DBConnectionParams, row.AbsoluteEntrySBO);
 				
 				App.IncrementProgressBar();
