@@ -360,7 +360,7 @@ namespace ValmeTor.BxPPSForms
                     }
                 }
             }
-            return false;
+            return AsGridRows.SelectedRows.Count > 0;
         }
         #endregion
     }
