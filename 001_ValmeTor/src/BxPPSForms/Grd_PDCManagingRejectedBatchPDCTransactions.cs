@@ -462,23 +462,23 @@ namespace ValmeTor.BxPPSForms
 				// Item code always comes first, ignoring case. The later keys only apply to rows
 				// of the same item and are each switched on by the grouping flags.
 				int result = string.Compare(x.ItemCodeTrans, y.ItemCodeTrans, true);
-				// The result is compared to exactly -1 and 1, so the code relies on string.Compare
-				// returning only -1, 0 or 1.
-				if (result == -1) return -1;
-				else if (result == 1) return 1;
+				// The result is compared by sign, so any negative or positive value from
+				// string.Compare is handled.
+				if (result < 0) return -1;
+				else if (result > 0) return 1;
 				else
 				{
 					if (myGroupedByBatches)
 					{
 						result = string.Compare(x.BatchNumberTrans, y.BatchNumberTrans, true);
-						if (result == -1) return -1;
-						if (result == 1) return 1;
+						if (result < 0) return -1;
+						if (result > 0) return 1;
 					}
 					if (myGroupedByWorkCenters)
 					{
 						result = string.Compare(x.WorkCenterCodeTrans, y.WorkCenterCodeTrans, true);
-						if (result == -1) return -1;
-						if (result == 1) return 1;
+						if (result < 0) return -1;
+						if (result > 0) return 1;
 					}
 					if (myGroupedByEmployees)
 					{
