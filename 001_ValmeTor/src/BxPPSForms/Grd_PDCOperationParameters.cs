@@ -122,6 +122,7 @@ namespace ValmeTor.BxPPSForms
             {
                 BxPPSDataSets.BxPPSDataSet.ProductionOrderOperationParametersRow mp = bllModule.ProdOrderOperationParametersGetByKey(App.DBConnectionParams, parameter.ProdOrderOperParameterCode);
                 BxPPSDataSets.BxPPSDataSet.OperationParameterTypesRow t = bllModule.OperationParameterTypeGetByKey(App.DBConnectionParams, mp.Type);
+                dt.SetValueString(row, BxPPSDataSets.BxPPSDataSet.Me.PDCOperationParameters.CodeColumn, parameter.Code.ToString());
                 dt.SetValueString(row, BxPPSDataSets.BxPPSDataSet.Me.ManufacturingOperationParameters.ParameterNameColumn, mp.ParameterName);
                 dt.SetValueString(row, BxPPSDataSets.BxPPSDataSet.Me.OperationParameterTypes.NameColumn, t.Name);
                 dt.SetValueString(row, BxPPSDataSets.BxPPSDataSet.Me.PDCOperationParameters.ParameterValueColumn, parameter.ParameterValue);
