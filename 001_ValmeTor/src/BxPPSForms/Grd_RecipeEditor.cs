@@ -409,6 +409,7 @@ namespace ValmeTor.BxPPSForms
 		public override void ItemEvent_Validate(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
 		{
 			base.ItemEvent_Validate(eventData, bubbleEvent);
+			if (myIsInValidate) return;
 			try
 			{
 				// This guard stops nested validation while handlers write other cells; the finally
@@ -542,6 +543,7 @@ namespace ValmeTor.BxPPSForms
 						{
 							ContainerForm.Freeze();
 							SetValueString(BxPPSDataSet.Me.RecipeLines.ItemNameTransColumn, eventData.Row, myItemInValidateBeforeAction.ItemNameSBO);
+							SetValueString(BxPPSDataSet.Me.RecipeLines.InventoryUoMTransColumn, eventData.Row, myItemInValidateBeforeAction.InventoryUOMSBO);
 							// Items with the packing line role become operation rows; all other
 							// items become material rows.
 							if (myItemInValidateBeforeAction.ItemRole == BxPPSDataSet.VVItemRoleEnum.PackingLine)
@@ -610,18 +612,22 @@ namespace ValmeTor.BxPPSForms
 						if (ContainerForm.FormMode == BxFormMode.StatusOk)
 							((Frm_RecipeEditor)ContainerForm).ChangeFormMode(BxFormMode.Update);
 						BxPPSDataSet.RecipeRow recipe = ((Frm_RecipeEditor)ContainerForm).RecipeCurrent;
-						// The grid is first saved to the recipe so that index myActualRow lines up
-						// with the renumbered, VisualOrder-sorted lines.
+						// The grid is first saved to the recipe, which gives every grid row a code and
+						// renumbers and sorts the lines by VisualOrder.
 						InitData_FromGrid_ToRecipeLines(recipe);
-						BxPPSDataSet.RecipeLinesRow rowToDuplicate = recipe.RecipeLines[myActualRow];
-						foreach (BxPPSDataSet.RecipeLinesRow line in recipe.RecipeLines)
-							if (line.VisualOrder > rowToDuplicate.VisualOrder) line.VisualOrder++;
-						BxPPSDataSet.RecipeLinesRow newRow = recipe.RecipeLines.NewRecipeLinesRow();
-						BxCoreUtility.CloneRowTyped<BxPPSDataSet.RecipeLinesRow>(rowToDuplicate, newRow);
-						newRow.Code = newRow.Name = App.ServiceManager.GetNextSequence().ToString();
-						newRow.VisualOrder++;
-						recipe.RecipeLines.AddRecipeLinesRow(newRow);
-						InitData_FromRecipeLines_ToGrid(recipe.RecipeLines);
+						// Blank rows are dropped from the lines, so the grid row is found by its code.
+						BxPPSDataSet.RecipeLinesRow rowToDuplicate = recipe.RecipeLines.FindByCode(GetValueString(BxPPSDataSet.Me.RecipeLines.CodeColumn, myActualRow));
+						if (rowToDuplicate != null)
+						{
+							foreach (BxPPSDataSet.RecipeLinesRow line in recipe.RecipeLines)
+								if (line.VisualOrder > rowToDuplicate.VisualOrder) line.VisualOrder++;
+							BxPPSDataSet.RecipeLinesRow newRow = recipe.RecipeLines.NewRecipeLinesRow();
+							BxCoreUtility.CloneRowTyped<BxPPSDataSet.RecipeLinesRow>(rowToDuplicate, newRow);
+							newRow.Code = newRow.Name = App.ServiceManager.GetNextSequence().ToString();
+							newRow.VisualOrder++;
+							recipe.RecipeLines.AddRecipeLinesRow(newRow);
+							InitData_FromRecipeLines_ToGrid(recipe.RecipeLines);
+						}
 					}
 					finally
 					{
@@ -647,11 +653,15 @@ namespace ValmeTor.BxPPSForms
 							((Frm_RecipeEditor)ContainerForm).ChangeFormMode(BxFormMode.Update);
 						BxPPSDataSet.RecipeRow recipe = ((Frm_RecipeEditor)ContainerForm).RecipeCurrent;
 						InitData_FromGrid_ToRecipeLines(recipe);
-						BxPPSDataSet.RecipeLinesRow rowToDelete = recipe.RecipeLines[myActualRow];
-						foreach (BxPPSDataSet.RecipeLinesRow line in recipe.RecipeLines)
-							if (line.VisualOrder > rowToDelete.VisualOrder) line.VisualOrder--;
-						recipe.RecipeLines.RemoveRecipeLinesRow(rowToDelete);
-						InitData_FromRecipeLines_ToGrid(recipe.RecipeLines);
+						// Blank rows are dropped from the lines, so the grid row is found by its code.
+						BxPPSDataSet.RecipeLinesRow rowToDelete = recipe.RecipeLines.FindByCode(GetValueString(BxPPSDataSet.Me.RecipeLines.CodeColumn, myActualRow));
+						if (rowToDelete != null)
+						{
+							foreach (BxPPSDataSet.RecipeLinesRow line in recipe.RecipeLines)
+								if (line.VisualOrder > rowToDelete.VisualOrder) line.VisualOrder--;
+							recipe.RecipeLines.RemoveRecipeLinesRow(rowToDelete);
+							InitData_FromRecipeLines_ToGrid(recipe.RecipeLines);
+						}
 						// Deleting the last row leaves one blank row, so there is always somewhere
 						// to enter data.
 						if (recipe.RecipeLines.Count <= 0) AppendRow();
