@@ -132,7 +132,7 @@ namespace ValmeTor.BxPPSForms
                 mySumAllocatedCapacity = 0;
                 mySumTotalCapacity = 0;
 
-                for (int i = 0; i < this.myCapacities.Count; i++)
+                for (int i = 0; i < this.myCapacities.Count; )
                 {
                     string code = this.myCapacities[i].WorkCenterCode;
                     DateTime curr = dateFrom;
