@@ -114,7 +114,7 @@ namespace ValmeTor.BxPPSForms {
     }
 
     public bool GetIsRejected(int rowNumber) {
-      return GetValueBool(UID_COL_ISREJECT, rowNumber);
+      return myIsProductsGrid && GetValueBool(UID_COL_ISREJECT, rowNumber);
     }
     
     /// <summary>
@@ -193,7 +193,7 @@ namespace ValmeTor.BxPPSForms {
       
       for (int i = 0; i < RowCount; i++) {
         if (GetValueString(UID_COL_SBNUMBER, i) == sbNum && GetValueString(UID_COL_ITEMCODE, i) == itemCode) {
-          result = GetValueBool(UID_COL_ISREJECT, i);
+          result = myIsProductsGrid && GetValueBool(UID_COL_ISREJECT, i);
           break;
         }
       }
