@@ -157,7 +157,7 @@ namespace ValmeTor.BxPPSForms
 			for (int row = 0; row < RowCount; row++)
 			{
 				BxPPSDataSet.ShiftRow rowNew = dtNew.NewShiftRow();
-				bool isAdd = false; ;
+				bool isAdd = forceAdd;
 
 				rowNew.Code = App.ServiceManager.GetNextSequence().ToString();
 				rowNew.Name = rowNew.Code;
