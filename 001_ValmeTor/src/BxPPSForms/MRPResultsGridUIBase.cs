@@ -253,14 +253,13 @@ namespace ValmeTor.BxPPSForms {
                         itemPeriod.RecommendedReceipts += planRow.DeltaQuantity;
                     }
                     itemPeriod.ReceiptDataRows.Add(planRow);
-                    // The flag takes the state of the last receipt row added, not of all of them,
-                    // so an earlier error row can be cleared by a later clean one.
-                    itemPeriod.HasErrorReceipt = hasError;
+                    // The flag is set when any receipt row added to the period has an error.
+                    itemPeriod.HasErrorReceipt |= hasError;
                 }
                 else {
                     itemPeriod.Requirements -= planRow.DeltaQuantity;
                     itemPeriod.RequirementDataRows.Add(planRow);
-                    itemPeriod.HasErrorRequirement = hasError;
+                    itemPeriod.HasErrorRequirement |= hasError;
                 }
             }
 
@@ -377,11 +376,11 @@ namespace ValmeTor.BxPPSForms {
                     periodEndDay = calcDate = date.Date;
                     periodStartDay = calcDate;
                     // The week start is the date minus its weekday number plus one, and the end is
-                    // the date plus its weekday number minus one. This depends on the numbering
+                    // six days after the start. This depends on the numbering
                     // returned by GetDayOfWeekInt.
                     periodStartDay = periodStartDay.AddDays(-(myApp.GetDayOfWeekInt(periodStartDay.DayOfWeek)));
                     periodStartDay = periodStartDay.AddDays(1);
-                    periodEndDay = periodEndDay.AddDays((myApp.GetDayOfWeekInt(periodEndDay.DayOfWeek)));
+                    periodEndDay = periodStartDay.AddDays(7);
                     periodEndDay = periodEndDay.AddDays(-1);
                     break;
             }
