@@ -773,6 +773,20 @@ namespace ValmeTor.BxPPSForms
                         return;
                     }
                 }
+                BxPPSDataSet.RecipeRow recipeRow = App.BLLModulesManager.GetBLLModule().
+              Recipe_QueryByItemCode(itemCode);
+
+                // An item with a recipe is never removed; this check comes before the operation
+                // record is deleted.
+                if (recipeRow != null)
+                {
+                    App.ShowErrorText(BxPPSLocalization.L.RecipeAlreadyExistsForItemCodeFormat(itemCode));
+
+                    bubbleEvent.Value = false;
+
+                    return;
+                }
+
                 if (App.BLLModulesManager.GetMasterDataBLLModule().ItemIsRemovable(App.DBConnectionParams, itemCode, out output))
                 {
                     // The operation record is deleted already before the removal runs, but only
@@ -786,17 +800,6 @@ namespace ValmeTor.BxPPSForms
                     }
                 }
 
-                BxPPSDataSet.RecipeRow recipeRow = App.BLLModulesManager.GetBLLModule().
-              Recipe_QueryByItemCode(itemCode);
-
-                // An item with a recipe is never removed; this check comes after the operation
-                // record may already have been deleted.
-                if (recipeRow != null)
-                {
-                    App.ShowErrorText(BxPPSLocalization.L.RecipeAlreadyExistsForItemCodeFormat(itemCode));
-
-                    bubbleEvent.Value = false;
-                }
             }
             else if (!eventData.BeforeAction) {
 
