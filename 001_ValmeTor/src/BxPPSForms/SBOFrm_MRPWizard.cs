@@ -42,12 +42,13 @@ namespace ValmeTor.BxPPSForms
             {
                 if (eventData.BeforeAction && eventData.ItemUID == BUTTON_Run)
                 {
-                    // Checked on Run at the configuration pane, and checked again in the second
+                    // Checked on Run at the configuration or confirm pane, and checked again in the second
                     // switch below, so an unsupported period setting with the add-on engine sets
                     // bubbleEvent to false before the engine can start.
-                    if (SBOForm.PaneLevel == 4) //Config MRP
+                    bool periodSupported = true;
+                    if (SBOForm.PaneLevel == 4 || SBOForm.PaneLevel == 6) //Config MRP or Confirm MRP
                     {
-                        CheckMonthPeriod(bubbleEvent);
+                        periodSupported = CheckMonthPeriod(bubbleEvent);
                     }
 
                     string scenarioCode = GetScenarioCode(L.MRPOnlyWorksOnSavedScenariosSaveCurrentScenarioBeforeRunningMRP);
@@ -76,7 +77,7 @@ namespace ValmeTor.BxPPSForms
                     // add-on engine starts only for a non-empty code.
                     if (myBeforeSaveUseBXMRP)
                     {
-                        if (!scenarioCode.IsEmpty())
+                        if (!scenarioCode.IsEmpty() && periodSupported)
                         {
                             // The choice is stored on the scenario before StartAdvancedMRP runs,
                             // because StartAdvancedMRP closes the wizard through
@@ -340,7 +341,7 @@ namespace ValmeTor.BxPPSForms
             BxPPSBLLModule prOBLLModule = App.BLLModulesManager.GetProdOrderBLLModule();
             BxPPSMRPStatistics mrpStatistics;
             // Each order is repaired and then allocated. Any failure ends the whole loop with an
-            // exception that names the order, so the progress bar is not stopped on that path.
+            // exception that names the order, after the progress bar is stopped.
             foreach (BxPPSDataSet.ProductionOrdersRow prO in allPrOs)
             {
                 if (prO.ProductionOrderStatusSBO == BxPPSDataSet.VVProductionOrderStatusEnum.C_Whorde_ReleasedVirtualView
@@ -363,6 +364,7 @@ namespace ValmeTor.BxPPSForms
                     }
                     catch (Exception exc)
                     {
+                        App.StopProgressBar();
                         throw new Exception(
                             "Problem repairing ProdOrder " + prO.DocumentNumberSBO +
                             " (#" + prO.AbsoluteEntrySBO + ")" + Environment.NewLine + exc.ToString());
