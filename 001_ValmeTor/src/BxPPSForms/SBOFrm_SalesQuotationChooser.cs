@@ -57,6 +57,10 @@ namespace ValmeTor.BxPPSForms
                 // GetNextSelectedRow returns -1 when no row is selected, so the cell lookup below
                 // would fail.
                 int selectedRow = matrix.GetNextSelectedRow();
+                if (selectedRow < 0)
+                {
+                    return;
+                }
                 string docNum = ((EditText)matrix.Columns.Item(UID_MATRIXCOL_DocNum).Cells.Item(selectedRow).Specific).Value;
 
                 if (!String.IsNullOrEmpty(docNum))
