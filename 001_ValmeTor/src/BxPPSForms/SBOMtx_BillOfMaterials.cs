@@ -553,9 +553,8 @@ namespace ValmeTor.BxPPSForms
 			SAPbouiCOM.Matrix m = this.Matrix;
 			int rowCount = m.RowCount;
 
-			// This loop starts at 0 and stops before RowCount, although matrix rows elsewhere
-			// start at 1.
-			for (int row = 0; row < rowCount; row++)
+			// This loop runs over matrix rows 1 to RowCount, as matrix rows start at 1.
+			for (int row = 1; row <= rowCount; row++)
 			{
 				if (bxID == GetBxID(row)) return row;
 			}
@@ -1533,9 +1532,9 @@ namespace ValmeTor.BxPPSForms
 					string bxID = null;
 					if (App.Is_SBO2007_PL11_OR_SBO88_PL13)
 					{
-						// The cached lookup here uses row, not row - 1 as the neighbouring cached
-						// calls do.
-						bxID = myCellData != null ? GetBxIDXMLCached(row) : GetBxID(row);
+						// The cached lookup here uses row - 1, as the neighbouring cached calls
+						// do.
+						bxID = myCellData != null ? GetBxIDXMLCached(row - 1) : GetBxID(row);
 					}
 					else
 					{
@@ -1659,9 +1658,9 @@ namespace ValmeTor.BxPPSForms
 					bool isOperationRow = false;
 					if (App.Is_SBO2007_PL11_OR_SBO88_PL13)
 					{
-						// The item type is read from the cache at row while the row type is read
-						// at row - 1.
-						isOperationRow = myCellData != null ? (GetItemTypeXMLCached(row) == BxPPSDataSet.VVBOMItemTypeEnum.Item && GetRowTypeXMLCached(row - 1) == BxPPSDataSet.VVBOMRowTypeEnum.Operation) : (GetItemType(row) == BxPPSDataSet.VVBOMItemTypeEnum.Item && GetRowType(row) == BxPPSDataSet.VVBOMRowTypeEnum.Operation);
+						// The item type and the row type are both read from the cache at row -
+						// 1.
+						isOperationRow = myCellData != null ? (GetItemTypeXMLCached(row - 1) == BxPPSDataSet.VVBOMItemTypeEnum.Item && GetRowTypeXMLCached(row - 1) == BxPPSDataSet.VVBOMRowTypeEnum.Operation) : (GetItemType(row) == BxPPSDataSet.VVBOMItemTypeEnum.Item && GetRowType(row) == BxPPSDataSet.VVBOMRowTypeEnum.Operation);
 					}
 					else
 					{
