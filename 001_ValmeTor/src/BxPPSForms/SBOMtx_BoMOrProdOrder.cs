@@ -211,7 +211,7 @@ namespace ValmeTor.BxPPSForms
 					mySetValueInProgress = true;
 					string currentVV = ((ComboBox)((Cell)myIssueMethodColumn.Cells.Item(row)).Specific).Selected.Value;
 					if (currentVV == VVIssueMethod.ToString(val)) return;
-					((ComboBox)myIssueMethodColumnCells.Item(row).Specific).Select(VVIssueMethod.ToString(val), BoSearchKey.psk_Index);
+					((ComboBox)myIssueMethodColumnCells.Item(row).Specific).Select(VVIssueMethod.ToString(val), BoSearchKey.psk_ByValue);
 				}
 				finally
 				{
