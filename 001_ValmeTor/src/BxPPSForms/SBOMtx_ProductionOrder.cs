@@ -2433,6 +2433,7 @@ namespace ValmeTor.BxPPSForms
             public override void SetMilestoneGroup(int row, String milestoneGroup)
             {
                 myProdOrderMatrix.SetMilestoneGroup(row, milestoneGroup);
+                myMilestoneGroupRowCache.Set(row, milestoneGroup);
             }
 
             protected Boolean myMilestoneTypeMainCacheFilled = false;
