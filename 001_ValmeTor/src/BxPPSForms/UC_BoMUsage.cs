@@ -83,7 +83,7 @@ namespace ValmeTor.BxPPSForms
         public const int
             COLID_ItemCode = 0
             , COLID_ItemName = 1
-            , COLID_IsMTOPlanning = 3;
+            , COLID_IsMTOPlanning = 5;
 
 
 
