@@ -87,6 +87,9 @@ namespace ValmeTor.BxPPSForms
             // cleared.
             this.myGridUI.Release();
             this.myGridUI.ReleaseResources();
+            this.myHeaderBrush.Dispose();
+            this.myHeaderBrushSelected.Dispose();
+            this.myHeaderPen.Dispose();
         }
 
         public override void Initialize(object param)
@@ -99,7 +102,7 @@ namespace ValmeTor.BxPPSForms
             // colour darkened by 70. Channels are clamped to the range 0–255.
             this.myHeaderBrushSelected = new LinearGradientBrush(new Point(0, 0), new Point(0, 18),
                                         Color.FromArgb(Math.Min(255, color1.R + 12), Math.Min(255, color1.G + 12), Math.Min(255, color1.B + 12)),
-                                        Color.FromArgb(Math.Max(0, color1.R - 70), Math.Max(0, color1.G - 70), Math.Max(0, color1.B / 70)
+                                        Color.FromArgb(Math.Max(0, color1.R - 70), Math.Max(0, color1.G - 70), Math.Max(0, color1.B - 70)
                                         ));
             this.myHeaderPen = new Pen(GetColorByType(TxColorType.BasicColumnEnd));
 
@@ -293,15 +296,13 @@ namespace ValmeTor.BxPPSForms
             DataGridViewRow row1 = this.dataGrid.Rows[e.RowIndex1];
             DataGridViewRow row2 = this.dataGrid.Rows[e.RowIndex2];
 
-            // Detail rows sort by their item row's value in the sorted column, so a whole block
-            // moves together. Example: the item row "A100" becomes "A100$#$0" and its detail rows
-            // become "A100$#$1" and up.
-            string value1 = row1.Tag == null ?
-                            BxCoreUtility.ToString(e.CellValue1) + LineIndex(row1) :
-                            BxCoreUtility.ToString((((DataGridViewRow)row1.Tag).Cells[e.Column.Index]).Value) + LineIndex(row1);
-            string value2 = row2.Tag == null ?
-                            BxCoreUtility.ToString(e.CellValue2) + LineIndex(row2) :
-                            BxCoreUtility.ToString(((DataGridViewRow)row2.Tag).Cells[e.Column.Index].Value) + LineIndex(row2);
+            // Detail rows sort by their item row's value in the sorted column and its item code,
+            // so a whole block moves together. Example: the item row "A100" becomes
+            // "A100$#$A100$#$0" and its detail rows become "A100$#$A100$#$1" and up.
+            DataGridViewRow parent1 = row1.Tag == null ? row1 : (DataGridViewRow)row1.Tag;
+            DataGridViewRow parent2 = row2.Tag == null ? row2 : (DataGridViewRow)row2.Tag;
+            string value1 = BxCoreUtility.ToString(parent1.Cells[e.Column.Index].Value) + "$#$" + BxCoreUtility.ToString(parent1.Cells[WFMRPResultsGridUI.COL_ItemCode].Value) + LineIndex(row1);
+            string value2 = BxCoreUtility.ToString(parent2.Cells[e.Column.Index].Value) + "$#$" + BxCoreUtility.ToString(parent2.Cells[WFMRPResultsGridUI.COL_ItemCode].Value) + LineIndex(row2);
             e.SortResult = string.Compare(value1, value2);
             e.Handled = true;
         }
@@ -421,7 +422,7 @@ namespace ValmeTor.BxPPSForms
                         using (LinearGradientBrush lginBrush = new LinearGradientBrush(new Point(0, e.CellBounds.Top),
                                                                                        new Point(0, e.CellBounds.Bottom),
                                                                                        Color.FromArgb(Math.Min(255, baseColor.R + 12), Math.Min(255, baseColor.G + 12), Math.Min(255, baseColor.B + 12)),
-                                                                                       Color.FromArgb(Math.Max(0, baseColor.R - 70), Math.Max(0, baseColor.G - 70), Math.Max(0, baseColor.B / 70))
+                                                                                       Color.FromArgb(Math.Max(0, baseColor.R - 70), Math.Max(0, baseColor.G - 70), Math.Max(0, baseColor.B - 70))
                                                                                        ))
                         {
                             e.Graphics.FillRectangle(lginBrush, new Rectangle(e.CellBounds.Left, e.CellBounds.Top, e.CellBounds.Width - 1, e.CellBounds.Height - 1));
@@ -1032,7 +1033,16 @@ namespace ValmeTor.BxPPSForms
             protected BxDictionary<int, BxDictionary<int, RecommendationValues>> myRecommendationValues;
 
             protected BxDictionary<int, int> myTotals;
+            private BxDictionary<int, string> myItemNoByRowIndex;
+            private Font myBoldFont;
             #endregion
+
+            private Font GetBoldFont()
+            {
+                if (myBoldFont == null)
+                    myBoldFont = new Font(myGrid.DefaultCellStyle.Font, FontStyle.Bold);
+                return myBoldFont;
+            }
 
 
             #region Public properties
@@ -1093,6 +1103,7 @@ namespace ValmeTor.BxPPSForms
                 // key from an earlier draw can point into the rebuilt grid.
                 this.myRecommendationValues = new BxDictionary<int, BxDictionary<int, RecommendationValues>>();
                 this.myTotals = new BxDictionary<int, int>();
+                this.myItemNoByRowIndex = new BxDictionary<int, string>();
                 this.myHiglhightedCells = new List<DataGridViewCell>();
                 this.myRowByKeyMap = new BxDictionary<string, DataGridViewRow>();
                 this.myHolidayColumnIndex = new List<int>();
@@ -1280,12 +1291,13 @@ namespace ValmeTor.BxPPSForms
                     // -1 means "no total column yet". InitializeRow overwrites it with the last
                     // filled column of the item row.
                     this.myTotals.Add(rowIndex, -1);
+                    this.myItemNoByRowIndex.Add(rowIndex, myItemCode);
 
                     // The item row must be created first. The four detail rows take it as
                     // parentRow, and their recommendation values are stored under its row index.
                     DataGridViewRow parentRow = InitializeRow(periodList, periodFromDate, periodToDate, null, RowTypeEnum.RecommendedReceipts, myItemCode, ref rowIndex);
                     this.myRowByKeyMap.Add(myItemCode, parentRow);
-                    parentRow.DefaultCellStyle.Font = new Font(this.myGrid.DefaultCellStyle.Font, FontStyle.Bold);
+                    parentRow.DefaultCellStyle.Font = GetBoldFont();
 
                     DataGridViewRow row = InitializeRow(periodList, periodFromDate, periodToDate, parentRow, RowTypeEnum.InitialStock, null, ref rowIndex);
                     this.myRowByKeyMap.Add(BxCoreUtility.StringJoin(myItemCode, ".", RowTypeEnum.InitialStock.ToString()), row);
@@ -1381,12 +1393,12 @@ namespace ValmeTor.BxPPSForms
                 }
                 else
                 {
-                    // "??" stays only in appearance: TryGetValue sets s to null when the item has
-                    // no description.
-                    string s = "??";
-                    row.DefaultCellStyle.Font = new Font(myGrid.DefaultCellStyle.Font, FontStyle.Bold);
+                    // "??" is shown when the item has no description.
+                    string s;
+                    row.DefaultCellStyle.Font = GetBoldFont();
 
-                    this.myMRPStatistics.ItemDescriptionsDict.TryGetValue(itemNo, out s);
+                    if (!this.myMRPStatistics.ItemDescriptionsDict.TryGetValue(itemNo, out s))
+                        s = "??";
 
                     row.Cells[WFMRPResultsGridUI.COL_ItemCode].Value = itemNo;
                     row.Cells[WFMRPResultsGridUI.COL_ItemDescription].Value = s;
@@ -1452,10 +1464,10 @@ namespace ValmeTor.BxPPSForms
                     // through SetRecommendationValues.
                     bool recommendationsContainsKeyCached = myRecommendationValues.ContainsKey(recommendationsCalculationID);
 
-                    // The loop starts at the first period and stops when the next step would pass
+                    // The loop starts at the first period and ends with the period that starts on
                     // maxDate. startIdx advances once per period, even when the period has no
                     // data, so that cells stay lined up with the date columns built in DrawGrid.
-                    for (DateTime date = minDate; StepDate(date) <= maxDate; date = StepDate(date))
+                    for (DateTime date = minDate; date <= maxDate; date = StepDate(date))
                     {
                         if (periodList.Keys.Contains(date))
                         {
@@ -1549,11 +1561,12 @@ namespace ValmeTor.BxPPSForms
 
                 foreach (KeyValuePair<int, BxDictionary<int, RecommendationValues>> entry in this.myRecommendationValues)
                 {
-                    // entry.Key is the item row index, and ResultLine gives each detail row's
-                    // offset from it.
-                    DataGridViewRow rowStockInitial = this.myGrid.Rows[entry.Key + (int)ResultLine.InitialStock];
-                    DataGridViewRow rowRecommendations = this.myGrid.Rows[entry.Key + (int)ResultLine.Receipts];
-                    DataGridViewRow rowStockFinal = this.myGrid.Rows[entry.Key + (int)ResultLine.FinalStock];
+                    // entry.Key is the item row's index at draw time; the rows are found by the
+                    // item code, as a sort moves them.
+                    string itemNo = this.myItemNoByRowIndex[entry.Key];
+                    DataGridViewRow rowStockInitial = this.myRowByKeyMap[BxCoreUtility.StringJoin(itemNo, ".", RowTypeEnum.InitialStock.ToString())];
+                    DataGridViewRow rowRecommendations = this.myRowByKeyMap[BxCoreUtility.StringJoin(itemNo, ".", RowTypeEnum.Receipts.ToString())];
+                    DataGridViewRow rowStockFinal = this.myRowByKeyMap[BxCoreUtility.StringJoin(itemNo, ".", RowTypeEnum.FinalStock.ToString())];
                     foreach (KeyValuePair<int, RecommendationValues> innerEntry in entry.Value)
                     {
                         if (displayAfterMRP)
@@ -1574,9 +1587,9 @@ namespace ValmeTor.BxPPSForms
                     // column, minus its running recommendations when the before-MRP view is shown.
                     if (this.myTotals[entry.Key] > -1)
                         if (displayAfterMRP)
-                            this.myGrid.Rows[entry.Key].Cells[COL_Total].Value = QtyToString(this.myRecommendationValues[entry.Key][this.myTotals[entry.Key]].FinalStock);
+                            this.myRowByKeyMap[itemNo].Cells[COL_Total].Value = QtyToString(this.myRecommendationValues[entry.Key][this.myTotals[entry.Key]].FinalStock);
                         else
-                            this.myGrid.Rows[entry.Key].Cells[COL_Total].Value = QtyToString(this.myRecommendationValues[entry.Key][this.myTotals[entry.Key]].FinalStock - this.myRecommendationValues[entry.Key][this.myTotals[entry.Key]].TotalRecommendations);
+                            this.myRowByKeyMap[itemNo].Cells[COL_Total].Value = QtyToString(this.myRecommendationValues[entry.Key][this.myTotals[entry.Key]].FinalStock - this.myRecommendationValues[entry.Key][this.myTotals[entry.Key]].TotalRecommendations);
                 }
             }
 
