@@ -144,7 +144,7 @@ namespace ValmeTor.BxPPSForms
 					if (myFirstDate > segment.FromDateTime.Date)
 						myFirstDate = segment.FromDateTime.Date;
 
-					if (myLastDate < segment.ToDateTime.Date)
+					if (myLastDate < segment.ToDateTime)
 						myLastDate = segment.ToDateTime.Date.AddDays(1);
 
 					if (!myWorkCenters.Contains(segment.WorkCenterCode))
@@ -152,6 +152,13 @@ namespace ValmeTor.BxPPSForms
 				}
 
 				myWorkCenters.Sort();
+
+				// With no allocations and no segments the grid shows a single empty day.
+				if (myFirstDate > myLastDate)
+				{
+					myFirstDate = DateTime.Today;
+					myLastDate = myFirstDate.AddDays(1);
+				}
 			}
 			finally
 			{
@@ -274,10 +281,10 @@ namespace ValmeTor.BxPPSForms
 				// to DrawItem.
 				for (int i = myVScrollBar.Value; i < myWorkCenters.Count; ++i)
 				{
-					if (i * ITEM_HEIGHT < myVerticalHeader.Height)
+					if ((i - myVScrollBar.Value) * ITEM_HEIGHT < myVerticalHeader.Height)
 					{
 						workCenters.Add(myWorkCenters[i]);
-						DrawWorkCenter(myWorkCenters[i], graphicsVHeader, i);
+						DrawWorkCenter(myWorkCenters[i], graphicsVHeader, i - myVScrollBar.Value);
 					}
 					else
 					{
@@ -402,9 +409,24 @@ namespace ValmeTor.BxPPSForms
 					myMoveLastButton.Enabled = false;
 				}
 
+				graphicsHeader.Dispose();
+				graphicsVHeader.Dispose();
+				graphicsCanvas.Dispose();
+
+				Image oldHeader = myHeader.Image;
+				Image oldVHeader = myVerticalHeader.Image;
+				Image oldCanvas = myCanvas.Image;
+
 				myHeader.Image = bitMapHeader;
 				myVerticalHeader.Image = bitMapVHeader;
 				myCanvas.Image = bitMapCanvas;
+
+				if (oldHeader != null)
+					oldHeader.Dispose();
+				if (oldVHeader != null)
+					oldVHeader.Dispose();
+				if (oldCanvas != null)
+					oldCanvas.Dispose();
 
 				myHeader.Invalidate();
 				myVerticalHeader.Invalidate();
@@ -479,6 +501,7 @@ namespace ValmeTor.BxPPSForms
 			// The bar is 15 px high, inset 4 px in a 24 px row; the hit rectangle below matches
 			// it.
 			graphics.FillRectangle(brush, x, (y * ITEM_HEIGHT) + 4, width, 15);
+			brush.Dispose();
 
 			string toolTipText = string.Format(
 				"Code: {0}" + Environment.NewLine + 
@@ -509,12 +532,12 @@ namespace ValmeTor.BxPPSForms
 
 			// The base bar is painted first, then safety time from the left, setup right after it,
 			// and teardown at the right end.
-			graphics.FillRectangle(new LinearGradientBrush(rect, Color.Orange, Color.DarkGoldenrod, 90), x, y, width, height);
+			FillGradient(graphics, rect, Color.Orange, Color.DarkGoldenrod, x, y, width, height);
 			// Treats Duration as the same unit as the Planned…Seconds values; width 100 with
 			// Duration 3600 and safety 360 gives a 10 px safety strip.
-			graphics.FillRectangle(new LinearGradientBrush(rect, Color.Moccasin, Color.Tan, 90), x, y, (float)(width * alloc.PlannedSafetyTimeSeconds / alloc.Duration), height);
-			graphics.FillRectangle(new LinearGradientBrush(rect, Color.Gold, Color.Goldenrod, 90), (float)(x + width * alloc.PlannedSafetyTimeSeconds / alloc.Duration), y, (float)(width * alloc.PlannedSetupTimeSeconds / alloc.Duration), height);
-			graphics.FillRectangle(new LinearGradientBrush(rect, Color.Gold, Color.Goldenrod, 90), (float)(x + width - width * alloc.PlannedTeardownTimeSeconds / alloc.Duration), y, (float)(width * alloc.PlannedTeardownTimeSeconds / alloc.Duration), height);
+			FillGradient(graphics, rect, Color.Moccasin, Color.Tan, x, y, (float)(width * alloc.PlannedSafetyTimeSeconds / alloc.Duration), height);
+			FillGradient(graphics, rect, Color.Gold, Color.Goldenrod, (float)(x + width * alloc.PlannedSafetyTimeSeconds / alloc.Duration), y, (float)(width * alloc.PlannedSetupTimeSeconds / alloc.Duration), height);
+			FillGradient(graphics, rect, Color.Gold, Color.Goldenrod, (float)(x + width - width * alloc.PlannedTeardownTimeSeconds / alloc.Duration), y, (float)(width * alloc.PlannedTeardownTimeSeconds / alloc.Duration), height);
 
 
 			string stepString;
@@ -545,6 +568,12 @@ namespace ValmeTor.BxPPSForms
 				alloc.PlannedQuantity, alloc.ProductiveRatio, alloc.ScaleSetup, alloc.ScaleJob, alloc.ScaleTeardown);
 
 			myAToolTips.Add(new BxToolTip(new Rectangle(x, y, width, height), toolTipText));
+		}
+
+		private void FillGradient(Graphics graphics, Rectangle rect, Color color1, Color color2, float x, float y, float width, float height)
+		{
+			using (LinearGradientBrush brush = new LinearGradientBrush(rect, color1, color2, 90))
+				graphics.FillRectangle(brush, x, y, width, height);
 		}
 
 		private Bitmap CreateBitmapForControl(Control control, out Graphics graphics)
