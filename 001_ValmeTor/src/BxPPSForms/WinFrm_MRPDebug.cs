@@ -203,11 +203,17 @@ namespace ValmeTor.BxPPSForms
                 if (!separateStepDetected) myMaxStep = myStep;
             }
             Bitmap screenBitmap = DrawScreen(logsOfStep, screenWidth, screenHeight, workingAreWidth, workingAreaHeight);
+            Image oldImage = this.myScreen.Image;
             this.myScreen.Image = screenBitmap;
+            if (oldImage != null) oldImage.Dispose();
             screenBitmap = DrawItemScreen();
+            oldImage = this.myItemScreen.Image;
             this.myItemScreen.Image = screenBitmap;
+            if (oldImage != null) oldImage.Dispose();
             screenBitmap = DrawDateScreen();
+            oldImage = this.myDateScreen.Image;
             this.myDateScreen.Image = screenBitmap;
+            if (oldImage != null) oldImage.Dispose();
             myMessageText.Text = actStepMessage;
             myStepForwardButton.Enabled = !(myMaxStep == myStep);
             myStepBackwardButton.Enabled = (myStep != 0);
@@ -291,6 +297,7 @@ namespace ValmeTor.BxPPSForms
                     else graphics.DrawRectangle(Pens.Red, logItem.Value.X - 8, logItem.Value.Y, 15, 15);
                 }
             }
+            graphics.Dispose();
             Text = "MRP Debug Form - Step: " + myStep;
             return screenBitmap;
         }
@@ -369,6 +376,7 @@ namespace ValmeTor.BxPPSForms
                     Draw3DRectangle(graphics, 0, y, screenBitmap.Width, WA_ItemHeight, myItemCodes[i], false);
                 }
             }
+            graphics.Dispose();
             return screenBitmap;
         }
         protected void Draw3DRectangle(Graphics graphics, int x, int y, int width, int height, string text, bool center)
@@ -424,6 +432,7 @@ namespace ValmeTor.BxPPSForms
                     }
                 }
             }
+            graphics.Dispose();
             return screenBitmap;
         }
         /// <summary>
