@@ -263,13 +263,13 @@ namespace ValmeTor.BxPPSForms
             DataGridViewRow row1 = dataGrid.Rows[e.RowIndex1];
             DataGridViewRow row2 = dataGrid.Rows[e.RowIndex2];
 
-            // Detail rows sort by their parent's value in the sorted column plus their own suffix,
+            // Detail rows sort by their parent's value in the sorted column and item code plus their own suffix,
             // so after any sort every block stays together with the parent first;
             // dataGrid_CellClick relies on this when it toggles the four rows below a parent.
-            string val1 = (row1.Tag == null) ? e.CellValue1.ToString() + LineIndex(row1) :
-                (row1.Tag as DataGridViewRow).Cells[e.Column.Index].Value.ToString() + LineIndex(row1);
-            string val2 = (row2.Tag == null) ? e.CellValue2.ToString() + LineIndex(row2) :
-                (row2.Tag as DataGridViewRow).Cells[e.Column.Index].Value.ToString() + LineIndex(row2);
+            string val1 = (row1.Tag == null) ? e.CellValue1.ToString() + "$#$" + row1.Cells[WFMRPResultsGridUI.COL_ItemCode].Value.ToString() + LineIndex(row1) :
+                (row1.Tag as DataGridViewRow).Cells[e.Column.Index].Value.ToString() + "$#$" + (row1.Tag as DataGridViewRow).Cells[WFMRPResultsGridUI.COL_ItemCode].Value.ToString() + LineIndex(row1);
+            string val2 = (row2.Tag == null) ? e.CellValue2.ToString() + "$#$" + row2.Cells[WFMRPResultsGridUI.COL_ItemCode].Value.ToString() + LineIndex(row2) :
+                (row2.Tag as DataGridViewRow).Cells[e.Column.Index].Value.ToString() + "$#$" + (row2.Tag as DataGridViewRow).Cells[WFMRPResultsGridUI.COL_ItemCode].Value.ToString() + LineIndex(row2);
 
             e.SortResult = string.Compare(val1, val2);
             e.Handled = true;
@@ -572,6 +572,8 @@ namespace ValmeTor.BxPPSForms
             protected List<int> myHolidayColumnIndex;
             protected BxDictionary<int, BxDictionary<int, RecommendationValues>> myRecommendationValues;
             protected BxDictionary<int, int> myTotals;
+            private BxDictionary<int, string> myItemNoByRowIndex;
+            private Font myBoldFont;
             #endregion
 
             #region Constructor
@@ -597,12 +599,20 @@ namespace ValmeTor.BxPPSForms
                 }
             }
 
+            private Font GetBoldFont()
+            {
+                if (myBoldFont == null)
+                    myBoldFont = new Font(myGrid.DefaultCellStyle.Font, FontStyle.Bold);
+                return myBoldFont;
+            }
+
             public override void DrawGrid(DateTime minDate, DateTime maxDate, TimePeriodEnum timePeriod)
             {
                 // Every per-draw lookup is rebuilt; HiglhightedCells is replaced too, since the
                 // old cells are removed with the rows.
                 myRecommendationValues = new BxDictionary<int, BxDictionary<int, RecommendationValues>>();
                 myTotals = new BxDictionary<int, int>();
+                myItemNoByRowIndex = new BxDictionary<int, string>();
                 myHiglhightedCells = new List<DataGridViewCell>();
                 myRowByKeyMap = new BxDictionary<string, DataGridViewRow>();
                 myHolidayColumnIndex = new List<int>();
@@ -806,11 +816,12 @@ namespace ValmeTor.BxPPSForms
                     // -1 means no column holds a final stock for this item yet; InitializeRow
                     // replaces it with the last column that has data.
                     myTotals.Add(rowCounter, -1);
+                    myItemNoByRowIndex.Add(rowCounter, itemNo);
                     // Parent rows are keyed by item number, detail rows by item number, a dot and
                     // the row type name, e.g. "A100.Receipts"; FocusOnItem builds the same keys.
                     DataGridViewRow recommendedReceiptRow = InitializeRow(item, startDate, endDate, null, RowTypeEnum.RecommendedReceipts, itemNo, ref rowCounter);
                     myRowByKeyMap.Add(itemNo, recommendedReceiptRow);
-                    recommendedReceiptRow.DefaultCellStyle.Font = new Font(myGrid.DefaultCellStyle.Font, FontStyle.Bold);
+                    recommendedReceiptRow.DefaultCellStyle.Font = GetBoldFont();
                     DataGridViewRow initialStockRow = InitializeRow(item, startDate, endDate, recommendedReceiptRow, RowTypeEnum.InitialStock, null, ref rowCounter);
                     myRowByKeyMap.Add(itemNo + "." + RowTypeEnum.InitialStock, initialStockRow);
                     DataGridViewRow receiptsRow = InitializeRow(item, startDate, endDate, recommendedReceiptRow, RowTypeEnum.Receipts, null, ref rowCounter);
@@ -908,8 +919,9 @@ namespace ValmeTor.BxPPSForms
                 else
                 {
                     string itemName = "??";
-                    row.DefaultCellStyle.Font = new Font(myGrid.DefaultCellStyle.Font, FontStyle.Bold);
-                    myMRPStatistics.ItemDescriptionsDict.TryGetValue(itemNo, out itemName);
+                    row.DefaultCellStyle.Font = GetBoldFont();
+                    if (!myMRPStatistics.ItemDescriptionsDict.TryGetValue(itemNo, out itemName))
+                        itemName = "??";
                     row.Cells[COL_ItemCode].Value = itemNo;
                     row.Cells[COL_ItemDescription].Value = itemName;
                 }
@@ -969,7 +981,7 @@ namespace ValmeTor.BxPPSForms
                     bool keyRowIdxExists = myRecommendationValues.ContainsKey(keyRowIdx);
                     // Cells start at column LockedColumns, and i advances for every period even
                     // without data so cells stay aligned with their date columns.
-                    for (DateTime currentDate = minDate; StepDate(currentDate) <= maxDate; currentDate = StepDate(currentDate))
+                    for (DateTime currentDate = minDate; currentDate <= maxDate; currentDate = StepDate(currentDate))
                     {
                         if (periodList.Keys.Contains(currentDate))
                         {
@@ -1055,9 +1067,10 @@ namespace ValmeTor.BxPPSForms
 
                 foreach (KeyValuePair<int, BxDictionary<int, RecommendationValues>> item in myRecommendationValues)
                 {
-                    DataGridViewRow initialStockRow = myGrid.Rows[item.Key + (int)RowTypeEnum.InitialStock];
-                    DataGridViewRow receiptsRow = myGrid.Rows[item.Key + (int)RowTypeEnum.Receipts];
-                    DataGridViewRow finalStockRow = myGrid.Rows[item.Key + (int)RowTypeEnum.FinalStock];
+                    string itemNo = myItemNoByRowIndex[item.Key];
+                    DataGridViewRow initialStockRow = myRowByKeyMap[itemNo + "." + RowTypeEnum.InitialStock];
+                    DataGridViewRow receiptsRow = myRowByKeyMap[itemNo + "." + RowTypeEnum.Receipts];
+                    DataGridViewRow finalStockRow = myRowByKeyMap[itemNo + "." + RowTypeEnum.FinalStock];
 
                     foreach (KeyValuePair<int, RecommendationValues> itemValues in item.Value)
                     {
@@ -1084,9 +1097,9 @@ namespace ValmeTor.BxPPSForms
                     if (myTotals[item.Key] > -1)
                     {
                         if (displayAfterMRP)
-                            myGrid.Rows[item.Key].Cells[COL_Total].Value = QtyToString(myRecommendationValues[item.Key][myTotals[item.Key]].FinalStock);
+                            myRowByKeyMap[itemNo].Cells[COL_Total].Value = QtyToString(myRecommendationValues[item.Key][myTotals[item.Key]].FinalStock);
                         else
-                            myGrid.Rows[item.Key].Cells[COL_Total].Value = QtyToString(myRecommendationValues[item.Key][myTotals[item.Key]].FinalStock -
+                            myRowByKeyMap[itemNo].Cells[COL_Total].Value = QtyToString(myRecommendationValues[item.Key][myTotals[item.Key]].FinalStock -
                                 myRecommendationValues[item.Key][myTotals[item.Key]].TotalRecommendations);
                     }
                 }
@@ -1265,6 +1278,15 @@ namespace ValmeTor.BxPPSForms
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                if (myHeaderBrush != null)
+                    myHeaderBrush.Dispose();
+                if (myHeaderBrushSelected != null)
+                    myHeaderBrushSelected.Dispose();
+                if (myHeaderPen != null)
+                    myHeaderPen.Dispose();
             }
             base.Dispose(disposing);
         }
