@@ -205,7 +205,7 @@ namespace ValmeTor
                     validValues.Add(subGroupRow.Code, subGroupRow.Name);
                 }
 
-                this.myItemSubGroup.ComboBox.Select(BxPPSLocalization.L.none, SAPbouiCOM.BoSearchKey.psk_Index);
+                this.myItemSubGroup.ComboBox.Select(0, SAPbouiCOM.BoSearchKey.psk_Index);
             }
             private void FillComboValidValues_OrderMultipleInProdUoM()
             {
@@ -215,7 +215,7 @@ namespace ValmeTor
                 validValues.Add(BxCoreUtility.ToString(0.5m), BxPPSLocalization.L.OrderMultipleProdUoM1Per2);
                 validValues.Add(BxCoreUtility.ToString(Decimal.One), BxPPSLocalization.L.OrderMultipleProdUoM1);
 
-                this.myOrderMultipleProdUoM.ComboBox.Select(BxPPSLocalization.L.OrderMultipleProdUoM1, SAPbouiCOM.BoSearchKey.psk_ByValue);
+                this.myOrderMultipleProdUoM.ComboBox.Select(BxCoreUtility.ToString(Decimal.One), SAPbouiCOM.BoSearchKey.psk_ByValue);
             }
 
             #region * * * Events Handling
@@ -597,14 +597,14 @@ namespace ValmeTor
                             this.myGrid.AppendRow();
                             bubbleEvent.Value = false;
                         }
-                        else
-                        {
-                            // Totals follow the above-norm checkbox at once, without waiting for a
-                            // save.
-                            if (eventData.ColUID == BxCoreUtility.GetNormalizedColumnName(BxPPSDataSets.BxPPSDataSet.Me.RecipeLines.AboveNormColumn))
-                                this.RecalcTotalPercentUsedAndAboveNormalPercentUsed();
-                        }
                     }
+                }
+                else
+                {
+                    // Totals follow the above-norm checkbox at once, without waiting for a
+                    // save.
+                    if (eventData.Row >= 0 && eventData.ColUID == BxCoreUtility.GetNormalizedColumnName(BxPPSDataSets.BxPPSDataSet.Me.RecipeLines.AboveNormColumn))
+                        this.RecalcTotalPercentUsedAndAboveNormalPercentUsed();
                 }
             }
             #endregion
@@ -957,6 +957,7 @@ namespace ValmeTor
                 base.ItemEvent_Validate(eventData, bubbleEvent);
                 if (!this.myIsClosingForm)
                 {
+                    bool wasInValidate = this.myIsInValidate;
                     try
                     {
                         if (!this.myIsInValidate)
@@ -995,7 +996,7 @@ namespace ValmeTor
                     }
                     finally
                     {
-                        this.myIsInValidate = false;
+                        this.myIsInValidate = wasInValidate;
                     }
                 }
             }
