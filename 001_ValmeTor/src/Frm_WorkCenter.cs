@@ -331,7 +331,7 @@ namespace ValmeTor
                                                 break;
                                             }
                                         }
-                                        if (isReleasedProdOrder)
+                                        if (isReleasedProdOrder && OrderOpers.Count > 0)
                                         {
                                             //error because there are Released Production Orders allocations with missing Mandatory Features
                                             App.ShowErrorText(BxPPSLocalization.L.ThereAreAllocationsReleasedProductionOrderforWorkCenterRemovedFeature);
