@@ -501,8 +501,8 @@ namespace GalnoVik
         public int GetDateNumsToDisplay(bool showDatesWithoutCapacity)
         {
             // The period counts whole days between the two dates, excluding the end date; the 1st
-            // to the 3rd gives 2. myDatesToHide and CalculateTimeCoords include the end date, so
-            // subtracting the hidden count mixes an exclusive and an inclusive range.
+            // to the 3rd gives 2. myDatesToHide includes the end date, so the result is one less
+            // than the days shown; RecalculateTimeLineScrollBar adds that day back.
             int datePeriod = (int)(EndDateTime.Date - BeginDateTime.Date).TotalDays;
             if (showDatesWithoutCapacity)
                 return datePeriod;
@@ -786,7 +786,7 @@ namespace GalnoVik
 
                 DataSet = bSimuGenerator.RunMRPAllocationSimulationProgressBar(App,
                     new BxPPSMRPStatistics(App.DIApplication, false), false,
-                    parameters != null ? parameters.DateTo : DateTime.MinValue,
+                    parameters != null ? parameters.DateTo : EndDateTime,
                     ScenarioCodeList, myVirtualProductionOrderPinningCache);
             }
             catch (Exception ex)
