@@ -92,11 +92,11 @@ namespace GalnoVik
             {
                 myGantt.Data.Parameters.SetFiltersForResourceType(GalnoVikResourceType.WorkCenter, idListWC);
             }
-            else if (idListEMP.Count > 0)
+            if (idListEMP.Count > 0)
             {
                 myGantt.Data.Parameters.SetFiltersForResourceType(GalnoVikResourceType.Employee, idListEMP);
             }
-            else if (idListTOOL.Count > 0)
+            if (idListTOOL.Count > 0)
             {
                 myGantt.Data.Parameters.SetFiltersForResourceType(GalnoVikResourceType.Tools, idListTOOL);
             }
