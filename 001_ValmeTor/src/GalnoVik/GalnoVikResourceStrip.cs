@@ -749,11 +749,13 @@ namespace GalnoVik
         // QuantityRatio is a percentage of the inner width. Example: a 102 px bar at 50 gives a 50
         // px line starting 1 px in.
         int x2 = opBarRect.Left + 1 + Convert.ToInt32((decimal)(opBarRect.Width - 2) * opRecord.QuantityRatio / 100);
-        Pen barP = new Pen(opFontForeBrush);
-        Pen barPI = new Pen(InvertColor(opShapeBackgroundColor));
-        e.Graphics.DrawLine(barP, x1, opBarRect.Top + 2, x2, opBarRect.Top + 2);
-        e.Graphics.DrawLine(barPI, x1, opBarRect.Top + 3, x2, opBarRect.Top + 3);
-        e.Graphics.DrawLine(barP, x1, opBarRect.Top + 4, x2, opBarRect.Top + 4);
+        using(Pen barP = new Pen(opFontForeBrush))
+        using(Pen barPI = new Pen(InvertColor(opShapeBackgroundColor)))
+        {
+          e.Graphics.DrawLine(barP, x1, opBarRect.Top + 2, x2, opBarRect.Top + 2);
+          e.Graphics.DrawLine(barPI, x1, opBarRect.Top + 3, x2, opBarRect.Top + 3);
+          e.Graphics.DrawLine(barP, x1, opBarRect.Top + 4, x2, opBarRect.Top + 4);
+        }
       }
 
       // READY TOOLTIP
@@ -1091,8 +1093,8 @@ namespace GalnoVik
             GalnoVikOperationRecord op = newRel.OperationRecord;
             // Negative IDs mark operations that are pinned through VirtualProdOrderPinningCache,
             // with the same allocation length. Example: 08:00–10:30 dropped at 13:00 pins
-            // 13:00–15:30. int.Parse here requires a numeric BxID.
-            if(int.Parse(op.BxID) < 0)
+            // 13:00–15:30. A non-numeric BxID is not pinned here.
+            if(BxLibCore.BxCoreUtility.IntParseable(op.BxID) && BxLibCore.BxCoreUtility.IntParse(op.BxID) < 0)
             {
               ParentGantt.Data.VirtualProdOrderPinningCache.SetPinnedOperation(op.BxID,
                 newbegin, newbegin.Add(op.AllocationTo - op.AllocationFrom), null, newRel.ResourceCode);
@@ -1102,6 +1104,7 @@ namespace GalnoVik
         }
         myDraggedShiftRecord = null; myDraggedItem = null;
         myIsDragging = false;
+        myDragTimer.Stop();
       }
       else
       {
