@@ -272,14 +272,16 @@ namespace ValmeTor.ObneTecForms
 
         public override void ItemEvent_ItemPressed(BxItemEvent eventData, BxBubbleEvent bubbleEvent)
         {
+            bool setInThisCall = false;
             try
             {
                 // The flag stops a button press that raises further ItemPressed events on this
                 // form from being handled again while the first is still running; the finally
-                // always clears it, even on an exception.
+                // clears it in the call that set it, even on an exception.
                 if (!myIsInItemPressed)
             {
                 myIsInItemPressed = true;
+                setInThisCall = true;
 
                 if (!eventData.BeforeAction)
                 {
@@ -411,7 +413,8 @@ namespace ValmeTor.ObneTecForms
             }
             finally
             {
-                myIsInItemPressed = false;
+                if (setInThisCall)
+                    myIsInItemPressed = false;
             }
         }
 
@@ -487,9 +490,9 @@ namespace ValmeTor.ObneTecForms
 
             ObneTecDataSet.BatchNumbersDataTable batchNumbersDT = App.BLLModulesManager.GetBLLModule().BatchNumbersQueryByItemCodeAndBatchNumbersAndWarehouse(App.DBConnectionParams, itemCode, new List<string>(quantitiesByBatchNumber.Keys), myProductionWarehouse.ValueAsString, false);
 
-            // This dictionary uses the default comparer, so a stock row whose batch number differs
-            // only in letter case from the selected key is not counted.
-            BxDictionary<string, List<ObneTecDataSet.BatchNumbersRow>> batchNumberRows = new BxDictionary<string, List<ObneTecDataSet.BatchNumbersRow>>();
+            // This dictionary uses the shared comparer, so a stock row whose batch number differs
+            // only in letter case from the selected key is still counted.
+            BxDictionary<string, List<ObneTecDataSet.BatchNumbersRow>> batchNumberRows = new BxDictionary<string, List<ObneTecDataSet.BatchNumbersRow>>(BxCoreUtility.DictionaryEqualityComparer);
             foreach (ObneTecDataSet.BatchNumbersRow br in batchNumbersDT)
             {
                 List<ObneTecDataSet.BatchNumbersRow> l;
@@ -660,10 +663,12 @@ namespace ValmeTor.ObneTecForms
                     {
                         dic.Remove(bn);
                     }
-                    // The transfer form still opens with an empty dictionary after the error is
-                    // shown.
+                    // With no batch left the error is shown and the transfer form is not opened.
                     if (!(dic.Count > 0))
+                    {
                         App.ShowErrorText(L.ThereIsNoStockInForItemFormat(myBaseItemWarehouse.ValueAsString, myChosenItem.ValueAsString));
+                        return;
+                    }
 
                     App.ServiceManager.UIFactory.NewFrm_InventoryTransferForRejectedBatchedPDCTransactions(bookingCodes, myChosenItem.ValueAsString, myChosenItem.RightValueAsString, dic, myProductionWarehouse.ValueAsString, myBaseItemWarehouse.ValueAsString).ParentForm = this;
                 }
@@ -892,6 +897,9 @@ namespace ValmeTor.ObneTecForms
                     // Reload is called whatever the outcome, so the grid shows the new states; the
                     // finally still stops its progress bar.
                     Reload();
+
+                    if (!BxCoreUtility.IsEmpty(errorText))
+                        App.ShowErrorText(errorText);
                 }
                 else
                     App.ShowErrorText(L.NoRowSelected);
