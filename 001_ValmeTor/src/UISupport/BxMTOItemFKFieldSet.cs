@@ -108,11 +108,12 @@ namespace ValmeTor.UISupport
 			myIsBoundToUDS = bindToUDS;
 			myIsMandatory = isMandatory;
 			
-			// The choose-from list is keyed on ItemCode of the linked item object. The
-			// withCFLButton argument is not passed on here.
-			AddChooseFromList(
-				ContainerForm, (int) BxLinkedObject.kBxLinkedItems, "ItemCode", null
-			);
+			// The choose-from list is keyed on ItemCode of the linked item object. It is
+			// attached only when withCFLButton is set.
+			if (withCFLButton)
+				AddChooseFromList(
+					ContainerForm, (int) BxLinkedObject.kBxLinkedItems, "ItemCode", null
+				);
 		}
 		#endregion
 		
