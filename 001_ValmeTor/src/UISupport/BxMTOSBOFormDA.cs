@@ -100,13 +100,16 @@ namespace ValmeTor.UISupport
 		
 		/// <summary>
 		/// The title must be read before FormCaption is used, because FormCaption is derived from
-		/// it. If the form already carries the extended title, the note is appended once more,
-		/// since the current title becomes the new base.
+		/// it. If the form already carries the extended title, the note is removed from the base
+		/// first, so that it appears only once.
 		/// </summary>
 		public override void InitializeComponent()
 		{
 			// SAP-Formulartitel um den Erweiterungshinweis ergaenzen
 			myInitialSBOFormTitle = SBOForm.Title;
+			String note = BxPPSLocalization.L.ExtendedByMelnomexBXMTO;
+			if (myInitialSBOFormTitle != null && !String.IsNullOrEmpty(note) && myInitialSBOFormTitle.EndsWith(note, StringComparison.Ordinal))
+				myInitialSBOFormTitle = myInitialSBOFormTitle.Substring(0, myInitialSBOFormTitle.Length - note.Length);
 			if (SBOForm.Title != FormCaption)
 				SBOForm.Title = FormCaption;
 			
