@@ -161,10 +161,10 @@ namespace ValmeTor.UISupport {
 						SBO.Condition condition = conditions.Add();
 						condition.BracketOpenNum = 1;
 						condition.Alias = BxCoreUtility.DBColumnName(BxPPSDataSet.Me.Items.ItemRoleColumn);
-						// Operation fieldsets list only items whose role equals Product. All other
-						// fieldsets list every item except Product.
+						// Operation fieldsets list only items whose role equals Operation. All other
+						// fieldsets list every item except Operation.
 						condition.Operation = fieldSetTrigger.IsOperation ? SAPbouiCOM.BoConditionOperation.co_EQUAL : SAPbouiCOM.BoConditionOperation.co_NOT_EQUAL;
-						condition.CondVal = BxPPSDataSet.VVItemRole.ToInt(BxPPSDataSet.VVItemRoleEnum.Product).ToString();
+						condition.CondVal = BxPPSDataSet.VVItemRole.ToInt(BxPPSDataSet.VVItemRoleEnum.Operation).ToString();
 						condition.BracketCloseNum = 1;
 
 						// The same conditions go to both lists of the fieldset, so picking from
