@@ -132,10 +132,17 @@ namespace ValmeTor.UISupport
 						// Validation failures are shown to the user and swallowed; any other
 						// exception is wrapped and rethrown with the same message.
 						if (ex is BxValidationException)
+						{
 							DisplayValidationException( (BxValidationException) ex );
+							bubbleEvent.Value = false;
+						}
 						else
 							throw new Exception( ex.Message, ex );
 					}
+				}
+				else
+				{
+					bubbleEvent.Value = false;
 				}
 			}
 		}
@@ -319,13 +326,9 @@ namespace ValmeTor.UISupport
 
 					RedrawScreen();
 				}
-				else
-				{
-					// Unlike the other move handlers, the event keeps bubbling when
-					// CanGoOnWithDataLoss succeeds, so the base handling also runs after this
-					// navigation.
-					bubbleEvent.Value = false;
-				}
+				// As in the other move handlers, bubbling is stopped once this class has
+				// handled the move.
+				bubbleEvent.Value = false;
 			}
 
 			UnFreeze();
