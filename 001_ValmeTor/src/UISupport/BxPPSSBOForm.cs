@@ -159,13 +159,18 @@ namespace ValmeTor.UISupport
                 {
                     using (COMObjRef<SAPbobsCOM.Items> itemObj = new COMObjRef<SAPbobsCOM.Items>(App.DICompany._DICompany, SAPbobsCOM.BoObjectTypes.oItems))
                     {
-                        // The result of GetByKey and Update is not checked, so an item that is
-                        // missing or fails to update is passed over silently.
-                        itemObj.Obj.GetByKey(itemCode);
+                        // An item that is missing or fails to update is reported to the user and
+                        // the remaining items are still processed.
+                        if (!itemObj.Obj.GetByKey(itemCode))
+                        {
+                            App.ShowErrorText(itemCode + ": " + App.DICompany._DICompany.GetLastErrorDescription());
+                            continue;
+                        }
 
                         itemObj.Obj.Properties[App.ServiceManager.ConfigService.CSQuoteItemPropertyNumber] = SAPbobsCOM.BoYesNoEnum.tNO;
 
-                        itemObj.Obj.Update();
+                        if (itemObj.Obj.Update() != 0)
+                            App.ShowErrorText(itemCode + ": " + App.DICompany._DICompany.GetLastErrorDescription());
                     }
                 }
             }
