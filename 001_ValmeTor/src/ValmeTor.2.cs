@@ -197,6 +197,7 @@ namespace ValmeTor
                                     false,
                                     ref mrpStatistics);
                             this.IncrementProgressBar();
+                            step++;
                         }
                     }
                     finally
@@ -237,6 +238,7 @@ namespace ValmeTor
                             BLLModulesManager.GetBLLModule().ProductTreeRepairIfBroken(DBConnectionParams, productCode, "treeviewimg", ref modified);
 
                             this.IncrementProgressBar();
+                            step++;
                         }
                     }
                     finally
