@@ -1117,6 +1117,7 @@ namespace ValmeTor
                                     bxBllModule.OrderRecommendationUpdateStatusToDelete(DBConnectionParams, docEntriesForTransaction);
                                     docEntriesForTransaction.Clear();
                                     this.DICompany.StartTransaction();
+                                    transactionStartedForItem = orderRecommendationRow.ItemCodeSBO;
                                 }
                                 else
                                 {
@@ -1244,7 +1245,15 @@ namespace ValmeTor
                                     catch (Exception exception)
                                     {
                                         if (this.DICompany.InTransaction)
+                                        {
                                             this.DICompany._DICompany.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_RollBack);
+                                            foreach (int rolledBackDocEntry in docEntriesForTransaction)
+                                            {
+                                                productionOrderCreatedDocEntries.Remove(recommendationProductionOrderCreatedDocEntries[rolledBackDocEntry]);
+                                                recommendationProductionOrderCreatedDocEntries.Remove(rolledBackDocEntry);
+                                            }
+                                            docEntriesForTransaction.Clear();
+                                        }
                                         if (!itemCodes.ContainsKey(orderRecommendationRow.ItemCodeSBO))
                                         {
                                             itemCodes.Add(orderRecommendationRow.ItemCodeSBO, true);
@@ -1302,6 +1311,7 @@ namespace ValmeTor
                         using (BxPPSDALModule myDAL = BxPPS_DAL.BxPPS_DALModulesManager.Get(DBConnectionParams).GetDALModule())
                         {
                             int step = 1;
+                            List<int> loggedErrorKeys = new List<int>();
 
                             // Read all data in transaction
                             foreach (List<int> productionOrderDocEntries in productOrderDocEntriesByItemCodes.Values)
@@ -1348,6 +1358,9 @@ namespace ValmeTor
                                     // Force log errors
                                     foreach (int key in errorIndex.Keys)
                                     {
+                                        if (loggedErrorKeys.Contains(key))
+                                            continue;
+                                        loggedErrorKeys.Add(key);
                                         error = error + errorIndex[key].Value + System.Environment.NewLine;
                                         BxLoggingFacility.Me.LogError(errorIndex[key].Value);
                                     }
@@ -1375,6 +1388,9 @@ namespace ValmeTor
                             failedOrderItemCodes += ",";
                         failedOrderItemCodes += itemCode;
                     }
+
+                    foreach (int key in errorIndex.Keys)
+                        productionOrderCreatedDocEntries.Remove(key);
 
                     String failedOrderCSlist = "";
                     foreach (int prodOrderDocEntry in productionOrderCreatedDocEntries)
