@@ -847,6 +847,7 @@ namespace ValmeTor {
                 BxPPSDataSet.PDCBookingDataTable bookings = BLLModulesManager.GetBLLModule().PDCBookingTableQueryNotUndoneByProcessState(
                         DBConnectionParams, 0, false, GetDateTimeNow(), ServiceManager.ConfigService.PDCDeleteAllocationDate, true);
                 string message = null;
+                bool allProcessed = true;
 
                 for (int index = 0; index < bookings.Count; index++)
                 {
@@ -865,6 +866,7 @@ namespace ValmeTor {
                     }
                     catch (Exception e)
                     {
+                        allProcessed = false;
                         string messages = e.Message;
                         string stackTraces = e.StackTrace;
                         Exception inner = e;
@@ -878,7 +880,8 @@ namespace ValmeTor {
                     }
                 }
 
-                ServiceManager.ConfigService.PDCDeleteAllocationDate = today;
+                if (allProcessed)
+                    ServiceManager.ConfigService.PDCDeleteAllocationDate = today;
             }
             catch (Exception e)
             {
@@ -947,6 +950,8 @@ namespace ValmeTor {
             string message = L.ReferencesHaveBeenSuccessfullyFixedFormat(fixedCount);
             if (!BxCoreUtility.IsEmpty(errors))
                 message = message + System.Environment.NewLine + System.Environment.NewLine + errors;
+
+            MessageBox(message);
 
             if (productionOrdersToReallocate.Count > 0)
                 ServiceManager.ScheduledReallocator.ReAllocateByDocEntries(productionOrdersToReallocate);
@@ -1245,6 +1250,8 @@ namespace ValmeTor {
             if (!BLLModulesManager.GetMasterDataBLLModule().ItemGroupOperationExists(DBConnectionParams, groupName))
             {
                 SAPbobsCOM.ItemGroups itemGroup = (SAPbobsCOM.ItemGroups)DICompany._DICompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItemGroups);
+                try
+                {
                 itemGroup.GroupName = groupName;
 
                 if (valuationMethod != "A" &&
@@ -1280,6 +1287,12 @@ namespace ValmeTor {
 
                     DICompany._DICompany.GetLastError(out errorCode, out errorDescription);
                     throw new Exception(L.CouldntCreateItemGroupFormat(groupName, errorCode, errorDescription));
+                }
+                }
+                finally
+                {
+                    if (Marshal.IsComObject(itemGroup)) Marshal.ReleaseComObject(itemGroup);
+                    itemGroup = null;
                 }
             }
         }
@@ -1587,10 +1600,10 @@ namespace ValmeTor {
 
         protected void InitializeBxIDs()
         {
-            IList<SqlError> errors = BxADONETTransaction.ExecuteSQLFile("bxidmigratortemplate.sql", DBConnectionParams);
-            errors = BxADONETTransaction.ExecuteSQLFile("bxidmigratortemplate.sql", DBConnectionParams, "OWOR", "WOR1");
-            errors = BxADONETTransaction.ExecuteSQLFile("bxidmigratortemplate.sql", DBConnectionParams, "OWOR", "OITT");
-            errors = BxADONETTransaction.ExecuteSQLFile("bxidmigratortemplate.sql", DBConnectionParams, "OWOR", "ITT1");
+            List<SqlError> errors = new List<SqlError>(BxADONETTransaction.ExecuteSQLFile("bxidmigratortemplate.sql", DBConnectionParams));
+            errors.AddRange(BxADONETTransaction.ExecuteSQLFile("bxidmigratortemplate.sql", DBConnectionParams, "OWOR", "WOR1"));
+            errors.AddRange(BxADONETTransaction.ExecuteSQLFile("bxidmigratortemplate.sql", DBConnectionParams, "OWOR", "OITT"));
+            errors.AddRange(BxADONETTransaction.ExecuteSQLFile("bxidmigratortemplate.sql", DBConnectionParams, "OWOR", "ITT1"));
             foreach (SqlError sqlError in errors)
             {
                 BxCoreUtility.DebugWriteLine(sqlError.Message);
