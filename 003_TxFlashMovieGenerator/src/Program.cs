@@ -416,6 +416,8 @@ namespace TxFlashMovieGenerator
             Graphics graphics = Graphics.FromImage(bitmap);
             graphics.DrawImageUnscaled(image, 0, 0);
             bitmap.Save(fileName, ImageFormat.Bmp);
+            graphics.Dispose();
+            bitmap.Dispose();
         }
 
         static void SaveJPGWithCompressionSetting(Image image, string fileName, long compression)
@@ -912,7 +914,8 @@ namespace TxFlashMovieGenerator
             Pen pen = new Pen(Color.Black);
             // The border is drawn one pixel inside the fill, so the right and bottom edges of the
             // bitmap stay transparent.
-            graphics.FillRectangle(new SolidBrush(Color.Yellow), 0, 0, width - 1, height - 1);
+            using (SolidBrush fillBrush = new SolidBrush(Color.Yellow))
+                graphics.FillRectangle(fillBrush, 0, 0, width - 1, height - 1);
 
             graphics.DrawRectangle(pen, 0, 0, width - 1 - 1, height - 1 - 1);
 
@@ -921,6 +924,11 @@ namespace TxFlashMovieGenerator
             string filename = GetTempFile() + ".bmp";
             SaveBMP(bitmap, filename);
             AddImageTempToCleanup(filename);
+            graphics.Dispose();
+            bitmap.Dispose();
+            brush.Dispose();
+            pen.Dispose();
+            gSysFont.Dispose();
 
             // Any position other than CENTER, BOTTOM or TOP leaves the bubble at (0,0).
             if (position == null)
@@ -996,7 +1004,7 @@ namespace TxFlashMovieGenerator
 </CENTER>
 </BODY>
 </HTML>";
-            string content = string.Format(FLASHHTMLTEMPLATE, flashFilename, width, height);
+            string content = string.Format(FLASHHTMLTEMPLATE, Path.GetFileName(flashFilename), width, height);
             File.WriteAllText(htmlFilename, content);
         }
 
@@ -1014,8 +1022,11 @@ namespace TxFlashMovieGenerator
                 // The first line must start with the header tag plus a tab; the rest of that line
                 // is the version string. A missing file yields an empty list, which fails later at
                 // inputDataList[0].
-                if (!line.StartsWith(FLASHINPUTHEADERTAG))
+                if (line == null || !line.StartsWith(FLASHINPUTHEADERTAG))
+                {
+                    sr.Close();
                     throw new Exception("Bad input file (wrong format!)");
+                }
 
                 versionString = line.Substring(FLASHINPUTHEADERTAG.Length);
                 
