@@ -329,7 +329,7 @@ namespace TXTesterLibrary
             int moduleCounter = 0;
             List<int> moduleOnLocations = new List<int>();
             // Rows start at 1; the scan stops at the first row whose data cannot be read.
-            for (int row = 1; row < matrix.RowCount; row++)
+            for (int row = 1; row <= matrix.RowCount; row++)
             {
                 try
                 {
