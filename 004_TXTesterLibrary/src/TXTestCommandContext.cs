@@ -102,9 +102,9 @@ namespace TXTesterLibrary
         {
             myVariables = variables;
             FormType = TXTestScriptExecutor.SubstituteVariable(formType, myVariables);
-            // This compares against the Instance field, which is still 0 here, not the instance
-            // argument; so a cache hit needs theLastInstance to be 0.
-            if (theLastFormType == FormType && theLastInstance == Instance){
+            // A cache hit needs theLastInstance to match the requested instance argument.
+            if (theLastFormType == FormType && theLastInstance == instance){
+                Instance = instance;
                 Form = theLastForm;
                 FormItems = theLastFormItems;
                 myIsSameForm = true;
@@ -250,7 +250,7 @@ namespace TXTesterLibrary
                 {
                     theLastGridColumns = GridColumns = Grid.Columns;
                     theLastGridDataTable = GridDataTable = Grid.DataTable;
-                    theLastGridDataTableColumns = GridDataTableColumns = GridDataTable.Columns;
+                    if (GridDataTable != null) theLastGridDataTableColumns = GridDataTableColumns = GridDataTable.Columns;
                 }
             }
 
@@ -297,7 +297,7 @@ namespace TXTesterLibrary
             {
                 // RowsHeader is a grid column with no matching DataTable column, so no data column
                 // or cell is resolved for it.
-                if (Column != ROWSHEADER){
+                if (Column != ROWSHEADER && GridDataTable != null){
                     if (myIsSameColumn && theLastGridDataColumn != null)
                         GridDataColumn = theLastGridDataColumn;
                     else{
@@ -343,9 +343,10 @@ namespace TXTesterLibrary
                                 else throw new ScriptErrorException(String.Format("Current row not defined for FormType {0} and ItemID {1}", formType, itemID));
                             }
 
-                            // Only the upper bound is checked; row 0 or less after resolution,
-                            // such as -2 on a one-row grid, is not rejected here.
-                            if (row > Grid.Rows.Count) Exception = new ScriptErrorException(String.Format("Row {0} is greater than RowCount {1} of Grid {2} on Form {3}", row, Grid.Rows.Count, itemID, formType));
+                            // Both bounds are checked; row 0 or less after resolution,
+                            // such as -2 on a one-row grid, is recorded as an error.
+                            if (row < 1) Exception = new ScriptErrorException(String.Format("Row {0} is less than 1 for Grid {1} on Form {2}", row, itemID, formType));
+                            else if (row > Grid.Rows.Count) Exception = new ScriptErrorException(String.Format("Row {0} is greater than RowCount {1} of Grid {2} on Form {3}", row, Grid.Rows.Count, itemID, formType));
                             else
                             {
                                 if (Column != ROWSHEADER)
@@ -413,7 +414,8 @@ namespace TXTesterLibrary
                             else throw new ScriptErrorException(String.Format("Current row not defined for FormType {0} and ItemID {1}", formType, itemID));
                         }
 
-                        if (row > Matrix.RowCount) Exception = new ScriptErrorException(String.Format("Row {0} is greater than RowCount {1} of Matrix {2} on Form {3}", row, Matrix.RowCount, itemID, formType));
+                        if (row < 1) Exception = new ScriptErrorException(String.Format("Row {0} is less than 1 for Matrix {1} on Form {2}", row, itemID, formType));
+                        else if (row > Matrix.RowCount) Exception = new ScriptErrorException(String.Format("Row {0} is greater than RowCount {1} of Matrix {2} on Form {3}", row, Matrix.RowCount, itemID, formType));
                         else
                         {
                             // Matrix cell indexes are 1-based, so the script row is used without
