@@ -109,9 +109,9 @@ namespace TxTestSuiteLib
             StopProcess(p4);
             StopProcess(p1);
             StopProcess(p3);
-            // Forced termination only follows a gentle close request; if no request was sent, the
-            // second client process is left running even when it was found.
-            if (myWasAProcessStopped)
+            // Forced termination follows a gentle close request, and also runs whenever the second
+            // client process was found, since it never receives a close request.
+            if (myWasAProcessStopped || p2 != null)
             {
                 // Gives the processes that received a close request time to exit before HasExited
                 // is checked and Kill is used.
@@ -155,7 +155,7 @@ namespace TxTestSuiteLib
             string zipEXE = mySuite.GetVariableMandatory(XPARAM_ZIPEXE);
             
             string outputFolder = Path.GetDirectoryName(outFilePath);
-            if (!Directory.Exists(outputFolder)) Directory.CreateDirectory(outputFolder);
+            if (!string.IsNullOrEmpty(outputFolder) && !Directory.Exists(outputFolder)) Directory.CreateDirectory(outputFolder);
 
             // Deleting first makes the archiver create a new zip instead of adding to an existing
             // one.
