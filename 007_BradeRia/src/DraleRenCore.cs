@@ -246,8 +246,14 @@ namespace BradeRia
             reader.ProhibitDtd = false;
             reader.XmlResolver = null;
             var document = new XmlDocument();
-            document.Load(reader);
-            reader.Close();
+            try
+            {
+                document.Load(reader);
+            }
+            finally
+            {
+                reader.Close();
+            }
 
             XmlNamespaceManager namespaceManager = new XmlNamespaceManager(document.NameTable);
             namespaceManager.AddNamespace("xhtml", "http://www.w3.org/1999/xhtml");
