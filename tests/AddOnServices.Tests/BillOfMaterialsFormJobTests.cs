@@ -94,6 +94,24 @@ namespace AddOnServices.Tests
                     "@p", myKey, "@o", operation).Rows[0][0]));
         }
 
+        /// <summary>The item list of a volatile material row offers non-inventory items but no operation items.</summary>
+        [Fact]
+        public void VolatileMaterialRowOffersNoOperationItem()
+        {
+            string operation = "O" + myKey, material = "V" + myKey;
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, InvntryUom, InvntItem, U_BXPItemRole) VALUES (@o, @o, 'h', 'N', @r), (@m, @m, 'pcs', 'N', @t)",
+                    "@o", operation, "@m", material, "@r", (int)BxPPSDataSet.VVItemRoleEnum.Operation, "@t", (int)BxPPSDataSet.VVItemRoleEnum.Material);
+                tx.Commit();
+            }
+            var conditions = new System.Collections.Generic.Dictionary<string, object> { { "@o", operation }, { "@m", material } };
+            string where = ((SAPbouiCOM.Host.ConditionsHost)myClient.AddOn.ServiceManager.OpenBxPPSBSBOM().GetCFLConditionsForBoMRowType(BxPPSDataSet.VVBOMRowTypeEnum.VolatileMaterial)).ToSql(conditions);
+            using (BxIADONETTransaction tx = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule().StartADONETTransaction())
+                Assert.Equal(new[] { material }, tx.Query("SELECT ItemCode FROM OITM WHERE ItemCode IN (@o, @m) AND (" + where + ")",
+                    conditions.SelectMany(c => new[] { c.Key, c.Value }).ToArray()).Rows.Cast<System.Data.DataRow>().Select(r => (string)r[0]).ToArray());
+        }
+
         /// <summary>Opening a BoM whose line has no BxID repairs it: the line's BxID is a number of the add-on's sequence, which
         /// later lines and operations do not get again (the largest BxID + 1 was handed out by the sequence once more).</summary>
         [Fact]
