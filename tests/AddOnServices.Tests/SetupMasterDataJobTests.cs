@@ -245,6 +245,19 @@ namespace AddOnServices.Tests
             Assert.Equal("F" + myKey, ((System.Data.DataTable)Features(type, code)).Rows.Cast<BxPPSDataSet.IResourceFeatureRow>().Single().Feature);
         }
 
+        /// <summary>Job "constraints" (BXPPSCons): Frm_Constraint refuses a negative capacity with its message and stores nothing.</summary>
+        [Fact]
+        public void ConstraintWithANegativeCapacityIsRefused()
+        {
+            string code = "C" + myKey;
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_Constraint());
+            foreach (string value in new[] { " Code " + code, " Name Press" + myKey, " Quantity -2" })
+                myClient.Send("set " + form + value);
+            Assert.Contains("[smt_Error]: " + L.QuantityMustBeGreaterThanZero, myClient.Send("click " + form + " 1"));
+            Assert.Null(myModule.ResourceGetByCode(myParams, code, BxPPSDataSet.VVOperationResourceTypeEnum.Constraint));
+            myClient.Send("close " + form);
+        }
+
         private BxPPSDataSet.IResourceFeatureDataTable Features(BxPPSDataSet.VVOperationResourceTypeEnum type, string resource)
         {
             return type == BxPPSDataSet.VVOperationResourceTypeEnum.Employee ? myModule.EmployeeFeaturesQuery(myParams, resource)
