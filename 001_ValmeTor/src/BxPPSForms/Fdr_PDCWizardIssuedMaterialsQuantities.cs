@@ -654,7 +654,7 @@ namespace ValmeTor.BxPPSForms
 				{
 					// The row index is checked against RowCount so that clicks on the header or
 					// below the last row are ignored.
-					if (eventData.Row < myMaterialGrid.RowCount)
+					if (eventData.Row >= 0 && eventData.Row < myMaterialGrid.RowCount)
 						Event_ItemSelectedInMaterialsGrid(myMaterialGrid.GetSelectedObjEntry());
 				}
 				else
