@@ -119,9 +119,10 @@ namespace ValmeTor.BxPPSForms {
             r = t.NewAttendanceLogRow();
             r.Action = myAction.ValueAsBool;
             r.AddedByAdministrator = true;
-            r.AdminDate = DateTime.Today;
+            DateTime now = App.GetDateTimeNow();
+            r.AdminDate = now.Date;
             r.AdministratorUser = myAdministrationForm.GetCurrentUserName();
-            r.AdminTime = new BxTime(App.GetDateTimeNow().Hour, App.GetDateTimeNow().Minute);
+            r.AdminTime = new BxTime(now.Hour, now.Minute);
             r.Canceled = false;
             r.EmployeeID = myEmployee.ValueAsInt;
             r.EmployeeCardCode = App.BLLModulesManager.GetMasterDataBLLModule().EmployeeGetCardCode(App.DBConnectionParams, myEmployee.ValueAsInt, App.ServiceManager.ConfigService.EmployeeCodeField);
