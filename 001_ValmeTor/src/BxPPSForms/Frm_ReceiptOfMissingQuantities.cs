@@ -192,7 +192,7 @@ namespace ValmeTor.BxPPSForms
 
 		/// <summary>
 		/// Re-runs every booking passed in by the parent. PDCBookingProcess writes into the same
-		/// errorMessage each time and the result is not shown here.
+		/// errorMessage each time; the collected text is shown at the end.
 		/// </summary>
 		private void PDCRedo()
 		{
@@ -208,6 +208,8 @@ namespace ValmeTor.BxPPSForms
 				(new BxPPSBSMRP(App.DIApplication as BxPPSIDICore)).FreeAllocationsForOperation,
 				1, 1000);
 			}
+			if (!BxCoreUtility.IsEmpty(errorMessage))
+				App.ShowErrorText(errorMessage);
 		}
 
 
