@@ -231,8 +231,8 @@ namespace ValmeTor.BxPPSForms
 
 
 		/// <summary>
-		/// Re-runs each booking one after another; a shared errorMessage is passed by ref and never
-		/// displayed.
+		/// Re-runs each booking one after another; a shared errorMessage is passed by ref and
+		/// shown at the end.
 		/// </summary>
 		private void PDCRedo()
 		{
@@ -248,6 +248,8 @@ namespace ValmeTor.BxPPSForms
 				(new BxPPSBSMRP(App.DIApplication as BxPPSIDICore)).FreeAllocationsForOperation,
 				1, 1000);
 			}
+			if (!BxCoreUtility.IsEmpty(errorMessage))
+				App.ShowErrorText(errorMessage);
 		}
 
 	}
