@@ -76,5 +76,20 @@ namespace AddOnServices.Tests
                 Assert.Equal(3m, Convert.ToDecimal(tx.ExecuteScalar("SELECT SUM(l.[Quantity]) FROM [OIGN] d JOIN [IGN1] l ON l.[DocEntry] = d.[DocEntry]"
                     + " WHERE d.[Comments] LIKE @comment AND l.[ItemCode] = 'SCREW'", "@comment", "%F" + myKey + "%")));
         }
+
+        /// <summary>PDC Redo of a failed booking whose posting fails again shows the failure, not only the reloaded grid.</summary>
+        [Fact]
+        public void RedoOfAStillFailingBookingShowsItsError()
+        {
+            Book(new PDCOrder(myParams, myKey), 1m, "X" + myKey);
+
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_PDCManagingRejectedBatchPDCTransactions());
+            string rows = myClient.Send("rows " + form + " GRDPDCMRB");
+            Match row = Regex.Match(rows, @"(?m)^(\d+) \|.*\| B" + myKey + @" \| \d+ \| N \|");
+            Assert.True(row.Success, rows);
+            myClient.Send("select " + form + " GRDPDCMRB " + row.Groups[1].Value);
+            Assert.Contains("smt_Error", myClient.Send("click " + form + " BXPPSPDCR"));
+            myClient.Send("close " + form);
+        }
     }
 }
