@@ -191,5 +191,25 @@ namespace AddOnServices.Tests
             Assert.Equal(4m, PDCOrder.Posted(myParams, "OIGE", failed, item));
             myClient.Send("click " + form + " BXPPSCLOSE");
         }
+
+        /// <summary>The operation field's choose-from list shows the items whose role is Operation, the item field's every other item.</summary>
+        [Fact]
+        public void ItemListsAreFilteredByTheOperationRole()
+        {
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_PDCAdministration());
+            string operation = ((int)BxPPSDataSet.VVItemRoleEnum.Operation).ToString();
+            foreach (string uid in new[] { BxLibCore.BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.PDCBooking.OperationCodeColumn),
+                BxLibCore.BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.Items.ItemCodeSBOColumn) })
+            {
+                myClient.Send("cfl " + form + " " + uid);
+                string conditions = myClient.Run(() =>
+                {
+                    SAPbouiCOM.Form f = myClient.AddOn.SBOApplication.Forms.Item(form);
+                    return f.ChooseFromLists.Item(((SAPbouiCOM.EditText)f.Items.Item(uid).Specific).ChooseFromListUID).GetConditions().GetAsXML();
+                });
+                Assert.Contains("<cond_val>" + operation + "</cond_val>", conditions);
+            }
+            myClient.Send("click " + form + " BXPPSCLOSE");
+        }
     }
 }
