@@ -109,11 +109,12 @@ namespace ValmeTor.UISupport
 			myIsBoundToUDS = bindToUDS;
 			myIsMandatory = isMandatory;
 			
-			// The choose-from list is keyed on CardCode of the linked business partner object. The
-			// withCFLButton argument is not passed on here.
-			AddChooseFromList(
-				ContainerForm, (int) BxLinkedObject.kBxLinkedBusinessPartners, "CardCode", null
-			);
+			// The choose-from list is keyed on CardCode of the linked business partner object. It
+			// is attached only when withCFLButton is set.
+			if (withCFLButton)
+				AddChooseFromList(
+					ContainerForm, (int) BxLinkedObject.kBxLinkedBusinessPartners, "CardCode", null
+				);
 		}
 		#endregion
 		
