@@ -376,5 +376,51 @@ namespace AddOnServices.Tests
                 Assert.Equal(new[] { "C1" + key + "=12", "C2" + key + "=24", "C3" + key + "=96" }, recommended);
             }
         }
+
+        /// <summary>A released order of 12 whose BoM has 1 of a material and -2 of a by-product books the by-product's 24 as supply,
+        /// which covers a sales order of 24 of it due later (it booked 0 and recommended buying 24).</summary>
+        [Fact]
+        public void NegativeLineOfAReleasedOrderSuppliesItsByProduct()
+        {
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            string key = myProducts.Planning.Key, product = "Q" + key, byProduct = "C2" + key;
+            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
+            var tree = (SAPbobsCOM.ProductTrees)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductTrees);
+            tree.TreeCode = product;
+            foreach (string item in new[] { product, "C1" + key, byProduct })
+            {
+                var master = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+                master.ItemCode = master.ItemName = item;
+                Assert.Equal(0, master.Add());
+                if (item == product) continue;
+                tree.Items.ItemCode = item;
+                tree.Items.Quantity = item == byProduct ? -2 : 1;
+                tree.Items.Warehouse = "01";
+                tree.Items.Add();
+            }
+            Assert.Equal(0, tree.Add());
+            var released = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            released.ItemNo = product;
+            released.PlannedQuantity = 12;
+            released.DueDate = DateTime.Today.AddDays(10);
+            released.Warehouse = "01";
+            released.ProductionOrderStatus = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased;
+            Assert.Equal(0, released.Add());
+            string scenario = "B" + key;
+            AddSalesOrderAndScenario(myModule, byProduct, 24, scenario);
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("UPDATE WOR1 SET U_BXPRowTy = @t WHERE DocEntry IN (SELECT DocEntry FROM OWOR WHERE ItemCode = @p)", "@t", (int)BxPPSDataSet.VVBOMRowTypeEnum.Material, "@p", product);
+                tx.ExecuteSQL("UPDATE OITM SET PrcrmntMtd = 'M', U_BXPPlaningSys = 'M' WHERE ItemCode = @p", "@p", product);
+                tx.ExecuteSQL("UPDATE OITM SET PrcrmntMtd = 'B' WHERE ItemCode = @c", "@c", byProduct);
+                tx.ExecuteSQL("UPDATE OMRP SET ItemsCodesTo = @p WHERE MRPScenarioCode = @s", "@p", product, "@s", scenario);
+                tx.Commit();
+            }
+
+            Assert.True(app.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(scenario, null, new BxPPSMRPStatistics(app.DIApplication, false), null));
+            using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
+                Assert.Equal(0, Convert.ToInt32(tx.ExecuteScalar("SELECT COUNT(*) FROM [@BXPORDERRECOMMENDATION] WHERE ItemCode = @c", "@c", byProduct)));
+        }
     }
 }
