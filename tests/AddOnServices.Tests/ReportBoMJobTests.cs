@@ -66,5 +66,22 @@ namespace AddOnServices.Tests
             Assert.Equal("G" + myKey, usage.Nodes[0].Nodes.Single().ItemCode);
             Assert.Empty(usage.Nodes[1].Nodes);
         }
+
+        /// <summary>A node of the BoM usage stands for the parent that uses the component: it shows the parent's unit and procurement method (it showed the component's).</summary>
+        [Fact]
+        public void BoMUsageNodeShowsTheUnitAndProcurementOfTheParent()
+        {
+            using (BxDALforADONET.BxADONETTransaction tx = new BxDALforADONET.BxADONETTransaction(my.Params, false))
+            {
+                tx.ExecuteSQL("UPDATE OITM SET InvntryUom = 'box', PrcrmntMtd = 'M' WHERE ItemCode = @a", "@a", "A" + myKey);
+                tx.ExecuteSQL("UPDATE OITM SET InvntryUom = 'kg', PrcrmntMtd = 'B' WHERE ItemCode = @m", "@m", "M" + myKey);
+                tx.Commit();
+            }
+            BxPPSBoMUsageNode a = new BxPPSBoMUsageNode(my.App, "M" + myKey).Nodes[0];
+
+            Assert.Equal("A" + myKey, a.ItemCode);
+            Assert.Equal("box", a.UoM);
+            Assert.Equal(BxPPSDataSets.BxPPSDataSet.VVProcurementMethodEnum.Manufacture, a.ProcurementMethod);
+        }
     }
 }
