@@ -129,4 +129,18 @@ public class MovieTests : IDisposable
         Assert.Contains("No screenshots in input file empty.txt", console.ToString());
         Assert.False(File.Exists("output.swf"));
     }
+
+    [Fact]
+    public void HtmlBesideAMovieInAFolderNamesTheMovieByItsFileName()
+    {
+        Shot("a.png", Rectangle.Empty);
+        File.WriteAllText("in.txt", "*FLASHMOVIEINPUT*\tv1\na.png\t0;0\t100;50\tFirst\tCENTER\n");
+        Directory.CreateDirectory("sub");
+
+        new Program().SBOImageMovie("in.txt", Path.Combine("sub", "out.swf"), false, null);
+
+        string html = File.ReadAllText(Path.Combine("sub", "out.swf.html"));
+        Assert.Contains("value=\"out.swf\"", html);
+        Assert.Contains("src=\"out.swf\"", html);
+    }
 }
