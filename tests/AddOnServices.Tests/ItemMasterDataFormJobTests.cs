@@ -70,6 +70,29 @@ namespace AddOnServices.Tests
             Assert.Equal(source, module.ManufacturingOperationGetByItemCode(myParams, source).OperationCode);
         }
 
+        /// <summary>Data > Remove (1283) of an operation item that has a recipe: the add-on refuses the removal and the item keeps its operation.</summary>
+        [Fact]
+        public void RemovalOfAnItemWithARecipeIsRefusedAndKeepsItsOperation()
+        {
+            string item = myPlanning.AddOperationItem();
+            BxPPSBLLModule module = BxPPS_BLLModulesManager.Get(myParams).GetBLLModule();
+            BxPPSDataSet.RecipeDataTable recipes = BxPPSDataSet.Me.NewRecipeDataTable();
+            BxPPSDataSet.RecipeRow recipe = recipes.NewRecipeRow();
+            recipe.Code = recipe.Name = "R" + myKey;
+            recipe.ItemCode = item;
+            recipe.Version = 1;
+            recipe.Released = false;
+            recipe.Quantity = 1m;
+            recipe.OrderMultipleInProdUoM = 1m;
+            recipe.RecipeQuantityMode = BxPPSDataSet.VVRecipeQuantityModeEnum.Absolute;
+            recipes.AddRecipeRow(recipe);
+            module.Recipes_Update(recipes, BxPPSDataSet.Me.NewRecipeLinesDataTable());
+            string form = Regex.Match(myClient.Send("record 150 " + item), @"opened (F_\d+)").Groups[1].Value;
+            Assert.Contains(L.RecipeAlreadyExistsForItemCodeFormat(item), myClient.Send("menu 1283"));
+            myClient.Send("close " + form);
+            Assert.NotNull(module.ManufacturingOperationGetByItemCode(myParams, item));
+        }
+
         /// <summary>Data > Duplicate (1287) of a product with a BoM, a new code, button 1 and Yes to the add-on's question: the new product gets its own BoM
         /// (the source's lines under their own BxIDs) and its own copy of the operation; the source's BoM is unchanged.</summary>
         [Fact]
