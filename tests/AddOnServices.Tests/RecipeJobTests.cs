@@ -152,6 +152,25 @@ namespace AddOnServices.Tests
             BxPPSDataSet.RecipeRow stored = myModule.Recipe_QueryByItemCodeAndVersion(item, 1, true);
             Assert.Equal(new[] { 4m, 6m }, stored.RecipeLines.Select(l => l.Quantity).ToArray());
         }
+        /// <summary>J22: ticking a line's above-norm box in the editor moves its percent into the above-norm total at once.</summary>
+        [Fact]
+        public void AboveNormBoxMovesTheLinesPercentIntoTheAboveNormTotal()
+        {
+            string item = "RA" + myKey;
+            using (BxADONETTransaction tx = new BxADONETTransaction(myParams, false))
+            {
+                tx.ExecuteSQL("INSERT INTO [OITM] ([ItemCode], [ItemName]) VALUES (@p, @p)", "@p", item);
+                tx.Commit();
+            }
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_RecipeEditor());
+            myClient.Send("menu 1282");
+            foreach (string command in new[] { "set F BXPROD " + item, "set F Quantity 10", "set F RecipeQuantityMode 1", "setcell F BXGREEDT ItemCode 0 FRAME", "setcell F BXGREEDT Percent 0 40",
+                "menu 1292", "setcell F BXGREEDT ItemCode 1 WHEEL", "setcell F BXGREEDT Percent 1 60", "setcell F BXGREEDT AboveNorm 1 Y" })
+                myClient.Send(command.Replace(" F ", " " + form + " "));
+            string items = myClient.Send("items " + form);
+            myClient.Send("close " + form);
+            Assert.Matches(@"BXANPCU  it_EDIT = '60(\.0*)?'", items);
+        }
         /// <summary>J22: the recipe editor opened on a stored recipe (as from the item master) shows it, its order multiple included.</summary>
         [Fact]
         public void EditorReloadsTheStoredRecipe()
