@@ -200,7 +200,8 @@ namespace ValmeTor.BxPPSForms
 						App.BLLModulesManager.GetBLLModule().ProdOrderGetByDocNumAndSeries(
 							App.DBConnectionParams, myProdOrderDocNumFKFieldSet.ValueAsInt, this.myProductionOrderSeries);
 
-					App.SBOApplication.OpenForm(BoFormObjectEnum.fo_ProductionOrder, null, po.AbsoluteEntrySBO.ToString());
+					if (po != null)
+						App.SBOApplication.OpenForm(BoFormObjectEnum.fo_ProductionOrder, null, po.AbsoluteEntrySBO.ToString());
 
                     #endregion
                 }
