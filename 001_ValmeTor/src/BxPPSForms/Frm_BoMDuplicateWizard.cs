@@ -157,7 +157,7 @@ namespace ValmeTor.BxPPSForms
     public void DataReady()
     {
       SetButtonEnabled(UID_CreateButton, true);
-      myBoMForm.Select();
+      Select();
     }
 
     public void SetProductCode(string productCode)
