@@ -460,6 +460,27 @@ namespace AddOnServices.Tests
             Assert.Equal(1, Stored("SELECT COUNT(*) FROM [@BXPMACCCOSTSCHEMALINE] WHERE [U_BXPCostSchema] = @k", "CF" + myKey));
         }
 
+        /// <summary>J65 (Frm_MaCCCostSchema, as the client sends it): a schema found by its code is the form's record, so Remove deletes it.</summary>
+        [Fact]
+        public void CostSchemaFoundByItsCodeIsRemoved()
+        {
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_MaCCCostSchema());
+            myClient.Send("menu 1282");
+            myClient.Send("menu 1292");
+            myClient.Send("setcell " + form + " BxPMCCCSG LineID 0 1");
+            myClient.Send("setcell " + form + " BxPMCCCSG SourceField0 0 MaterialCost");
+            myClient.Send("set " + form + " Code CR" + myKey);
+            myClient.Send("set " + form + " Name Schema" + myKey);
+            myClient.Send("click " + form + " 1");
+            myClient.Send("menu 1281");
+            myClient.Send("set " + form + " Code CR" + myKey);
+            myClient.Send("click " + form + " 1");
+            string removed = myClient.Send("menu 1283");
+            myClient.Send("close " + form);
+            Assert.DoesNotContain("smt_Error", removed);
+            Assert.Equal(0, Stored("SELECT COUNT(*) FROM [@BXPMACCCOSTSCHEMA] WHERE [Code] = @k", "CR" + myKey));
+        }
+
         /// <summary>
         /// J68 (menu BXPPMCCCPT, as the client sends it): a bill with a resource line (no item) is calculated, the result
         /// form shows it and every cost schema line (the last with its intermediate cost) and, once its warnings are closed,
