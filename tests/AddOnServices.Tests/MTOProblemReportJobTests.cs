@@ -64,5 +64,41 @@ namespace AddOnServices.Tests
             Assert.Contains("| 13 | " + docEntry + " | 0 | 1 | Error | 0 | " + myKey + " |", rows);
             Assert.Contains("| 20310510 | 20310510 | 20310609 | 30 | " + BxPPSLocalization.L.ProductionOrderDueDateIsLaterThanSalesOrderLineDeliveryDate, rows);
         }
+        /// <summary>A production order at the top (no sales order line): its late sub-order's reference is listed, not a crash of the grid.</summary>
+        [Fact]
+        public void ReferenceOfATopProductionOrderIsListed()
+        {
+            DateTime due = new DateTime(2031, 6, 10);
+            SAPbobsCOM.Company company = myApp.DICompany._DICompany;
+            int[] orders = new int[2];
+            for (int i = 0; i < 2; i++)
+            {
+                SAPbobsCOM.ProductionOrders made = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+                made.ItemNo = "BIKE";
+                made.PlannedQuantity = 1;
+                made.DueDate = due.AddDays(30 * i);
+                Assert.Equal(0, made.Add());
+                orders[i] = int.Parse(company.GetNewObjectKey());
+            }
+            BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable references = new BxPPSDataSet.OrderRecomTopOrderLinesReferenceDataTable();
+            BxPPSDataSet.OrderRecomTopOrderLinesReferenceRow reference = references.NewOrderRecomTopOrderLinesReferenceRow();
+            reference.Code = reference.Name = myKey + "T";
+            reference.MTOScenario = reference.ItemCode = myKey;
+            reference.TopOrderType = BxPPSDataSet.VVOrderTypeEnum.ProductionOrder;
+            reference.TopProductionOrderDocEntry = orders[0];
+            reference.TopOrderDocLine = 0;
+            reference.TopOrderLineDueDate = due;
+            reference.ScheduledDate = due;
+            reference.ProductionOrderDocEntry = reference.ProductionOrderDocNumber = orders[1];
+            reference.OrderType = BxPPSDataSet.VVOrderTypeEnum.ProductionOrder;
+            references.AddOrderRecomTopOrderLinesReferenceRow(reference);
+            myApp.BusinessTransactions.SOLReferences_Create(myApp.DBConnectionParams, references);
+
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_MTOProblemReport(BxPPSDataSet.VVOrderTypeEnum.ProductionOrder, orders[0], 0));
+            string rows = myClient.Send("rows " + form + " ProbGrid");
+            myClient.Send("close " + form);
+
+            Assert.Single(Regex.Matches(rows, "\\| " + myKey + " \\|"));
+        }
     }
 }
