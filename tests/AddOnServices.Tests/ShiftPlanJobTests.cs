@@ -85,6 +85,22 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
         }
 
+        /// <summary>Shift plan form: a shown plan renamed to another plan's name is refused with the form's message (only add checked the name); a new name is stored.</summary>
+        [Fact]
+        public void ShiftPlanFormRefusesToRenameThePlanToAnotherPlansName()
+        {
+            AddPlan("A" + myKey, null);
+            AddPlan("B" + myKey, null);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ShiftPlan("A" + myKey));
+            myClient.Send("set " + form + " Name \"Plan B" + myKey + "\"");
+            string answer = myClient.Send("click " + form + " 1");
+            myClient.Send("set " + form + " Name PlanC" + myKey);
+            myClient.Send("click " + form + " 1");
+            myClient.Send("close " + form);
+            Assert.Contains("[smt_Error]: " + L.NameMustBeUnique, answer);
+            Assert.Equal("PlanC" + myKey, myModule.ShiftPlanGetByCode(myParams, "A" + myKey).Name);
+        }
+
         private void AddPlan(string code, string copyFrom)
         {
             BxPPSDataSet.ShiftPlanDataTable plans = BxPPSDataSet.Me.NewShiftPlanDataTable();
