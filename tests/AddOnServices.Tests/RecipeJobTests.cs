@@ -171,6 +171,17 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
             Assert.Matches(@"BXANPCU  it_EDIT = '60(\.0*)?'", items);
         }
+        /// <summary>J22: an item typed into a recipe line shows its inventory unit beside its name (the unit stayed empty).</summary>
+        [Fact]
+        public void ItemTypedIntoARecipeLineShowsItsUnit()
+        {
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_RecipeEditor());
+            myClient.Send("menu 1282");
+            myClient.Send("setcell " + form + " BXGREEDT ItemCode 0 FRAME");
+            string rows = myClient.Send("rows " + form + " BXGREEDT");
+            myClient.Send("close " + form);
+            Assert.Contains("| pcs |", rows);
+        }
         /// <summary>J22: the recipe editor opened on a stored recipe (as from the item master) shows it, its order multiple included.</summary>
         [Fact]
         public void EditorReloadsTheStoredRecipe()
