@@ -375,9 +375,9 @@ namespace ValmeTor.BxPPSForms
 
                 // One query per production order material row (its DocLine is the order's line).
                 // Other rows, such as the order's product or other documents, show line 0.
-                bool isProdOrder = resPlan.MRPResourceType == BxPPSDataSet.VVMRPResourceTypeEnum.Material
+                bool isProdOrderMaterial = resPlan.MRPResourceType == BxPPSDataSet.VVMRPResourceTypeEnum.Material
                     || resPlan.MRPResourceType == BxPPSDataSet.VVMRPResourceTypeEnum.MaterialCreateChild;
-                BxPPSDataSet.ProductionOrders_LinesRow prodOrderLine = !isProdOrder ? null : ((ValmeTor)App).BLLModulesManager.GetProdOrderBLLModule()
+                BxPPSDataSet.ProductionOrders_LinesRow prodOrderLine = !isProdOrderMaterial ? null : ((ValmeTor)App).BLLModulesManager.GetProdOrderBLLModule()
                     .ProdOrderLineGetByDocEntryAndDocLine(App.DBConnectionParams, resPlan.DocEntry, resPlan.DocLine);
                 // The line column shows the visual order plus one, so the first line shows 1 and 0
                 // means there is no production order line.
