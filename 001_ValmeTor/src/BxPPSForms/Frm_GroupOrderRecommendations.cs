@@ -781,7 +781,6 @@ namespace ValmeTor.BxPPSForms
                                     }
 
                                     bool grouped = GetValueBool(BxPPSDataSet.Me.OrderRecomTopOrderLinesReference.IsGroupedColumn, eventData.Row);
-                                    string clickedRowItemCode = GetValueString(BxPPSDataSet.Me.OrderRecomTopOrderLinesReference.ItemCodeColumn, eventData.Row);
                                     if (grouped)
                                     {
                                         App.ShowErrorText(L.CannotAddAnotherGroupedRecommendationToAGroup);
