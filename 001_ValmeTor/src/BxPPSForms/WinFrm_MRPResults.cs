@@ -918,7 +918,7 @@ namespace ValmeTor.BxPPSForms
                 //Initialization of first item row
                 else
                 {
-                    string itemName = "??";
+                    string itemName;
                     row.DefaultCellStyle.Font = GetBoldFont();
                     if (!myMRPStatistics.ItemDescriptionsDict.TryGetValue(itemNo, out itemName))
                         itemName = "??";
