@@ -481,7 +481,7 @@ namespace ValmeTor.BxPPSForms
             // A single resource is shown only when the selected resource type is other than
             // Generic.
             BxPPSDataSet.VVOperationResourceTypeEnum resourceType = BxPPSDataSet.VVOperationResourceType.ToEnum(myResourceType.ValueAsInt);
-            if (((resourceType) != BxPPSDataSet.VVOperationResourceTypeEnum.Generic))
+            if (resourceType != BxPPSDataSet.VVOperationResourceTypeEnum.Generic)
             {
                 myResourceCodesByTypes.Add(resourceType, new List<string>());
                 myResourceCodesByTypes[resourceType].Add(code);
