@@ -1658,8 +1658,7 @@ namespace ValmeTor.BxPPSForms
 					bool isOperationRow = false;
 					if (App.Is_SBO2007_PL11_OR_SBO88_PL13)
 					{
-						// The item type and the row type are both read from the cache at row -
-						// 1.
+						// The item type and the row type are both read from the cache at row - 1.
 						isOperationRow = myCellData != null ? (GetItemTypeXMLCached(row - 1) == BxPPSDataSet.VVBOMItemTypeEnum.Item && GetRowTypeXMLCached(row - 1) == BxPPSDataSet.VVBOMRowTypeEnum.Operation) : (GetItemType(row) == BxPPSDataSet.VVBOMItemTypeEnum.Item && GetRowType(row) == BxPPSDataSet.VVBOMRowTypeEnum.Operation);
 					}
 					else
