@@ -1,4 +1,4 @@
--- BoM consistency check, run by ValidateBoMDBConsistency (ValmeTor.5.cs) through
+-- BoM consistency check, run by ValidateBoMDBConsistency (BxPPSDICore.cs) through
 -- ExecuteDBValidatorSQLFile. Arguments come as placeholder/value pairs: {1} is the where clause
 -- on ITT1 (the tree code, or IS NOT NULL for all trees), {3} the one on the tree operations.
 -- Each batch raises one error when it finds inconsistent rows; the caller collects the messages.

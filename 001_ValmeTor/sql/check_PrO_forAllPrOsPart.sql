@@ -1,5 +1,5 @@
 -- Production order check over all orders, run after check_PrO_justForExactDocEntryPart.sql by
--- ValidateProductionOrdersDBConsistency (ValmeTor.5.cs); takes no arguments. Each batch raises
+-- ValidateProductionOrdersDBConsistency (BxPPSDICore.cs); takes no arguments. Each batch raises
 -- one error when it finds inconsistent rows.
 BEGIN NOT ATOMIC
     IF EXISTS (SELECT 1 FROM [OWOR] P WHERE P.[U_BXPParentProductionOrder] IS NOT NULL

@@ -1,5 +1,5 @@
 -- Production order check for the orders given, run by ValidateProductionOrdersDBConsistency
--- (ValmeTor.5.cs). Arguments come as placeholder/value pairs: {1} is the where clause on WOR1
+-- (BxPPSDICore.cs). Arguments come as placeholder/value pairs: {1} is the where clause on WOR1
 -- (one DocEntry, an IN list, or IS NOT NULL for all), {3} the one on the order operations.
 -- Each batch raises one error when it finds inconsistent rows. A line's operation reference is the
 -- code (BxID) of its order's operation; '-' (and empty) marks a line without operation.

@@ -1,5 +1,5 @@
 -- Whole-database consistency check of the add-on's tables, run by ValidateDBConsistency
--- (ValmeTor.5.cs, menu BXPPSVLDDB); takes no arguments. Each batch raises one error when it
+-- (BxPPSDICore.cs, menu BXPPSVLDDB); takes no arguments. Each batch raises one error when it
 -- finds rows whose operation is missing; the caller collects the messages.
 BEGIN NOT ATOMIC
     IF EXISTS (SELECT 1 FROM [@BXPPRODUCTIONORDEROPERATIONPARAMETERS] P
