@@ -814,7 +814,7 @@ namespace ValmeTor.BusinessServiceFramework
 			{
 				int dec = App.BLLModulesManager.GetBLLModule().GetDecimalPlaces(App.DBConnectionParams, BxLib.BxNumberType.Quantities);
 				foreach (var mentry in fixupDataArray) {
-					//the following check was created to fix the PP issue #4278, where an item with different warehouse was created unexpectedly 
+					//the following check keeps an item with a different warehouse from being matched, so that none is created unexpectedly
 					if (mentry.OrderType == "W" && prodOrder.DueDateSBO.Date == mentry.DueDate.Date
 					    && prodOrder.WarehouseSBO == mentry.Warehouse
 					    && BxCoreUtility.Round(prodOrder.PlannedQuantitySBO,dec) == BxCoreUtility.Round(BxCoreUtility.DoubleToDecimal(mentry.Quantity),dec)
