@@ -130,7 +130,6 @@ namespace ValmeTor.BusinessServiceFramework.MRP
 
         protected BxDictionary<String, BxDictionary<Int32, String>> myBoMLineDictionary;
         protected BxDictionary<String, BxDictionary<Int32, BxDictionary<String, ItemProperties>>> myBoMLineProperties;
-        protected BxDictionary<String, String> myItemNames;
         protected BxDictionary<String, Decimal> myProdTreeHeadCache;
         
         #region Properties
@@ -237,7 +236,6 @@ namespace ValmeTor.BusinessServiceFramework.MRP
 
             myBoMLineDictionary = new BxDictionary<String, BxDictionary<Int32, String>>();
             myBoMLineProperties = new BxDictionary<String, BxDictionary<Int32, BxDictionary<String, ItemProperties>>>();
-            myItemNames = new BxDictionary<String, String>();
 
             foreach (System.Data.DataRow bomLine in bomTable.Rows)
             {
@@ -252,10 +250,6 @@ namespace ValmeTor.BusinessServiceFramework.MRP
                 Boolean lineIsMTOPlanning = bomLine[BxPPSDataSet.Me.Items.MTOPlanningColumn.DBColumnName()].ToString() == "Y" ? true : false;
                 String parentItemCode = lineItemParent;
                 String childrenItemCode = lineItemCode;
-                // Keyed by the root itemCode, not the line's item, so only the first row's item
-                // name is stored. The root's name is taken from the item record below.
-                if (!myItemNames.ContainsKey(itemCode))
-                    myItemNames.Add(itemCode, lineItemName);
                 if (!myBoMLineDictionary.ContainsKey(parentItemCode))
                 {
                     myBoMLineDictionary.Add(parentItemCode, new BxDictionary<Int32, String>());
