@@ -95,7 +95,7 @@ namespace AddOnServices.Tests
             }
         }
 
-        /// <summary>Developer menu "link production order materials to operations" (BXPPSLPOMO): each material line refers to the operation line after it.</summary>
+        /// <summary>Developer menu "link production order materials to operations" (BXPPSLPOMO): each material line refers to the operation line after it, and the operation line to the operation after it ("-" for the last one), never to itself.</summary>
         [Fact]
         public void MaterialsAreLinkedToTheFollowingOperation()
         {
@@ -116,31 +116,10 @@ namespace AddOnServices.Tests
             myApp.ServiceManager.OpenBxPPSBSProductionOrder().FixProdOrderMaterialsAndOperationsChain(myApp, true, docEntry);
 
             using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, true))
-                Assert.Equal(3, Convert.ToInt32(tx.ExecuteScalar("SELECT COUNT(*) FROM [WOR1] WHERE [DocEntry] = @d AND [ItemCode] <> 'WC-ASSY' AND [U_BXPOperationReference] = CAST(@d * 10 + 3 AS CHAR)", "@d", docEntry)));
-        }
-
-        /// <summary>Developer menu BXPPSLPOMO: an operation line refers to the operation after it ("-" for the last one), never to itself.</summary>
-        [Fact]
-        public void OperationLineIsNotLinkedToItself()
-        {
-            SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myApp.DBConnectionParams);
-            SAPbobsCOM.ProductionOrders document = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
-            document.ItemNo = "BIKE";
-            document.PlannedQuantity = 1;
-            document.DueDate = new DateTime(2031, 12, 1);
-            Assert.Equal(0, document.Add());
-            int docEntry = int.Parse(company.GetNewObjectKey());
-            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, false))
             {
-                tx.ExecuteSQL("UPDATE [WOR1] SET [U_BXPBxID] = CAST(@d * 10 + [LineNum] AS CHAR), [U_BXPOperationReference] = NULL, [U_BXPRowTy] = CASE WHEN [ItemCode] = 'WC-ASSY' THEN @o END WHERE [DocEntry] = @d",
-                    "@d", docEntry, "@o", (int)BxPPSDataSets.BxPPSDataSet.VVBOMRowTypeEnum.Operation);
-                tx.Commit();
-            }
-
-            myApp.ServiceManager.OpenBxPPSBSProductionOrder().FixProdOrderMaterialsAndOperationsChain(myApp, true, docEntry);
-
-            using (BxADONETTransaction tx = new BxADONETTransaction(myApp.DBConnectionParams, true))
+                Assert.Equal(3, Convert.ToInt32(tx.ExecuteScalar("SELECT COUNT(*) FROM [WOR1] WHERE [DocEntry] = @d AND [ItemCode] <> 'WC-ASSY' AND [U_BXPOperationReference] = CAST(@d * 10 + 3 AS CHAR)", "@d", docEntry)));
                 Assert.Equal("-", (string)tx.ExecuteScalar("SELECT [U_BXPOperationReference] FROM [WOR1] WHERE [DocEntry] = @d AND [ItemCode] = 'WC-ASSY'", "@d", docEntry));
+            }
         }
 
         /// <summary>Developer menu BXPPSTST4BERT (TestZoty314Stuff): the production order for item p1 is added through the DI API and SUCCESS shown.</summary>

@@ -328,28 +328,7 @@ namespace AddOnServices.Tests
             app.BrokerConnect(myParams);
             string key = myProducts.Planning.Key, product = "Q" + key;
             SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
-            var tree = (SAPbobsCOM.ProductTrees)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductTrees);
-            tree.TreeCode = product;
-            foreach (string item in new[] { product, "C1" + key, "C2" + key, "C3" + key })
-            {
-                var master = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
-                master.ItemCode = master.ItemName = item;
-                Assert.Equal(0, master.Add());
-                if (item == product) continue;
-                tree.Items.ItemCode = item;
-                tree.Items.Quantity = item.StartsWith("C1") ? 1 : item.StartsWith("C2") ? 2 : 8;
-                tree.Items.Warehouse = "01";
-                tree.Items.UserFields.Fields.Item("U_BXPRowType").Value = (int)BxPPSDataSet.VVBOMRowTypeEnum.Material;
-                tree.Items.Add();
-            }
-            Assert.Equal(0, tree.Add());
-            var released = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
-            released.ItemNo = product;
-            released.PlannedQuantity = 12;
-            released.DueDate = DateTime.Today.AddDays(10);
-            released.Warehouse = "01";
-            released.ProductionOrderStatus = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased;
-            Assert.Equal(0, released.Add());
+            AddReleasedOrderOfTwelve(company, product, new[] { "C1" + key, "C2" + key, "C3" + key }, new double[] { 1, 2, 8 });
             AddDocument(company, SAPbobsCOM.BoObjectTypes.oOrders, product, 5, 20, 20);
             string scenario = "S" + key;
             using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
@@ -386,27 +365,7 @@ namespace AddOnServices.Tests
             app.BrokerConnect(myParams);
             string key = myProducts.Planning.Key, product = "Q" + key, byProduct = "C2" + key;
             SAPbobsCOM.Company company = BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams);
-            var tree = (SAPbobsCOM.ProductTrees)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductTrees);
-            tree.TreeCode = product;
-            foreach (string item in new[] { product, "C1" + key, byProduct })
-            {
-                var master = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
-                master.ItemCode = master.ItemName = item;
-                Assert.Equal(0, master.Add());
-                if (item == product) continue;
-                tree.Items.ItemCode = item;
-                tree.Items.Quantity = item == byProduct ? -2 : 1;
-                tree.Items.Warehouse = "01";
-                tree.Items.Add();
-            }
-            Assert.Equal(0, tree.Add());
-            var released = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
-            released.ItemNo = product;
-            released.PlannedQuantity = 12;
-            released.DueDate = DateTime.Today.AddDays(10);
-            released.Warehouse = "01";
-            released.ProductionOrderStatus = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased;
-            Assert.Equal(0, released.Add());
+            AddReleasedOrderOfTwelve(company, product, new[] { "C1" + key, byProduct }, new double[] { 1, -2 });
             string scenario = "B" + key;
             AddSalesOrderAndScenario(myModule, byProduct, 24, scenario);
             using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
@@ -421,6 +380,33 @@ namespace AddOnServices.Tests
             Assert.True(app.ServiceManager.OpenBxPPSBSMRP().RunMRPForScenario(scenario, null, new BxPPSMRPStatistics(app.DIApplication, false), null));
             using (BxIADONETTransaction tx = myModule.StartADONETTransaction())
                 Assert.Equal(0, Convert.ToInt32(tx.ExecuteScalar("SELECT COUNT(*) FROM [@BXPORDERRECOMMENDATION] WHERE ItemCode = @c", "@c", byProduct)));
+        }
+
+        /// <summary>The product and its material items, the product's BoM of them in the given quantities, and a released order of 12 of it due in 10 days.</summary>
+        private static void AddReleasedOrderOfTwelve(SAPbobsCOM.Company company, string product, string[] materials, double[] quantities)
+        {
+            var tree = (SAPbobsCOM.ProductTrees)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductTrees);
+            tree.TreeCode = product;
+            foreach (string item in new[] { product }.Concat(materials))
+            {
+                var master = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+                master.ItemCode = master.ItemName = item;
+                Assert.Equal(0, master.Add());
+                if (item == product) continue;
+                tree.Items.ItemCode = item;
+                tree.Items.Quantity = quantities[Array.IndexOf(materials, item)];
+                tree.Items.Warehouse = "01";
+                tree.Items.UserFields.Fields.Item("U_BXPRowType").Value = (int)BxPPSDataSet.VVBOMRowTypeEnum.Material;
+                tree.Items.Add();
+            }
+            Assert.Equal(0, tree.Add());
+            var released = (SAPbobsCOM.ProductionOrders)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductionOrders);
+            released.ItemNo = product;
+            released.PlannedQuantity = 12;
+            released.DueDate = DateTime.Today.AddDays(10);
+            released.Warehouse = "01";
+            released.ProductionOrderStatus = SAPbobsCOM.BoProductionOrderStatusEnum.boposReleased;
+            Assert.Equal(0, released.Add());
         }
     }
 }
