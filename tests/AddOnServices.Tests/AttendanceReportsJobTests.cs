@@ -71,6 +71,18 @@ namespace AddOnServices.Tests
             myClient.Send("close " + report);
         }
 
+        /// <summary>
+        /// The add-on's start installs a permission of its own for each attendance form and the sequence diagram (the
+        /// attendance forms shared the sequence diagram's ID, so none of them was installed and none could be granted).
+        /// </summary>
+        [Fact]
+        public void EachAttendanceFormHasAPermissionOfItsOwn()
+        {
+            using (BxADONETTransaction tx = new BxADONETTransaction(myClient.AddOn.DBConnectionParams, true))
+                Assert.Equal(6, Convert.ToInt32(tx.ExecuteScalar("SELECT COUNT(DISTINCT [PermId]) FROM [OUPT1] WHERE [FormType] IN (@a, @b, @c, @d, @e, @f)",
+                    "@a", "BXPPSPSQDG", "@b", "BXPPAJA", "@c", "BXPPAJER", "@d", "BXPPATLI", "@e", "BXPPAWL", "@f", "BXPPATAR")));
+        }
+
         /// <summary>The work log (BXPAWL) shows a booking's completed quantity as a percentage of its operation's, the order's quantity (it showed 0).</summary>
         [Fact]
         public void WorkLogShowsTheCompletedPercentOfTheOperation()

@@ -112,17 +112,13 @@ namespace ValmeTor.BusinessObjectFramework{
 		public static BxPermissions.TreeNode PERM_BxPPSInventoryManagementForOutsourcing = new BxPermissions.TreeNode ("BXPPSIMO", L.InventoryManagementForOutsourcing, PERM_BxPPSProduction.PermissionID, false, BxPermissions.PermOptions.canView, "BXPPSInvMO");
 
         public static BxPermissions.TreeNode PERM_BxPPSAllocationReport = new BxPermissions.TreeNode("BXPPSPAR", L.AllocationReport, PERM_BxPPSProduction.PermissionID, false, BxPermissions.PermOptions.canView, "BXPPSAlR");
-        /// <summary>
-        /// "BXPPSPSD" is also passed as the ID of the five attendance nodes below. They therefore
-        /// share one permission ID and differ only in caption and form identifier.
-        /// </summary>
         public static BxPermissions.TreeNode PERM_BxPPSSequenceDiagram = new BxPermissions.TreeNode("BXPPSPSD", L.OperationsSequenceDiagram, PERM_BxPPSProduction.PermissionID, false, BxPermissions.PermOptions.canView, "BXPPSPSQDG");
 
-        public static BxPermissions.TreeNode PERM_BxPPSAttendanceJournalAdministration = new BxPermissions.TreeNode("BXPPSPSD", L.AttendanceJournalAdministration, PERM_BxPPSProduction.PermissionID, false, BxPermissions.PermOptions.canView, "BXPPAJA");
-        public static BxPermissions.TreeNode PERM_BxPPSAttendanceJournalErrorReport = new BxPermissions.TreeNode("BXPPSPSD", L.AttendanceJournalErrorReport, PERM_BxPPSProduction.PermissionID, false, BxPermissions.PermOptions.canView, "BXPPAJER");
-        public static BxPermissions.TreeNode PERM_BxPPSAttendanceList = new BxPermissions.TreeNode("BXPPSPSD", L.AttendanceList, PERM_BxPPSProduction.PermissionID, false, BxPermissions.PermOptions.canView, "BXPPATLI");
-        public static BxPermissions.TreeNode PERM_BxPPSAttendanceWorkLog = new BxPermissions.TreeNode("BXPPSPSD", L.AttendanceWorkLog, PERM_BxPPSProduction.PermissionID, false, BxPermissions.PermOptions.canView, "BXPPAWL");
-        public static BxPermissions.TreeNode PERM_BxPPSAttendanceTimeAccountReport = new BxPermissions.TreeNode("BXPPSPSD", L.AttendanceTimeAccountReport, PERM_BxPPSProduction.PermissionID, false, BxPermissions.PermOptions.canView, "BXPPATAR");
+        public static BxPermissions.TreeNode PERM_BxPPSAttendanceJournalAdministration = new BxPermissions.TreeNode("BXPPSAJA", L.AttendanceJournalAdministration, PERM_BxPPSProduction.PermissionID, false, BxPermissions.PermOptions.canView, "BXPPAJA");
+        public static BxPermissions.TreeNode PERM_BxPPSAttendanceJournalErrorReport = new BxPermissions.TreeNode("BXPPSAJE", L.AttendanceJournalErrorReport, PERM_BxPPSProduction.PermissionID, false, BxPermissions.PermOptions.canView, "BXPPAJER");
+        public static BxPermissions.TreeNode PERM_BxPPSAttendanceList = new BxPermissions.TreeNode("BXPPSATL", L.AttendanceList, PERM_BxPPSProduction.PermissionID, false, BxPermissions.PermOptions.canView, "BXPPATLI");
+        public static BxPermissions.TreeNode PERM_BxPPSAttendanceWorkLog = new BxPermissions.TreeNode("BXPPSAWL", L.AttendanceWorkLog, PERM_BxPPSProduction.PermissionID, false, BxPermissions.PermOptions.canView, "BXPPAWL");
+        public static BxPermissions.TreeNode PERM_BxPPSAttendanceTimeAccountReport = new BxPermissions.TreeNode("BXPPSATA", L.AttendanceTimeAccountReport, PERM_BxPPSProduction.PermissionID, false, BxPermissions.PermOptions.canView, "BXPPATAR");
 
         /// <summary>
         /// Group node for the calculation screens. It hangs directly under the root, beside
