@@ -72,6 +72,10 @@ namespace ValmeTor.BxPPSForms
             myGrid.Column(BxPPSDataSet.Me.OutsourcingProductionCreation.ProductionOrderDocNumTransColumn).Editable = true;
 
             BxPPSDataSet.OutsourcingProductionCreationDataTable table = BxPPSDataSet.Me.NewOutsourcingProductionCreationDataTable();
+            // The grid and the validation read every column of a row, so a column not entered yet
+            // holds its type's empty value (0, false, "") rather than null.
+            foreach (System.Data.DataColumn column in table.Columns)
+                column.DefaultValue = column.DataType == typeof(string) ? (object)"" : Activator.CreateInstance(column.DataType);
             BxPPSDataSet.OutsourcingProductionCreationRow row = table.NewOutsourcingProductionCreationRow();
             // The first row gets code and name "0"; rows added later use the table count, so codes
             // follow grid row indices.
@@ -110,7 +114,7 @@ namespace ValmeTor.BxPPSForms
                 AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.IsSuccessTransColumn, BoLinkedObject.lf_None).Editable = false;
                 AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.SourceWHCodeTransColumn, BoLinkedObject.lf_Warehouses, "WhsCode", null);
                 AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.SourceWHNameTransColumn, BoLinkedObject.lf_None).Editable = false;
-                AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.MaterialCodeTransColumn, BoLinkedObject.lf_Items, "ItemCode", null);
+                AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.MaterialCodeTransColumn, BoLinkedObject.lf_Items, "ItemCode", (CFLCondition[])null);
                 AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.MaterialNameTransColumn, BoLinkedObject.lf_None).Editable = false;
                 var colsMatType = AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.MaterialTypeTransColumn, BoLinkedObject.lf_None);
                 colsMatType.ComboDisplayDescription = true;
@@ -119,7 +123,7 @@ namespace ValmeTor.BxPPSForms
                 AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.ProductionOrderMaterialIDTransColumn, BoLinkedObject.lf_None).Editable = false;
                 AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.ProductionOrderMaterialLineNumberTransColumn, BoLinkedObject.lf_None).Editable = false;
                 AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.QuantityAvailableTransColumn, BoLinkedObject.lf_None).Editable = false;
-                AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.ProductCodeTransColumn, BoLinkedObject.lf_Items, "ItemCode", null);
+                AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.ProductCodeTransColumn, BoLinkedObject.lf_Items, "ItemCode", (CFLCondition[])null);
                 AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.ProductNameTransColumn, BoLinkedObject.lf_None).Editable = false;
                 var colsProdType = AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.ProductTypeTransColumn, BoLinkedObject.lf_None);
                 colsProdType.ComboDisplayDescription = true;
@@ -141,8 +145,8 @@ namespace ValmeTor.BxPPSForms
                 AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.OperationNameTransColumn, BoLinkedObject.lf_None).Editable = false;
                 AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.ProductionOrderOperationIDTransColumn, BoLinkedObject.lf_None).Editable = false;
                 AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.ProductionOrderOperationLineNumberTransColumn, BoLinkedObject.lf_None).Editable = false;
-                AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.SupplierCodeTransColumn, BoLinkedObject.lf_BusinessPartner, "CardCode", null);
-                ChooseFromList cfl = ContainerForm.SBOFormChooseFromLists.Item(UniqueID + BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.OutsourcingProductionCreation.SupplierCodeTransColumn));
+                AddColumnForDataColumn(BxPPSDataSet.Me.OutsourcingProductionCreation.SupplierCodeTransColumn, BoLinkedObject.lf_BusinessPartner, "CardCode", (CFLCondition[])null);
+                ChooseFromList cfl = ContainerForm.SBOFormChooseFromLists.Item(Column(BxPPSDataSet.Me.OutsourcingProductionCreation.SupplierCodeTransColumn).CFL.ID);
                 {
                     Conditions cons = cfl.GetConditions();
                     cons.LoadFromXML("<?xml version=\"1.0\" encoding=\"UTF-16\"?><conditions> </conditions>");
@@ -243,8 +247,8 @@ namespace ValmeTor.BxPPSForms
                     {
                         BxPPSDataSet.OutsourcingProductionCreationRow newRow = myTable.NewOutsourcingProductionCreationRow();
                         newRow.Code = newRow.Name = myTable.Count.ToString();
-                        // LeadTimeTrans is unset on a fresh row, so this normally yields today's
-                        // date, matching the first row built in AfterLoadCompleted.
+                        // LeadTimeTrans is 0 on a fresh row, so this yields today's date,
+                        // matching the first row built in AfterLoadCompleted.
                         newRow.PurchaseOrderDueDateTrans = App.GetDateTimeNow().AddDays(newRow.LeadTimeTrans);
                         try
                         {
@@ -287,7 +291,7 @@ namespace ValmeTor.BxPPSForms
                                     row.QuantityAvailableTrans = qtyInStock;
                                     row.MaterialCodeTrans = value;
                                     List<string> allProdConstLstWhereMatPresent = App.BLLModulesManager.GetBLLModule().ProductTreeCodesForOutsourcedProductionTreeOperationsByMaterialCode(App.DBConnectionParams, value);
-                                    ChooseFromList cfl = ContainerForm.SBOFormChooseFromLists.Item(UniqueID + BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.OutsourcingProductionCreation.ProductCodeTransColumn));
+                                    ChooseFromList cfl = ContainerForm.SBOFormChooseFromLists.Item(Column(BxPPSDataSet.Me.OutsourcingProductionCreation.ProductCodeTransColumn).CFL.ID);
                                     {
                                         Conditions cons = cfl.GetConditions();
                                         cons.LoadFromXML("<?xml version=\"1.0\" encoding=\"UTF-16\"?><conditions> </conditions>");
@@ -351,7 +355,7 @@ namespace ValmeTor.BxPPSForms
                                         row.OperationCodeTrans = prodOpRow.OperationCode;
                                         SetValueString(eventData.Row, BxPPSDataSet.Me.OutsourcingProductionCreation.OperationNameTransColumn, prodOpRow.OperationName);
                                         row.OperationNameTrans = prodOpRow.OperationName;
-                                        ChooseFromList cfl = ContainerForm.SBOFormChooseFromLists.Item(UniqueID + BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.OutsourcingProductionCreation.SupplierCodeTransColumn));
+                                        ChooseFromList cfl = ContainerForm.SBOFormChooseFromLists.Item(Column(BxPPSDataSet.Me.OutsourcingProductionCreation.SupplierCodeTransColumn).CFL.ID);
                                         {
                                             Conditions cons = cfl.GetConditions();
                                             cons.LoadFromXML("<?xml version=\"1.0\" encoding=\"UTF-16\"?><conditions> </conditions>");
@@ -633,7 +637,7 @@ namespace ValmeTor.BxPPSForms
                             // operations that have stock in the newly chosen source warehouse.
                             List<string> prodOpsProducedItemCodesList = App.BLLModulesManager.GetBLLModule().ItemsForOutsourcedProductionTreeOperations(App.DBConnectionParams);
                             prodOpsProducedItemCodesList = App.BLLModulesManager.GetBLLModule().ItemWarehouseInfosGetWithStockByWarehouseCodeAndItemCodes(App.DBConnectionParams, newVal, prodOpsProducedItemCodesList);
-                            ChooseFromList cfl = ContainerForm.SBOFormChooseFromLists.Item(UniqueID + BxCoreUtility.GetNormalizedColumnName(BxPPSDataSet.Me.OutsourcingProductionCreation.MaterialCodeTransColumn));
+                            ChooseFromList cfl = ContainerForm.SBOFormChooseFromLists.Item(Column(BxPPSDataSet.Me.OutsourcingProductionCreation.MaterialCodeTransColumn).CFL.ID);
                             {
                                 Conditions cons = cfl.GetConditions();
                                 cons.LoadFromXML("<?xml version=\"1.0\" encoding=\"UTF-16\"?><conditions> </conditions>");
