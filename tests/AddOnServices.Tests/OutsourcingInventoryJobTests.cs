@@ -145,5 +145,51 @@ namespace AddOnServices.Tests
             Assert.Equal("FRAME", line[issueLines.ItemCodeSBOColumn.ColumnName]);
             Assert.Equal(2m, Convert.ToDecimal(line[issueLines.QuantitySBOColumn.ColumnName]));
         }
+
+        /// <summary>
+        /// Outsourced production orders creation (Frm_OutsourcedProductionOrdersCreation, grid row 0): the source warehouse
+        /// narrows the material list to the outsourced operations' items in stock there, the material the product list to
+        /// the products whose bill uses it (an item of neither is offered by neither list).
+        /// </summary>
+        [Fact]
+        public void CreationFormNarrowsTheMaterialAndProductLists()
+        {
+            string material = "M" + myData.Key, product = "P" + myData.Key, other = "X" + myData.Key;
+            int lineID = 600000 + new Random().Next(99999);
+            using (BxDALInterfaces.BxIADONETTransaction tx = myData.Module.StartADONETTransaction())
+            {
+                tx.ExecuteSQL("INSERT INTO OITM (ItemCode, ItemName, InvntryUom) VALUES (@m, @m, 'pcs'), (@p, @p, 'pcs'), (@x, @x, 'pcs')", "@m", material, "@p", product, "@x", other);
+                tx.ExecuteSQL("INSERT INTO OITW (ItemCode, WhsCode, OnHand) VALUES (@m, '01', 5)", "@m", material);
+                tx.ExecuteSQL("INSERT INTO ITT1 (Father, ChildNum, Code, U_BXPBxID) VALUES (@p, 0, @m, @id)", "@p", product, "@m", material, "@id", lineID);
+                BxPPSDataSet.ProductTreeOperationDataTable operations = new BxPPSDataSet.ProductTreeOperationDataTable();
+                BxPPSDataSet.ProductTreeOperationRow operation = operations.NewProductTreeOperationRow();
+                operation.Code = lineID.ToString();
+                operation.OperationCode = myData.Item;
+                operation.MainProductCode = material;
+                operation.IsOutsourced = true;
+                operations.AddProductTreeOperationRow(operation);
+                tx.SaveDataTable(operations);
+                tx.Commit();
+            }
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_OutsourcedProductionOrdersCreation());
+            Func<DataColumn, string> uid = c => BxLibCore.BxCoreUtility.GetNormalizedColumnName(c);
+            Func<DataColumn, string[]> offered = c =>
+            {
+                var conditions = new SAPbouiCOM.Host.ConditionsHost();
+                conditions.LoadFromXML(myClient.Run(() => ((ValmeTor.BxPPSForms.Frm_OutsourcedProductionOrdersCreation.Grd_OutsourcedOperations)typeof(ValmeTor.BxPPSForms.Frm_OutsourcedProductionOrdersCreation)
+                    .GetField("myGrid", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(myClient.AddOn.GetBxFormByID(form)))
+                    .Column(c).CFL.SBOChooseFromList.GetConditions().GetAsXML()));
+                var parameters = new Dictionary<string, object> { { "@m", material }, { "@p", product }, { "@x", other } };
+                string where = conditions.ToSql(parameters);
+                using (BxDALInterfaces.BxIADONETTransaction tx = myData.Module.StartADONETTransaction())
+                    return tx.Query("SELECT ItemCode FROM OITM WHERE ItemCode IN (@m, @p, @x) AND (" + where + ")", parameters.SelectMany(p => new[] { p.Key, p.Value }).ToArray())
+                        .Rows.Cast<DataRow>().Select(r => (string)r[0]).ToArray();
+            };
+            myClient.Send("setcell " + form + " GRDOUSOP " + uid(BxPPSDataSet.Me.OutsourcingProductionCreation.SourceWHCodeTransColumn) + " 0 01");
+            Assert.Equal(new[] { material }, offered(BxPPSDataSet.Me.OutsourcingProductionCreation.MaterialCodeTransColumn));
+            myClient.Send("setcell " + form + " GRDOUSOP " + uid(BxPPSDataSet.Me.OutsourcingProductionCreation.MaterialCodeTransColumn) + " 0 " + material);
+            Assert.Equal(new[] { product }, offered(BxPPSDataSet.Me.OutsourcingProductionCreation.ProductCodeTransColumn));
+            myClient.Send("close " + form);
+        }
     }
 }

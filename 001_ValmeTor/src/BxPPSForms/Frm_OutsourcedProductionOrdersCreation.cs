@@ -306,10 +306,16 @@ namespace ValmeTor.BxPPSForms
                                             cond.CondVal = prodItemCode;
                                             cond.Relationship = BoConditionRelationship.cr_OR;
                                         }
-                                        // The closing not-null condition ends the OR chain built
-                                        // above; with an empty product list it is the only
-                                        // condition, so the chooser falls back to all items with a
-                                        // code.
+                                        // The OR chain built above is bracketed and AND'ed with the
+                                        // closing not-null condition; with an empty product list
+                                        // that is the only condition, so the chooser falls back to
+                                        // all items with a code.
+                                        if (cons.Count > 0)
+                                        {
+                                            cons.Item(0).BracketOpenNum = 1;
+                                            cons.Item(cons.Count - 1).BracketCloseNum = 1;
+                                            cons.Item(cons.Count - 1).Relationship = BoConditionRelationship.cr_AND;
+                                        }
                                         SAPbouiCOM.Condition cond2 = cons.Add();
                                         cond2.Alias = BxCoreUtility.DBColumnName(BxPPSDataSet.Me.Items.ItemCodeSBOColumn);
                                         cond2.Operation = BoConditionOperation.co_NOT_NULL;
@@ -649,8 +655,14 @@ namespace ValmeTor.BxPPSForms
                                     cond.CondVal = itemCode;
                                     cond.Relationship = BoConditionRelationship.cr_OR;
                                 }
-                                // As with the product chooser, the not-null condition closes the
-                                // OR chain and is the only condition when no item qualifies.
+                                // As with the product chooser, the bracketed OR chain is AND'ed
+                                // with the not-null condition, the only one when no item qualifies.
+                                if (cons.Count > 0)
+                                {
+                                    cons.Item(0).BracketOpenNum = 1;
+                                    cons.Item(cons.Count - 1).BracketCloseNum = 1;
+                                    cons.Item(cons.Count - 1).Relationship = BoConditionRelationship.cr_AND;
+                                }
                                 SAPbouiCOM.Condition cond2 = cons.Add();
                                 cond2.Alias = BxCoreUtility.DBColumnName(BxPPSDataSet.Me.Items.ItemCodeSBOColumn);
                                 cond2.Operation = BoConditionOperation.co_NOT_NULL;
