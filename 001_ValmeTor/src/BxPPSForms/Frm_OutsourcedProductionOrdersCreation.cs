@@ -20,7 +20,7 @@ namespace ValmeTor.BxPPSForms
     public class Frm_OutsourcedProductionOrdersCreation : BxPPSFormDA
     {
 
-        public const string FORM_TYPE_CODE = "BXPPSInvMO";
+        public const string FORM_TYPE_CODE = "BXPPSOutPC";
 
         protected Grd_OutsourcedOperations myGrid;
         protected BxLabeledItem myOpenStockTransfersCheckBox;
