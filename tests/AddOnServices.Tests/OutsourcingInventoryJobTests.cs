@@ -191,5 +191,20 @@ namespace AddOnServices.Tests
             Assert.Equal(new[] { product }, offered(BxPPSDataSet.Me.OutsourcingProductionCreation.ProductCodeTransColumn));
             myClient.Send("close " + form);
         }
+
+        /// <summary>On the creation form an order quantity above the quantity to produce, and a delivery quantity above the order quantity, are refused again when entered again.</summary>
+        [Fact]
+        public void CreationFormRefusesTooLargeQuantitiesEachTime()
+        {
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_OutsourcedProductionOrdersCreation());
+            Func<DataColumn, string, string> enter = (c, value) => myClient.Send("setcell " + form + " GRDOUSOP " + BxLibCore.BxCoreUtility.GetNormalizedColumnName(c) + " 0 " + value);
+            Assert.DoesNotContain("refused", enter(BxPPSDataSet.Me.OutsourcingProductionCreation.QuantityToProduceTransColumn, "10"));
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Contains("value refused by an add-on", enter(BxPPSDataSet.Me.OutsourcingProductionCreation.QuantityToOrderTransColumn, "20"));
+                Assert.Contains("value refused by an add-on", enter(BxPPSDataSet.Me.OutsourcingProductionCreation.QuantityToDeliverTransColumn, "30"));
+            }
+            myClient.Send("close " + form);
+        }
     }
 }

@@ -478,12 +478,13 @@ namespace ValmeTor.BxPPSForms
                         if (newVal != row.QuantityToOrderTrans)
                         {
                             decimal toProduceVal = GetValueDecimal(BxPPSDataSet.Me.OutsourcingProductionCreation.QuantityToProduceTransColumn, eventData.Row);
-                            // An order quantity above the quantity to produce is refused, but the
-                            // backing row below is still updated with the new value.
+                            // An order quantity above the quantity to produce is refused; neither
+                            // quantity to deliver nor the backing row takes it.
                             if (newVal > toProduceVal)
                             {
                                 App.ShowErrorText(L.PrdQtyCantBeLessThanOrdQty);
                                 bubbleEvent.Value = false;
+                                return;
                             }
                             // Quantity to deliver is lowered or seeded to the new order quantity
                             // so it never exceeds it. Example: deliver 0 and order 6 gives deliver
@@ -513,11 +514,12 @@ namespace ValmeTor.BxPPSForms
                         {
                             decimal toOrderVal = GetValueDecimal(BxPPSDataSet.Me.OutsourcingProductionCreation.QuantityToOrderTransColumn, eventData.Row);
                             // A delivery quantity above the quantity to order is refused; the
-                            // backing row is still updated.
+                            // backing row does not take it.
                             if (newVal > toOrderVal)
                             {
                                 App.ShowErrorText(L.OrdQtyCantBeLessThanDelQty);
                                 bubbleEvent.Value = false;
+                                return;
                             }
                             row.QuantityToDeliverTrans = newVal;
                         }
