@@ -104,14 +104,14 @@ namespace TxTestSuiteLib
         string str = SubstituteStringWithVariables(def.Value);
 
         // For path types, ".." segments are collapsed textually against the segment before them.
-        // For example "C:\a\b\..\c" becomes "C:\a\c". A leading ".." with nothing before it makes
-        // RemoveAt throw on an empty list.
+        // For example "C:\a\b\..\c" becomes "C:\a\c". A leading ".." with nothing before it to
+        // collapse, as in the relative "..\..\x", is kept.
         if (def.TypeSpecified && def.Type == TestSuiteDefineType.path)
         {
           string[] absolutePathSplit = str.Split('\\');
           List<string> absolutePathList = new List<string>();
           foreach (string path_part in absolutePathSplit)
-            if (path_part == "..")
+            if (path_part == ".." && absolutePathList.Count > 0 && absolutePathList[absolutePathList.Count - 1] != "..")
               absolutePathList.RemoveAt(absolutePathList.Count - 1);
             else
               absolutePathList.Add(path_part);

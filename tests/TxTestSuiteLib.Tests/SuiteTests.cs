@@ -39,6 +39,17 @@ public class SuiteTests : IDisposable
   }
 
   [Fact]
+  public void Load_KeepsLeadingParentSegmentsOfARelativePathDefine()
+  {
+    string suite = Write("suite.xml", "<Define Name='R' Type='path' Value='..\\..\\x\\y\\..\\z'/>");
+    using (var s = new TxTestSuite())
+    {
+      s.Load(suite);
+      Assert.Equal("..\\..\\x\\z", s.GetVariable("R"));
+    }
+  }
+
+  [Fact]
   public void GetTestNodesForSet_GroupIncludeTakesAllButMarkedTests()
   {
     string suite = Write("suite.xml",
