@@ -358,9 +358,8 @@ namespace TxTestSuiteLib
     }
 
     /// <summary>
-    /// Tries each tracked process twice with growing waits. Process.Close releases the handle and
-    /// does not end the process. Exceptions are logged per process so that one failure does not
-    /// stop the rest.
+    /// Tries each tracked process twice with growing waits before Process.Kill ends it. Exceptions
+    /// are logged per process so that one failure does not stop the rest.
     /// </summary>
     public void KillAllStartedProcesses()
     {
@@ -388,7 +387,7 @@ namespace TxTestSuiteLib
     {
       Debug.WriteLine(textOnDebugWriteLineBeforeProcessName + process.ProcessName);
       System.Threading.Thread.Sleep(sleepTime);
-      process.Close();
+      process.Kill();
     }
 
     public void AbortRun()

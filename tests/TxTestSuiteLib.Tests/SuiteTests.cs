@@ -89,6 +89,26 @@ public class SuiteTests : IDisposable
   }
 
   [Fact]
+  public void KillAllStartedProcesses_EndsARunningBackgroundCommand()
+  {
+    string suite = Write("suite.xml", "<TestGroup><IncludeInSet SetName='s'/>"
+      + "<Test Name='bg'><Execute Background='true' Command='/bin/sh -c \"echo $$; exec sleep 60\"'/></Test></TestGroup>");
+    var output = new System.Collections.Generic.List<string>();
+    using (var s = new TxTestSuite())
+    {
+      s.CommandOutputHandler = text => { lock (output) output.Add(text); };
+      s.Load(suite);
+      s.Run(s.GetTestNodesForSet("s"));
+      s.KillAllStartedProcesses();
+    }
+    string proc = "/proc/" + output[0];
+    for (int i = 0; i < 50 && Directory.Exists(proc); i++) System.Threading.Thread.Sleep(100);
+    bool running = Directory.Exists(proc);
+    if (running) System.Diagnostics.Process.GetProcessById(int.Parse(output[0])).Kill();
+    Assert.False(running);
+  }
+
+  [Fact]
   public void Run_WinFormTestWithoutConfigFails()
   {
     string suite = Write("suite.xml", "<TestGroup><IncludeInSet SetName='s'/><Test Name='w' WinFormApplicationId='app1'><WinTest Filename='w.xml'/></Test></TestGroup>");
