@@ -382,6 +382,21 @@ namespace AddOnServices.Tests
                 Assert.Equal(0, Convert.ToInt32(tx.ExecuteScalar("SELECT COUNT(*) FROM [@BXPORDERRECOMMENDATION] WHERE ItemCode = @c", "@c", byProduct)));
         }
 
+        /// <summary>A code that is no item, after a material account of it (which loads the run's caches): every lookup of it
+        /// finds no item, not only the first, so its vendor calendar is an error each time.</summary>
+        [Fact]
+        public void CodeThatIsNoItemIsMissingOnEveryLookup()
+        {
+            var app = new global::ValmeTor.ValmeTor(true);
+            app.BrokerConnect(myParams);
+            string code = "N" + myProducts.Planning.Key;
+            var mrp = app.ServiceManager.OpenBxPPSBSMRP();
+            mrp.GetMaterialAccount(code, DateTime.Today, DateTime.Today.AddDays(30), false);
+            Assert.Null(mrp.GetItemRow(code));
+            Assert.Null(mrp.GetItemRow(code));
+            Assert.Throws<Exception>(() => mrp.GetDefaultVendorHolidayCodeForItem(code));
+        }
+
         /// <summary>The product and its material items, the product's BoM of them in the given quantities, and a released order of 12 of it due in 10 days.</summary>
         private static void AddReleasedOrderOfTwelve(SAPbobsCOM.Company company, string product, string[] materials, double[] quantities)
         {

@@ -146,11 +146,11 @@ namespace ValmeTor.BusinessServiceFramework
         public void ItemAddToCache(string itemCode, BxPPSDataSet.ItemsRow item)
         {
             BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ItemsObjectRow itemRow = new BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ItemsObjectRow();
-            // A null source row still produces an empty row, so the code is cached and not read
-            // again.
+            // A null source row is cached as null, so the code is not read again and every later
+            // lookup also finds no item.
             if (item != null)
                 itemRow.LoadFromDataRow(item);
-            ItemAddToCache(itemCode, itemRow);
+            ItemAddToCache(itemCode, item != null ? itemRow : null);
         }
 
         public void ItemAddToCache(string itemCode, BxPPSDataSets.DataObjects.BxPPSDataObjectSet.ItemsObjectRow item)
@@ -190,8 +190,7 @@ namespace ValmeTor.BusinessServiceFramework
             {
                 BxPPSDataSet.ItemsRow item = App.BLLModulesManager.GetMasterDataBLLModule().ItemsGetByItemCode(App.DBConnectionParams, itemCode);
                 
-				// A missing item is cached as an empty row, so later lookups return that row
-				// instead of null.
+				// A missing item is cached as null, so later lookups return null as this one does.
 				ItemAddToCache(itemCode, item);
 
 				// if we got a NULL value just return it
