@@ -211,11 +211,11 @@ namespace ValmeTor
                 }
 
                 // The result is true only when at least one message was collected. When automated
-                // validation is disabled, the method returns true without running the script.
+                // validation is disabled, the method returns false without running the script.
                 return (errors != null);
             }
             else
-                return true;
+                return false;
         }
 
         /// <summary>
@@ -239,10 +239,10 @@ namespace ValmeTor
             out string errors)
         {
             errors = null;
-            // The BoM check script exists only for SQL Server, so HANA returns true without
+            // The BoM check script exists only for SQL Server, so HANA returns false without
             // running anything.
             if (BxCoreUtility.DBTYPE_HANA)
-                return true;
+                return false;
 
             string whereClauseItt1;
             string whereClauseOper;

@@ -54,6 +54,27 @@ namespace AddOnServices.Tests
             }
         }
 
+        /// <summary>With the automated validation switched off (menu BXPPSEnblDBCV) the production order check runs nothing and
+        /// so reports no finding, as for a clean order, even for a broken row (the production order form repairs only on a finding).</summary>
+        [Fact]
+        public void SwitchedOffCheckReportsNoFinding()
+        {
+            ValmeTor.BxPPSDICore di = (ValmeTor.BxPPSDICore)myApp.DIApplication;
+            int docEntry = 1500000000 + new Random().Next(100000000);
+            string code = "T" + docEntry;
+            Run("INSERT INTO [@BXPPSPRODORDEROPER] ([Code], [Name], [U_DocEntry]) VALUES ('" + code + "', '" + code + "', " + docEntry + ")");
+            try
+            {
+                di.EnableAutomatedDBConsistencyValidation = false;
+                Assert.False(di.ValidateProductionOrdersDBConsistency(docEntry, false));
+            }
+            finally
+            {
+                di.EnableAutomatedDBConsistencyValidation = true;
+                Run("DELETE FROM [@BXPPSPRODORDEROPER] WHERE [Code] = '" + code + "'");
+            }
+        }
+
         /// <summary>The menu's validation with a cost amount of a missing cost type: the client shows the FK finding under the outer message.</summary>
         [Fact]
         public void ValidationShowsItsFindings()
