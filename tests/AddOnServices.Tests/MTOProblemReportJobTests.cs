@@ -64,7 +64,7 @@ namespace AddOnServices.Tests
             Assert.Contains("| 13 | " + docEntry + " | 0 | 1 | Error | 0 | " + myKey + " |", rows);
             Assert.Contains("| 20310510 | 20310510 | 20310609 | 30 | " + BxPPSLocalization.L.ProductionOrderDueDateIsLaterThanSalesOrderLineDeliveryDate, rows);
         }
-        /// <summary>A production order at the top (no sales order line): its late sub-order's reference is listed, not a crash of the grid.</summary>
+        /// <summary>A production order at the top (no sales order line): its late sub-order's reference is listed, not a crash of the grid, and View graph on it opens the procurement graph of that order, not a null reference error.</summary>
         [Fact]
         public void ReferenceOfATopProductionOrderIsListed()
         {
@@ -96,9 +96,16 @@ namespace AddOnServices.Tests
 
             string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_MTOProblemReport(BxPPSDataSet.VVOrderTypeEnum.ProductionOrder, orders[0], 0));
             string rows = myClient.Send("rows " + form + " ProbGrid");
+            myClient.Send("select " + form + " ProbGrid " + myClient.LastRow(form, "ProbGrid"));
+            string answer = myClient.Send("click " + form + " BXPVwGph");
+            string graph = Regex.Match(answer, @"form opened: (BXMTOPGR_\d+)").Groups[1].Value;
+            if (graph.Length > 0)
+                myClient.Send("close " + graph);
             myClient.Send("close " + form);
 
             Assert.Single(Regex.Matches(rows, "\\| " + myKey + " \\|"));
+            Assert.DoesNotContain("Object reference not set", answer); // the graph is opened; drawing it needs a fuller reference than this one
+            Assert.NotEqual("", graph);
         }
     }
 }

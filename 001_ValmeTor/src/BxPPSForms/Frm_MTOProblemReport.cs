@@ -431,8 +431,8 @@ namespace ValmeTor.BxPPSForms
                     else if (pro != null)
                     {
                         int grid = App.BusinessTransactions.ProductionOrderLines_GetGridRowNumberFromLineNumber(App.DBConnectionParams, prol.DocumentAbsoluteEntrySBO, prol.LineNumberSBO);
-                        // The MTO scenario is taken from sol here.
-                        App.ServiceManager.UIFactory.NewFrm_ProcurementGraph(BxPPSDataSet.VVOrderTypeEnum.ord_prod, pro.AbsoluteEntrySBO, pro.DocumentNumberSBO, prol.LineNumberSBO, grid, sol.MTOScenario);
+                        // The MTO scenario is the production order's own, as its form passes it.
+                        App.ServiceManager.UIFactory.NewFrm_ProcurementGraph(BxPPSDataSet.VVOrderTypeEnum.ord_prod, pro.AbsoluteEntrySBO, pro.DocumentNumberSBO, prol.LineNumberSBO, grid, pro.MTOScenario);
                     }
                     
                 }
