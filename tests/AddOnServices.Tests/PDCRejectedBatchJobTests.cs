@@ -91,5 +91,22 @@ namespace AddOnServices.Tests
             Assert.Contains("smt_Error", myClient.Send("click " + form + " BXPPSPDCR"));
             myClient.Send("close " + form);
         }
+
+        /// <summary>The batch number change re-runs the bookings it changed; one whose posting fails again shows the failure.</summary>
+        [Fact]
+        public void BatchNumberChangeOfAStillFailingBookingShowsItsError()
+        {
+            Book(new PDCOrder(myParams, myKey), 1m, "X" + myKey);
+
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_PDCManagingRejectedBatchPDCTransactions());
+            string rows = myClient.Send("rows " + form + " GRDPDCMRB");
+            Match row = Regex.Match(rows, @"(?m)^(\d+) \|.*\| B" + myKey + @" \| \d+ \| N \|");
+            Assert.True(row.Success, rows);
+            myClient.Send("select " + form + " GRDPDCMRB " + row.Groups[1].Value);
+            string change = Regex.Match(myClient.Send("click " + form + " BXPPSBNC"), @"form opened: (BXPPSBNC_\d+)").Groups[1].Value;
+            string answer = myClient.Send("click " + change + " 1");
+            myClient.Send("close " + form);
+            Assert.Contains("smt_Error", answer);
+        }
     }
 }
