@@ -108,5 +108,27 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
             Assert.Contains("smt_Error", answer);
         }
+
+        /// <summary>A batch number change whose re-run posts the booking reloads the list after the re-run: the booking is no longer listed as failed.</summary>
+        [Fact]
+        public void BatchNumberChangeReloadsTheListAfterTheRerun()
+        {
+            Book(new PDCOrder(myParams, myKey), 1m, "X" + myKey);
+            SAPbobsCOM.Items item = (SAPbobsCOM.Items)BxDALforSBODIAPI.BxSBODITransactionCache.Me.GetCompany(myParams).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+            item.ItemCode = item.ItemName = "X" + myKey; // the material the posting lacked: the re-run posts it
+            Assert.Equal(0, item.Add());
+
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_PDCManagingRejectedBatchPDCTransactions());
+            Match row = Regex.Match(myClient.Send("rows " + form + " GRDPDCMRB"), @"(?m)^(\d+) \|.*\| B" + myKey + @" \| \d+ \| N \|");
+            Assert.True(row.Success);
+            myClient.Send("select " + form + " GRDPDCMRB " + row.Groups[1].Value);
+            string change = Regex.Match(myClient.Send("click " + form + " BXPPSBNC"), @"form opened: (BXPPSBNC_\d+)").Groups[1].Value;
+            string answer = myClient.Send("click " + change + " 1");
+            string rows = myClient.Send("rows " + form + " GRDPDCMRB");
+            myClient.Send("close " + form);
+
+            Assert.DoesNotContain("smt_Error", answer);
+            Assert.DoesNotMatch(@"(?m)^\d+ \|.*\| B" + myKey + @" \| \d+ \| N \|", rows); // posted: no longer listed as failed
+        }
     }
 }

@@ -173,7 +173,7 @@ namespace ValmeTor.BxPPSForms
             {
 				if (eventData.ItemUID == OKButtonID)
 				{
-					// No success flag is returned, so the reload and re-run always follow unless
+					// No success flag is returned, so the re-run and reload always follow unless
 					// BatchNumberChange throws.
 					try
 					{
@@ -181,10 +181,9 @@ namespace ValmeTor.BxPPSForms
 						BatchNumberChange();
 						App.IncrementProgressBar();
 						App.ProgressBarSetText(L.PDCRedo);
-						// Here the parent reloads before the re-run, unlike the other dialogs, so
-						// it does not yet show what PDCRedo posts.
-						ParentForm.Reload();
+						// The parent reloads after the re-run, so it shows what PDCRedo posts.
 						PDCRedo();
+						ParentForm.Reload();
 					}
 					finally
 					{
