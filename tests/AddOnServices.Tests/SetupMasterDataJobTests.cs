@@ -378,6 +378,22 @@ namespace AddOnServices.Tests
             myModule.ManufacturingOperationDeleteByItemCode(myParams, code);
         }
 
+        /// <summary>Job "manufacturing operations" (BXPPSMANOP): button 1 with a time base of 0 is refused, and neither the operation nor its item is stored.</summary>
+        [Fact]
+        public void ManufacturingOperationFormRefusesATimeBaseOfZero()
+        {
+            string code = "OT" + myKey, feature = "J" + myKey;
+            AddWorkCenterWithFeature("Y" + myKey, feature, "N" + myKey);
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ManufacturingOperation());
+            myClient.Send("menu 1282");
+            foreach (string value in new[] { "Name " + code, "DescriptionTrans Cut" + myKey, "JobTimeConvertedTrans 60", "WorkCenterFeatureTrans " + feature, "TimeBase 0" })
+                myClient.Send("set " + form + " " + value);
+            myClient.Send("click " + form + " 1");
+            myClient.Send("close " + form);
+            Assert.Null(myModule.ManufacturingOperationGetByItemCode(myParams, code));
+            Assert.Null(myModule.ItemsGetByItemCode(myParams, code));
+        }
+
         /// <summary>The manufacturing operations form (BXPPSMANOP) opens in find mode with no unit beside its times: a time unit chosen there is shown, nothing converted.</summary>
         [Fact]
         public void ManufacturingOperationFormTakesATimeUnitInFindMode()

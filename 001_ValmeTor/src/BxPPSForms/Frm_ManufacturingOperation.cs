@@ -1717,6 +1717,7 @@ namespace ValmeTor.BxPPSForms
               {
                 App.ShowBlueText(BxPPSLocalization.L.ValidValueOfFieldCanNotBeAGivenValueFormat(((SAPbouiCOM.StaticText)myTimeBaseItem.LabelItem.Specific).Caption, myTimeBaseItem.ValueAsDecimal.ToString()));
                 bubbleEvent.Value = false;
+                return;
               }
 
               //adding Data from Screen to Operation captions
