@@ -394,6 +394,31 @@ namespace AddOnServices.Tests
             Assert.Null(myModule.ItemsGetByItemCode(myParams, code));
         }
 
+        /// <summary>Job "manufacturing operations" (BXPPSMANOP): Find with a code that matches two operations lists those two, not the other operations.</summary>
+        [Fact]
+        public void ManufacturingOperationFindListsOnlyTheMatchingOperations()
+        {
+            BxPPSDataSet.ManufacturingOperationDataTable operations = BxPPSDataSet.Me.NewManufacturingOperationDataTable();
+            foreach (string code in new[] { "OF" + myKey + "1", "OF" + myKey + "2", "OG" + myKey })
+            {
+                BxPPSDataSet.ManufacturingOperationRow operation = operations.NewManufacturingOperationRow();
+                operation.Code = myModule.TempCode;
+                operation.Name = operation.OperationCode = code;
+                operation.DescriptionTrans = "Grind " + myKey;
+                operation.JobTimeInSeconds = 60m;
+                operations.AddManufacturingOperationRow(operation);
+            }
+            myModule.ManufacturingOperationItemsCreateOrUpdate(myParams, operations, null, null, "01", "A");
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ManufacturingOperation());
+            myClient.Send("set " + form + " Name OF" + myKey + "*");
+            string list = Regex.Match(myClient.Send("click " + form + " 1"), @"form opened: (\S+)").Groups[1].Value;
+            string rows = myClient.Send("rows " + list + " CFLGRID");
+            Assert.Contains("OF" + myKey + "2", rows);
+            Assert.DoesNotContain("OG" + myKey, rows);
+            myClient.Send("close " + list);
+            myClient.Send("close " + form);
+        }
+
         /// <summary>The manufacturing operations form (BXPPSMANOP) opens in find mode with no unit beside its times: a time unit chosen there is shown, nothing converted.</summary>
         [Fact]
         public void ManufacturingOperationFormTakesATimeUnitInFindMode()

@@ -37,8 +37,8 @@ namespace ValmeTor.BxPPSForms
     }
 
     /// <summary>
-    /// The table given here is stored in the form parameters, but GetDataTable below never reads it
-    /// and always queries.
+    /// The table given here is stored in the form parameters, and GetDataTable below lists it instead
+    /// of querying.
     /// </summary>
     public CFL_ManufacturingOperations(BxApplication app, BxCFLContextBase context, 
       BxPPSDataSet.ManufacturingOperationDataTable table)
@@ -48,11 +48,11 @@ namespace ValmeTor.BxPPSForms
     }
 
     /// <summary>
-    /// Takes no where clause, so every operation is listed.
+    /// The given table when there is one; otherwise takes no where clause, so every operation is listed.
     /// </summary>
     protected override System.Data.DataTable GetDataTable()
     {
-      return ((ValmeTor)App).BLLModulesManager.GetMasterDataBLLModule().
+      return base.GetDataTable() ?? ((ValmeTor)App).BLLModulesManager.GetMasterDataBLLModule().
         ManufacturingOperationsQuery(((ValmeTor)App).DBConnectionParams);
     }
   }

@@ -2068,17 +2068,18 @@ namespace ValmeTor.BxPPSForms
         {
           itemCodesInOperations.Add(row.OperationCode);
         }
-        // With more than one match, the result is replaced by operations whose code is an item of
-        // the selected group, loaded with requirements and parameters. A single match is not
-        // filtered by group.
+        // With more than one match, the result is replaced by the matched operations whose code is
+        // an item of the selected group, loaded with requirements and parameters. A single match is
+        // not filtered by group.
         if (itemCodesInOperations.Count > 1)
         {
           BxPPSDataSet.ItemsDataTable itemDt = App.BLLModulesManager.GetBLLModule().ItemsQuery(App.DBConnectionParams, true, itemGroupFind < 0 ? null : BxPPSDataSet.Me.Items.ItemsGroupCodeSBOColumn.ClauseEQ(itemGroupFind));
-          itemCodesInOperations.Clear();
+          List<string> itemCodesInGroup = new List<string>();
           foreach (BxPPSDataSet.ItemsRow item in itemDt)
           {
-            itemCodesInOperations.Add(item.ItemCodeSBO);
+            itemCodesInGroup.Add(item.ItemCodeSBO);
           }
+          itemCodesInOperations.RemoveAll(code => !itemCodesInGroup.Contains(code));
           if (itemCodesInOperations.Count > 0)
             operationDt = App.BLLModulesManager.GetBLLModule().ManufacturingOperationsQueryWithRequirementsAndParameters(App.DBConnectionParams, BxPPSDataSet.Me.ManufacturingOperation.OperationCodeColumn.ClauseIN(itemCodesInOperations), null);
           else
