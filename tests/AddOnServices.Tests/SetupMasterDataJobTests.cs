@@ -419,6 +419,65 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
         }
 
+        /// <summary>
+        /// Job "manufacturing operations" (BXPPSMANOP) with operation parameters for PDC: Data > Duplicate (1287) of an operation with a
+        /// parameter gives the copy's row a code of its own; a save refused for a zero job time and then repeated leaves the source its own
+        /// parameter.
+        /// </summary>
+        [Fact]
+        public void DuplicatedOperationGetsItsOwnParameters()
+        {
+            string source = "OS" + myKey, copy = "OC" + myKey, feature = "E" + myKey;
+            AddWorkCenterWithFeature("Z" + myKey, feature, "R" + myKey);
+            BxPPSDataSet.ManufacturingOperationDataTable operations = BxPPSDataSet.Me.NewManufacturingOperationDataTable();
+            BxPPSDataSet.ManufacturingOperationRow operation = operations.NewManufacturingOperationRow();
+            operation.Code = myModule.TempCode;
+            operation.Name = operation.OperationCode = source;
+            operation.DescriptionTrans = "Weld " + myKey;
+            operation.JobTimeInSeconds = 60m;
+            operation.TimeBase = 1;
+            operation.OperationTimeUoM = "s";
+            operation.OperationBreak = BxPPSDataSet.VVOperationBreakTypeEnum.NoBreak;
+            operation.WorkCenterFeatureTrans = feature;
+            operation.Parameters = BxPPSDataSet.Me.NewManufacturingOperationParametersDataTable();
+            BxPPSDataSet.ManufacturingOperationParametersRow parameter = operation.Parameters.NewManufacturingOperationParametersRow();
+            parameter.Code = parameter.Name = myModule.TempCode;
+            parameter.OperationCode = source;
+            parameter.ParameterName = "Heat";
+            parameter.Number = 1;
+            operation.Parameters.AddManufacturingOperationParametersRow(parameter);
+            operations.AddManufacturingOperationRow(operation);
+            myModule.ManufacturingOperationItemsCreateOrUpdate(myParams, operations, null, null, "01", "A");
+            Func<string, string> parameters = op => string.Join(" ", myModule.ManufacturingOperationGetByItemCode(myParams, op).Parameters.Cast<BxPPSDataSet.ManufacturingOperationParametersRow>().Select(p => p.Code + ":" + p.ParameterName));
+            string stored = parameters(source);
+
+            bool pdc = myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.UseOperationParamsForPDC);
+            bool load = myClient.AddOn.LoadFromSRFWhenAvailable, save = myClient.AddOn.SaveToSRF;
+            myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.UseOperationParamsForPDC = true);
+            myClient.AddOn.LoadFromSRFWhenAvailable = myClient.AddOn.SaveToSRF = false; // the form's saved layout has no parameters tab
+            try
+            {
+                string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ManufacturingOperation());
+                myClient.Send("set " + form + " Name " + source);
+                myClient.Send("click " + form + " 1");
+                myClient.Send("menu 1287");
+                Assert.DoesNotContain("| " + stored.Split(':')[0] + " |", myClient.Send("rows " + form + " BXPPSParGd"));
+                myClient.Send("set " + form + " Name " + copy);
+                myClient.Send("set " + form + " JobTimeConvertedTrans 0");
+                Assert.Contains("[smt_Error]: " + L.JobTimeMustBeGreaterThan0, myClient.Send("click " + form + " 1"));
+                myClient.Send("set " + form + " JobTimeConvertedTrans 1");
+                myClient.Send("click " + form + " 1");
+                myClient.Send("close " + form);
+            }
+            finally
+            {
+                myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.UseOperationParamsForPDC = pdc);
+                myClient.AddOn.LoadFromSRFWhenAvailable = load;
+                myClient.AddOn.SaveToSRF = save;
+            }
+            Assert.Equal(stored, parameters(source));
+        }
+
         /// <summary>The manufacturing operations form (BXPPSMANOP) opens in find mode with no unit beside its times: a time unit chosen there is shown, nothing converted.</summary>
         [Fact]
         public void ManufacturingOperationFormTakesATimeUnitInFindMode()

@@ -1234,7 +1234,7 @@ namespace ValmeTor.BxPPSForms
         {
           var newRow = parDt.NewManufacturingOperationParametersRow();
           row.CloneRowTyped(newRow);
-          row.Code = row.Name = BxPPS_BLL.BxPPS_BLLModulesManager.Get(App.DBConnectionParams).IncrementSequence(ref start);
+          newRow.Code = newRow.Name = BxPPS_BLL.BxPPS_BLLModulesManager.Get(App.DBConnectionParams).IncrementSequence(ref start);
           parDt.AddManufacturingOperationParametersRow(newRow);
         }
         ParametersGrid.FillGrid(parDt, true);
