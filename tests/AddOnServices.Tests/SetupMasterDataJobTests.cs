@@ -421,8 +421,8 @@ namespace AddOnServices.Tests
 
         /// <summary>
         /// Job "manufacturing operations" (BXPPSMANOP) with operation parameters for PDC: Data > Duplicate (1287) of an operation with a
-        /// parameter gives the copy's row a code of its own; a save refused for a zero job time and then repeated leaves the source its own
-        /// parameter.
+        /// parameter gives the copy's row a code of its own; a save refused for a zero job time and then repeated stores the copy with its
+        /// own parameter, and the source keeps its own.
         /// </summary>
         [Fact]
         public void DuplicatedOperationGetsItsOwnParameters()
@@ -476,6 +476,8 @@ namespace AddOnServices.Tests
                 myClient.AddOn.SaveToSRF = save;
             }
             Assert.Equal(stored, parameters(source));
+            Assert.Matches(@"^\S+:Heat$", parameters(copy));
+            Assert.NotEqual(stored, parameters(copy));
         }
 
         /// <summary>The manufacturing operations form (BXPPSMANOP) opens in find mode with no unit beside its times: a time unit chosen there is shown, nothing converted.</summary>

@@ -1733,6 +1733,8 @@ namespace ValmeTor.BxPPSForms
                   bubbleEvent.Value = false;
                   return;
                 }
+                // The parameter rows take their operation code from this row while it is saved.
+                opRow.OperationCode = opCode;
                 SaveToDataRow(opRow);
                 myAfterDuplicate = false;
                 // Code is left empty for a new operation. Name and OperationCode both carry the
