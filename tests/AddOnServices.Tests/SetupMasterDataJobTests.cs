@@ -490,6 +490,31 @@ namespace AddOnServices.Tests
             myClient.Send("close " + form);
         }
 
+        /// <summary>The reason list and the manufacturing operation list opened with a table (as the operations form's Find opens it over its matches) list that table, not every record of the database.</summary>
+        [Fact]
+        public void ChooseListsOpenedWithATableListThatTable()
+        {
+            ValmeTor.BxPPSForms.Frm_ManufacturingOperation client = null;
+            string form = myClient.Open(() => client = myClient.AddOn.ServiceManager.UIFactory.NewFrm_ManufacturingOperation());
+            BxPPSDataSet.ReasonCodesDataTable reasons = BxPPSDataSet.Me.NewReasonCodesDataTable();
+            BxPPSDataSet.ReasonCodesRow reason = reasons.NewReasonCodesRow();
+            reason.Code = "R" + myKey;
+            reason.Name = "Given " + myKey;
+            reasons.Rows.Add(reason);
+            BxPPSDataSet.ManufacturingOperationDataTable operations = BxPPSDataSet.Me.NewManufacturingOperationDataTable();
+            BxPPSDataSet.ManufacturingOperationRow operation = operations.NewManufacturingOperationRow();
+            operation.Code = operation.Name = operation.OperationCode = "OP" + myKey;
+            operation.DescriptionTrans = "Given " + myKey;
+            operations.AddManufacturingOperationRow(operation);
+            string list = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewCFL_Reason(client, "Name", reasons));
+            Assert.Contains("| R" + myKey + " |", myClient.Send("rows " + list + " CFLGRID"));
+            myClient.Send("close " + list);
+            list = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewCFL_ManufacturingOperations(client, "Name", operations));
+            Assert.Contains("| OP" + myKey + " |", myClient.Send("rows " + list + " CFLGRID"));
+            myClient.Send("close " + list);
+            myClient.Send("close " + form);
+        }
+
         /// <summary>The manufacturing operation's '...' lists (BXPPSMANOP): the features of the typed work center, and the work centers of the typed feature.</summary>
         [Fact]
         public void ManufacturingOperationListsTheFeaturesOfItsWorkCenterAndTheWorkCentersOfItsFeature()

@@ -37,8 +37,8 @@ namespace ValmeTor.BxPPSForms
     }
 
     /// <summary>
-    /// The table given here is stored in the form parameters, and GetDataTable below lists it instead
-    /// of querying.
+    /// The table given here is stored in the form parameters and listed by GetDataTable below
+    /// instead of the query.
     /// </summary>
     public CFL_ManufacturingOperations(BxApplication app, BxCFLContextBase context, 
       BxPPSDataSet.ManufacturingOperationDataTable table)
@@ -48,11 +48,14 @@ namespace ValmeTor.BxPPSForms
     }
 
     /// <summary>
-    /// The given table when there is one; otherwise takes no where clause, so every operation is listed.
+    /// A preset table is listed as it stands; otherwise the query takes no where clause, so every
+    /// operation is listed.
     /// </summary>
     protected override System.Data.DataTable GetDataTable()
     {
-      return base.GetDataTable() ?? ((ValmeTor)App).BLLModulesManager.GetMasterDataBLLModule().
+      if (myCFLParams.DataTable != null)
+        return myCFLParams.DataTable;
+      return ((ValmeTor)App).BLLModulesManager.GetMasterDataBLLModule().
         ManufacturingOperationsQuery(((ValmeTor)App).DBConnectionParams);
     }
   }

@@ -48,10 +48,13 @@ namespace ValmeTor.BxPPSForms
     }
 
     /// <summary>
-    /// Passes no filter and sorts by the code column name.
+    /// A preset table from the caller is listed as it stands; otherwise the query passes no filter
+    /// and sorts by the code column name.
     /// </summary>
     protected override System.Data.DataTable GetDataTable()
     {
+      if (myCFLParams.DataTable != null)
+        return myCFLParams.DataTable;
       return ((ValmeTor)App).BLLModulesManager.GetBLLModule().
         ReasonCodesQuery(((ValmeTor)App).DBConnectionParams, null, BxPPSDataSet.Me.ReasonCodes.CodeColumn.ColumnName);
     }
