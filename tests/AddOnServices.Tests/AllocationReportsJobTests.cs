@@ -180,6 +180,20 @@ namespace AddOnServices.Tests
             Assert.Equal(parts.Max(a => BxCoreUtility.JoinDateTimeComposite(a.DateTo, a.TimeTo)), operation.AllocationTo);
         }
 
+        /// <summary>The operations sequence diagram (BXPPSPSQDG) opened with the order's allocation statistics, as the planned order's form opens it, tells the order's DocEntry (it told 0).</summary>
+        [Fact]
+        public void SequenceDiagramOfAllocationStatisticsTellsTheOrdersDocEntry()
+        {
+            int docEntry;
+            BxPPSMRPStatistics statistics;
+            AllocatedWorkCenter(out docEntry, out statistics);
+            ValmeTor.BxPPSForms.Frm_SequenceDiagram diagram = null;
+            string form = myClient.Open(() => diagram = myClient.AddOn.ServiceManager.UIFactory.NewFrm_SequenceDiagram(docEntry, statistics));
+            int shown = myClient.Run(() => diagram.DocEntry);
+            myClient.Send("close " + form);
+            Assert.Equal(docEntry, shown);
+        }
+
         /// <summary>Each day's allocated and capacity hours (the tips) on the usage chart of the work center from the data source option (BXPPSOR released, BXPPSOP released and planned).</summary>
         private decimal[][] UsageChartDays(string workCenter, string option)
         {

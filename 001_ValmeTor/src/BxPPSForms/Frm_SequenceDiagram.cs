@@ -183,9 +183,8 @@ namespace ValmeTor.BxPPSForms {
 			// The constructor packs the arguments as { docEntry, mrpStats }, so the indexes here
 			// must match that order; "as" leaves the statistics null for any other type.
 			myMRPStats = instanceParams[1] as BxPPSMRPStatistics; //puede ser nulo.
-			// When MRP statistics are passed, the DocEntry argument is ignored and myDocEntry
-			// stays 0; it is taken from the first parameter only when the statistics are null.
-			myDocEntry = (myMRPStats == null) ? (int)instanceParams[0] : 0;
+			// The DocEntry of the shown order is kept with or without MRP statistics.
+			myDocEntry = (int)instanceParams[0];
 
 			// Fields are set before the base call so that they are already available while the
 			// base initialization runs.
