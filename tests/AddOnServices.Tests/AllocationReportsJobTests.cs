@@ -180,6 +180,43 @@ namespace AddOnServices.Tests
             Assert.Equal(parts.Max(a => BxCoreUtility.JoinDateTimeComposite(a.DateTo, a.TimeTo)), operation.AllocationTo);
         }
 
+        /// <summary>Job scheduling control panel (BXPRESREP): OK in its parameters with the MRP recommendations takes the start date chosen there into the panel's parameters (it was dropped).</summary>
+        [Fact]
+        public void JobSchedulingControlPanelTakesTheChosenStartDateOfTheRecommendations()
+        {
+            string scenario = "S" + Key;
+            MRPRunJobTests.AddSalesOrderAndScenario(my.App.BLLModulesManager.GetBLLModule(), my.NewItem("P" + Key, 0), 1, scenario);
+            bool advanced = myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation);
+            myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation = true);
+            BxLib.TxUserControlForm<GalnoVik.GalnoVikContainer> panel = null;
+            string form = myClient.Open(() => panel = new BxLib.TxUserControlForm<GalnoVik.GalnoVikContainer>(myClient.AddOn, BxLib.BxFormBorderStyle.None, "BXPJSCP", L.JobSchedulingControlPanel, 640, 500, null));
+            DateTime start = DateTime.Today.AddDays(3), taken;
+            try
+            {
+                taken = myClient.Run(() =>
+                {
+                    using (GalnoVik.GalnoVikParametersForm parameters = new GalnoVik.GalnoVikParametersForm())
+                    {
+                        parameters.InitilizeForm(myClient.AddOn, panel.Control);
+                        parameters.Show();
+                        ((System.Windows.Forms.RadioButton)parameters.Controls["RadRecommendations"]).Checked = true;
+                        System.Windows.Forms.CheckedListBox scenarios = (System.Windows.Forms.CheckedListBox)parameters.Controls["LstMRPScenario"];
+                        for (int i = 0; i < scenarios.Items.Count; i++)
+                            scenarios.SetItemChecked(i, scenarios.Items[i].ToString().StartsWith(scenario + " "));
+                        ((System.Windows.Forms.DateTimePicker)parameters.Controls["DatStartDate"]).Value = start;
+                        ((System.Windows.Forms.Button)parameters.Controls["BtnOk"]).PerformClick();
+                    }
+                    return panel.Control.Data.StartDate;
+                });
+            }
+            finally
+            {
+                myClient.Send("close " + form);
+                myClient.Run(() => myClient.AddOn.ServiceManager.ConfigService.MTOAdvRecommendation = advanced);
+            }
+            Assert.Equal(start, taken);
+        }
+
         /// <summary>The operations sequence diagram (BXPPSPSQDG) opened with the order's allocation statistics, as the planned order's form opens it, tells the order's DocEntry (it told 0).</summary>
         [Fact]
         public void SequenceDiagramOfAllocationStatisticsTellsTheOrdersDocEntry()

@@ -184,6 +184,7 @@ namespace GalnoVik
       {
         parameters.QueryType = GalnoVikParameters.QueryTypes.Recommendations;
         parameters.RunMRP = ChkRunMRPNow.Checked;
+        parameters.StartDate = DatStartDate.Value;
         ScenarioItem scenarioItem;
         // The first checked scenario becomes the primary code and name, and the code list is
         // rebuilt from every checked item.
