@@ -422,7 +422,7 @@ namespace AddOnServices.Tests
         /// <summary>
         /// Job "manufacturing operations" (BXPPSMANOP) with operation parameters for PDC: Data > Duplicate (1287) of an operation with a
         /// parameter gives the copy's row a code of its own; a save refused for a zero job time and then repeated stores the copy with its
-        /// own parameter, and the source keeps its own.
+        /// own parameter, and the source keeps its own (also when it is found again and updated after a duplicate left unsaved).
         /// </summary>
         [Fact]
         public void DuplicatedOperationGetsItsOwnParameters()
@@ -460,6 +460,13 @@ namespace AddOnServices.Tests
                 string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_ManufacturingOperation());
                 myClient.Send("set " + form + " Name " + source);
                 myClient.Send("click " + form + " 1");
+                myClient.Send("menu 1287"); // a duplicate left unsaved: the source found again and updated keeps its own parameter row
+                myClient.Send("menu 1281");
+                myClient.Send("set " + form + " Name " + source);
+                myClient.Send("click " + form + " 1");
+                myClient.Send("set " + form + " DescriptionTrans Reweld" + myKey);
+                myClient.Send("click " + form + " 1");
+                Assert.Equal(stored, parameters(source));
                 myClient.Send("menu 1287");
                 Assert.DoesNotContain("| " + stored.Split(':')[0] + " |", myClient.Send("rows " + form + " BXPPSParGd"));
                 myClient.Send("set " + form + " Name " + copy);

@@ -1238,8 +1238,8 @@ namespace ValmeTor.BxPPSForms
           parDt.AddManufacturingOperationParametersRow(newRow);
         }
         ParametersGrid.FillGrid(parDt, true);
-        // This flag stays set until an Add save resets it. Until then the parameter grid keeps
-        // clearing codes on save.
+        // This flag stays set until an Add save or the load of a record resets it. Until then the
+        // parameter grid keeps clearing codes on save.
         myAfterDuplicate = true;
       }
     }
@@ -1970,6 +1970,8 @@ namespace ValmeTor.BxPPSForms
     protected override void LoadDataForDataRow(DataRow row)
     {
       base.LoadDataForDataRow(row);
+      // A record loaded ends a duplicate that was not saved; OnDuplicate sets the flag again after its load.
+      myAfterDuplicate = false;
 
       // The type is checked only after the base call has run with the row.
       if (!(row is BxPPSDataSet.ManufacturingOperationRow))
