@@ -47,30 +47,14 @@ namespace AddOnServices.Tests
             {
                 Assert.True(Check(docEntry, out errors));
                 Assert.Contains("without production order", errors);
+                // Switched off (menu BXPPSEnblDBCV), the check runs nothing and so reports no finding, as for a clean order
+                // (the production order form repairs only on a finding).
+                ((ValmeTor.BxPPSDICore)myApp.DIApplication).EnableAutomatedDBConsistencyValidation = false;
+                Assert.False(((ValmeTor.BxPPSDICore)myApp.DIApplication).ValidateProductionOrdersDBConsistency(docEntry, false));
             }
             finally
             {
-                Run("DELETE FROM [@BXPPSPRODORDEROPER] WHERE [Code] = '" + code + "'");
-            }
-        }
-
-        /// <summary>With the automated validation switched off (menu BXPPSEnblDBCV) the production order check runs nothing and
-        /// so reports no finding, as for a clean order, even for a broken row (the production order form repairs only on a finding).</summary>
-        [Fact]
-        public void SwitchedOffCheckReportsNoFinding()
-        {
-            ValmeTor.BxPPSDICore di = (ValmeTor.BxPPSDICore)myApp.DIApplication;
-            int docEntry = 1500000000 + new Random().Next(100000000);
-            string code = "T" + docEntry;
-            Run("INSERT INTO [@BXPPSPRODORDEROPER] ([Code], [Name], [U_DocEntry]) VALUES ('" + code + "', '" + code + "', " + docEntry + ")");
-            try
-            {
-                di.EnableAutomatedDBConsistencyValidation = false;
-                Assert.False(di.ValidateProductionOrdersDBConsistency(docEntry, false));
-            }
-            finally
-            {
-                di.EnableAutomatedDBConsistencyValidation = true;
+                ((ValmeTor.BxPPSDICore)myApp.DIApplication).EnableAutomatedDBConsistencyValidation = true;
                 Run("DELETE FROM [@BXPPSPRODORDEROPER] WHERE [Code] = '" + code + "'");
             }
         }

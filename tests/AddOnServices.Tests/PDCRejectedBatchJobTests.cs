@@ -83,11 +83,7 @@ namespace AddOnServices.Tests
         {
             Book(new PDCOrder(myParams, myKey), 1m, "X" + myKey);
 
-            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_PDCManagingRejectedBatchPDCTransactions());
-            string rows = myClient.Send("rows " + form + " GRDPDCMRB");
-            Match row = Regex.Match(rows, @"(?m)^(\d+) \|.*\| B" + myKey + @" \| \d+ \| N \|");
-            Assert.True(row.Success, rows);
-            myClient.Send("select " + form + " GRDPDCMRB " + row.Groups[1].Value);
+            string form = OpenWithTheFailedBookingSelected();
             Assert.Contains("smt_Error", myClient.Send("click " + form + " BXPPSPDCR"));
             myClient.Send("close " + form);
         }
@@ -98,11 +94,7 @@ namespace AddOnServices.Tests
         {
             Book(new PDCOrder(myParams, myKey), 1m, "X" + myKey);
 
-            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_PDCManagingRejectedBatchPDCTransactions());
-            string rows = myClient.Send("rows " + form + " GRDPDCMRB");
-            Match row = Regex.Match(rows, @"(?m)^(\d+) \|.*\| B" + myKey + @" \| \d+ \| N \|");
-            Assert.True(row.Success, rows);
-            myClient.Send("select " + form + " GRDPDCMRB " + row.Groups[1].Value);
+            string form = OpenWithTheFailedBookingSelected();
             string change = Regex.Match(myClient.Send("click " + form + " BXPPSBNC"), @"form opened: (BXPPSBNC_\d+)").Groups[1].Value;
             string answer = myClient.Send("click " + change + " 1");
             myClient.Send("close " + form);
@@ -118,10 +110,7 @@ namespace AddOnServices.Tests
             item.ItemCode = item.ItemName = "X" + myKey; // the material the posting lacked: the re-run posts it
             Assert.Equal(0, item.Add());
 
-            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_PDCManagingRejectedBatchPDCTransactions());
-            Match row = Regex.Match(myClient.Send("rows " + form + " GRDPDCMRB"), @"(?m)^(\d+) \|.*\| B" + myKey + @" \| \d+ \| N \|");
-            Assert.True(row.Success);
-            myClient.Send("select " + form + " GRDPDCMRB " + row.Groups[1].Value);
+            string form = OpenWithTheFailedBookingSelected();
             string change = Regex.Match(myClient.Send("click " + form + " BXPPSBNC"), @"form opened: (BXPPSBNC_\d+)").Groups[1].Value;
             string answer = myClient.Send("click " + change + " 1");
             string rows = myClient.Send("rows " + form + " GRDPDCMRB");
@@ -129,6 +118,17 @@ namespace AddOnServices.Tests
 
             Assert.DoesNotContain("smt_Error", answer);
             Assert.DoesNotMatch(@"(?m)^\d+ \|.*\| B" + myKey + @" \| \d+ \| N \|", rows); // posted: no longer listed as failed
+        }
+
+        /// <summary>The rejected batch bookings form with the failed booking of this test's batch selected.</summary>
+        private string OpenWithTheFailedBookingSelected()
+        {
+            string form = myClient.Open(() => myClient.AddOn.ServiceManager.UIFactory.NewFrm_PDCManagingRejectedBatchPDCTransactions());
+            string rows = myClient.Send("rows " + form + " GRDPDCMRB");
+            Match row = Regex.Match(rows, @"(?m)^(\d+) \|.*\| B" + myKey + @" \| \d+ \| N \|");
+            Assert.True(row.Success, rows);
+            myClient.Send("select " + form + " GRDPDCMRB " + row.Groups[1].Value);
+            return form;
         }
     }
 }
